@@ -1,0 +1,5472 @@
+using System;
+using game;
+using game.room;
+using game.@field;
+using java.lang;
+using bririlin.common.cfg;
+using bririlin.unity.graph;
+using bririlin.unity.graphics;
+using bririlin.unity.m3d4.util3d;
+using bririlin.unity.math;
+using bririlin.unity.native;
+using bririlin.unity.surface;
+using bririlin.unity.system;
+using bririlin.unity.ui;
+using bririlin.unity.util;
+using main;
+using main.zext;
+using system;
+using system.friend;
+using system.notification;
+using system.billing;
+using Font = bririlin.unity.ui.Font;
+
+using System.Collections.Generic;
+using System.Text;
+using System.Text.RegularExpressions;
+namespace form
+{
+    public class GameForm : MyFormBase, java.lang.JRunnable
+    {
+        public const int STATE_OPEN = 0;
+
+        public const int STATE_PUB = 1;
+
+        public const int STATE_HANGAR = 2;
+
+        public int state_;
+
+        public static int VIEW_X = 0;
+
+        public static int VIEW_Y = 25;
+
+        public static int VIEW_W = 240;
+
+        public static int VIEW_H = 216 - VIEW_Y;
+
+        private static int PLAYER_X = 70;
+
+        private static int PLAYER_Y = 195;
+
+        public const int BOTTOM_INFO_BAR = 24;
+
+        private SubForm menu_;
+
+        private int frame_;
+
+        public int select_;
+
+        public int selectFukidashiWait_;
+
+        public int openFrame_;
+
+        public int openWait_;
+
+        public int sweepWait_;
+
+        public bool stop_;
+
+        private int errFunc_;
+
+        private int errLine_;
+
+        public int seasonFrame_;
+
+        public int focusCount_;
+
+        public int rackMoneyCount_;
+
+        public int rackMoneyCountArbeit_;
+
+        public int popAvg_;
+
+        public int popRange_;
+
+        private bool init_;
+
+        public bool openPub_;
+
+        public int modalBeforeState_;
+
+        public bool deactive_;
+
+        public int[] i4_ = new int[4];
+
+        private static readonly int[][] softLabels_ = new int[][] { new int[2], new int[] { 51, 8 }, new int[] { 3, 8 }
+         };
+
+        public float cursorAccel_ = 1f;
+
+        public static readonly int[][] DISTVIEW_INFO = new int[][] { new int[] { 75, 1000,
+
+			8
+
+		}, new int[] { 78, 400, 11 }, new int[] { 70, 200, 10 } };
+
+        public int passersCount_;
+
+        private int bootDayCheckFrame_;
+
+        private int initFrame_;
+
+        private int keyInvalidWait_;
+
+        private int lastGameViewWidth_;
+
+        private int lastGameViewHeight_;
+
+        public Image imgFieldForm_;
+
+        private int openTask_;
+
+        public bool ReserveAutoSave;
+
+        public int guerrillaCheckFrame_;
+
+        private long lastUpdateCampaignTime_;
+
+        private long lastUpdateCampaignDay_;
+
+        private long lastUpdateCampaignCheck_;
+
+        private bool initialArenaUpdate_;
+
+        private int vsFriendId_;
+
+        private int vsTime_;
+
+        private SubForm dialogArenaResult_;
+
+        public const int DISTVIEWINFO_Y = 0;
+
+        public const int DISTVIEWINFO_SCROLL = 1;
+
+        public const int DISTVIEWINFO_SEB = 2;
+
+        private int[] frontClips_ = new int[4];
+
+        public RoomObject distViewHeli_;
+
+        public RoomObject distViewPlane_;
+
+        public RoomObject distViewBoat_;
+
+        public java.util.Vector distViewEtc_;
+
+        private int[] distViewPlaneCount_ = new int[2];
+
+        public int[][] cam_ = java.util.JTool.MakeArray<int[][]>(new int[] { 2, 2 });
+
+        private int[][] qCam_ = java.util.JTool.MakeArray<int[][]>(new int[] { 2, 2});
+
+        public int[][] cursor_ = java.util.JTool.MakeArray<int[][]>(new int[] { 2, 2});
+
+        private Viewport[] viewports_ = new Viewport[2];
+
+        private bool[] residentCheckTable_;
+
+        private RoomObject[] objTables_;
+
+        private RoomObject[][] objChairs_;
+
+        public const int SEATPARAM_X = 0;
+
+        public const int SEATPARAM_Y = 1;
+
+        public const int SEATPARAM_H = 2;
+
+        public const int SEATPARAM_DIR = 3;
+
+        public const int SEATPARAM_CHARA = 4;
+
+        public const int SEATPARAM_TABLE = 5;
+
+        public const int SEATPARAM_END = 6;
+
+        private int[][][] seatTable_;
+
+        private static int[] SEATTABLE_NPC;
+
+        private static int[] SEATTABLE_MEMBER;
+
+        private static readonly int[][] PUB_TABLE = new int[][] { new int[] { 0,
+
+			81,
+
+			38,
+
+			0,
+
+			3 }, new int[] { 0, 140, 38, 0, 3 }, new int[] { 1,
+
+			38,
+
+			99,
+
+			0,
+
+			5 }, new int[] { 1, 128, 90, 0, 6 }, new int[] { 1, 210, 101, 1, 10 }, new int[] { 1, 62, 153, 0
+			, 6 }, new int[] { 1, 196, 156, 1, 6 } };
+
+        private static int[][][] PUB_TABLE_CHAIRS = new int[PUB_TABLE.Length][][];
+
+        private static readonly int[][][] PUB_CHAIR = new int[][][] { new int[][] { new int[]
+				{ -14, 5, 0 }, new int[] { 14, 5, 0 } }, new int[][] { new int[] { -14, 2, 0 }, new int[] { -13, -7, 1 }, new int[]
+				{ 13, -7, 2 }, new int[] { 14, 2, 3 } } };
+
+        public static readonly int COLOR_BG = Graphics.GetColorOfRGB(0, 0, 0);
+
+        public static readonly int COLOR_TRANSPARENT = Graphics.GetColorOfRGB(255, 0, 255);
+
+        private Offscreen offscreen_;
+
+        public long offMoney_;
+
+        private int cursorPressCnt_;
+
+        private int cursorHideWait_;
+
+        private int fadeFrame_;
+
+        private int fadeType_;
+
+        private int fadeState_;
+
+        private int fadeNext_;
+
+        public const int SCENE_PUB = 0;
+
+        public const int SCENE_HANGAR = 1;
+
+        public const int SCENE_END = 2;
+
+        public const int DLGID_TESTLIMIT = 100;
+
+        public const int DLGID_CONTRACT_MINAKO = 101;
+
+        public const int DLGID_FACTORY_QUEST = 102;
+
+        public const int DLGID_LOGIN_RETRY = 103;
+
+        public const int DLGID_TRANSFER_RECIPE = 104;
+
+        public const int DLGID_TRANSFER_PLANE = 105;
+
+        public const int DLGID_TRANSFER_WEAPON = 106;
+
+        public const int DLGID_TRANSFER_CUSTOM = 107;
+
+        public const int DLGID_BOSS_LICENSE = 108;
+
+        public const int DLGID_PUSHINTRO = 200;
+
+        private const int CURSOR_HIDE_WAIT = 40;
+
+        private const int THSTATE_NONE = 0;
+
+        private const int THSTATE_RUN = 1;
+
+        private const int THSTATE_OK = 2;
+
+        private const int THSTATE_NG = 3;
+
+        private const int THMODE_LOGIN = 0;
+
+        private const int THMODE_INIT = 1;
+
+        private const int THMODE_ASYNC = 2;
+
+        private const int THMODE_ARENA = 3;
+
+        private java.lang.JThread th_;
+
+        private System.Exception thExp_;
+
+        private int thState_;
+
+        private int thMode_;
+
+        private object thResult_;
+
+        private static int[] insertGameObjectLayer_result = new int[5];
+
+        private static int[] insertGameObject_result = new int[5];
+
+        private static int[] getSceneView_result = new int[4];
+
+        private static int[] getSceneCursor_result = new int[2];
+
+        private static int[] searchSeatChara_result = new int[2];
+
+        public int loginNewsWait_;
+
+        public long loginNewsDate_;
+
+        public int buildDownX_;
+
+        public int buildDownY_;
+
+        public bool buildLock_;
+
+        public bool touchSkip_;
+
+        public bool touchCursorRevision_;
+
+        private static int[] getViewScreen_result = new int[4];
+
+        private static int[] getScreenPosition_result = new int[2];
+
+        private static bool pushIntro_;
+
+        internal long lastKeyTime_;
+
+        internal long diffKeyTime_;
+
+        private long drawGUITime_;
+
+        private long drawRenderTime_;
+
+        internal int touchCameraDelay_;
+
+        internal bool touchDragCamera_;
+
+        public bool[] noticeGarbageLock_ = new bool[2];
+
+        public bool[] noticeGarbageShow_ = new bool[2];
+
+        public int[] noticeGarbageFrame_ = new int[2];
+
+        public long[] noticeGarbageRemaining_ = new long[2];
+
+        internal Vector3D touchCameraSpeed_ = new Vector3D();
+
+        internal Vector3D touchCameraDecimal_ = new Vector3D();
+
+        internal FastVector touchCameraPoint_ = new FastVector();
+
+        public GameForm() : base(2)
+        {
+        }
+
+        public override string ToString()
+        {
+            return "GameForm:" + state_ + "," + errFunc_ + "," + errLine_;
+        }
+
+        public override bool Init()
+        {
+            base.Init();
+            if (!Config.DEBUG)
+            {
+                apdat_.frmBoot_ = null;
+                apdat_.frmTitle_ = null;
+            }
+            keyInvalidWait_ = 2;
+            initFrame_ = 0;
+            ThreadStart(1);
+            pushIntro_ = false;
+            if (!BririlinPlugin.CheckNotification())
+            {
+                if ((int)apdat_.sysSave_.ints[2] == 0)
+                {
+                    pushIntro_ = true;
+                }
+                apdat_.sysSave_.ints[2]++;
+                if ((int)apdat_.sysSave_.ints[2] > 16 || (int)apdat_.sysSave_.ints[2] < 0)
+                {
+                    apdat_.sysSave_.ints[2] = 0;
+                }
+                apdat_.SaveSystem();
+            }
+            return true;
+        }
+
+        private void _init()
+        {
+            errFunc_ = 3;
+            errLine_ = 1000;
+            List<int> list = new List<int>();
+            List<int> list2 = new List<int>();
+            seatTable_ = new int[GameForm.PUB_TABLE.Length][][];
+            if (objTables_ == null)
+            {
+                objTables_ = new RoomObject[GameForm.PUB_TABLE.Length];
+                objChairs_ = new RoomObject[GameForm.PUB_TABLE.Length][];
+            }
+            for (int i = 0; i < GameForm.PUB_TABLE.Length; i++)
+            {
+                int[] array = GameForm.PUB_TABLE[i];
+                int num = array[0];
+                int w = array[1];
+                int h = array[2];
+                int num2 = array[3];
+                int num3 = array[4];
+                if (num2 == 0)
+                {
+                    list.Add(i);
+                }
+                else if (num2 == 1)
+                {
+                    list2.Add(i);
+                }
+                List<int> list3 = new List<int>();
+                for (int j = 0; j < 4; j++)
+                {
+                    if (BitUtil.Check(num3, 1 << j))
+                    {
+                        list3.Add(j);
+                    }
+                }
+                if (objChairs_[i] == null)
+                {
+                    objChairs_[i] = new RoomObject[list3.Count];
+                }
+                GameForm.PUB_TABLE_CHAIRS[i] = new int[list3.Count][];
+                seatTable_[i] = new int[list3.Count][];
+                for (int k = 0; k < list3.Count; k++)
+                {
+                    GameForm.PUB_TABLE_CHAIRS[i][k] = GameForm.PUB_CHAIR[num][(int)list3[k]];
+                    int[] array2 = GameForm.PUB_TABLE_CHAIRS[i][k];
+                    seatTable_[i][k] = new int[6];
+                    int[] array3 = seatTable_[i][k];
+                    array3[5] = i;
+                    int[] array4 = GameForm.PUB_TABLE[i];
+                    int num4 = array4[1] + array2[0];
+                    int num5 = array4[2] + array2[1];
+                    array3[0] = num4;
+                    array3[1] = num5;
+                    if (array4[0] == 0)
+                    {
+                        array3[2] = 7;
+                    }
+                    else
+                    {
+                        array3[2] = 5;
+                    }
+                    array3[3] = array2[2];
+                    array3[4] = -1;
+                }
+            }
+
+            GameForm.SEATTABLE_NPC = list.ToArray();
+            GameForm.SEATTABLE_MEMBER = list2.ToArray();
+            for (int l = 0; l < apdat_.statusBox_.Length; l++)
+            {
+                if (apdat_.statusBox_[l] != null)
+                {
+                    apdat_.statusBox_[l].SetUnit(null);
+                }
+            }
+            errLine_ = 1001;
+            apdat_.ClearEffect3D();
+            apdat_.ClearEffectObjects();
+            errLine_ = 1002;
+            apdat_.frmField_.Dispose();
+            if (apdat_.field_ != null)
+            {
+                apdat_.field_.Dispose();
+            }
+            apdat_.field_ = null;
+            for (int m = 0; m < apdat_.creatureData_.Length; m++)
+            {
+                if (apdat_.creatureData_[m] != null)
+                {
+                    apdat_.creatureData_[m].Unuse();
+                }
+            }
+            errLine_ = 1004;
+            apdat_.ReadyResource(false);
+            errLine_ = 1003;
+            for (int n = apdat_.airplanes_.Size() - 1; n >= 0; n--)
+            {
+                Airplane airplane = (Airplane)apdat_.airplanes_.ElementAt(n);
+                if (airplane.state_ == 1)
+                {
+                    if ((int)apdat_.save_.ints[163] == 1)
+                    {
+                        airplane.ChangeState(0);
+                        if (airplane.durability_ <= 0)
+                        {
+                            airplane.durability_ = 1;
+                        }
+                    }
+                    else
+                    {
+                        int[] array5 = apdat_.Check(35184372088832L) ? Airplane.SHOOTDOWN_DURABILITY_DOWN2 : Airplane.SHOOTDOWN_DURABILITY_DOWN;
+                        int num6 = array5[AppData.ClampMax(airplane.shootDownDamageCount_, array5.Length - 1)];
+                        int num7 = apdat_.Check(35184372088832L) ? 30 : 5;
+                        int durabilityMax = airplane.GetDurabilityMax(false);
+                        airplane.durabilityMax_ = AppData.ClampMin(airplane.durabilityMax_ - durabilityMax * num6 / 100, durabilityMax * num7 / 100);
+                        airplane.durability_ = AppData.ClampMax(airplane.durability_, airplane.durabilityMax_);
+                        airplane.shootDownCount_++;
+                        airplane.shootDownDamageCount_++;
+                        apdat_.RemoveAirplane(airplane);
+                        apdat_.salvageAirplanes_.AddElement(airplane);
+                    }
+                }
+            }
+            errLine_ = 1005;
+            bool[] array6 = new bool[apdat_.airplaneShapeFiles_.Length];
+            for (int num8 = 0; num8 < apdat_.airplanes_.Size(); num8++)
+            {
+                Airplane airplane2 = (Airplane)apdat_.airplanes_.ElementAt(num8);
+                array6[airplane2.GetShapeIndex()] = true;
+            }
+            for (int num9 = 0; num9 < apdat_.salvageAirplanes_.Size(); num9++)
+            {
+                Airplane airplane3 = (Airplane)apdat_.salvageAirplanes_.ElementAt(num9);
+                array6[airplane3.GetShapeIndex()] = true;
+            }
+            java.util.Vector vector = new java.util.Vector();
+            for (int num10 = 0; num10 < apdat_.creatureShape_.Length; num10++)
+            {
+                apdat_.creatureShape_[num10] = null;
+            }
+            for (int num11 = 0; num11 < apdat_.airplaneShape_.Length; num11++)
+            {
+                if (apdat_.airplaneShape_[num11] != null && !array6[num11])
+                {
+                    apdat_.airplaneShape_[num11] = null;
+                }
+                if (apdat_.airplaneShape_[num11] == null && array6[num11])
+                {
+                    vector.AddElement(new java.lang.JInteger(num11));
+                }
+            }
+            apdat_.LoadShapeData(Util.IntegerVectorToIntAry(vector), null);
+            errLine_ = 1006;
+            if (apdat_.Check(4L) && !apdat_.Check(17179869184L) && AppData.GetTimeMillis() - (long)apdat_.save_.lngs[13] >= 64800000L)
+            {
+                apdat_.On(17179869184L);
+            }
+            if (apdat_.Check(17179869184L) && (int)apdat_.save_.ints[97] == -1)
+            {
+                if ((long)apdat_.save_.lngs[17] == -1L)
+                {
+                    apdat_.save_.lngs[17] = apdat_.save_.lngs[13];
+                }
+                long num12 = AppData.GetTimeMillis() - (long)apdat_.save_.lngs[17];
+                if (num12 >= 82800000L)
+                {
+                    DataPack dataPack = null;
+                    Util.Randomize(JSystem.CurrentTimeMillis());
+                    int num13 = Util.Random(100);
+                    if (num13 < 50)
+                    {
+                        int[] array7 = apdat_.RandomChoiceCashItem(false);
+                        if (array7 != null)
+                        {
+                            dataPack = new DataPack(new Item(apdat_.itemData_[array7[0]])).SetOption(array7[1]);
+                        }
+                    }
+                    else
+                    {
+                        data.ItemData itemData = apdat_.RandomChoiceEgg(false, false, false);
+                        dataPack = new DataPack(new Item(itemData)).SetOption(1);
+                    }
+                    if (dataPack != null)
+                    {
+                        apdat_.save_.ints[97] = apdat_.PackElements(dataPack);
+                    }
+                }
+            }
+            errLine_ = 1007;
+            if ((int)apdat_.save_.ints[29] != -1 || (int)apdat_.save_.ints[163] == 1)
+            {
+                apdat_.pubObjects_.RemoveAllElements();
+            }
+            for (int num14 = 0; num14 < apdat_.airplanes_.Size(); num14++)
+            {
+                Airplane airplane4 = (Airplane)apdat_.airplanes_.ElementAt(num14);
+                for (int num15 = 0; num15 < airplane4.parts_[1].Length; num15++)
+                {
+                    Parts parts = airplane4.parts_[1][num15];
+                    if (parts != null)
+                    {
+                        parts.advUseMax_ = 0;
+                        parts.useNum_ = parts.GetUseMax();
+                    }
+                }
+            }
+            for (int num16 = 0; num16 < apdat_.salvageAirplanes_.Size(); num16++)
+            {
+                Airplane airplane5 = (Airplane)apdat_.salvageAirplanes_.ElementAt(num16);
+                for (int num17 = 0; num17 < airplane5.parts_[1].Length; num17++)
+                {
+                    Parts parts2 = airplane5.parts_[1][num17];
+                    if (parts2 != null)
+                    {
+                        parts2.advUseMax_ = 0;
+                        parts2.useNum_ = parts2.GetUseMax();
+                    }
+                }
+            }
+            for (int num18 = 0; num18 < apdat_.parts_.Size(); num18++)
+            {
+                Parts parts3 = (Parts)apdat_.parts_.ElementAt(num18);
+                if (parts3.IsArms())
+                {
+                    parts3.advUseMax_ = 0;
+                    parts3.useNum_ = parts3.GetUseMax();
+                }
+            }
+            errLine_ = 1008;
+            apdat_.UpdateAcquireDecoration();
+            errLine_ = 1009;
+            apdat_.UpdateStore();
+            apdat_.UpdateTrialEvents();
+            errLine_ = 1010;
+            if (!init_)
+            {
+                errLine_ = 1011;
+                if ((int)apdat_.save_.ints[21] == 1)
+                {
+                    for (int num19 = 1; num19 < apdat_.checkScriptData_.Length; num19++)
+                    {
+                        foreach (data.BaseData baseData in apdat_.checkScriptData_[num19])
+                        {
+                            if (baseData.CheckNotFind())
+                            {
+                                baseData.CheckTerm();
+                            }
+                        }
+                    }
+                    apdat_.popupMessages_.RemoveAllElements();
+                    apdat_.objects_.RemoveAllElements();
+                    apdat_.save_.ints[21] = 0;
+                }
+                errLine_ = 1012;
+                if (menu_ == null)
+                {
+                    menu_ = new SubForm(2, 5, 39);
+                }
+                loopCounter_ = 0;
+                frame_ = 0;
+                fadeType_ = -1;
+                apdat_.objects_.RemoveAllElements();
+                errLine_ = 1013;
+                for (int num20 = 0; num20 < viewports_.Length; num20++)
+                {
+                    viewports_[num20] = new Viewport();
+                    viewports_[num20].Init((FieldUnit[])null, 0, 0, GameForm.DLGID_TESTLIMIT, GameForm.DLGID_TESTLIMIT, false, 0f, 0f, 0f, 0, true, Viewport.ViewTypes.Command);
+                }
+                errLine_ = 1014;
+                Util.ArrayInit(noticeGarbageLock_, false);
+                errLine_ = 1015;
+                passersCount_ = 0;
+                errLine_ = 1016;
+                apdat_.save_.lngs[14] = AppData.GetTimeMillis();
+                if ((int)apdat_.save_.ints[142] == 0 && !apdat_.CheckAlreadyEvent(556))
+                {
+                    apdat_.save_.ints[141]++;
+                    if ((int)apdat_.save_.ints[141] >= 42 && apdat_.Check(4L))
+                    {
+                        apdat_.save_.ints[142] = 1;
+                    }
+                }
+                init_ = true;
+            }
+            Util.ArrayInit(noticeGarbageShow_, false);
+            errLine_ = 1017;
+            while (apdat_.cards_.Size() < 5)
+            {
+                int[] array8 = CommandBox.MakeCard();
+                Card card = new Card(array8[0], array8[1]);
+                apdat_.cards_.AddElement(card);
+            }
+            errLine_ = 1018;
+            errLine_ = 1019;
+            apdat_.viewportList_.RemoveAllElements();
+            for (int num21 = 0; num21 < viewports_.Length; num21++)
+            {
+                apdat_.viewportList_.AddElement(viewports_[num21]);
+            }
+            errLine_ = 1020;
+            apdat_.UpdateGuestChara(true);
+            errLine_ = 1021;
+            apdat_.UpdateFreeMercenary();
+            errLine_ = 1022;
+            apdat_.UpdateCampaigns();
+            UpdatePubObjects();
+            errLine_ = 1023;
+            seasonFrame_ = int.MaxValue;
+            int[] sceneView = GetSceneView(GameForm.SCENE_PUB);
+            cam_[GameForm.SCENE_PUB][0] = sceneView[0] + (sceneView[2] - GetGameWidth()) / 2;
+            cam_[GameForm.SCENE_PUB][1] = sceneView[1] + (sceneView[3] - GetGameHeight()) / 2;
+            sceneView = GetSceneView(GameForm.SCENE_HANGAR);
+            cam_[GameForm.SCENE_HANGAR][0] = sceneView[0];
+            cam_[GameForm.SCENE_HANGAR][1] = sceneView[1];
+            cursor_[GameForm.SCENE_PUB][0] = cam_[GameForm.SCENE_PUB][0] + GetGameWidth() / 2;
+            cursor_[GameForm.SCENE_PUB][1] = GetGameHeight() / 2 + 35;
+            cursor_[GameForm.SCENE_HANGAR][0] = cam_[GameForm.SCENE_HANGAR][0] + GetGameWidth() / 2;
+            cursor_[GameForm.SCENE_HANGAR][1] = cam_[GameForm.SCENE_HANGAR][1] + GetGameHeight() / 2;
+            errLine_ = 1024;
+            if (menu_ == null)
+            {
+                menu_ = new SubForm(2, 5, 25);
+            }
+            if (openPub_)
+            {
+                ChangeState(GameForm.STATE_OPEN);
+            }
+            else
+            {
+                apdat_.UpdateGuerrillaField(true);
+                ChangeState(GameForm.STATE_PUB);
+            }
+            errLine_ = 1026;
+            loopCounter_ = 0;
+            select_ = 0;
+            selectFukidashiWait_ = 0;
+            focusCount_ = 0;
+            frame_ = 0;
+            sweepWait_ = 0;
+            apdat_.objects_.RemoveAllElements();
+            ZExtension.SetEnable(true);
+            focusCount_ = 0;
+            rackMoneyCount_ = 0;
+            popAvg_ = 0;
+            popRange_ = 0;
+            modalBeforeState_ = GameForm.STATE_PUB;
+            openWait_ = 2;
+            guerrillaCheckFrame_ = 0;
+            errLine_ = 1027;
+            apdat_.UpdateQuest(false);
+            errLine_ = 1028;
+            errLine_ = 1029;
+            UpdateStamina();
+            if ((int)apdat_.save_.ints[145] > 0)
+            {
+                apdat_.AddMoney((long)(int)apdat_.save_.ints[145]);
+            }
+            apdat_.save_.ints[145] = 0;
+            if ((int)apdat_.save_.ints[144] > 0)
+            {
+                apdat_.AddStamina((int)apdat_.save_.ints[144]);
+            }
+            apdat_.save_.ints[144] = 0;
+            apdat_.UpdateUsingItems(false);
+            if ((int)apdat_.save_.ints[29] != -1)
+            {
+                data.StageData stageData = null;
+                if ((int)apdat_.save_.ints[27] != -1)
+                {
+                    stageData = apdat_.stageData_[(int)apdat_.save_.ints[27]];
+                }
+                if (stageData != null && stageData.IsChallenge())
+                {
+                    stageData.achieveRatio_ = stageData.CalcAchieveRatio();
+                    for (int num22 = 0; num22 < 2; num22++)
+                    {
+                        data.Character character = apdat_.characters_[apdat_.characters_.Length - 1 - num22];
+                        bool flag2 = false;
+                        for (int num23 = 2; num23 < apdat_.battleTeam_.Length; num23++)
+                        {
+                            if (apdat_.battleTeam_[num23] != null && apdat_.battleTeam_[num23].id_ == character.id_)
+                            {
+                                apdat_.battleTeam_[num23] = null;
+                                flag2 = true;
+                            }
+                        }
+                        if (!flag2)
+                        {
+                            break;
+                        }
+                        data.Character[] array9 = new data.Character[apdat_.characters_.Length - 1];
+                        JSystem.Arraycopy(apdat_.characters_, 0, array9, 0, array9.Length);
+                        apdat_.characters_ = array9;
+                    }
+                    for (int num24 = 2; num24 < apdat_.battleTeam_.Length; num24++)
+                    {
+                        apdat_.battleTeam_[num24] = null;
+                    }
+                }
+                else
+                {
+                    data.Character character = apdat_.characters_[apdat_.characters_.Length - 1];
+                    if (character != null && character.id_ == (int)apdat_.save_.ints[109] && character.state_ != 2 && character.type_ != 4 && !apdat_.members_.Contains(character))
+                    {
+                        for (int num25 = 0; num25 < apdat_.battleTeam_.Length; num25++)
+                        {
+                            if (apdat_.battleTeam_[num25] != null && apdat_.battleTeam_[num25].id_ == character.id_)
+                            {
+                                apdat_.battleTeam_[num25] = null;
+                            }
+                        }
+                        data.Character[] array10 = new data.Character[apdat_.characters_.Length - 1];
+                        JSystem.Arraycopy(apdat_.characters_, 0, array10, 0, array10.Length);
+                        apdat_.characters_ = array10;
+                    }
+                }
+                try
+                {
+                    apdat_.AutoSave();
+                }
+                catch (System.Exception)
+                {
+                }
+            }
+            if ((int)apdat_.save_.ints[163] == 1)
+            {
+                if (apdat_.battleArenaLog_ != null || apdat_.arenaLog_[1].Count > 0)
+                {
+					ArenaLog arenaLog = (apdat_.battleArenaLog_ == null) ? System.Linq.Enumerable.Last(apdat_.arenaLog_[1]) : apdat_.battleArenaLog_;
+					bool flag3 = apdat_.battleArenaResult_ == 1 && apdat_.battleArenaTeam_ != null;
+                    if (flag3)
+                    {
+                        apdat_.AddMoney(apdat_.GetArenaBonus(apdat_.battleArenaTeam_));
+                        arenaLog.result_ = 1;
+                        if (apdat_.battleArenaLog_ == null)
+                        {
+                            int[] arenaResultScores = apdat_.GetArenaResultScores(apdat_.battleArenaTeam_, true);
+                            arenaLog.myScore_ = arenaResultScores[0];
+                            arenaLog.vsScore_ = arenaResultScores[1];
+                        }
+                        else
+                        {
+                            if (arenaLog.isRevenge_)
+                            {
+                                SecureInt[] ints = apdat_.save_.ints;
+                                int num26 = 160;
+                                ints[num26] -= arenaLog.revengeScore_;
+                            }
+                            int[] arenaResultScores2 = apdat_.GetArenaResultScores(apdat_.battleArenaTeam_, true);
+                            arenaLog.revengeScore_ = arenaResultScores2[0];
+                            SecureInt[] ints2 = apdat_.save_.ints;
+                            int num27 = 160;
+                            ints2[num27] += arenaLog.revengeScore_;
+                        }
+                    }
+                    if (apdat_.battleArenaLog_ == null)
+                    {
+                        apdat_.save_.ints[160] = AppData.Clamp((int)apdat_.save_.ints[160] + arenaLog.myScore_, 0, 5000);
+                    }
+                    if (apdat_.battleArenaResult_ != -1 && apdat_.battleArenaTeam_ != null)
+                    {
+                        dialogArenaResult_ = new SubForm(205);
+                        dialogArenaResult_.arenaLog_ = arenaLog;
+                        dialogArenaResult_.arenaTeam_ = apdat_.battleArenaTeam_;
+                    }
+                }
+            }
+            bool flag4 = (int)apdat_.save_.ints[163] == 1;
+            apdat_.battleArenaTeam_ = null;
+            apdat_.battleArenaLog_ = null;
+            apdat_.battleArenaResult_ = -1;
+            if ((int)apdat_.save_.ints[163] == 1)
+            {
+                apdat_.save_.ints[161]++;
+            }
+            apdat_.save_.ints[163] = 0;
+            if (flag4)
+            {
+                apdat_.AutoSave();
+            }
+            errLine_ = 1030;
+            bootDayCheckFrame_ = 0;
+            lastGameViewWidth_ = view_.GetGameWidth();
+            lastGameViewHeight_ = view_.GetGameHeight();
+            ImageAtlasManager imageAtlasManager = ImageAtlasManager.GetInstance();
+            if (imageAtlasManager.GetAtlasCount() > 0)
+            {
+                imageAtlasManager.GetAtlas(0).Compaction();
+            }
+            IApplication.GetCurrentApp().RunOnUiThread(() =>
+            {
+                offscreen_ = Offscreen.CreateOffscreen(new Offscreen.RenderMethod(this.DynamicRender), null, new Offscreen.GetLayoutMethod(this.GetLayoutMethod), GameForm.STATE_OPEN, 1);
+            }, true);
+            errFunc_ = -1;
+        }
+
+        private void GetLayoutMethod(out int width, out int height, out Image.Format format, out Image.Filter filterMode)
+        {
+            width = view_.GetGameWidth();
+            height = view_.GetGameHeight();
+            format = Image.Format.ARGB8888;
+            filterMode = Image.Filter.POINT;
+        }
+
+        private bool DynamicRender(Graphics g, Offscreen offscreen)
+        {
+            if (offscreen != null && !offscreen.IsEmpty && !Active())
+            {
+                return false;
+            }
+            long num = JSystem.CurrentTimeMillis();
+            try
+            {
+                bool flag = Active();
+                int sceneType = GetSceneType();
+                int num2 = GameForm.VIEW_X - cam_[sceneType][0];
+                int num3 = GameForm.VIEW_Y - cam_[sceneType][1];
+                apdat_.ClearZSortObjects();
+                frontClips_[0] = GameForm.VIEW_X;
+                frontClips_[1] = GameForm.VIEW_Y;
+                frontClips_[2] = GetGameWidth();
+                frontClips_[3] = GetGameHeight();
+                MakeZObjects(frontClips_, new int[][] { frontClips_ });
+                for (int i = 0; i < 5; i++)
+                {
+                    apdat_.Zsort(i, num3 * 200);
+                }
+                apdat_.DrawZSortObjects(g, 1, BitUtil.Off(-1, 1), false);
+                apdat_.DrawZSortObjects(g, 0, BitUtil.Off(-1, 1), false);
+                if (state_ != GameForm.STATE_OPEN)
+                {
+                    if (flag)
+                    {
+                        apdat_.DrawZSortObjects(g, 0, 1, false);
+                    }
+                    if (flag)
+                    {
+                        apdat_.DrawEffect(g, -num2, -num3);
+                    }
+                }
+                apdat_.resGame_.DrawSeb(g, 0f, 0f, 1);
+                apdat_.DrawNumImage(g, 83, (long)(int)apdat_.save_.ints[24], 47f, 5f, 0, 4);
+                if (apdat_.GetNextRankPoint() > 0)
+                {
+                    apdat_.DrawSeb(g, 10, 16, apdat_.resGame_.seb[11], apdat_.resGame_.img, 0, AppData.ClampMax((int)apdat_.save_.ints[CURSOR_HIDE_WAIT] * 1000 / (apdat_.GetNextRankPoint() - 1), 1000), 1000);
+                }
+                else
+                {
+					apdat_.DrawSeb(g, 10, 16, apdat_.resGame_.seb[11], apdat_.resGame_.img, 0, 1000, 1000);
+                }
+                apdat_.DrawNumImage(g, 164, (long)(int)apdat_.save_.ints[25], 84f, 11f, 0, 4);
+                if ((int)apdat_.save_.ints[25] < apdat_.GetStaminaMax())
+                {
+                    int value = AppData.Clamp((int)(apdat_.GetStaminaTime() - (long)apdat_.save_.lngs[29] / (long)1000), 0, apdat_.GetStaminaTime());
+                    apdat_.DrawNumImage(g, 84, MyFormBase.Format(value % 60, 2, '0'), 113f, 3f, 0f, 4);
+                    if (value / 60 > 0)
+                    {
+                        apdat_.resCom_.DrawSebAnchor(g, 102f, 3f, 84, 10, 4);
+                        apdat_.DrawNumImage(g, 84, (long)(value / 60), 97f, 3f, 0, 4);
+                    }
+                }
+                else
+                {
+                    apdat_.resGame_.DrawSeb(g, 94f, 3f, 77);
+                }
+                if (apdat_.GetReviseStaminaRatio() < 100)
+                {
+                    apdat_.resCom_.DrawSebAnchor(g, 115f, 12f, 54, 2, 4);
+                }
+                int[] sprite = apdat_.resGame_.seb[13].GetSprite(0, 0);
+                int num5 = (int)apdat_.save_.ints[25] * (sprite[5] - 1) / apdat_.GetStaminaMax();
+                if ((int)apdat_.save_.ints[25] > 0)
+                {
+                    num5++;
+                }
+                num5 = AppData.Clamp(num5, 0, sprite[5]);
+                if (num5 > 0)
+                {
+                    apdat_.DrawSebRepeat(g, apdat_.resGame_, 57, 21 - num5, 13, 0, sprite[4], num5);
+                }
+                if (state_ != GameForm.STATE_OPEN && (int)apdat_.save_.ints[43] > 0 && (int)apdat_.save_.ints[42] > 0)
+                {
+                    apdat_.save_.ints[43] = ((int)apdat_.save_.ints[43] + 1) % 60;
+                    int y = 17 - Util.Easing2(0, 6, 12, (int)apdat_.save_.ints[43] + 1, 80);
+                    apdat_.DrawNumImage(g, 65, ":", (long)((int)apdat_.save_.ints[42]), string.Empty, 31f, (float)y, 0f, 2);
+                }
+                int time = apdat_.GetTime();
+                int num4 = time / 3600;
+                int num6 = 0;
+                int num7 = GameForm.VIEW_Y;
+                if (IsHangarInfo())
+                {
+                    int num8 = GameForm.VIEW_Y - 3;
+                    apdat_.resGame_.DrawSeb(g, 0f, (float)num8, 54, 1);
+                    int num9 = 8;
+                    apdat_.resGame_.DrawSeb(g, 0f, (float)(num8 + 1), 55, 2);
+                    num6 = 66;
+                    apdat_.DrawNumImage(g, 176, (long)apdat_.GetAirplaneMax(), (float)num6, (float)(num8 + 4), 0, 4);
+                    num6 -= Util.GetNumFigures(apdat_.GetAirplaneMax()) * num9 + 1;
+                    apdat_.resCom_.DrawSebAnchor(g, (float)num6, (float)(num8 + 4), 176, 10, 4);
+                    num6 -= num9 + 1;
+                    apdat_.DrawNumImage(g, (apdat_.airplanes_.Size() <= apdat_.GetAirplaneMax()) ? 176 : 177, (long)apdat_.airplanes_.Size(), (float)num6, (float)(num8 + 4), 0, 4);
+                }
+                int num10 = view_.GetGameHeight() - GameForm.BOTTOM_INFO_BAR;
+                bool flag2 = true;
+                RoomObject touchObject = GetTouchObject(false);
+                if (touchObject != null)
+                {
+                    num7 = view_.GetGameHeight() - 26;
+                    int num11 = num7 + 7;
+                    int num12 = view_.GetGameWidth() - 8;
+                    if (touchObject.type_ == 1)
+                    {
+                        Airplane airplane = null;
+
+                        if (touchObject.data_ != null)
+                        {
+                            airplane = touchObject.data_.GetPlane();
+                        }
+                        apdat_.resGame_.DrawSeb(g, 0f, (float)num7, 16);
+                        apdat_.resCom_.DrawSeb(g, 8f, (float)(num11 - 1), 117, airplane.GetPlaneType());
+                        g.SetColor(255, 255, 255);
+                        g.DrawText(airplane.GetName(), 28f, (float)num11, 95f, 0);
+                        HangarFloor workshop = airplane.GetWorkshop();
+
+                        if (workshop == null || workshop.laboTask_.type_ == -1)
+                        {
+                            g.SetColor(100, 200, 255);
+                            g.DrawString(MyFormBase.LT("耐久"), (float)(num12 - 48), (float)num11, 4);
+                            apdat_.DrawDurabilityGauge(g, num12 - 44, num11, 44, airplane, true);
+                        }
+                        else
+                        {
+							long remainingTime = workshop.laboTask_.GetRemainingTime();
+							string empty = string.Empty;
+							if (workshop.laboTask_.type_ == 1)
+							{
+								empty = MyFormBase.LT("改修");
+							}
+
+							if (workshop.laboTask_.type_ == 2)
+							{
+								empty = MyFormBase.LT("修理");
+							}
+
+                            g.SetColor(100, 200, 255);
+                            g.DrawString(empty, (float)(num12 - 48), (float)num11, 4);
+                            g.SetColor(255, 255, 255);
+                            g.DrawString(AppData.GetTimeText(remainingTime, true), (float)num12, (float)num11, 4);
+                        }
+                        flag2 = false;
+                    }
+                    else if (touchObject.type_ == 0)
+                    {
+                        data.Character chara = touchObject.data_.GetChara();
+                        if (chara.state_ == 2)
+                        {
+                            apdat_.resGame_.DrawSeb(g, 0f, (float)num7, 16);
+                            int num13 = num7 + apdat_.resGame_.img[52].GetHeight() / 2;
+                            g.SetColor(255, 255, 255);
+                            g.DrawText(chara.name_, 8f, (float)num11, 72f, 0);
+                            num12 -= 50;
+                            apdat_.resCom_.DrawSebAnchor(g, (float)num12, (float)(num13 - apdat_.resCom_.img[61].GetHeight() / 2), 66, 0, 4);
+                            apdat_.DrawExpGauge(g, num12, num11, 50, chara.exp_, chara.GetNextExp(), 0L);
+                            num12 -= apdat_.resCom_.img[61].GetWidth();
+                            if (bririlin.unity.util.Language.GetLanguageCode() == "zh-CN")
+                            {
+                                int height = apdat_.resCom_.img[37].GetHeight();
+                                apdat_.resCom_.DrawSebAnchor(g, (float)(num12 - 16), (float)(num13 - height / 2), 10, 2, 4);
+                            }
+                            else
+                            {
+                                apdat_.resCom_.DrawSebAnchor(g, (float)(num12 - 16), (float)(num11 + 4), 10, 0, 4);
+                            }
+                            apdat_.DrawNumImage(g, 88, (long)chara.level_, (float)(num12 - 1), (float)(num11 + 1), 0, 4);
+                            flag2 = false; 
+                        }
+                    }
+                }
+                if (flag2)
+                {
+                    apdat_.resGame_.DrawSeb(g, 0f, (float)num10, 54);
+                    int num16 = num10;
+                    int num17 = view_.GetGameHeight() - num16;
+                    int num18 = 7;
+                    int num19 = num10 + 10;
+                    if ((int)apdat_.save_.ints[69] == 0)
+                    {
+                        apdat_.resGame_.DrawSeb(g, 4f, (float)(num10 + 6), 55, 0);
+                    }
+                    else
+                    {
+                        apdat_.resGame_.DrawSeb(g, 2f, (float)(num10 + 5), 55, 1);
+                        apdat_.resGame_.DrawSeb(g, 21f, (float)(num10 + 19), 53, 0);
+                        int skeletonByUnit = (int)AppData.Clamp(1000L - (AppData.GetTimeMillis() - (long)apdat_.save_.lngs[8]) * (long)1000 / 21600000L, 0L, 1000L);
+                        apdat_.DrawSeb(g, 22, num10 + 19 + 1, apdat_.resGame_.seb[53], apdat_.resGame_.img, 1, skeletonByUnit, 1000);
+                        num19 = num10 + 8;
+                    }
+                    num6 = 77;
+                    apdat_.DrawNumImage(g, 178, (long)apdat_.GetStoreItemMax(), (float)num6, (float)num19, 0, 4);
+                    num6 -= Util.GetNumFigures(apdat_.GetStoreItemMax()) * num18 + 1;
+                    apdat_.resCom_.DrawSebAnchor(g, (float)num6, (float)num19, 178, 10, 4);
+                    num6 -= num18 + 1;
+                    apdat_.DrawNumImage(g, apdat_.GetStoreItemNum() <= apdat_.GetStoreItemMax() ? 178 : 179, (long)apdat_.GetStoreItemNum(), (float)num6, (float)num19, 0, 4);
+                    num18 = 8;
+                    if (apdat_.salvageAirplanes_.Size() == 0)
+                    {
+                        apdat_.resGame_.DrawSeb(g, 94f, (float)(num10 + 5), 55, 2);
+                        num6 = 160;
+                    }
+                    else
+                    {
+                        apdat_.resGame_.DrawSeb(g, 91f, (float)(num10 + 5), 55, 2);
+                        num6 = 150;
+                    }
+                    apdat_.DrawNumImage(g, 176, (long)apdat_.GetAirplaneMax(), (float)num6, (float)(num10 + 8), 0, 4);
+                    num6 -= Util.GetNumFigures(apdat_.GetAirplaneMax()) * num18 + 1;
+                    apdat_.resCom_.DrawSebAnchor(g, (float)num6, (float)(num10 + 8), 176, 10, 4);
+                    num6 -= num18 + 1;
+                    apdat_.DrawNumImage(g, (apdat_.airplanes_.Size() <= apdat_.GetAirplaneMax()) ? 176 : 177, (long)apdat_.airplanes_.Size(), (float)num6, (float)(num10 + 8), 0, 4);
+                    if (apdat_.salvageAirplanes_.Size() > 0)
+                    {
+                        apdat_.resGame_.DrawSeb(g, 156f, (float)(num10 + 5), 55, 3);
+                        apdat_.DrawNumImage(g, 177, (long)apdat_.salvageAirplanes_.Size(), 174f, (float)(num10 + 8), 0, 4);
+                    }
+                    int num20 = 0;
+                    int num21 = 0;
+                    int num22 = 0;
+                    int num23 = 0;
+                    long num24 = 9223372036854775807L;
+                    HangarFloor hangarFloor = null;
+                    for (int i = 0; i < apdat_.hangar_.floors_.Length; i++)
+                    {
+                        for (int j = 0; j < apdat_.hangar_.floors_[i].Length; j++)
+                        {
+                            HangarFloor hangarFloor2 = apdat_.hangar_.floors_[i][j];
+                            if (hangarFloor2 != null && hangarFloor2.state_ == GameForm.STATE_OPEN)
+                            {
+                                if (hangarFloor2.modelId_ == 2)
+                                {
+                                    num20++;
+                                }
+                                if (hangarFloor2.modelId_ == 3)
+                                {
+                                    num22++;
+                                }
+                                if (hangarFloor2.laboTask_ != null && hangarFloor2.laboTask_.type_ != -1)
+                                {
+                                    long remainingTime2 = hangarFloor2.laboTask_.GetRemainingTime();
+                                    if (remainingTime2 < num24)
+                                    {
+                                        num24 = remainingTime2;
+                                        hangarFloor = hangarFloor2;
+                                    }
+                                    if (hangarFloor2.modelId_ == 2)
+                                    {
+                                        num21++;
+                                    }
+                                    if (hangarFloor2.modelId_ == 3)
+                                    {
+                                        num23++;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    if (hangarFloor == null)
+                    {
+                        apdat_.resGame_.DrawSeb(g, 192f, (float)(num10 + 6), 55, 4);
+                        apdat_.DrawNumImage(g, 176, (long)(num20 + num22), 227f, (float)(num10 + 8), 0, 4);
+                    }
+                    else
+                    {
+                        apdat_.resGame_.DrawSeb(g, 186f, (float)(num10 + 6), 55, hangarFloor.GetWorkIcon());
+                        if (num21 + num23 == 1)
+                        {
+                            apdat_.DrawWorkGauge(g, 210, num10 + 11, 28, hangarFloor.laboTask_.GetProgressRatio(), 100);
+                        }
+                        else
+                        {
+                            int num25 = 2;
+                            int num26 = num21 + num23 - 1;
+                            if (num26 >= 3)
+                            {
+                                num25 = 3;
+                            }
+                            apdat_.DrawWorkGauge(g, 210, num10 + 7, 28, hangarFloor.laboTask_.GetProgressRatio(), 100);
+                            int num27 = 0;
+                            int l = 0;
+                            while (l < apdat_.hangar_.floors_.Length)
+                            {
+                                for (int j = 0; j < apdat_.hangar_.floors_[l].Length; j++)
+                                {
+                                    if (num27 >= num25)
+                                    {
+                                        break;
+                                    }
+                                    HangarFloor hangarFloor2 = apdat_.hangar_.floors_[l][j];
+                                    if (hangarFloor2 != null && hangarFloor2.state_ == GameForm.STATE_OPEN && hangarFloor2 != hangarFloor && hangarFloor2.laboTask_ != null && hangarFloor2.laboTask_.type_ != -1)
+                                    {
+                                        int[] evenlyDivisionArea = apdat_.GetEvenlyDivisionArea(0, 28, -1, num27, num25);
+                                        apdat_.DrawWorkGauge(g, 210 + evenlyDivisionArea[0], num10 + 14, evenlyDivisionArea[1] - evenlyDivisionArea[0], hangarFloor2.laboTask_.GetProgressRatio(), 100);
+                                        num27++;
+                                    }
+                                }
+                                l++;
+                            }
+                        }
+                    }
+                    for (int j = 0; j < noticeGarbageShow_.Length; j++)
+                    {
+                        if (noticeGarbageShow_[j])
+                        {
+                            if (apdat_.popupMessages_.Size() == 0 && apdat_.popupScriptBuffer_.Size() == 0 && Active())
+                            {
+                                noticeGarbageFrame_[j]++;
+                                if (60 < noticeGarbageFrame_[j])
+                                {
+                                    noticeGarbageShow_[j] = false;
+                                }
+                                else if (0 <= noticeGarbageFrame_[j])
+                                {
+                                    string str = MyFormBase.LT("あと <0>", AppData.GetTimeTextUnit(noticeGarbageRemaining_[j], true));
+                                    num18 = g.GetFont((Font)null).StringWidth(str);
+                                    int num28 = (j == 0) ? 10 : 162;
+                                    int num29 = AppData.ClampMin(num28 - num18 / 2, 5);
+                                    num19 = num10 + 7;
+                                    if (noticeGarbageFrame_[j] < 32)
+                                    {
+                                        num19 -= noticeGarbageFrame_[j] / 4 % 2;
+                                    }
+                                    apdat_.DrawFukidashiWindow2(g, num29, num19, num18, true, num28, str, true);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                drawRenderTime_ = JSystem.CurrentTimeMillis() - num;
+            }
+            return true;
+        }
+
+        private bool IsHangarInfo()
+        {
+            bool result = false;
+            for (int i = 0; i < formMan_.GetFormsNum(); i++)
+            {
+                bririlin.unity.form.FormBase form = formMan_.GetForm(i);
+                if (form.GetId() == 6)
+                {
+                    SubForm subForm = (SubForm)form;
+                    int[] config = subForm.GetConfig();
+                    if (config[4] == 1)
+                    {
+                        result = true;
+                    }
+                }
+            }
+            return result;
+        }
+
+        public void ResetOffscreen()
+        {
+            int sceneType = GetSceneType();
+            qCam_[sceneType][0] = (qCam_[sceneType][1] = int.MaxValue);
+            if (offscreen_ != null)
+            {
+                offscreen_.Clear(0, 0, 0, 0);
+            }
+        }
+
+        public override bool Update()
+        {
+            base.Update();
+            UpdateGameViewSize();
+            UpdateNotifyValue();
+            if (thState_ == 1 && thMode_ == 1)
+            {
+                this.initFrame_++;
+                return true;
+            }
+            try
+            {
+                errFunc_ = 1;
+                errLine_ = 0;
+                if (Config.DEBUG && canvas_.CheckKeyPulse(1))
+                {
+                    errFunc_ = -1;
+                    return formMan_.Push(new DebugForm());
+                }
+                int num = 1;
+                if (formMan_.GetTargetFps() <= 10)
+                {
+                    num = 2;
+                }
+                int num2 = 2;
+                apdat_.PlayBgm(num2);
+                int num3 = 1;
+                if ((int)apdat_.save_.ints[9] == 1)
+                {
+                    num3 = 2;
+                }
+                if (state_ != GameForm.STATE_PUB)
+                {
+                    num3 = 1;
+                }
+                if (Config.DEBUG && canvas_.CheckKeyState(16))
+                {
+                    num3 = 20;
+                    if (canvas_.CheckKeyState(32))
+                    {
+                        num3 = 400;
+                    }
+                }
+                if (fadeType_ != -1)
+                {
+                    fadeFrame_++;
+                    if (fadeFrame_ > 6)
+                    {
+                        fadeFrame_ = 0;
+                        if (fadeType_ == 1)
+                        {
+                            if (fadeState_ != -1)
+                            {
+                                ChangeState(fadeState_);
+                            }
+                            fadeType_ = fadeNext_;
+                            fadeState_ = -1;
+                            fadeNext_ = -1;
+                        }
+                        else
+                        {
+                            fadeType_ = fadeNext_;
+                            fadeNext_ = -1;
+                        }
+                        if (fadeType_ == -1)
+                        {
+                            SetStateSoftLabel(state_);
+                            errFunc_ = -1;
+                            return false;
+                        }
+                    }
+                    errFunc_ = -1;
+
+                    return true;
+                }
+                if (keyInvalidWait_ <= 0)
+                {
+                    if (apdat_.IsPushSoftLabel(8))
+                    {
+                        errFunc_ = -1;
+                        return Push(menu_);
+                    }
+                    if (apdat_.IsPushSoftLabel(7))
+                    {
+                        errFunc_ = -1;
+                        return base.Push(new SubForm(10));
+                    }
+                    if (apdat_.IsPushSoftLabel(51))
+                    {
+                        SetFade(GameForm.STATE_HANGAR);
+                        apdat_.EndEvent(546);
+                        apdat_.ClearTouchGuide(27);
+                    }
+                    else if (apdat_.IsPushSoftLabel(3))
+                    {
+                        SetFade(GameForm.STATE_PUB);
+                    }
+                    else if (canvas_.CheckKeyPulse(33554432))
+                    {
+                        if (select_ == 0)
+                        {
+                            return base.Push(new SubForm(81));
+                        }
+                        if (select_ == 1 && apdat_.airplanes_.Size() + (int)apdat_.save_.ints[101] > 0)
+                        {
+                            return base.Push(new SubForm(19));
+                        }
+                        if (select_ == 2)
+                        {
+                            HangarFloor[] floors = apdat_.hangar_.GetFloors(3, false);
+                            HangarFloor[] floors2 = apdat_.hangar_.GetFloors(2, false);
+                            java.util.Vector vector = new java.util.Vector();
+                            for (int i = 0; i < floors2.Length; i++)
+                            {
+                                vector.Add(floors2[i]);
+                            }
+                            for (int j = 0; j < floors.Length; j++)
+                            {
+                                vector.Add(floors[j]);
+                            }
+                            if (vector.Size() > 0)
+                            {
+                                SubForm subForm = new SubForm(DLGID_FACTORY_QUEST);
+                                subForm.ary1_ = vector;
+                                return base.Push(subForm);
+                            }
+                        }
+                    }
+                    else if (canvas_.CheckKeyPulse(67108864))
+                    {
+                        RoomObject.Talk(5);
+                        return true;
+                    }
+                }
+                for (int k = 0; k < num3 * num; k++)
+                {
+                    if (!apdat_.IsTopForm(this))
+                    {
+                        break;
+                    }
+                    if (!deactive_)
+                    {
+                        apdat_.UpdateGuestChara(false);
+                        apdat_.UpdateFreeMercenary();
+                        apdat_.UpdateTrialEvents();
+                        apdat_.save_.ints[19] = 10;
+                        deactive_ = true;
+                    }
+                    _update(k);
+                }
+                errFunc_ = -1;
+                loopCounter_ = (loopCounter_ + 1) % 2147483647;
+                apdat_.UpdateFighterCache();
+            }
+            finally
+            {
+                if (!apdat_.IsTopForm(this))
+                {
+                    deactive_ = false;
+                }
+            }
+            return true;
+        }
+
+        private bool _update(int frameCount)
+        {
+            errLine_ = 1;
+            apdat_.scriptArgCharacter_ = -1;
+            apdat_.scriptArgVisitMoney_ = -1;
+            apdat_.scriptArgVisitSatisfaction_ = -1;
+            errLine_ = 2;
+            if (dialog_ != null)
+            {
+                if (frameCount > 0)
+                {
+                    return true;
+                }
+                SubForm subForm = dialog_;
+                dialog_ = null;
+                if (subForm.dialogId_ == 100)
+                {
+                    Canvas.OpenBrowser(Config.URL_SITE);
+                    formMan_.RemoveAllForms();
+                    return true;
+                }
+                if (subForm.dialogId_ == 101)
+                {
+                    if (subForm.result_ == 0)
+                    {
+                        apdat_.ExecEvent(157);
+                    }
+                    else
+                    {
+						apdat_.ExecEvent(158);
+						dialog_ = SubForm.MakeDialog(MyFormBase.LT("秘書契約を交わします"), MyFormBase.LT("はい\tいいえ"));
+						dialog_.dialogId_ = GameForm.DLGID_CONTRACT_MINAKO;
+                        return Push(dialog_);
+					}
+				}
+                else if (subForm.dialogId_ == 102)
+                {
+                    if (subForm.result_ == 0)
+                    {
+                        apdat_.ExecEvent(175);
+                        return true;
+                    }
+                }
+                else if (subForm.dialogId_ == 103)
+                {
+                    if (subForm.result_ == 0)
+                    {
+                        ThreadStart(0);
+                        return true;
+                    }
+                    apdat_.StartUpdateGuildRankOrTechnology();
+                }
+                else if (subForm.dialogId_ == 104)
+                {
+                    if (subForm.result_ == 0)
+                    {
+                        apdat_.ExecEvent(315);
+                        for (int i = 0; i < apdat_.itemDataTable_[11].Length; i++)
+                        {
+                            data.ItemData itemData = apdat_.itemDataTable_[11][i];
+                            if (itemData.GetStock() > 0L)
+                            {
+                                itemData.AddStock((long)(int)(-itemData.GetStock()));
+                                data.ItemData itemData2 = apdat_.itemData_[itemData.data_[0][0]];
+                                itemData2.Find();
+                                SubForm subForm2 = new SubForm(119);
+                                subForm2.itemData_ = itemData2;
+                                base.Push(subForm2);
+                            }
+                        }
+                        apdat_.save_.ints[90] = 0;
+                        return true;
+                    }
+                }
+                else if (subForm.dialogId_ == 105)
+                {
+                    if (subForm.result_ == 0)
+                    {
+                        apdat_.ExecEvent(338);
+                        for (int j = 0; j < apdat_.itemDataTable_[13].Length; j++)
+                        {
+                            data.ItemData itemData3 = apdat_.itemDataTable_[13][j];
+                            if (itemData3.GetStock() > 0L)
+                            {
+                                itemData3.AddStock((long)(int)(-itemData3.GetStock()));
+                                itemData3.ChangeState(3);
+                                data.AirplaneData airplaneData = apdat_.airplaneData_[itemData3.data_[0][0]];
+                                airplaneData.Find();
+                                airplaneData.StartShopSale(true);
+                                SubForm subForm3 = new SubForm(134);
+                                subForm3.data_ = new DataPack(airplaneData);
+                                base.Push(subForm3);
+                            }
+                        }
+                        apdat_.save_.ints[87] = 0;
+                        return true;
+                    }
+                }
+                else if (subForm.dialogId_ == 106 || subForm.dialogId_ == 107)
+                {
+                    if (subForm.result_ == 0)
+                    {
+                        bool flag = subForm.dialogId_ == 106;
+                        if (flag)
+                        {
+                            apdat_.ExecEvent(339);
+                        }
+                        else
+                        {
+                            apdat_.ExecEvent(378);
+                        }
+                        for (int k = 0; k < apdat_.itemDataTable_[14].Length; k++)
+                        {
+                            data.ItemData itemData4 = apdat_.itemDataTable_[14][k];
+                            if (itemData4.GetStock() > 0L && apdat_.partsData_[itemData4.data_[0][0]].IsArms() == flag)
+                            {
+                                itemData4.AddStock((long)(int)(-itemData4.GetStock()));
+                                itemData4.ChangeState(3);
+                                data.PartsData partsData = apdat_.partsData_[itemData4.data_[0][0]];
+                                partsData.Find();
+                                partsData.StartShopSale(true);
+                                SubForm subForm4 = new SubForm(135);
+                                subForm4.data_ = new DataPack(partsData);
+                                base.Push(subForm4);
+                            }
+                        }
+                        if (flag)
+                        {
+                            apdat_.save_.ints[88] = 0;
+                        }
+                        else
+                        {
+                            apdat_.save_.ints[89] = 0;
+                        }
+                        return true;
+                    }
+                }
+                else if (subForm.dialogId_ == 108)
+                {
+                    if (subForm.result_ == 0)
+                    {
+                        data.ItemData itemData5 = apdat_.itemData_[202];
+                        if (apdat_.CheckMoney(itemData5.GetPrice()))
+                        {
+                            apdat_.SubMoney(itemData5.GetPrice());
+                            apdat_.Off(8L);
+                            apdat_.ExecEvent(361);
+                        }
+                        else
+                        {
+                            return Push(MyFormBase.LT("お金が足りません"));
+                        }
+                    }
+                    else
+                    {
+                        apdat_.ExecEvent(362);
+                    }
+                }
+                else if (subForm.dialogId_ == 8011)
+                {
+                    if (subForm.result_ == 0)
+                    {
+                        apdat_.save_.ints[142] = 2;
+                    }
+                    else
+                    {
+                        apdat_.save_.ints[142] = 0;
+                        apdat_.save_.ints[141] = 21;
+                        apdat_.ExecEvent(561);
+                    }
+                    apdat_.AutoSave();
+                    if (subForm.result_ == 0)
+                    {
+                        string packageName = IApplication.GetCurrentApp().GetPackageName();
+                        Canvas.OpenBrowser("market://details?id=" + packageName + "&referrer=utm_source%3Dappli%26utm_medium%3Dhouse_ad%26utm_content%3D" + packageName + "_lite%26utm_campaign%3Dbanner");
+                    }
+                }
+                else
+                {
+                    if (subForm.dialogId_ == 200)
+                    {
+                        if (subForm.result_ == 0)
+                        {
+                            BririlinPlugin.jumpNotificationSettings();
+                        }
+                        subForm = null;
+                        return true;
+                    }
+                }
+            }
+            if (pushIntro_)
+            {
+                pushIntro_ = false;
+                dialog_ = SubForm.MakeDialog(MyFormBase.LT("プッシュ通知をONにしていると<br>プレゼントがもらえたり<br>カイロ社の新作ゲームやセール情報が届くかも"), "はい\tいいえ", 1);
+                dialog_.dialogId_ = 200;
+                base.Push(dialog_);
+            }
+            errLine_ = 3;
+            if (dialog_ != null)
+            {
+                return true;
+            }
+            if (frameCount > 0 && formMan_.GetTopForm() != this)
+            {
+                return false;
+            }
+            frame_ = (frame_ + 1) % 2147483647;
+            int hour = apdat_.GetHour();
+            errLine_ = 4;
+            if (thState_ != 0)
+            {
+                if (thState_ == 1)
+                {
+                    return true;
+                }
+                try
+                {
+                    if (thState_ == 2)
+                    {
+                        if (thMode_ == 0)
+                        {
+                            apdat_.AutoSave();
+                            apdat_.UpdateAirplaneResource();
+                            apdat_.StartUpdateGuildRankOrTechnology();
+                        }
+                    }
+                    else if (thState_ == 3)
+                    {
+                        if (thMode_ == 0)
+                        {
+                            dialog_ = SubForm.MakeDialog(MyFormBase.LT("エラーが発生しました\nリトライしますか？"), MyFormBase.LT("はい\tいいえ"));
+                            dialog_.dialogId_ = 103;
+                            return base.Push(dialog_);
+                        }
+                        else if (thMode_ == 1)
+                        {
+                            if (thExp_ != null)
+                            {
+                                throw thExp_;
+                            }
+                            throw new System.Exception(thExp_.ToString());
+                        }
+                    }
+                }
+                finally
+                {
+                    thResult_ = null;
+                    thState_ = 0;
+                }
+            }
+            if (Config.DEBUG && loopCounter_ % 20 == 0)
+            {
+                long timeMillis = AppData.GetTimeMillis();
+                long num = timeMillis - (long)apdat_.save_.lngs[13];
+                int[] timeElements = AppData.GetTimeElements(num);
+                int num2 = timeElements[4];
+                int num3 = timeElements[3];
+                int num4 = timeElements[2];
+                if ((long)num2 != (long)apdat_.save_.lngs[21])
+                {
+                    apdat_.save_.lngs[21] = num2;
+                    apdat_.save_.strs[2] += MyFormBase.LT("<0>日 <1>時 <2>\n", MyFormBase.Format(num2, 2) + "\t" + MyFormBase.Format(num3, 2) + "\t" + MyFormBase.Format((int)apdat_.save_.ints[BOTTOM_INFO_BAR], 2));
+                }
+            }
+            apdat_.UpdateEffect();
+            apdat_.UpdateEffect3D();
+            apdat_.UpdateAcquireDecoration();
+            if (state_ == GameForm.STATE_OPEN)
+            {
+                if (openFrame_ == 11)
+                {
+                    if (openTask_ == 0)
+                    {
+                        openTask_++;
+                        if ((int)apdat_.save_.ints[162] == 1)
+                        {
+                            apdat_.UpdateArenaLog();
+                            if (apdat_.IsSendArena() || !initialArenaUpdate_)
+                            {
+                                ThreadStart(3);
+                            }
+                            return true;
+                        }
+                    }
+                    if (openTask_ == 1)
+                    {
+                        openTask_++;
+                        if (!apdat_.isLoginPupil_)
+                        {
+                            apdat_.isLoginPupil_ = true;
+                            ThreadStart(0);
+                            return true;
+                        }
+                    }
+                    if (openTask_ == 2)
+                    {
+                        openTask_++;
+                        if (apdat_.pupilLoginInfo_ != null)
+                        {
+                            bool flag = false;
+                            if (apdat_.pupilLoginInfo_[2] > 0)
+                            {
+                                flag = true;
+                            }
+                            if (apdat_.pupilLoginInfo_[3] > 0)
+                            {
+                                flag = true;
+                            }
+                            if (apdat_.pupilLoginInfo_[4] > 0)
+                            {
+                                flag = true;
+                            }
+                            if (flag)
+                            {
+                                base.Push(new SubForm(89));
+                            }
+                        }
+
+                        bool flag2 = false;
+                        long timeMillis2 = AppData.GetTimeMillis();
+                        if (loginNewsDate_ == 0L)
+                        {
+                            flag2 = true;
+                        }
+                        else
+                        {
+                            int[] array = Util.ArrayCopy(apdat_.GetCalendar(loginNewsDate_, false));
+                            int[] array2 = Util.ArrayCopy(apdat_.GetCalendar(timeMillis2, false));
+                            if (array[0] != array2[0] || array[1] != array2[1] || array[2] != array2[2])
+                            {
+                                flag2 = true;
+                            }
+                        }
+                        if (flag2)
+                        {
+                            int[] calendar = apdat_.GetCalendar(timeMillis2, false);
+                            loginNewsDate_ = timeMillis2;
+                            SubForm subForm = new SubForm(96);
+                            subForm.list1_ = Util.ArrayCopy(calendar);
+                            base.Push(subForm);
+                        }
+                        if (!apdat_.IsTopForm(this))
+                        {
+                            return true;
+                        }
+                    }
+                    if (openTask_ == 3)
+                    {
+                        openTask_++;
+                        UpdateBootDays();
+                        if (!apdat_.IsTopForm(this))
+                        {
+                            return true;
+                        }
+                    }
+                    if (openTask_ == 4)
+                    {
+                        openTask_++;
+                        if ((int)apdat_.save_.ints[154] > 0)
+                        {
+                            return base.Push(new system.form.FriendForm(14));
+                        }
+                    }
+                    if (openTask_ == 5)
+                    {
+                        openTask_++;
+                        if (BririlinService.GetInstance().GetAsyncConnectNum() > 0)
+                        {
+                            ThreadStart(2);
+                            return true;
+                        }
+                    }
+                }
+                int num5 = openFrame_;
+                if (thState_ == 0 && Active())
+                {
+                    openFrame_++;
+                }
+                if (openFrame_ >= 20)
+                {
+                    apdat_.UpdateGuerrillaField(true);
+                    ChangeState(GameForm.STATE_PUB);
+                    if (apdat_.compensations_.Count > 0)
+                    {
+                        apdat_.Push(new SubForm(202));
+                    }
+                }
+                RoomObject roomObject = GetRoomObject(0, apdat_.GetLeader());
+                if (roomObject != null)
+                {
+                    int num6 = openFrame_ - 5;
+                    roomObject.x_ = (float)(AppData.ClampMax(GameForm.PLAYER_X - 2 + num6 / 2, GameForm.PLAYER_X));
+                    roomObject.y_ = (float)(AppData.ClampMin(GameForm.PLAYER_Y + 5 - num6, GameForm.PLAYER_Y));
+                }
+            }
+            else if (state_ == GameForm.STATE_PUB || state_ == GameForm.STATE_HANGAR)
+            {
+                if (system.form.TapjoyForm.AcquireBalance())
+                {
+                    return true;
+                }
+                apdat_.UpdateArenaLog();
+                if (guerrillaCheckFrame_ % 40 == 10 && apdat_.Check(281474976710656L) && !apdat_.CheckAlreadyEvent(616) && apdat_.GetArenaChallenger() != null)
+                {
+                    apdat_.ExecEvent(616);
+                }
+                if (guerrillaCheckFrame_ % 40 == 30)
+                {
+                    apdat_.UpdateGuerrillaField(true);
+                }
+                guerrillaCheckFrame_++;
+                lastUpdateCampaignCheck_ += 1L;
+                if (AppData.GetTimeMillis() - lastUpdateCampaignTime_ >= 5000L || (lastUpdateCampaignCheck_ % 20L == 0L && lastUpdateCampaignDay_ != (long)apdat_.GetCalendar((int[])null, false)[2]))
+                {
+                    apdat_.UpdateCampaigns();
+                    lastUpdateCampaignTime_ = AppData.GetTimeMillis();
+                    lastUpdateCampaignDay_ = (long)apdat_.GetCalendar((int[])null, false)[2];
+                }
+                bool flag3 = bootDayCheckFrame_ % 20 == 0;
+                bootDayCheckFrame_++;
+                if (flag3 && UpdateBootDays())
+                {
+                    return true;
+                }
+                if (!apdat_.CheckAlreadyEvent(100) && state_ == GameForm.STATE_PUB)
+                {
+                    apdat_.ExecEvent(100, (string)apdat_.save_.strs[0], (int[])null);
+                    return false;
+                }
+                if (state_ == GameForm.STATE_HANGAR && !apdat_.CheckAlreadyEvent(346))
+                {
+                    apdat_.ExecEvent(346);
+                    return false;
+                }
+                if (dialogArenaResult_ != null)
+                {
+                    base.Push(dialogArenaResult_);
+                    dialogArenaResult_ = null;
+                    return true;
+                }
+                if ((int)apdat_.save_.ints[29] != -1)
+                {
+                    data.AreaData areaData = apdat_.areaData_[(int)apdat_.save_.ints[26]];
+                    data.StageData stageData = apdat_.stageData_[(int)apdat_.save_.ints[27]];
+                    if ((long)apdat_.save_.lngs[6] != 0L)
+                    {
+                        long num7 = (long)apdat_.save_.lngs[6] - (long)apdat_.save_.lngs[3];
+                        if (num7 < 0L)
+                        {
+                            num7 = 0L;
+                        }
+                        apdat_.save_.lngs[3] = AppData.GetTimeMillis() - num7;
+                        apdat_.save_.lngs[6] = 0L;
+                    }
+                    apdat_.save_.lngs[6] = 0L;
+                    if ((int)apdat_.save_.ints[75] != -1)
+                    {
+                        Quest quest = apdat_.GetQuest((int)apdat_.save_.ints[75]);
+                        if (quest != null)
+                        {
+                            apdat_.CompleteQuest(quest, false);
+                        }
+                        apdat_.save_.ints[75] = -1;
+                    }
+                    else if ((int)apdat_.save_.ints[28] != -1)
+                    {
+                        Quest quest2 = apdat_.GetQuest((int)apdat_.save_.ints[28]);
+                        if (quest2 != null)
+                        {
+                            if ((int)apdat_.save_.ints[29] == 1)
+                            {
+                                apdat_.CompleteQuest(quest2, false);
+                            }
+                            else
+                            {
+                                apdat_.FailedQuest(quest2, false);
+                            }
+                        }
+                        else
+                        {
+                            apdat_.save_.ints[28] = -1;
+                        }
+                    }
+                    else
+                    {
+                        if ((int)apdat_.save_.ints[29] == 0)
+                        {
+                            if ((int)apdat_.save_.ints[32] == 1)
+                            {
+                                apdat_.ExecEvent(154);
+                                apdat_.EndEvent(155);
+                                apdat_.eventNum_[155] = 1;
+                            }
+                            else
+                            {
+                                java.util.Vector vector = new java.util.Vector();
+                                vector.AddElement(new int[] { 154 });
+                                if (apdat_.Check(4L))
+                                {
+                                    vector.AddElement(new int[] { 420 });
+                                    vector.AddElement(new int[] { 421 });
+                                    vector.AddElement(new int[] { 422 });
+                                }
+                                for (int i = 0; i < apdat_.battleTeam_.Length; i++)
+                                {
+                                    data.Character character = apdat_.battleTeam_[i];
+                                    if (character != null && character.IsMercenary())
+                                    {
+                                        vector.AddElement(new int[] { 423, character.id_ });
+                                        vector.AddElement(new int[] { 424, character.id_ });
+                                    }
+                                }
+                                int index = Util.Random(vector.Size());
+                                int[] array3 = (int[])vector.ElementAt(index);
+                                if (1 < array3.Length)
+                                {
+                                    apdat_.save_.ints[6] = array3[1];
+                                }
+                                apdat_.ExecEvent(array3[0]);
+                            }
+                        }
+                        if (!apdat_.Check(4L) && (int)apdat_.save_.ints[29] == 1)
+                        {
+                            apdat_.ExecEvent(153);
+							
+							dialog_ = SubForm.MakeDialog(MyFormBase.LT("秘書契約を交わします"), MyFormBase.LT("はい\tいいえ"));
+							dialog_.dialogId_ = GameForm.DLGID_CONTRACT_MINAKO;
+							return base.Push(dialog_);
+						}
+                        if ((int)apdat_.save_.ints[29] == 1)
+                        {
+                            if (stageData.state_ != 2)
+                            {
+                                stageData.ChangeState(2);
+                                apdat_.playPointClearArea_ = stageData.area_;
+                                apdat_.playPointClearStage_ = stageData.id_;
+                            }
+                            stageData.clearCnt_++;
+                            if (stageData.IsChallenge())
+                            {
+                                if (stageData.stageNo_ >= (int)apdat_.save_.ints[120])
+                                {
+                                    apdat_.save_.ints[120]++;
+                                    apdat_.save_.ints[130] = -1;
+                                }
+                            }
+                            else if (stageData.stageNo_ + 1 < areaData.stages_.Length)
+                            {
+                                data.StageData stageData2 = apdat_.stageData_[areaData.stages_[stageData.stageNo_ + 1]];
+                                if (stageData2.state_ == 0)
+                                {
+                                    apdat_.AddPopupScriptBuffer(new int[] { 19, stageData2.id_ }, -1, null);
+                                    apdat_.save_.ints[130] = -1;
+                                }
+                            }
+                            else if (areaData.state_ != 2)
+                            {
+                                areaData.ChangeState(2);
+                                long num8 = AppData.GetTimeMillis() - (long)apdat_.save_.lngs[13];
+                                int[] timeElements2 = AppData.GetTimeElements(num8);
+                                int num9 = timeElements2[4];
+                                int num10 = timeElements2[3];
+                                int num11 = timeElements2[2];
+                                if (Config.DEBUG)
+                                {
+                                    apdat_.save_.strs[2] += MyFormBase.LT("<0>日 <1>時 <2> <3>\n", MyFormBase.Format(num9, 2) + "\t" + MyFormBase.Format(num10, 2) + "\t" + MyFormBase.Format((int)apdat_.save_.ints[BOTTOM_INFO_BAR], 2) + "\t" + areaData.name_);
+                                }
+                                if (areaData.clearScript_.Length > 0)
+                                {
+                                    apdat_.ExecuteScript(areaData.clearScript_, true, areaData.name_, null, 0);
+                                }
+                                apdat_.ExecEvent(173, areaData.name_);
+                                apdat_.save_.ints[29] = -1;
+                                return true;
+                            }
+                        }
+                    }
+                    apdat_.save_.ints[29] = -1;
+                }
+                if (apdat_.Check(137438953472L))
+                {
+                    return base.Push(new SubForm(149));
+                }
+                if (!apdat_.CheckAlreadyEvent(552) && apdat_.wappenData_[0].HasGet())
+                {
+                    apdat_.ExecEvent(552, apdat_.wappenData_[0].name_);
+                    return true;
+                }
+                if (!apdat_.CheckAlreadyEvent(553) && apdat_.wappenData_[1].HasGet())
+                {
+                    apdat_.ExecEvent(553, apdat_.wappenData_[1].name_);
+                    return true;
+                }
+                if ((int)apdat_.save_.ints[142] == 1)
+                {
+                    apdat_.ExecEvent(555);
+
+					dialog_ = SubForm.MakeDialog(MyFormBase.LT("レビューしますか？\n今なら青空ﾒﾀﾞﾙ30枚GET!!"), MyFormBase.LT("はい\tあとで"));
+					dialog_.dialogId_ = 8011;
+					base.Push(dialog_);
+					return true;
+                }
+                if ((int)apdat_.save_.ints[142] == 2)
+                {
+                    apdat_.save_.ints[142] = -1;
+                    apdat_.ExecEvent(556);
+                    return true;
+                }
+                if (apdat_.lotteryGiftBuffer_.Count > 0)
+                {
+                    int num12 = 0;
+                    for (int i = 0; i < apdat_.lotteryGiftBuffer_.Count; i++)
+                    {
+                        DataPack dataPack = apdat_.lotteryGiftBuffer_[i];
+                        if (dataPack.type_ == 10)
+                        {
+                            Item item = dataPack.GetItem();
+                            item.AddStock(1L);
+                            item.GetData().new_ = false;
+                        }
+                        else if (dataPack.type_ == 0)
+                        {
+                            Parts parts = dataPack.GetParts();
+                            apdat_.AddStockParts(parts);
+                            parts.GetData().new_ = false;
+                        }
+                        else if (dataPack.type_ == 2)
+                        {
+                            Airplane airplane = dataPack.GetPlane();
+                            airplane.GetData().SetAcquire();
+                            airplane.Regist();
+                            apdat_.AddAirplane(airplane);
+                            SubForm subForm2 = new SubForm(22);
+                            subForm2.airplane_ = airplane;
+                            subForm2.arg1_ = 2;
+                            base.Push(subForm2);
+                            num12++;
+                        }
+                    }
+                    ResetOffscreen();
+                    apdat_.lotteryGiftBuffer_.Clear();
+                    apdat_.SaveGame(false, true);
+                    if (num12 > 0)
+                    {
+                        return true;
+                    }
+                }
+                if (apdat_.airplanes_.Size() > apdat_.GetAirplaneMax())
+                {
+                    apdat_.ExecEvent(551);
+                    SubForm subForm3 = new SubForm(69);
+                    subForm3.arg1_ = 1;
+                    return base.Push(subForm3);
+                }
+                if (!apdat_.CheckAlreadyEvent(161) && (int)apdat_.save_.ints[35] == 1 && apdat_.Check(4L))
+                {
+                    apdat_.ExecEvent(161);
+                    return true;
+                }
+                if (!apdat_.CheckAlreadyEvent(162) && (int)apdat_.save_.ints[36] == 1 && apdat_.Check(4L) && !apdat_.CheckAlreadyEvent(479))
+                {
+                    apdat_.ExecEvent(162);
+                    return true;
+                }
+                if (!apdat_.CheckAlreadyEvent(163) && (int)apdat_.save_.ints[15] > 0)
+                {
+                    apdat_.ExecEvent(163);
+                    return true;
+                }
+                if (!apdat_.CheckAlreadyEvent(137) && apdat_.airplanes_.Size() > 0)
+                {
+                    apdat_.ExecEvent(137);
+                    return true;
+                }
+                if (apdat_.salvageAirplanes_.Size() > 0 && apdat_.Check(4L) && !apdat_.CheckAlreadyEvent(184))
+                {
+                    Airplane airplane2 = (Airplane)apdat_.salvageAirplanes_.FirstElement();
+                    apdat_.ExecEvent(184, airplane2.GetName() + "\t" + apdat_.areaData_[airplane2.fallField_].name_);
+                    return true;
+                }
+                if (!apdat_.CheckAlreadyEvent(187))
+                {
+                    for (int j = 0; j < apdat_.airplanes_.Size(); j++)
+                    {
+                        Airplane airplane3 = (Airplane)apdat_.airplanes_.ElementAt(j);
+                        if (1 < airplane3.durability_ && airplane3.durability_ < airplane3.GetDurabilityMax(false) * 75 / 100)
+                        {
+                            apdat_.ExecEvent(187, airplane3.GetName(), new int[] { airplane3.GetRepairCost() });
+                            return true;
+                        }
+                    }
+                }
+                if ((int)apdat_.save_.ints[50] > 0 && apdat_.Check(4096L) && !apdat_.CheckAlreadyEvent(207))
+                {
+                    apdat_.ExecEvent(207);
+                    return true;
+                }
+                if (!apdat_.CheckAlreadyEvent(155) && (int)apdat_.save_.ints[32] >= 2)
+                {
+                    apdat_.save_.ints[92]++;
+                    if ((int)apdat_.save_.ints[92] >= 60)
+                    {
+                        apdat_.save_.ints[6] = (apdat_.Check(4L) ? 0 : 5);
+                        apdat_.ExecEvent(155);
+                    }
+                }
+                if (!apdat_.CheckAlreadyEvent(277) && (long)apdat_.save_.lngs[1] < 1000L && apdat_.Check(4L))
+                {
+                    rackMoneyCountArbeit_++;
+                    if (rackMoneyCountArbeit_ >= 5)
+                    {
+                        if (!apdat_.CheckAlreadyEvent(276))
+                        {
+                            apdat_.ExecEvent(276);
+                        }
+                        else
+                        {
+                            apdat_.ExecEvent(277);
+                        }
+                        apdat_.eventNum_[277] = 1;
+                        return true;
+                    }
+                }
+                else
+                {
+                    rackMoneyCountArbeit_ = 0;
+                }
+                if (!apdat_.CheckAlreadyEvent(278) && (int)apdat_.save_.ints[67] > (int)apdat_.save_.ints[68])
+                {
+                    apdat_.ExecEvent(278);
+                }
+                for (int i = 0; i < apdat_.members_.Size(); i++)
+                {
+                    data.Character character2 = (data.Character)apdat_.members_.ElementAt(i);
+                    if (character2.IsMercenary() && character2.GetSortieRemain() <= 0)
+                    {
+                        character2.mercenaryExpireWait_++;
+                        if (character2.mercenaryExpireWait_ >= 15)
+                        {
+                            apdat_.ExecEvent(218, character2.name_);
+                            SubForm subForm4 = new SubForm(87);
+                            subForm4.chara_ = character2;
+                            base.Push(subForm4);
+                            return true;
+                        }
+                    }
+                }
+                if (frame_ % 60 == 15 && !apdat_.CheckAlreadyEvent(227))
+                {
+                    for (int i = 0; i < apdat_.questList_.Size(); i++)
+                    {
+                        Quest quest3 = (Quest)apdat_.questList_.ElementAt(i);
+                        if (quest3.state_ == 1 && quest3.CheckClear())
+                        {
+                            apdat_.ExecEvent(227, quest3.GetName());
+                            break;
+                        }
+                    }
+                }
+                if (!apdat_.CheckAlreadyEvent(514) && (int)apdat_.save_.ints[118] == 1 && apdat_.Check(4L))
+                {
+                    for (int j = 0; j < apdat_.itemData_.Length; j++)
+                    {
+                        if (apdat_.itemData_[j] != null && apdat_.itemData_[j].IsUseCafe() && apdat_.itemData_[j].GetStock() > 0L)
+                        {
+                            apdat_.ExecEvent(514, apdat_.itemData_[j].name_);
+                            return true;
+                        }
+                    }
+                }
+                if ((int)apdat_.save_.ints[117] != -1)
+                {
+                    data.ItemData itemData6 = apdat_.itemData_[(int)apdat_.save_.ints[117]];
+                    if (itemData6.GetStock() == 0L)
+                    {
+                        apdat_.save_.ints[117] = -1;
+                    }
+                    else
+                    {
+                        long num13 = AppData.GetTimeMillis() - (long)apdat_.save_.lngs[22];
+                        if ((long)apdat_.save_.lngs[23] <= num13)
+                        {
+                            apdat_.ExecEvent(517, itemData6.GetName());
+                            SubForm subForm5 = new SubForm(158);
+                            subForm5.mode_ = 1;
+                            subForm5.itemData_ = itemData6;
+                            subForm5.arg1_ = 1;
+                            return base.Push(subForm5);
+                        }
+                    }
+                }
+                java.util.Vector salvageLostAirplanes = apdat_.GetSalvageLostAirplanes();
+                if (salvageLostAirplanes != null)
+                {
+                    SubForm subForm6 = new SubForm(181);
+                    subForm6.ary1_ = salvageLostAirplanes;
+                    return base.Push(subForm6);
+                }
+                if (frame_ % 60 == 5 && apdat_.GetStockItem(647) > 0L)
+                {
+                    int[] calendar2 = apdat_.GetCalendar((int[])null, false);
+                    if (calendar2[1] != 12 || (calendar2[1] == 12 && calendar2[2] >= 25))
+                    {
+                        int num14 = (int)apdat_.GetStockItem(647);
+                        apdat_.SubStockItem(647, (long)num14);
+                        apdat_.AddStockItem(648, (long)num14);
+                        apdat_.AddPopupMessage(0, MyFormBase.LT("<co=60,100,200>ｸﾘｽﾏｽ･ｿｯｸｽ</co>にﾌﾞﾚｾﾞﾝﾄが入ってますよ"));
+                    }
+                }
+                apdat_.UpdateChallengeTicket();
+                if ((int)apdat_.save_.ints[119] == 1 && (int)apdat_.save_.ints[159] > 0)
+                {
+                    apdat_.save_.ints[119] = 0;
+                    apdat_.save_.ints[125] = 0;
+                    apdat_.AddPopupMessage(0, MyFormBase.LT("<co=60,100,200><0></co>の通行許可が下りました", apdat_.challengeArea_.name_));
+                }
+                keyInvalidWait_--;
+                apdat_.UpdateAuraGauge();
+                for (int i = 0; i < apdat_.members_.Size(); i++)
+                {
+                    data.Character character3 = (data.Character)apdat_.members_.ElementAt(i);
+                    character3.UpdateAura();
+                }
+                int num15 = 0;
+                for (int i = 0; i < noticeGarbageLock_.Length; i++)
+                {
+                    bool flag4 = false;
+                    if (i == 0)
+                    {
+                        flag4 = ((int)apdat_.save_.ints[69] == 1);
+                    }
+                    if (i == 1)
+                    {
+                        flag4 = (apdat_.salvageAirplanes_.Size() > 0);
+                    }
+                    if (flag4)
+                    {
+                        if (!noticeGarbageLock_[i])
+                        {
+                            if (apdat_.popupMessages_.Size() == 0 && apdat_.popupScriptBuffer_.Size() == 0)
+                            {
+                                noticeGarbageLock_[i] = true;
+                                noticeGarbageShow_[i] = true;
+                                if (num15 == 0)
+                                {
+                                    noticeGarbageFrame_[i] = -10;
+                                }
+                                else
+                                {
+                                    noticeGarbageFrame_[i] = -30;
+                                }
+                                num15++;
+                                if (i == 0)
+                                {
+                                    noticeGarbageRemaining_[i] = apdat_.GetRemainingSweepTime();
+                                }
+                                else
+                                {
+                                    noticeGarbageRemaining_[i] = 9223372036854775807L;
+                                    for (int j = 0; j < apdat_.salvageAirplanes_.Size(); j++)
+                                    {
+                                        Airplane airplane4 = (Airplane)apdat_.salvageAirplanes_.ElementAt(j);
+                                        long salvageTimeLimit = airplane4.GetSalvageTimeLimit();
+                                        if (salvageTimeLimit < noticeGarbageRemaining_[i])
+                                        {
+                                            noticeGarbageRemaining_[i] = salvageTimeLimit;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        noticeGarbageLock_[i] = false;
+                        noticeGarbageShow_[i] = false;
+                    }
+                }
+
+                if (frame_ > 15)
+                {
+                    if ((int)apdat_.save_.ints[41] > 0)
+                    {
+                        int nextRankPoint = apdat_.GetNextRankPoint();
+                        int num16 = (int)apdat_.save_.ints[41];
+                        if (nextRankPoint != -1)
+                        {
+                            num16 = AppData.ClampMin(nextRankPoint / 30, 1);
+                        }
+                        SecureInt[] ints2 = apdat_.save_.ints;
+                        int num17 = CURSOR_HIDE_WAIT;
+                        ints2[num17] += num16;
+                        SecureInt[] ints3 = apdat_.save_.ints;
+                        int num18 = 41;
+                        ints3[num18] -= num16;
+                        if (nextRankPoint == -1)
+                        {
+                            apdat_.save_.ints[CURSOR_HIDE_WAIT] = 0;
+                        }
+                    }
+                    int num19 = (int)apdat_.save_.ints[24];
+                    while (true)
+                    {
+                        int nextRankPoint2 = apdat_.GetNextRankPoint();
+                        if (nextRankPoint2 == -1 || nextRankPoint2 > (int)apdat_.save_.ints[CURSOR_HIDE_WAIT])
+                        {
+                            break;
+                        }
+                        SecureInt[] ints4 = apdat_.save_.ints;
+                        int num20 = CURSOR_HIDE_WAIT;
+                        ints4[num20] -= nextRankPoint2;
+                        apdat_.RankUp();
+                    }
+                    if (num19 < (int)apdat_.save_.ints[24])
+                    {
+                        SubForm subForm7 = new SubForm(59);
+                        subForm7.value1_ = num19;
+                        subForm7.value2_ = (int)apdat_.save_.ints[24];
+                        return base.Push(subForm7);
+                    }
+                }
+                bool flag5 = apdat_.UpdateQuest();
+                if (flag5)
+                {
+                    return true;
+                }
+                apdat_.UpdateGuildRankOrTechnology();
+                for (int i = 0; i < apdat_.fukidashiHideFrame_.Length; i++)
+                {
+                    apdat_.fukidashiHideFrame_[i] = AppData.ClampMax(apdat_.fukidashiHideFrame_[i], 10000);
+                }
+                apdat_.hangar_.Update();
+                if (!apdat_.IsTopForm(this))
+                {
+                    return true;
+                }
+                java.util.Vector vector2 = null;
+                for (int i = 0; i < apdat_.hangar_.floors_.Length; i++)
+                {
+                    for (int j = 0; j < apdat_.hangar_.floors_[i].Length; j++)
+                    {
+                        HangarFloor hangarFloor = apdat_.hangar_.floors_[i][j];
+                        if (hangarFloor != null && hangarFloor.state_ == 1)
+                        {
+                            long num21 = hangarFloor.buildTimeLength_ - (AppData.GetTimeMillis() - hangarFloor.buildTimeBegin_);
+                            if (num21 <= 0L)
+                            {
+                                hangarFloor.Init(hangarFloor.modelId_);
+                                if (vector2 == null)
+                                {
+                                    vector2 = new java.util.Vector();
+                                }
+                                vector2.Add(hangarFloor);
+                            }
+                        }
+                    }
+                }
+                if (vector2 != null)
+                {
+                    apdat_.ExecEvent(545);
+                    SubForm subForm8 = new SubForm(186);
+                    subForm8.ary1_ = vector2;
+                    return base.Push(subForm8);
+                }
+                if (ReserveAutoSave)
+                {
+                    apdat_.AutoSave();
+                    ReserveAutoSave = false;
+                }
+                errLine_ = 12;
+                int num22 = -1;
+                for (int i = 0; i < apdat_.popupScriptBuffer_.Size(); i++)
+                {
+                    object[] array4 = (object[])apdat_.popupScriptBuffer_.ElementAt(i);
+                    int[] array5 = (int[])array4[3];
+                    if (array5[1] > 0)
+                    {
+                        array5[1]--;
+                    }
+                    if (num22 == -1 && array5[1] <= 0)
+                    {
+                        num22 = i;
+                    }
+                }
+                if (apdat_.popupMessages_.Size() == 0 && num22 != -1)
+                {
+                    object[] array6 = (object[])apdat_.popupScriptBuffer_.ElementAt(num22);
+                    apdat_.popupScriptBuffer_.RemoveElementAt(num22);
+                    string empty = (string)array6[2];
+                    apdat_.ExecuteScript((int[])array6[0], empty.Length == 0, null, null);
+                    if (empty.Length > 0)
+                    {
+                        int num23 = ((java.lang.JInteger)array6[1]).IntValue();
+                        int[] array7 = (int[])array6[3];
+                        apdat_.AddPopupMessage(num23, empty, array7[2], -1, 44, array7[1], true, array7[0]);
+                    }
+                }
+                int num24 = apdat_.delayEvents_.Size();
+                for (int i = 0; i < num24; i++)
+                {
+                    DelayEvent delayEvent = (DelayEvent)apdat_.delayEvents_.ElementAt(i);
+                    if (delayEvent.hour_ != -1)
+                    {
+                        if (hour != delayEvent.hour_)
+                        {
+                            continue;
+                        }
+                        delayEvent.hour_ = -1;
+                    }
+                    delayEvent.wait_--;
+                    if (delayEvent.wait_ <= 0)
+                    {
+                        apdat_.delayEvents_.RemoveElementAt(i);
+                        i--;
+                        num24--;
+                        apdat_.save_.ints[6] = delayEvent.chara_;
+                        apdat_.ExecuteScript(delayEvent.script_, true, delayEvent.args_, delayEvent.argi_, delayEvent.line_);
+                    }
+                }
+                errLine_ = 13;
+                if (frameCount == 0)
+                {
+                    apdat_.resCom_.seb[1].Frame();
+                    apdat_.resCom_.seb[2].Frame();
+                    if (Config.DEBUG_MONEYUP && canvas_.CheckKeyRepeat(2048))
+                    {
+                        SecureLong[] lngs = apdat_.save_.lngs;
+                        lngs[1] += 100000L;
+                    }
+                }
+                apdat_.checkScriptIndex_[1] = 0;
+                if (apdat_.checkScriptWait_ > 0)
+                {
+                    apdat_.checkScriptWait_--;
+                }
+                else
+                {
+                    int num25 = apdat_.popupMessages_.Size();
+                    int[] array8 = apdat_.checkScriptIndex_;
+                    bool found = false;
+                    for (int i = 1; i < apdat_.checkScriptData_.Length && !found; i++)
+                    {
+                        data.BaseData[] array9 = apdat_.checkScriptData_[i];
+                        while (array8[i] < array9.Length)
+                        {
+                            data.BaseData baseData = array9[array8[i]];
+                            if (baseData.CheckNotFind() && baseData.CheckTerm())
+                            {
+                                if (num25 != apdat_.popupMessages_.Size() || !apdat_.IsTopForm(this))
+                                {
+                                    apdat_.checkScriptWait_ = 40 + Util.Random(40);
+                                }
+                                found = true;
+                                break;
+                            }
+                            array8[i]++;
+                        }
+                    }
+                }
+                int num26 = 540;
+                ProgressTime(num26, frameCount);
+                errLine_ = 14;
+                if (Config.TRIAL_VERSION)
+                {
+                    int num27 = (int)apdat_.save_.ints[0];
+                    int num28 = (int)apdat_.save_.ints[1];
+                    int num29 = (int)apdat_.save_.ints[2];
+                    int num30 = (int)apdat_.save_.ints[3];
+                    if (num27 > 2 || (num27 == 2 && num28 > 2) || (num27 == 2 && num28 == 2 && num29 == 3 && num30 + num26 >= 86400))
+                    {
+                        base.Push(SubForm.MakeTalkForm(0, MyFormBase.LT("おつかれさまでした。\nここで体験版は終了となります"), null));
+                        base.Push(SubForm.MakeTalkForm(0, MyFormBase.LT("なお製品版では年数制限なく心ゆくまでゲームが遊べ、隣町との合併も可能です。"), null));
+                        base.Push(SubForm.MakeTalkForm(0, MyFormBase.LT("このあと正式版のサイトにアクセスすることが出来ます。"), null));
+                        dialog_ = SubForm.MakeTalkForm(0, MyFormBase.LT("それではまた会いましょう。"), null);
+                        dialog_.dialogId_ = 100;
+                        return base.Push(dialog_);
+                    }
+                }
+                errLine_ = 15;
+
+                if (!Active())
+                {
+                    return true;
+                }
+                for (int i = 0; i < apdat_.wappenData_.Length; i++)
+                {
+                    data.WappenData wappenData = apdat_.wappenData_[i];
+                    if (wappenData != null && wappenData.plane_ != null)
+                    {
+                        if (apdat_.CheckAlreadyEvent(wappenData.eventId_) && !wappenData.plane_.isAcquire_ && !apdat_.CheckDelayEvent(wappenData.eventId_))
+                        {
+                            apdat_.eventNum_[wappenData.eventId_] = 0;
+                        }
+                    }
+                }
+                if ((int)apdat_.save_.ints[136] == 1 && AppData.GetTimeMillis() - (long)apdat_.save_.lngs[27] >= 115200000L)
+                {
+                    apdat_.save_.ints[136] = 0;
+                }
+                UpdatePubObjects();
+                errLine_ = 16;
+                errLine_ = 17;
+                apdat_.UpdatePopupMessage();
+                int sceneType = GetSceneType();
+                for (int i = 0; i < 2; i++)
+                {
+                    java.util.Vector vector3;
+                    if (i == 1)
+                    {
+                        vector3 = apdat_.hangar_.roomObjects_;
+                    }
+                    else
+                    {
+                        vector3 = apdat_.pubObjects_;
+                    }
+                    for (int j = 0; j < vector3.Size(); j++)
+                    {
+                        RoomObject roomObject = (RoomObject)vector3.ElementAt(j);
+                        if (roomObject.state_ != 1)
+                        {
+                            roomObject.Update();
+                        }
+                        if (roomObject.state_ == 1)
+                        {
+                            vector3.RemoveElementAt(j);
+                            j--;
+                        }
+                    }
+                }
+                bool flag6 = true;
+                errLine_ = 19;
+                if (frameCount == 0 && openWait_ == 0)
+                {
+                    flag6 = Key();
+                }
+                if (openWait_ > 0)
+                {
+                    openWait_--;
+                }
+                errLine_ = 19;
+                apdat_.UpdateTakeData(false);
+                return flag6;
+            }
+            return true;
+        }
+
+        public bool Key()
+        {
+            int sceneType = GetSceneType();
+            long num = JSystem.CurrentTimeMillis();
+            diffKeyTime_ = AppData.Clamp(num - lastKeyTime_, 0L, 1000L);
+            lastKeyTime_ = num;
+            MoveCursor();
+            bool flag = canvas_.CheckKeyPulse(1048576) && keyInvalidWait_ <= 0;
+            if (flag)
+            {
+                RoomObject touchObject = GetTouchObject(false);
+                if (touchObject != null)
+                {
+                    touchObject.FlagOff(4);
+                    flag = false;
+                    touchObject.Talk();
+                }
+                else if (sceneType == 0 && cursor_[sceneType][1] < -10 && apdat_.airplanes_.Size() > 0)
+                {
+                    apdat_.Push(new SubForm(26));
+                }
+            }
+            SetStateSoftLabel();
+            return true;
+        }
+
+		public bool MoveCursor()
+		{
+			int sceneType = GetSceneType();
+			cursorAccel_ = AppData.Clamp((float)diffKeyTime_ / 50f, 1f, 2f);
+			int num = 0;
+			int num2 = 0;
+			int num3;
+			int num4;
+			if (sceneType == 0)
+			{
+				if (cursorPressCnt_ <= (int)(5f / cursorAccel_))
+				{
+					num3 = (int)(4f * cursorAccel_);
+					num4 = (int)(4f * cursorAccel_);
+				}
+				else
+				{
+					num3 = (int)(6f * cursorAccel_);
+					num4 = (int)(6f * cursorAccel_);
+				}
+			}
+			else
+			{
+				if (cursorPressCnt_ <= (int)(3f / cursorAccel_))
+				{
+					num3 = (int)(9f * cursorAccel_);
+					num4 = (int)(9f * cursorAccel_);
+				}
+				else
+				{
+					if (cursorPressCnt_ <= (int)(20f / cursorAccel_))
+					{
+						num3 = (int)(12f * cursorAccel_);
+						num4 = (int)(12f * cursorAccel_);
+					}
+					else
+					{
+						num3 = (int)(15f * cursorAccel_);
+						num4 = (int)(15f * cursorAccel_);
+					}
+				}
+			}
+			bool flag = canvas_.CheckKeyState(131072);
+			bool flag2 = canvas_.CheckKeyState(524288);
+			bool flag3 = canvas_.CheckKeyState(65536);
+			bool flag4 = canvas_.CheckKeyState(262144);
+			bool flag5 = false;
+			if (flag4 && flag)
+			{
+				num = num4;
+				num2 = -num4 / 2;
+			}
+			else
+			{
+				if (flag4 && flag2)
+				{
+					num = num4;
+					num2 = num4 / 2;
+				}
+				else
+				{
+					if (flag3 && flag)
+					{
+						num = -num4;
+						num2 = -num4 / 2;
+					}
+					else
+					{
+						if (flag3 && flag2)
+						{
+							num = -num4;
+							num2 = num4 / 2;
+						}
+						else
+						{
+							if (flag)
+							{
+								num2 = -num3;
+							}
+							else
+							{
+								if (flag2)
+								{
+									num2 = num3;
+								}
+								else
+								{
+									if (flag4)
+									{
+										num = num3;
+									}
+									else
+									{
+										if (flag3)
+										{
+											num = -num3;
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			int num5 = cursor_[sceneType][0];
+			int num6 = cursor_[sceneType][1];
+			if (num != 0 || num2 != 0)
+			{
+				cursorPressCnt_++;
+				SetCursor(cursor_[sceneType][0] + num, cursor_[sceneType][1] + num2);
+				if (flag5)
+				{
+					int[] sceneView = GetSceneView();
+					int num7 = sceneView[0] + sceneView[2];
+					int num8 = sceneView[1] + sceneView[3];
+					cursor_[sceneType][0] = AppData.Clamp(cursor_[sceneType][0] + num, sceneView[0], num7 - 6);
+					cursor_[sceneType][1] = AppData.Clamp(cursor_[sceneType][1] + num2, sceneView[1], num8 - 6);
+					cam_[sceneType][0] = AppData.Clamp(cam_[sceneType][0] + num, sceneView[0], num7 - GetGameWidth());
+					cam_[sceneType][1] = AppData.ClampMin(cam_[sceneType][1] + num2, sceneView[1]);
+					cam_[sceneType][1] = AppData.ClampMax(cam_[sceneType][1], num8 - GetGameHeight());
+				}
+				else
+				{
+					if (touchCursorRevision_)
+					{
+						cursor_[sceneType][0] = cam_[sceneType][0] + GetGameWidth() / 2;
+						cursor_[sceneType][1] = cam_[sceneType][1] + GetGameHeight() / 2;
+						touchCursorRevision_ = false;
+					}
+					SetCursor(cursor_[sceneType][0] + num, cursor_[sceneType][1] + num2);
+				}
+				touchCameraSpeed_.Set(0f, 0f, 0f);
+			}
+			else
+			{
+				cursorPressCnt_ = 0;
+				if (touchCameraSpeed_.GetX() != 0f || touchCameraSpeed_.GetZ() != 0f)
+				{
+					if (touchCameraDelay_ <= 0)
+					{
+						float num9 = 1.75f;
+						touchCameraDecimal_.Add(touchCameraSpeed_);
+						touchCameraSpeed_.Set(touchCameraSpeed_.GetX() / num9, touchCameraSpeed_.GetY() / num9, touchCameraSpeed_.GetZ() / num9);
+						if (JMath.Abs(touchCameraSpeed_.GetX()) < 0.5f)
+						{
+							touchCameraSpeed_.SetX(0f);
+						}
+						if (JMath.Abs(touchCameraSpeed_.GetZ()) < 0.5f)
+						{
+							touchCameraSpeed_.SetZ(0f);
+						}
+						num = (int)touchCameraDecimal_.GetX();
+						num2 = (int)touchCameraDecimal_.GetZ();
+						touchCameraDecimal_.Add((float)(-(float)num), 0f, (float)(-(float)num2));
+						SetCameraPosition(cam_[sceneType][0] + num, cam_[sceneType][1] + num2);
+					}
+					else
+					{
+						touchCameraDelay_--;
+					}
+					if (touchCameraSpeed_.GetX() == 0f && touchCameraSpeed_.GetZ() == 0f)
+					{
+						cursorHideWait_ = 40;
+					}
+					else
+					{
+						cursorHideWait_ = 0;
+					}
+					return true;
+				}
+			}
+			bool result = cursor_[sceneType][0] != num5 || cursor_[sceneType][1] != num6;
+			if (result)
+			{
+				cursorHideWait_ = 40;
+			}
+			else
+			{
+				cursorHideWait_ = AppData.ClampMin(cursorHideWait_ - 1, 0);
+			}
+			return result;
+		}
+
+        public void MakeZObjects(int[] frontClips, int[][] backClips)
+        {
+            int sceneType = GetSceneType();
+            int[] sceneView = GetSceneView();
+            bool flag = apdat_.CheckNightTime() && apdat_.IsTimeEffectEnable();
+            bool flag2 = (int)apdat_.save_.ints[8] == AppData.QUALITY_HIGH;
+            int num = GameForm.VIEW_X - cam_[sceneType][0];
+            int num2 = GameForm.VIEW_Y - cam_[sceneType][1];
+            errLine_ = 100;
+            if (sceneType == 0)
+            {
+                RenderDistantView();
+            }
+            if (sceneType == 1)
+            {
+                apdat_.hangar_.Render(num, num2, frontClips, backClips);
+            }
+            java.util.Vector roomObjects = GetRoomObjects();
+            for (int i = 0; i < roomObjects.Size(); i++)
+            {
+                RoomObject roomObject = (RoomObject)roomObjects.ElementAt(i);
+                roomObject.Render(GameForm.VIEW_X, GameForm.VIEW_Y, cam_[sceneType][0], cam_[sceneType][1], frontClips, backClips);
+            }
+            i4_[0] = GameForm.VIEW_X;
+            i4_[1] = GameForm.VIEW_Y;
+            i4_[2] = GetGameWidth();
+            i4_[3] = GetGameHeight();
+            apdat_.DrawEffect3D(GetViewport(), num, num2);
+        }
+
+        public int GetZListBits(int[] frontClips, int[][] backClips, int[] rect)
+        {
+            int num = 0;
+            if (frontClips[0] <= rect[0] + rect[2] && frontClips[1] <= rect[1] + rect[3] && frontClips[0] + frontClips[2] >= rect[0] && frontClips[1] + frontClips[3] >= rect[1])
+            {
+                num = 1;
+            }
+            return num;
+        }
+
+        public int GetZListBitsFront(int[] frontClips, int[] rect)
+        {
+            return GetZListBitsFront(frontClips, rect[0], rect[1], rect[2], rect[3]);
+        }
+
+        public int GetZListBitsFront(int[] frontClips, int x, int y, int width, int height)
+        {
+            int num = 0;
+            if (frontClips[0] <= x + width && frontClips[1] <= y + height && frontClips[0] + frontClips[2] >= x && frontClips[1] + frontClips[3] >= y)
+            {
+                num = 1;
+            }
+            return num;
+        }
+
+        public int GetZListBitsBack(int[][] backClips, int[] rect)
+        {
+            return GetZListBitsBack(backClips, rect[0], rect[1], rect[2], rect[3]);
+        }
+
+        public int GetZListBitsBack(int[][] backClips, int x, int y, int width, int height)
+        {
+            int num = 0;
+            if (backClips != null)
+            {
+                for (int i = 0; i < backClips.Length; i++)
+                {
+                    if (backClips[i][0] <= x + width && backClips[i][1] <= y + height && backClips[i][0] + backClips[i][2] >= x && backClips[i][1] + backClips[i][3] >= y)
+                    {
+                        num |= 1 << 1 + i;
+                    }
+                }
+            }
+            return num;
+        }
+
+        public int[] InsertGameObjectLayer(int zlistBits, int type, int id, int depth, int seb, int frame, int x, int y, int layer)
+        {
+            return InsertGameObjectLayer(zlistBits, type, id, depth, seb, frame, x, y, 0, layer, 255);
+        }
+
+        public int[] InsertGameObjectLayer(int zlistBits, int type, int id, int depth, int seb, int frame, int x, int y, int flag, int layer)
+        {
+            return InsertGameObjectLayer(zlistBits, type, id, depth, seb, frame, x, y, flag, layer, 255);
+        }
+
+        public int[] InsertGameObjectLayer(int zlistBits, int type, int id, int depth, int seb, int frame, int x, int y, int flag, int layer, int alpha)
+        {
+            Util.ArrayInit(insertGameObjectLayer_result, -1);
+            if (zlistBits == 0)
+            {
+                return insertGameObjectLayer_result;
+            }
+            for (int i = 0; i < 5; i++)
+            {
+                if (BitUtil.Check(zlistBits, 1 << i))
+                {
+                    insertGameObjectLayer_result[i] = apdat_.InsertGameObject(i, type, id, depth, seb, frame, x, y, flag, layer, GameForm.DLGID_TESTLIMIT, GameForm.DLGID_TESTLIMIT, 0f, 0, 0, alpha, 0);
+                }
+            }
+            return insertGameObjectLayer_result;
+        }
+
+        public int[] InsertGameObject(int zlistBits, int type, int id, int depth, int seb, int frame, int x, int y)
+        {
+            return InsertGameObject(zlistBits, type, id, depth, seb, frame, x, y, 0, 255);
+        }
+
+        public int[] InsertGameObject(int zlistBits, int type, int id, int depth, int seb, int frame, int x, int y, int flag)
+        {
+            return InsertGameObject(zlistBits, type, id, depth, seb, frame, x, y, flag, 255);
+        }
+
+        public int[] InsertGameObject(int zlistBits, int type, int id, int depth, int seb, int frame, int x, int y, int flag, int alpha)
+        {
+            Util.ArrayInit(insertGameObject_result, -1);
+            if (zlistBits == 0)
+            {
+                return insertGameObject_result;
+            }
+            for (int i = 0; i < 5; i++)
+            {
+                if (BitUtil.Check(zlistBits, 1 << i))
+                {
+                    insertGameObject_result[i] = apdat_.InsertGameObject(i, type, id, depth, seb, frame, x, y, flag, -1);
+                }
+            }
+            return insertGameObject_result;
+        }
+
+        public int[] InsertGameObjectFront(int[] frontClips, int type, int id, int depth, int seb, int frame, int x, int y)
+        {
+            ResourceManager resource = apdat_.GetResource(type);
+            int[] bRectSeb = apdat_.GetBRectSeb(resource.seb[seb], x, y, frame);
+            int zListBitsFront = GetZListBitsFront(frontClips, bRectSeb);
+            if (zListBitsFront != 0)
+            {
+                return InsertGameObject(zListBitsFront, type, id, depth, seb, frame, x, y);
+            }
+            return null;
+        }
+
+        public int[] InsertGameObjectBack(int[][] backClips, int type, int id, int depth, int seb, int frame, int x, int y)
+        {
+            ResourceManager resource = apdat_.GetResource(type);
+            int[] bRectSeb = apdat_.GetBRectSeb(resource.seb[seb], x, y, frame);
+            int zListBitsBack = GetZListBitsBack(backClips, bRectSeb);
+            if (zListBitsBack != 0)
+            {
+                return InsertGameObject(zListBitsBack, type, id, depth, seb, frame, x, y);
+            }
+            return null;
+        }
+
+        public override void Draw(Graphics g)
+        {
+            base.Draw(g);
+            errFunc_ = 2;
+            errLine_ = 0;
+            long num = JSystem.CurrentTimeMillis();
+            UpdateGameViewSize();
+            if (thState_ != 0 && thMode_ == 1)
+            {
+                try
+                {
+                    if (imgFieldForm_ != null)
+                    {
+                        g.DrawImage(imgFieldForm_, 0f, 0f);
+                    }
+                }
+                catch (System.Exception)
+                {
+                }
+                int n_alpha = Graph.Easing(0, 0xFF, 10, this.initFrame_, 0);
+                g.SetRenderMode(1, n_alpha, 255 - n_alpha);
+                g.SetColor(0, 0, 0);
+                g.FillRect(0f, 0f, (float)view_.GetGameWidth(), (float)view_.GetGameHeight());
+                g.SetRenderMode();
+                return;
+            }
+
+            try
+            {
+                _draw(g);
+            }
+            catch (System.Exception ex)
+            {
+                if (bririlin.common.cfg.Config.PRINT)
+                {
+                    Log.Info("errLine=" + errLine_,null);
+                }
+                throw ex;
+            }
+            if (fadeType_ != -1)
+            {
+                int skeletonProportion = 0;
+                if (fadeType_ == 1)
+                {
+                    skeletonProportion = Graph.Easing(0, 255, 6, fadeFrame_, 0);
+                }
+                else
+                {
+                    skeletonProportion = Graph.Easing(255, 0, 6, fadeFrame_, 0);
+                }
+                if (skeletonProportion != 0)
+                {
+                    g.SetRenderMode(1, skeletonProportion, 255 - skeletonProportion);
+                    g.SetColor(0, 0, 0);
+                    g.FillRect(0f, 0f, (float)view_.GetGameWidth(), (float)view_.GetGameHeight());
+                    g.SetRenderMode(0, 255, 0);
+                }
+            }
+            if (state_ == GameForm.STATE_OPEN)
+            {
+                int data = 150;
+                if (!bririlin.unity.native.BririlinPlugin.IsWeakDrawDevice())
+                {
+                    int num2 = 10;
+                    for (int i = 0; i < view_.GetGameHeight(); i += num2)
+                    {
+                        data = Graph.Easing(0, 150, 90, JMath.Abs(120 - i) + 60 - (openFrame_ - 12) * 45 + 30, 0);
+                        if (data > 0)
+                        {
+                            g.SetRenderMode(1, data, 255 - data);
+                            g.SetColor(0, 0, 0);
+                            g.FillRect(0f, (float)i, (float)view_.GetGameWidth(), (float)num2);
+                            g.SetRenderMode();
+                        }
+                    }
+                    if (openFrame_ < 10)
+                    {
+                        int num3 = 10;
+                        for (int i = 0; i < view_.GetGameWidth(); i += num3)
+                        {
+                            data = Graph.Easing(0, 255, 90, JMath.Abs(120 - i) + 60 - openFrame_ * 30 + 30, 0);
+                            if (data > 0)
+                            {
+                                g.SetRenderMode(1, data, 255 - data);
+                                g.SetColor(0, 0, 0);
+                                g.FillRect((float)i, 0f, (float)num3, (float)view_.GetGameHeight());
+                                g.SetRenderMode();
+                            }
+                        }
+                    }
+                }
+            }
+            if (thState_ != 0)
+            {
+                apdat_.DrawConnecting(g, view_.GetGameWidth() / 2, view_.GetGameHeight() / 2);
+            }
+            drawGUITime_ = JSystem.CurrentTimeMillis() - num;
+            errFunc_ = -1;
+        }
+
+		public void _draw(Graphics g)
+		{
+			int sceneType = GetSceneType();
+			bool noSound = (int)apdat_.save_.ints[8] == 1;
+			bool flag = Active();
+			int x = GameForm.VIEW_X - cam_[sceneType][0];
+			int y = GameForm.VIEW_Y - cam_[sceneType][1];
+			errLine_ = 3;
+			errLine_ = 5;
+			int gameHeight = GetGameHeight();
+			errLine_ = 6;
+			if (offscreen_ != null)
+			{
+				g.DrawImage(offscreen_.Image, 0f, 0f, 0, 0, view_.GetGameWidth(), view_.GetGameHeight());
+			}
+			else
+			{
+				DynamicRender(g, null);
+			}
+			apdat_.DrawAuraGauge(g, 0, GameForm.VIEW_Y, true);
+			if (!Jp())
+			{
+				apdat_.DrawStamina(g, 64, 3, 0);
+			}
+			if ((long)apdat_.save_.lngs[1] >= 0L)
+			{
+				g.SetColor(Graphics.GetColorOfRGB(252, 254, 254));
+			}
+			else
+			{
+				g.SetColor(Graphics.GetColorOfRGB(255, 0, 0));
+			}
+			g.DrawString(YEN((long)apdat_.save_.lngs[1]), 231f, 6f, 4);
+
+			bool flag2 = true;
+			for (int i = 0; i < formMan_.GetFormsNum(); i++)
+			{
+				bririlin.unity.form.FormBase form = formMan_.GetForm(i);
+				if (form.GetId() == 6)
+				{
+					SubForm subForm = (SubForm)form;
+					if (subForm.type_ == 166 || subForm.type_ == 71)
+					{
+						flag2 = false;
+					}
+				}
+			}
+			if (flag2)
+			{
+				DrawMedalPoint(g);
+			}
+			if (apdat_.Check(281474976710656L) && state_ != GameForm.STATE_OPEN)
+			{
+				int num2 = GameForm.VIEW_Y + 11;
+				ArenaLog arenaChallenger = apdat_.GetArenaChallenger();
+				int num3;
+				if (arenaChallenger != null)
+				{
+					num3 = 1;
+				}
+				else
+				{
+					num3 = 0;
+				}
+				int num4 = num3;
+				bool flag3 = view_.CheckTouch(43);
+				if (flag3)
+				{
+					g.PushBlendMode(1, 255, 255, 255, 128);
+				}
+				apdat_.resGame_.DrawSeb(g, 0f, (float)num2, 111, num4);
+				apdat_.resCom_.DrawSeb(g, 1f, (float)num2, 223);
+				apdat_.DrawNumImage(g, 224, (long)apdat_.GetArenaScore(), 20f, (float)(num2 + 2), 0, 0);
+
+				int num5 = (arenaChallenger == null) ? -1 : arenaChallenger.vsFriendid_;
+				if (vsFriendId_ != num5)
+				{
+					vsFriendId_ = num5;
+					vsTime_ = -10;
+				}
+				vsTime_++;
+				if (arenaChallenger != null)
+				{
+					int num6 = 85;
+					int num7 = num2 + 14;
+					g.PushClip(0f, (float)(num2 + 1), 240f, 12f);
+					apdat_.DrawHuman(g, num6, num7, 1, 2, arenaChallenger.members_[0], 0, 0, -1);
+					g.PopClip();
+					if (0 <= vsTime_ && vsTime_ < 60)
+					{
+						apdat_.DrawFukidashi(g, (float)num6, (float)(num7 - 11), AppData.FUKIDASHI_SYOUBU, vsTime_);
+					}
+				}
+				if (flag3)
+				{
+					g.PopBlendMode();
+				}
+				if (apdat_.touchGuide_[30][0] == 1 && apdat_.IsTopForm(this))
+				{
+					apdat_.resCom_.DrawSeb(g, (float)(95 - loopCounter_ / 10 % 2), (float)(num2 + 5), 205, 0);
+				}
+				bool flag4 = false;
+				for (int j = 0; j < apdat_.arenaLog_.Length; j++)
+				{
+					for (int k = 0; k < apdat_.arenaLog_[j].Count; k++)
+					{
+						if (apdat_.arenaLog_[j][k].new_)
+						{
+							flag4 = true;
+							break;
+						}
+					}
+				}
+				if (flag4)
+				{
+					apdat_.DrawNew(g, 37, num2 - 1, 0, 0.67f);
+				}
+				surface.GameView.AddTouch(g, 43, 0, num2, (arenaChallenger == null) ? 50 : GameForm.DLGID_TESTLIMIT, 14, 1507328, TouchOption.Create(4).Margin(10, 10, 10, 10));
+			}
+			for (int l = apdat_.usingItems_.Count - 1; l >= 0; l--)
+			{
+				long[] array = (long[])apdat_.usingItems_[l];
+				data.ItemData itemData = apdat_.itemData_[(int)array[0]];
+				int num8 = GameForm.VIEW_X + GameForm.VIEW_W - 15 - l * 15;
+				int num9 = GameForm.VIEW_Y + 16;
+				apdat_.DrawIcon(g, num8, num9, itemData, true);
+				g.PushMatrix(Matrix.Scale(0.5f, 0.5f, 0f, 0f));
+				long t = AppData.ClampMin(array[2] - (AppData.GetTimeMillis() - array[1]), 0L);
+				apdat_.DrawTimeDigital(g, num8 + 7, num9 + 10, t, 2, true);
+				g.PopMatrix();
+			}
+			bool flag5 = false;
+			for (int m = 0; m < apdat_.usingItems_.Count; m++)
+			{
+				long[] array2 = (long[])apdat_.usingItems_[m];
+				data.ItemData itemData2 = apdat_.itemData_[(int)array2[0]];
+				if (itemData2.toolUseEffect_[0] == 9)
+				{
+					flag5 = true;
+					break;
+				}
+			}
+			if (flag5)
+			{
+				apdat_.resCom_.DrawSeb(g, 87f, (float)(GameForm.VIEW_Y - 5), 218);
+			}
+			if (state_ != GameForm.STATE_OPEN)
+			{
+				if (view_.CheckFirstTouch(20))
+				{
+					surface.GameView.AddTouch(g, 20, -1000, -1000, 2000, 2000, 0, TouchOption.Drag(1, 1).Flag(40));
+				}
+				else
+				{
+					surface.GameView.AddTouch(g, 20, GameForm.VIEW_X, GameForm.VIEW_Y, GetGameWidth(), view_.GetGameHeight() - GameForm.VIEW_Y - GameForm.BOTTOM_INFO_BAR, 0, TouchOption.Drag(1, 1));
+				}
+				surface.GameView.AddTouch(g, 6, GameForm.VIEW_X, -200, GetGameWidth(), 200 + GameForm.VIEW_Y + 10, 22, TouchOption.Create(32));
+				if (state_ == GameForm.STATE_HANGAR)
+				{
+					RoomObject roomObject = GetRoomObject(5, 0);
+					if (roomObject != null && apdat_.Check(16L))
+					{
+						int num10 = GameForm.VIEW_X + 1;
+						int num11 = GameForm.VIEW_Y + 12;
+						int num12 = 33;
+						int num13 = 19;
+						int num14 = (int)roomObject.x_ - 1;
+						int num15 = (int)(roomObject.y_ - roomObject.h_);
+						int num16 = num10 + num12 / 2;
+						int num17 = num11 + 2 - 7;
+						g.SetClip((float)num10, (float)num11, (float)num12, (float)num13);
+						
+						apdat_.resPub_.DrawSeb(g, (float)(num16 + 120 - num14), (float)(num17 + 176 - num15), 9);
+						apdat_.ClearZSortObjects();
+						roomObject.Render(num16, num17, num14, num15, null, null);
+						apdat_.DrawZSortObjects(g, 0, false);
+						g.ClearClip();
+						g.SetColor(148, 182, 197);
+						g.DrawRect2((float)(num10 - 1), (float)(num11 - 1), (float)(num12 + 2), (float)(num13 + 2));
+						surface.GameView.AddTouch(g, 2, num10, num11, num12, num13, 0, TouchOption.Create().Keys(67108864));
+					}
+				}
+				int num18 = view_.GetGameHeight() - GameForm.BOTTOM_INFO_BAR;
+				bool flag6 = true;
+				RoomObject touchObject = GetTouchObject(false);
+				if (touchObject != null)
+				{
+					if (touchObject.type_ == 1)
+					{
+						flag6 = false;
+					}
+					else if (touchObject.type_ == 0)
+					{
+						data.Character chara = touchObject.data_.GetChara();
+						if (chara.state_ == 2)
+						{
+							flag6 = false;
+						}
+					}
+				}
+				if (flag6)
+				{
+					int num19 = num18;
+					int num20 = view_.GetGameHeight() - num19;
+					if (state_ == GameForm.STATE_PUB || state_ == GameForm.STATE_HANGAR)
+					{
+						surface.GameView.AddTouch(g, 3, 0, num19, 86, num20, 131072, TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
+					}
+					if (state_ == GameForm.STATE_PUB || state_ == GameForm.STATE_HANGAR)
+					{
+						surface.GameView.AddTouch(g, 3, 86, num19, 94, num20, 131073, TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
+					}
+					if (state_ == GameForm.STATE_PUB || state_ == GameForm.STATE_HANGAR)
+					{
+						surface.GameView.AddTouch(g, 3, 180, num19, 60, num20, 131074, TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
+					}
+				}
+				if (apdat_.IsTopForm(this) && flag)
+				{
+					int num21 = view_.GetGameHeight() - GameForm.BOTTOM_INFO_BAR;
+					g.SetClip((float)GameForm.VIEW_X, (float)GameForm.VIEW_Y, (float)GetGameWidth(), (float)(num21 - GameForm.VIEW_Y));
+					apdat_.DrawPopupMessage(g, num21);
+					g.ClearClip();
+				}
+			}
+		}
+
+        public override bool Resume()
+        {
+            base.Resume();
+            return true;
+        }
+
+        public override bool Finish()
+        {
+            base.Finish();
+            apdat_.ClearPopupMessages();
+            apdat_.effect_.RemoveAllElements();
+            if (offscreen_ != null)
+            {
+                offscreen_.Dispose();
+            }
+            offscreen_ = null;
+            return true;
+        }
+
+        public void ChangeState(int state)
+        {
+            SetStateSoftLabel(state);
+            int num = state_;
+            int sceneType = GetSceneType();
+            frame_ = 0;
+            dialog_ = null;
+            state_ = state;
+            if (state == GameForm.STATE_OPEN)
+            {
+                openFrame_ = (openTask_ = 0);
+            }
+            if (num == GameForm.STATE_OPEN && state == GameForm.STATE_PUB)
+            {
+                apdat_.hangar_.Update();
+            }
+            int sceneType2 = GetSceneType();
+            if (sceneType == 0 && sceneType2 == 1)
+            {
+                apdat_.save_.ints[102]++;
+            }
+            SetCursor(cursor_[sceneType2][0], cursor_[sceneType2][1], true);
+            ResetOffscreen();
+        }
+
+        public void SetStateSoftLabel()
+        {
+            SetStateSoftLabel(state_);
+        }
+
+        public void SetStateSoftLabel(int state)
+        {
+            int[] array = (int[])softLabels_[state];
+            if (array != null)
+            {
+                int num = array[0];
+                int num2 = array[1];
+                int leftSoftkify = (2 < array.Length) ? array[2] : -1;
+                int rightSoftkify = (3 < array.Length) ? array[3] : -1;
+                if (fadeType_ != -1)
+                {
+                    num = 0;
+                    num2 = 0;
+                    rightSoftkify = (leftSoftkify = -1);
+                }
+                if (openWait_ > 0)
+                {
+                    num = 0;
+                    num2 = 0;
+                    rightSoftkify = (leftSoftkify = -1);
+                }
+                SetSoftLabel(num, num2, leftSoftkify, rightSoftkify);
+            }
+        }
+
+        public void ProgressTime(int add, int frameCount)
+        {
+            int num = (int)apdat_.save_.ints[3];
+            int num2 = apdat_.GetTime();
+            int num3 = (int)apdat_.save_.ints[0];
+            int num4 = (int)apdat_.save_.ints[1];
+            int num5 = (int)apdat_.save_.ints[2];
+            int num6 = apdat_.GetHour();
+            int num7 = apdat_.GetMinute();
+            system.friend.MyFriend instance = system.friend.MyFriend.GetInstance();
+            instance.UpdatePlayTime();
+
+            UpdateStamina();
+            data.ItemData itemData = apdat_.itemData_[491];
+            if (AppData.GetTimeMillis() < apdat_.GetFriendInviteTerm())
+            {
+                if (apdat_.Check(4L) && (int)apdat_.save_.ints[24] >= 2 && itemData.state_ == 0)
+                {
+                    itemData.Find(false);
+                }
+            }
+            else
+            {
+                if (itemData.state_ == 1 && !cfg.MyConfig.LTCHECK)
+                {
+                    itemData.ChangeState(0);
+                }
+            }
+            if ((int)apdat_.save_.ints[158] == 1)
+            {
+                apdat_.save_.ints[158] = 0;
+                apdat_.ExecEvent(600);
+            }
+            apdat_.save_.ints[3] += add;
+            while ((int)apdat_.save_.ints[3] >= 86400)
+            {
+                apdat_.save_.ints[2]++;
+                apdat_.save_.ints[3] -= 86400;
+                if ((int)apdat_.save_.ints[2] >= 4)
+                {
+                    apdat_.save_.ints[2] = 0;
+                    apdat_.save_.ints[1]++;
+                    if ((int)apdat_.save_.ints[1] >= 12)
+                    {
+                        apdat_.save_.ints[1] = 0;
+                        apdat_.save_.ints[0]++;
+                    }
+                }
+            }
+            for (int i = 0; i < 3; i++)
+            {
+                if ((int)apdat_.save_.ints[16 + i] <= 0)
+                {
+                    float num10 = 0f;
+                    if (i == 0)
+                    {
+                        num10 = 0.5f;
+                    }
+                    if (i == 1)
+                    {
+                        num10 = 5f;
+                    }
+                    if (i == 2)
+                    {
+                        num10 = 30f;
+                    }
+                    apdat_.save_.lngs[10 + i] += 50L;
+                    if ((long)apdat_.save_.lngs[10 + i] >= (long)(num10 * 1000f))
+                    {
+                        apdat_.save_.ints[16 + i] = 5 + 5 * i;
+                    }
+                }
+            }
+            for (int j = 0; j < 3; j++)
+            {
+                if ((int)apdat_.save_.ints[16 + j] > 0)
+                {
+                    if ((int)(--apdat_.save_.ints[16 + j]) <= 0)
+                    {
+                        apdat_.checkScriptIndex_[2 + j] = 0;
+                        apdat_.save_.lngs[10 + j] = 0L;
+                    }
+                }
+            }
+            if ((int)apdat_.save_.ints[19] > 0)
+            {
+                if ((int)(--apdat_.save_.ints[19]) <= 0)
+                {
+                    apdat_.checkScriptIndex_[5] = 0;
+                }
+            }
+            if ((int)apdat_.save_.ints[20] > 0)
+            {
+                if ((int)(--apdat_.save_.ints[20]) <= 0)
+                {
+                    apdat_.checkScriptIndex_[6] = 0;
+                }
+            }
+            if ((long)apdat_.save_.lngs[1] < 500L && apdat_.Check(4L))
+            {
+                rackMoneyCount_++;
+            }
+            else
+            {
+                rackMoneyCount_ = 0;
+            }
+            if (!apdat_.CheckAlreadyEvent(105) && rackMoneyCount_ >= 120 && apdat_.Check(4L))
+            {
+                int num15 = 5000;
+                apdat_.ExecEvent(105, MyFormBase.YEN((long)num15), new int[] { num15 });
+                rackMoneyCount_ = 0;
+            }
+            if (apdat_.GetSeason(num4) != apdat_.GetSeason())
+            {
+                ResetOffscreen();
+                seasonFrame_ = 0;
+            }
+            if (num4 != (int)apdat_.save_.ints[1])
+            {
+                for (int k = 0; k < apdat_.recordReports_[0].Length; k++)
+                {
+                    for (int l = 0; l < apdat_.recordReports_[0][k].Length; l++)
+                    {
+                        apdat_.recordReports_[0][k][l] = 0L;
+                    }
+                }
+                apdat_.save_.ints[13]++;
+            }
+            if (num3 != (int)apdat_.save_.ints[0])
+            {
+                for (int m = 0; m < apdat_.recordReports_[1].Length; m++)
+                {
+                    for (int n = 0; n < apdat_.recordReports_[1][m].Length; n++)
+                    {
+                        apdat_.recordReports_[1][m][n] = 0L;
+                    }
+                }
+            }
+            if (apdat_.recruitRun_)
+            {
+                long num16 = apdat_.recruitTimeMax_ - (AppData.GetTimeMillis() - apdat_.recruitBegin_);
+                if (num16 <= 0L)
+                {
+                    base.Push(new SubForm(86));
+                    return;
+                }
+            }
+            if (!apdat_.CheckAlreadyEvent(274) && (int)apdat_.save_.ints[71] > 0)
+            {
+                apdat_.ExecEvent(274);
+            }
+            for (int num17 = 0; num17 < apdat_.members_.Size(); num17++)
+            {
+                data.Character character = (data.Character)apdat_.members_.ElementAt(num17);
+                character.UpdateEnergy();
+            }
+            if ((int)apdat_.save_.ints[69] == 1 && apdat_.GetRemainingSweepTime() <= 0L)
+            {
+                sweepWait_++;
+                if (sweepWait_ >= 10)
+                {
+                    apdat_.UpdateStore();
+                    try
+                    {
+                        apdat_.SetUpdateStore(false);
+                        for (int num18 = 0; num18 < apdat_.overflowGoods_.Size(); num18++)
+                        {
+                            DataPack dataPack = (DataPack)apdat_.overflowGoods_.ElementAt(num18);
+                            if (dataPack.type_ == 10)
+                            {
+                                Item item = dataPack.GetItem();
+                                apdat_.SubStockItem(item.GetItemId(), item.GetQuality(), (long)dataPack.opt_[0]);
+                            }
+                            else
+                            {
+                                apdat_.parts_.RemoveElement(dataPack.GetParts());
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        apdat_.SetUpdateStore(true);
+                    }
+                    apdat_.AddPopupMessage(0, MyFormBase.LT("倉庫外の持ち物が回収されました…"));
+                    sweepWait_ = 0;
+                }
+            }
+            else
+            {
+                sweepWait_ = 0;
+            }
+            apdat_.UpdateUsingItems(true);
+        }
+
+        public void SetFade(int state)
+        {
+            SetFade(state, true, true);
+        }
+
+        public void SetFade(int state, bool fadeOut, bool fadeIn)
+        {
+            fadeType_ = 1;
+            fadeFrame_ = 0;
+            fadeState_ = state;
+            fadeNext_ = -1;
+            if (fadeOut)
+            {
+                fadeType_ = 1;
+                if (fadeIn)
+                {
+                    fadeNext_ = 2;
+                }
+            }
+            else if (fadeIn)
+            {
+                if (state != -1)
+                {
+                    ChangeState(state);
+                }
+                fadeType_ = 2;
+            }
+            SetSoftLabel(AppData.softLabels_[0], AppData.softLabels_[0], (string)null, (string)null);
+        }
+
+        public void SetCursor(int x, int y)
+        {
+            SetCursor(x, y, false);
+        }
+
+        public void SetCursor(int x, int y, bool init)
+        {
+            int sceneType = GetSceneType();
+            int[] sceneView = GetSceneView();
+            int num = sceneView[0] + sceneView[2];
+            int num2 = sceneView[1] + sceneView[3];
+            int num3 = cursor_[sceneType][0];
+            int num4 = cursor_[sceneType][1];
+            cursor_[sceneType][0] = AppData.Clamp(x, sceneView[0], num - 6);
+            cursor_[sceneType][1] = AppData.Clamp(y, sceneView[1], num2 - 12);
+            int num5 = cursor_[sceneType][0] - num3;
+            int num6 = cursor_[sceneType][1] - num4;
+            int num7 = AppData.Clamp(cursor_[sceneType][0] - GetGameWidth() / 2, sceneView[0], num - GetGameWidth());
+            int num8 = AppData.Clamp(cursor_[sceneType][1] - GetGameHeight() / 2, sceneView[1], num2 - GetGameHeight());
+            if (init)
+            {
+                cam_[sceneType][0] = num7;
+                cam_[sceneType][1] = num8;
+            }
+            else
+            {
+                if (num7 == cam_[sceneType][0])
+                {
+                    num5 = 0;
+                }
+                if (num8 == cam_[sceneType][1])
+                {
+                    num6 = 0;
+                }
+                cam_[sceneType][0] = AppData.Clamp(cam_[sceneType][0] + num5, sceneView[0], num - GetGameWidth());
+                cam_[sceneType][1] = AppData.Clamp(cam_[sceneType][1] + num6, sceneView[1], num2 - GetGameHeight());
+            }
+        }
+
+        public int[] GetSceneView()
+        {
+            return GetSceneView(GetSceneType());
+        }
+
+        public int[] GetSceneView(int scene)
+        {
+            int[] array = getSceneView_result;
+            if (scene == 0)
+            {
+                array[0] = 0;
+                array[1] = -110;
+                array[2] = view_.GetGameWidth();
+                array[3] = 214 - GameForm.VIEW_Y - array[1];
+                int num = array[3];
+                int num2 = GetGameHeight() - num;
+                if (num2 > 0)
+                {
+                    array[1] -= num2;
+                    array[3] += num2;
+                }
+            }
+            else
+            {
+                if (scene == 1)
+                {
+                    int[] contentSize = apdat_.hangar_.GetViewSize();
+                    array[0] = 0;
+                    array[1] = 0;
+                    array[2] = contentSize[0];
+                    array[3] = contentSize[1] - array[1];
+                }
+            }
+            return array;
+        }
+
+        public int GetSceneType()
+        {
+            if (state_ == 1 || state_ == 0)
+            {
+                return 0;
+            }
+            return 1;
+        }
+
+        public RoomObject AddRoomObject(int type, DataPack data, int x, int y, int flag, int[] var)
+        {
+            return AddRoomObject(type, data, x, y, 0, 0, 0, flag, var);
+        }
+
+        public RoomObject AddRoomObject(int type, DataPack data, int x, int y, int h, int flag, int[] var)
+        {
+            return AddRoomObject(type, data, x, y, h, 0, 0, flag, var);
+        }
+
+        public RoomObject AddRoomObject(int type, DataPack data, int x, int y, int seb, int frame, int flag, int[] var)
+        {
+            return AddRoomObject(type, data, x, y, 0, seb, frame, flag, var);
+        }
+
+        public RoomObject AddRoomViewObject(int viewObjId, int x, int y, int h, int dir, int scroll)
+        {
+            RoomObject roomObject = AddRoomObject(17, new DataPack(viewObjId), x, y, h, 0, 0, 0, null);
+            roomObject.dir_ = dir;
+            roomObject.scroll_ = scroll;
+            return roomObject;
+        }
+
+        public RoomObject AddRoomObject(int type, DataPack data, int x, int y, int h, int seb, int frame, int flag, int[] var)
+        {
+            RoomObject roomObject = new RoomObject();
+            roomObject.Init(0, type, data, x, y, h, seb, frame, flag, var);
+            apdat_.pubObjects_.AddElement(roomObject);
+            if (data != null && data.type_ == 3)
+            {
+                roomObject.count_ = Util.Random(20);
+            }
+            return roomObject;
+        }
+
+        public RoomObject GetTouchObject(bool ignoreTalkWait = false)
+        {
+            int sceneType = GetSceneType();
+            if (touchCameraPoint_.Size() > 0)
+            {
+                return null;
+            }
+            return GetTouchObject(cursor_[sceneType][0], cursor_[sceneType][1], ignoreTalkWait);
+        }
+
+        public RoomObject GetTouchObject(int x, int y, bool ignoreTalkWait = false)
+        {
+            if (!Active())
+            {
+                return null;
+            }
+            int sceneType = GetSceneType();
+            java.util.Vector roomObjects = GetRoomObjects();
+            int num = 2147483647;
+            RoomObject result = null;
+            for (int i = 0; i < roomObjects.Size(); i++)
+            {
+                RoomObject roomObject = (RoomObject)roomObjects.ElementAt(i);
+                int num2 = roomObject.CheckHit(x, y, ignoreTalkWait);
+                if (num2 != -1)
+                {
+                    num2 = (int)JMath.Sqrt((double)num2);
+                    if (num2 < num)
+                    {
+                        num = num2;
+                        result = roomObject;
+                    }
+                }
+            }
+            return result;
+        }
+
+        public java.util.Vector GetRoomObjects()
+        {
+            int sceneType = GetSceneType();
+            if (sceneType == 1)
+            {
+                return apdat_.hangar_.roomObjects_;
+            }
+            return apdat_.pubObjects_;
+        }
+
+        public bool ExistRoomObject(int type)
+        {
+            return GetRoomObject(type) != null;
+        }
+
+        public bool ExistRoomObject(int type, int scene)
+        {
+            return GetRoomObject(type, scene) != null;
+        }
+
+        public RoomObject GetRoomObject(int type)
+        {
+            return GetRoomObject(type, -1);
+        }
+
+        public RoomObject GetRoomObject(int type, int scene)
+        {
+            int num = (scene != -1) ? scene : GetSceneType();
+            int num2 = (scene != -1) ? 1 : 2;
+            int num3 = (num == 0) ? 0 : 1;
+            for (int i = 0; i < num2; i++)
+            {
+                java.util.Vector vector;
+                if (num3 == 0)
+                {
+                    vector = apdat_.pubObjects_;
+                }
+                else
+                {
+                    vector = apdat_.hangar_.roomObjects_;
+                }
+                for (int j = 0; j < vector.Size(); j++)
+                {
+                    RoomObject roomObject = (RoomObject)vector.ElementAt(j);
+                    if (roomObject.type_ == type)
+                    {
+                        return roomObject;
+                    }
+                }
+                num3 = (num3 + 1) % 2;
+            }
+            return null;
+        }
+
+        public RoomObject[] GetRoomObjects(int type)
+        {
+            return GetRoomObjects(type, -1);
+        }
+
+        public RoomObject[] GetRoomObjects(int type, int scene)
+        {
+            int num = (scene != -1) ? scene : GetSceneType();
+            int num2 = (scene != -1) ? 1 : 2;
+            int num3 = (num == 0) ? 0 : 1;
+            java.util.Vector vector = new java.util.Vector();
+            for (int i = 0; i < num2; i++)
+            {
+                java.util.Vector vector2;
+                if (num3 == 0)
+                {
+                    vector2 = apdat_.pubObjects_;
+                }
+                else
+                {
+                    vector2 = apdat_.hangar_.roomObjects_;
+                }
+                for (int j = 0; j < vector2.Size(); j++)
+                {
+                    RoomObject roomObject = (RoomObject)vector2.ElementAt(j);
+                    if (roomObject.type_ == type)
+                    {
+                        vector.AddElement(roomObject);
+                    }
+                }
+                num3 = (num3 + 1) % 2;
+            }
+            RoomObject[] array = new RoomObject[vector.Size()];
+            for (int k = 0; k < vector.Size(); k++)
+            {
+                array[k] = (RoomObject)vector.ElementAt(k);
+            }
+            return array;
+        }
+
+        public bool ExistRoomObject(int type, object data)
+        {
+            return GetRoomObject(type, data) != null;
+        }
+
+        public bool ExistRoomObject(int type, object data, int scene)
+        {
+            return GetRoomObject(type, data, scene) != null;
+        }
+
+        public RoomObject GetRoomObject(int type, object data)
+        {
+            return GetRoomObject(type, data, -1);
+        }
+
+        public RoomObject GetRoomObject(int type, object data, int scene)
+        {
+            int num = (scene != -1) ? scene : GetSceneType();
+            int num2 = (scene != -1) ? 1 : 2;
+            int num3 = (num == 0) ? 0 : 1;
+            for (int i = 0; i < num2; i++)
+            {
+                java.util.Vector vector;
+                if (num3 == 0)
+                {
+                    vector = apdat_.pubObjects_;
+                }
+                else
+                {
+                    vector = apdat_.hangar_.roomObjects_;
+                }
+                for (int j = 0; j < vector.Size(); j++)
+                {
+                    RoomObject roomObject = (RoomObject)vector.ElementAt(j);
+                    if (type == -1 || roomObject.type_ == type)
+                    {
+                        if (roomObject.data_ == null && data == null)
+                        {
+                            return roomObject;
+                        }
+                        if (roomObject.data_ != null && data == roomObject.data_.data_)
+                        {
+                            return roomObject;
+                        }
+                    }
+                }
+                num3 = (num3 + 1) % 2;
+            }
+            return null;
+        }
+
+        public bool ExistRoomObject(object data)
+        {
+            return GetRoomObject(data) != null;
+        }
+
+        public bool ExistRoomObject(object data, int scene)
+        {
+            return GetRoomObject(data, scene) != null;
+        }
+
+        public bool CheckTouchableRoomObject(int type)
+        {
+            RoomObject roomObject = GetRoomObject(type);
+            return roomObject != null && roomObject.Check(1) && !roomObject.Check(8);
+        }
+
+        public bool CheckTouchableRoomObject(object data)
+        {
+            RoomObject roomObject = GetRoomObject(data);
+            return roomObject != null && roomObject.Check(1) && !roomObject.Check(8);
+        }
+
+        public RoomObject GetRoomObject(object data)
+        {
+            return GetRoomObject(data, -1);
+        }
+
+        public RoomObject GetRoomObject(object data, int scene)
+        {
+            return GetRoomObject(-1, data, scene);
+        }
+
+        public int[] GetSceneCursor()
+        {
+            int[] array = getSceneCursor_result;
+            int sceneType = GetSceneType();
+            array[0] = cursor_[sceneType][0];
+            array[1] = cursor_[sceneType][1];
+            return array;
+        }
+
+        public void UpdatePubObjects()
+        {
+            bool flag = apdat_.pubObjects_.Size() == 0;
+            for (int i = apdat_.pubObjects_.Size() - 1; i >= 0; i--)
+            {
+                RoomObject roomObject = (RoomObject)apdat_.pubObjects_.ElementAt(i);
+                if (roomObject.type_ == 0)
+                {
+                    data.Character chara = roomObject.GetChara();
+                    if (chara.type_ == 1 || chara.type_ == 2 || chara.type_ == 4)
+                    {
+                        if (chara.state_ != 2)
+                        {
+                            apdat_.pubObjects_.RemoveElementAt(i);
+                        }
+                    }
+                }
+            }
+            for (int j = 0; j < seatTable_.Length; j++)
+            {
+                for (int k = 0; k < seatTable_[j].Length; k++)
+                {
+                    int num = seatTable_[j][k][4];
+                    if (num != -1)
+                    {
+                        bool flag2 = false;
+                        for (int l = 0; l < apdat_.pubObjects_.Size(); l++)
+                        {
+                            RoomObject roomObject = (RoomObject)apdat_.pubObjects_.ElementAt(l);
+                            if (roomObject.sitTableIndex_ == j && roomObject.sitChairIndex_ == k && roomObject.data_ != null && roomObject.data_.type_ == 3 && roomObject.data_.GetChara().id_ == num)
+                            {
+                                flag2 = true;
+                                break;
+                            }
+                        }
+                        if (!flag2)
+                        {
+                            seatTable_[j][k][4] = -1;
+                        }
+                    }
+                }
+            }
+            if (flag)
+            {
+                AddRoomObject(2, new DataPack(23), 0, GameForm.VIEW_H, 0, 0, 0, null);
+                AddRoomObject(2, new DataPack(23), 120, 176, 9, 0, 0, null);
+                AddRoomObject(2, new DataPack(23), 88, 90, 36, 0, 0, null);
+                AddRoomObject(2, new DataPack(23), 170, 90, 36, 0, 0, null);
+                AddRoomObject(2, new DataPack(23), 54, 127, 35, 0, 0, null);
+                AddRoomObject(2, new DataPack(23), 184, 127, 35, 0, 0, null);
+                AddRoomObject(2, new DataPack(23), 7, 127, 36, 0, 0, null);
+                AddRoomObject(2, new DataPack(23), 231, 127, 36, 0, 0, null);
+                AddRoomObject(20, new DataPack(23), 119, 124, 38, 0, 0, null);
+                AddRoomObject(2, new DataPack(23), 119, 124, 37, 0, 0, null);
+            }
+            int[] array = DISTVIEW_INFO[0];
+            int num2 = array[0];
+            int num3 = array[1];
+            if (flag)
+            {
+                distViewHeli_ = (distViewPlane_ = (distViewBoat_ = null));
+                distViewEtc_ = new java.util.Vector();
+                distViewPlaneCount_ = new int[2];
+                int num4 = 2 + Util.Random(3);
+                for (int i = 0; i < num4; i++)
+                {
+                    int num5 = 155;
+                    int num6 = num2 - 50;
+                    int num7 = 60;
+                    int num8 = 18;
+                    for (int m = 0; m < 10; m++)
+                    {
+                        int num9 = num5 + Util.Random(num7);
+                        int num10 = num6 + Util.Random(num8);
+                        bool flag3 = true;
+                        for (int n = 0; n < distViewEtc_.Size(); n++)
+                        {
+                            RoomObject roomObject2 = (RoomObject)distViewEtc_.ElementAt(n);
+                            if (BririlinMath.CheckHitRect(num9 - 6, num10 - 3, 12, 6, (int)roomObject2.x_ - 6, (int)roomObject2.y_ - 3, 12, 6))
+                            {
+                                flag3 = false;
+                                break;
+                            }
+                        }
+                        if (flag3)
+                        {
+                            int viewObjId = 0;
+                            int num11 = Util.Random(100);
+                            if (num11 < 50)
+                            {
+                                viewObjId = 7;
+                            }
+                            else
+                            {
+                                viewObjId = 8;
+                            }
+                            RoomObject roomObject2 = AddRoomViewObject(viewObjId, num9, num10, 0, (Util.Random(2) == 0) ? 1 : 3, num3);
+                            roomObject2.count_ = Util.Random(1000);
+                            distViewEtc_.AddElement(roomObject2);
+                            break;
+                        }
+                    }
+                }
+                if (Util.Random(3) == 0)
+                {
+                    int[] takeoffPosition = RoomObject.GetTakeoffPosition(1);
+                    distViewHeli_ = AddRoomViewObject(1 + Util.Random(3), takeoffPosition[0], takeoffPosition[1], 0, (Util.Random(2) == 0) ? 3 : 1, num3);
+                    distViewHeli_.AddCommandWait(60 + Util.Random(200));
+                    distViewHeli_.AddCommandTakeOff();
+                    distViewHeli_.AddCommandRemove();
+                }
+                if (Util.Random(3) == 0)
+                {
+                    int[] takeoffPosition = RoomObject.GetTakeoffPosition(0);
+                    distViewBoat_ = AddRoomViewObject(0, takeoffPosition[0], takeoffPosition[1], 0, 3, num3);
+                    distViewBoat_.AddCommandWait(60 + Util.Random(200));
+                    distViewBoat_.AddCommandTakeOff();
+                    distViewBoat_.AddCommandRemove();
+                }
+            }
+            if (distViewPlane_ != null && distViewPlane_.state_ == 1)
+            {
+                distViewPlane_ = null;
+            }
+            if (Util.Random(100) == 0)
+            {
+                int num12 = -1;
+                if (distViewPlane_ == null)
+                {
+                    num12 = Util.Random(2);
+                }
+                else
+                {
+                    int firstScriptId = distViewPlane_.GetFirstScriptId();
+                    if (firstScriptId == 10 || firstScriptId == 9)
+                    {
+                        object[] firstScript = distViewPlane_.GetFirstScript();
+                        int[] array2 = (int[])firstScript[0];
+                        if (array2[9] >= 6 && Util.Random(5) == 0)
+                        {
+                            num12 = ((firstScriptId == 10) ? 1 : 0);
+                        }
+                    }
+                }
+                if (num12 != -1 && distViewPlaneCount_[num12] < 3)
+                {
+                    distViewPlaneCount_[num12]++;
+                    distViewPlaneCount_[(num12 + 1) % 2] = 0;
+                    int[] takeoffPosition2 = RoomObject.GetTakeoffPosition(4);
+                    if (num12 == 0)
+                    {
+                        distViewPlane_ = AddRoomViewObject(4 + Util.Random(3), -20, takeoffPosition2[1], 0, 1, num3);
+                        distViewPlane_.AddCommandTakeOff();
+                    }
+                    else
+                    {
+                        distViewPlane_ = AddRoomViewObject(4 + Util.Random(3), 260, takeoffPosition2[1], 15, 3, num3);
+                        distViewPlane_.AddCommandLanding();
+                    }
+                    distViewPlane_.AddCommandRemove();
+                }
+            }
+            if (distViewHeli_ != null)
+            {
+                if (distViewHeli_.state_ == 1 || distViewHeli_.GetFirstScriptId() == 9)
+                {
+                    distViewHeli_ = null;
+                }
+            }
+            if (distViewHeli_ == null && Util.Random(80) == 0)
+            {
+                int[] takeoffPosition3 = RoomObject.GetTakeoffPosition(1);
+                if (Util.Random(2) == 0)
+                {
+                    distViewHeli_ = AddRoomViewObject(1 + Util.Random(3), -20, takeoffPosition3[1], 15, 1, num3);
+                }
+                else
+                {
+                    distViewHeli_ = AddRoomViewObject(1 + Util.Random(3), 260, takeoffPosition3[1], 15, 3, num3);
+                }
+                distViewHeli_.AddCommandLanding();
+                distViewHeli_.AddCommandWait(40 + Util.Random(80));
+                distViewHeli_.AddCommandTakeOff();
+                distViewHeli_.AddCommandRemove();
+            }
+            if (distViewBoat_ != null && distViewBoat_.state_ == 1)
+            {
+                distViewBoat_ = null;
+            }
+            if (distViewBoat_ == null && Util.Random(80) == 0)
+            {
+                int[] takeoffPosition4 = RoomObject.GetTakeoffPosition(0);
+                distViewBoat_ = AddRoomViewObject(0, 260, takeoffPosition4[1], 0, 3, num3);
+                distViewBoat_.AddCommandLanding();
+                distViewBoat_.AddCommandWait(60 + Util.Random(200));
+                distViewBoat_.AddCommandTakeOff();
+                distViewBoat_.AddCommandRemove();
+            }
+            if (!ExistRoomObject(5, GameForm.STATE_OPEN))
+            {
+                int num13 = 122;
+                int num14 = 177;
+                int x = 39;
+                int num15 = 50;
+                int num16 = 26;
+                RoomObject roomObject2 = AddRoomObject(5, null, num13, num14, x, -1, 0, 0, null);
+                roomObject2.boundRect_ = new int[] { -num15 / 2, 0, num15, num16 };
+            }
+            RoomObject roomObject3 = GetRoomObject(5, GameForm.STATE_OPEN);
+            if (roomObject3 != null && apdat_.Check(16L))
+            {
+                roomObject3.FlagOn(1);
+            }
+            for (int num17 = 0; num17 < AppData.SHOPCHARAS.Length; num17++)
+            {
+                int num18 = (int)AppData.SHOPCHARAS[num17][0];
+                if (AppData.SHOPCHARAS[num17][1] == 0L || apdat_.Check(AppData.SHOPCHARAS[num17][1]))
+                {
+                    if (CheckSeatSpace() && !ExistRoomObject(4, apdat_.characters_[num18], 0))
+                    {
+                        AddRoomObject(4, new DataPack(apdat_.characters_[num18]), 0, 0, 0, 2, 0, 1, null);
+                    }
+                    SetSeatChara(apdat_.characters_[num18]);
+                }
+            }
+            if (apdat_.Check(4398046511104L))
+            {
+                RoomObject roomObject4 = GetRoomObject(22, GameForm.STATE_OPEN);
+                if (roomObject4 != null)
+                {
+                    apdat_.pubObjects_.RemoveElement(roomObject4);
+                }
+                if (!ExistRoomObject(21, GameForm.STATE_OPEN))
+                {
+                    AddRoomObject(21, new DataPack(apdat_.characters_[9]),155, 129, 11, 39, 0, 1, null);
+                }
+            }
+            else
+            {
+                if (!ExistRoomObject(22, GameForm.STATE_OPEN))
+                {
+                    AddRoomObject(22, new DataPack(apdat_.characters_[31]), 160, 134, 0, 41, 0, 1, null);
+                }
+            }
+            RoomObject roomObject5 = GetRoomObject(23, GameForm.STATE_OPEN);
+            if ((int)apdat_.save_.ints[149] == 0)
+            {
+                if (roomObject5 != null)
+                {
+                    apdat_.pubObjects_.RemoveElement(roomObject5);
+                }
+            }
+            else
+            {
+                if (roomObject5 == null)
+                {
+                    roomObject5 = AddRoomObject(23, new DataPack(apdat_.characters_[33]), 0, 0, 0, 0, 0, 1, null);
+                }
+                roomObject5.x_ = 43f;
+                roomObject5.y_ = 176f;
+            }
+            if (apdat_.Check(4L))
+            {
+                RoomObject roomObject6 = GetRoomObject(24, GameForm.STATE_OPEN);
+                if (!apdat_.IsCampaign())
+                {
+                    if (roomObject6 != null)
+                    {
+                        apdat_.pubObjects_.RemoveElement(roomObject6);
+                    }
+                }
+                else
+                {
+                    if (roomObject6 == null)
+                    {
+                        roomObject6 = AddRoomObject(24, new DataPack(apdat_.characters_[30]), 0, 0, 0, 0, 0, 1, null);
+                    }
+                    roomObject6.x_ = 85f;
+                    roomObject6.y_ = 95f;
+                }
+            }
+            if (apdat_.Check(8589934592L))
+            {
+                data.Character chara = apdat_.characters_[16];
+                if (CheckSeatSpace() && !ExistRoomObject(18, chara, 0))
+                {
+                    AddRoomObject(18, new DataPack(chara), 0, 0, 0, 2, 0, 1, null);
+                }
+                SetSeatChara(chara);
+            }
+            if (apdat_.Check(70368744177664L))
+            {
+                data.Character chara = apdat_.characters_[34];
+                if (CheckSeatSpace() && !ExistRoomObject(25, chara, 0))
+                {
+                    AddRoomObject(25, new DataPack(chara), 0, 0, 0, 2, 0, 1, null);
+                }
+                SetSeatChara(chara);
+            }
+            if ((long)apdat_.save_.lngs[34] != -1L)
+            {
+                data.Character chara = apdat_.characters_[35];
+                if (CheckSeatSpace() && !ExistRoomObject(26, chara, 0))
+                {
+                    AddRoomObject(26, new DataPack(chara), 0, 0, 0, 2, 0, 1, null);
+                }
+                SetSeatChara(chara);
+            }
+            else
+            {
+                data.Character character = apdat_.characters_[35];
+                RoomObject roomObject7 = GetRoomObject(26, character, 0);
+                if (roomObject7 != null)
+                {
+                    apdat_.pubObjects_.RemoveElement(roomObject7);
+                }
+            }
+            if (!apdat_.CheckAlreadyEvent(175) && apdat_.Check(256L))
+            {
+                if (CheckSeatSpace() && !ExistRoomObject(0, apdat_.characters_[6], 0) && CheckSeatSpace())
+                {
+                    AddRoomObject(0, new DataPack(apdat_.characters_[6]), 0, 0, 0, 2, 0, 5, null);
+                }
+                SetSeatChara(apdat_.characters_[6]);
+            }
+            if (apdat_.Check(68719476736L))
+            {
+                if (!ExistRoomObject(0, apdat_.characters_[27], 0))
+                {
+                    AddRoomObject(0, new DataPack(apdat_.characters_[27]), 24, 168, 0, 2, 0, 5, null);
+                }
+            }
+            else
+            {
+                RoomObject roomObject8 = GetRoomObject(0, apdat_.characters_[27], 0);
+                if (roomObject8 != null)
+                {
+                    apdat_.pubObjects_.RemoveElement(roomObject8);
+                }
+            }
+            RoomObject roomObject9 = GetRoomObject(14);
+            if (roomObject9 != null)
+            {
+                data.Character character2 = roomObject9.data_.GetChara();
+                if (character2.state_ == 2 || character2.id_ != (int)apdat_.save_.ints[91])
+                {
+                    apdat_.pubObjects_.RemoveElement(roomObject9);
+                    for (int num19 = 0; num19 < GameForm.SEATTABLE_NPC.Length; num19++)
+                    {
+                        for (int num20 = 0; num20 < seatTable_[GameForm.SEATTABLE_NPC[num19]].Length; num20++)
+                        {
+                            if (seatTable_[GameForm.SEATTABLE_NPC[num19]][num20][4] == character2.id_)
+                            {
+                                seatTable_[GameForm.SEATTABLE_NPC[num19]][num20][4] = -1;
+                            }
+                        }
+                    }
+                }
+            }
+            if (CheckSeatSpace() && (int)apdat_.save_.ints[91] != -1)
+            {
+                data.Character chara = apdat_.characters_[(int)apdat_.save_.ints[91]];
+                if (chara.state_ != 2)
+                {
+                    if (CheckSeatSpace() && !ExistRoomObject(14, chara, 0))
+                    {
+                        AddRoomObject(14, new DataPack(chara), 0, 0, 0, 2, 0, 1, null);
+                    }
+                    SetSeatChara(chara);
+                }
+            }
+            if (flag)
+            {
+                java.util.Vector vector = new java.util.Vector();
+                bool[] existResidentList = GetExistResidentList();
+                for (int num21 = 0; num21 < apdat_.sitResidents_.Length; num21++)
+                {
+                    int num22 = apdat_.sitResidents_[num21];
+                    if (!existResidentList[num22])
+                    {
+                        vector.AddElement(new java.lang.JInteger(num22));
+                    }
+                }
+                int seatSpace = GetSeatSpace();
+                bool flag4 = false;
+                int num23 = 1;
+                if (seatSpace >= 3)
+                {
+                    num23 += Util.Random(2);
+                }
+                for (int num24 = 0; num24 < num23 && vector.Size() > 0; num24++)
+                {
+                    int index = Util.Random(vector.Size());
+                    int num25 = ((java.lang.JInteger)vector.ElementAt(index)).IntValue();
+                    vector.RemoveElementAt(index);
+                    if (!CheckSeatSpace())
+                    {
+                        break;
+                    }
+                    roomObject9 = AddRoomObject(16, new DataPack(apdat_.characters_[num25]), 0, 0, 0, 5, 0, 1, null);
+                    if (!flag4 && (int)apdat_.save_.ints[97] != -1)
+                    {
+                        roomObject9.present_ = true;
+                        flag4 = true;
+                    }
+                    SetSeatChara(apdat_.characters_[num25]);
+                }
+            }
+            UpdateGuestObject();
+            if (apdat_.Check(536870912L))
+            {
+                num2 = 154;
+                int y = 176;
+                data.Character chara = apdat_.characters_[21];
+                roomObject9 = GetRoomObject(13, GameForm.STATE_OPEN);
+                if (roomObject9 == null)
+                {
+                    roomObject9 = AddRoomObject(13, new DataPack(chara), num2, y, 0, 0, 0, 1, null);
+                }
+                if (apdat_.CheckAcquireDecoration())
+                {
+                    roomObject9.FlagOn(4);
+                }
+            }
+            num2 = 21;
+            int y2 = 42;
+            if (!ExistRoomObject(3, GameForm.STATE_OPEN))
+            {
+                AddRoomObject(3, new DataPack(apdat_.characters_[5]), num2, y2, 0, 2, 0, 0, null);
+            }
+            roomObject9 = GetRoomObject(3, GameForm.STATE_OPEN);
+            if (roomObject9 != null && apdat_.Check(64L))
+            {
+                roomObject9.FlagOn(1);
+            }
+            if (flag)
+            {
+                for (int num26 = 0; num26 < GameForm.PUB_TABLE.Length; num26++)
+                {
+                    int num27 = GameForm.PUB_TABLE[num26][0];
+                    num2 = GameForm.PUB_TABLE[num26][1];
+                    y2 = GameForm.PUB_TABLE[num26][2];
+                    int frame = GameForm.PUB_TABLE[num26][3];
+                    if (num27 == 1)
+                    {
+                        objTables_[num26] = AddRoomObject(2, new DataPack(23), num2, y2, 4, frame, 0, null);
+                    }
+                    for (int num28 = 0; num28 < GameForm.PUB_TABLE_CHAIRS[num26].Length; num28++)
+                    {
+                        if (num27 == 0)
+                        {
+                            objChairs_[num26][num28] = AddRoomObject(2, new DataPack(23), num2 + GameForm.PUB_TABLE_CHAIRS[num26][num28][0], y2 + GameForm.PUB_TABLE_CHAIRS[num26][num28][1], 5, GameForm.PUB_TABLE_CHAIRS[num26][num28][2], 0, null);
+                        }
+                        else
+                        {
+                            objChairs_[num26][num28] = AddRoomObject(2, new DataPack(23), num2 + GameForm.PUB_TABLE_CHAIRS[num26][num28][0], y2 + GameForm.PUB_TABLE_CHAIRS[num26][num28][1], 2, GameForm.PUB_TABLE_CHAIRS[num26][num28][2], 0, null);
+                        }
+                    }
+                }
+            }
+            for (int num29 = 0; num29 < apdat_.members_.Size(); num29++)
+            {
+                data.Character character3 = (data.Character)apdat_.members_.ElementAt(num29);
+                if (character3.type_ == 3)
+                {
+                    num2 = GameForm.PLAYER_X;
+                    y2 = GameForm.PLAYER_Y;
+                    if (!ExistRoomObject(0, character3, 0))
+                    {
+                        AddRoomObject(0, new DataPack(character3), num2, y2, 0, 3, 0, 1, null);
+                    }
+                    RoomObject roomObject10 = GetRoomObject(0, character3, 0);
+                    roomObject10.x_ = (float)num2;
+                    roomObject10.y_ = (float)y2;
+                    roomObject10.seb_ = 10;
+                }
+                else
+                {
+                    if (!ExistRoomObject(0, character3, 0))
+                    {
+                        AddRoomObject(0, new DataPack(character3), num2, y2, 0, 3, 0, 1, null);
+                    }
+                    SetSeatChara(character3);
+                }
+            }
+            for (int num30 = 0; num30 < objTables_.Length; num30++)
+            {
+                if (objTables_[num30] != null)
+                {
+                    bool flag5 = false;
+                    int num31 = 0;
+                    while (num31 < seatTable_[num30].Length && !flag5)
+                    {
+                        if (seatTable_[num30][num31][4] != -1)
+                        {
+                            flag5 = true;
+                        }
+                        num31++;
+                    }
+                    if (flag5)
+                    {
+                        objTables_[num30].frame_ = 10 + objTables_[num30].frame_ % 10;
+                    }
+                    else
+                    {
+                        objTables_[num30].frame_ = objTables_[num30].frame_ % 10;
+                    }
+                }
+            }
+            for (int num32 = 0; num32 < objChairs_.Length; num32++)
+            {
+                for (int num33 = 0; num33 < objChairs_[num32].Length; num33++)
+                {
+                    roomObject9 = objChairs_[num32][num33];
+                    roomObject9.x_ = (float)(GameForm.PUB_TABLE[num32][1] + GameForm.PUB_TABLE_CHAIRS[num32][num33][0]);
+                    roomObject9.y_ = (float)(GameForm.PUB_TABLE[num32][2] + GameForm.PUB_TABLE_CHAIRS[num32][num33][1]);
+                    if (seatTable_[num32][num33][4] == -1)
+                    {
+                        if (GameForm.PUB_TABLE[num32][0] == 0)
+                        {
+                            roomObject9.y_ -= 1f;
+                        }
+                        else
+                        {
+                            roomObject9.x_ += ((GameForm.PUB_TABLE_CHAIRS[num32][num33][0] > 0) ? -6 : 6);
+                            roomObject9.y_ += ((GameForm.PUB_TABLE_CHAIRS[num32][num33][1] > 0) ? -1 : 1);
+                        }
+                    }
+                }
+            }
+            if (!flag)
+            {
+                int num34 = 50;
+                if (passersCount_ == 0)
+                {
+                    num34 = 50;
+                }
+                else
+                {
+                    if (passersCount_ == 1)
+                    {
+                        num34 = 100;
+                    }
+                    else
+                    {
+                        if (passersCount_ == 2)
+                        {
+                            num34 = 150;
+                        }
+                        else
+                        {
+                            if (passersCount_ == 3)
+                            {
+                                num34 = 200;
+                            }
+                            else
+                            {
+                                if (passersCount_ == 4)
+                                {
+                                    num34 = 250;
+                                }
+                                else
+                                {
+                                    if (passersCount_ >= 5)
+                                    {
+                                        num34 = 300;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                if (Util.Random(num34) == 0)
+                {
+                    bool[] existResidentList = GetExistResidentList();
+                    java.util.Vector vector2 = new java.util.Vector();
+                    for (int num35 = 0; num35 < apdat_.walkResidents_.Length; num35++)
+                    {
+                        int num36 = apdat_.walkResidents_[num35];
+                        if (!existResidentList[num36])
+                        {
+                            vector2.AddElement(new java.lang.JInteger(num36));
+                        }
+                    }
+                    if (vector2.Size() > 0)
+                    {
+                        int num37 = ((java.lang.JInteger)vector2.ElementAt(Util.Random(vector2.Size()))).IntValue();
+                        roomObject9 = AddRoomObject(15, new DataPack(apdat_.characters_[num37]), 0, 0, 0, 12, 0, 0, null);
+                        if (Util.Random(2) == 0)
+                        {
+                            roomObject9.dir_ = 1;
+                            roomObject9.x_ = -20f;
+                            roomObject9.y_ = (float)(GameForm.VIEW_H - 115 - 50);
+                        }
+                        else
+                        {
+                            roomObject9.dir_ = 3;
+                            roomObject9.x_ = (float)(view_.GetGameWidth() + 20);
+                            roomObject9.y_ = (float)(GameForm.VIEW_H - 122 - 50);
+                        }
+                        roomObject9.seb_ = apdat_.GetResidentRotateBody(11, roomObject9.dir_);
+                        if (roomObject9.dir_ == 1)
+                        {
+                            roomObject9.AddCommandMove(view_.GetGameWidth() + 20, 2147483647);
+                        }
+                        else
+                        {
+                            roomObject9.AddCommandMove(-20, 2147483647);
+                        }
+                        roomObject9.AddCommandWait(200);
+                        roomObject9.AddCommandRemove();
+                        passersCount_++;
+                    }
+                }
+            }
+        }
+
+        public bool[] GetExistResidentList()
+        {
+            if (residentCheckTable_ == null)
+            {
+                residentCheckTable_ = new bool[256];
+            }
+            Util.ArrayInit(residentCheckTable_, false);
+            for (int i = 0; i < apdat_.pubObjects_.Size(); i++)
+            {
+                RoomObject roomObject = (RoomObject)apdat_.pubObjects_.ElementAt(i);
+                if (roomObject.data_ != null && roomObject.data_.type_ == 3)
+                {
+                    data.Character chara = roomObject.data_.GetChara();
+                    if (0 <= chara.id_ && chara.id_ < residentCheckTable_.Length)
+                    {
+                        residentCheckTable_[chara.id_] = true;
+                    }
+                }
+            }
+            return residentCheckTable_;
+        }
+
+        public void SetSeatChara(data.Character chara)
+        {
+            RoomObject roomObject = GetRoomObject(chara, GameForm.STATE_OPEN);
+            if (roomObject == null)
+            {
+                return;
+            }
+            if (chara.talk_ != -1 && chara.motions_[0] == 0)
+            {
+                return;
+            }
+            int[] array = null;
+            if (chara.state_ == 2)
+            {
+                array = GameForm.SEATTABLE_MEMBER;
+            }
+            else
+            {
+                array = GameForm.SEATTABLE_NPC;
+            }
+            int[] array2 = SearchSeatChara(chara);
+            if (array2 != null && Util.Search(array, array2[0], 0, -1) == -1)
+            {
+                RemoveSeatChara(chara);
+            }
+            if (roomObject.sitChairIndex_ != -1)
+            {
+                return;
+            }
+            java.util.Vector vector = new java.util.Vector();
+            java.util.Vector vector2 = new java.util.Vector();
+            java.util.Vector vector3 = new java.util.Vector();
+            for (int i = 0; i < array.Length; i++)
+            {
+                int num = array[i];
+                for (int j = 0; j < seatTable_[num].Length; j++)
+                {
+                    int[] array3 = seatTable_[num][j];
+                    if (array3[3] == 2 || array3[3] == 1)
+                    {
+                        if (array3[4] == -1)
+                        {
+                            vector2.AddElement(new int[] { num, j });
+                        }
+                        else
+                        {
+                            vector3.AddElement(new int[] { num, j });
+                        }
+                    }
+                    if (array3[4] == -1)
+                    {
+                        vector.AddElement(new int[] { num, j });
+                    }
+                }
+            }
+            if (roomObject != null && roomObject.type_ == 14)
+            {
+                vector = vector2;
+                if (vector.Size() == 0)
+                {
+                    vector = vector3;
+                }
+            }
+            int[] array4 = new int[vector.Size()];
+            Util.ArrayInit(array4, 100);
+            for (int k = 0; k < vector.Size(); k++)
+            {
+                array2 = (int[])vector.ElementAt(k);
+            }
+            int num2 = Util.RandomChoice(array4);
+            if (num2 == -1)
+            {
+                return;
+            }
+            array2 = (int[])vector.ElementAt(num2);
+            int[] array6 = seatTable_[array2[0]][array2[1]];
+            if (roomObject != null)
+            {
+                int num3 = array6[4];
+                if (num3 != -1)
+                {
+                    RemoveSeatChara(apdat_.characters_[num3]);
+                }
+                roomObject.x_ = (float)array6[0];
+                roomObject.y_ = (float)array6[1];
+                roomObject.h_ = (float)array6[2];
+                roomObject.dir_ = array6[3];
+                roomObject.sitTableIndex_ = array2[0];
+                roomObject.sitChairIndex_ = array2[1];
+                array6[4] = chara.id_;
+                if (chara.talk_ != -1)
+                {
+                    roomObject.seb_ = apdat_.GetResidentRotateBody(3, roomObject.dir_);
+                }
+                else
+                {
+                    roomObject.seb_ = apdat_.GetRotateBody(10, roomObject.dir_);
+                }
+                roomObject.baseSeb_ = roomObject.seb_;
+                if (!roomObject.present_)
+                {
+                    chara.drink_ = Util.Random(4);
+                }
+                if (num3 != -1)
+                {
+                    SetSeatChara(apdat_.characters_[num3]);
+                }
+            }
+        }
+
+        public void RemoveSeatChara(data.Character chara)
+        {
+            int[] array = SearchSeatChara(chara);
+            if (array != null)
+            {
+                seatTable_[array[0]][array[1]][4] = -1;
+            }
+            for (int i = 0; i < apdat_.pubObjects_.Size(); i++)
+            {
+                RoomObject roomObject = (RoomObject)apdat_.pubObjects_.ElementAt(i);
+                if (roomObject.sitTableIndex_ == array[0] && roomObject.sitChairIndex_ == array[1])
+                {
+                    roomObject.sitTableIndex_ = -1;
+                    roomObject.sitChairIndex_ = -1;
+                }
+            }
+        }
+
+        public int[] SearchSeatChara(data.Character chara)
+        {
+            for (int i = 0; i < seatTable_.Length; i++)
+            {
+                for (int j = 0; j < seatTable_[i].Length; j++)
+                {
+                    if (chara.id_ == seatTable_[i][j][4])
+                    {
+                        int[] array = searchSeatChara_result;
+                        array[0] = i;
+                        array[1] = j;
+                        return array;
+                    }
+                }
+            }
+            return null;
+        }
+
+        public bool CheckSeatSpace()
+        {
+            for (int i = 0; i < GameForm.SEATTABLE_NPC.Length; i++)
+            {
+                for (int j = 0; j < seatTable_[GameForm.SEATTABLE_NPC[i]].Length; j++)
+                {
+                    if (seatTable_[GameForm.SEATTABLE_NPC[i]][j][4] == -1)
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
+        public int GetSeatSpace()
+        {
+            int num = 0;
+            for (int i = 0; i < 2; i++)
+            {
+                for (int j = 0; j < seatTable_[i].Length; j++)
+                {
+                    if (seatTable_[i][j][4] == -1)
+                    {
+                        num++;
+                    }
+                }
+            }
+            return num;
+        }
+
+        public Viewport GetViewport()
+        {
+            return GetViewport(GetSceneType());
+        }
+
+        public Viewport GetViewport(int scene)
+        {
+            return viewports_[scene];
+        }
+
+        public int[] GetViewScreen()
+        {
+            int[] array = getViewScreen_result;
+            array[0] = 0;
+            array[1] = 0;
+            array[2] = view_.GetGameWidth();
+            array[3] = view_.GetGameHeight();
+            return array;
+        }
+
+        public int[] GetScreenPosition(int x, int y)
+        {
+            int[] array = getScreenPosition_result;
+            int sceneType = GetSceneType();
+            array[0] = GameForm.VIEW_X - cam_[sceneType][0] + x;
+            array[1] = GameForm.VIEW_Y - cam_[sceneType][1] + y;
+            return array;
+        }
+
+        public void ThreadStart(int thMode)
+        {
+            SetSoftLabel(0, 0, -1, -1);
+            thExp_ = null;
+            thMode_ = thMode;
+            thState_ = GameForm.THSTATE_RUN;
+            th_ = new java.lang.JThread(this);
+            th_.Start();
+        }
+
+        public void Run()
+        {
+            try
+            {
+                if (thMode_ != 1)
+                {
+                    BririlinBase.ExecuteAsyncConnects();
+                }
+                if (thMode_ == 0)
+                {
+                    BririlinService instance = BririlinService.GetInstance();
+                    MyFriend instance2 = MyFriend.GetInstance();
+                    long num = JSystem.CurrentTimeMillis();
+                    long num2 = 0L;
+                    long num3 = 0L;
+                    long num4 = 0L;
+                    long num5 = 0L;
+                    long num6 = 0L;
+                    string text = null;
+                    long num7 = 0L;
+                    long num8 = 0L;
+                    long num9 = 0L;
+                    GameDataRecord gameDataRecord = null;
+                    data.Character pupil = apdat_.GetPupil();
+                    if (pupil != null)
+                    {
+                        gameDataRecord = new GameDataRecord((int)java.lang.JInteger.ParseInt(instance2.GetFriendID()), pupil.pupilNumber_, true);
+                        gameDataRecord.Add("mercenary");
+                        gameDataRecord.Add("helper");
+                        gameDataRecord.Add("gift_gold");
+                        gameDataRecord.Add("gift_point");
+                        gameDataRecord.Add("gift_medal");
+                        gameDataRecord.Add("s_gift_items");
+                        gameDataRecord.Add("es1");
+                        gameDataRecord.Add("es2");
+                        gameDataRecord.Add("es3");
+                        gameDataRecord = instance.ConnectGameData(gameDataRecord);
+                        num2 = gameDataRecord.GetValue("mercenary");
+                        num3 = gameDataRecord.GetValue("helper");
+                        num4 = gameDataRecord.GetValue("gift_gold");
+                        num5 = gameDataRecord.GetValue("gift_point");
+                        num6 = gameDataRecord.GetValue("gift_medal");
+                        text = gameDataRecord.GetString("s_gift_items");
+                        num7 = gameDataRecord.GetValue("es1");
+                        num8 = gameDataRecord.GetValue("es2");
+                        num9 = gameDataRecord.GetValue("es3");
+                    }
+                    if (pupil != null)
+                    {
+                        gameDataRecord.Add("gift_gold", 0L);
+                        gameDataRecord.Add("gift_point", 0L);
+                        gameDataRecord.Add("gift_medal", 0L);
+                        gameDataRecord.Add("s_gift_items", string.Empty);
+                        instance.ConnectGameData(gameDataRecord);
+                    }
+                    int num10 = 0;
+                    if (pupil != null)
+                    {
+                        pupil.giftMedal_ += (int)num6;
+                        num10 = AppData.ClampMax(pupil.giftMedal_ / GameForm.DLGID_TESTLIMIT, 50 - (int)apdat_.save_.ints[132]);
+                        pupil.giftMedal_ %= GameForm.DLGID_TESTLIMIT;
+                    }
+                    int loginGoldMax = apdat_.GetLoginGoldMax();
+                    int loginPointMax = apdat_.GetLoginPointMax();
+                    long num11 = num4 * (long)100;
+                    if (num11 > (long)loginGoldMax / 2L)
+                    {
+                        num11 = (long)loginGoldMax / 2L + (num11 - (long)loginGoldMax / 2L) / 2L;
+                    }
+                    num10 = AppData.ClampMax(num10, apdat_.GetLoginMedalMax());
+                    int[] array = Util.ArrayCopy(apdat_.GetCalendar(ClockTime.GetTime(), false));
+                    int num12 = array[0] * 10000 + array[1] * GameForm.DLGID_TESTLIMIT + array[2];
+                    if ((int)apdat_.save_.ints[138] != num12)
+                    {
+                        apdat_.save_.ints[138] = num12;
+                        apdat_.save_.ints[139] = 0;
+                        apdat_.save_.ints[140] = 0;
+                    }
+                    apdat_.save_.ints[140] = (int)AppData.ClampMax((int)apdat_.save_.ints[140] + num5, 9999L);
+                    int num13 = (int)apdat_.save_.ints[140];
+                    int num14 = loginPointMax / 2;
+                    while (true)
+                    {
+                        if (num13 > num14)
+                        {
+                            num13 = num14 + (num13 - num14) / 2;
+                        }
+                        else
+                        {
+                            break;
+                        }
+                        num14 += loginPointMax / 2;
+                    }
+                    int num15 = AppData.ClampMax(num13 - (int)apdat_.save_.ints[139], loginPointMax);
+                    apdat_.save_.ints[139] = num13;
+                    apdat_.pupilLoginInfo_[0] = (int)num2;
+                    apdat_.pupilLoginInfo_[1] = (int)num3;
+                    apdat_.pupilLoginInfo_[2] = (int)AppData.ClampMax(num11, (long)loginGoldMax);
+                    apdat_.pupilLoginInfo_[3] = num15;
+                    apdat_.pupilLoginInfo_[4] = num10;
+                    if (pupil != null)
+                    {
+                        pupil.estimation_[0] = (int)AppData.ClampMax(num7, 2147483647L);
+                        pupil.estimation_[1] = (int)AppData.ClampMax(num8, 2147483647L);
+                        pupil.estimation_[2] = (int)AppData.ClampMax(num9, 2147483647L);
+                        num3 = (int)AppData.ClampMax(num3, 2147483647L);
+                        num2 = (int)AppData.ClampMax(num2, 2147483647L);
+                        apdat_.save_.ints[53] = pupil.mercenaryCount_;
+                        apdat_.save_.ints[54] = pupil.helperCount_;
+                        pupil.helperCount_ = (int)num3;
+                        pupil.mercenaryCount_ = (int)num2;
+                        if (num2 > (int)apdat_.save_.ints[53] || num3 > (int)apdat_.save_.ints[54])
+                        {
+                            if (apdat_.pupilLoginInfo_[2] == 0 && apdat_.pupilLoginInfo_[3] == 0 && apdat_.pupilLoginInfo_[4] == 0)
+                            {
+                                long num16 = (num3 - (long)((int)apdat_.save_.ints[54]) + (num2 - (long)((int)apdat_.save_.ints[53]))) * (long)10;
+                                if (num16 > (long)loginGoldMax / 2L)
+                                {
+                                    num16 = AppData.ClampMax((long)loginGoldMax / 2L + (num16 - (long)loginGoldMax / 2L) / 2L, (long)loginGoldMax);
+                                }
+                                num16 = num16 / 10L * (long)10;
+                                if (num16 > 0L)
+                                {
+                                    apdat_.pupilLoginInfo_[2] = (int)num16;
+                                }
+                            }
+                        }
+                    }
+                    if (text != null)
+                    {
+                        string[] array2 = StringUtil.Split(text, "&");
+                        for (int i = 0; i < array2.Length; i++)
+                        {
+                            string[] array3 = StringUtil.Split(array2[i], ",");
+                            int num17 = java.lang.JInteger.ParseInt(array3[0]);
+                            int num18 = java.lang.JInteger.ParseInt(array3[1]);
+                            bool flag = false;
+                            for (int j = 0; j < apdat_.pupilLoginItems_.Size(); j++)
+                            {
+                                int[] array4 = (int[])apdat_.pupilLoginItems_.ElementAt(j);
+                                if (array4[0] == num17)
+                                {
+                                    array4[1] += num18;
+                                    flag = true;
+                                    break;
+                                }
+                            }
+                            if (!flag)
+                            {
+                                apdat_.pupilLoginItems_.AddElement(new int[] { num17, num18 });
+                            }
+                        }
+                    }
+                    try
+                    {
+                        gameDataRecord = new GameDataRecord(instance.GetFriendIdInt(), 0, true);
+                        gameDataRecord.Add("f_invite");
+                        gameDataRecord = instance.ConnectGameData("t_gamedata_chal", gameDataRecord);
+                        if (gameDataRecord.Exist())
+                        {
+                            int integer = gameDataRecord.GetInteger("f_invite");
+                            int num19 = integer - (int)apdat_.save_.ints[153];
+                            if (num19 != 0)
+                            {
+                                apdat_.save_.ints[153] += num19;
+                                if (num19 > 0)
+                                {
+                                    int num20 = AppData.ClampMax(num19, apdat_.GetFriendInviteMax() - (int)apdat_.save_.ints[155]);
+                                    apdat_.save_.ints[155] += num20;
+                                    apdat_.save_.ints[154] += num20;
+                                }
+                            }
+                        }
+                    }
+                    catch (System.Exception)
+                    {
+                    }
+                    long num23 = AppData.Clamp(500L - (JSystem.CurrentTimeMillis() - num), 0L, 500L);
+                    if (num23 > 0L)
+                    {
+                        JThread.Sleep(num23);
+                    }
+                }
+                else if (thMode_ == 1)
+                {
+                    IApplication.GetCurrentApp().RunOnUiThread(() =>
+                    {
+                        _init();                          
+                    }, true);
+
+                    try
+                    {
+                        BririlinBase.Connect(null);
+                    }
+                    catch (System.Exception)
+                    {
+                    }
+                    while (initFrame_ < 10)
+                    {
+                        JThread.Sleep(10L);
+                    }
+                    if (imgFieldForm_ != null)
+                    {
+                        Image image = imgFieldForm_;
+                        imgFieldForm_ = null;
+                        image.Dispose();
+                    }
+                }
+                else if (thMode_ == 3)
+                {
+                    BririlinService instance4 = BririlinService.GetInstance();
+                    apdat_.UpdateArenaLog();
+                    for (int k = 0; k < 3; k++)
+                    {
+                        try
+                        {
+                            apdat_.SendArena();
+                            break;
+                        }
+                        catch (System.Exception ex3)
+                        {
+                            if (Config.PRINT)
+                            {
+                                Log.Info(ex3);
+                            }
+                            if (k == 2)
+                            {
+                                throw ex3;
+                            }
+                        }
+                    }
+                    if (!initialArenaUpdate_)
+                    {
+                        for (int l = 0; l < 3; l++)
+                        {
+                            try
+                            {
+                                apdat_.UpdateServerArenaLog();
+                                break;
+                            }
+                            catch (System.Exception ex4)
+                            {
+                                if (Config.PRINT)
+                                {
+                                    Log.Info(ex4);
+                                }
+                                if (l == 2)
+                                {
+                                    throw ex4;
+                                }
+                            }
+                        }
+                        for (int m = 0; m < 3; m++)
+                        {
+                            try
+                            {
+                                GameDataRecord gameDataRecord2 = new GameDataRecord(instance4.GetFriendIdInt(), 0, true);
+                                gameDataRecord2.Add("v0");
+                                gameDataRecord2 = instance4.ConnectGameData("t_gamedata_arena", gameDataRecord2);
+                                if (gameDataRecord2.Exist())
+                                {
+                                    int integer2 = gameDataRecord2.GetInteger("v0");
+                                    apdat_.save_.ints[160] = integer2;
+                                    for (int n = 0; n < apdat_.arenaLog_[0].Count; n++)
+                                    {
+                                        ArenaLog arenaLog = apdat_.arenaLog_[0][n];
+                                        if (!arenaLog.decision_)
+                                        {
+                                            apdat_.save_.ints[160] -= arenaLog.myScore_;
+                                        }
+                                    }
+                                    int arenaScore = apdat_.GetArenaScore();
+                                    int num34 = 0;
+                                    if (arenaScore < 0)
+                                    {
+                                        num34 = -arenaScore;
+                                    }
+                                    if (arenaScore > 5000)
+                                    {
+                                        num34 = 5000 - arenaScore;
+                                    }
+                                    apdat_.save_.ints[160] += num34;
+                                    if (num34 != 0)
+                                    {
+                                        gameDataRecord2.Add("v0", "v0" + ((num34 >= 0) ? "+" : "-") + System.Math.Abs(num34));
+                                        instance4.ConnectGameData("t_gamedata_arena", gameDataRecord2);
+                                    }
+                                }
+                                break;
+                            }
+                            catch (System.Exception ex5)
+                            {
+                                if (Config.PRINT)
+                                {
+                                    Log.Info(ex5);
+                                }
+                                if (m == 2)
+                                {
+                                    throw ex5;
+                                }
+                            }
+                        }
+                        initialArenaUpdate_ = true;
+                    }
+                }
+                thState_ = GameForm.THSTATE_OK;
+            }
+            catch (System.Exception ex6)
+            {
+                if (Config.DEBUG)
+                {
+                    Log.Info(ex6);
+                }
+                thExp_ = ex6;
+                thState_ = GameForm.THSTATE_NG;
+            }
+            finally
+            {
+                th_ = null;
+            }
+        }
+
+        public void UpdateStamina()
+        {
+            long timeMillis = AppData.GetTimeMillis();
+            long num = timeMillis - (long)apdat_.save_.lngs[3];
+            for (int i = 0; i < apdat_.usingItems_.Count; i++)
+            {
+                long[] array = (long[])apdat_.usingItems_[i];
+                data.ItemData itemData = apdat_.itemData_[(int)array[0]];
+                if (itemData.toolUseEffect_[0] == 9)
+                {
+                    long num2 = array[1];
+                    long num3 = num2 + array[2];
+                    if (num2 < (long)apdat_.save_.lngs[3])
+                    {
+                        num2 = (long)apdat_.save_.lngs[3];
+                    }
+                    if (timeMillis < num3)
+                    {
+                        num3 = timeMillis;
+                    }
+                    long num4 = num3 - num2;
+                    if (num4 > 0L)
+                    {
+                        long num5 = num4 * (long)itemData.toolUseEffect_[1] / (long)100;
+                        num += num5;
+                    }
+                }
+            }
+            apdat_.save_.lngs[29] = (long)apdat_.save_.lngs[29] + num;
+            apdat_.save_.lngs[3] = timeMillis;
+            long num6 = (long)(apdat_.GetStaminaTime() * 1000);
+            int num7 = (int)((long)apdat_.save_.lngs[29] / num6);
+            apdat_.save_.lngs[29] = (long)apdat_.save_.lngs[29] % num6;
+            if (num7 > 0)
+            {
+                apdat_.save_.ints[25] = AppData.Clamp((int)apdat_.save_.ints[25] + num7, 0, apdat_.GetStaminaMax());
+            }
+            if ((int)apdat_.save_.ints[25] >= apdat_.GetStaminaMax())
+            {
+                apdat_.save_.lngs[29] = 0L;
+            }
+        }
+
+        private void RenderDistantView()
+        {
+            int sceneType = GetSceneType();
+            int[] array = cam_[sceneType];
+            for (int i = 0; i < GameForm.DISTVIEW_INFO.Length; i++)
+            {
+                int[] array2 = GameForm.DISTVIEW_INFO[i];
+                int num = array2[0];
+                int num2 = GameForm.VIEW_X - array[0];
+                int num3 = GameForm.VIEW_Y - array[1] * 100 / array2[1];
+                int num4 = (100 - array2[1]) * 10 * 200 - 20000;
+                apdat_.InsertGameObject(0, 23, -1, num4 + num * 200, array2[2], 0, num2, num + num3);
+            }
+        }
+
+        public bool UpdateBootDays()
+        {
+            if ((long)apdat_.save_.lngs[18] == -1L)
+            {
+                apdat_.save_.lngs[18] = AppData.GetTimeMillis();
+                apdat_.save_.ints[99] = 1;
+                apdat_.save_.ints[GameForm.DLGID_TESTLIMIT] = 1;
+                return false;
+            }
+            if (!apdat_.Check(4L))
+            {
+                return false;
+            }
+            java.util.JTimeZone timeZone = java.util.JTimeZone.GetTimeZone((string)apdat_.sysSave_.strs[9]);
+            java.util.JCalendar instance = java.util.JCalendar.GetInstance(timeZone);
+            instance.SetTime(new java.util.JDate((long)apdat_.save_.lngs[18]));
+            instance.Set(5, instance.Get(5) + 1);
+            instance.Set(11, 0);
+            instance.Set(12, 0);
+            instance.Set(13, 0);
+            instance.Set(14, 0);
+            long time = instance.GetTime().GetTime();
+            long timeMillis = AppData.GetTimeMillis();
+            if (timeMillis < time)
+            {
+                return false;
+            }
+            long num = timeMillis - time;
+            apdat_.save_.ints[99]++;
+            if (num < 86400000L)
+            {
+                apdat_.save_.ints[100]++;
+            }
+            else
+            {
+                apdat_.save_.ints[GameForm.DLGID_TESTLIMIT] = 1;
+            }
+            apdat_.save_.ints[GameForm.DLGID_TRANSFER_CUSTOM] = 0;
+            apdat_.save_.ints[GameForm.DLGID_TRANSFER_WEAPON] = 0;
+            apdat_.save_.ints[GameForm.DLGID_TRANSFER_PLANE] = 0;
+            int num2 = 0;
+            for (int i = 0; i < apdat_.wappenData_.Length; i++)
+            {
+                if (apdat_.wappenData_[i] != null && apdat_.wappenData_[i].HasGet())
+                {
+                    num2 += apdat_.wappenData_[i].GetMedal();
+                }
+            }
+            if ((int)apdat_.save_.ints[GameForm.DLGID_TESTLIMIT] >= 2 || num2 > 0)
+            {
+                SubForm subForm = new SubForm(140);
+                base.Push(subForm);
+            }
+            apdat_.UpdateTrialEvents();
+            apdat_.save_.lngs[18] = timeMillis;
+            return true;
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        public override int GetTouchValue(int type, int index)
+        {
+            type &= -65536;
+            if (type != 131072)
+            {
+                return base.GetTouchValue(type, index);
+            }
+            return select_;
+        }
+
+        public override void SetTouchValue(int type, int value)
+        {
+            type &= -65536;
+            if (type != 131072)
+            {
+                base.SetTouchValue(type, value);
+                return;
+            }
+            select_ = value;
+        }
+
+        public override bool OnTouchEvent(bririlin.unity.surface.TouchEvent e)
+        {
+            if (e.component.id == 20)
+            {
+                OnTouchCamera(e.type, e.component.value, e);
+                return false;
+            }
+            if (e.component.id != 43)
+            {
+                return true;
+            }
+            if (e.type == 1)
+            {
+                apdat_.ClearTouchGuide(30);
+                base.Push(new SubForm(206));
+            }
+            return false;
+        }
+
+        public void OnTouchCamera(int type, int v, bririlin.unity.surface.TouchEvent e)
+        {
+            TouchComponent component = e.component;
+            int[] array = null;
+            int num = 100;
+            int sceneType = GetSceneType();
+            int num2 = cam_[sceneType][0] + e.x * GameForm.DLGID_TESTLIMIT / num;
+            int num3 = cam_[sceneType][1] + (e.y - GameForm.VIEW_Y) * GameForm.DLGID_TESTLIMIT / num;
+            float num4 = (float)(e.dx * GameForm.DLGID_TESTLIMIT / num);
+            float num5 = (float)(e.dy * GameForm.DLGID_TESTLIMIT / num);
+            switch (type)
+            {
+                case 0:
+                    touchCameraPoint_.RemoveAllElements();
+                    touchCameraSpeed_.Set(0f, 0f, 0f);
+                    touchDragCamera_ = true;
+                    cursorHideWait_ = 40;
+					
+                    buildDownX_ = e.x;
+                    buildDownY_ = e.y;
+                    buildLock_ = true;
+                    if (state_ != GameForm.STATE_OPEN)
+                    {
+                        cursor_[sceneType][0] = num2;
+                        cursor_[sceneType][1] = num3;
+                        touchCursorRevision_ = true;
+                        RoomObject touchObject = GetTouchObject();
+                        if (touchObject != null)
+                        {
+							if (touchObject.GetChara() != null)
+							{
+								surface.TouchEffect touchEffect = view_.AddEffect(1, 0, 0, -1, null);
+								touchEffect.arg_ = touchObject;
+							}
+							else if (touchObject.GetPlane() != null)
+							{
+								surface.TouchEffect touchEffect2 = view_.AddEffect(9, 0, 0, -1, null);
+								touchEffect2.arg_ = touchObject;
+							}
+                        }
+                    }
+                    break;
+                case 8:
+                    if (buildLock_ && JMath.Abs(buildDownX_ - e.x) < 4 && JMath.Abs(buildDownY_ - e.y) < 4)
+                    {
+                        break;
+                    }
+                    buildLock_ = false;
+                    if (touchDragCamera_)
+                    {
+                        if (touchCursorRevision_)
+                        {
+                            SetCursor(cam_[sceneType][0] + GetGameWidth() / 2, cam_[sceneType][1] + GetGameHeight() / 2);
+                            touchCursorRevision_ = false;
+                        }
+                        if (num4 * num4 + num5 * num5 > 625f)
+                        {
+                            touchSkip_ = true;
+                        }
+                        cursorHideWait_ = 0;
+                        SetCameraPosition(cam_[sceneType][0] - (int)num4, cam_[sceneType][1] - (int)num5);
+                    }
+                    array = null;
+                    if (touchCameraPoint_.Size() < 5)
+                    {
+                        array = new int[] { (int)num4, (int)num5 };
+                    }
+                    else
+                    {
+                        array = (int[])touchCameraPoint_.LastElement();
+                        array[0] = (int)num4;
+                        array[1] = (int)num5;
+                        touchCameraPoint_.RemoveElementAt(touchCameraPoint_.Size() - 1);
+                    }
+                    touchCameraPoint_.InsertElementAt(array, 0);
+                    break;
+                case 5:
+                    if (touchCameraPoint_.Size() == 0 && state_ != GameForm.STATE_OPEN)
+                    {
+                        canvas_.KeyClick(1048576);
+                    }
+                    break;
+                case 1:
+                    if (touchCameraPoint_.Size() > 0 && touchDragCamera_)
+                    {
+                        int[] array2 = (int[])touchCameraPoint_.FirstElement();
+                        touchCameraSpeed_.Set((float)((int)num4 - array2[0]), 0f, (float)((int)num5 - array2[1]));
+                        touchCameraDecimal_.Set(0f, 0f, 0f);
+                    }
+                    touchDragCamera_ = false;
+                    break;
+                case 12:
+                    break;
+            }
+        }
+
+        public void SetCameraPosition(int x, int y)
+        {
+            int sceneType = GetSceneType();
+            int[] sceneView = GetSceneView();
+            int num = sceneView[0] + sceneView[2];
+            int num2 = sceneView[1] + sceneView[3];
+            cam_[sceneType][0] = AppData.Clamp(x, sceneView[0], num - GetGameWidth());
+            cam_[sceneType][1] = AppData.ClampMin(y, sceneView[1]);
+            cam_[sceneType][1] = AppData.ClampMax(cam_[sceneType][1], num2 - GetGameHeight());
+            cursor_[sceneType][0] = cam_[sceneType][0] + GetGameWidth() / 2;
+            cursor_[sceneType][1] = cam_[sceneType][1] + GetGameHeight() / 2;
+        }
+
+        public int GetGameWidth()
+        {
+            return view_.GetGameWidth() - GameForm.VIEW_X;
+        }
+
+        public int GetGameHeight()
+        {
+            return view_.GetGameHeight() - GameForm.BOTTOM_INFO_BAR - GameForm.VIEW_Y;
+        }
+
+        public void UpdateGameViewSize()
+        {
+            if (lastGameViewWidth_ == view_.GetGameWidth() && lastGameViewHeight_ == view_.GetGameHeight())
+            {
+                return;
+            }
+            int num = view_.GetGameWidth() - lastGameViewWidth_;
+            int num2 = view_.GetGameHeight() - lastGameViewHeight_;
+            int sceneType = GetSceneType();
+            SetCursor(cursor_[sceneType][0] + num / 2, cursor_[sceneType][1] + num2 / 2);
+            lastGameViewWidth_ = view_.GetGameWidth();
+            lastGameViewHeight_ = view_.GetGameHeight();
+        }
+
+        public void DrawMedalPoint(Graphics g)
+        {
+            apdat_.DrawMedalPoint(g, GameForm.VIEW_Y, true, true);
+        }
+
+        public void UpdateGuestObject()
+        {
+            RoomObject roomObject = GetRoomObject(8, GameForm.STATE_OPEN);
+            if (roomObject != null && roomObject.GetChara().id_ != (int)apdat_.save_.ints[64])
+            {
+                apdat_.pubObjects_.RemoveElement(roomObject);
+                roomObject = null;
+            }
+            if (roomObject == null && (int)apdat_.save_.ints[64] != -1)
+            {
+                data.Character chara = apdat_.characters_[(int)apdat_.save_.ints[64]];
+                int flag = 0;
+                AddRoomObject(8, new DataPack(chara), 202, 46, 0, flag, 0, 1, null);
+            }
+        }
+
+        public override bool ProcessEvent(AppEvent evt)
+        {
+            switch (evt.Type)
+            {
+                case bririlin.unity.ui.AppEventType.OnStop:
+                case bririlin.unity.ui.AppEventType.OnPause:
+                case bririlin.unity.ui.AppEventType.OnPowerOff:
+                case bririlin.unity.ui.AppEventType.ExpireSession:
+                    {
+                        bool flag = true;
+                        for (int i = 1; i < formMan_.GetFormsNum(); i++)
+                        {
+                            bririlin.unity.form.FormBase form = formMan_.GetForm(i);
+                            if (form.IsAlive())
+                            {
+                                if (form.GetId() != 6 || !((SubForm)form).IsMenu())
+                                {
+                                    flag = false;
+                                }
+                            }
+                        }
+                        bririlin.unity.form.FormBase topForm = formMan_.GetTopForm();
+                        if (this == topForm || flag)
+                        {
+                            apdat_.AutoSave();
+                        }
+                        if (evt.Type == bririlin.unity.ui.AppEventType.OnStop)
+                        {
+                            initialArenaUpdate_ = false;
+                        }
+                        return true;
+                    }
+            }
+            return false;
+        }
+
+        public void UpdateNotifyValue()
+        {
+            bool flag = false;
+            int num = 0;
+            MyNotify instance = MyNotify.GetInstance();
+            int valuesNum = instance.GetValuesNum();
+            for (int i = valuesNum - 1; i >= 0; i--)
+            {
+                string value = instance.GetValue(i);
+                string[] array = StringUtil.Split(value, "_");
+                if (array[0] == "medal")
+                {
+                    num += int.Parse(array[1]);
+                }
+                else
+                {
+                    if (value.StartsWith("currencysale"))
+                    {
+                        system.form.TapjoyForm.ShowCurrencySale(value);
+                    }
+                    else
+                    {
+                        if (Regex.IsMatch(value, @"^movie_[a-zA-Z]+$"))
+                        {
+                            flag = true;
+                        }
+                    }
+                }
+                instance.RemoveValues(new int[] { i });
+            }
+            if (num > 0)
+            {
+                apdat_.AddMedal(num, 0, new int[0]);
+                apdat_.SaveGame(false, true);
+                MyBilling.GetInstance().UpdateApplyTask(true);
+                if (flag)
+                {
+                    system.form.TapjoyForm.ShowFreeMovie();
+                }
+                SubForm subForm = SubForm.MakeEvent("0&" + MyFormBase.LT("ﾌﾟｯｼｭ通知により<br><0><1>ゲット", MyFormBase.LT("ﾒﾀﾞﾙ") + "\t" + MyFormBase.LT("", (long)num)), string.Empty);
+                subForm.mode_ = 1;
+                formMan_.Push(subForm);
+            }
+        }
+	}
+}

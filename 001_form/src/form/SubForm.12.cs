@@ -1,0 +1,927 @@
+using System;
+using data;
+using game;
+using game.comment;
+using game.conversation;
+using game.field;
+using game.floor;
+using game.item;
+using game.job;
+using game.place;
+using game.quest;
+using game.room;
+using bririlin.unity;
+using bririlin.unity.ui;
+using main;
+using surface;
+using form;
+using java.lang;
+
+namespace form
+{
+	public partial class SubForm : MyFormBase, JRunnable
+	{
+		/// <summary>
+		/// Draws one page of the parts list (6 visible rows from scrollValue_) plus the info box
+		/// for the selected row, and returns the selected Parts, or null when the selection is out
+		/// of range or on a non-parts row.
+		/// </summary>
+		private Parts DrawPartsTable(Graphics g, int[] wnd, int cateId, java.util.Vector list, int pageId, Airplane equipAirplane, bool armsUseNum)
+		{
+			int num = wnd[9] + 10;
+			int num2 = 40;
+
+			PartsCategoryData partsCategoryData = null;
+			// The scrollbar is drawn 2 pixels further right than the box edge; wnd[7] is restored
+			// right after so later column positions use the original edge.
+			wnd[7] += 2;
+			this.DrawScroll(g, wnd, list.Size(), 6, 0, 131072);
+			wnd[7] -= 2;
+			int num3 = MyFormBase.GetBoxHeaderY(wnd[6]);
+			g.SetColor(60, 100, 200);
+			if (cateId == -1)
+			{
+				g.DrawString(MyFormBase.LT("全て"), (float)wnd[9], (float)num3);
+			}
+			else
+			{
+				apdat_.DrawIcon(g, wnd[9], num3 - 2, apdat_.partsCategoryData_[cateId], null);
+				// On page 1 the category name is left out so the spec column headers have room;
+				// only the icon is drawn.
+				if (pageId != 1)
+				{
+					g.SetColor(60, 100, 200);
+					g.DrawString(apdat_.partsCategoryData_[cateId].name_, (float)(wnd[9] + 20), (float)num3);
+				}
+			}
+			g.SetColor(60, 100, 200);
+			if (pageId == 0)
+			{
+				if (this.type_ == 25)
+				{
+					g.DrawString(PartsData.SPECKNAMES[12], (float)(wnd[7] - 40), (float)num3, 4);
+				}
+				if (this.type_ == 24)
+				{
+					g.DrawString(PartsData.SPECKNAMES[0], (float)(wnd[7] - 65 + 3), (float)num3, 4);
+					g.DrawString(MyFormBase.LT("費用"), (float)(wnd[7] - 10), (float)num3, 4);
+				}
+				else
+				{
+					g.DrawString(PartsData.SPECKNAMES[0], (float)(wnd[7] - 10 + 3), (float)num3, 4);
+				}
+			}
+			else if (pageId == 2)
+			{
+				g.DrawString(MyFormBase.LT("改良ｱｲﾃﾑ"), (float)(wnd[7] - 10 + 3), (float)num3, 4);
+			}
+			else if (pageId == 1)
+			{
+				int num4 = wnd[7] - 52;
+				g.DrawString(MyFormBase.LT("特性"), (float)(wnd[7] - 13), (float)num3, 4);
+				g.DrawString(PartsData.SPECKNAMES[0], (float)num4, (float)num3, 4);
+				num4 -= num2;
+				// partsCategoryData is always null here, so the spec headers come from the
+				// category of the selected row, or of the next row when the selected row has no
+				// parts (a plane header or the remove entry).
+				PartsCategoryData partsCategoryData2 = partsCategoryData;
+				if (partsCategoryData2 == null && this.select_ < list.Size())
+				{
+					DataPack dataPack = (DataPack)list.ElementAt(this.select_);
+					Parts parts = dataPack.GetParts();
+					if (parts == null && this.select_ + 1 < list.Size())
+					{
+						parts = ((DataPack)list.ElementAt(this.select_ + 1)).GetParts();
+					}
+					if (parts != null)
+					{
+						partsCategoryData2 = parts.GetCategory();
+					}
+				}
+				if (partsCategoryData2 != null)
+				{
+					if (partsCategoryData2.Check(1))
+					{
+						// Columns are laid out right to left, each num2 (40) pixels apart,
+						// starting 52 pixels inside the right edge.
+						g.DrawString(PartsData.SPECKNAMES[12], (float)(num4 + 3 + 2), (float)num3, 4);
+						num4 -= num2;
+						g.DrawString(MyFormBase.LT("対象"), (float)num4, (float)num3, 4);
+					}
+					else
+					{
+						for (int i = 0; i < partsCategoryData2.specks_.Length; i++)
+						{
+							// specks_ is walked from its last entry so that, drawing right to
+							// left, the columns end up in the category's own order.
+							int num5 = partsCategoryData2.specks_[partsCategoryData2.specks_.Length - i - 1];
+							string text = PartsData.SPECKNAMES[num5];
+							g.DrawString(text, (float)(num4 + 3), (float)num3, 4);
+							num4 -= num2;
+						}
+					}
+				}
+			}
+			// Rows start 7 pixels below the box top and are 20 pixels apart.
+			num3 = wnd[6] + 7;
+			if (equipAirplane != null && list.Size() == 0)
+			{
+				g.SetColor(60, 100, 200);
+				g.DrawString(MyFormBase.LT("装着可能なパーツがありません"), 120f, (float)num3, 2);
+				GameView.AddTouch(2, 22);
+			}
+			for (int j = this.scrollValue_; j < this.scrollValue_ + 6; j++)
+			{
+				if (j >= list.Size())
+				{
+					break;
+				}
+				DataPack dataPack2 = (DataPack)list.ElementAt(j);
+				Parts parts2 = dataPack2.GetParts();
+				Airplane plane = dataPack2.GetPlane();
+				// A row holding an airplane is a group header: a highlighted bar with the plane's
+				// thumbnail and name, not selectable.
+				if (plane != null)
+				{
+					int num6 = wnd[9] + 5;
+					int num7 = wnd[7] - 5;
+					g.SetColor(Graphics.GetColorOfRGB(255, 200, 100));
+					g.FillRect((float)num6, (float)(num3 - 3), (float)(num7 - num6), 16f);
+					apdat_.DrawScaledAirplane(g, wnd[9] + 15, num3 + 6, plane, 1, num6 + 1, num3 - 2, wnd[9] + 28, num3 + 12);
+					g.SetColor(60, 100, 200);
+					g.DrawString(MyFormBase.LT("<0> のﾊﾟｰﾂ", plane.GetName()), (float)(wnd[9] + 30), (float)(num3 - 1));
+					g.SetColor(153, 153, 153);
+					g.DrawLine((float)num6, (float)(num3 + 13), (float)(num7 - 1), (float)(num3 + 13), 1f);
+				}
+				else
+				{
+					int num8 = 0;
+					if (parts2 != null)
+					{
+						num8 = parts2.GetSpeck(11);
+					}
+					int num9 = num + 20;
+					int num10 = wnd[7] - 10;
+					if (num8 > 0)
+					{
+						// Room is made for reinforce slots: 14 pixels for the first and 15 for
+						// each further one, so 3 slots move the column edge 14 + 2*15 = 44 pixels
+						// left.
+						num10 = num10 - 14 - (num8 - 1) * 15;
+					}
+					if (armsUseNum && this.type_ == 25)
+					{
+						num9 += 5;
+					}
+					int num11 = num9;
+					int num12 = wnd[7] - 10;
+					if (parts2 != null)
+					{
+						if (pageId == 2)
+						{
+							num12 = num10 - 2;
+						}
+						if (pageId == 1)
+						{
+							num12 = wnd[7] - 52 + 4;
+						}
+					}
+					// In the weight and arms modes the part already fitted is marked with a pale
+					// band; the selection band is drawn over it when both apply.
+					if ((this.type_ == 25 || this.type_ == 24) && this.parts_ != null && this.parts_ == parts2)
+					{
+						g.SetColor(255, 240, 160);
+						g.FillRect((float)(num11 - 1), (float)(num3 - 1), (float)(num12 - num11 + 2), 14f);
+					}
+					if (this.select_ == j)
+					{
+						g.SetColor(AppData.COLOR_SELECT_BG);
+						g.FillRect((float)(num11 - 1), (float)(num3 - 1), (float)(num12 - num11 + 2), 14f);
+					}
+					// Touch ids are 131072 plus the list index, the same base passed to
+					// DrawScroll.
+					GameView.AddTouch(g, 13, num11 - 1, num3 - 1, num12 - num11 + 2, 14, 131072 + j);
+					bool flag = false;
+					int num13 = (this.select_ == j) ? AppData.COLOR_SELECT_TEXT : Graphics.GetColorOfRGB(30, 30, 30);
+					// A row is greyed when the plane can't take the part or when that category's
+					// count (index 0) has reached its limit (index 1).
+					if ((this.airplane_ != null && !this.airplane_.CheckEquipPossible(parts2)) || (parts2 != null && this.equipPartsCategories_ != null && this.equipPartsCategories_[parts2.GetCategoryId()][0] >= this.equipPartsCategories_[parts2.GetCategoryId()][1]))
+					{
+						flag = true;
+						num13 = Graphics.GetColorOfRGB(128, 128, 128);
+					}
+					// parts2 is dereferenced here without a null check, so in mode 162 the list is
+					// expected to hold no remove entry.
+					if (this.type_ == 162 && !parts2.HasLevel())
+					{
+						flag = true;
+						num13 = Graphics.GetColorOfRGB(128, 128, 128);
+					}
+					// A null part is the remove-part entry that GetPartsTable puts first in each
+					// group.
+					if (parts2 == null)
+					{
+						g.SetColor(num13);
+						if (this.type_ == 25)
+						{
+							g.DrawString(MyFormBase.LT("[兵器を外す]"), 120f, (float)num3, 2);
+						}
+						else
+						{
+							g.DrawString(MyFormBase.LT("[パーツを外す]"), 120f, (float)num3, 2);
+						}
+					}
+					else
+					{
+						if (this.airplane_ != null && this.airplane_.IsArmsBonus(parts2))
+						{
+							apdat_.resCom_.DrawSeb(g, (float)(wnd[7] - 8), (float)num3, 208, 0);
+						}
+						if (armsUseNum && this.type_ == 25)
+						{
+							apdat_.DrawIconMagazine(g, num, num3 - 2, parts2, true, true, true, this.airplane_);
+						}
+						else
+						{
+							apdat_.DrawIcon(g, num, num3 - 2, parts2, true, true, true, true, this.airplane_);
+						}
+						bool flag2 = false;
+						// Predicts the weight after the swap: the fitted part's values at speck 0
+						// and 1 are taken off and the candidate's added; if speck 9 then exceeds
+						// speck 8, the weight is drawn in red. Greyed rows keep their grey colour.
+						if (this.airplane_ != null && this.type_ == 24)
+						{
+							int num14 = this.airplane_.GetSpeck(9, false);
+							int num15 = this.airplane_.GetSpeck(8);
+							if (this.type_ == 24)
+							{
+								if (this.parts_ != null)
+								{
+									num14 -= this.parts_.GetSpeck(0);
+									num15 -= this.parts_.GetSpeck(1);
+								}
+								if (parts2 != null)
+								{
+									num14 += parts2.GetSpeck(0);
+									num15 += parts2.GetSpeck(1);
+								}
+							}
+							if (num14 > num15)
+							{
+								flag2 = true;
+							}
+						}
+						g.SetColor(num13);
+						if (pageId == 0)
+						{
+							g.DrawString(parts2.GetName(), (float)num9, (float)num3);
+							if (parts2.IsArms())
+							{
+								apdat_.DrawNumImage(g, 89, (long)parts2.GetSpeck(12), (float)(wnd[7] - 54), (float)(num3 + 1), 0, 4);
+								apdat_.DrawArmsShotNum(g, wnd[7] - 54 + 1, num3 + 1, parts2.GetSpeck(13));
+							}
+							if (this.type_ == 24)
+							{
+								if (!flag && flag2)
+								{
+									g.SetColor(255, 0, 0);
+								}
+								g.DrawString(apdat_.GetWeight(parts2.GetSpeck(0)), (float)(wnd[7] - 65), (float)num3, 4);
+								// Parts in ary3_ show a marker instead of their improve cost.
+								if (!this.ary3_.Contains(parts2))
+								{
+									int improveCost = parts2.GetImproveCost();
+									g.SetColor(num13);
+									g.DrawString(MyFormBase.YEN((long)improveCost), (float)(wnd[7] - 10), (float)num3, 4);
+								}
+							}
+							else
+							{
+								if (!flag && flag2)
+								{
+									g.SetColor(255, 0, 0);
+								}
+								g.DrawString(apdat_.GetWeight(parts2.GetSpeck(0)), (float)(wnd[7] - 10), (float)num3, 4);
+							}
+						}
+						else if (pageId == 1)
+						{
+							if (parts2.GetCategoryId() == 11)
+							{
+								g.DrawString(parts2.GetName(), (float)(num + 20), (float)num3);
+							}
+							this.DrawSpecialEffect(g, wnd[7] - 10, num3 - 1, parts2, 4, parts2.GetSpecialEffectSlot(), -1);
+							// num9 is reused here as the right-to-left column cursor, matching the
+							// header layout above.
+							num9 = wnd[7] - 52;
+							if (!flag && flag2)
+							{
+								g.SetColor(255, 0, 0);
+							}
+							g.DrawString(parts2.GetSpeckText(0), (float)num9, (float)num3, 4);
+							num9 -= num2;
+							PartsCategoryData category = parts2.GetCategory();
+							if (category.Check(1))
+							{
+								apdat_.DrawNumImage(g, 89, (long)parts2.GetSpeck(12), (float)(num9 + 3), (float)(num3 + 1), 0, 4);
+								num9 -= num2;
+								apdat_.resCom_.DrawSebAnchor(g, (float)(num9 - 12), (float)(num3 - 1), 78, parts2.GetToAreaIcon(), 2);
+							}
+							else
+							{
+								for (int k = 0; k < category.specks_.Length; k++)
+								{
+									int num16 = category.specks_[category.specks_.Length - k - 1];
+									g.SetColor(num13);
+									if (PartsData.IsBadSpeck(num16, parts2.GetSpeck(num16)))
+									{
+										g.SetColor(255, 0, 0);
+									}
+									g.DrawString(parts2.GetSpeckText(num16), (float)num9, (float)num3, 4);
+									num9 -= num2;
+								}
+							}
+						}
+						else if (pageId == 2)
+						{
+							g.DrawString(parts2.GetName(), (float)num9, (float)num3);
+							for (int l = 0; l < num8; l++)
+							{
+								// Slots are drawn left to right from num10, with reinforceSlot_
+								// read in reverse order.
+								num9 = num10 + l * 15;
+								apdat_.DrawReinforceSlot(g, num9, num3 - 1, parts2.reinforceSlot_[num8 - 1 - l]);
+							}
+						}
+						if (parts2 != null && parts2.IsWorking())
+						{
+							apdat_.resGame_.DrawSeb(g, (float)(wnd[7] - 15), (float)(num3 - 2), 55, 5);
+						}
+						if (this.ary3_ != null && this.ary3_.Contains(parts2))
+						{
+							apdat_.resCom_.DrawSeb(g, (float)(wnd[7] - 8), (float)num3, 90);
+						}
+					}
+					if (this.select_ == j)
+					{
+						apdat_.resCom_.seb[2].Draw(g, (float)(num - 10), (float)(num3 + 6), apdat_.resCom_.img, -1);
+					}
+				}
+				num3 += 20;
+			}
+			num3 = wnd[8] - 41;
+			g.SetColor(AppData.COLOR_RULED_LINE);
+			g.DrawLine((float)(wnd[9] + 2), (float)num3, (float)(wnd[7] - 3), (float)num3, 1f);
+			num3 += 6;
+			Parts parts3 = null;
+			// The info box follows the selection even when it is scrolled off the visible rows.
+			if (0 <= this.select_ && this.select_ < list.Size())
+			{
+				DataPack dataPack3 = (DataPack)list.ElementAt(this.select_);
+				parts3 = dataPack3.GetParts();
+				this.DrawPartsInfo(g, wnd[9] + 5, num3, wnd[10] - 10, parts3);
+				g.SetColor(60, 100, 200);
+				if (parts3 != null)
+				{
+					g.DrawString2(parts3.GetExplain(), 120f, (float)(num3 + 17), 2);
+				}
+			}
+			return parts3;
+		}
+
+		/// <summary>
+		/// Handles input for the parts list: page keys cycle pages, up and down move the selection,
+		/// and soft labels switch tabs or swap lists. Returns the Parts under the selection, if
+		/// any.
+		/// </summary>
+		private Parts ControlPartsTable()
+		{
+			int num = this.page_;
+			if (this.canvas_.CheckKeyRepeat(65536))
+			{
+				// Adding Size() before the modulo keeps the index non-negative when stepping back
+				// from page 0. Fails if ary1_ is empty.
+				this.page_ = (this.page_ - 1 + this.ary1_.Size()) % this.ary1_.Size();
+			}
+			if (this.canvas_.CheckKeyRepeat(262144))
+			{
+				this.page_ = (this.page_ + 1 + this.ary1_.Size()) % this.ary1_.Size();
+			}
+			if (num != this.page_)
+			{
+				this.scrollValue_ = 0;
+				this.select_ = 0;
+				// In list mode 1 the selection starts on row 1, skipping the first row of the new
+				// page.
+				if (this.value4_ == 1) 
+				{
+					this.select_ = 1;
+				}
+			}
+			object[] array = (object[])this.ary1_.ElementAt(this.page_);
+			java.util.Vector list = (java.util.Vector)array[1];
+			Parts parts = null;
+			int num2 = 0;
+			if (this.canvas_.CheckKeyRepeat(131072))
+			{
+				num2 = -1;
+			}
+			else if (this.canvas_.CheckKeyRepeat(524288))
+			{
+				num2 = 1;
+			}
+			if (num2 != 0)
+			{
+				// Steps at most Size() times, skipping rows whose type_ is not 0, so a list
+				// without any type-0 row just wraps all the way round.
+				for (int i = 0; i < list.Size(); i++)
+				{
+					this.select_ = (this.select_ + num2 + list.Size()) % list.Size();
+					DataPack dataPack = (DataPack)list.ElementAt(this.select_);
+					if (dataPack.type_ == 0)
+					{
+						break;
+					}
+				}
+				this.ScrollUpdatePartstable();
+			}
+			if (this.select_ < list.Size())
+			{
+				DataPack dataPack2 = (DataPack)list.ElementAt(this.select_);
+				parts = dataPack2.GetParts();
+			}
+			if (this.apdat_.IsPushSoftLabel(19))
+			{
+				this.tab_ = (this.tab_ + 1) % this.tabs_.Length;
+			}
+			if (this.apdat_.IsPushSoftLabel(55) || this.apdat_.IsPushSoftLabel(56))
+			{
+				// value4_ of -1 means there is no second list to switch to; otherwise ary1_ and
+				// ary2_ swap and value4_ toggles between 0 and 1.
+				if (this.value4_ != -1)
+				{
+					java.util.Vector list2 = this.ary1_;
+					this.ary1_ = this.ary2_;
+					this.ary2_ = list2;
+					this.value4_ = (this.value4_ + 1) % 2;
+					this.page_ = 0;
+					this.scrollValue_ = 0;
+					this.select_ = ((this.value4_ != 0) ? 1 : 0);
+					this.ScrollUpdatePartstable();
+				}
+			}
+			return parts;
+		}
+
+		private void ScrollUpdatePartstable()
+		{
+			object[] array = (object[])this.ary1_.ElementAt(this.page_);
+			java.util.Vector list = (java.util.Vector)array[1];
+			this.ScrollUpdate(list.Size(), 6);
+			// Keeps the leading type-2 header row in view when the selection sits right under it.
+			if (this.scrollValue_ == 1 && this.select_ == 1 && ((DataPack)list.FirstElement()).type_ == 2)
+			{
+				this.scrollValue_ = 0;
+			}
+		}
+
+		/// <summary>
+		/// Builds pages from partsList entries of {Parts, optional Airplane}: first an "all" page
+		/// (category -1), then one page per category that has parts. Each page is a Vector of
+		/// DataPack rows grouped by owning plane, unfitted parts first.
+		/// </summary>
+		private java.util.Vector GetPartsTable(java.util.Vector partsList, bool remove)
+		{
+			int[] array = new int[this.apdat_.partsCategoryData_.Length];
+			int[] array2 = new int[this.apdat_.partsCategoryData_.Length];
+			if (this.airplane_ != null)
+			{
+				for (int i = 0; i < array.Length; i++)
+				{
+					array[i] = this.airplane_.GetPartsMax(i);
+					array2[i] = this.airplane_.GetPartsNum(i);
+				}
+				if (this.parts_ != null)
+				{
+					int[] array3 = array2;
+					int categoryId = this.parts_.GetCategoryId();
+					// The part being replaced is not counted against its category. array and
+					// array2 are filled but not used further here.
+					array3[categoryId]--;
+				}
+			}
+			int[] array4 = new int[this.apdat_.partsCategoryData_.Length];
+			for (int j = 0; j < array4.Length; j++)
+			{
+				array4[j] = j;
+			}
+			// Bubble sort moves categories that still have free room ahead of full ones; within
+			// each group the index order is kept.
+			if (this.equipPartsCategories_ != null)
+			{
+				for (int k = 0; k < array4.Length - 1; k++)
+				{
+					for (int l = array4.Length - 1; l > k; l--)
+					{
+						int num = array4[l - 1];
+						int num2 = array4[l];
+						if (this.equipPartsCategories_[num][0] >= this.equipPartsCategories_[num][1] && this.equipPartsCategories_[num2][0] < this.equipPartsCategories_[num2][1])
+						{
+							main.Util.ArrayChange(array4, l - 1, l);
+						}
+					}
+				}
+			}
+			// array5 maps a category id to its sorted position, for use in the row sort key.
+			int[] array5 = new int[this.apdat_.partsCategoryData_.Length];
+			for (int m = 0; m < array4.Length; m++)
+			{
+				array5[array4[m]] = m;
+			}
+			java.util.Vector vector = new java.util.Vector();
+			for (int n = -1; n < array4.Length; n++)
+			{
+				java.util.Vector vector2 = new java.util.Vector();
+				for (int num3 = 0; num3 < partsList.Size(); num3++)
+				{
+					object[] array6 = (object[])partsList.ElementAt(num3);
+					if (n == -1 || ((Parts)array6[0]).GetCategoryId() == array4[n])
+					{
+						vector2.AddElement(array6);
+					}
+				}
+				if (n == -1 || vector2.Size() > 0)
+				{
+					java.util.Vector vector3 = new java.util.Vector();
+					java.util.Vector vector4 = new java.util.Vector();
+					// Group 0 is the null airplane, so parts with no owner always come first.
+					vector3.AddElement(null);
+					vector4.AddElement(new java.util.Vector());
+					for (int num4 = 0; num4 < vector2.Size(); num4++)
+					{
+						object[] array7 = (object[])vector2.ElementAt(num4);
+						Parts parts = (Parts)array7[0];
+						Airplane airplane = (Airplane)((1 < array7.Length) ? array7[1] : null);
+						int num5 = vector3.IndexOf(airplane);
+						if (num5 == -1)
+						{
+							vector3.AddElement(airplane);
+							vector4.AddElement(new java.util.Vector());
+							num5 = vector3.Size() - 1;
+						}
+						java.util.Vector vector5 = (java.util.Vector)vector4.ElementAt(num5);
+						vector5.AddElement(parts);
+					}
+					for (int num6 = 0; num6 < vector3.Size(); num6++)
+					{
+						java.util.Vector vector6 = (java.util.Vector)vector4.ElementAt(num6);
+						for (int num7 = 0; num7 < vector6.Size() - 1; num7++)
+						{
+							for (int num8 = vector6.Size() - 1; num8 > num7; num8--)
+							{
+								Parts parts2 = (Parts)vector6.ElementAt(num8 - 1);
+								Parts parts3 = (Parts)vector6.ElementAt(num8);
+								// Sort key = category rank * 10,000,000 + sort_; for example rank
+								// 2 with sort_ 15 gives 20000015. This assumes sort_ stays below
+								// 10,000,000.
+								int num9 = array5[parts2.GetCategoryId()] * 10000000 + parts2.GetData().sort_;
+								int num10 = array5[parts3.GetCategoryId()] * 10000000 + parts3.GetData().sort_;
+								if (num9 > num10)
+								{
+									main.Util.ArrayChange(vector6, num8 - 1, num8);
+								}
+							}
+						}
+						if (remove)
+						{
+							// Each group gets a leading null that becomes the remove-part row;
+							// this happens before the size check, so empty groups are still
+							// listed.
+							vector6.InsertElementAt(null, 0);
+						}
+					}
+					java.util.Vector vector7 = new java.util.Vector();
+					for (int num11 = 0; num11 < vector3.Size(); num11++)
+					{
+						Airplane airplane2 = (Airplane)vector3.ElementAt(num11);
+						java.util.Vector vector8 = (java.util.Vector)vector4.ElementAt(num11);
+						if (vector8.Size() != 0)
+						{
+							if (airplane2 != null)
+							{
+								vector7.AddElement(new DataPack(airplane2));
+							}
+							for (int num12 = 0; num12 < vector8.Size(); num12++)
+							{
+								Parts parts4 = (Parts)vector8.ElementAt(num12);
+								vector7.AddElement(new DataPack(parts4));
+							}
+						}
+					}
+					vector.AddElement(new object[]
+					{
+						new JInteger((n == -1) ? -1 : array4[n]),
+						vector7
+					});
+				}
+			}
+			// With exactly one category the category page would repeat the "all" page, so it is
+			// dropped.
+			if (vector.Size() == 2)
+			{
+				vector.RemoveElementAt(1);
+			}
+			return vector;
+		}
+
+		/// <summary>
+		/// Uses the item the floor's lab task targets, if a task is set.
+		/// </summary>
+		private int[] DrawFloorView(Graphics g, int x, int y, int width, int height, HangarFloor floor)
+		{
+			DataPack target = null;
+			if (floor.laboTask_ != null && floor.laboTask_.type_ != -1)
+			{
+				target = floor.laboTask_.target_;
+			}
+			return this.DrawFloorView(g, x, y, width, height, floor, target);
+		}
+
+		/// <summary>
+		/// Draws the floor, its animated equipment and the given item inside a clip. Returns the
+		/// center-x and bottom-y it used, in a shared array that the next call overwrites.
+		/// </summary>
+		private int[] DrawFloorView(Graphics g, int x, int y, int width, int height, HangarFloor floor, DataPack data)
+		{
+			g.SetColor(0, 0, 0);
+			g.DrawRect2((float)(x - 1), (float)(y - 1), (float)(width + 2), (float)(height + 2));
+			g.ClipRect((float)x, (float)y, (float)width, (float)height, true);
+			int num = x + width / 2;
+			int num2 = y + height;
+			if (data != null && data.type_ == 2)
+			{
+				Airplane plane = data.GetPlane();
+				int[] renderRect = Fighter.GetRenderRect(plane.GetShapePattern(0), 2, 1f, 0f, false);
+				// A wide plane shifts the center left so its right edge stays inside the view.
+				if (width / 2 < renderRect[0] + renderRect[2])
+				{
+					num -= renderRect[0] + renderRect[2] - width / 2;
+				}
+			}
+			int[] floorPosition = this.apdat_.hangar_.GetFloorPosition(floor.xi_, 0);
+			this.apdat_.resHangar_.DrawSeb(g, (float)(num - floorPosition[0]), (float)(num2 - 80 + 10), 1);
+			if (floor.state_ == 1)
+			{
+				this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 46, 0);
+			}
+			else
+			{
+				int num3 = 0;
+				if (floor.modelId_ == 5)
+				{
+					// Model 5 cycles 4 frames, one per 2 ticks.
+					num3 = this.loopCounter_ / 2 % 4;
+				}
+				this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, floor.GetData().seb_, num3);
+				if (floor.modelId_ == 3)
+				{
+					int num4 = 4;
+					// A running task makes the animation twice as fast (a frame every 2 ticks
+					// instead of 4).
+					if (floor.laboTask_.type_ != -1 && floor.laboTask_.start_)
+					{
+						num4 = 2;
+					}
+					this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 17, this.loopCounter_ / num4 % 4);
+					this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 18, this.loopCounter_ / num4 % 4);
+					if (floor.laboTask_.type_ != -1 && floor.laboTask_.start_)
+					{
+						this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 19, this.loopCounter_ / num4 % 4);
+						this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 20, this.loopCounter_ / num4 % 4);
+					}
+					this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 21, this.loopCounter_ / num4 % 4);
+					if (floor.laboTask_.type_ == 3 && !floor.laboTask_.start_)
+					{
+						int num5 = 15;
+						for (int i = 0; i < floor.laboTask_.workData_.Size(); i++)
+						{
+							// Icons are centred on the view 15 pixels apart; for example 3 icons
+							// sit at -15, 0 and +15 from the center.
+							int num6 = x + width / 2 - (floor.laboTask_.workData_.Size() - 1) * num5 / 2 + i * num5;
+							int num7 = num2 - 12;
+							DataPack dataPack = (DataPack)floor.laboTask_.workData_.ElementAt(i);
+							this.apdat_.resCom_.DrawSeb(g, (float)(num6 - 7), (float)(num7 - 14), 104, 1);
+							this.apdat_.resCom_.DrawSeb(g, (float)(num6 - 7), (float)(num7 - 14), 9, dataPack.GetItemData(true).icon_);
+						}
+					}
+					if (floor.laboTask_.type_ == 4 && !floor.laboTask_.start_)
+					{
+						TechnologyData technology = floor.laboTask_.target_.GetTechnology();
+						int num8 = x + width / 2;
+						int num9 = num2 - 12;
+						this.apdat_.DrawIcon(g, num8 - 13, num9 - 18, technology.icon_, false);
+					}
+					if (floor.laboTask_.type_ != -1 && floor.laboTask_.start_ && !floor.laboTask_.end_)
+					{
+						// An 8-frame cycle with frames 1 to 4 shown, so the effect is visible half
+						// the time.
+						num3 = this.loopCounter_ / num4 % 8;
+						if (1 <= num3 && num3 <= 4)
+						{
+							this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 28, num3 - 1);
+						}
+						this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 29, 0);
+						this.apdat_.DrawLaboMessage(g, num, num2, this.floor_);
+					}
+				}
+				if (floor.modelId_ == 7 || floor.modelId_ == 6)
+				{
+					int num10 = (floor.modelId_ == 6) ? 42 : 45;
+					if (floor.param_[0] != -1)
+					{
+						// Bobs 2 pixels, switching every 8 ticks. A param_[0] of -1 means nothing
+						// is drawn.
+						this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)(num2 + 2 - 45 - this.loopCounter_ / 8 % 2 * 2), num10, floor.param_[0]);
+					}
+				}
+				if (data != null)
+				{
+					if (data.type_ == 2)
+					{
+						Airplane plane2 = data.GetPlane();
+						this.apdat_.DrawAirplane(g, num, num2 - 15, 0, 2, plane2, 0, null, 3, 100, true, 0, false);
+					}
+					else if (data.type_ == 0 || data.type_ == 4)
+					{
+						this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)(num2 - 10), 32);
+						Parts parts = data.GetParts();
+						PartsData partsData = data.GetPartsData();
+						if (parts != null)
+						{
+							partsData = parts.GetData();
+						}
+						if (partsData.IsArms())
+						{
+							// The first pass draws a half-transparent copy one pixel lower,
+							// clipped to below the cart top; then the part is drawn normally over
+							// it.
+							g.SetClip(0f, (float)(num2 - 24 - 2), 240f, 240f);
+							g.SetRenderMode(1, 0, 128);
+							if (parts != null)
+							{
+								this.apdat_.DrawParts(g, num, num2 - 24 + partsData.cartOffset_[1] + 1, parts, 66);
+							}
+							else
+							{
+								this.apdat_.DrawParts(g, num, num2 - 24 + partsData.cartOffset_[1] + 1, partsData, 66);
+							}
+							g.SetRenderMode();
+							g.ClearClip();
+							if (parts != null)
+							{
+								this.apdat_.DrawParts(g, num, num2 - 24 + partsData.cartOffset_[1], parts, 66);
+							}
+							else
+							{
+								this.apdat_.DrawParts(g, num, num2 - 24 + partsData.cartOffset_[1], partsData, 66);
+							}
+						}
+						else
+						{
+							this.apdat_.resHangar_.DrawSeb(g, (float)(num - 8), (float)(num2 - 24 - 16), 34);
+							if (parts != null)
+							{
+								this.apdat_.DrawIcon(g, num - 8, num2 - 24 - 16, parts, true, true, true, true, null);
+							}
+							else
+							{
+								this.apdat_.DrawIcon(g, num - 8, num2 - 24 - 16, partsData, true, null);
+							}
+						}
+					}
+				}
+			}
+			// Ends the clip set by ClipRect at the top; every path must reach here.
+			g.PopClip();
+			drawFloorView_reult[0] = num;
+			drawFloorView_reult[1] = num2;
+			return drawFloorView_reult;
+		}
+
+		/// <summary>
+		/// Draws count filled cells out of max. With active set, the next unfilled cell gets an
+		/// orange frame. A max of zero or less draws nothing.
+		/// </summary>
+		public void DrawSkillGauge(Graphics g, int left, int right, int y, int count, int max, bool active)
+		{
+			if (max <= 0)
+			{
+				return;
+			}
+			Seb seb = this.apdat_.resCom_.seb[122];
+			// Below 10 cells, each cell is stretched across an even share of left to right. At 10
+			// or more, fixed 2-pixel cells are drawn centred instead.
+			if (max < 10)
+			{
+				for (int i = 0; i < max; i++)
+				{
+					int[] evenlyDivisionArea = this.apdat_.GetEvenlyDivisionArea(left, right, 0, i, max);
+					if (i == max - 1)
+					{
+						// The last cell is pinned to right so rounding leaves no gap.
+						evenlyDivisionArea[1] = right;
+					}
+					int num = evenlyDivisionArea[1] - evenlyDivisionArea[0] + 1;
+					int num2 = 0;
+					if (i < count)
+					{
+						num2 = 1;
+					}
+					if (active && num2 == 0 && i == count)
+					{
+						g.SetColor(Graphics.GetColorOfRGB(255, 128, 0));
+						g.FillRect((float)(evenlyDivisionArea[0] - 1), (float)(y - 1), (float)num, 12f);
+					}
+					int[] sprite = seb.GetSprite(num2, 0);
+					Image image = this.apdat_.resCom_.img[sprite[1]];
+					int num3 = sprite[4] / 2;
+					int num4 = sprite[4] / 2;
+					int num5 = num - (num3 + num4);
+					// When a cell is narrower than both sprite end caps, the caps are trimmed one
+					// pixel at a time, alternating left and right, until they fit.
+					while (num5 < 0)
+					{
+						num3--;
+						num5++;
+						if (num5 < 0)
+						{
+							num4--;
+							num5++;
+						}
+					}
+					g.DrawImage(image, (float)evenlyDivisionArea[0], (float)y, sprite[2], sprite[3], num3, sprite[5]);
+					g.DrawImage(image, (float)(evenlyDivisionArea[1] - num4), (float)y, sprite[2] + sprite[4] - num4, sprite[3], num4, sprite[5]);
+					for (int j = 0; j < num5; j++)
+					{
+						g.DrawImage(image, (float)(evenlyDivisionArea[0] + num3 + j), (float)y, sprite[2] + num3, sprite[3], 1, sprite[5]);
+					}
+					if (active && num2 == 0 && i == count)
+					{
+						g.SetColor(Graphics.GetColorOfRGB(255, 128, 0));
+						g.DrawRect((float)(evenlyDivisionArea[0] - 1), (float)(y - 1), (float)(num - 1), 11f);
+					}
+				}
+			}
+			else
+			{
+				// Total width is 2 pixels per cell plus one for the leading cap; for example 12
+				// cells take 25 pixels.
+				int num6 = max * 2 + 1;
+				int num7 = left + AppData.ClampMax((right - left - num6) / 2, 0);
+				int num8 = 0;
+				int num9 = 0;
+				for (int k = 0; k < max; k++)
+				{
+					int num10 = 2;
+					if (k < count)
+					{
+						num10 = 5;
+					}
+					int num11 = num7;
+					int num12 = 2;
+					if (k == 0)
+					{
+						num12++;
+					}
+					if (k == 0)
+					{
+						this.apdat_.resCom_.DrawSeb(g, (float)num11, (float)y, 122, num10);
+						num11++;
+					}
+					if (active && num10 == 2 && k == count)
+					{
+						num8 = num11;
+						num9 = 1;
+					}
+					if (k == max - 1)
+					{
+						this.apdat_.resCom_.DrawSeb(g, (float)num11, (float)y, 122, num10 + 2);
+					}
+					else
+					{
+						this.apdat_.resCom_.DrawSeb(g, (float)num11, (float)y, 122, num10 + 1);
+					}
+					num11 += 2;
+					// The first step advances 3 pixels because of the leading cap, and every later
+					// step advances 2.
+					num7 += num12;
+				}
+				if (num9 > 0)
+				{
+					g.SetColor(Graphics.GetColorOfRGB(255, 128, 0));
+					g.DrawRect2((float)(num8 - 1), (float)(y - 1), (float)(num9 + 2), 12f);
+				}
+			}
+		}
+	}
+}

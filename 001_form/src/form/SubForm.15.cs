@@ -1,0 +1,987 @@
+using System;
+using java.lang;
+using java.util;
+using bririlin.unity;
+using bririlin.unity.surface;
+using bririlin.unity.ui;
+using dalviren;
+using dalviren.panel;
+using main;
+
+namespace form
+{
+public partial class SubForm:MyFormBase,java.lang.JRunnable
+{
+	private void ShopProcess(bool free = false)
+	{
+		game.DataPack dataPack = (game.DataPack)this.aryList_[this.page_].ElementAt(this.select_);
+		bririlin.unity.form.FormBase formBase = null;
+		this.switch1_ = true;
+		if (this.type_ == 100)
+		{
+			long num = 0L;
+			if (dataPack.type_ == 10)
+			{
+				num = dataPack.GetItem().GetPurchasePrice();
+			}
+			else if (dataPack.type_ == 0)
+			{
+				num = dataPack.GetParts().GetPurchasePrice();
+			}
+			else if (dataPack.type_ == 2)
+			{
+				num = dataPack.GetPlane().GetPurchasePrice();
+			}
+			// Slot 3 of list5_ holds the event to fire on purchase; -1 means no event.
+			if (this.list5_[3] != -1)
+			{
+				this.apdat_.ExecEvent(this.list5_[3], dataPack.GetName() + "\t" + MyFormBase.YEN(num));
+			}
+			this.ShopPurchaseGoods(dataPack);
+		}
+		else
+		{
+			if (this.list5_[3] != -1)
+			{
+				this.apdat_.ExecEvent(this.list5_[3], dataPack.GetName());
+			}
+			game.DataPack dataPack2 = this.ShopBuyGoods(dataPack, free);
+		}
+		// Buying can remove the entry from the list, so the cursor is clamped back into range. On
+		// an empty list ClampMax gives -1, and ClampMin then brings it back to 0.
+		this.select_ = AppData.ClampMax(this.select_, this.aryList_[this.page_].Size() - 1);
+		this.select_ = AppData.ClampMin(this.select_, 0);
+		if (this.type_ == 176)
+		{
+			this.ScrollUpdate(this.aryList_[this.page_].Size(), this.SHOW_MEDALSHOP_H);
+		}
+		else
+		{
+			this.ScrollUpdate(this.aryList_[this.page_].Size(), 5);
+		}
+	}
+
+	public void UpdateTest()
+	{
+		bool flag = false;
+		if (this.dialog_ != null)
+		{
+			if (this.dialog_.result_ == 0)
+			{
+				flag = true;
+			}
+			this.dialog_ = null;
+		}
+		if (!flag)
+		{
+			if (this.canvas_.CheckKeyRepeat(131072))
+			{
+				// Up and down wrap around the rows of the current page; adding Length before the
+				// modulo keeps the index non-negative when stepping up from row 0.
+				this.select_ = (this.select_ - 1 + this.clist1_[this.page_].Length) % this.clist1_[this.page_].Length;
+			}
+			else if (this.canvas_.CheckKeyRepeat(524288))
+			{
+				this.select_ = (this.select_ + 1 + this.clist1_[this.page_].Length) % this.clist1_[this.page_].Length;
+			}
+			int[] array = this.clist1_[this.page_][this.select_];
+			int num = array[0];
+			if (this.page_ == 1 && num == 5)
+			{
+				this.frame2_++;
+			}
+			else
+			{
+				this.frame2_ = 0;
+			}
+			this.formMan_.DrawAllForms();
+			if (num == 1)
+			{
+				int[] array2 = this.qlist1_[0];
+				int num2 = array[1];
+				if (this.canvas_.CheckKeyRepeat(65536))
+				{
+					array[1] = (array[1] - 1 + array2.Length) % array2.Length;
+				}
+				else if (this.canvas_.CheckKeyRepeat(262144))
+				{
+					array[1] = (array[1] + 1 + array2.Length) % array2.Length;
+				}
+				// Runs only when the gender really changed: the face list is rebuilt for the new
+				// gender and the face row takes that gender's remembered face index from list5_.
+				if (num2 != array[1])
+				{
+					this.chara_.gender_ = array[1];
+					Vector vector = new Vector();
+					for (int i = 0; i < data.Character.PC_HEADS[this.chara_.gender_].Length; i++)
+					{
+						vector.AddElement(new JInteger(data.Character.PC_HEADS[this.chara_.gender_][i]));
+					}
+					this.qlist1_[1] = main.Util.IntegerVectorToIntAry(vector);
+					// This relies on the face row sitting right after the gender row on the page.
+					this.clist1_[this.page_][this.select_ + 1][1] = this.list5_[this.chara_.gender_];
+					// The name is replaced only if it still equals the default name of the
+					// previous gender, so a name the player typed is kept.
+					if (StringEx.Length(this.chara_.name_) > 0 && SubForm.CREATEPC_DEFAULT_NAMES[num2][0].Equals(this.chara_.name_))
+					{
+						this.chara_.name_ = SubForm.CREATEPC_DEFAULT_NAMES[this.chara_.gender_][0];
+						this.chara_.omit_ = SubForm.CREATEPC_DEFAULT_NAMES[this.chara_.gender_][1];
+					}
+				}
+			}
+			else if (num == 2)
+			{
+				int[] array3 = this.qlist1_[1];
+				if (this.canvas_.CheckKeyRepeat(65536))
+				{
+					array[1] = (array[1] - 1 + array3.Length) % array3.Length;
+				}
+				else if (this.canvas_.CheckKeyRepeat(262144))
+				{
+					array[1] = (array[1] + 1 + array3.Length) % array3.Length;
+				}
+				// The chosen face index is remembered per gender in list5_, so switching gender
+				// and back restores it.
+				this.list5_[this.chara_.gender_] = array[1];
+			}
+			else if (num == 3)
+			{
+				int[] array4 = this.qlist1_[2];
+				if (this.canvas_.CheckKeyRepeat(65536))
+				{
+					array[1] = (array[1] - 1 + array4.Length) % array4.Length;
+				}
+				else if (this.canvas_.CheckKeyRepeat(262144))
+				{
+					array[1] = (array[1] + 1 + array4.Length) % array4.Length;
+				}
+			}
+			else if (num == 4)
+			{
+				// Points move one per key repeat. Left returns points from this stat to the pool
+				// in value1_; right spends pool points, never taking a stat's base plus added
+				// points past 50.
+				int num3 = 1;
+				int num4 = array[1];
+				if (this.canvas_.CheckKeyRepeat(65536) && array[2] > 0)
+				{
+					num3 = AppData.ClampMax(num3, array[2]);
+					array[2] -= num3;
+					this.value1_ += num3;
+				}
+				else if (this.canvas_.CheckKeyRepeat(262144) && this.value1_ > 0 && (int)this.chara_.status_[num4] + array[2] < 50)
+				{
+					int num5 = AppData.ClampMax(num3, this.value1_);
+					// Example: base 47 with 2 added gives 50 - 49 = 1, so at most one more point
+					// can be added.
+					num5 = AppData.ClampMax(num5, 50 - ((int)this.chara_.status_[num4] + array[2]));
+					array[2] += num5;
+					this.value1_ -= num5;
+				}
+			}
+			if (this.canvas_.CheckKeyPulse(1048576))
+			{
+				if (num == 0)
+				{
+					string label = (this.type_ == 56) ? MyFormBase.LT("リーダーの名前(全角６文字)") : MyFormBase.LT("弟子の名前(全角６文字)");
+					MainPanel mainPanel = new MainPanel(label, this.chara_.name_, 12);
+					mainPanel.Show(this.canvas_, delegate(string name)
+					{
+						if (name != null && !this.chara_.name_.Equals(name))
+						{
+							this.chara_.name_ = name;
+							string text = string.Empty;
+							int num11 = 0;
+							int num12 = 0;
+							// The short name is cut from the start of the full name. The width
+							// limit is set by the first character: 5 when it measures 1 (as
+							// returned by GetStringLength), otherwise 4; stop at the first
+							// character that would go past it. Example: two characters of width 2
+							// give 4, so a third one is dropped.
+							for (int l = 0; l < StringEx.Length(name); l++)
+							{
+								char c = StringEx.CharAt(name, l);
+								int stringLength = main.Util.GetStringLength(JString.ValueOf(c));
+								if (l == 0)
+								{
+									if (stringLength == 1)
+									{
+										num12 = 5;
+									}
+									else
+									{
+										num12 = 4;
+									}
+								}
+								num11 += stringLength;
+								if (num11 > num12)
+								{
+									break;
+								}
+								text += JString.ValueOf(c);
+							}
+							this.chara_.omit_ = text;
+						}
+					});
+					return;
+				}
+				if (num == 6)
+				{
+					string label2 = (this.type_ == 56) ? MyFormBase.LT("リーダーの略称(全角2.5文字)") : MyFormBase.LT("弟子の略称(全角2.5文字)");
+					MainPanel mainPanel2 = new MainPanel(label2, this.chara_.omit_, 5);
+					mainPanel2.Show(this.canvas_, delegate(string name)
+					{
+						if (name != null)
+						{
+							this.chara_.omit_ = name;
+						}
+					});
+					return;
+				}
+				if (num == 7)
+				{
+					this.ResetPcStatus();
+				}
+				else if (num == 5)
+				{
+					// Page 0 moves on only when the name and short name are both non-blank after
+					// trimming. Page 1 finishes only when the pool value1_ has been fully spent.
+					if (this.page_ == 0)
+					{
+						if (StringEx.Length(this.chara_.name_.Trim()) == 0)
+						{
+							return;
+						}
+						if (StringEx.Length(this.chara_.omit_.Trim()) == 0)
+						{
+							return;
+						}
+						this.page_++;
+						this.select_ = 0;
+					}
+					else
+					{
+						if (this.value1_ > 0)
+						{
+							return;
+						}
+						flag = true;
+					}
+				}
+			}
+			else if (this.apdat_.IsPushSoftLabel(3))
+			{
+				if (this.page_ == 0)
+				{
+					return;
+				}
+				this.page_--;
+				// Coming back to page 0 puts the cursor on row 5.
+				this.select_ = 5;
+			}
+			else if (this.apdat_.IsPushSoftLabel(32))
+			{
+				if (this.page_ == 0)
+				{
+					this.ResetRandomChara(this.chara_, false);
+					Vector vector2 = new Vector();
+					for (int j = 0; j < data.Character.PC_HEADS[this.chara_.gender_].Length; j++)
+					{
+						vector2.AddElement(new JInteger(data.Character.PC_HEADS[this.chara_.gender_][j]));
+					}
+					this.qlist1_[1] = main.Util.IntegerVectorToIntAry(vector2);
+					this.clist1_[0][2][1] = this.chara_.gender_;
+					// Search returns -1 when the random head is not in the new face list; in that
+					// case the face row keeps its old index.
+					int num6 = main.Util.Search(this.qlist1_[1], (int)this.chara_.head_, 0, -1);
+					if (num6 != -1)
+					{
+						this.clist1_[0][3][1] = num6;
+					}
+					this.clist1_[0][4][1] = main.Util.Search(this.qlist1_[2], (int)this.chara_.job_, 0, -1);
+				}
+				else
+				{
+					this.ResetPcStatus();
+				}
+			}
+		}
+		if (flag)
+		{
+			// A confirmed character starts with no job ranks or skill levels and an empty skill
+			// slot in every position (-1).
+			for (int k = 0; k < this.chara_.jobRank_.Length; k++)
+			{
+				this.chara_.jobRank_[k] = 0;
+			}
+			for (int l2 = 0; l2 < this.chara_.skillLevel_.Length; l2++)
+			{
+				this.chara_.skillLevel_[l2] = 0;
+			}
+			for (int l3 = 0; l3 < this.chara_.skillLevelMax_.Length; l3++)
+			{
+				this.chara_.skillLevelMax_[l3] = 0;
+			}
+			for (int num7 = 0; num7 < this.chara_.equipSkill_.Length; num7++)
+			{
+				this.chara_.equipSkill_[num7] = -1;
+			}
+			// Gender, face and job are stored as row indexes on page 0 (rows 2, 3 and 4), so they
+			// are mapped back through qlist1_ to the real values before ChangeJob runs.
+			this.chara_.gender_ = this.qlist1_[0][this.clist1_[0][2][1]];
+			this.chara_.head_ = this.qlist1_[1][this.clist1_[0][3][1]];
+			this.chara_.job_ = this.qlist1_[2][this.clist1_[0][4][1]];
+			// Status rows (kind 4) hold the stat index in slot 1 and the points added in slot 2;
+			// the added points are only folded into status_ here, once creation is confirmed.
+			for (int num8 = 0; num8 < this.clist1_.Length; num8++)
+			{
+				for (int num9 = 0; num9 < this.clist1_[num8].Length; num9++)
+				{
+					if (this.clist1_[num8][num9][0] == 4)
+					{
+						this.chara_.status_[this.clist1_[num8][num9][1]] += (short)this.clist1_[num8][num9][2];
+					}
+				}
+			}
+			this.chara_.ChangeJob(this.chara_.job_, false);
+			return;
+		}
+	}
+
+	public void DrawTest(Graphics g)
+	{
+		int num = 218;
+		int num2 = 170;
+		if (this.page_ == 1)
+		{
+			num -= 40;
+			num2 += 36;
+		}
+		if (this.page_ == 0)
+		{
+			num2 += 32;
+		}
+		else if (this.page_ == 1)
+		{
+			num2 += 44;
+		}
+		string s = MyFormBase.LT("リーダーの作成");
+		if (this.type_ == 82)
+		{
+			s = MyFormBase.LT("弟子の作成");
+		}
+		int[] array = this.DrawWindow(g, num, num2, s, 8, 24, 21, 4);
+		int num3 = array[9] + 10;
+		int num4 = MyFormBase.GetBoxHeaderY(array[6]);
+		int[] array2 = this.clist1_[this.page_][this.select_];
+		int num5 = array2[0];
+		int num6 = 0;
+		int num7 = 0;
+		int num8 = 0;
+		// Scans every page for the gender, face and job rows, so the preview is right whichever
+		// page is showing.
+		for (int i = 0; i < this.clist1_.Length; i++)
+		{
+			for (int j = 0; j < this.clist1_[i].Length; j++)
+			{
+				if (this.clist1_[i][j][0] == 1)
+				{
+					num6 = this.clist1_[i][j][1];
+				}
+				if (this.clist1_[i][j][0] == 2)
+				{
+					num7 = this.clist1_[i][j][1];
+				}
+				if (this.clist1_[i][j][0] == 3)
+				{
+					num8 = this.clist1_[i][j][1];
+				}
+			}
+		}
+		data.JobData jobData = this.apdat_.jobData_[(int)this.qlist1_[2][num8]];
+		g.SetColor(60, 100, 200);
+		string text = MyFormBase.LT("↑↓で移動 ");
+		if (num5 == 0 || num5 == 6)
+		{
+			text += MyFormBase.LT("決定ｷｰで変更");
+		}
+		else if (num5 == 1 || num5 == 2 || num5 == 3)
+		{
+			text += MyFormBase.LT("左右ｷｰで変更");
+		}
+		else if (num5 == 5)
+		{
+			if (this.page_ == 0)
+			{
+				text += MyFormBase.LT("決定ｷｰで次へ");
+			}
+			else if (this.arg1_ == 0)
+			{
+				text += MyFormBase.LT("決定ｷｰでｽﾀｰﾄ");
+			}
+			else
+			{
+				text += MyFormBase.LT("決定ｷｰで完了");
+			}
+		}
+		else if (num5 == 4)
+		{
+			text += MyFormBase.LT("左右ｷｰで増減");
+		}
+		else if (num5 == 7)
+		{
+			text = MyFormBase.LT("↑↓←→で移動 決定ｷｰでﾘｾｯﾄ");
+		}
+		if (num5 == 3)
+		{
+			g.DrawString2(jobData.explain_, 120f, (float)num4, 2);
+		}
+		else if (num5 == 4)
+		{
+			g.DrawString2(data.Character.STATUSEXPLAIN[array2[1]], 120f, (float)num4, 2);
+		}
+		else
+		{
+			g.DrawString(text, 120f, (float)num4, 2);
+		}
+		int num9 = 24;
+		num4 = array[6] + 13;
+		int num10 = num4;
+		num3 = array[9] + SubForm.TYPE_LOTTERY_SELECT;
+		int num11 = array[7] - 10;
+		int num12 = num3 + 24 + 5;
+		num10 = num4;
+		if (this.page_ == 0)
+		{
+			// On page 0 the character is updated every frame from the current choices so the
+			// preview figure follows them live.
+			this.chara_.job_ = jobData.id_;
+			this.chara_.gender_ = num6;
+			this.chara_.head_ = this.qlist1_[1][num7];
+			int x = array[9] + 36;
+			int y = num10 + 48 + 16;
+			this.apdat_.DrawHuman(g, x, y, 3, this.apdat_.GetBodyFrame(3, this.loopCounter_), this.chara_, 0, 0, -1);
+			for (int k = 0; k < 5; k++)
+			{
+				if (k == 0)
+				{
+					g.SetColor(60, 100, 200);
+					g.DrawString(MyFormBase.LT("名前"), (float)num3, (float)num10);
+					string text2 = this.chara_.name_;
+					g.SetColor(0, 0, 0);
+					if (StringEx.Length(text2) == 0)
+					{
+						text2 = MyFormBase.LT("(未設定)");
+						g.SetColor(128, 128, 128);
+					}
+					int[] array3 = this.DrawSelect(g, text2, num12, num10, num11 - num12, 2, num5 == 0, num5 == 0);
+					surface.GameView.AddTouch(g, 3, array3[0], array3[1], array3[2], array3[3], 131072 | k, TouchOption.Create(256));
+				}
+				if (k == 1)
+				{
+					g.SetColor(60, 100, 200);
+					g.DrawString(MyFormBase.LT("略称"), (float)num3, (float)num10);
+					string text3 = this.chara_.omit_;
+					g.SetColor(0, 0, 0);
+					if (StringEx.Length(text3) == 0)
+					{
+						text3 = MyFormBase.LT("(未設定)");
+						g.SetColor(128, 128, 128);
+					}
+					int[] array4 = this.DrawSelect(g, text3, num12, num10, num11 - num12, 2, num5 == 6, num5 == 6);
+					surface.GameView.AddTouch(g, 3, array4[0], array4[1], array4[2], array4[3], 131072 | k, TouchOption.Create(256));
+				}
+				if (k == 2)
+				{
+					g.SetColor(60, 100, 200);
+					g.DrawString(MyFormBase.LT("性別"), (float)num3, (float)num10);
+					g.SetColor(0, 0, 0);
+					int[] array5 = this.DrawSelect(g, data.Character.GENDERNAMES[num6], num12, num10, num11 - num12, 2, false, false);
+					surface.GameView.AddTouch(g, 27, num12 + 10 - this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 0, 131072 | k, TouchOption.Create(4));
+					surface.GameView.AddTouch(g, 28, num11 - 10 + this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 1, 131072 | k, TouchOption.Create(4));
+				}
+				if (k == 3)
+				{
+					g.SetColor(60, 100, 200);
+					g.DrawString(MyFormBase.LT("顔"), (float)(num3 + 6), (float)num10);
+					g.SetColor(0, 0, 0);
+					int[] array6 = this.DrawSelect(g, JString.ValueOf(num7 + 1), num12, num10, num11 - num12, 2, false, false);
+					surface.GameView.AddTouch(g, 27, num12 + 10 - this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 0, 131072 | k, TouchOption.Create(4));
+					surface.GameView.AddTouch(g, 28, num11 - 10 + this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 1, 131072 | k, TouchOption.Create(4));
+				}
+				if (k == 4)
+				{
+					g.SetColor(60, 100, 200);
+					g.DrawString(MyFormBase.LT("職業"), (float)num3, (float)num10);
+					g.SetColor(30, 30, 30);
+					int num13 = g.GetFont((Font)null).StringWidth(jobData.name_) + 20;
+					this.apdat_.resCom_.DrawSeb(g, (float)(num12 + (num11 - num12) / 2 - num13 / 2), (float)(num10 - 3), 79, jobData.icon_);
+					g.DrawString(jobData.name_, (float)(num12 + (num11 - num12) / 2 - num13 / 2 + 20), (float)num10);
+					surface.GameView.AddTouch(g, 27, num12 + 10 - this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 0, 131072 | k, TouchOption.Create(4));
+					surface.GameView.AddTouch(g, 28, num11 - 10 + this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 1, 131072 | k, TouchOption.Create(4));
+				}
+				num10 += num9;
+			}
+		}
+		else
+		{
+			num3 = array[9] + 20;
+			num11 = array[7] - 20;
+			num12 = num11 - 50;
+			g.SetColor(60, 100, 200);
+			g.DrawString(MyFormBase.LT("残り"), (float)num3, (float)num10);
+			g.SetColor(30, 30, 30);
+			g.DrawString((long)this.value1_, (float)(num3 + 24 + 20), (float)num10, 4);
+			g.SetColor(60, 100, 200);
+			g.DrawString("P", (float)(num3 + 24 + 20 + 2), (float)num10);
+			int num14 = 34;
+			g.SetColor(0, 0, 0);
+			int[] array7 = this.DrawSelect(g, MyFormBase.LT("ﾗﾝﾀﾞﾑ"), num12 + (num11 - num12) / 2 - num14 / 2, num10, num14, 2, num5 == 7, num5 == 7);
+			surface.GameView.AddTouch(g, 3, array7[0], array7[1], array7[2], array7[3], 131072, TouchOption.Create(256));
+			num10 += num9 + 2;
+			for (int l = 0; l < 8; l++)
+			{
+				int num15 = l;
+				this.apdat_.resCom_.DrawSeb(g, (float)num3, (float)(num10 - 1), 86, data.Character.STATUSICONS[num15]);
+				g.SetColor(60, 100, 200);
+				g.DrawString(data.Character.STATUSNAME[num15], (float)(num3 + 20), (float)num10);
+				g.SetColor(30, 30, 30);
+				int num16 = 0;
+				// The value shown is base plus the points added on the matching status row, which
+				// are not applied to status_ until confirmation.
+				for (int m = 0; m < this.clist1_.Length; m++)
+				{
+					for (int n = 0; n < this.clist1_[m].Length; n++)
+					{
+						if (this.clist1_[m][n][0] == 4 && this.clist1_[m][n][1] == num15)
+						{
+							num16 = this.clist1_[m][n][2];
+						}
+					}
+				}
+				g.DrawString((long)((int)this.chara_.status_[num15] + num16), (float)(num12 + (num11 - num12) / 2), (float)num10, 2);
+				int num17 = -1;
+				int[] array8 = null;
+				for (int num18 = 0; num18 < this.clist1_[this.page_].Length; num18++)
+				{
+					if (this.clist1_[this.page_][num18][0] == 4 && this.clist1_[this.page_][num18][1] == num15)
+					{
+						array8 = this.clist1_[this.page_][num18];
+						num17 = num18;
+						break;
+					}
+				}
+				// array8 is taken from the current page's status rows. The left arrow appears only
+				// when points can be given back, and the right arrow only under the same rule as
+				// the key input (pool above 0 and total under 50).
+				if (array8[2] > 0)
+				{
+					surface.GameView.AddTouch(g, 27, num12 + 10 - this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 0, 131072 | num17, TouchOption.Create(4));
+				}
+				if (this.value1_ > 0 && (int)this.chara_.status_[num15] + num16 < 50)
+				{
+					surface.GameView.AddTouch(g, 28, num11 - 10 + this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 1, 131072 | num17, TouchOption.Create(4));
+				}
+				num10 += num9;
+			}
+		}
+		num4 = MyFormBase.GetBoxFooterY(array[8]);
+		g.SetColor(0, 0, 0);
+		if (this.page_ == 0)
+		{
+			int[] array9 = this.DrawCommand(g, MyFormBase.LT("次へ"), 120, num4, 2, num5 == 5, 10, num5 == 5);
+			// The touch code for the command button is the last row of the page, which the code
+			// expects to be the row of kind 5.
+			surface.GameView.AddTouch(g, 2, array9[0], array9[1], array9[2], array9[3], 131072 | this.clist1_[this.page_].Length - 1, TouchOption.Create(2));
+			return;
+		}
+		int[] array10;
+		if (this.type_ == 56 && this.arg1_ == 0)
+		{
+			array10 = this.DrawCommand(g, MyFormBase.LT("ゲームを開始する"), 120, num4, 2, num5 == 5, 10, num5 == 5);
+		}
+		else
+		{
+			array10 = this.DrawCommand(g, MyFormBase.LT("作成完了"), 120, num4, 2, num5 == 5, 10, num5 == 5);
+		}
+		surface.GameView.AddTouch(g, 2, array10[0], array10[1], array10[2], array10[3], 131072 | this.clist1_[this.page_].Length - 1, TouchOption.Create(2));
+		int num19 = 2;
+		int num20;
+		if (num5 == 5)
+		{
+			num19 = 5;
+			// On the confirm row the figure uses body pose 5, driven by frame2_; frame2_ only
+			// counts up while page 1's confirm row is selected, so the animation restarts from
+			// frame 0 each time it is selected.
+			num20 = (1 + this.apdat_.GetBodyFrame(num19, this.frame2_)) % 2;
+		}
+		else
+		{
+			num20 = this.apdat_.GetBodyFrame(num19, this.loopCounter_);
+		}
+		this.apdat_.DrawHuman(g, array[9] + 6, num4 + 14, num19, num20, this.chara_, 0, 0, -1);
+	}
+
+	/// <summary>
+	/// The loader is driven in stages. Stage 0 builds form 213 and calls Init; stage 1 calls
+	/// Update, Resume and CheckMainWindow; stage 2 draws once and then drops the form. Each call
+	/// runs on the UI thread and its exceptions are swallowed, so one failing call does not stop
+	/// the next.
+	/// </summary>
+	public static void MethodLoad(int prg)
+	{
+		if (prg == 0)
+		{
+			SubForm.methodLoad_ = new SubForm(213);
+			IApplication.GetCurrentApp().RunOnUiThread(delegate()
+			{
+				try
+				{
+					SubForm.methodLoad_.Init();
+				}
+				catch (global::System.Exception)
+				{
+				}
+			}, true);
+		}
+		if (prg == 1)
+		{
+			IApplication.GetCurrentApp().RunOnUiThread(delegate()
+			{
+				try
+				{
+					SubForm.methodLoad_.Update();
+				}
+				catch (global::System.Exception)
+				{
+				}
+				try
+				{
+					SubForm.methodLoad_.Resume();
+				}
+				catch (global::System.Exception)
+				{
+				}
+                try
+                {
+                    SubForm.methodLoad_.CheckMainWindow();
+                }
+                catch (global::System.Exception)
+                {
+                }
+            }, true);
+		}
+		if (prg == 2)
+		{
+			IApplication.GetCurrentApp().RunOnUiThread(delegate()
+			{
+				SubForm.methodLoad_.untilActiveHide_ = false;
+				SubForm.methodLoad_.waitArg_ = -1;
+				Graphics g = new Graphics();
+				try
+				{
+					SubForm.methodLoad_.Draw(g);
+				}
+				catch (global::System.Exception)
+				{
+				}
+			}, true);
+			// This line is outside the UI-thread delegate, while the delegate itself reads
+			// methodLoad_.
+			SubForm.methodLoad_ = null;
+		}
+	}
+
+	public void DrawEquipInfo(Graphics g, int[] wnd, data.ItemData item, data.Character chara = null, int equipIndex = -1)
+	{
+        // The ItemData is turned into the first game.Item held in itemTable_ for its id, and the
+        // other overload does the drawing.
+        DrawEquipInfo(g, wnd, item == null ? null : apdat_.itemTable_[item.id_][0], chara, equipIndex);
+    }
+
+	public void DrawEquipInfo(Graphics g, int[] wnd, game.Item item, data.Character chara = null, int equipIndex = -1)
+	{
+		data.ItemData itemData = null;
+		if (item != null)
+		{
+			itemData = item.GetData();
+		}
+        int num5 = wnd[8] - 21;
+        g.SetColor(AppData.COLOR_RULED_LINE);
+		g.DrawLine((float)(wnd[9] + 2), (float)num5, (float)(wnd[7] - 3), (float)num5, 1f);
+		g.DrawLine((float)(wnd[9] + 10 + 24 + 6), (float)num5, (float)(wnd[9] + 10 + 24 + 6), (float)(wnd[8] - 3), 1f);
+		num5 += 4;
+		if (itemData != null)
+		{
+			// When an item is given, its own equip slot replaces the equipIndex passed in; -1 then
+			// means there is nothing to show beyond the ruled lines.
+			equipIndex = itemData.GetEquipId();
+		}
+		if (equipIndex == -1)
+		{
+			return;
+		}
+		int num6 = data.Character.EQUIP_TO_CATEGORY[equipIndex];
+		if (item == null)
+		{
+			return;
+		}
+		string s = data.ItemData.CATEGORYNAMES[num6];
+		int num7 = wnd[9] + 10;
+		g.SetColor(60, 100, 200);
+		TextLayout.Draw(g, s, (float)(num7 - 5), (float)num5, 34f, 12f, Graphics.GetColorOfRGB(60, 100, 200), 0, 34);
+		num7 += 44;
+		if (item != null)
+		{
+			int num8 = itemData.equipStatus_.Length;
+			if (itemData.equipPotentText_.Length > 0)
+			{
+				num8++;
+			}
+			// Column count: the stat entries, plus one for the potential text when there is any.
+			// With a single stat and no text it still splits into two columns, so that stat only
+			// takes half the width.
+			int num9 = num8;
+			if (num9 <= 1 && itemData.equipPotentText_.Length == 0)
+			{
+				num9 = 2;
+			}
+			for (int i = 0; i < num8; i++)
+			{
+				int[] evenlyDivisionArea = this.apdat_.GetEvenlyDivisionArea(num7, wnd[7] - 15, 0, i, num9);
+				if (i < itemData.equipStatus_.Length)
+				{
+					int num10 = (int)itemData.equipStatus_[i][0];
+					g.SetColor(60, 100, 200);
+					g.DrawString(data.Character.STATUSNAME[num10], (float)evenlyDivisionArea[0], (float)num5);
+					int num11 = (int)itemData.equipStatus_[i][2];
+					if (num11 < 0)
+					{
+						g.SetColor(200, 0, 0);
+					}
+					else
+					{
+						g.SetColor(30, 30, 30);
+					}
+					if (chara != null)
+					{
+						// When a character is given, the colour compares the item with the one
+						// equipped in slot arg1_: 1 is drawn blue, -1 red, anything else dark
+						// grey.
+						int num12 = data.ItemData.EquipTest(chara.equips_[(int)this.arg1_], item, num10, (int)itemData.equipStatus_[i][1] == 1);
+						if (num12 == 1)
+						{
+							g.SetColor(0, 0, 200);
+						}
+						else if (num12 == -1)
+						{
+							g.SetColor(200, 0, 0);
+						}
+						else
+						{
+							g.SetColor(30, 30, 30);
+						}
+					}
+				    g.DrawString(
+				        (num11 > 0 ? "+" : string.Empty) + num11 +
+				        (itemData.equipStatus_[i][1] == 0 ? string.Empty : "%"),
+				        (float) (evenlyDivisionArea[0] + g.StringWidth(data.Character.STATUSNAME[num10]) + 1), (float) num5);
+				}
+				else
+				{
+					// When there are no stats, the potential text stretches out to the right edge.
+					if (i == 0)
+					{
+						evenlyDivisionArea[1] = wnd[7] - 15;
+					}
+					TextLayout.Draw(g, itemData.equipPotentText_, (float)evenlyDivisionArea[0], (float)num5, (float)(evenlyDivisionArea[1] - evenlyDivisionArea[0]), 12f, Graphics.GetColorOfRGB(30, 30, 30), 0, 33);
+				}
+			}
+		}
+	}
+
+    /// <summary>
+    /// The grid has a one-cell border; chip (i, j) is at [i + 1][j + 1]. Its size is at least 7 by
+    /// 30, and unused cells stay -1.
+    /// </summary>
+    private int[][] MakeMiniMap(data.StageData stage)
+    {
+        int num = -1;
+        int num2 = -1;
+        bool flag = true;
+        int num3 = AppData.ClampMin(stage.mapchips_.Length + 2, 7);
+        int num4 = AppData.ClampMin(stage.mapchips_[0].Length + 1, 30);
+        int[][] array = JTool.MakeArray<int[][]>(new int[]
+        {
+            num3,
+            num4
+        });
+        main.Util.ArrayInit(array, -1);
+        for (int i = 0; i < stage.mapchips_.Length; i++)
+        {
+            for (int j = 0; j < stage.mapchips_[i].Length; j++)
+            {
+                int[] array2 = stage.mapchips_[i][j];
+                int num5 = array2[2];
+                int num6 = j + 1;
+                int num7 = i + 1;
+                // flag remains true only when every chip with array2[1] != -1 has already been
+                // seen, which is what lets the 304 marker be drawn at the end.
+                if (array2[1] != -1 && stage.visibleMapChips_[i][j] == 0)
+                {
+                    flag = false;
+                }
+                if (num5 == 2 || num5 == 1)
+                {
+                    num = j + 1;
+                    num2 = i + 1;
+                }
+                // A kind-3 chip takes a code from 200 to 203, depending on which neighbour it is
+                // joined to. The right neighbour is tried first, then left, then below, then
+                // above.
+                if (num5 == 3)
+                {
+                    if (j + 1 < stage.mapchips_[i].Length && stage.mapchips_[i][j + 1][1] != -1)
+                    {
+                        array[num7][num6] = 201;
+                    }
+                    else if (0 <= j - 1 && stage.mapchips_[i][j - 1][1] != -1)
+                    {
+                        array[num7][num6] = 203;
+                    }
+                    else if (i + 1 < stage.mapchips_.Length && stage.mapchips_[i + 1][j][1] != -1)
+                    {
+                        array[num7][num6] = 202;
+                    }
+                    else if (0 <= i - 1 && stage.mapchips_[i - 1][j][1] != -1)
+                    {
+                        array[num7][num6] = 200;
+                    }
+                }
+                else
+                {
+                    if (array2[1] != -1)
+                    {
+                        array[num7][num6] = 100;
+                    }
+                    if (stage.visibleMapChips_[i][j] > 0)
+                    {
+                        if (num5 == 2 || num5 == 1)
+                        {
+                            array[num7][num6] = 204;
+                        }
+                        else if (num5 == 7)
+                        {
+                            array[num7][num6] = 205;
+                        }
+                        else if (num5 >= 100)
+                        {
+                            // Chip kinds of 100 and above name a map event, numbered from kind -
+                            // 100.
+                            data.MapEventData mapEventData = this.apdat_.mapEventData_[num5 - 100];
+                            if (mapEventData.type_ == 1 && mapEventData.state_ != 2)
+                            {
+                                array[num7][num6] = 206;
+                            }
+                            else if (mapEventData.type_ == 4)
+                            {
+                                if (mapEventData.state_ != 2)
+                                {
+                                    array[num7][num6] = 400;
+                                }
+                                else
+                                {
+                                    array[num7][num6] = 401;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        // When num2 and num are still -1, which happens when no chip of kind 1 or 2 exists, this
+        // index is out of range.
+        if (flag && stage.achieveRatio_ < 10000)
+        {
+            array[num2][num] = 304;
+        }
+        for (int k = 0; k < stage.fieldDropItems_.Size(); k++)
+        {
+            game.DataPack dataPack = (game.DataPack)stage.fieldDropItems_.ElementAt(k);
+            int num8 = dataPack.opt_[1];
+            int num9 = dataPack.opt_[2];
+            if (stage.visibleMapChips_[num9][num8] > 0)
+            {
+                array[num9 + 1][num8 + 1] = 206;
+            }
+        }
+        for (int l = 0; l < this.apdat_.questList_.Size(); l++)
+        {
+            game.Quest quest = (game.Quest)this.apdat_.questList_.ElementAt(l);
+            if (quest != null)
+            {
+                if (quest.state_ == 1)
+                {
+                    if (quest.questType_ == 4)
+                    {
+                        if (quest.GetStage() == stage)
+                        {
+                            if (quest.rescueX_ != -1)
+                            {
+                                if (stage.visibleMapChips_[quest.rescueY_][quest.rescueX_] > 0)
+                                {
+                                    array[quest.rescueY_ + 1][quest.rescueX_ + 1] = 207;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        return array;
+    }
+
+	private void MakeViewport(game.field.FieldUnit unit)
+	{
+		this.fighter_ = new game.Fighter();
+		// A separate fighter is built with the unit's airplane and pilot and placed at z 3000,
+		// with the camera set at 3010 just behind it, so the preview never moves the real unit.
+		this.fighter_.Init(4, unit.fighter_.airplane_, 1, unit.fighter_.pilot_, 0, 100, 100, false, 0);
+		this.fighter_.SetShapeParts();
+		this.fighter_.SetPosition(0f, 0f, 3000f);
+		this.unit_ = new game.field.FieldUnit();
+		this.unit_.Init(unit.type_, this.fighter_);
+		this.fighter_.speed_ = this.fighter_.ReviseMoveSpeed(16f, (float)this.fighter_.GetBattleMoveSpeedRevise());
+		this.fighter_.SetVapour(this.fighter_.airplane_.GetData().Check(4));
+		if (this.viewport_ == null)
+		{
+			this.viewport_ = new game.field.Viewport();
+		}
+		this.viewport_.Init(new game.field.FieldUnit[]
+		{
+			this.unit_
+		}, 0, 0, 100, 100, true, 0f, 0f, 3010f, 0, false, game.field.Viewport.ViewTypes.Command);
+		this.viewport_.SetCameraFollow(this.fighter_, 0f, 0f, 10f, 1);
+		// Vapour is cleared before the first trail is made, so no trails carry over from an
+		// earlier preview.
+		this.apdat_.ClearVapour(this.viewport_);
+		this.fighter_.MakeInitialVapour();
+	}
+
+	private void UpdateViewport()
+	{
+		// Updates must run between BeginUpdate and EndUpdate. The fighter moves before the vapour
+		// is added and updated, so the trail starts at its new position.
+		this.viewport_.BeginUpdate();
+		this.fighter_.UpdateUpDown();
+		this.fighter_.Update();
+		if (this.fighter_.IsVapour())
+		{
+			this.fighter_.AddVapour();
+		}
+		this.apdat_.UpdateVapour();
+		this.apdat_.field_.BlinkStarlitSky();
+		this.viewport_.EndUpdate();
+	}
+}
+}

@@ -1,0 +1,50 @@
+using kairo;
+using bririlin.unity.ui;
+using kairo.util;
+using bririlin.unity;
+using kairo.kairoex;
+
+using Smile;
+using Smile.Touch;
+using Smile.Graphics;
+using Smile.Graphics.TextureLoader;
+using game;
+using game.Buildings;
+using form;
+using bullet;
+using model;
+using collection;
+using etc;
+using effect;
+using game.Mission;
+using setting;
+
+namespace form {
+    public partial class SubForm : MyFormBase, java.lang.JRunnable {
+
+        private void _drawStringLimitWidth(
+            Graphics g,
+            string str,
+            int x,
+            int centerY,
+            int limitWidth,
+            int anchor = 1) {
+            bool changeFontFlag = false;
+            int size1 = 10;
+            // Each pass replaces the top font with a one-step smaller size, starting at 10; no
+            // lower bound is checked, so text that never fits keeps shrinking past zero.
+            while (g.StringWidth(str) > limitWidth) {
+                g.PopFont();
+                g.PushFont(size1);
+                size1--;
+                changeFontFlag = true;
+            }
+            // Subtracting half the current font height centres the text on centerY.
+            g.DrawString(str, x, centerY - g.GetFont(null).GetHeight() / 2, anchor);
+            // Pops only the font pushed in the loop.
+            if (changeFontFlag) {
+                g.PopFont();
+            }
+        }
+    }
+}

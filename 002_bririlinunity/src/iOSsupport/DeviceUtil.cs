@@ -1,0 +1,8 @@
+namespace bririlin.unity.iOSsupport {
+public class DeviceUtil
+{
+	public DeviceUtil ()
+	{
+	}
+}
+}
