@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine: Mathf.
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = 3.14159274f;
+	}
+}
