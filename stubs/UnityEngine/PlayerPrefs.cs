@@ -115,7 +115,7 @@ namespace UnityEngine
 				string value = Convert.ToString(e.Value, CultureInfo.InvariantCulture);
 				sb.Append(type).Append(' ').Append(Uri.EscapeDataString(e.Key)).Append(' ').Append(Uri.EscapeDataString(value)).Append('\n');
 			}
-			File.WriteAllText(FilePath, sb.ToString(), Encoding.UTF8);
+			File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));
 		}
 	}
 }
