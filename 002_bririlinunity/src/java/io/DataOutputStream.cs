@@ -1,0 +1,29 @@
+namespace java.io {
+	/// <summary>
+	/// Java's DataOutputStream over another stream; Flush passes the written bytes on.
+	/// </summary>
+	public class DataOutputStream : OutputStream {
+		protected OutputStream out_;
+
+		public DataOutputStream(OutputStream output) {
+			out_ = output;
+		}
+
+		public override void Write(int b) {
+			out_.Write(b);
+		}
+
+		public override void Write(byte[] b, int off, int len) {
+			out_.Write(b, off, len);
+		}
+
+		public override void Flush() {
+			out_.Flush();
+		}
+
+		public override void Close() {
+			Flush();
+			out_.Close();
+		}
+	}
+}
