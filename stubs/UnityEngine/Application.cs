@@ -61,6 +61,14 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>
+		/// There is no browser here: the address is written to the console.
+		/// </summary>
+		public static void OpenURL(string url)
+		{
+			Debug.Log("OpenURL " + url);
+		}
+
 		public static void Quit()
 		{
 			Engine.QuitRequested = true;
