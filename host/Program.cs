@@ -120,9 +120,13 @@ namespace host
 					Frames(1);
 					return true;
 				case "type":
-					// Text entry: the text waits in Frame until the open text-entry panel takes it
-					// (Frame.TakeTyped), which it does in the next frame.
-					Frame.Type(line.Length > 5 ? line.Substring(5) : "");
+					// Text entry: the open text-entry panel (the native plug-in's stand-in) takes
+					// the text as if its OK button was pressed.
+					if (!bririlin.unity.native.BririlinPlugin.IsFepPanelOpen())
+					{
+						Console.Error.WriteLine("type: no text-entry panel is open");
+					}
+					bririlin.unity.native.BririlinPlugin.FinishFepPanel(line.Length > 5 ? line.Substring(5) : "", true);
 					Frames(1);
 					return true;
 				case "screen":

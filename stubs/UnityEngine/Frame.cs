@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's renderer: nothing is rasterised; each draw of a frame is kept
 // as one text line ("text X,Y TEXT", "image NAME X,Y,W,H", ...). The host calls Next() when a
-// frame ends and prints Last. It also holds the text the host types for an open text-entry panel.
+// frame ends and prints Last.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		private static List<string> current_ = new List<string>();
 		private static List<string> last_ = new List<string>();
-		private static readonly Queue<string> typed_ = new Queue<string>();
 
 		/// <summary>
 		/// The lines drawn in the last finished frame.
@@ -31,22 +30,6 @@ namespace UnityEngine
 		{
 			last_ = current_;
 			current_ = new List<string>();
-		}
-
-		/// <summary>
-		/// Host: text typed for the text-entry panel, taken in order by TakeTyped.
-		/// </summary>
-		public static void Type(string text)
-		{
-			typed_.Enqueue(text);
-		}
-
-		/// <summary>
-		/// The next typed text, or null when none waits.
-		/// </summary>
-		public static string TakeTyped()
-		{
-			return typed_.Count > 0 ? typed_.Dequeue() : null;
 		}
 	}
 }
