@@ -8,6 +8,18 @@ namespace bririlin.unity.form
 {
 	public class ControllerForm : LibraryFormBase
 	{
+		// Touch ids of this form.
+		internal enum TCID
+		{
+			SOFTKEY_DLG = ID_DLGCMD
+		}
+
+		// Keys this form reads: CURSOR is the button that turns the cursor mode on and off.
+		internal static class PR
+		{
+			public const int CURSOR = Canvas.KEY_CURSOR;
+		}
+
 		/// <summary>
 		/// While set, Start pushes no further overlay.
 		/// </summary>

@@ -8,6 +8,10 @@ namespace bririlin.unity.form {
 	/// into the static dialogResult_ so callers can read it after the form is gone.
 	/// </summary>
 	public class DialogForm : LibraryFormBase {
+		// Dialog types: one OK button, or yes (4) and no (8).
+		public const int STYLE_OK = 0;
+		public const int STYLE_YESNO = 3;
+
 		// 終了の時にresultをとる
 		public static int dialogResult_;
 

@@ -44,6 +44,14 @@ public class FormBase : TouchValueAccessor, IComponentContainer
 	public const int FORMID_SPLASH = 204;
 
 	/**
+	 * Process modes: waiting for Init, running on top, suspended under another form, finished.
+	 */
+	public const int INIT = 1;
+	public const int RUN = 2;
+	public const int SUSPEND = 3;
+	public const int KILL = 4;
+
+	/**
 	 * フォームの識別子です。
 	 */
 	internal int id_;

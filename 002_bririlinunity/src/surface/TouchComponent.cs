@@ -6,6 +6,11 @@ namespace bririlin.unity.surface
     /// A touchable rectangle registered by a surface, in that surface's unscaled coordinates.
     /// </summary>
     public class TouchComponent {
+        // Option flags checked with Check: DELAY lets the touch go on to lower components,
+        // INTREF_TRANSITION ignores a touch another component took down.
+        public const int TOUCH_STATE_DELAY = TouchOption.FLAG_THROUGH;
+        public const int TOUCH_STATE_INTREF_TRANSITION = TouchOption.FLAG_CANCEL_COMPONENT;
+
         public SurfaceBase surface_;
         public int id;
         public int x;

@@ -18,6 +18,22 @@ namespace bririlin.unity.surface
         public const int TYPE_PINCH_START = 11;
         public const int TYPE_PINCH = 12;
         public const int TYPE_ON = 13;
+
+        // Event names the surfaces use, each one of the types above.
+        public const int TOUCHEVENT_PRESS = TYPE_DOWN;
+        public const int TOUCHEVENT_UP = TYPE_UP;
+        public const int TOUCHEVENT_CHECKIN = TYPE_ENTER;
+        public const int TOUCHEVENT_RELEASE = TYPE_LEAVE;
+        public const int TOUCHEVENT_DRAGIN = TYPE_MOVE;
+        public const int TOUCHEVENT_CLICK = TYPE_CLICK;
+        public const int TOUCHEVENT_RELEASEOUT = TYPE_LOST;
+        public const int TOUCHEVENT_DRAG = TYPE_DRAG;
+        public const int TOUCHEVENT_DRAG_GRID = TYPE_GRID_DRAG;
+        public const int TOUCHEVENT_DRAG_CELL = TYPE_CELL_DRAG;
+        public const int TOUCHEVENT_CANCEL = TYPE_CANCEL;
+        public const int TOUCHEVENT_PINCH_START = TYPE_PINCH_START;
+        public const int TOUCHEVENT_PINCH = TYPE_PINCH;
+        public const int TOUCHEVENT_CHECK = TYPE_ON;
         
         public int type;
         public int x;

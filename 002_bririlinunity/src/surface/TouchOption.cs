@@ -19,6 +19,11 @@ namespace bririlin.unity.surface {
 		public const int FLAG_SCROLL_BAR_ADD_MARGIN = 512;
 		public const int FLAG_SAME_ID = 1024;
 		public const int FLAG_TOUCH_LIGHT = 2048;
+		public const int SOUND_PUSH_OK = 4096;
+		// Priority flags read by TouchComponent.GetPriority.
+		public const int T_C = FLAG_MIN_PRIORITY;
+		public const int T_CP1 = FLAG_MAX_PRIORITY;
+		public const int T_CP2 = FLAG_TOP_PRIORITY;
 		public int flag = 0;
 		public int denyFlag = 0;
 		public float dragGridW = 0;

@@ -137,7 +137,8 @@ namespace bririlin.unity.ui
         Right = 4,
         Top = 16,
         Middle = 32,
-        Bottom = 64
+        Bottom = 64,
+        TOP_LEFT = Left | Top
     }
 
     //
@@ -152,7 +153,11 @@ namespace bririlin.unity.ui
         Sleep,
         Browser,
         Exit,
-        Resume
+        Resume,
+        OnStop,
+        OnPause,
+        OnPowerOff,
+        ExpireSession
     }
 
     //
