@@ -214,6 +214,11 @@ namespace bririlin.unity.ui
 			else
 			{
 				OnResume();
+				FormManagerBase manager = GetFormManager();
+				if (manager != null)
+				{
+					manager.Resume();
+				}
 				SendAppEvent(AppEventType.Resume);
 			}
 		}
@@ -407,6 +412,11 @@ namespace bririlin.unity.ui
 		/// </summary>
 		internal void WaitDialog(Dialog dialog)
 		{
+			// The UI thread takes the taps itself, so it cannot wait for one.
+			if (CheckUiThread())
+			{
+				throw new InvalidOperationException("Dialog.Show cannot wait on the UI thread");
+			}
 			lock (sync_)
 			{
 				if (IsAppThread())
