@@ -16,88 +16,8 @@ using main;
  */
 namespace form
 {
-	public class BattleForm : MyFormBase
+	public partial class BattleForm : MyFormBase
 	{
-		/** 戦場内部状態。 */
-        public int state_;
-
-		/** 戦場フィールド。 */
-        public Field field_;
-
-		/** コマンドボックス。 */
-        public CommandBox cmdBox_;
-
-		/** 陣営集団。 */
-        public FieldGroup[] groups_;
-
-		/** 開始時の部隊。 */
-        public FieldUnit[] beginMembers_;
-
-		public const int SCR_TURNOBJ_WAIT = 13;
-
-		public const int SCR_FOCUS = 14;
-
-		public const int SCR_STATE = 15;
-
-		public const int SCR_TURNOBJ_PAUSE = 17;
-
-		public const int SCR_USE_CARD = 18;
-
-		public const int SCR_SKILL = 19;
-
-		public const int SCR_EFFECT = 20;
-
-		public const int SCR_THROW_CARD = 21;
-
-		public const int SCR_ENCHANT = 22;
-
-		public const int SCR_LEAVE = 23;
-
-		public const int SCR_CHANGE_RESULT = 24;
-
-		public const int SCR_BATTLE_MODE = 25;
-
-		public const int SCR_PROCESS_BATTLE_SCRIPT = 26;
-
-		public const int SCR_CRASH_WAIT = 27;
-
-		public const int SCR_USE_AURA = 28;
-
-		public const int SCR_ADD_AURAGAUGE = 29;
-
-		public const int SCR_FUKIDASHI = 30;
-
-		public const int SCR_OPENSEED = 31;
-
-		public const int SCR_STATUS_BOX = 33;
-
-		public const int SCR_PARALLEL_SCRIPT = 34;
-
-		int insertScriptIndex_ = -1;
-
-		Vector parallelScriptGroup_;
-
-		bool parallelScriptExecute_;
-
-		object[] parallelScriptExecuteArgument_;
-
-		public Vector scriptGroups_;
-
-		bool dropedSilverTool_;
-
-		/** 戦闘結果。 */
-        public int battleResult_;
-
-        public int battleResultFrame_;
-
-        public int noticeFrame_;
-
-        public string noticeText_;
-
-        public bool noticeWarn_;
-
-        public Vector script_;
-
 		public bool CheckAndExecuteResult()
 		{
 			return CheckAndExecuteResult(false);

@@ -13,7 +13,7 @@ using bririlin.unity;
 
 namespace form
 {
-	public class BattleForm : MyFormBase
+	public partial class BattleForm : MyFormBase
 	{
 		//==================================================
 		/**

@@ -13,7 +13,7 @@ namespace form
 	/// Battle screen form: builds both squads, fills in random enemies, lays out cells, cameras and
 	/// turn order, then renders a first frame offscreen.
 	/// </summary>
-	public class BattleForm : form.MyFormBase
+	public partial class BattleForm : form.MyFormBase
 	{
 		override public String ToString()
 		{
@@ -36,15 +36,6 @@ namespace form
 		public game.field.FieldUnit activeUnit_;
 		private int frame_;
 		public game.field.Field field_;
-		public static int VIEW_X;
-		public static int VIEW_Y;
-		public static int VIEW_W;
-		public static int VIEW_H;
-		public static int BORDERLEFT_WIDTH;
-		public static int FRIENDVIEW_RIGHT;
-		public static int CELL_W;
-		public static int CELL_H;
-		public static int CELL_OFFSET;
 		public Card card_;
 		public bool stopOnPutPotence_;
 		public float[] focusCamera_ = new float[3];
@@ -853,7 +844,7 @@ namespace form
 		public const int SCR_WAIT_CMDBOX = 32;
 		public const int SCR_STATUS_BOX = 33;
 		public const int SCR_PARALLEL_SCRIPT = 34;
-		private int insertScriptIndex_;
+		private int insertScriptIndex_ = -1;
 		private Vector parallelScriptGroup_;
 		private bool parallelScriptExecute_;
 		private object[] parallelScriptExecuteArgument_;

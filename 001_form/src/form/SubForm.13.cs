@@ -5,60 +5,8 @@ namespace form
 	/// prizes and recruit or escort pilots, rolls new character stats and works out refuel and
 	/// hiring costs.
 	/// </summary>
-	public class SubForm : MyFormBase, java.lang.JRunnable
+	public partial class SubForm : MyFormBase, java.lang.JRunnable
 	{
-		public const int TYPE_NEW_FIELD = 60;
-
-		public const int TYPE_ADVENTURE_RESULT = 64;
-
-		public const int TYPE_ANALYZE_ITEM = 75;
-
-		public const int TYPE_PAWN_SHOP = 100;
-
-		public const int TYPE_DECORATION_INFO = 128;
-
-		public const int TYPE_BELL_FIELD = 131;
-
-		public const int TYPE_BUY_PLANE_SELECT = 141;
-
-		public const int TYPE_PLANE_COMMAND_MENU = 142;
-
-		public const int TYPE_TRIAL_LIST = 200;
-
-		public int type_;
-
-		public int value1_;
-
-		public data.Character chara_;
-
-		public data.ItemData itemData_;
-
-		public game.Parts parts_;
-
-		public data.StageData stage_;
-
-		public game.Quest quest_;
-
-		public game.Fighter fighter_;
-
-		public data.LotData lot_;
-
-		public game.DataPack data_;
-
-		public int[] list1_;
-
-		public int[][] qlist1_;
-
-		public int[][][] clist1_;
-
-		public bool[] selectList_;
-
-		public static readonly string[][] CREATEPC_DEFAULT_NAMES;
-
-		public static readonly int[][] MERCENARYREQUIRECOST;
-
-		public static readonly int[] MERCENARYREQUIRE_COST_RATIOS;
-
 		public void DrawFieldIcon(bririlin.unity.ui.Graphics g, int x, int y, data.AreaData
 			 field)
 		{
@@ -72,12 +20,6 @@ namespace form
 			g.DrawImage(apdat_.resCom_.img[sprite[1]], (float)(x + 1), (float)(y + 1), srcX, 
 				srcY, 14, 14);
 		}
-
-		/// <summary>
-		/// Shared buffer that both DrawFieldBarImage overloads return. Callers must read it before
-		/// the next call, because that call overwrites it.
-		/// </summary>
-		private static int[] drawFieldBarImage_result;
 
 		public int[] DrawFieldBarImage(bririlin.unity.ui.Graphics g, int x, int y, int w, 
 			data.AreaData field, bool chalStageDetail = false)
