@@ -3,7 +3,6 @@ namespace data
     // Using.
     using java.io;
     using bririlin.unity.util;
-    using Object = java.lang.Object;
 
     // データ：社章の仕様。
     public class EmblemData : BaseData

@@ -902,7 +902,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		int tx = 20;
 		if (useFrame == -1)
 		{
-			GameView.AddTouch(g, 3, dx - tx, dy - tx, tx * 2, tx * 2, 1507328, TouchOption.Create(4).Keys(33554432));
+			surface.GameView.AddTouch(g, 3, dx - tx, dy - tx, tx * 2, tx * 2, 1507328, TouchOption.Create(4).Keys(33554432));
 		}
 		
 		int coorder = TYPE_TARGET_SELECT;

@@ -1,11 +1,9 @@
 using System;
 
-using game.main;
-using game.data;
-using game.surface;
+using main;
+using data;
+using surface;
 using bririlin.unity.util;
-using game.menu;
-using game.quest;
 
 using Object=System.Object;
 using bririlin.unity.graph;

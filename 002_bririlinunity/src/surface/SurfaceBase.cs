@@ -6,7 +6,6 @@ using java.lang;
 using java.util;
 
 using Canvas = bririlin.unity.ui.Canvas;
-using Color = bririlin.unity.ui.Color;
 using Graphics = bririlin.unity.ui.Graphics;
 using Input = bririlin.unity.ui.Input;
 using Rectangle = bririlin.unity.ui.Rectangle;

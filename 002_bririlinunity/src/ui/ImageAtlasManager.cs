@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Application = bririlin.unity.IApplication;
+using Application = bririlin.unity.ui.IApplication;
 
 using bririlin.unity.ui;
 using bririlin.unity.io;

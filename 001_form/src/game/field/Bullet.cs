@@ -1,5 +1,5 @@
 using System;
-using game.data;
+using data;
 using java.util;
 
 namespace game.field
@@ -51,7 +51,7 @@ namespace game.field
 		/// <summary>
 		/// 弾データ
 		/// </summary>
-		public game.data.BulletData data_;
+		public BulletData data_;
 
 		/// <summary>
 		/// パーツ
@@ -61,7 +61,7 @@ namespace game.field
 		/// <summary>
 		/// スキルデータ
 		/// </summary>
-		public game.data.SkillData skill_;
+		public SkillData skill_;
 
 		/// <summary>
 		/// カスタムアクト
@@ -370,7 +370,7 @@ namespace game.field
 		/// </summary>
 		public bool collisionLand_ = true;
 
-		public Bullet(game.data.BulletData data)
+		public Bullet(BulletData data)
 		{
 			Init();
 			data_ = data;
@@ -472,9 +472,9 @@ namespace game.field
 		/// <param name="h">発射位置(H)</param>
 		/// <param name="depth">深度</param>
 		/// <param name="dir">発射方式(0 ... 目標発射, 1 ... 正面発射)</param>
-		public static game.field.Bullet Shot(game.field.Fighter from, game.field.Fighter target, game.field.Fighter[] targets, int[] influence, game.data.SkillData skill, game.field.Parts parts, int x, int y, int h, int depth, int dir, float rotate)
+		public static game.field.Bullet Shot(game.Fighter from, game.Fighter target, game.Fighter[] targets, int[] influence, SkillData skill, game.Parts parts, int x, int y, int h, int depth, int dir, float rotate)
 		{
-			game.data.BulletData data = parts.GetBullet();
+			BulletData data = parts.GetBullet();
 			return game.field.Bullet.Shot(from, target, targets, influence, skill, parts, null, data, x, y, h, depth, dir, rotate);
 		}
 
@@ -492,14 +492,14 @@ namespace game.field
 		/// <param name="h">発射位置(H)</param>
 		/// <param name="depth">深度</param>
 		/// <param name="dir">発射方式(0 ... 目標発射, 1 ... 正面発射)</param>
-		public static game.field.Bullet Shot(game.field.Fighter from, game.field.Fighter target, game.field.Fighter[] targets, int[] influence, game.data.SkillData skill, int[] cact, int x, int y, int h, int depth, int dir, float rotate)
+		public static game.field.Bullet Shot(game.Fighter from, game.Fighter target, game.Fighter[] targets, int[] influence, SkillData skill, int[] cact, int x, int y, int h, int depth, int dir, float rotate)
 		{
 			main.AppData apdat = main.AppData.GetInstance();
-			game.data.BulletData data = apdat.bulletData_[cact[10]];
+			BulletData data = apdat.bulletData_[cact[10]];
 			return game.field.Bullet.Shot(from, target, targets, influence, skill, null, cact, data, x, y, h, depth, dir, rotate);
 		}
 
-		private static game.field.Bullet Shot(game.field.Fighter from, game.field.Fighter target, game.field.Fighter[] targets, int[] influence, game.data.SkillData skill, game.field.Parts parts, int[] cact, game.data.BulletData bullet, int x, int y, int h, int depth, int dir, float rotate)
+		private static game.field.Bullet Shot(game.Fighter from, game.Fighter target, game.Fighter[] targets, int[] influence, SkillData skill, game.Parts parts, int[] cact, BulletData bullet, int x, int y, int h, int depth, int dir, float rotate)
 		{
 			game.field.Bullet bullet_ = new game.field.Bullet(bullet);
 			bullet_.view_ = from.GetViewport();
@@ -544,10 +544,10 @@ namespace game.field
 			// Trajectory 5 only applies during the shot phase; after that the bullet flies
 			// straight.
 			if (bullet_.followTraject_ == 5) {
-				bullet_.followTraject_ = game.data.BulletData.TRAJECT_STRAIGHT;
+				bullet_.followTraject_ = BulletData.TRAJECT_STRAIGHT;
 			}
 
-			if (bullet_.shotTraject_ == game.data.BulletData.TRAJECT_DOWN || bullet_.shotTraject_ == game.data.BulletData.TRAJECT_NEW_DOWN) {
+			if (bullet_.shotTraject_ == BulletData.TRAJECT_DOWN || bullet_.shotTraject_ == BulletData.TRAJECT_NEW_DOWN) {
 				// In area 2 the downward trajectory keeps zero speed; elsewhere it becomes
 				// straight flight with at least speed 30.
 				if (from.GetArea() == 2) {
@@ -558,7 +558,7 @@ namespace game.field
 						bullet_.speedMax_ = bullet_.speesMaxOrg_ = 30;
 					}
 
-					bullet_.shotTraject_ = bullet_.followTraject_ = game.data.BulletData.TRAJECT_STRAIGHT;
+					bullet_.shotTraject_ = bullet_.followTraject_ = BulletData.TRAJECT_STRAIGHT;
 				}
 			}
 
@@ -582,7 +582,7 @@ namespace game.field
 			// must not be read until this method returns.
 			apdat_.bullets_.AddElement(bullet_);
 			bullet_.advanceVector_ = new float[3];
-			if (bullet_.GetTraject() == game.data.BulletData.TRAJECT_DOWN || bullet_.GetTraject() == game.data.BulletData.TRAJECT_NEW_DOWN) {
+			if (bullet_.GetTraject() == BulletData.TRAJECT_DOWN || bullet_.GetTraject() == BulletData.TRAJECT_NEW_DOWN) {
 				bullet_.advanceVector_[2] = -1;
 			}
 			else if (bullet_.GetTraject() == 3) {
@@ -726,7 +726,7 @@ namespace game.field
 						game.field.Bullet.getMoveVector_result[2] -= 2;
 					}
 				}
-				else if (traject == game.data.BulletData.TRAJECT_DOWN || traject == game.data.BulletData.TRAJECT_NEW_DOWN) {
+				else if (traject == BulletData.TRAJECT_DOWN || traject == BulletData.TRAJECT_NEW_DOWN) {
 					// Falling speed grows with the square of the frame, 0.09 * frame^2, and is
 					// capped at the data speed; e.g. frame 10 subtracts 9.
 					game.field.Bullet.getMoveVector_result[2] = main.AppData.ClampMin(game.field.Bullet.getMoveVector_result[2] - 0.09f * (frame_ * frame_), -data_.speed_);
@@ -937,13 +937,13 @@ namespace game.field
 					}
 
 					if (landform == 4) {
-						hitGroundId = game.data.EffectData.SIZEOF_WATER_COLUMN[groundBombSizeIndex];
+						hitGroundId = EffectData.SIZEOF_WATER_COLUMN[groundBombSizeIndex];
 					}
 					else {
-						holeId = game.data.EffectData.SIZEOF_HOLE[exSizeIndex];
-						hitGroundId = game.data.EffectData.SIZEOF_HIT_GROUND[exSizeIndex];
+						holeId = EffectData.SIZEOF_HOLE[exSizeIndex];
+						hitGroundId = EffectData.SIZEOF_HIT_GROUND[exSizeIndex];
 						if (data_.hitExplosion_) {
-							groundBombId = game.data.EffectData.SIZEOF_GROUND_BOMB[exSizeIndex];
+							groundBombId = EffectData.SIZEOF_GROUND_BOMB[exSizeIndex];
 							// The mirror mode for the hit-ground effect depends on whether the
 							// size index is the smallest one.
 							if (exSizeIndex == 0) {
@@ -1314,7 +1314,7 @@ namespace game.field
 		/// <param name="y">対象の位置（Y）</param>
 		/// <param name="h">対象の位置（H）</param>
 		/// <param name="time">対象を向いている時間（0のとき無限ループ）</param>
-		public void AddScriptRotate(game.field.Fighter target, int x, int y, int h, int time)
+		public void AddScriptRotate(game.Fighter target, int x, int y, int h, int time)
 		{
 			AddScriptRotate(target, x, y, h, 8, time);
 		}
@@ -1328,7 +1328,7 @@ namespace game.field
 		/// <param name="h">対象の位置（H）</param>
 		/// <param name="maxAngle">最大回転角度</param>
 		/// <param name="time">対象を向いている時間（0のとき無限ループ）</param>
-		public void AddScriptRotate(game.field.Fighter target, int x, int y, int h, int maxAngle, int time)
+		public void AddScriptRotate(game.Fighter target, int x, int y, int h, int maxAngle, int time)
 		{
 			AddScript(new int[]{
 			SCR_ROTATE,
@@ -1418,32 +1418,32 @@ namespace game.field
 		/// </summary>
 		private static int[][] getHitInfo_result = { new int[3], new int[3] };
 
-		public int[][] GetHitInfo(game.field.Fighter target)
+		public int[][] GetHitInfo(game.Fighter target)
 		{
 			int[][] result = game.field.Bullet.getHitInfo_result;
 			main.Util.ArrayInit(result, -1);
 			int type = HITINFOTYPE_SHOCK;
 			// Attributes are checked in a fixed order; explosion is used only when no attribute
 			// matches.
-			if (attribute_ == game.field.Fighter.ATTRIB_FIRE) {
+			if (attribute_ == game.Fighter.ATTRIB_FIRE) {
 				type = HITINFOTYPE_FIRE;
 			}
-			else if (attribute_ == game.field.Fighter.ATTRIB_HYDRO) {
+			else if (attribute_ == game.Fighter.ATTRIB_HYDRO) {
 				type = HITINFOTYPE_HYDRO;
 			}
-			else if (attribute_ == game.field.Fighter.ATTRIB_THUNDER) {
+			else if (attribute_ == game.Fighter.ATTRIB_THUNDER) {
 				type = HITINFOTYPE_THUNDER;
 			}
-			else if (attribute_ == game.field.Fighter.ATTRIB_EARTH) {
+			else if (attribute_ == game.Fighter.ATTRIB_EARTH) {
 				type = HITINFOTYPE_EARTH;
 			}
-			else if (attribute_ == game.field.Fighter.ATTRIB_WIND) {
+			else if (attribute_ == game.Fighter.ATTRIB_WIND) {
 				type = HITINFOTYPE_WIND;
 			}
-			else if (attribute_ == game.field.Fighter.ATTRIB_AP) {
+			else if (attribute_ == game.Fighter.ATTRIB_AP) {
 				type = HITINFOTYPE_AP;
 			}
-			else if (attribute_ == game.field.Fighter.ATTRIB_BEEM) {
+			else if (attribute_ == game.Fighter.ATTRIB_BEEM) {
 				type = HITINFOTYPE_BEEM;
 			}
 			else if (data_.hitExplosion_) {
@@ -1559,7 +1559,7 @@ namespace game.field
 		/// </summary>
 		/// <param name="target">対象</param>
 		/// <returns>命中したか</returns>
-		public bool IsHit(game.field.Fighter target)
+		public bool IsHit(game.Fighter target)
 		{
 			int index = GetHitIndex(target);
 			if (index == -1) {
@@ -1574,7 +1574,7 @@ namespace game.field
 		/// </summary>
 		/// <param name="target">対象</param>
 		/// <returns>対象であるか</returns>
-		public bool IsTarget(game.field.Fighter target)
+		public bool IsTarget(game.Fighter target)
 		{
 			int index = GetHitIndex(target);
 			return !(index == -1);
@@ -1585,7 +1585,7 @@ namespace game.field
 		/// </summary>
 		/// <param name="target">対象</param>
 		/// <returns>命中したか</returns>
-		public bool IsCriticalHit(game.field.Fighter target)
+		public bool IsCriticalHit(game.Fighter target)
 		{
 			int index = GetHitIndex(target);
 			if (index == -1) {
@@ -1595,7 +1595,7 @@ namespace game.field
 			return hit_[index] && critical_[index];
 		}
 
-		public int GetHitIndex(game.field.Fighter target)
+		public int GetHitIndex(game.Fighter target)
 		{
 			if (targets_ == null) {
 				return -1;
@@ -1617,16 +1617,16 @@ namespace game.field
 		/// <returns>属性色</returns>
 		public int GetAttributeColor()
 		{
-			if (attribute_ == game.field.Fighter.ATTRIB_FIRE) {
+			if (attribute_ == game.Fighter.ATTRIB_FIRE) {
 				return bririlin.unity.ui.Graphics.GetColorOfRGB(255, 180, 180);
 			}
-			else if (attribute_ == game.field.Fighter.ATTRIB_HYDRO) {
+			else if (attribute_ == game.Fighter.ATTRIB_HYDRO) {
 				return bririlin.unity.ui.Graphics.GetColorOfRGB(180, 255, 255);
 			}
-			else if (attribute_ == game.field.Fighter.ATTRIB_THUNDER) {
+			else if (attribute_ == game.Fighter.ATTRIB_THUNDER) {
 				return bririlin.unity.ui.Graphics.GetColorOfRGB(255, 255, 180);
 			}
-			else if (attribute_ == game.field.Fighter.ATTRIB_EARTH) {
+			else if (attribute_ == game.Fighter.ATTRIB_EARTH) {
 				return bririlin.unity.ui.Graphics.GetColorOfRGB(155, 110, 0);
 			}
 
@@ -1677,7 +1677,7 @@ namespace game.field
 		{
 			if (data_.isRotate_ || GetTraject() == 2) {
 				// スローの軌跡で、段々回転するようにする
-				if (state_ == game.field.Bullet.STATE_FOLLOW && data_.trajectory_ == game.data.BulletData.TRAJECT_NEW_DOWN) {
+				if (state_ == game.field.Bullet.STATE_FOLLOW && data_.trajectory_ == BulletData.TRAJECT_NEW_DOWN) {
 					// While following on the new downward trajectory, the sprite is drawn flat at
 					// +90 or -90 depending on its heading half.
 					if (rotate_ < 180) {

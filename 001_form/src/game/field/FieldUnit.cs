@@ -310,7 +310,7 @@ namespace game.field {
 				//フィールド上にいる場合(出撃中は味方でも自分の近く)
 				AppData appData = AppData.GetInstance() ;
 				FormManager form = FormManager.GetInstance() ;
-				FormBase baseForm = form.GetForm( 0 ) ;
+				bririlin.unity.form.FormBase baseForm = form.GetForm( 0 ) ;
 				// Player speech goes to the status box on the field screen, and in battle unless
 				// in state 5 or this is the acting unit.
 				if ( baseForm == appData.frmField_ ) {

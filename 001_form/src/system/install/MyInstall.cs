@@ -9,7 +9,7 @@ namespace system.install {
     using bririlin.unity.content.selectable;
     using system.coin;
     using system.install.ui;
-    using form;
+    using global::form;
     using data;
 
 	/// <summary>

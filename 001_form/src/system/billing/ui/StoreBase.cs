@@ -1422,7 +1422,7 @@ namespace system.billing.ui
             // apart.
             return (int)IApplication.GetCurrentApp().RunOnUiThread(() =>
             {
-                return UnityEngine.PlayerPrefs.GetInt(RESTORE_KEY, -1);
+                return PlayerPrefs.GetInt(RESTORE_KEY, -1);
             }, true);
         }
 
@@ -1436,8 +1436,8 @@ namespace system.billing.ui
             // after a purchase starts.
             IApplication.GetCurrentApp().RunOnUiThread(() =>
             {
-                UnityEngine.PlayerPrefs.SetInt(RESTORE_KEY, request);
-                UnityEngine.PlayerPrefs.Save();
+                PlayerPrefs.SetInt(RESTORE_KEY, request);
+                PlayerPrefs.Save();
             }, true);
         }
 		#endregion
