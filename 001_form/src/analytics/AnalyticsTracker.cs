@@ -1,4 +1,3 @@
-using bririlin.unity.analytics;
 
 namespace analytics {
 	

@@ -11,7 +11,6 @@ using java.io;
 using java.util;
 
 using game;
-using game.message;
 using game.field;
 
 using main;

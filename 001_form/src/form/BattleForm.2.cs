@@ -11,9 +11,6 @@ using java.util;
 using java.lang;
 using game;
 using bririlin.unity.graphics;
-using bririlin.unity.geom;
-using main.task;
-using main.task.battle;
 using bririlin.unity.graph;
 
 namespace form {

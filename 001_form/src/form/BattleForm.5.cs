@@ -4,12 +4,10 @@ using java.util;
 using game;
 using game.field;
 using kairo.common.cfg;
-using bririlin.unity.app;
 using bririlin.unity.form;
 using bririlin.unity.graph;
 using bririlin.unity.ui;
 using bririlin.unity.util;
-using bririlin.unity.widget;
 using main;
 namespace form {
     public partial class BattleForm: MyFormBase {

@@ -2,16 +2,10 @@ namespace form {
     using System;
     using game;
     using game.field;
-    using game.@unit;
     using bririlin.unity;
     using bririlin.unity.form;
-    using bririlin.unity.iap;
-    using bririlin.unity.menu;
-    using bririlin.unity.net;
     using bririlin.unity.util;
-    using bririlin.unity.view;
     using main;
-    using menu;
     using System.Runtime.CompilerServices;
     using surface;
     using UnityEngine;
@@ -19,7 +13,6 @@ namespace form {
     using java.io;
     using java.lang;
     using java.util;
-    using game.battle.log;
 
     public partial class BattleForm : MyFormBase
     {

@@ -4,7 +4,6 @@ using game;
 using game.field;
 using java.lang;
 using java.util;
-using jp.tjkapp.adfurikun;
 using data;
 using main;
 using Object = System.Object;

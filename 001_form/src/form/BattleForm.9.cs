@@ -1,14 +1,9 @@
 using System;
 using UnityEngine;
 using main;
-using item;
-using form.ani;
-using form.game;
-using component;
 using bririlin.unity.m3d4.util3d;
 using bririlin.unity.math;
 using bririlin.unity.graph;
-using bririlin.unity.input;
 using bririlin.unity.util;
 using java.lang;
 using java.util;

@@ -10,8 +10,6 @@ using bririlin.unity.surface;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using data;
-using data.field;
-using forms;
 using game;
 using game.field;
 using main;

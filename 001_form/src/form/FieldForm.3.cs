@@ -3,7 +3,6 @@ namespace form
     using data;
     using game;
     using game.field;
-    using kairo.common.action;
     using kairo.common.cfg;
     using bririlin.unity.form;
     using bririlin.unity.graphics;

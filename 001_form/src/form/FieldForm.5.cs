@@ -1,10 +1,3 @@
-using apChina;
-using CompressTool;
-using D327;
-using File;
-using Kairo;
-using KairoLibrary;
-using play;
 using UnityEngine;
 
 namespace form

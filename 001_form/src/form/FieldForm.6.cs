@@ -2,19 +2,14 @@ using Lst=bririlin.unity.util.Lst;
 using System;
 using bririlin.unity.form;
 using bririlin.unity.graphics;
-using bririlin.unity.i;
 using bririlin.unity.ui;
-using bririlin.unity.sound;
-using bririlin.unity.input;
 using bririlin.unity.util;
 using bririlin.unity.graph;
 using bririlin.unity.m3d4.util3d;
 using data;
 using game;
 using game.field;
-using image;
 using main;
-using stage;
 using java.lang;
 
 namespace form{

@@ -4,7 +4,6 @@ using System;
 using java.lang;
 using java.util;
 using kairo.common.cfg;
-using kairo.common.data;
 using bririlin.unity;
 using bririlin.unity.form;
 using bririlin.unity.graph;

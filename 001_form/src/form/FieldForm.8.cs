@@ -2,13 +2,10 @@
 namespace form {
 
 using main;
-using mapset;
 using data;
-using event_;
 using java.lang;
 using game;
 using game.field;
-using util;
 using java.util;
 using bririlin.unity;
 using bririlin.unity.ui;

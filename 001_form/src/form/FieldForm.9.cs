@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using java.util;
 using java.lang;
-using javax.microedition.lcdui;
-using javax.microedition.lcdui.game;
 using bririlin.unity.m3d4.util3d;
 using bririlin.unity.surface;
 using bririlin.unity.form;

@@ -5,12 +5,10 @@ using java.lang;
 using java.util;
 using bririlin.unity.graph;
 using bririlin.unity.graphics;
-using bririlin.unity.m3d4.data;
 using bririlin.unity.m3d4.util3d;
 using bririlin.unity.ui;
 using main;
 using data;
-using uiscript;
 namespace form
 {
 	public partial class FieldForm : MyFormBase

@@ -17,7 +17,6 @@ using main;
 using main.zext;
 using system;
 using system.friend;
-using system.notification;
 using system.billing;
 using Font = bririlin.unity.ui.Font;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using java.io;
 using java.lang;
 using java.util;
-using bririlin.unity.@base;
 using bririlin.unity.io;
 using bririlin.unity.system;
 using bririlin.unity.ui;

@@ -1,14 +1,7 @@
 using System;
 using data;
 using game;
-using game.comment;
-using game.conversation;
 using game.field;
-using game.floor;
-using game.item;
-using game.job;
-using game.place;
-using game.quest;
 using game.room;
 using bririlin.unity;
 using bririlin.unity.ui;

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using bririlin.unity.native;
 using bririlin.unity.surface;
-using bririlin.unity.backkey;
-using bririlin.unity.cancel;
 using system.friend;
 using system.friend.ui;
 using bririlin.unity.ui;
@@ -13,20 +11,12 @@ using java.util;
 using game;
 using game.ui;
 using game.room;
-using game.music;
 using data;
 using game.@field;
 using main;
-using system.net;
 using system.billing;
 using system.billing.ui;
-using system.crusade;
-using system.file2;
-using system.network;
 using bririlin.unity.ad;
-using system.network.ui;
-using system.collabo;
-using game.room.collabo;
 
 namespace form
 {

@@ -1,6 +1,5 @@
 using game;
 using bririlin.unity.ui;
-using bririlin.unity.utility;
 using main;
 using data;
 using bririlin.unity.form;

@@ -3,7 +3,6 @@
 //サブ画面系
 //----------------
 using System;
-using snco;
 using java.lang;
 namespace form
 {

@@ -6,8 +6,6 @@ using java.util;
 using game;
 using data;
 using main;
-using kairo.util;
-using bririlin.unity.resources;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using UnityEngine;

@@ -3,13 +3,11 @@ using java.util;
 
 using bririlin.unity;
 using bririlin.unity.ui;
-using bririlin.unity.audio;
 using bririlin.unity.graph;
 using bririlin.unity.surface;
 using game;
 using main;
 using game.room;
-using form.widget;
 using data;
 using surface;
 

@@ -1,16 +1,10 @@
 using bririlin.unity;
-using bririlin.unity.sound;
-using bririlin.unity.storage;
 using bririlin.unity.surface;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using data;
-using data.meis;
-using data.prop;
 using game;
-using game.agent;
 using main;
-using Tapjoy;
 
 namespace form
 {

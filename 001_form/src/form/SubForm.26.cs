@@ -1,23 +1,9 @@
 using kairo;
 using bririlin.unity.ui;
-using kairo.util;
 using bririlin.unity;
-using kairo.kairoex;
 
-using Smile;
-using Smile.Touch;
-using Smile.Graphics;
-using Smile.Graphics.TextureLoader;
 using game;
-using game.Buildings;
 using form;
-using bullet;
-using model;
-using collection;
-using etc;
-using effect;
-using game.Mission;
-using setting;
 
 namespace form {
     public partial class SubForm : MyFormBase, java.lang.JRunnable {

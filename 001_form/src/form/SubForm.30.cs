@@ -1,9 +1,7 @@
 using System;
 using bririlin.unity;
-using bririlin.unity.asset;
 using bririlin.unity.form;
 using bririlin.unity.graph;
-using bririlin.unity.network;
 using bririlin.unity.ui;
 using main;
 using game;

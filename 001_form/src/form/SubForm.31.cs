@@ -1,11 +1,7 @@
 using UnityEngine;
 using bririlin.unity.ui;
-using bririlin.unity.ui.ex;
 using bririlin.unity.graphics;
-using bririlin.unity.fs;
 using bririlin.unity.graph;
-using bririlin.unity.sound;
-using bririlin.unity.utility;
 using java.io;
 using java.util;
 using data;

@@ -1,6 +1,5 @@
 using game;
 using data;
-using android.graphics;
 using java.util;
 using System.Collections.Generic;
 using System;
@@ -8,7 +7,6 @@ using bririlin;
 using form;
 using bririlin.unity;
 using bririlin.unity.ui;
-using framework;
 using UnityEngine;
 
 namespace form

@@ -1,11 +1,8 @@
 using System;
 using bririlin.unity.ui;
-using bririlin.unity.resource;
 using bririlin.unity.graphics;
 using game;
 using game.ui;
-using game.ui.main;
-using game.third;
 using main;
 using data;
 

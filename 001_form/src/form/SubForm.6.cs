@@ -7,14 +7,7 @@ using java.util;
 using java.lang;
 using bririlin.common.cfg;
 using bririlin.unity;
-using common;
-using game.part;
-using game.quest;
-using bririlin.common.util;
-using log;
-using net;
 using panel;
-using scene;
 using game.room;
 
 namespace form

@@ -10,26 +10,17 @@ using bririlin.unity.m3d4.util3d;
 using bririlin.unity.system;
 using bririlin.unity.ui;
 using bririlin.unity.util;
-using bririlin.common.thread;
-using bririlin.common.update;
-using bririlin.common.communication;
 using game.room;
 using system.coin;
 using game;
 using game.field;
-using bririlin.unity.sound;
 using panel;
 using system.friend;
 using system.friend.ui;
-using system.battle;
 using java.util;
-using Stores;
-using UnityEngine.Purchasing;
 using main;
 using system.billing;
 using system.billing.ui;
-using system.util;
-using system.purchase.ui;
 
 namespace form
 {

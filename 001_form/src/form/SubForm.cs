@@ -4,7 +4,6 @@ using java.lang;
 using java.util;
 using bririlin.unity.ui;
 using bririlin.unity.graphics;
-using bririlin.unity.net;
 using game.room;
 using game.@field;
 using game;

@@ -10,7 +10,6 @@ using bririlin.unity.util;
 using data;
 using main;
 using form;
-using data.pilot;
 using surface;
 using game.field;
 

@@ -6,7 +6,6 @@ using bririlin.unity.io;
 using bririlin.unity.surface;
 using bririlin.unity.ui;
 using bririlin.unity.util;
-using system.surface;
 using main;
 
 namespace surface {

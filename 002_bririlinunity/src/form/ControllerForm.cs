@@ -1,7 +1,6 @@
 using bririlin.unity.form;
 using bririlin.unity.ui;
 using bririlin.unity.surface;
-using bririlin.unity.str;
 using R;
 
 namespace bririlin.unity.form

@@ -1,9 +1,6 @@
 using bririlin.unity.form;
 using bririlin.unity.native;
-using bririlin.unity.inf;
-using bririlin.unity.str.data;
 using bririlin.unity.util;
-using bririlin.unity.file;
 using bririlin.unity.graph;
 using bririlin.common.cfg;
 using bririlin.unity.ui;

@@ -9,7 +9,7 @@ using Canvas = bririlin.unity.ui.Canvas;
 using Graphics = bririlin.unity.ui.Graphics;
 using Input = bririlin.unity.ui.Input;
 using Rectangle = bririlin.unity.ui.Rectangle;
-using Thread = java.lang.Thread;
+using Thread = java.lang.JThread;
 
 using bririlin.unity.component;
 using bririlin.unity.form;

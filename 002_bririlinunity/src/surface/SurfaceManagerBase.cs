@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using java.util;
 using bririlin.common.cfg;
 using bririlin.unity.component;
-using bririlin.unity.data.global;
 using bririlin.unity.native;
 using bririlin.unity.ui;
 using bririlin.unity.util;

@@ -1,5 +1,4 @@
 using java.lang;
-using java.net;
 using System;
 using System.Collections;
 using bririlin.common.cfg;

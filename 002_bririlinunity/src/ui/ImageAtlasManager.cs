@@ -7,7 +7,6 @@ using bririlin.unity.ui;
 using bririlin.unity.io;
 
 using bririlin.common.cfg;
-using bririlin.common.datastructure;
 
 namespace bririlin.unity.ui
 {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Reflection;
 using bririlin.common.cfg;
 using bririlin.unity.form;
-using bririlin.unity.native.util;
 using bririlin.unity.surface;
 using bririlin.unity.type;
 using native;

@@ -1,7 +1,6 @@
 using System;
 using java.lang;
 using bririlin.common.cfg;
-using bririlin.common.def;
 using System.Collections.Generic;
 using bririlin.unity.io;
 using UnityEngine;

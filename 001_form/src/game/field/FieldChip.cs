@@ -15,7 +15,6 @@ namespace game.field {
 	using field ;
 
 	using main ;
-	using map ;
 
 
 

@@ -7,12 +7,10 @@ namespace game.field {
 
 	using bririlin.unity.util ;
 
-	using action ;
 
 	using data ;
 
 	using main ;
-	using map ;
 
 
 	/// <summary>

@@ -6,17 +6,13 @@ namespace game.field {
 	using java.util ;
 
 	using form ;
-	using render ;
-	using action ;
 	using data ;
 
 	using main ;
-	using drawing ;
 	using field ;
 
 	using form ;
 	using main ;
-	using map ;
 	using Object = System.Object;
 
 	/// <summary>

@@ -4,7 +4,6 @@ using surface;
 using form;
 using bririlin.unity.graph;
 using bririlin.unity.m3d4.util3d;
-using bririlin.unity.renderer;
 using bririlin.unity.form;
 using java.lang;
 using java.util;

@@ -4,9 +4,7 @@ using java.io;
 using java.lang;
 using java.util;
 
-using game.effect;
 using game.field;
-using game.util;
 using bririlin.unity.graph;
 using bririlin.unity.util;
 using data;

@@ -1,14 +1,9 @@
 namespace system.install {
     using kairo;
     using bririlin.unity;
-    using bririlin.unity.scenario;
-    using bririlin.unity.scene;
     using bririlin.unity.util;
     using bririlin.unity.form;
-    using bririlin.unity.content;
-    using bririlin.unity.content.selectable;
     using system.coin;
-    using system.install.ui;
     using global::form;
     using data;
 
