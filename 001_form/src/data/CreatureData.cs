@@ -313,8 +313,8 @@ public class CreatureData : BaseData {
 					str = source[j + 1];
 
 					str = StringUtil.Replace( str, "[", String.Empty ).Trim();
-					if ( str.CharAt( str.Length() - 1 ) == ']' ) {
-						str = str.SubstringJ( 0, str.Length() - 1 );
+					if ( str.CharAt( str.Length - 1 ) == ']' ) {
+						str = str.SubstringJ( 0, str.Length - 1 );
 					}
 
 					Vector vec = new Vector();
@@ -355,7 +355,7 @@ public class CreatureData : BaseData {
 						if ( vstr.EndsWith( "%" ) ) {
 							// A "%" entry is also relative to the base, truncated by integer
 							// division.
-							v = last * JInteger.ParseInt( vstr.SubstringJ( 0, vstr.Length() - 1 ) ) / 100;
+							v = last * JInteger.ParseInt( vstr.SubstringJ( 0, vstr.Length - 1 ) ) / 100;
 						} else if ( vstr.StartsWith( "x" ) ) {
 							// An "xN" entry scales the first (base) entry of this rank string,
 							// rounded to nearest: "[ 35][20:x2.0]" gives 35 at level 1 and 70 at
@@ -962,19 +962,19 @@ public class CreatureData : BaseData {
 			}
 		}
 
-		if ( txt.Length() == 0 && act[ACTDATA_BULLET] != -1 ) {
+		if ( txt.Length == 0 && act[ACTDATA_BULLET] != -1 ) {
 			txt = apdat_.bulletData_[act[ACTDATA_BULLET]].text_;
 		}
 
 		// パターンマッチングされて見つからない場合は生物攻撃
-		if ( txt.Length() == 0 ) {
+		if ( txt.Length == 0 ) {
 			txt = Language.LT( "<0>の攻撃", String.Empty );
 		}
 
 		return Language.LT( txt, String.Empty );
 	}
 	public String GetActionTextAfter( int actNo ) {
-		if ( actionText_[actNo]==null ||actionText_[actNo].Length() == 0 ) {
+		if ( actionText_[actNo]==null ||actionText_[actNo].Length == 0 ) {
 			return null;
 		}
 

@@ -303,7 +303,7 @@ namespace form
 							{
 								g.DrawString(parts2.GetName(), (float)(num + 20), (float)num3);
 							}
-							this.DrawSpecialEffect(g, wnd[7] - 10, num3 - 1, parts2, 4, parts2.GetSpecialEffectSlot(), -1);
+							DrawSpecialEffect(g, wnd[7] - 10, num3 - 1, parts2, 4, parts2.GetSpecialEffectSlot(), -1);
 							// num9 is reused here as the right-to-left column cursor, matching the
 							// header layout above.
 							num9 = wnd[7] - 52;

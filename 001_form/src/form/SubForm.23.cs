@@ -1813,13 +1813,13 @@ namespace form
 						g.SetColor(TYPE_NEW_FIELD, 
 							TYPE_PAWN_SHOP, 
 							TYPE_TRIAL_LIST) ;
-						g.DrawString(this.ADVRESULTTEXT[i], (float)x6, (float)yoffset, 2) ;
+						g.DrawString(ADVRESULTTEXT[i], (float)x6, (float)yoffset, 2) ;
 						if(i==3)
 						{
 							if(apdat_.GetReviseMoneyRatio() > TYPE_PAWN_SHOP)
 							{
 								this.apdat_.resCom_.DrawSebAnchor(g, 
-								(float)(x6+g.GetFont((bririlin.unity.ui.Font)null).StringWidth(this.ADVRESULTTEXT[i])/2), (float)(y+9), 
+								(float)(x6+g.GetFont((bririlin.unity.ui.Font)null).StringWidth(ADVRESULTTEXT[i])/2), (float)(y+9), 
 								TYPE_TARGET_SELECT, 
 								2, 4) ;
 							}

@@ -567,10 +567,10 @@ namespace form {
                         // In a medal shop the first connection failure shows the clerk's talk
                         // once; flag 65536 stops it from showing again.
                         if (this.thMode_ == 20 && (this.type_ == SubForm.TYPE_MEDAL_SHOP || this.type_ == SubForm.TYPE_MEDAL_SHOP2) && !service.Check(65536)) {
-                            base.Push(this.MakeTalkForm(this.chara_.id_, system.BririlinText.LT("おっと…<br>本部との<co=60,100,200>通信に失敗</co>してしまいました。"), string.Empty));
-                            base.Push(this.MakeTalkForm(this.chara_.id_, system.BririlinText.LT("電波や通信の状態を確認して<br>もう一回お店に来ると…"), string.Empty));
-                            base.Push(this.MakeTalkForm(this.chara_.id_, system.BririlinText.LT("本来のステキな商品が陳列されますよ。"), string.Empty));
-                            base.Push(this.MakeTalkForm(this.chara_.id_, system.BririlinText.LT("というわけで…<br>またお待ちしています。"), string.Empty));
+                            base.Push(MakeTalkForm(this.chara_.id_, system.BririlinText.LT("おっと…<br>本部との<co=60,100,200>通信に失敗</co>してしまいました。"), string.Empty));
+                            base.Push(MakeTalkForm(this.chara_.id_, system.BririlinText.LT("電波や通信の状態を確認して<br>もう一回お店に来ると…"), string.Empty));
+                            base.Push(MakeTalkForm(this.chara_.id_, system.BririlinText.LT("本来のステキな商品が陳列されますよ。"), string.Empty));
+                            base.Push(MakeTalkForm(this.chara_.id_, system.BririlinText.LT("というわけで…<br>またお待ちしています。"), string.Empty));
                             service.On(65536);
                             if (this.type_ != SubForm.TYPE_MEDAL_SHOP && this.type_ != SubForm.TYPE_MEDAL_SHOP2) {
                                 return base.Pop();
@@ -579,7 +579,7 @@ namespace form {
                         }
                         // Error code TYPE_ARENA_EXPLAIN for mode 22 shows the server's own text.
                         if (this.thMode_ == 22 && Http.PopErrorCode() == SubForm.TYPE_ARENA_EXPLAIN) {
-                            return base.Push(this.MakeDialog(Http.PopErrorText()));
+                            return base.Push(MakeDialog(Http.PopErrorText()));
                         }
                         if (this.thMode_ == 20 && this.type_ != SubForm.TYPE_MEDAL_SHOP && this.type_ != SubForm.TYPE_MEDAL_SHOP2) {
                             return base.Pop();
@@ -696,14 +696,14 @@ namespace form {
                         data.ItemData staminaItem = this.apdat_.itemData_[450];
                         if (staminaItem.GetMedalCost() > this.apdat_.GetMedal()) {
                             base.Pop();
-                            return base.Push(this.MakeMedalDialogInfo(LT("<0>が足りません", "青空ﾒﾀﾞﾙ"), staminaItem.GetMedalCost(), -1));
+                            return base.Push(MakeMedalDialogInfo(LT("<0>が足りません", "青空ﾒﾀﾞﾙ"), staminaItem.GetMedalCost(), -1));
                         }
                         return this.Push(LT("<0>を<1>枚使って、\nスタミナを回復します", "青空ﾒﾀﾞﾙ\t" + this.apdat_.itemData_[450].GetMedalCost()), LT(SubForm.BUTTONSTR_HAI_IIE));
                     }
                     else if (this.type_ == SubForm.TYPE_DIALOG_MONEY && this.select_ == 1) {
                         if (this.value1_ > this.apdat_.GetMedal()) {
                             base.Pop();
-                            return base.Push(this.MakeMedalDialogInfo(LT("<0>が足りません", "青空ﾒﾀﾞﾙ"), this.value1_, -1));
+                            return base.Push(MakeMedalDialogInfo(LT("<0>が足りません", "青空ﾒﾀﾞﾙ"), this.value1_, -1));
                         }
                         return this.Push(LT("<0>を<1>枚使って、\n購入します", "青空ﾒﾀﾞﾙ\t" + this.value1_), LT(SubForm.BUTTONSTR_HAI_IIE));
                     }
@@ -824,7 +824,7 @@ namespace form {
                     else if (command == 4) {
                         // The trial build stops before opening net rankings.
                         if (bririlin.common.cfg.Config.TRIAL_VERSION) {
-                            return base.Push(this.MakeTalkForm(0, MyFormBase.LT("Netランキングは正式版でご利用頂けます!!"), null));
+                            return base.Push(MakeTalkForm(0, MyFormBase.LT("Netランキングは正式版でご利用頂けます!!"), null));
                         }
                         base.Push(new RankForm());
                     }
@@ -840,7 +840,7 @@ namespace form {
                             // Saves before the quit confirm, the return to title and the Sp form,
                             // so progress is on disk first.
                             this.apdat_.AutoSave();
-                            this.dialog_ = this.MakeDialog(LT("ゲームを終了します"), SubForm.BUTTONSTR_HAI_IIE, 1);
+                            this.dialog_ = MakeDialog(LT("ゲームを終了します"), SubForm.BUTTONSTR_HAI_IIE, 1);
                             return base.Push(this.dialog_);
                         }
                         if (command == 9) {
@@ -1012,12 +1012,12 @@ namespace form {
                     }
                     if (command == 7) {
                         this.result_ = 1;
-                        this.dialog_ = this.MakeDialog(LT("今のセーブデータに\n上書きされます"), SubForm.BUTTONSTR_HAI_IIE, 1);
+                        this.dialog_ = MakeDialog(LT("今のセーブデータに\n上書きされます"), SubForm.BUTTONSTR_HAI_IIE, 1);
                         return base.Push(this.dialog_);
                     }
                     if (command == 8) {
                         this.result_ = 2;
-                        this.dialog_ = this.MakeDialog(LT("今のセーブデータは\n消えてしまいます"), SubForm.BUTTONSTR_HAI_IIE, 1);
+                        this.dialog_ = MakeDialog(LT("今のセーブデータは\n消えてしまいます"), SubForm.BUTTONSTR_HAI_IIE, 1);
                         return base.Push(this.dialog_);
                     }
                 }
@@ -1308,7 +1308,7 @@ namespace form {
                                 return base.Push(this.dialog_);
                             }
                             if (this.dialog_.result_ == 27) {
-                                this.dialog_ = this.MakeDialog(LT("<0>さんを\n解雇します", character.name_), LT(SubForm.BUTTONSTR_HAI_IIE), 1);
+                                this.dialog_ = MakeDialog(LT("<0>さんを\n解雇します", character.name_), LT(SubForm.BUTTONSTR_HAI_IIE), 1);
                                 this.dialog_.dialogId_ = SubForm.DLGID_LAYOFF;
                                 return base.Push(this.dialog_);
                             }
@@ -1559,7 +1559,7 @@ namespace form {
                                 if (!this.apdat_.CheckMoney((long)this.value1_)) {
                                     return this.Push(LT("契約金が不足しています"));
                                 }
-                                this.dialog_ = this.MakeDialog(LT("傭兵契約を更新します"), LT(SubForm.BUTTONSTR_HAI_IIE));
+                                this.dialog_ = MakeDialog(LT("傭兵契約を更新します"), LT(SubForm.BUTTONSTR_HAI_IIE));
                                 return base.Push(this.dialog_);
                             }
                             else if (this.type_ == 17) {
@@ -2286,7 +2286,7 @@ namespace form {
                                         else {
                                             if ((int)this.apdat_.save_.ints[SubForm.TYPE_EQUIP_ITEM] < this.apdat_.GetTrunkExpandMax()) {
                                                 int trunkExpandCost = this.apdat_.GetTrunkExpandCost();
-                                                this.dialog_ = this.MakeMedalDialogYesNo(LT("これ以上預かれません。\n<0><co=60,100,200><1>枚</co>で、\n契約台数を<co=60,100,200><2>台</co>増やしますか？", "青空ﾒﾀﾞﾙ\t" + trunkExpandCost + "\t" + this.apdat_.GetTrankExpandAdd()), trunkExpandCost, SubForm.DLGID_TRUNK_EXPAND);
+                                                this.dialog_ = MakeMedalDialogYesNo(LT("これ以上預かれません。\n<0><co=60,100,200><1>枚</co>で、\n契約台数を<co=60,100,200><2>台</co>増やしますか？", "青空ﾒﾀﾞﾙ\t" + trunkExpandCost + "\t" + this.apdat_.GetTrankExpandAdd()), trunkExpandCost, SubForm.DLGID_TRUNK_EXPAND);
                                                 return base.Push(this.dialog_);
                                             }
                                             return this.Push(LT("これ以上預かれません"));
@@ -2346,7 +2346,7 @@ namespace form {
                                         }
                                         else {
                                             int salvageMedal = plane.GetSalvageMedal();
-                                            this.dialog_ = this.MakeMedalDialogYesNo(LT("<0>を<1>枚使い、\n墜落地点から回収します", "青空ﾒﾀﾞﾙ\t" + salvageMedal), salvageMedal, -1);
+                                            this.dialog_ = MakeMedalDialogYesNo(LT("<0>を<1>枚使い、\n墜落地点から回収します", "青空ﾒﾀﾞﾙ\t" + salvageMedal), salvageMedal, -1);
                                             return base.Push(this.dialog_);
                                         }
                                     }
@@ -2362,7 +2362,7 @@ namespace form {
                                             if ((int)this.apdat_.save_.ints[15] < repairCost) {
                                                 return this.Push(LT("<0>が不足しています", "ﾏｲﾙﾎﾟｲﾝﾄ"));
                                             }
-                                            this.dialog_ = this.MakeDialog(LT("<0> <co=60,100,200><1>P</co>使い\n機体を修理します", "ﾏｲﾙﾎﾟｲﾝﾄ\t" + repairCost), LT(SubForm.BUTTONSTR_HAI_IIE));
+                                            this.dialog_ = MakeDialog(LT("<0> <co=60,100,200><1>P</co>使い\n機体を修理します", "ﾏｲﾙﾎﾟｲﾝﾄ\t" + repairCost), LT(SubForm.BUTTONSTR_HAI_IIE));
                                             this.dialog_.dialogId_ = SubForm.DLGID_REPAIR;
                                             return base.Push(this.dialog_);
                                         }
@@ -2478,7 +2478,7 @@ namespace form {
                         }
                     }
                     if (this.apdat_.IsPushSoftLabel(19)) {
-                        this.airplaneInfoExchange_[tab] = (this.airplaneInfoExchange_[tab] + 1) % 2;
+                        airplaneInfoExchange_[tab] = (airplaneInfoExchange_[tab] + 1) % 2;
                     }
                     else if (this.apdat_.IsPushSoftLabel(15)) {
                     }
@@ -2500,7 +2500,7 @@ namespace form {
                         }
                     }
                     else if (this.apdat_.IsPushSoftLabel(2) && this.type_ == SubForm.TYPE_LOST_PLANE) {
-                        this.dialog_ = this.MakeDialog(LT("未回収の機体は削除されます\nよろしいですか？"), LT(SubForm.BUTTONSTR_HAI_IIE), 1);
+                        this.dialog_ = MakeDialog(LT("未回収の機体は削除されます\nよろしいですか？"), LT(SubForm.BUTTONSTR_HAI_IIE), 1);
                         this.dialog_.dialogId_ = SubForm.DLGID_PLANELOST;
                         return base.Push(this.dialog_);
                     }
@@ -2577,7 +2577,7 @@ namespace form {
                         else {
                             long price = shopPlane.GetPrice();
                             if (!this.apdat_.CheckMoney(price)) {
-                                this.dialog_ = this.MakeMoneyDialog(price);
+                                this.dialog_ = MakeMoneyDialog(price);
                                 return base.Push(this.dialog_);
                             }
                             return this.Push(LT("<0>を\n<1>で購入します", shopPlane.GetData().GetName() + "\t" + MyFormBase.YEN(price)), LT(SubForm.BUTTONSTR_HAI_IIE));
@@ -2767,7 +2767,7 @@ namespace form {
                                     if (dataPack.opt_[0] != 0) {
                                         if (dataPack.type_ == 1 || dataPack.type_ == 10) {
                                             if (!this.apdat_.CheckMoney(price)) {
-                                                this.dialog_ = this.MakeMoneyDialog(price);
+                                                this.dialog_ = MakeMoneyDialog(price);
                                                 return base.Push(this.dialog_);
                                             }
                                             if (this.list5_[3] != -1) {
@@ -2778,7 +2778,7 @@ namespace form {
                                         }
                                         else if (dataPack.type_ == 0 || dataPack.type_ == 4) {
                                             if (!this.apdat_.CheckMoney(price)) {
-                                                this.dialog_ = this.MakeMoneyDialog(price);
+                                                this.dialog_ = MakeMoneyDialog(price);
                                                 return base.Push(this.dialog_);
                                             }
                                             this.ShopProcess(false);
@@ -2917,7 +2917,7 @@ namespace form {
                             }
                             this.select_ = global::main.AppData.ClampMax(this.select_, this.aryList_[this.page_].Size() - 1);
                             this.select_ = global::main.AppData.ClampMin(this.select_, 0);
-                            base.ScrollUpdate(this.aryList_[this.page_].Size(), SubForm.SHOW_MEDALSHOP_H);
+                            base.ScrollUpdate(this.aryList_[this.page_].Size(), SHOW_MEDALSHOP_H);
                             if (this.list5_[5] != -1 && this.aryList_[0].Size() == 0) {
                                 this.apdat_.ExecEvent(this.list5_[5]);
                                 return base.Pop();
@@ -2972,7 +2972,7 @@ namespace form {
                                 }
                             }
                             else if (this.mode_ == 1) {
-                                base.ScrollControl(goodsList.Size(), SubForm.SHOW_MEDALSHOP_H);
+                                base.ScrollControl(goodsList.Size(), SHOW_MEDALSHOP_H);
                             }
                             if (this.canvas_.CheckKeyPulse(1048576)) {
                                 game.DataPack dataPack = (game.DataPack)goodsList.ElementAt(this.select_);
@@ -2991,15 +2991,15 @@ namespace form {
                                             this.dialog_.billingItem_ = billingItem;
                                             return base.Push(this.dialog_);
                                         }
-                                        return base.Push(this.MakeTalkForm(system.billing.MyBilling.SHOP_OWNER, system.BririlinText.LT("あー、残念ながら<br>そちらは<co=60,100,200>売り切れ</co>です。<br>他の商品もご覧下さいませ。"), java.lang.JString.ValueOf(-1)));
+                                        return base.Push(MakeTalkForm(system.billing.MyBilling.SHOP_OWNER, system.BririlinText.LT("あー、残念ながら<br>そちらは<co=60,100,200>売り切れ</co>です。<br>他の商品もご覧下さいませ。"), java.lang.JString.ValueOf(-1)));
                                     }
                                     system.BririlinService shopService = system.BririlinService.GetInstance();
                                     // Real-money items show a one-off warning; flag 524288 is
                                     // saved at once so it appears once.
                                     if (!shopService.Check(524288)) {
-                                        base.Push(this.MakeTalkForm(system.billing.MyBilling.SHOP_OWNER, system.BririlinText.LT("おや、お目が高いですね。"), string.Empty));
-                                        base.Push(this.MakeTalkForm(system.billing.MyBilling.SHOP_OWNER, system.BririlinText.LT("こちらは<co=60,100,200>現実のお金で購入する</co>ステキな商品です。"), string.Empty));
-                                        base.Push(this.MakeTalkForm(system.billing.MyBilling.SHOP_OWNER, system.BririlinText.LT("ちびっこは、<co=60,100,200>保護者の方</co>に確認してから購入するようにして下さいね。フフフ。"), string.Empty));
+                                        base.Push(MakeTalkForm(system.billing.MyBilling.SHOP_OWNER, system.BririlinText.LT("おや、お目が高いですね。"), string.Empty));
+                                        base.Push(MakeTalkForm(system.billing.MyBilling.SHOP_OWNER, system.BririlinText.LT("こちらは<co=60,100,200>現実のお金で購入する</co>ステキな商品です。"), string.Empty));
+                                        base.Push(MakeTalkForm(system.billing.MyBilling.SHOP_OWNER, system.BririlinText.LT("ちびっこは、<co=60,100,200>保護者の方</co>に確認してから購入するようにして下さいね。フフフ。"), string.Empty));
                                         shopService.On(524288);
                                         try {
                                             shopService.Save();
@@ -3327,7 +3327,7 @@ namespace form {
                                         // A challenge while waiting offers a paid restart.
                                         if ((int)this.apdat_.save_.ints[SubForm.TYPE_NEW_LUNCH] == 1) {
                                             int challengeMedal = this.apdat_.GetChallengeMedal();
-                                            this.dialog_ = this.MakeMedalDialogYesNo(LT("<0>を <co=60,100,200><1>枚</co>使って、\nすぐに再開しますか？", "青空ﾒﾀﾞﾙ\t" + challengeMedal), challengeMedal, -1);
+                                            this.dialog_ = MakeMedalDialogYesNo(LT("<0>を <co=60,100,200><1>枚</co>使って、\nすぐに再開しますか？", "青空ﾒﾀﾞﾙ\t" + challengeMedal), challengeMedal, -1);
                                             return base.Push(this.dialog_);
                                         }
                                         this.dialog_ = new SubForm(SubForm.TYPE_CHALLENGE_AREA);
@@ -3453,7 +3453,7 @@ namespace form {
                                             this.apdat_.ExecEvent(226);
                                         }
                                         else {
-                                            base.Push(this.MakeStaminaDialog());
+                                            base.Push(MakeStaminaDialog());
                                         }
                                         return true;
                                     }
@@ -3728,7 +3728,7 @@ namespace form {
                             if (quest.questType_ == 3) {
                                 this.apdat_.SubMoney((long)quest.questData_[0]);
                                 this.apdat_.save_.ints[6] = quest.client_;
-                                base.Push(this.MakeWait(5, 1));
+                                base.Push(MakeWait(5, 1));
                                 if (quest.data_.execsScript_.Length > 0) {
                                     this.apdat_.ExecuteScript(quest.data_.execsScript_, true, quest.GetScriptArgument(), null, 0);
                                 }
@@ -3771,7 +3771,7 @@ namespace form {
                                             this.apdat_.ExecEvent(226);
                                         }
                                         else {
-                                            base.Push(this.MakeStaminaDialog());
+                                            base.Push(MakeStaminaDialog());
                                         }
                                         return true;
                                     }
@@ -3834,7 +3834,7 @@ namespace form {
                             return base.Pop();
                         }
                         else if (this.canvas_.CheckKeyPulse(33554432)) {
-                            this.dialog_ = this.MakeMedalDialogYesNo(LT("<0>を使って\nｺﾝﾃｨﾆｭｰしますか？", "青空ﾒﾀﾞﾙ"), this.apdat_.GetRetryCost(), SubForm.DLGID_CONTINUE);
+                            this.dialog_ = MakeMedalDialogYesNo(LT("<0>を使って\nｺﾝﾃｨﾆｭｰしますか？", "青空ﾒﾀﾞﾙ"), this.apdat_.GetRetryCost(), SubForm.DLGID_CONTINUE);
                             return base.Push(this.dialog_);
                         }
                     }
@@ -4825,7 +4825,7 @@ namespace form {
                         }
                         if (this.canvas_.CheckKeyPulse(1048576)) {
                             if (this.value3_ > this.apdat_.GetMedal()) {
-                                return base.Push(this.MakeMedalDialogInfo(LT("<0>が不足しています", "青空ﾒﾀﾞﾙ"), this.value3_, -1));
+                                return base.Push(MakeMedalDialogInfo(LT("<0>が不足しています", "青空ﾒﾀﾞﾙ"), this.value3_, -1));
                             }
                             int acquirePoint = this.skill_.GetAcquirePoint(this.chara_.skillLevel_[this.skill_.id_] + 1);
                             this.apdat_.SubPoint(acquirePoint);

@@ -870,7 +870,7 @@ namespace form
                         }
                         if (noWeapon > 0)
                         {
-                            this.dialog_ = this.MakeDialog(MyFormBase.LT("兵器を装備していない機体が\nありますが、出発しますか？"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE), 1);
+                            this.dialog_ = MakeDialog(MyFormBase.LT("兵器を装備していない機体が\nありますが、出発しますか？"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE), 1);
                             this.dialog_.dialogId_ = DLGID_DEPATURE;
                             return base.Push(this.dialog_);
                         }
@@ -880,7 +880,7 @@ namespace form
                             {
                                 this.apdat_.ExecEvent(460, JString.ValueOf(weightOver));
                             }
-                            this.dialog_ = this.MakeDialog(MyFormBase.LT("重量オーバーしていますが、\n出発しますか？"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE), 1);
+                            this.dialog_ = MakeDialog(MyFormBase.LT("重量オーバーしていますが、\n出発しますか？"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE), 1);
                             this.dialog_.dialogId_ = DLGID_DEPATURE;
                             return base.Push(this.dialog_);
                         }
@@ -947,7 +947,7 @@ namespace form
                             {
                                 return this.Push(MyFormBase.LT("<0>が不足しています\n必要ﾎﾟｲﾝﾄ:<co=255,0,0><1>P</co>", "ﾏｲﾙﾎﾟｲﾝﾄ\t" + repair));
                             }
-                            this.dialog_ = this.MakeDialog(MyFormBase.LT("<0>を<co=60,100,200><1>P</co>使用して\n全ての機体を修理します", "ﾏｲﾙﾎﾟｲﾝﾄ\t" + repair), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
+                            this.dialog_ = MakeDialog(MyFormBase.LT("<0>を<co=60,100,200><1>P</co>使用して\n全ての機体を修理します", "ﾏｲﾙﾎﾟｲﾝﾄ\t" + repair), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
                             this.dialog_.dialogId_ = DLGID_REPAIR;
                             return base.Push(this.dialog_);
                         }
@@ -2177,11 +2177,11 @@ namespace form
                         {
                             if (this.apdat_.field_.quest_ != null)
                             {
-                                this.dialog_ = this.MakeDialog(MyFormBase.LT("依頼を破棄して、\n退却します"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
+                                this.dialog_ = MakeDialog(MyFormBase.LT("依頼を破棄して、\n退却します"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
                             }
                             else
                             {
-                                this.dialog_ = this.MakeDialog(MyFormBase.LT("探検を中止して、\n退却します"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
+                                this.dialog_ = MakeDialog(MyFormBase.LT("探検を中止して、\n退却します"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
                             }
                             this.dialog_.arg1_ = 1;
                             return base.Push(this.dialog_);
@@ -2195,11 +2195,11 @@ namespace form
                     {
                         if (this.apdat_.field_.quest_ != null)
                         {
-                            this.dialog_ = this.MakeDialog(MyFormBase.LT("依頼を破棄して、\n退却します"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
+                            this.dialog_ = MakeDialog(MyFormBase.LT("依頼を破棄して、\n退却します"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
                         }
                         else
                         {
-                            this.dialog_ = this.MakeDialog(MyFormBase.LT("探検を中止して、\n退却します"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
+                            this.dialog_ = MakeDialog(MyFormBase.LT("探検を中止して、\n退却します"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
                         }
                         this.dialog_.arg1_ = 1;
                         return base.Push(this.dialog_);
@@ -3002,7 +3002,7 @@ namespace form
                 }
                 if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
-                    return base.Push(this.dialog_ = this.MakeMedalDialogYesNo(MyFormBase.LT("作業を開始します"), this.value3_, -1));
+                    return base.Push(this.dialog_ = MakeMedalDialogYesNo(MyFormBase.LT("作業を開始します"), this.value3_, -1));
                 }
                 if (this.apdat_.IsPushSoftLabel(3))
                 {
@@ -4382,7 +4382,7 @@ namespace form
                     {
                         if (this.itemData_.GetUseItemTime(0) > 0L)
                         {
-                            return base.Push(this.dialog_ = this.MakeMedalDialogYesNo(MyFormBase.LT("<co=0,0,255><0></co>のロック解除を\n開始します", this.itemData_.GetName()), this.value1_, -1));
+                            return base.Push(this.dialog_ = MakeMedalDialogYesNo(MyFormBase.LT("<co=0,0,255><0></co>のロック解除を\n開始します", this.itemData_.GetName()), this.value1_, -1));
                         }
                         this.frame_ = 0;
                         this.mode_ = 1;
@@ -4688,7 +4688,7 @@ namespace form
                                 }
                                 if (equipped)
                                 {
-                                    this.dialog_ = this.MakeDialog(MyFormBase.LT("装備中のパーツを外して\n機体を合成に使います"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
+                                    this.dialog_ = MakeDialog(MyFormBase.LT("装備中のパーツを外して\n機体を合成に使います"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
                                 }
                             }
                             else if (material.type_ == 0)
@@ -4704,7 +4704,7 @@ namespace form
                                 }
                                 if (reinforced)
                                 {
-                                    this.dialog_ = this.MakeDialog(MyFormBase.LT("組み込んだ改良ｱｲﾃﾑは<co=255,0,0>消失</co>します\nよろしいですか？"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
+                                    this.dialog_ = MakeDialog(MyFormBase.LT("組み込んだ改良ｱｲﾃﾑは<co=255,0,0>消失</co>します\nよろしいですか？"), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
                                 }
                             }
                             if (this.dialog_ != null)
@@ -5622,7 +5622,7 @@ namespace form
                 }
                 if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
-                    return base.Push(this.dialog_ = this.MakeMedalDialogYesNo(MyFormBase.LT("建築を開始します"), this.value3_, -1));
+                    return base.Push(this.dialog_ = MakeMedalDialogYesNo(MyFormBase.LT("建築を開始します"), this.value3_, -1));
                 }
                 if (this.apdat_.IsPushSoftLabel(3))
                 {
@@ -5771,7 +5771,7 @@ namespace form
                 }
                 if (this.value3_ > 0 && this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
-                    return base.Push(this.dialog_ = this.MakeMedalDialogYesNo(MyFormBase.LT("<0>を使って作業を\nスピードアップします", "青空ﾒﾀﾞﾙ"), this.value3_, -1));
+                    return base.Push(this.dialog_ = MakeMedalDialogYesNo(MyFormBase.LT("<0>を使って作業を\nスピードアップします", "青空ﾒﾀﾞﾙ"), this.value3_, -1));
                 }
                 if (this.apdat_.IsPushSoftLabel(3))
                 {
@@ -5947,7 +5947,7 @@ namespace form
                             return this.Push(MyFormBase.LT("これ以上拡張出来ません"));
                         }
                         int need4 = this.apdat_.GetTrunkExpandCost();
-                        return base.Push(this.dialog_ = this.MakeMedalDialogYesNo(MyFormBase.LT("<0>を<co=60,100,200><1>枚</co>使って、\n契約台数を<co=60,100,200><2>台</co>増やします", string.Concat(new object[]
+                        return base.Push(this.dialog_ = MakeMedalDialogYesNo(MyFormBase.LT("<0>を<co=60,100,200><1>枚</co>使って、\n契約台数を<co=60,100,200><2>台</co>増やします", string.Concat(new object[]
                         {
                         "青空ﾒﾀﾞﾙ\t",
                         need4,
@@ -6240,7 +6240,7 @@ namespace form
                                     }
                                     else
                                     {
-                                        base.Push(this.MakeStaminaDialog());
+                                        base.Push(MakeStaminaDialog());
                                     }
                                     return true;
                                 }

@@ -74,7 +74,7 @@ namespace bririlin.unity.graph
         /// <summary>
         /// Linear motion plus a sine bump scaled by edging, clamped to the range between v0 and v1.
         /// </summary>
-        public static int Easing(int v0, int v1, int length, int frame, int edging)
+        public static int Easing(int v0, int v1, int length, int frame, int edging = 0)
         {
             if (frame < 0)
             {
@@ -105,7 +105,7 @@ namespace bririlin.unity.graph
         /// <summary>
         /// Long version of the integer Easing.
         /// </summary>
-        public static long Easing(long v0, long v1, long length, long frame, int edging)
+        public static long Easing(long v0, long v1, long length, long frame, int edging = 0)
         {
             if (frame < 0)
             {
@@ -134,7 +134,7 @@ namespace bririlin.unity.graph
         /// <summary>
         /// Float version, which returns the unrounded value.
         /// </summary>
-        public static float Easing(float v0, float v1, float length, float frame, float edging)
+        public static float Easing(float v0, float v1, float length, float frame, float edging = 0f)
         {
             if (frame < 0)
             {

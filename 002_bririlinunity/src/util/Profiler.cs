@@ -246,7 +246,7 @@ namespace bririlin.unity.util {
 					logs.Add(new string[] {
 						s,
 						s + r.name_ + " (" + r.Count + ")",
-						r.Time.ToString(3, 2) + " ms "
+						r.Time.ToString("000.00") + " ms "
 					});
 				}
 			}
@@ -368,7 +368,7 @@ namespace bririlin.unity.util {
 		/// <param name="y">描画可能領域のY座標。</param>
 		/// <param name="width">描画可能領域の横幅。</param>
 		/// <param name="height">描画可能領域の縦幅。</param>
-		internal static void Draw(graph g, int x, int y, int width, int height)
+		internal static void Draw(bririlin.unity.ui.Graphics g, int x, int y, int width, int height)
 		{
 			var c = Enabled ? (int)bririlin.unity.ui.Graphics.GetColorOfRGB(255, 255, 255) :
 				(int)bririlin.unity.ui.Graphics.GetColorOfRGB(230, 230, 230);
