@@ -1662,7 +1662,7 @@ public class StageData : BaseData
 			prizeGold_ = -1;
 			prizeRankPoint_ = -1;
 			if (stageNo % 2 == 0) {
-				firstPrizeItem_ = apdat_.PackElements(new DataPack(apdat_.GetItem(20)));		// ミラージュ
+				firstPrizeItem_ = apdat_.PackElements(new DataPack(apdat_.GetItem(20, 0)));		// ミラージュ
 				// The count grows by 1 per four stages, with growth halved past 6, 9, 12 and 15.
 				// For example, stage 40 gives 13, which becomes 9.
 				firstPrizeItemNum_ = 3 + stageNo / 4;
@@ -1680,9 +1680,9 @@ public class StageData : BaseData
 				}
 			} else {
 				if (stageNo <= 3) {
-					firstPrizeItem_ = apdat_.PackElements(new DataPack(apdat_.GetItem(643)));	// 冒険チャレンジごほうび箱10
+					firstPrizeItem_ = apdat_.PackElements(new DataPack(apdat_.GetItem(643, 0)));	// 冒険チャレンジごほうび箱10
 				} else {
-					firstPrizeItem_ = apdat_.PackElements(new DataPack(apdat_.GetItem(644)));	// 冒険チャレンジごほうび箱15
+					firstPrizeItem_ = apdat_.PackElements(new DataPack(apdat_.GetItem(644, 0)));	// 冒険チャレンジごほうび箱15
 				}
 				firstPrizeItemNum_ = 1;
 			}
@@ -1900,7 +1900,7 @@ public class StageData : BaseData
 				newMEvent.enemiesNum_ = 3 + i;	// とりあえず増やす
 				// Enemy strength scales with the stage number through rankRatio.
 				MakeCheckPointEnemy(rankRatio, out newMEvent.enemy_, out newMEvent.enemyLeader_);
-				game.Item hP_ = apdat_.GetItem(69);		// 特殊：沸騰したヤカン
+				game.Item hP_ = apdat_.GetItem(69, 0);		// 特殊：沸騰したヤカン
 				newMEvent.item_ = apdat_.PackElements(new DataPack(hP_));
 				newMEvent.itemNum_ = 1;
 				mapchips_[pos[1]][pos[0]][MC_EVENT] = 100 + newMEvent.id_;

@@ -205,11 +205,11 @@ namespace form
 							{
 								if (fg.unit_.type_ == 2)
 								{
-									this.AddScriptMessage(MyFormBase.Replace(MyFormBase.LT("<co=0,112,192><0></co>を撃破!!"), fg.GetNameP()));
+									this.AddScriptMessage(Replace(MyFormBase.LT("<co=0,112,192><0></co>を撃破!!"), fg.GetNameP()));
 								}
 								else
 								{
-									this.AddScriptMessage(MyFormBase.Replace(MyFormBase.LT("<co=0,112,192><0></co>は<co=255,0,0>墜落</co>した…"), fg.GetNameP()));
+									this.AddScriptMessage(Replace(MyFormBase.LT("<co=0,112,192><0></co>は<co=255,0,0>墜落</co>した…"), fg.GetNameP()));
 								}
 								
 								this.AddScriptMessageWait();
@@ -1004,11 +1004,11 @@ namespace form
 										//撃破撃墜表記
 										if (tg.type_ == 2)
 										{
-											this.AddScriptMessage(MyFormBase.Replace(MyFormBase.LT("<co=0,112,192><0></co>を撃破!!"), rfg.GetNameP()));
+											this.AddScriptMessage(Replace(MyFormBase.LT("<co=0,112,192><0></co>を撃破!!"), rfg.GetNameP()));
 										}
 										else
 										{
-											this.AddScriptMessage(MyFormBase.Replace(MyFormBase.LT("<co=0,112,192><0></co>は<co=255,0,0>墜落</co>した…"), rfg.GetNameP()));
+											this.AddScriptMessage(Replace(MyFormBase.LT("<co=0,112,192><0></co>は<co=255,0,0>墜落</co>した…"), rfg.GetNameP()));
 										}
 										
 										isAddMessageWait = true;

@@ -902,10 +902,10 @@ namespace game.field
 						Effect loc = null;
 						float ang = bririlin.unity.math.KairoMath.VecToAngle(vecX, vecH);
 						if (phase == 0) {
-							loc = apdat_.AddEffectObject(view_, null, data_.locusEffect_, (int)locus[0], (int)locus[1], (int)locus[2], (int)(locus[1] * 200 + depth_ - 100), 0, ang, data_.baseAngle_);
+							loc = apdat_.AddEffectObject(view_, null, data_.locusEffect_, (int)locus[0], (int)locus[1], (int)locus[2], (int)(locus[1] * 200 + depth_ - 100), 0, new float[] { ang, data_.baseAngle_ });
 						}
 						else {
-							loc = apdat_.AddEffectObject(view_, null, data_.attrEffectId_[attribute_], (int)locus[0], (int)locus[1], (int)locus[2], (int)(locus[1] * 200 + depth_ + 100), 0, ang, data_.baseAngle_);
+							loc = apdat_.AddEffectObject(view_, null, data_.attrEffectId_[attribute_], (int)locus[0], (int)locus[1], (int)locus[2], (int)(locus[1] * 200 + depth_ + 100), 0, new float[] { ang, data_.baseAngle_ });
 						}
 
 						// During the shot phase the effect carries the shooter's velocity so the
@@ -959,12 +959,12 @@ namespace game.field
 					// so effects sort with the bullet.
 					int effectDepth = (int)y_ * 200 + depth_;
 					if (holeId != -1) {
-						Effect hole = apdat_.AddEffectObject(view_, null, holeId, (int)(x_ + vx_), (int)(y_ + vy_), 0, effectDepth, 0, rotate_, data_.baseAngle_);
+						Effect hole = apdat_.AddEffectObject(view_, null, holeId, (int)(x_ + vx_), (int)(y_ + vy_), 0, effectDepth, 0, new float[] { rotate_, data_.baseAngle_ });
 						hole.frameLength_ = 60;
 					}
 
 					if (groundBombId != -1) {
-						apdat_.AddEffectObject(view_, null, groundBombId, (int)(x_ + vx_), (int)(y_ + vy_), 0, effectDepth, 0, rotate_, data_.baseAngle_);
+						apdat_.AddEffectObject(view_, null, groundBombId, (int)(x_ + vx_), (int)(y_ + vy_), 0, effectDepth, 0, new float[] { rotate_, data_.baseAngle_ });
 					}
 
 					if (hitGroundId != -1) {

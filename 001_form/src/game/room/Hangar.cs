@@ -494,12 +494,12 @@ namespace game.room
             return null;
         }
 
-        public RoomObject AddRoomObject(int type, DataPack data, int flag, int[] var)
+        public RoomObject AddRoomObject(int type, DataPack data, int flag, int[] var = null)
         {
             return AddRoomObject(type, data, 0, 0, 0, -1, 0, flag, var);
         }
 
-        public RoomObject AddRoomObject(int type, DataPack data, int x, int y, int h, int seb, int frame, int flag, int[] var)
+        public RoomObject AddRoomObject(int type, DataPack data, int x, int y, int h, int seb, int frame, int flag, int[] var = null)
         {
             RoomObject res = new RoomObject();
             res.Init(1, type, data, x, y, h, seb, frame, flag, var);
