@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 
-using Application = bririlin.unity.IApplication;
+using Application = bririlin.unity.ui.IApplication;
 
 using bririlin.unity.ui;
 using bririlin.unity.io;
 
 using bririlin.common.cfg;
-using bririlin.common.datastructure;
 
 namespace bririlin.unity.ui
 {
