@@ -705,6 +705,21 @@ namespace bririlin.unity.ui
 				}
 			}
 
+			/// <summary>A copy placed by the matrix m (its bounds when m turns it).</summary>
+			internal Drawn Moved(Matrix m)
+			{
+				Drawn d = new Drawn();
+				d.kind_ = kind_;
+				d.text_ = text_;
+				float[] p = kind_ == "line" ? new float[] { x_, y_, w_, h_ } : new float[] { x_, y_, x_ + w_, y_ + h_ };
+				m.MapPoints(p);
+				d.x_ = kind_ == "line" ? p[0] : Math.Min(p[0], p[2]);
+				d.y_ = kind_ == "line" ? p[1] : Math.Min(p[1], p[3]);
+				d.w_ = kind_ == "line" ? p[2] : Math.Abs(p[2] - p[0]);
+				d.h_ = kind_ == "line" ? p[3] : Math.Abs(p[3] - p[1]);
+				return d;
+			}
+
 			private static string N(float v)
 			{
 				return ((int)Math.Round(v)).ToString(CultureInfo.InvariantCulture);
@@ -733,6 +748,12 @@ namespace bririlin.unity.ui
 			d.text_ = text;
 			if (target_ != null)
 			{
+				// An opaque fill over the whole image hides everything drawn into it before.
+				if (kind == "rect" && ((color_ >> 24) & 0xFF) == 0xFF && r[0] <= 0f && r[1] <= 0f
+					&& r[0] + r[2] >= target_.GetWidth() && r[1] + r[3] >= target_.GetHeight())
+				{
+					target_.drawn_.Clear();
+				}
 				target_.drawn_.Add(d);
 			}
 			else
@@ -851,7 +872,8 @@ namespace bririlin.unity.ui
 			}
 			float[] r = MapRect(x, y, w, h);
 			Emit("image", r, img.GetName(), true);
-			if (figureDefining_ || img.drawn_.Count == 0 || !Visible(r, true))
+			List<Drawn> drawn = img.GetDrawn();
+			if (figureDefining_ || drawn.Count == 0 || !Visible(r, true))
 			{
 				return;
 			}
@@ -860,7 +882,7 @@ namespace bririlin.unity.ui
 			float scaleY = sh != 0f ? r[3] / sh : 1f;
 			float dx = r[0] - sx * scaleX;
 			float dy = r[1] - sy * scaleY;
-			foreach (Drawn d in img.drawn_.ToArray())
+			foreach (Drawn d in drawn.ToArray())
 			{
 				if (d.x_ < sx || d.y_ < sy || d.x_ >= sx + sw || d.y_ >= sy + sh)
 				{

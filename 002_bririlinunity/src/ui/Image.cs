@@ -81,6 +81,9 @@ namespace bririlin.unity.ui
 
 		/// <summary>Draws rendered into this image (Offscreen), in its own coordinates.</summary>
 		internal List<Graphics.Drawn> drawn_ = new List<Graphics.Drawn>();
+		/// <summary>Static layer of an offscreen, shown under drawn_ and placed by staticTransform_.</summary>
+		internal List<Graphics.Drawn> staticDrawn_ = new List<Graphics.Drawn>();
+		internal Matrix staticTransform_;
 
 		internal Image(Texture2D texture, Format format, Filter filter, string name)
 		{
@@ -168,6 +171,22 @@ namespace bririlin.unity.ui
 				}
 			}
 			image_.Apply();
+		}
+
+		/// <summary>What was rendered into the image: the static layer (placed) under the rest.</summary>
+		internal List<Graphics.Drawn> GetDrawn()
+		{
+			if (staticDrawn_.Count == 0)
+			{
+				return drawn_;
+			}
+			List<Graphics.Drawn> all = new List<Graphics.Drawn>();
+			foreach (Graphics.Drawn d in staticDrawn_)
+			{
+				all.Add(staticTransform_ != null ? d.Moved(staticTransform_) : d);
+			}
+			all.AddRange(drawn_);
+			return all;
 		}
 
 		public int GetWidth()
@@ -333,6 +352,7 @@ namespace bririlin.unity.ui
 			}
 			image_ = null;
 			drawn_.Clear();
+			staticDrawn_.Clear();
 			All.Remove(this);
 		}
 	}
