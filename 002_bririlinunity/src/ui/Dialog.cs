@@ -177,6 +177,15 @@ namespace bririlin.unity.ui
 			return buttons_;
 		}
 
+		/// <summary>
+		/// Where the buttons were drawn last, in screen pixels from the top-left corner; an entry
+		/// is null until the dialog is first drawn.
+		/// </summary>
+		public Rectangle[] GetButtonRects()
+		{
+			return buttonRects_;
+		}
+
 		/// <summary>The dialogs open now, the newest last.</summary>
 		public static Dialog[] GetOpenDialogs()
 		{
