@@ -1,15 +1,10 @@
 namespace system.install {
     using kairo;
     using bririlin.unity;
-    using bririlin.unity.scenario;
-    using bririlin.unity.scene;
     using bririlin.unity.util;
     using bririlin.unity.form;
-    using bririlin.unity.content;
-    using bririlin.unity.content.selectable;
     using system.coin;
-    using system.install.ui;
-    using form;
+    using global::form;
     using data;
 
 	/// <summary>
