@@ -30,7 +30,7 @@ namespace bririlin.unity.ui
 		private const int WAIT_UI = 4;
 
 		/// <summary>How long the UI thread waits for one application frame before it goes on.</summary>
-		private const int FRAME_TIMEOUT = 10000;
+		private const int FRAME_TIMEOUT = 30000;
 
 		private static IApplication currentApp_;
 		private static string retOfSrvProc_ = "";
