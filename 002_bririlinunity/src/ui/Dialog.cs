@@ -259,6 +259,14 @@ namespace bririlin.unity.ui
 			int h = MARGIN + LINE_H * (lines.Length + 1) + MARGIN + BUTTON_H + MARGIN;
 			int x = (width - w) / 2;
 			int y = (height - h) / 2;
+			// The buttons sit side by side under the text; their places are kept first, so a
+			// tap finds them even if drawing fails.
+			int bw = (w - MARGIN * (buttons_.Length + 1)) / buttons_.Length;
+			int by = y + h - MARGIN - BUTTON_H;
+			for (int i = 0; i < buttons_.Length; i++)
+			{
+				buttonRects_[i] = new Rectangle(x + MARGIN + i * (bw + MARGIN), by, bw, BUTTON_H);
+			}
 			// Window, title and text.
 			g.SetColor(0, 0, 0, 192);
 			g.FillRect(0, 0, width, height);
@@ -273,17 +281,13 @@ namespace bririlin.unity.ui
 				ty += LINE_H;
 				g.DrawString(line, x + MARGIN, ty);
 			}
-			// Buttons side by side under the text.
-			int bw = (w - MARGIN * (buttons_.Length + 1)) / buttons_.Length;
-			int by = y + h - MARGIN - BUTTON_H;
 			for (int i = 0; i < buttons_.Length; i++)
 			{
-				int bx = x + MARGIN + i * (bw + MARGIN);
-				buttonRects_[i] = new Rectangle(bx, by, bw, BUTTON_H);
+				Rectangle r = buttonRects_[i];
 				g.SetColor(48, 181, 236);
-				g.FillRect(bx, by, bw, BUTTON_H);
+				g.FillRect(r.X, r.Y, r.Width, r.Height);
 				g.SetColor(255, 255, 255);
-				g.DrawString(buttons_[i], bx + bw / 2, by + BUTTON_H / 2, Graphics.HCENTER | Graphics.VCENTER);
+				g.DrawString(buttons_[i], r.X + r.Width / 2, r.Y + r.Height / 2, Graphics.HCENTER | Graphics.VCENTER);
 			}
 		}
 	}
