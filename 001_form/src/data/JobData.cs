@@ -199,7 +199,7 @@ namespace data{
 			ChangeState (STATE_FINDED );
 
 			// スクリプトを実行
-			apdat_.ExecuteScript (findsScript_, popup, name_);
+			apdat_.ExecuteScript (findsScript_, popup, name_, null, 0);
 		}
 
 

@@ -865,7 +865,7 @@ namespace form
 				if (skill.enchantStatusBoxApply_ != -1) {
 					StatusBox statusBox = unit.GetStatusBox ();
 					if (statusBox != null) {
-						statusBox.Effect (skill.enchantStatusBoxApply_);
+						statusBox.Effect (skill.enchantStatusBoxApply_, null);
 					}
 				}
 				if (skill.enchantEffectApply_ != -1) {

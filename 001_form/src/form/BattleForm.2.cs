@@ -1210,7 +1210,7 @@ namespace form {
 							apdat_.save_.ints[SecureIntIndex.INDEX_EVENT_NPC_ID] = 10000 + mainEnemy.fighter_.creature_.id_;
 							message = mainEnemy.fighter_.GetNameLong();
 						}
-						apdat_.ExecuteScript(battleResultScript, false, message);
+						apdat_.ExecuteScript(battleResultScript, false, message, null, 0);
 					}
 				}
 

@@ -729,7 +729,7 @@ namespace form
 										if (chara.GetNextJobLevel() == chara.level_) {
 											AddMessage(chara, LT("転職が可能になりました!!"));
 										}
-										apdat_.PlaySe((int)global::Sound.SE.LVUP);
+										apdat_.PlaySe((int)Sound.SE.LVUP);
 										++info[INFOP_LVUP];
 										info[INFOP_LVUP_FRAME] = 1;
 										// The raised pose and the level-up sign start only at the

@@ -338,8 +338,8 @@ public class RunwayForm : MyFormBase
 				}
 				for (int j = 0; j < lineV2.Size(); j++)
 				{
-					game.Fighter fighter2 = (game.Fighter)lineV2.ElementAt(j);
-					fighter2.x_ -= maxDiff;
+					game.Fighter lineFighter = (game.Fighter)lineV2.ElementAt(j);
+					lineFighter.x_ -= maxDiff;
 				}
 			}
 			for (int i = 0; i < lineV.Size(); i++)

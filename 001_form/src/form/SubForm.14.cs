@@ -82,7 +82,7 @@ namespace form
                     {
                         // Medals have already been deducted by this point, so a failing script
                         // doesn't refund them.
-                        this.apdat_.ExecuteScript(itemData.execsScript_, true);
+                        this.apdat_.ExecuteScript(itemData.execsScript_, true, null, null, 0);
                     }
                     catch (Exception)
                     {

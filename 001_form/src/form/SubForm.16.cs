@@ -886,7 +886,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		}
 		if (useFrame == -1)
 		{
-			apdat_.DrawFukidashi(g, x, dy - 18 - loopCounter_ / 4 % 2, AppData.FUKIDASHI_CONTINUE);
+			apdat_.DrawFukidashi(g, x, dy - 18 - loopCounter_ / 4 % 2, AppData.FUKIDASHI_CONTINUE, 0);
 		}
 		
 		int tx = 20;

@@ -732,7 +732,7 @@ namespace form
 					// The touch value packs the slot index and a part code: 0 for plane, 1 for
 					// pilot, 2 for inventory, 3 for the start button. The other code reads
 					// selects_ in the same form.
-					int num90 = 983040 | BitUtil.Join((sbyte)num83, 0);
+					int num90 = 983040 | BitUtil.Join((sbyte)num83, (sbyte)0);
 					GameView.AddTouch(g, 4, num84 - 2, num86 - 2, num85 - num84 + 4, num87 - num86 + 4, num90, bririlin.unity.surface.TouchOption.Create(2).Margin(5, 5, 5, 5));
 					if (selects_[0] == num83 && selects_[1] == 0)
 					{
@@ -813,7 +813,7 @@ namespace form
 							num78 + 30 + loopCounter_ / 10 % 2
 						};
 					}
-					num90 = (983040 | BitUtil.Join((sbyte)num83, 1));
+					num90 = (983040 | BitUtil.Join((sbyte)num83, (sbyte)1));
 					GameView.AddTouch(g, 4, num97 - 1, num98 - 1, num95 + 2, num96 + 2, num90, bririlin.unity.surface.TouchOption.Create(4).Margin(5, 15, 1, 10));
 					if (selects_[0] == num83 && selects_[1] == 1)
 					{
@@ -846,7 +846,7 @@ namespace form
 					}
 					if (airplane3 != null)
 					{
-						GameView.AddTouch(g, 3, num99 + 2 - 1, num100 + 2 - 1, TYPE_REINFORCE_CONFIRM, 19, 983040 | BitUtil.Join((sbyte)num83, 0), bririlin.unity.surface.TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
+						GameView.AddTouch(g, 3, num99 + 2 - 1, num100 + 2 - 1, TYPE_REINFORCE_CONFIRM, 19, 983040 | BitUtil.Join((sbyte)num83, (sbyte)0), bririlin.unity.surface.TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
 					}
 					qlist3_[num83][0] = num84 + (num85 - num84) / 2;
 					qlist3_[num83][1] = num94 + 5;
@@ -941,7 +941,7 @@ namespace form
 									TextLayout.Draw(g, YEN(apdat_.itemData_[num122].GetPrice()), (float)(num120 - 2), (float)(num119 + num109 + 2), (float)(num109 + 4), 9f, Graphics.GetColorOfRGB(30, 30, 30), 0, 34);
 									g.PopFont();
 								}
-								GameView.AddTouch(g, 3, num120 - 2, num119 - 2, num109 + 3, num109 + 3, 983040 | BitUtil.Join((sbyte)num121, 2), bririlin.unity.surface.TouchOption.Create(2176));
+								GameView.AddTouch(g, 3, num120 - 2, num119 - 2, num109 + 3, num109 + 3, 983040 | BitUtil.Join((sbyte)num121, (sbyte)2), bririlin.unity.surface.TouchOption.Create(2176));
 								num120 += num110;
 							}
 						}
@@ -1000,7 +1000,7 @@ namespace form
 										apdat_.DrawFukidashi(g, (float)num123, (float)(num124 - 30), AppData.FUKIDASHI_NEW, loopCounter_);
 									}
 								}
-								GameView.AddTouch(g, 3, num122 - 2, num119 - 2, num109 + 3, num109 + 3, 983040 | BitUtil.Join((sbyte)adventureInventory_.Length, 2), bririlin.unity.surface.TouchOption.Create(2176));
+								GameView.AddTouch(g, 3, num122 - 2, num119 - 2, num109 + 3, num109 + 3, 983040 | BitUtil.Join((sbyte)adventureInventory_.Length, (sbyte)2), bririlin.unity.surface.TouchOption.Create(2176));
 							}
 							else
 							{
@@ -1086,7 +1086,7 @@ namespace form
 				}
 				g.SetColor(30, 30, 30);
 				int[] array14 = DrawCommand(g, text5, 120, num78, 2, selects_[0] == 0 && selects_[1] == 3, 10, selects_[0] == 0 && selects_[1] == 3);
-				GameView.AddTouch(g, 2, array14[0], array14[1], array14[2], array14[3], 983040 | BitUtil.Join(0, 3), bririlin.unity.surface.TouchOption.Create(2));
+				GameView.AddTouch(g, 2, array14[0], array14[1], array14[2], array14[3], 983040 | BitUtil.Join((sbyte)0, (sbyte)3), bririlin.unity.surface.TouchOption.Create(2));
 			}
 			else if (type_ == TYPE_LOGIN_NEWS)
 			{

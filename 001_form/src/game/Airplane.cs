@@ -342,7 +342,7 @@ public class Airplane
 		return GetSpecialEffect(true);
 	}
 	
-	public int[][][] GetSpecialEffect (bool parts)
+	public int[][][] GetSpecialEffect (bool withParts)
 	{
 		if (getSpecialEffect_result == null) {
 			getSpecialEffect_result = JTool.MakeArray<int[][][]>(new int[] {apdat_.specialEffectData_.Length, 2, 2 });

@@ -551,7 +551,7 @@ namespace game
                                 g.PopMatrix();
                                 // Cost uses style 38 when affordable with current medals, 41
                                 // otherwise.
-                                apdat_.DrawNumImage(g, cost <= apdat_.GetMedal() ? 38 : 41, cost, x_ - 11, y_ + 5, type: 4);
+                                apdat_.DrawNumImage(g, cost <= apdat_.GetMedal() ? 38 : 41, cost, x_ - 11, y_ + 5, anchor: 4);
                                 int[] bb = apdat_.resField_.seb[60].GetBoundingRect();
                                 // Touch id 38 carries this panel's number; the rect is halved to
                                 // match the half-scale button.

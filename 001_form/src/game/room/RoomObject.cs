@@ -2210,7 +2210,7 @@ namespace game.room {
 			for(int i = 0; i < talkedData.text_.Length; i++) {
 				text += "\t" + talkedData.text_[i];
 			}
-			SubForm dialog = SubForm.MakeTalkForm(text);
+			SubForm dialog = SubForm.MakeTalkForm(text, null);
 			apdat_.Push(dialog);
 			// Increase speech count
 			talkedData.count_++;
