@@ -45,11 +45,11 @@ namespace bririlin.unity.ui
 		private int keyState_;
 		private int keyPulse_;
 		private int keyRepeat_;
-		private int[] holdUpdates_ = new int[32];
+		private int[] holdUpdates_;
 		private bool backPulse_;
 		private bool screenCursor_;
 
-		private string[] softLabels_ = new string[4];
+		private string[] softLabels_;
 		private int statusBarHeight_ = -1;
 		private int statusBarPosition_ = -1;
 		private bool fullscreen_ = true;
@@ -62,6 +62,8 @@ namespace bririlin.unity.ui
 
 		private Canvas()
 		{
+			holdUpdates_ = new int[32];
+			softLabels_ = new string[4];
 		}
 
 		public static Canvas GetInstance()
