@@ -32,6 +32,13 @@ namespace bririlin.unity.util {
 		}
 
 		/// <summary>
+		/// The text from beginIndex on (Java's substring).
+		/// </summary>
+		public string SubstringJ(int beginIndex) {
+			return Get().Substring(beginIndex);
+		}
+
+		/// <summary>
 		/// Null gives null.
 		/// </summary>
 		public static SecureString ValueOf(string s) {

@@ -26,7 +26,6 @@ namespace bririlin.common.cfg {
 
 		public static bool UNITY_EDITOR {
 			get { return global::cfg.MyConfig.UNITY_EDITOR; }
-			set { global::cfg.MyConfig.UNITY_EDITOR = value; }
 		}
 		public static bool DEBUG {
 			get { return global::cfg.MyConfig.DEBUG; }
