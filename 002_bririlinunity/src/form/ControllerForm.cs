@@ -1,7 +1,7 @@
 using bririlin.unity.form;
 using bririlin.unity.ui;
 using bririlin.unity.surface;
-using R;
+using Library = R.Library;
 
 namespace bririlin.unity.form
 {

@@ -4,7 +4,7 @@ using bririlin.unity.util;
 using bririlin.unity.graph;
 using bririlin.common.cfg;
 using bririlin.unity.ui;
-using R;
+using Library = R.Library;
 
 namespace bririlin.unity.form
 {
