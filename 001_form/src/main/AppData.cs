@@ -38,7 +38,7 @@ using System.Collections.Generic;
 
 namespace main
 {
-	public class AppData : SaveRecorder
+	public partial class AppData : SaveRecorder
 	{
 		public void LoadGame(int slot, byte[] saveData = null)
         {

@@ -16,7 +16,7 @@ namespace main {
 	  /// Every const below is copied into each caller when it is compiled, so changing a value
 	  /// needs every user rebuilt, not only this file.
 	  /// </summary>
-	  public class AppData2 {
+	  public partial class AppData : bririlin.unity.ui.SaveRecorder {
 		// ========================================
 		// 定数
 

@@ -1,0 +1,585 @@
+using System.Collections.Generic;
+using bririlin.unity.m3d4.util3d;
+using bririlin.unity.ui;
+using bririlin.unity.util;
+using data;
+using game;
+using game.field;
+using game.room;
+using java.util;
+
+namespace main
+{
+	/// <summary>
+	/// Fields, constants and tables of AppData used across its parts.
+	/// </summary>
+	public partial class AppData : SaveRecorder
+	{
+		//================================
+		// Instance
+
+		private static AppData instance_;
+
+		//================================
+		// Save slots (save_.ints / save_.lngs). The literal indexes the code uses run from 0 to
+		// 166, so the named slots start at 167.
+
+		public const int SAVEI_SERIAL = 167;				// next airplane serial id
+		public const int SAVEI_LASTUSE_CARD_TYPE = 168;		// card log, newest first
+		public const int SAVEI_LASTUSE_CARD_VALUE = 169;
+		public const int SAVEI_LASTUSE_CARD_TYPE2 = 170;
+		public const int SAVEI_LASTUSE_CARD_VALUE2 = 171;
+		public const int SAVEI_LASTUSE_CARD_TYPE3 = 172;
+		public const int SAVEI_LASTUSE_CARD_VALUE3 = 173;
+		public const int SAVEI_POINT = 15;					// mile points, as Item.GetStock reads ints[15]
+		public const int SAVEI_PHOTO_POINT = 124;			// photo point sum, rebuilt on load
+		public const int SAVEI_CHALLENGE_TICKET = 175;
+		public const int SAVEI_CHALLENGE_MEDAL = 176;
+		public const int SAVEI_ARENA_COUNT = 177;
+		public const int SAVEI_RECOVERY_COUNT = 178;
+		public const int SAVEI_TRUNK_EXPAND = 179;
+		public const int SAVEI_MEDAL = 180;					// medals held
+		/// <summary>Number of int slots in a game save.</summary>
+		public const int SAVEI_NUM = 200;
+
+		// These three are written in the code as plain values: 120 is the centre x of the
+		// 240-wide screen, 118 and 119 are the SubForm types of a new floor and a new lunch.
+		public const int SAVEI_CHALLENGE_STAGE = 120;
+		public const int SAVEI_GET_USETOOL = 118;
+		public const int SAVEI_CHALLENGE_CLOSE = 119;
+
+		public const int SAVEL_TOTAL_PLAY_MILLSTIME = 37;
+		public const int SAVEL_CONSIDER_PLAY_MILLSTIME = 38;
+		public const int SAVEL_NET_HIGHSCORE = 39;			// last play-point score sent to the ranking
+		/// <summary>Number of long slots in a game save.</summary>
+		public const int SAVEL_NUM = 48;
+		/// <summary>Number of string slots in a game save.</summary>
+		public const int SAVES_NUM = 8;
+		/// <summary>Number of byte-array slots in a game save.</summary>
+		public const int SAVEB_NUM = 64;
+
+		//================================
+		// Flags kept in save_.lngs[0] (Check, On, Off)
+
+		public const long FLAG_LABORATORY = 1L << 10;
+		public const long FLAG_QUEST_RANDOM = 1L << 16;
+		public const long FLAG_QUEST = 1L << 29;
+		public const long FLAG_CUSTOM_SHOP = 1L << 32;
+		public const long FLAG_DURABILITY_UP = 1L << 45;
+		public const long FLAG_ARENA = 1L << 48;
+		public const long FLAG_FREE_MERCENARY = 1L << 49;
+		public const long FLAG_PHOTO_REQUEST = 1L << 50;
+
+		//================================
+		// Colours
+
+		public const int COLOR_SELECT_BG = 0x4a6ea8;
+		public const int COLOR_SELECT_TEXT = 0xffffff;
+		public const int COLOR_RULED_LINE = 0xc8b89a;
+		public const int COLOR_LINE = 0x704d4d;
+		public const int COLOR_FONT_BLACK = 0x2a2a2a;
+		public const int COLOR_COMMAND_TEXT = 0x3c2814;
+		public const int COLOR_COMMAND_BG = 0xf7efde;
+		public const int INFO_BAR_COLOR_BLUE = 0;
+		public static readonly int[] DEF_GRADATION_START_COLORS = { 0x5a8ad2, 0xd25a5a, 0x5ab45a, 0x8c8c8c };
+		public static readonly int[] DEF_GRADATION_END_COLORS = { 0x284a8c, 0x8c2828, 0x287828, 0x4a4a4a };
+		public static readonly int[] DEF_INFO_BAR_BORDER_COLORS = { 0x1e3264, 0x641e1e, 0x1e501e, 0x323232 };
+		public const int FILL_MARGIN_W = 2;
+		public const int FILL_MARGIN_H = 2;
+
+		//================================
+		// Other constants
+
+		/// <summary>Rates in DrawSeb and script ids are given in 1/1000.</summary>
+		public const int MONEY_MEDAL_RATE = 1000;
+		public const int TIME_HOUR = 3600;
+		public const long CHALLENGE_TIME = 3600000L;
+		public const int LOW_MONEY = 500;
+		public const int QUALITY_HIGH = 0;
+		public const int TOPOGRAPHY_NORMAL = 0;
+		public const int TOPOGRAPHY_CURVE = 1;
+		public const int TOPOGRAPHY_STRAIGHT = 2;
+		public const int ITEM_CATEGORY_EXCHANGE = ItemData.CATEGORY_MEDALSHOP;
+		public const int CARD_RAPID = Card.TYPE_END;
+		public const int IMG_W = 77;
+		public const int IMG_H = 58;
+		public const float SCALE = 208.05f;
+		public const string NEWS_NAME = "ニュース";
+		public const int VTID_SKILL_SELECT = 0x7f01;
+		public const int VTID_CHARGE_GETMEDAL = 0x7f02;
+		public static readonly int[] RANDOM_QUEST_HOURS = { 9, 13, 18, 22 };
+		public static readonly string[] WEEKS = { "日", "月", "火", "水", "木", "金", "土" };
+		public static readonly string[] CALBONUSTEXT = {
+			"", "お金がもらえます", "メダルがもらえます", "ポイントがもらえます", "経験値が増えます", "スタミナが回復します", "レアアイテムが出やすくなります"
+		};
+		// BGM sound ids of resSound_ that can be playing when a jingle starts.
+		public static readonly int[] BGM = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 };
+		// four neighbours: up, right, down, left
+		public static readonly int[][] DIRECT1 = {
+			new int[] { 0, -1 }, new int[] { 1, 0 }, new int[] { 0, 1 }, new int[] { -1, 0 },
+		};
+		// weights of each quality for [item, parts, airplane][bonus]
+		public static readonly int[][][] QUALITY_RATIOS = {
+			new int[][] { new int[] { 90, 10 }, new int[] { 80, 20 }, new int[] { 70, 30 }, new int[] { 50, 50 } },
+			new int[][] { new int[] { 85, 12, 3 }, new int[] { 75, 20, 5 }, new int[] { 60, 30, 10 }, new int[] { 40, 40, 20 } },
+			new int[][] { new int[] { 85, 12, 3 }, new int[] { 75, 20, 5 }, new int[] { 60, 30, 10 }, new int[] { 40, 40, 20 } },
+		};
+		// {character id, flag bit needed to sit in the pub (0 = always)}
+		public static readonly long[][] SHOPCHARAS = {
+			new long[] { 12, 0L }, new long[] { 13, 1L << 19 }, new long[] { 25, FLAG_CUSTOM_SHOP }, new long[] { 26, 0L }, new long[] { 17, 1L << 42 },
+		};
+		// {character id, flag bit}; bit i of save int 135 marks row i as spoken to
+		public static readonly long[][] GUESTCHARAS = {
+			new long[] { 6, 256L }, new long[] { 27, 1L << 36 }, new long[] { 30, 4L }, new long[] { 33, 0L },
+		};
+		// {repeat times, BODY_SETS row, 0, 0, draw mode (0 always, 1 main form only, 2 also not form 10)}
+		public static readonly int[][] BODY_PARAMS = {
+			new int[] { 1, 0, 0, 0, 0 }, new int[] { 1, 0, 0, 0, 0 }, new int[] { 1, 1, 0, 0, 0 }, new int[] { 1, 1, 0, 0, 0 },
+			new int[] { 2, 2, 0, 0, 1 }, new int[] { 2, 2, 0, 0, 2 }, new int[] { 1, 3, 0, 0, 0 }, new int[] { 1, 3, 0, 0, 0 },
+		};
+		// body seb ids of a set, by direction
+		public static readonly int[][] BODY_SETS = {
+			new int[] { 0, 1, 0, 1 }, new int[] { 2, 3, 2, 3 }, new int[] { 4, 5, 4, 5 }, new int[] { 6, 7, 6, 7 },
+		};
+		// {soft key side (0 right, 1 left, -1 none), menu id (-1 none)} for each of the 31 touch guides
+		public static readonly int[][] TOUCHGUIDE_PARAMS = MakeTouchGuideParams();
+		// experience needed for each level; levels past the table grow by the last step
+		public static readonly long[] nextExpTable_ = {
+			10, 30, 60, 100, 150, 220, 300, 400, 520, 660, 820, 1000, 1200, 1450, 1750, 2100, 2500, 2950, 3450, 4000,
+		};
+		// labels of the soft keys, by id
+		public static readonly string[] softLabels_ = MakeSoftLabels();
+		// texts shown in a balloon; null draws resCom_ seb 4, frame = id
+		public static readonly string[] talks_ = new string[0];
+		public static Vector registStringTable_ = new Vector();
+		public static int saveLine_;
+
+		//================================
+		// Balloons (FUKIDASHITEXT / FUKIDASHIPARAM rows)
+
+		public const int FUKIDASHI_CHECK = 0;
+		public const int FUKIDASHI_NEW = 1;
+		public const int FUKIDASHI_DOT3 = 2;
+		public const int FUKIDASHI_PLANE_SHOP = 3;
+		public const int FUKIDASHI_WEAPON_SHOP = 4;
+		public const int FUKIDASHI_CUSTOM_SHOP = 5;
+		public const int FUKIDASHI_TOOL_SHOP = 6;
+		public const int FUKIDASHI_MEDAL_SHOP = 7;
+		public const int FUKIDASHI_MINSTREL = 8;
+		public const int FUKIDASHI_TRUNK = 9;
+		public const int FUKIDASHI_FREE_MERCENARY = 10;
+		public const int FUKIDASHI_FREE = 11;
+		public const int FUKIDASHI_HARVEST = 12;
+		public const int FUKIDASHI_QUEST_OK = 13;
+		public const int FUKIDASHI_SALE_LICENSE = 14;
+		public const int FUKIDASHI_KANRYOU = 15;
+		public const int FUKIDASHI_ATARE = 16;
+		public const int FUKIDASHI_HASSYA = 17;
+		public const int FUKIDASHI_POCHI = 18;
+		public const int FUKIDASHI_FIRE = 19;
+		public const int FUKIDASHI_TOUKA = 20;
+		public const int FUKIDASHI_ATATTE = 21;
+		public const int FUKIDASHI_OSOI = 22;
+		public const int FUKIDASHI_TODOME = 23;
+		public const int FUKIDASHI_END = 24;
+		public const int FUKIDASHI_KARUI = 25;
+		public const int FUKIDASHI_ITE = 26;
+		public const int FUKIDASHI_ITETE = 27;
+		public const int FUKIDASHI_GYAA = 28;
+		public const int FUKIDASHI_MAZUI = 29;
+		public const int FUKIDASHI_YABAI = 30;
+		public const int FUKIDASHI_UGOKIGA = 31;
+		public const int FUKIDASHI_SB_AURA = 32;
+		public const int FUKIDASHI_AURA = 33;
+		public const int FUKIDASHI_HUSTLE = 34;
+		public const int FUKIDASHI_YATTA = 35;
+		public const int FUKIDASHI_GANBARUZO = 36;
+		public const int FUKIDASHI_GANBARE = 37;
+		public const int FUKIDASHI_GOAL = 38;
+		public const int FUKIDASHI_HELP = 39;
+		public const int FUKIDASHI_ARIGATOU = 40;
+		public const int FUKIDASHI_CONTINUE = 41;
+		public const int FUKIDASHI_DOKIDOKI = 42;
+		public const int FUKIDASHI_DOUZO = 43;
+		public const int FUKIDASHI_HUMUHUMU = 44;
+		public const int FUKIDASHI_JOBCHANGE = 45;
+		public const int FUKIDASHI_SYOUBU = 46;
+		public const int FUKIDASHI_TSUKARETA = 47;
+		public const int FUKIDASHI_WORKING = 48;
+		public const int FUKIDASHI_YOKUDEKITA = 49;
+		public const int FUKIDASHI_YOUKOSO = 50;
+		public const int FUKIDASHI_WARN_DURA = 51;
+		public const int FUKIDASHI_WEIGHTOVER = 52;
+		public const bool debugFuki = false;
+
+		public const int FUKIDASHIPARAM_TYPE = 0;	// 0 still, 1 bob at start, 2 rise, 3 sink, 4 bob
+		public const int FUKIDASHIPARAM_WARN = 1;	// 0 normal, 1 red text, 2 blue text
+		public static readonly string[] FUKIDASHITEXT = {
+			null, null, null, null, null, null, null, null, null, null,
+			null, null, null, null, null, "完了!",
+			"当たれ!", "発射!", "ポチッ", "ファイア!", "投下!", "当たって!", "遅い!", "とどめ!", "終わりだ!",
+			"軽い!", "いてっ", "いててて", "ぎゃあ!", "まずい!", "やばい!", "動きが…", "オーラ!", "オーラ!",
+			"ハッスル!", "やった!", "がんばるぞ!", "がんばれ!", "ゴール!", "助けて!", "ありがとう!", "続けるよ!",
+			"ドキドキ", "どうぞ", "ふむふむ", "転職!", "勝負!", "疲れた…", "作業中", "よくできた!", "ようこそ!",
+			"耐久度が!", "重量オーバー!",
+		};
+		public static readonly int[][] FUKIDASHIPARAM = {
+			new int[] { 4, 0 }, new int[] { 4, 0 }, new int[] { 1, 0 }, new int[] { 1, 0 }, new int[] { 1, 0 },
+			new int[] { 1, 0 }, new int[] { 1, 0 }, new int[] { 1, 0 }, new int[] { 1, 0 }, new int[] { 1, 0 },
+			new int[] { 1, 0 }, new int[] { 1, 0 }, new int[] { 4, 0 }, new int[] { 4, 0 }, new int[] { 1, 0 },
+			new int[] { 2, 2 }, new int[] { 2, 0 }, new int[] { 2, 0 }, new int[] { 2, 0 }, new int[] { 2, 0 },
+			new int[] { 2, 0 }, new int[] { 2, 0 }, new int[] { 2, 1 }, new int[] { 2, 0 }, new int[] { 2, 0 },
+			new int[] { 2, 0 }, new int[] { 3, 1 }, new int[] { 3, 1 }, new int[] { 3, 1 }, new int[] { 3, 1 },
+			new int[] { 3, 1 }, new int[] { 3, 1 }, new int[] { 2, 2 }, new int[] { 2, 2 }, new int[] { 2, 0 },
+			new int[] { 2, 0 }, new int[] { 2, 0 }, new int[] { 2, 0 }, new int[] { 2, 0 }, new int[] { 1, 1 },
+			new int[] { 1, 0 }, new int[] { 1, 0 }, new int[] { 1, 0 }, new int[] { 1, 0 }, new int[] { 1, 0 },
+			new int[] { 2, 0 }, new int[] { 2, 0 }, new int[] { 3, 0 }, new int[] { 4, 0 }, new int[] { 2, 0 },
+			new int[] { 1, 0 }, new int[] { 4, 1 }, new int[] { 4, 1 },
+		};
+
+		//================================
+		// Sprite ids of resCom_ / resField_. Some are also used by the code as plain values:
+		// RESCOM_LEVEL_CN (255) as an event id and a red component, RESCOM_MEDAL_BG as an event
+		// id, RESCOM_COMMENT, RESCOM_FUKISIDE, RESCOM_MARK_ATTRIBUTE, RESCOM_NUM_WEIGHT1 and
+		// RESCOM_ARENA_SCORE as colour components, RESCOM_ESTIMATE_STAR (180) as an x limit.
+
+		public const int RESCOM_MARK_ATTRIBUTE = 64;
+		public const int RESCOM_NUM_WEIGHT1 = 65;
+		public const int RESCOM_NUM_WEIGHT2 = 69;
+		public const int RESCOM_CASKET00 = 106;		// 107 is the next casket
+		public const int RESCOM_ARMS_UP_EFFECT = 109;
+		public const int RESCOM_CARD = 110;
+		public const int RESCOM_CARD_NUM = 111;
+		public const int RESCOM_EXP = 112;
+		public const int RESCOM_ICON_CHIP_POINT = 113;
+		public const int RESCOM_ICON_COIN_MEDAL = 114;
+		public const int RESCOM_ICON_LEVEL = 115;
+		public const int RESCOM_ICON_NEW = 116;
+		public const int RESCOM_MEDAL_BG = 118;
+		public const int RESCOM_MEDAL_PLUS = 120;
+		public const int RESCOM_NUM33B = 121;
+		public const int RESCOM_COMMENT = 126;
+		public const int RESCOM_FUKISIDE = 127;
+		public const int RESCOM_NUM_DURA_MINI1 = 128;
+		public const int RESCOM_NUM_DURA_MINI2 = 129;
+		public const int RESCOM_NUM_ICON_LEVEL = 130;
+		public const int RESCOM_NUM_NUM1 = 131;
+		public const int RESCOM_PAYLOAD_BG = 132;
+		public const int RESCOM_PAYLOAD_GAUGE_BG = 133;
+		public const int RESCOM_PHOTO_NUM = 134;
+		public const int RESCOM_POINT_BG = 135;
+		public const int RESCOM_POWERUP_GAUGE = 136;
+		public const int RESCOM_SAVE = 137;
+		public const int RESCOM_WAPPEN_AURA = 138;
+		public const int RESCOM_ESTIMATE_STAR = 180;
+		public const int RESCOM_ARENA_SCORE = 200;
+		public const int RESCOM_LEVEL_CN = 255;
+		public const int RESFIELD_ICON_COLOR_N2 = 62;
+
+		//================================
+		// Master data
+
+		public string[] characterSource_;
+		public Character[] characters_;
+		public ItemData[] itemData_;
+		public JobData[] jobData_;
+		public AirplaneData[] airplaneData_;
+		public BulletData[] bulletData_;
+		public PartsCategoryData[] partsCategoryData_;
+		public PartsData[] partsData_;
+		public AreaData[] areaData_;
+		public StageData[] stageData_;
+		public CreatureData[] creatureData_;
+		public SpecialEffectData[] specialEffectData_;
+		public EffectData[] effectData_;
+		public AttributeData[] attributeData_;
+		public SkillData[] skillData_;
+		public QuestData[] questData_;
+		public MapEventData[] mapEventData_;
+		public TrainingData[] trainingData_;
+		public TechnologyData[] technologyData_;
+		public FloorData[] floorData_;
+		public TownData[] townData_;
+		public DecorationData[] decorationData_;
+		public TeamRatingData[] teamRatingData_;
+		public ResidentTalkData[] residentTalkData_;
+		public PhotoBonusData[] photoBonusData_;
+		public LotData[] lotData_;
+		public WappenData[] wappenData_;
+		public CampaignData[] campaignData_;
+		public GameData[] gameData_;
+		public EmblemData[] emblemData_;
+		public TrialData[] trialData_;
+		public ReinforceGroupData[] reinforceGroupData_;
+		public RandomEventData[] randomEventData_;
+
+		// tables built from the master data
+		public SkillData[] sortedSkillData_;
+		public SkillData[][] auraSkillData_;
+		public ItemData[][] itemDataTable_;
+		public PartsData[][] partsDataTable_;
+		public AreaData[][] landformAreas_;
+		public BaseData[][] checkScriptData_;
+		public ItemData[] toolCafes_;
+		public Item[] items_;
+		public Item[][] itemTable_;
+		public int[][] itemIndexTable_;
+		public int[] sitResidents_;
+		public int[] walkResidents_;
+
+		// texts
+		public string[] eventMsgs_;
+		public string[] newsTexts_;
+		public string[] newsTitles_;
+		public int[] newsTypes_;
+		public string[] manualTexts_;
+
+		//================================
+		// Game state
+
+		public SecureProperty save_;
+		public int currentSaveSlot_;
+		public Hangar hangar_;
+		public Vector members_;
+		public Vector airplanes_;
+		public Vector salvageAirplanes_;
+		public Vector trunkAirplanes_;
+		public Vector parts_;
+		public Vector cards_;
+		public Vector questList_;
+		public Vector shopGoods_;
+		public Vector overflowGoods_;
+		public Vector pupilList_;
+		public Vector pupilLoginItems_;
+		public Vector popupScriptBuffer_;
+		public Vector strTable_;
+		public Vector backnumber_;
+		public Vector mercenaryLog_;
+		public Vector helperLog_;
+		public Vector roomObjectEmphasis_;
+		public Character[] battleTeam_ = new Character[4];
+		public Character[] sortiePilots_ = new Character[4];
+		public Airplane[] sortiePlanes_ = new Airplane[4];
+		public long[][][] recordReports_;
+		public int[] fukidashiHideFrame_ = new int[64];
+		public int[] researchAirplaneBonus_;
+		public int[] researchPartsBonus_;
+		public int[] pupilLoginInfo_;
+		public bool isLoginPupil_;
+		public int[] advInventoryRecord_;
+		public ItemData[] advInventory_;
+		public int advMyFriendNum_;
+		public int advConsortFriendNum_;
+		public int[][] touchGuide_;
+		public List<DataPack> lotteryGiftBuffer_;
+		public List<long[]> usingItems_ = new List<long[]>();
+		public TrialEvent[] trialEvents_ = new TrialEvent[0];
+		public List<string> compensations_;
+		public List<ArenaLog>[] arenaLog_ = new List<ArenaLog>[] { new List<ArenaLog>(), new List<ArenaLog>() };
+		public ArenaLog battleArenaLog_;
+		public ArenaTeam battleArenaTeam_;
+		public int battleArenaResult_;
+		public int[] checkScriptIndex_;
+		public int checkScriptWait_;
+		public bool takeEnding_;
+		public int calendarBonus_;
+
+		// recruit
+		public bool recruitRun_;
+		public int[] recruitRequire_;
+		public string recruitUser_;
+		public byte[][] recruitEntry_;
+		public long recruitTimeMax_;
+		public long recruitBegin_;
+
+		// play points
+		public long lastPlayPoint_;
+		public long[][] lastPlayPointDetails_;
+		public int playPointDecoId_;
+		public int playPointDecoRank_;
+		public int playPointClearArea_;
+		public int playPointClearStage_;
+		public long playPointHighScore_;
+
+		// challenge
+		public AreaData challengeArea_;
+		public int[] challengePilots_;
+		public int[] challengePlanes_;
+		public int challengeStage_;
+		public int challengeStart_;
+		public int[] challengeItems_;
+		public int challengeLunch_;
+		public bool challengeLunchTicket_;
+		public LobbyPlayer challengeCoop_;
+		public OtherTeam challengeContact_;
+		public Character[][] challengeOtherTeams_ = new Character[0][];
+		public Character[] consortList_;
+
+		// script arguments
+		public string scriptArgStrings_;
+		public int[] scriptArgInts_;
+		public int scriptArgCharacter_ = -1;
+		public int scriptArgVisitMoney_ = -1;
+		public int scriptArgVisitSatisfaction_ = -1;
+
+		//================================
+		// Runtime
+
+		public form.GameForm frmGame_;
+		public form.FieldForm frmField_;
+		public form.BattleForm frmBattle_;
+		public form.RunwayForm frmRunway_;
+		public bririlin.unity.form.FormBase frmBoot_;
+		public bririlin.unity.form.FormBase frmTitle_;
+		public bool reservedAllInit_;
+		public Field field_;
+		public StatusBox[] statusBox_ = new StatusBox[4];
+		public Vector fighters_ = new Vector();
+		public Vector objects_ = new Vector();
+		public Vector effect_ = new Vector();
+		public Vector effectObjects_ = new Vector();
+		public Vector effectObjectBuffer_ = new Vector();
+		public Vector effectEvents_ = new Vector();
+		public Vector vapourList_ = new Vector();
+		public Vector vapourBuffer_ = new Vector();
+		public Vector viewportList_ = new Vector();
+		public Vector popupMessages_ = new Vector();
+		public Vector emblemBuffer_ = new Vector();
+		public Vector bullets_ = new Vector();
+		public Vector pubObjects_ = new Vector();
+		public Vector delayEventsBuffer_;
+		public List<FighterCache> fighterCache_ = new List<FighterCache>();
+		public Card auraGaugeUpCardInfo_;
+		public Image imgOffScreen_;
+		public bool updateStoreEnable_ = true;
+		public bool showSave_;
+		public int showSaveFrame_;
+		public int connectFrame_;
+		public long lastSynchronizedCheatTime_;
+		public int bgm_ = -1;
+		public int seFinal_ = -1;
+
+		// z-sorted game objects: five lists of {type, id, depth, ...} rows
+		public int[][][] gameObjects_ = new int[5][][] { new int[0][], new int[0][], new int[0][], new int[0][], new int[0][] };
+		public int[] gameObjectSize_ = new int[5];
+		public long[] gameObjectDepth_ = new long[0];
+		public FastVector[] gameObjectArguments_ = { new FastVector(), new FastVector(), new FastVector(), new FastVector(), new FastVector() };
+
+		//================================
+		// Resources
+
+		public ResourceManager resCom_;
+		public ResourceManager resGame_;
+		public ResourceManager resField_;
+		public ResourceManager resHangar_;
+		public ResourceManager resLottery_;
+		public ResourceManager resEffect_;
+		public ResourceManager resBattle_;
+		public ResourceManager resPub_;
+		public ResourceManager resStage_;
+		public ResourceManager resLobby_;
+		public ResourceManager resBody_;
+		public ResourceManager resRunway_;
+		public ResourceManager resDeco_;
+		public ResourceManager resResident_;
+		public ResourceManager resMapChip_;
+		public ResourceManager resResult_;
+		public ResourceManager resAirplane_;
+		public ResourceManager resBullet_;
+		public ResourceManager resParts_;
+		public ResourceManager resBilling_;
+		public ResourceManager resConnect_;
+		public ResourceManager resCreature_;
+		public ResourceManager resHead_;
+		public ResourceManager resCap_;
+		public ResourceManager resSound_;
+		public int[][][] resBulletDomains_;
+		public string[][] airplaneImageFiles_;
+		public Image[][] airplaneImages_;
+		public bool[][] updateAirplaneImageTable_;
+		public string[] airplaneShapeFiles_;
+		public ShapeData[] airplaneShape_;
+		public string[] creatureShapeFiles_;
+		public ShapeData[] creatureShape_;
+		public string[] creatureImageFiles_;
+		public Image[] creatureImages_;
+		public string[] stageImageFiles_;
+
+		//================================
+		// Work buffers (a method returns one of these; callers copy what they keep)
+
+		public int[] drawSeb_tmp = new int[6];
+		public int[] drawCommand_tmp = new int[4];
+		public int[] drawSelect_tmp = new int[4];
+		public int[] drawFukidashiWindow_result = new int[4];
+		public int[][] drawLayout_result = { new int[4], new int[4], new int[4], new int[4] };
+		public int[] drawMoney_result = new int[4];
+		public int[] drawMoney_tmp1 = new int[32];
+		public int[] drawMoney_tmp2 = new int[32];
+		public int[] getBRectSeb_tmp = new int[4];
+		public int[] getContainRect_tmp = new int[4];
+		public int[] getEvenlyDivisionArea_tmp_ = new int[4];
+		public int[] getDurabilityGauge_result = new int[4];
+		public int[] getHighValueFromPlanes_result = new int[8];
+		public int[] getLayerRange_result = new int[2];
+		public int[] getCardComboLevel_reuslt = new int[2];
+		public int[][] getCardLog_result = { new int[2], new int[2], new int[2] };
+		public int[] DrawPhotoFrame_reuslt = new int[4];
+		public int[] GetArenaScores_Result = new int[4];
+		public int[] _unpackElements_result = new int[4];
+		public int[] compositeRect_ = new int[4];
+		public short[] compositeRectShort_ = new short[4];
+		public int[] CheckPeriodicalGuerrillaEgg_tmp1 = new int[8];
+		public int[] CheckPeriodicalGuerrillaEgg_tmp2 = new int[8];
+		public long[][] getPlayPointDetails_tmp;
+		public bool[] getAirplaneImproveInfo_buffer = new bool[8];
+		public Vector[] getAirplaneImproveInfo_result = { new Vector(), new Vector(), new Vector(), new Vector(), new Vector(), new Vector(), new Vector(), new Vector() };
+		public static int[] getCalendar_result = new int[8];
+		public static int[] getTimeElements_result = new int[4];
+		public static float[] getInscribedCircle_result = new float[3];
+		public static float[] getCircumscribedCircle_result = new float[3];
+		public static float[] getEscribedCircle_result = new float[3];
+		public static Matrix getTransPoint_matrix = new Matrix();
+		public static float[] getTransPoint_result = new float[2];
+		public float[] getPerspectivePoints_last = new float[3];
+		public float[] getPerspectiveRender_pos = new float[3];
+		public float[] getPerspectiveRender_result = new float[3];
+		public float[] pt3_ = new float[3];
+		public float[] tmpTransMatrix_ = new float[16];
+		public Vector3D tmpPos_ = new Vector3D();
+		public Vector3D tmpLook_ = new Vector3D();
+		public Vector3D tmpUp_ = new Vector3D();
+		public Transform3D tmpTrans_ = new Transform3D();
+
+		private static int[][] MakeTouchGuideParams()
+		{
+			// every guide points at the right soft key and no menu
+			int[][] table = new int[31][];
+			for (int i = 0; i < table.Length; i++) {
+				table[i] = new int[] { 0, -1 };
+			}
+			return table;
+		}
+
+		private static string[] MakeSoftLabels()
+		{
+			string[] labels = new string[60];
+			for (int i = 0; i < labels.Length; i++) {
+				labels[i] = "";
+			}
+			labels[1] = "決定";
+			labels[2] = "閉じる";
+			labels[3] = "戻る";
+			labels[7] = "次へ";
+			labels[8] = "メニュー";
+			labels[15] = "はい";
+			labels[16] = "いいえ";
+			labels[19] = "終了";
+			labels[29] = "オーラ";
+			labels[37] = "オーラ";
+			labels[42] = "選択";
+			labels[51] = "詳細";
+			return labels;
+		}
+	}
+}
