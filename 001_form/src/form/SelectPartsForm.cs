@@ -5,7 +5,6 @@ namespace form
 	/// </summary>
 	public class SelectPartsForm
 	{
-		public const int BORDER_NORMAL = 0;
 		public const int BORDER_RED = 1;
 		public const int BORDER_GOLD = 2;
 		public const int BORDER_PRISM = 3;

@@ -1,0 +1,174 @@
+using bririlin.unity.graphics;
+using bririlin.unity.ui;
+using game.field;
+
+namespace form {
+	public partial class BattleForm : MyFormBase {
+		/// <summary>
+		/// Names of the battle states as the turn code uses them; they share the numbers of the
+		/// STATE_ list in BattleForm.cs.
+		/// </summary>
+		public const int STATE_SELECT = STATE_IDLE;			// a unit's turn begins
+		public const int STATE_COMMANDBOX = STATE_COMMAND;	// waiting for the player's command
+		public const int STATE_ACTION = STATE_EXEC;			// the chosen action runs
+		public const int STATE_CRASH = STATE_BATTLE;		// the action shown in the battle view
+		public const int STATE_COMMAND_PHOTO_SULF = STATE_PHOTO;
+		/// <summary>
+		/// The turn ends with the result already decided: the action state, which starts no new
+		/// turn once battleResult_ is set.
+		/// </summary>
+		public const int STATE_HOUR = STATE_EXEC;
+		/// <summary>
+		/// Before the first turn: the enemy view slides in and the opening scripts run.
+		/// </summary>
+		public const int STATE_MOVE = 10;
+
+		/// <summary>
+		/// The state entered when the fade after a lost battle ends: leaving the battle.
+		/// </summary>
+		public const int FADE_BATTLE_TO_RESULT = STATE_FINISH;
+
+		/// <summary>
+		/// battleResult_ values.
+		/// </summary>
+		public const int RES_WIN = BATTLERESULT_WIN;
+		public const int RES_LOSE = BATTLERESULT_DESTROY;
+		public const int RES_DRAW = BATTLERESULT_RETREAT;
+		public const int RES_RETIRE = BATTLERESULT_FAILED_ESCORT;
+		public const int RES_NIGHTMAREBALANCE = BATTLERESULT_TIMELIMIT;
+
+		/// <summary>
+		/// fastMode_ for the quick battle view (1 is the normal one, -1 not measured yet).
+		/// </summary>
+		public const int BATTLE_SPEED_FAST = 2;
+
+		/// <summary>
+		/// The key OnKeyDown receives when the view is tapped.
+		/// </summary>
+		public const int CANVAS_KEY_SELECT = surface.GameView.VALUE_SELECT_1_2;
+
+		/// <summary>
+		/// commandView_[2]: the whole-screen view behind both sides.
+		/// </summary>
+		public const int COMMANDVIEW_FOREST = 2;
+
+		/// <summary>
+		/// Slots of a turnObjects_ entry: {int[] position, FieldUnit unit}.
+		/// </summary>
+		public const int TURN_POSITION = 0;
+		public const int TURN_UNIT = 1;
+
+		/// <summary>
+		/// Form ids the battle checks the top form against.
+		/// </summary>
+		public static class ID {
+			public const int ID_SUBFORM = main.FormData.FORM_SUB;
+		}
+
+		/// <summary>
+		/// Steps the battle once while a menu over it (weapon or card choice) keeps it on screen.
+		/// </summary>
+		public void ExternalUpdate() {
+			__update(1);
+		}
+
+		/// <summary>
+		/// Per-frame entry: a running fade counts its 20 frames and then enters its state; the
+		/// encounter mosaic (state 0, drawn from battleFrame_) runs 16 frames into the start; an
+		/// answered leave dialog leaves with the active unit (id 8) or the whole team (id 9); then the
+		/// battle steps once, or twice at 10 fps or less while it stays on top.
+		/// </summary>
+		public override bool Update() {
+			base.Update();
+			if (fadeType_ != -1) {
+				fadeFrame_++;
+				if (fadeFrame_ >= 20) {
+					fadeType_ = -1;
+					ChangeState(fadeState_);
+				}
+				return true;
+			}
+			if (state_ == STATE_ENCOUNT) {
+				battleFrame_++;
+				if (battleFrame_ >= 16) {
+					ChangeState(STATE_START);
+				}
+				return true;
+			}
+			if (dialog_ != null && formMan_.GetTopForm() == this) {
+				SubForm dialog = dialog_;
+				dialog_ = null;
+				if (dialog.result_ == 0 && dialog.dialogId_ == 8) {
+					AddScriptLeave();
+				}
+				else if (dialog.result_ == 0 && dialog.dialogId_ == 9) {
+					AddScriptChangeResult(RES_DRAW);
+				}
+			}
+			int steps = (formMan_.GetTargetFps() <= 10) ? 2 : 1;
+			bool result = true;
+			for (int i = 0; i < steps && result; i++) {
+				if (i > 0 && formMan_.GetTopForm() != this) {
+					break;
+				}
+				result = __update(i);
+			}
+			return result;
+		}
+
+		void GetLayoutMethod(out int width, out int height, out Image.Format format, out Image.Filter filterMode) {
+			width = view_.GetGameWidth();
+			height = view_.GetGameHeight();
+			format = Image.Format.R8G8B8A8;
+			filterMode = Image.Filter.Static;
+		}
+
+		/// <summary>
+		/// The whole battle screen: the battle viewports in the battle state, otherwise the enemy
+		/// side with the friend side over its left part.
+		/// </summary>
+		bool DynamicRender(Graphics g, Offscreen offscreen) {
+			if (!offscreen.IsEmpty && !IsActive()) {
+				return false;
+			}
+			if (state_ == STATE_BATTLE) {
+				DrawViewport(g);
+				return true;
+			}
+			g.SetColor(0, 0, 0);
+			g.FillRect(0, 0, view_.GetGameWidth(), view_.GetGameHeight());
+			if (offEnemy_ != null && !offEnemy_.IsEmpty) {
+				g.DrawImage(offEnemy_.Image, VIEW_X + VIEW_W - BORDERRIGHT_WIDTH, VIEW_Y, 0, 0, BORDERRIGHT_WIDTH, VIEW_H);
+			}
+			else {
+				RenderViewport(g, commandView_[1], VIEW_X + VIEW_W - BORDERRIGHT_WIDTH, VIEW_Y, false);
+			}
+			if (offLeft_ != null && !offLeft_.IsEmpty) {
+				g.DrawImage(offLeft_.Image, VIEW_X, VIEW_Y, 0, 0, FRIENDVIEW_RIGHT, VIEW_H);
+			}
+			return true;
+		}
+
+		void GetLayoutEnemy(out int width, out int height, out Image.Format format, out Image.Filter filterMode) {
+			width = BORDERRIGHT_WIDTH;
+			height = VIEW_H;
+			format = Image.Format.R8G8B8A8;
+			filterMode = Image.Filter.Static;
+		}
+
+		/// <summary>
+		/// The enemy side (commandView_[1]); like the friend side it is not drawn in the photo and
+		/// battle states and, once drawn, only redrawn while the battle is active.
+		/// </summary>
+		bool DynamicRenderEnemy(Graphics g, Offscreen offscreen) {
+			if (this.state_ == STATE_PHOTO || this.state_ == STATE_BATTLE) {
+				return false;
+			}
+			if (!offscreen.IsEmpty && !IsActive()) {
+				return false;
+			}
+			RenderViewport(g, commandView_[1], 0, 0, false);
+			return true;
+		}
+	}
+}
