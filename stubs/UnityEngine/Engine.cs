@@ -195,6 +195,7 @@ namespace UnityEngine
 							Object.Destroy(go.transform.GetChild(i).gameObject);
 						}
 						objects_.Remove(go);
+						go.gone_ = true;
 					}
 					else if (obj is Component c)
 					{
@@ -206,6 +207,7 @@ namespace UnityEngine
 
 		private static void TakeOut(Component c)
 		{
+			c.gone_ = true;
 			if (c is MonoBehaviour mb)
 			{
 				StopCoroutines(mb);

@@ -9,6 +9,8 @@ namespace UnityEngine
 
 		// Set by Destroy; the object is taken out at the end of the frame, as Unity does.
 		internal bool destroyed_;
+		// Set when it was taken out: from then on it compares equal to null, as in Unity.
+		internal bool gone_;
 
 		public static void Destroy(Object obj)
 		{
@@ -40,6 +42,37 @@ namespace UnityEngine
 		{
 			T[] found = FindObjectsOfType<T>();
 			return found.Length > 0 ? found[0] : null;
+		}
+
+		public static bool operator ==(Object x, Object y)
+		{
+			bool xNull = (object)x == null || x.gone_;
+			bool yNull = (object)y == null || y.gone_;
+			if (xNull || yNull)
+			{
+				return xNull && yNull;
+			}
+			return ReferenceEquals(x, y);
+		}
+
+		public static bool operator !=(Object x, Object y)
+		{
+			return !(x == y);
+		}
+
+		public static implicit operator bool(Object obj)
+		{
+			return obj != null;
+		}
+
+		public override bool Equals(object other)
+		{
+			return other is Object o ? this == o : other == null && gone_;
+		}
+
+		public override int GetHashCode()
+		{
+			return base.GetHashCode();
 		}
 
 		public override string ToString()
