@@ -114,13 +114,15 @@ namespace bririlin.unity.ui
 		/// <summary>Screen width in pixels.</summary>
 		public int GetWidth()
 		{
-			return GetApp().GetWidth();
+			IApplication app = GetApp();
+			return app != null ? app.GetWidth() : UnityEngine.Screen.width;
 		}
 
 		/// <summary>Screen height in pixels.</summary>
 		public int GetHeight()
 		{
-			return GetApp().GetHeight();
+			IApplication app = GetApp();
+			return app != null ? app.GetHeight() : UnityEngine.Screen.height;
 		}
 
 		/// <summary>Width the surfaces can use.</summary>
