@@ -1,55 +1,54 @@
+using System;
+
 namespace bririlin.unity.ui
 {
 	/// <summary>
-	/// A speech balloon: the text in a white box with a coloured border and a tail whose tip is
-	/// the point it is drawn at.
+	/// A speech balloon: the text in a white box with a border of the balloon colour and a tail
+	/// down to the point it is drawn at.
 	/// </summary>
 	public class Balloon
 	{
-		// Padding around the text and length of the tail, in points.
 		private const int PADDING = 4;
-		private const int TAIL = 4;
+		private const int TAIL = 5;
 
-		private string[] lines_;
+		private string text_;
 		private int borderColor_;
 
-		/// <summary>Colour of the text; black unless set.</summary>
-		public int TextColor { get; set; }
+		public int TextColor { get; set; } = Graphics.GetColorOfRGB(0, 0, 0);
 
 		public Balloon(string text, int borderColor)
 		{
-			lines_ = (text ?? "").Replace("<br>", "\n").Split('\n');
+			text_ = text != null ? text : "";
 			borderColor_ = borderColor;
-			TextColor = Graphics.GetColorOfRGB(0, 0, 0);
 		}
 
-		/// <summary>Draws the balloon above the point x, y, centred on x.</summary>
-		public void Draw(Graphics g, float x, float y)
+		/// <summary>Draws the balloon centred above (x, y), the tail's tip at (x, y).</summary>
+		public void Draw(Graphics g, int x, int y)
 		{
-			int lineH = g.GetFont().GetHeight();
-			int textW = 0;
-			foreach (string line in lines_)
+			Font font = g.GetFont(null);
+			string[] lines = text_.Replace("\r", "").Split('\n');
+			int w = 0;
+			foreach (string line in lines)
 			{
-				int w = g.StringWidth(line);
-				if (w > textW)
-				{
-					textW = w;
-				}
+				w = Math.Max(w, font.StringWidth(line));
 			}
-			float boxW = textW + PADDING * 2;
-			float boxH = lineH * lines_.Length + PADDING * 2;
-			float left = x - boxW / 2;
-			float top = y - TAIL - boxH;
+			int lineHeight = font.GetHeight() + 2;
+			int boxW = w + PADDING * 2;
+			int boxH = lines.Length * lineHeight - 2 + PADDING * 2;
+			int left = x - boxW / 2;
+			int top = y - TAIL - boxH;
+			int oldColor = g.GetColor();
 			g.SetColor(borderColor_);
 			g.FillRect(left - 1, top - 1, boxW + 2, boxH + 2);
-			g.DrawLine(x, top + boxH, x, y);
+			g.FillRect(x - 2, y - TAIL - 1, 4, TAIL);
 			g.SetColor(255, 255, 255);
 			g.FillRect(left, top, boxW, boxH);
 			g.SetColor(TextColor);
-			for (int i = 0; i < lines_.Length; i++)
+			for (int i = 0; i < lines.Length; i++)
 			{
-				g.DrawString(lines_[i], x, top + PADDING + lineH * i, Graphics.HCENTER);
+				g.DrawString(lines[i], x, top + PADDING + i * lineHeight, Graphics.HCENTER);
 			}
+			g.SetColor(oldColor);
 		}
 	}
 }
