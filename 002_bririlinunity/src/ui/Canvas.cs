@@ -343,6 +343,12 @@ namespace bririlin.unity.ui
 		/// </summary>
 		public void DecideKeyState()
 		{
+			ClearKeyBuffer();
+		}
+
+		/// <summary>Drops the pulses of this update and the presses not yet seen.</summary>
+		public void ClearKeyBuffer()
+		{
 			keyPulse_ = 0;
 			keyRepeat_ = 0;
 			pressed_ = 0;
