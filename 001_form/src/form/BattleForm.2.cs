@@ -11,9 +11,6 @@ using java.util;
 using java.lang;
 using game;
 using bririlin.unity.graphics;
-using bririlin.unity.geom;
-using main.task;
-using main.task.battle;
 using bririlin.unity.graph;
 
 namespace form {
@@ -1213,7 +1210,7 @@ namespace form {
 							apdat_.save_.ints[SecureIntIndex.INDEX_EVENT_NPC_ID] = 10000 + mainEnemy.fighter_.creature_.id_;
 							message = mainEnemy.fighter_.GetNameLong();
 						}
-						apdat_.ExecuteScript(battleResultScript, false, message);
+						apdat_.ExecuteScript(battleResultScript, false, message, null, 0);
 					}
 				}
 

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using bririlin.unity.native;
 using bririlin.unity.surface;
-using bririlin.unity.backkey;
-using bririlin.unity.cancel;
 using system.friend;
 using system.friend.ui;
 using bririlin.unity.ui;
@@ -13,20 +11,12 @@ using java.util;
 using game;
 using game.ui;
 using game.room;
-using game.music;
 using data;
 using game.@field;
 using main;
-using system.net;
 using system.billing;
 using system.billing.ui;
-using system.crusade;
-using system.file2;
-using system.network;
 using bririlin.unity.ad;
-using system.network.ui;
-using system.collabo;
-using game.room.collabo;
 
 namespace form
 {
@@ -896,13 +886,13 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		}
 		if (useFrame == -1)
 		{
-			apdat_.DrawFukidashi(g, x, dy - 18 - loopCounter_ / 4 % 2, AppData.FUKIDASHI_CONTINUE);
+			apdat_.DrawFukidashi(g, x, dy - 18 - loopCounter_ / 4 % 2, AppData.FUKIDASHI_CONTINUE, 0);
 		}
 		
 		int tx = 20;
 		if (useFrame == -1)
 		{
-			GameView.AddTouch(g, 3, dx - tx, dy - tx, tx * 2, tx * 2, 1507328, TouchOption.Create(4).Keys(33554432));
+			surface.GameView.AddTouch(g, 3, dx - tx, dy - tx, tx * 2, tx * 2, 1507328, TouchOption.Create(4).Keys(33554432));
 		}
 		
 		int coorder = TYPE_TARGET_SELECT;

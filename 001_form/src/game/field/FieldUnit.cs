@@ -6,17 +6,13 @@ namespace game.field {
 	using java.util ;
 
 	using form ;
-	using render ;
-	using action ;
 	using data ;
 
 	using main ;
-	using drawing ;
 	using field ;
 
 	using form ;
 	using main ;
-	using map ;
 	using Object = System.Object;
 
 	/// <summary>
@@ -310,7 +306,7 @@ namespace game.field {
 				//フィールド上にいる場合(出撃中は味方でも自分の近く)
 				AppData appData = AppData.GetInstance() ;
 				FormManager form = FormManager.GetInstance() ;
-				FormBase baseForm = form.GetForm( 0 ) ;
+				bririlin.unity.form.FormBase baseForm = form.GetForm( 0 ) ;
 				// Player speech goes to the status box on the field screen, and in battle unless
 				// in state 5 or this is the acting unit.
 				if ( baseForm == appData.frmField_ ) {
