@@ -37,17 +37,19 @@ namespace bririlin.unity.form
 
 #region Stack
 
-		/// <summary>Puts the form on top of the stack.</summary>
-		public void Push(FormBase form)
+		/// <summary>Puts the form on top of the stack; true, so an update can return it.</summary>
+		public bool Push(FormBase form)
 		{
 			Insert(forms_.Count, form);
+			return true;
 		}
 
 		/// <summary>Puts the form right above parent (on top when parent is not in the stack).</summary>
-		public void Push(FormBase parent, FormBase form)
+		public bool Push(FormBase parent, FormBase form)
 		{
 			int index = forms_.IndexOf(parent);
 			Insert(index < 0 ? forms_.Count : index + 1, form);
+			return true;
 		}
 
 		private void Insert(int index, FormBase form)
@@ -74,14 +76,20 @@ namespace bririlin.unity.form
 		}
 
 		/// <summary>Takes the form and every form above it off the stack, the top one first.</summary>
-		public void Pop(FormBase form)
+		public bool Pop(FormBase form)
 		{
 			int index = forms_.IndexOf(form);
-			if (index < 0)
+			if (index >= 0)
 			{
-				return;
+				RemoveFrom(index);
 			}
-			RemoveFrom(index);
+			return true;
+		}
+
+		/// <summary>Takes the current form (and the forms above it) off the stack.</summary>
+		public bool Pop()
+		{
+			return Pop(GetCurrentForm());
 		}
 
 		private void RemoveFrom(int index)
@@ -99,9 +107,10 @@ namespace bririlin.unity.form
 			}
 		}
 
-		public void RemoveAllForms()
+		public bool RemoveAllForms()
 		{
 			RemoveFrom(0);
+			return true;
 		}
 
 		/// <summary>
