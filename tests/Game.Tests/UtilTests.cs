@@ -18,7 +18,8 @@ namespace Game.Tests
 			RecordStore.Setup();
 			try
 			{
-				SecureProperty save = new SecureProperty(1, 4, 2, 2, 2);
+				SecureProperty sub = new SecureProperty(null, new int[2], null, null, null);
+				SecureProperty save = new SecureProperty(new SecureProperty[] { sub }, new int[4], new long[2], new string[] { "", "" }, new byte[2][]);
 				save.ints[1] = 123456;
 				save.ints[2]++;
 				save.lngs[1] = 9876543210L;
@@ -27,12 +28,13 @@ namespace Game.Tests
 				save.pros[0].ints = new SecureInt[] { 7, 8 };
 				RecordStore.WriteRecord(0, 1, save.ToByteArray());
 
-				// A newer version with more ints reads the old save and pads the rest with 0.
-				SecureProperty load = new SecureProperty(1, 6, 2, 2, 2);
+				// A newer version with more ints reads the old save; the new ones start at their defaults.
+				SecureProperty load = new SecureProperty(new SecureProperty[] { sub }, new int[] { 0, 0, 0, 0, 0, 42 }, new long[2], new string[] { "", "" }, new byte[2][]);
 				load.Load(RecordStore.ReadRecord(0, 1));
 				Assert.Equal(123456, (int)load.ints[1]);
 				Assert.Equal(1, (int)load.ints[2]);
-				Assert.Equal(0, (int)load.ints[5]);
+				Assert.Equal(0, (int)load.ints[4]);
+				Assert.Equal(42, (int)load.ints[5]);
 				Assert.Equal(9876543210L, (long)load.lngs[1]);
 				Assert.Equal("チーム", (string)load.strs[0]);
 				Assert.Equal("", (string)load.strs[1]);

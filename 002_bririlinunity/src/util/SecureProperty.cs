@@ -3,8 +3,8 @@ using java.io;
 namespace bririlin.unity.util {
 	/// <summary>
 	/// A save's typed arrays (sub-properties, ints, longs, strings, binaries) held as secure
-	/// values. ToByteArray writes them and Load reads them back; a loaded array shorter than the
-	/// default size is padded, so data added by a newer version starts at 0 / "".
+	/// values. ToByteArray writes them and Load reads them back; a loaded array shorter than its
+	/// defaults is lengthened with them, so data added by a newer version starts at its default.
 	/// </summary>
 	public class SecureProperty : PropertyBase
 	{
@@ -13,20 +13,44 @@ namespace bririlin.unity.util {
 		public SecureLong[] lngs;
 		public SecureString[] strs;
 
-		private int[] defaultSizes_;
+		// the defaults, by type (never changed)
+		private SecureProperty[] defPros_;
+		private int[] defInts_;
+		private long[] defLngs_;
+		private string[] defStrs_;
+		private byte[][] defBins_;
 
-		public SecureProperty(int proNum, int intNum, int lngNum, int strNum, int binNum) {
-			defaultSizes_ = new int[] { proNum, intNum, lngNum, strNum, binNum };
-			pros = new SecureProperty[0];
-			ints = new SecureInt[0];
-			lngs = new SecureLong[0];
-			strs = new SecureString[0];
-			bins = new byte[0][];
+		/// <summary>
+		/// A property holding the given defaults (null: none of that type).
+		/// </summary>
+		public SecureProperty(SecureProperty[] pros, int[] ints, long[] lngs, string[] strs, byte[][] bins) {
+			defPros_ = pros ?? new SecureProperty[0];
+			defInts_ = ints ?? new int[0];
+			defLngs_ = lngs ?? new long[0];
+			defStrs_ = strs ?? new string[0];
+			defBins_ = bins ?? new byte[0][];
+			this.pros = new SecureProperty[0];
+			this.ints = new SecureInt[0];
+			this.lngs = new SecureLong[0];
+			this.strs = new SecureString[0];
+			this.bins = new byte[0][];
 			Fill();
 		}
 
+		// a new property with the same defaults
+		private SecureProperty NewDefault() {
+			return new SecureProperty(defPros_, defInts_, defLngs_, defStrs_, defBins_);
+		}
+
+		private SecureProperty NewSub(int index) {
+			if (index < defPros_.Length && defPros_[index] != null) {
+				return defPros_[index].NewDefault();
+			}
+			return new SecureProperty(null, null, null, null, null);
+		}
+
 		/// <summary>
-		/// Reads what ToByteArray wrote; null or empty data gives the default arrays.
+		/// Reads what ToByteArray wrote; null or empty data gives the defaults.
 		/// </summary>
 		public void Load(byte[] data) {
 			pros = new SecureProperty[0];
@@ -40,7 +64,7 @@ namespace bririlin.unity.util {
 					int count = StreamUtil.ReadInt(bis);
 					pros = new SecureProperty[count];
 					for (int i = 0; i < count; i++) {
-						pros[i] = new SecureProperty(0, 0, 0, 0, 0);
+						pros[i] = NewSub(i);
 						pros[i].Load(StreamUtil.Read(bis, true));
 					}
 					ints = StreamUtil.ReadArray<SecureInt[]>(bis) ?? new SecureInt[0];
@@ -55,22 +79,30 @@ namespace bririlin.unity.util {
 		}
 
 		/// <summary>
-		/// Grows each array to its default size and replaces missing entries.
+		/// Lengthens each array to its defaults' length with the default values, and replaces
+		/// missing entries.
 		/// </summary>
 		private void Fill() {
-			pros = Grow(pros, defaultSizes_[TYPE_PRO]);
-			ints = Grow(ints, defaultSizes_[TYPE_INT]);
-			lngs = Grow(lngs, defaultSizes_[TYPE_LNG]);
-			strs = Grow(strs, defaultSizes_[TYPE_STR]);
-			bins = Grow(bins, defaultSizes_[TYPE_BIN]);
+			int n = pros.Length;
+			pros = Grow(pros, defPros_.Length);
 			for (int i = 0; i < pros.Length; i++) {
-				if (pros[i] == null) pros[i] = new SecureProperty(0, 0, 0, 0, 0);
+				if (i >= n || pros[i] == null) pros[i] = NewSub(i);
 			}
+			n = ints.Length;
+			ints = Grow(ints, defInts_.Length);
+			for (int i = n; i < ints.Length; i++) ints[i] = defInts_[i];
+			n = lngs.Length;
+			lngs = Grow(lngs, defLngs_.Length);
+			for (int i = n; i < lngs.Length; i++) lngs[i] = defLngs_[i];
+			n = strs.Length;
+			strs = Grow(strs, defStrs_.Length);
 			for (int i = 0; i < strs.Length; i++) {
-				if (strs[i] == null) strs[i] = new SecureString("");
+				if (i >= n || strs[i] == null) strs[i] = new SecureString(i < defStrs_.Length ? defStrs_[i] : "");
 			}
+			n = bins.Length;
+			bins = Grow(bins, defBins_.Length);
 			for (int i = 0; i < bins.Length; i++) {
-				if (bins[i] == null) bins[i] = new byte[0];
+				if (i >= n || bins[i] == null) bins[i] = i < defBins_.Length && defBins_[i] != null ? (byte[])defBins_[i].Clone() : new byte[0];
 			}
 		}
 
