@@ -358,7 +358,7 @@ namespace form
 									// Turn progress is kept in hundredths. Each friendly action
 									// adds SCR_BATTLE_MODE to turnDecimal_. Reaching 100 or more
 									// calls PassageTurn instead of storing the sum.
-									int nt = field_.turnDecimal_ + this.SCR_BATTLE_MODE;
+									int nt = field_.turnDecimal_ + SCR_BATTLE_MODE;
 									
 									if (nt < 100)
 									{
@@ -1163,7 +1163,7 @@ namespace form
 								int deg = !isEnemy ? 90 : -90;
 								
 								//0=FieldUnit、1=Effect、2=Skill
-								game.Effect efu = apdat_.AddEffectObject(GetEffectView(u1, isFixedPosition), tg, effectId, pos[0], pos[1], pos[2], pos[3], 4, deg);
+								game.Effect efu = apdat_.AddEffectObject(GetEffectView(u1, isFixedPosition), tg, effectId, pos[0], pos[1], pos[2], pos[3], 4, new float[] { deg });
 								efu.arg_ = cmdObject[2];
 								cmdObject[1] = efu;
 							}

@@ -820,7 +820,7 @@ namespace form
 		{
 			width = view_.GetGameWidth();
 			height = view_.GetGameHeight();
-			format = Format.ARGB32;
+			format = bririlin.unity.ui.Image.Format.ARGB32;
 			filterMode = bririlin.unity.ui.Image.Filter.NEAREST;
 		}
 

@@ -30,7 +30,7 @@ namespace form
 			// Clears to fully transparent so the field layer beneath shows through wherever the
 			// HUD draws nothing.
 			offscreen.Clear(0, 0, 0, 0);
-			BattleTarget selectTarget = ((FieldFormCommandBox)this.cmdBox_).GetSelectTarget();
+			BattleTarget selectTarget = ((CommandBox)this.cmdBox_).GetSelectTarget();
 			// Every status box is drawn once per pass, with the pass index passed through. All
 			// boxes finish pass 0 before any box starts pass 1, so one box's pass 1 output can
 			// never be covered by a neighbour's pass 0 output.
@@ -254,7 +254,7 @@ namespace form
 				// A "touch to finish" prompt replaces the counter when no moves are left or the
 				// current cell has event flag 4. Skill id 123 in mode 6 always forces it.
 				bool flag = num31 == 0 || fieldChip.CheckEventFalg(4);
-				if (this.cmdBox_.mode_ == 6 && ((FieldFormCommandBox)this.cmdBox_).skill_.id_ == 123)
+				if (this.cmdBox_.mode_ == 6 && ((CommandBox)this.cmdBox_).skill_.id_ == 123)
 				{
 					flag = true;
 				}
@@ -620,7 +620,7 @@ namespace form
 		{
 			// An inactive form with a filled offscreen skips the redraw, unless a mode 6 skill
 			// with movement is pending, because its reach markers must stay current.
-			if (!offscreen.IsEmpty && !Active() && (this.cmdBox_.mode_ != 6 || ((FieldFormCommandBox)this.cmdBox_).skill_.movementPer_ == -1))
+			if (!offscreen.IsEmpty && !Active() && (this.cmdBox_.mode_ != 6 || ((CommandBox)this.cmdBox_).skill_.movementPer_ == -1))
 			{
 				return false;
 			}
@@ -701,7 +701,7 @@ namespace form
 					}
 					// Reach markers are shown while moving, or in state 1 during card mode 3 or a
 					// movement skill, once the command box script is empty.
-					if ((this.state_ == 1 && (this.cmdBox_.mode_ == 3 || (this.cmdBox_.mode_ == 6 && ((FieldFormCommandBox)this.cmdBox_).skill_.movementPer_ != -1)) && this.cmdBox_.IsEmptyScript()) || this.state_ == 2)
+					if ((this.state_ == 1 && (this.cmdBox_.mode_ == 3 || (this.cmdBox_.mode_ == 6 && ((CommandBox)this.cmdBox_).skill_.movementPer_ != -1)) && this.cmdBox_.IsEmptyScript()) || this.state_ == 2)
 					{
 						Card card = null;
 						if (this.state_ == 2)
@@ -710,7 +710,7 @@ namespace form
 						}
 						else if (this.state_ == 1)
 						{
-							int cardSelect_ = ((FieldFormCommandBox)this.cmdBox_).cardSelect_;
+							int cardSelect_ = ((CommandBox)this.cmdBox_).cardSelect_;
 							if (0 <= cardSelect_ && cardSelect_ < this.apdat_.cards_.Size())
 							{
 								card = (Card)this.apdat_.cards_.ElementAt(cardSelect_);
@@ -723,7 +723,7 @@ namespace form
 							{
 								// The movement skill scales card distance by a percentage,
 								// rounding down. For example, 5 at 60% gives 3.
-								num9 = num9 * ((FieldFormCommandBox)this.cmdBox_).skill_.movementPer_ / 100;
+								num9 = num9 * ((CommandBox)this.cmdBox_).skill_.movementPer_ / 100;
 							}
 							if (this.distMap_[j][i] != -1 && this.distMap_[j][i] <= num9 && fieldChip.IsCell())
 							{

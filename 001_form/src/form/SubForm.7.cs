@@ -4743,7 +4743,7 @@ namespace form
                         }
                         if (emptyIndex2 != -1)
                         {
-                            this.ary1_.Set(null, emptyIndex2);
+                            this.ary1_.SetElementAt(null, emptyIndex2);
                             material.opt_[0]--;
                             this.apdat_.PlaySe(39);
                             this.ary3_.Add(new int[4] { -100, emptyIndex2, this.select_, pressed ? 1 : 0 });
