@@ -175,7 +175,7 @@ namespace form
                         }
                         else
                         {
-                            game.@field.BattleTarget[] validTargets3 = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, skillData));
+                            game.@field.BattleTarget[] validTargets3 = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, skillData, null));
                             if (validTargets3.Length > 0)
                             {
                                 vector3.AddElement(validTargets3);
@@ -1021,11 +1021,11 @@ namespace form
                         game.@field.BattleTarget[] validTargets4;
                         if (skillData7 != null)
                         {
-                            validTargets4 = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, skillData7));
+                            validTargets4 = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, skillData7, null));
                         }
                         else
                         {
-                            validTargets4 = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, null, null, num71));
+                            validTargets4 = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, null, null, num71, null));
                         }
                         int num72 = 0;
                         for (int num73 = 0; num73 < validTargets4.Length; num73++)
@@ -1114,11 +1114,11 @@ namespace form
                         game.@field.BattleTarget[] validTargets5;
                         if (skillData8 != null)
                         {
-                            validTargets5 = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, skillData8));
+                            validTargets5 = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, skillData8, null));
                         }
                         else
                         {
-                            validTargets5 = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, null, null, randomChoice2));
+                            validTargets5 = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, null, null, randomChoice2, null));
                         }
                         int[] array17 = new int[validTargets5.Length];
                         for (int num80 = 0; num80 < validTargets5.Length; num80++)
