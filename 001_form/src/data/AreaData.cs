@@ -166,6 +166,12 @@ namespace data
 		/// 隠しステージ
 		/// </summary>
 		public const int	STATE_HIDE = 3;
+		/// <summary>
+		/// Names the appearance code uses: not appeared yet, shown, and completed.
+		/// </summary>
+		public const int	STATE_INIT = STATE_UNFINDED;
+		public const int	STATE_VISIBLE = STATE_FINDED;
+		public const int	STATE_COMPLETE = STATE_CLEAR;
 
 		/// <summary>
 		/// 状態

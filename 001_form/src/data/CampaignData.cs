@@ -74,6 +74,10 @@ namespace data {
 
     // ロスト
     public const int STATE_LOST = 3;
+    /// <summary>
+    /// Running now.
+    /// </summary>
+    public const int STATE_PERIOD = STATE_FINDED;
 
     // 状態
     public int state_;

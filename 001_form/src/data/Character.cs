@@ -88,6 +88,10 @@ public class Character : BaseData{
 	public const int STATE_FINDED=1;
 	public const int STATE_MEMBER=2;
 	public const int STATE_REMOVE=3;
+	/// <summary>
+	/// In the team.
+	/// </summary>
+	public const int STATE_EXIST=STATE_MEMBER;
 	public int state_;
 	
 	public bool new_;

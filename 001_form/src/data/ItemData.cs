@@ -86,6 +86,10 @@ namespace data {
         public const int FLAG_WAIROPHONE = 1 << 11;
         public const int FLAG_COLLECT_QUEST = 1 << 12;
         public const int FLAG_EMPHASIS = 1 << 13;
+        /// <summary>
+        /// Items sold in the shop for the photo tasks: the cameras.
+        /// </summary>
+        public const int FLAG_SALE = FLAG_CAMERA;
 
         public const int STATE_UNFINDED = 0;
         public const int STATE_FINDED = 1;

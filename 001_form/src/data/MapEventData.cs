@@ -53,6 +53,7 @@ namespace data {
 		public const int STATE_UNFINDED = 0;
 		public const int STATE_FINDED = 1;
 		public const int STATE_FINISH = 2;
+		public const int STATE_INIT = STATE_UNFINDED;
 
 		public int state_;
 

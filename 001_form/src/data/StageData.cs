@@ -67,6 +67,24 @@ public class StageData : BaseData
 		public const int STATE_FINDED = 1;
 		public const int STATE_CLEAR = 2;
 		public const int STATE_LOST = 3;
+		/// <summary>
+		/// Found but not cleared yet.
+		/// </summary>
+		public const int STATE_UNCLEAR = STATE_FINDED;
+		public const int STATE_SUCCEED = STATE_CLEAR;
+		/// <summary>
+		/// A challenge stage replaced by a newer one.
+		/// </summary>
+		public const int STATE_INVISIBLE = STATE_LOST;
+		/// <summary>
+		/// Map chip events (mapchips_[y][x][MC_EVENT]) as the challenge map generator names them.
+		/// </summary>
+		public const int EVENT_GENERATOR = game.field.FieldChip.EVENT_ENEMY;
+		public const int EVENT_BATTLE = game.field.FieldChip.EVENT_GOAL;
+		public const int EVENT_COCKPIT = game.field.FieldChip.EVENT_START;
+		public const int EVENT_DAMAGE = game.field.FieldChip.EVENT_RED;
+		public const int EVENT_MEDAL = game.field.FieldChip.EVENT_YELLOW;
+		public const int EVENT_FREE = game.field.FieldChip.EVENT_BLUE;
 		public int state_;
 		public bool new_;
 		public int tryCnt_;

@@ -66,6 +66,14 @@ namespace form
 		public const int RESULTTYPE_FIELD_CLEAR = 4;
 		public const int RESULTTYPE_FAILED_ESCORT = 5;
 		public const int RESULTTYPE_TIMELIMIT = 6;
+		/// <summary>
+		/// Titles the battle passes to Start.
+		/// </summary>
+		public const int TITLE_VICTORY = RESULTTYPE_BATTLE_WIN;
+		public const int TITLE_DEFEAT = RESULTTYPE_BATTLE_LOSE;
+		public const int TITLE_DRAW = RESULTTYPE_BATTLE_RETREAT;
+		public const int TITLE_RETIRE = RESULTTYPE_FAILED_ESCORT;
+		public const int TITLE_NIGHTMAREBALANCE = RESULTTYPE_TIMELIMIT;
 		
 		public int resultType_;
 		public bririlin.unity.form.FormBase next_;

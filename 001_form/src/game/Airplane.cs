@@ -32,6 +32,7 @@ public class Airplane
 	
 	public const int PARTS_MAX	= 6;	// パーツ数（メカニック枠アップにより変更拡張可能）
 	public const int ARMS_MAX	= 3;	// 武器数（メカニック枠アップにより変更可能。ただしヒロインスマッシャー等による武器セットからは2までしか使えない）
+	public const int PARTS_COCKPIT = 1;	// parts_[PARTS_COCKPIT]: the arms in the cockpit's slots
 	public const int QUALITY_MAX = 3;
 	public const int NAMECHARAS = 12;
 

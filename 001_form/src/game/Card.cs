@@ -24,6 +24,14 @@ namespace game
 		public const int TYPE_HEAL=2;
 		public const int TYPE_TROUBLE=3;
 		public const int TYPE_END=4;
+		/// <summary>
+		/// Card types by what playing them does: attack with arms, call a skill, use an item
+		/// effect, or throw the card away.
+		/// </summary>
+		public const int TYPE_ACTION=TYPE_ATTACK;
+		public const int TYPE_CALL=TYPE_SKILL;
+		public const int TYPE_ITEM=TYPE_HEAL;
+		public const int TYPE_THROW=TYPE_TROUBLE;
 
 		public int type_;
 		

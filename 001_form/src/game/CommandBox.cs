@@ -39,6 +39,8 @@ public class CommandBox {
     public const int MODE_MESSAGE    = 4;
     public const int MODE_TARGET     = 5;
     public const int MODE_CARD_SKILL = 6;
+    public const int MODE_PARALLEL   = 7;	// commands while the battle runs on
+    public const int MODE_PHOTO_SULF = 8;	// the photo shutter
 
     public int mode_;
     

@@ -29,6 +29,14 @@ namespace game {
 		public const int TYPE_ITEM = 10;   // 通信で持っていくアイテム
 		public const int TYPE_FLOOR_DATA = 11; // 配置できる部品のデータ
 		public const int TYPE_BILLING_ITEM = 12; // ビリング系アイテム
+		public const int TYPE_GET_MONEY = TYPE_INTEGER; // 戦闘で得たお金
+		/// <summary>
+		/// Kinds of shop goods.
+		/// </summary>
+		public static class TYPE {
+			public const int ITEM = TYPE_ITEM;
+			public const int EGG = 13;	// 卵
+		}
 
 		public string tag_;     // タグ名。ただのメタ情報。
 

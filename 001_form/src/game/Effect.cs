@@ -33,6 +33,15 @@ namespace game
 		public const int        PARAM_INERTIAL_Y = 13;
 		public const int        PARAM_INERTIAL_H = 14;
 		public const int        PARAM_END      = 15;
+		/// <summary>
+		/// Flag 2: drawn flat over the view, and moved with the friend view's scroll.
+		/// </summary>
+		public const int        LAYER_OVER     = 2;
+		public const int        LAYER_UI       = LAYER_OVER;
+		/// <summary>
+		/// Depth added to put an effect in front of its fighter (a Y step is 200).
+		/// </summary>
+		public const int        DEPTH_Z        = 100;
 
 		// ID
 		public int              id_          = 0;

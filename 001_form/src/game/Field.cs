@@ -46,6 +46,7 @@ namespace game
 			public const int FLY_ALTITUDE = 30;				// 飛空ユニットの高さ
 			public const int GROUND_OFFSET = 40;			// 地平線を合わせるため
 			public const int ROUTE_ALTITUDE = 4;			// ルートの高さ
+			public const int AREA_LOWAIR = 2;				// 空のエリア(SKY_ALTITUDE)
 
 			// 構造物データ
 			// SEB(0),フレーム(1),オフセット(2),Y(3),Z(4),H(5),スクロール(6),間隔(7),個数(8),次(9)

@@ -245,6 +245,12 @@ namespace game.field
 		public const int STATE_EXPLODE = 3;
 
 		public const int STATE_LOST = 4;
+		/// <summary>
+		/// Battle-view names: flying to the target, exploding, done.
+		/// </summary>
+		public const int STATE_FLY = STATE_FOLLOW;
+		public const int STATE_TIMES_OVER = STATE_EXPLODE;
+		public const int STATE_TIMES_END = STATE_LOST;
 
 		/// <summary>
 		/// 状態

@@ -23,6 +23,8 @@ namespace game.field {
 		public const int TYPE_MY     = 0 ;	//自分
 		public const int TYPE_ENEMY  = 1 ;	//敵
 		public const int TYPE_OTHER  = 2 ;	//その他
+		public const int GROUP_ATTACKER = TYPE_MY ;	//攻める側
+		public const int GROUP_DEFENDER = TYPE_ENEMY ;	//守る側
 
 		public int type_ ;			//種類
 		public Field field_ ;		//フィールド

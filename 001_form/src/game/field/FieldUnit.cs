@@ -29,6 +29,9 @@ namespace game.field {
 		public const int TYPE_ENEMY    = 2 ;	//援軍・敵軍
 		public const int TYPE_DUMMY    = 3 ;	//戦闘時キャラ
 		public const int TYPE_OTHER    = 4 ;	//援護
+		public const int TYPE_BATTLESHIP = TYPE_ENEMY ;	//撃破される側
+		public const int GROUP_PLAYER = FieldGroup.TYPE_MY ;
+		public const int GROUP_ENEMY  = FieldGroup.TYPE_ENEMY ;
 
 		public int type_ ;				//ユニットタイプ
 
@@ -82,6 +85,10 @@ namespace game.field {
 		public const int RECORD_DAMAGE  = 7 ;		//与ダメージ
 		public const int RECORD_DEFEAT  = 8 ;		//撃破回数
 		public const int RECORD_END     = 9 ;
+		public const int REC_INDEX_HIT_COUNT      = RECORD_HIT ;
+		public const int REC_INDEX_CRITICAL_COUNT = RECORD_CRITICAL ;
+		public const int REC_INDEX_GIVE_DAMAGE    = RECORD_DAMAGE ;
+		public const int REC_INDEX_DAMAGE_COUNT   = RECORD_DEFENSE ;
 		/// <summary>
 		/// Sized by RECORD_END, which is 9.
 		/// </summary>

@@ -16,8 +16,12 @@ namespace system.install {
 	/// MyInstall
 	/// </summary>
 	public class MyInstall : InstallManager {
+		internal static FormManager fm_;
+		internal static main.AppData apdat_;
 
 		private MyInstall() {
+            fm_ = FormManager.GetInstance();
+            apdat_ = main.AppData.GetInstance();
             LAYOUT_ID = 0;
             BONUS_NAME = "青空ﾒﾀﾞﾙ";
             BONUS_MAX = 9999;
