@@ -439,7 +439,7 @@ namespace main
                         rate = 20;
                     }
                     money = (money * (long)rate / 100L);
-                    money = this.ClampMax(money, 0x3FFFFFFFL) / 50L * 50L;
+                    money = ClampMax(money, 0x3FFFFFFFL) / 50L * 50L;
                     quest.prizeItems_ = new int[] { this.PackElements(new DataPack(this.itemTable_[0][0])), (int)money };
                 }
                 else if (prizeType == prizePoint)
@@ -938,7 +938,7 @@ namespace main
                         int imageIndex = sprite[1];
                         if (this.airplaneImageFiles_[imageIndex] != null)
                         {
-                            String file = this.airplaneImageFiles_[imageIndex][this.ClampMax(color, this.airplaneImageFiles_[imageIndex].Length - 1)];
+                            String file = this.airplaneImageFiles_[imageIndex][ClampMax(color, this.airplaneImageFiles_[imageIndex].Length - 1)];
                             bool found = false;
                             int j = 0;
                             while (j < files.Size())

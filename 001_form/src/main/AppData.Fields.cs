@@ -551,6 +551,735 @@ namespace main
 		public Vector3D tmpUp_ = new Vector3D();
 		public Transform3D tmpTrans_ = new Transform3D();
 
+		//================================
+		// Instance and clamps
+
+		/// <summary>
+		/// The one AppData. It starts with the defaults of a game save and the system save read
+		/// from its record.
+		/// </summary>
+		public static AppData GetInstance()
+		{
+			if (instance_ == null) {
+				instance_ = new AppData();
+				instance_.InitSaveDefaults();
+			}
+			return instance_;
+		}
+
+		private void InitSaveDefaults()
+		{
+			defSaveP_ = new SecureProperty[] { new SecureProperty(null, new int[0], new long[0], new string[0], new byte[0][]) };
+			defSaveI_ = new int[SAVEI_NUM];
+			defSaveL_ = new long[SAVEL_NUM];
+			defSaveS_ = new string[SAVES_NUM];
+			for (int i = 0; i < defSaveS_.Length; i++) {
+				defSaveS_[i] = "";
+			}
+			defSaveB_ = new byte[SAVEB_NUM][];
+			for (int i = 0; i < defSaveB_.Length; i++) {
+				defSaveB_[i] = new byte[0];
+			}
+			// system save: volumes 3 of 5, no head chosen (ints[28]), room for a flag byte per
+			// character in bins[0]
+			int[] sysI = new int[64];
+			sysI[3] = 3;
+			sysI[4] = 3;
+			sysI[28] = -1;
+			string[] sysS = new string[16];
+			for (int i = 0; i < sysS.Length; i++) {
+				sysS[i] = "";
+			}
+			LoadSystem(sysI, new long[8], sysS, new byte[][] { new byte[1024], new byte[0] });
+		}
+
+		public static int Clamp(int value, int min, int max)
+		{
+			return value < min ? min : (value > max ? max : value);
+		}
+
+		public static long Clamp(long value, long min, long max)
+		{
+			return value < min ? min : (value > max ? max : value);
+		}
+
+		public static float Clamp(float value, float min, float max)
+		{
+			return value < min ? min : (value > max ? max : value);
+		}
+
+		public static int ClampMin(int value, int min)
+		{
+			return value < min ? min : value;
+		}
+
+		public static long ClampMin(long value, long min)
+		{
+			return value < min ? min : value;
+		}
+
+		public static float ClampMin(float value, float min)
+		{
+			return value < min ? min : value;
+		}
+
+		public static int ClampMax(int value, int max)
+		{
+			return value > max ? max : value;
+		}
+
+		public static long ClampMax(long value, long max)
+		{
+			return value > max ? max : value;
+		}
+
+		public static float ClampMax(float value, float max)
+		{
+			return value > max ? max : value;
+		}
+
+		//================================
+		// Forms and keys
+
+		/// <summary>
+		/// Pushes a form over the current ones.
+		/// </summary>
+		public void Push(bririlin.unity.form.FormBase form)
+		{
+			form.FormManager.GetInstance().Push(form);
+		}
+
+		/// <summary>
+		/// Closes every form above the base form.
+		/// </summary>
+		public bool RemoveAllMenuForms()
+		{
+			form.FormManager formManager = form.FormManager.GetInstance();
+			for (int i = formManager.GetFormsNum() - 1; i >= 1; i--) {
+				formManager.Pop(formManager.GetForm(i));
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// True when the soft key showing softLabels_[label] is pushed.
+		/// </summary>
+		public bool IsPushSoftLabel(int label)
+		{
+			return IsPushSoftLabel(label, 0);
+		}
+
+		/// <summary>
+		/// True when the soft key showing softLabels_[label] is pushed, or, while that label is
+		/// shown, the given key.
+		/// </summary>
+		public bool IsPushSoftLabel(int label, int key)
+		{
+			Canvas canvas = Canvas.GetInstance();
+			string text = system.KairoText.LT(softLabels_[label]);
+			bool left = text == canvas.GetSoftLabelL();
+			bool right = text == canvas.GetSoftLabelR();
+			if (left && canvas.CheckKeyPulse(1 << surface.GameView.KEYID_SOFT1)) {
+				return true;
+			}
+			if (right && canvas.CheckKeyPulse(1 << surface.GameView.KEYID_SOFT2)) {
+				return true;
+			}
+			return key != 0 && (left || right) && canvas.CheckKeyPulse(key);
+		}
+
+		//================================
+		// Sound
+
+		/// <summary>
+		/// Asks for a sound effect; the last one asked in a frame is played by PlaySeFinal.
+		/// </summary>
+		public void PlaySe(int id)
+		{
+			seFinal_ = id;
+		}
+
+		/// <summary>
+		/// Plays the sound effect asked in this frame, at the effect volume (sysSave_.ints[4]).
+		/// </summary>
+		public void PlaySeFinal()
+		{
+			int id = seFinal_;
+			seFinal_ = -1;
+			if (id < 0 || resSound_ == null || resSound_.sound == null || id >= resSound_.sound.Length) {
+				return;
+			}
+			int volume = (int)sysSave_.ints[4];
+			if (volume <= 0) {
+				return;
+			}
+			SoundBase se = resSound_.sound[id];
+			SoundPlayer.GetInstance().Play(se);
+			se.SetVolume(volume * 51, false);
+		}
+
+		/// <summary>
+		/// Plays a background music, stopping the one before; the same one goes on playing.
+		/// </summary>
+		public void PlayBgm(int id)
+		{
+			if (resSound_ == null || resSound_.sound == null) {
+				bgm_ = id;
+				return;
+			}
+			SoundPlayer player = SoundPlayer.GetInstance();
+			if (bgm_ == id && id >= 0 && resSound_.sound[id].GetState() == 2) {
+				return;
+			}
+			if (bgm_ >= 0 && bgm_ < resSound_.sound.Length) {
+				player.Stop(resSound_.sound[bgm_]);
+			}
+			bgm_ = id;
+			if (id < 0 || id >= resSound_.sound.Length) {
+				return;
+			}
+			SoundBase bgm = resSound_.sound[id];
+			player.Play(bgm);
+			bgm.SetVolume((int)sysSave_.ints[3] * 51, (int)sysSave_.ints[3] == 0);
+		}
+
+		public int GetBgm()
+		{
+			return bgm_;
+		}
+
+		/// <summary>
+		/// Plays a jingle; the music is muted until it ends and wait frames pass.
+		/// </summary>
+		public void PlayJingle(int id, int wait)
+		{
+			if (resSound_ == null || resSound_.sound == null || id < 0 || id >= resSound_.sound.Length) {
+				return;
+			}
+			SoundBase jingle = resSound_.sound[id];
+			SoundPlayer.GetInstance().Play(jingle);
+			jingle.SetVolume((int)sysSave_.ints[3] * 51, (int)sysSave_.ints[3] == 0);
+			Main.SetJingle(jingle, wait);
+		}
+
+		//================================
+		// Money, medals, points, stamina (income is report row 0, spending row 1)
+
+		public const long MONEY_MAX = 9999999999L;
+		public const int MEDAL_MAX = 9999999;
+		public const int POINT_MAX = 99999999;
+
+		public bool CheckMoney(long cost)
+		{
+			return (long)save_.lngs[1] >= cost;
+		}
+
+		public void AddMoney(long money)
+		{
+			AddMoney(money, 0);
+		}
+
+		public void AddMoney(long money, int type)
+		{
+			save_.lngs[1] = (SecureLong)Clamp((long)save_.lngs[1] + money, 0L, MONEY_MAX);
+			AddReport(0, type, (int)ClampMax(money, (long)int.MaxValue));
+		}
+
+		public void SubMoney(long money)
+		{
+			SubMoney(money, 0);
+		}
+
+		public void SubMoney(long money, int type)
+		{
+			save_.lngs[1] = (SecureLong)ClampMin((long)save_.lngs[1] - money, 0L);
+			AddReport(1, type, (int)ClampMax(money, (long)int.MaxValue));
+		}
+
+		public int GetMedal()
+		{
+			return (int)save_.ints[SAVEI_MEDAL];
+		}
+
+		/// <summary>
+		/// Adds medals; type tells where they came from, args carries what the caller logs with it.
+		/// </summary>
+		public void AddMedal(int medal, int type, params int[] args)
+		{
+			save_.ints[SAVEI_MEDAL] = (SecureInt)Clamp((int)save_.ints[SAVEI_MEDAL] + medal, 0, MEDAL_MAX);
+		}
+
+		public void SubMedal(int medal)
+		{
+			SubMedal(medal, 0);
+		}
+
+		public void SubMedal(int medal, int type, params int[] args)
+		{
+			save_.ints[SAVEI_MEDAL] = (SecureInt)ClampMin((int)save_.ints[SAVEI_MEDAL] - medal, 0);
+		}
+
+		public void AddPoint(int point)
+		{
+			save_.ints[SAVEI_POINT] = (SecureInt)Clamp((int)save_.ints[SAVEI_POINT] + point, 0, POINT_MAX);
+		}
+
+		public void SubPoint(int point)
+		{
+			save_.ints[SAVEI_POINT] = (SecureInt)ClampMin((int)save_.ints[SAVEI_POINT] - point, 0);
+		}
+
+		/// <summary>
+		/// Stamina is ints[25]; it may go over the maximum (a full recovery adds the difference).
+		/// </summary>
+		public void AddStamina(int stamina)
+		{
+			save_.ints[25] = (SecureInt)ClampMin((int)save_.ints[25] + stamina, 0);
+		}
+
+		public void SubStamina(int stamina)
+		{
+			save_.ints[25] = (SecureInt)ClampMin((int)save_.ints[25] - stamina, 0);
+		}
+
+		/// <summary>
+		/// Raises the rank (ints[24]), refills the stamina to the new maximum, and has the items
+		/// that appear by guild rank checked.
+		/// </summary>
+		public void RankUp()
+		{
+			RankUp(1);
+		}
+
+		public void RankUp(int add)
+		{
+			save_.ints[24] = (SecureInt)((int)save_.ints[24] + add);
+			int max = GetStaminaMax();
+			if ((int)save_.ints[25] < max) {
+				AddStamina(max - (int)save_.ints[25]);
+			}
+			StartUpdateGuildRankOrTechnology();
+		}
+
+		private bool updateGuildRankOrTechnology_;
+
+		/// <summary>
+		/// Asks UpdateGuildRankOrTechnology to look for data that the new rank or technology
+		/// makes appear.
+		/// </summary>
+		public void StartUpdateGuildRankOrTechnology()
+		{
+			updateGuildRankOrTechnology_ = true;
+		}
+
+		/// <summary>
+		/// Finds the items, parts and airplanes whose appear terms the rank or technology now meet.
+		/// </summary>
+		public void UpdateGuildRankOrTechnology()
+		{
+			if (!updateGuildRankOrTechnology_ || save_ == null) {
+				return;
+			}
+			updateGuildRankOrTechnology_ = false;
+			for (int i = 0; itemData_ != null && i < itemData_.Length; i++) {
+				ItemData item = itemData_[i];
+				if (item != null && item.state_ == 0 && item.isAppearTerm_ && item.CheckAppearTerm()) {
+					item.Find(true);
+				}
+			}
+			for (int i = 0; partsData_ != null && i < partsData_.Length; i++) {
+				PartsData parts = partsData_[i];
+				if (parts != null && parts.state_ == 0 && parts.isAppearTerm_ && parts.CheckAcquirePossible() && parts.CheckAppearTerm()) {
+					parts.Find(true);
+				}
+			}
+			for (int i = 0; airplaneData_ != null && i < airplaneData_.Length; i++) {
+				AirplaneData plane = airplaneData_[i];
+				if (plane != null && plane.state_ == 0 && plane.isAppearTerm_ && plane.CheckAppearTerm()) {
+					plane.Find(true);
+				}
+			}
+		}
+
+		//================================
+		// High scores
+
+		public long GetHighScore()
+		{
+			return playPointHighScore_;
+		}
+
+		public long GetNetHighScore()
+		{
+			return (long)save_.lngs[SAVEL_NET_HIGHSCORE];
+		}
+
+		public void SetNetHighScore(long score)
+		{
+			save_.lngs[SAVEL_NET_HIGHSCORE] = (SecureLong)score;
+		}
+
+		/// <summary>
+		/// Text of the last failed connection.
+		/// </summary>
+		public string GetHttpErrorText()
+		{
+			return Language.LT("通信に失敗しました。\n電波の良いところで再度お試しください。", string.Empty);
+		}
+
+		//================================
+		// Quests
+
+		public const int SAVEI_QUEST_SERIAL = 181;
+
+		public Quest MakeQuest(QuestData data, bool popup)
+		{
+			return MakeQuest(data, GetTimeMillis(), popup, null);
+		}
+
+		public Quest MakeQuest(QuestData data, long beginTime, bool popup)
+		{
+			return MakeQuest(data, beginTime, popup, null);
+		}
+
+		/// <summary>
+		/// Posts a quest of the data on the board from beginTime; a quest made beforehand (a random
+		/// one) is posted as it is, with the data set.
+		/// </summary>
+		public Quest MakeQuest(QuestData data, long beginTime, bool popup, Quest quest)
+		{
+			if (quest == null) {
+				quest = new Quest();
+				quest.Init(data);
+			} else {
+				quest.data_ = data;
+				if (quest.questData_ == null) {
+					quest.questData_ = Util.ArrayCopy(data.questData_);
+				}
+				quest.client_ = data.client_;
+			}
+			quest.id_ = (int)save_.ints[SAVEI_QUEST_SERIAL];
+			save_.ints[SAVEI_QUEST_SERIAL] = (SecureInt)((int)save_.ints[SAVEI_QUEST_SERIAL] + 1);
+			quest.postTimeBegin_ = beginTime;
+			questList_.AddElement(quest);
+			if (popup) {
+				AddPopupMessage(-1, Language.LT("依頼『<0>』が届きました", quest.GetName()));
+			}
+			return quest;
+		}
+
+		public Quest GetQuest(int id)
+		{
+			for (int i = 0; i < questList_.Size(); i++) {
+				Quest quest = (Quest)questList_.ElementAt(i);
+				if (quest.id_ == id) {
+					return quest;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Quests taken and not yet finished (states 1 and 2).
+		/// </summary>
+		public int GetAcceptQuestNum()
+		{
+			int num = 0;
+			for (int i = 0; i < questList_.Size(); i++) {
+				Quest quest = (Quest)questList_.ElementAt(i);
+				if (quest.state_ == 1 || quest.state_ == 2) {
+					num++;
+				}
+			}
+			return num;
+		}
+
+		/// <summary>
+		/// Three quests at once, one more each 10 ranks, up to 8.
+		/// </summary>
+		public int GetAcceptQuestMax()
+		{
+			return ClampMax(3 + (int)save_.ints[24] / 10, 8);
+		}
+
+		/// <summary>
+		/// Script of a delay id, as GetDelayId numbers them.
+		/// </summary>
+		public int[][] GetDelayScript(int id)
+		{
+			int index = id % 1000;
+			switch (id / 1000) {
+			case 10: return characters_[index].execsScript_;
+			case 20: return itemData_[index].findsScript_;
+			case 21: return itemData_[index].getScript_;
+			case 22: return itemData_[index].execsScript_;
+			case 30: return jobData_[index].findsScript_;
+			case 40: return mapEventData_[index].execsScript_;
+			case 41: return mapEventData_[index].successScript_;
+			case 42: return mapEventData_[index].failureScript_;
+			case 43: return mapEventData_[index].battleScript_;
+			case 44: return mapEventData_[index].winScript_;
+			case 45: return mapEventData_[index].loseScript_;
+			case 50: return questData_[index].findsScript_;
+			case 51: return questData_[index].execsScript_;
+			case 52: return questData_[index].successScript_;
+			case 53: return questData_[index].failureScript_;
+			case 54: return questData_[index].bossScript_;
+			case 55: return questData_[index].bossWinScript_;
+			case 56: return questData_[index].bossLoseScript_;
+			case 57: return questData_[index].goalScript_;
+			case 60: return campaignData_[index].successFirstScript_;
+			case 61: return campaignData_[index].successNormalScript_;
+			case 62: return campaignData_[index].failureFirstScript_;
+			case 63: return campaignData_[index].failureNormalScript_;
+			}
+			if (0 <= id && id < eventData_.Length && eventData_[id] != null) {
+				return eventData_[id].execsScript_;
+			}
+			return null;
+		}
+
+		//================================
+		// Mercenaries and helpers (log rows: team id, number, character id, date, count)
+
+		public int GetDate()
+		{
+			int[] calendar = GetCalendar(GetTimeMillis());
+			return calendar[0] * 10000 + calendar[1] * 100 + calendar[2];
+		}
+
+		public void AddMercenaryLog(int teamId, int number, int charaId)
+		{
+			AddLog(mercenaryLog_, teamId, number, charaId);
+		}
+
+		public void AddHelperLog(int teamId, int number, int charaId)
+		{
+			AddLog(helperLog_, teamId, number, charaId);
+		}
+
+		public int[] GetMercenaryLog(int teamId, int number, int charaId)
+		{
+			return FindLog(mercenaryLog_, teamId, number, charaId);
+		}
+
+		public int[] GetHelperLog(int teamId, int number, int charaId)
+		{
+			return FindLog(helperLog_, teamId, number, charaId);
+		}
+
+		private void AddLog(Vector log, int teamId, int number, int charaId)
+		{
+			int[] entry = FindLog(log, teamId, number, charaId);
+			if (entry == null) {
+				entry = new int[] { teamId, number, charaId, 0, 0 };
+				log.AddElement(entry);
+			}
+			entry[3] = GetDate();
+			entry[4]++;
+		}
+
+		private int[] FindLog(Vector log, int teamId, int number, int charaId)
+		{
+			for (int i = 0; log != null && i < log.Size(); i++) {
+				int[] entry = (int[])log.ElementAt(i);
+				if (entry[0] == teamId && entry[1] == number && entry[2] == charaId) {
+					return entry;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// True when a character of that team is one of ours.
+		/// </summary>
+		public bool CheckMercenaryFriend(long teamId)
+		{
+			for (int i = 0; i < characters_.Length; i++) {
+				Character chara = characters_[i];
+				if (chara != null && chara.state_ == 2 && chara.belongTeamId_ == teamId) {
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// True when that character of that team is one of ours.
+		/// </summary>
+		public bool CheckMercenaryFriend(long teamId, int number, int charaId)
+		{
+			for (int i = 0; i < characters_.Length; i++) {
+				Character chara = characters_[i];
+				if (chara != null && chara.state_ == 2 && chara.belongTeamId_ == teamId && chara.belongNumber_ == number && chara.belongCharaId_ == charaId) {
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// True when the team is in the friend list.
+		/// </summary>
+		public bool CheckFriend(long teamId)
+		{
+			return system.friend.MyFriend.GetInstance().GetFriend(teamId) != null;
+		}
+
+		//================================
+		// Room objects
+
+		public void AddRoomObjectEmphasis(int objectId, int type, DataPack data)
+		{
+			if (SearchRoomObjectEmphasis(objectId, type, data) == -1) {
+				roomObjectEmphasis_.AddElement(new object[] { new JInteger(objectId), new JInteger(type), data });
+			}
+		}
+
+		public int SearchRoomObjectEmphasis(RoomObject obj)
+		{
+			return SearchRoomObjectEmphasis(obj.scene_, obj.type_, obj.data_);
+		}
+
+		/// <summary>
+		/// Index of the emphasis entry for the object, or -1.
+		/// </summary>
+		public int SearchRoomObjectEmphasis(int objectId, int type, DataPack data)
+		{
+			for (int i = 0; i < roomObjectEmphasis_.Size(); i++) {
+				object[] entry = (object[])roomObjectEmphasis_.ElementAt(i);
+				if (((JInteger)entry[0]).IntValue() != objectId || ((JInteger)entry[1]).IntValue() != type) {
+					continue;
+				}
+				DataPack pack = (DataPack)entry[2];
+				if (DataPack.Equals(pack, data)) {
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		//================================
+		// Lunch, season, salvage
+
+		/// <summary>
+		/// The lunch in use (an item of the lunch category among the items in use), or null.
+		/// </summary>
+		public ItemData GetUsingLunch()
+		{
+			for (int i = 0; i < usingItems_.Count; i++) {
+				ItemData item = itemData_[(int)usingItems_[i][0]];
+				if (item != null && item.category_ == ItemData.CATEGORY_LUNCH) {
+					return item;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Season of the current month: 0 spring (3-5), 1 summer, 2 autumn, 3 winter.
+		/// </summary>
+		public int GetSeason()
+		{
+			return GetSeason((int)save_.ints[1]);
+		}
+
+		public int GetSeason(int month)
+		{
+			return ((month + 9) % 12) / 3;
+		}
+
+		/// <summary>
+		/// Salvage airplanes that have been lost (state STATE_LOST), taken off the salvage list;
+		/// null when there are none.
+		/// </summary>
+		public Vector GetSalvageLostAirplanes()
+		{
+			Vector lost = null;
+			for (int i = salvageAirplanes_.Size() - 1; i >= 0; i--) {
+				Airplane plane = (Airplane)salvageAirplanes_.ElementAt(i);
+				if (plane.state_ == Airplane.STATE_LOST) {
+					if (lost == null) {
+						lost = new Vector();
+					}
+					lost.AddElement(plane);
+					salvageAirplanes_.RemoveElementAt(i);
+				}
+			}
+			return lost;
+		}
+
+		//================================
+		// Aura gauge (percent per character id; 100 raises the aura one level)
+
+		public float[] auraGauges_ = new float[0];
+
+		public void AddAuraGauge(Character chara, float add)
+		{
+			if (chara == null || chara.id_ < 0) {
+				return;
+			}
+			if (auraGauges_.Length <= chara.id_) {
+				float[] gauges = new float[characters_.Length > chara.id_ ? characters_.Length : chara.id_ + 1];
+				System.Array.Copy(auraGauges_, gauges, auraGauges_.Length);
+				auraGauges_ = gauges;
+			}
+			auraGauges_[chara.id_] += add;
+			while (auraGauges_[chara.id_] >= 100f) {
+				auraGauges_[chara.id_] -= 100f;
+				chara.AddAura(1);
+			}
+		}
+
+		/// <summary>
+		/// Gauges of characters whose aura is at its top stop at 0.
+		/// </summary>
+		public void UpdateAuraGauge()
+		{
+			for (int i = 0; i < auraGauges_.Length && i < characters_.Length; i++) {
+				if (characters_[i] != null && characters_[i].auraLevel_ >= 9) {
+					auraGauges_[i] = 0f;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Draws the aura gauge of each battle team member, one row of 3 pixels each.
+		/// </summary>
+		public void DrawAuraGauge(Graphics g, int x, int y, bool right)
+		{
+			int width = 40;
+			int bx = right ? x - width : x;
+			for (int i = 0; i < battleTeam_.Length; i++) {
+				Character chara = battleTeam_[i];
+				if (chara == null) {
+					continue;
+				}
+				float gauge = chara.id_ < auraGauges_.Length ? auraGauges_[chara.id_] : 0f;
+				int by = y + i * 4;
+				g.SetColor(40, 40, 40);
+				g.FillRect(bx, by, width, 3);
+				g.SetColor(255, 200, 60);
+				g.FillRect(bx, by, (int)(width * gauge / 100f), 3);
+			}
+		}
+
+		/// <summary>
+		/// Shows the aura balloon over the field unit of the character.
+		/// </summary>
+		public void PutAuraFukidashi(Character chara)
+		{
+			if (field_ == null || field_.myGroup_ == null) {
+				return;
+			}
+			for (int i = 0; i < field_.myGroup_.units_.Length; i++) {
+				FieldUnit unit = field_.myGroup_.units_[i];
+				if (unit != null && unit.fighter_ != null && unit.fighter_.pilot_ == chara) {
+					unit.SetFukidashi(FUKIDASHI_AURA);
+				}
+			}
+		}
+
 		private static int[][] MakeTouchGuideParams()
 		{
 			// every guide points at the right soft key and no menu

@@ -176,9 +176,9 @@ namespace main
                 this.characters_ = (Character[])this.AdjustDataList(this.characters_, 0);
                 byteArrayInputStream = new ByteArrayInputStream(this.save_.bins[2]);
                 count = StreamUtil.ReadInt(byteArrayInputStream);
-                int characterCount = this.ClampMin(this.characters_.Length, count);
+                int characterCount = ClampMin(this.characters_.Length, count);
                 Character[] loadedCharacters = new Character[characterCount];
-                JSystem.Arraycopy(this.characters_, 0, loadedCharacters, 0, this.ClampMax(this.characters_.Length, loadedCharacters.Length));
+                JSystem.Arraycopy(this.characters_, 0, loadedCharacters, 0, ClampMax(this.characters_.Length, loadedCharacters.Length));
                 // The loop runs for the saved count. Records whose index is past the rebuilt array
                 // are not read. Those records can only be at the end of the bin, so nothing after
                 // them is skipped over.
@@ -856,7 +856,7 @@ namespace main
                                                     // The per-stage appear rate starts at column 4. The
                                                     // index is capped at the last column, so later
                                                     // stages reuse the final rate.
-                                                    int appearRate = creatureEntry[this.ClampMax(4 + stageData2.stageNo_, creatureEntry.Length - 1)];
+                                                    int appearRate = creatureEntry[ClampMax(4 + stageData2.stageNo_, creatureEntry.Length - 1)];
                                                     if (creatureEntry[3] != 1 && appearRate > 0)
                                                     {
                                                         creatureData.ChangeState(1);
@@ -998,7 +998,7 @@ namespace main
                 this.save_.ints[72] = (SecureInt)(-1);
             }
             // The load time is stored in lngs[14].
-            this.save_.lngs[14] = (SecureLong)this.GetTimeMillis();
+            this.save_.lngs[14] = (SecureLong)GetTimeMillis();
             for (int i = 0; i < this.questList_.Size(); i++)
             {
                 Quest quest2 = (Quest)this.questList_.ElementAt(i);
@@ -1031,7 +1031,7 @@ namespace main
                         money = money * (long)ratio / 100L;
                         // The amount is capped to fit an int, then rounded down to a multiple of
                         // 50. For example, 12345 * 45 / 100 = 5555 becomes 5550.
-                        money = this.ClampMax(money, 1073741823L) / 50L * 50L;
+                        money = ClampMax(money, 1073741823L) / 50L * 50L;
                         quest2.prizeItems_[1] = (int)money;
                     }
                 }
@@ -1304,19 +1304,611 @@ namespace main
                         if (this.delayEvents_.Size() > 0)
                         {
                             DelayEvent delayEvent3 = (DelayEvent)this.delayEvents_.LastElement();
-                            delayEvent3.wait_ = this.ClampMax(delayEvent3.wait_, 5);
+                            delayEvent3.wait_ = ClampMax(delayEvent3.wait_, 5);
                         }
                     }
                 }
             }
             // On platform 2, item 485 is always marked found without notice.
-            if (this.GetPlatform() == 2)
+            if (GetPlatform() == 2)
             {
                 if (this.itemData_[485].state_ == 0)
                 {
                     this.itemData_[485].Find(false);
                 }
             }
+        }
+
+        /// <summary>
+        /// Save format written by SaveGame; LoadGame migrates saves older than 16.
+        /// </summary>
+        public const int SAVE_VERSION = 16;
+
+        /// <summary>
+        /// Saves the game into the current slot, in the sections LoadGame reads back. auto shows
+        /// the save mark; system also writes the system save.
+        /// </summary>
+        public void SaveGame(bool auto, bool system)
+        {
+            saveLine_ = 1;
+            this.save_.ints[12] = (SecureInt)SAVE_VERSION;
+            long now = GetTimeMillis();
+            this.save_.lngs[SAVEL_TOTAL_PLAY_MILLSTIME] = (SecureLong)this.GetPlayTime();
+            this.save_.lngs[SAVEL_CONSIDER_PLAY_MILLSTIME] = (SecureLong)now;
+            saveLine_ = 2;
+            this.save_.bins[46] = MakeBin(os =>
+            {
+                Vector challenges = new Vector();
+                for (int i = 0; i < this.stageData_.Length; i++)
+                {
+                    if (this.stageData_[i] != null && this.stageData_[i].IsChallenge())
+                    {
+                        challenges.AddElement(this.stageData_[i]);
+                    }
+                }
+                StreamUtil.WriteInt(os, challenges.Size());
+                for (int i = 0; i < challenges.Size(); i++)
+                {
+                    ((StageData)challenges.ElementAt(i)).SaveChallenge(os);
+                }
+            });
+            // map events added for challenges carry flag 16
+            this.save_.bins[48] = MakeBin(os =>
+            {
+                Vector events = new Vector();
+                for (int i = 0; i < this.mapEventData_.Length; i++)
+                {
+                    if (this.mapEventData_[i] != null && this.mapEventData_[i].Check(16))
+                    {
+                        events.AddElement(this.mapEventData_[i]);
+                    }
+                }
+                StreamUtil.WriteInt(os, events.Size());
+                for (int i = 0; i < events.Size(); i++)
+                {
+                    ((MapEventData)events.ElementAt(i)).SaveChallenge(os);
+                }
+            });
+            saveLine_ = 3;
+            this.save_.bins[24] = MakeBin(os =>
+            {
+                StreamUtil.WriteInt(os, this.strTable_.Size());
+                for (int i = 0; i < this.strTable_.Size(); i++)
+                {
+                    StreamUtil.WriteString(os, (string)this.strTable_.ElementAt(i));
+                }
+            });
+            this.save_.bins[3] = MakeBin(os =>
+            {
+                StreamUtil.WriteInt(os, this.popupScriptBuffer_.Size());
+                for (int i = 0; i < this.popupScriptBuffer_.Size(); i++)
+                {
+                    object[] entry = (object[])this.popupScriptBuffer_.ElementAt(i);
+                    int[] keys = (int[])entry[0];
+                    StreamUtil.WriteByte(os, (sbyte)keys.Length);
+                    for (int k = 0; k < keys.Length; k++)
+                    {
+                        StreamUtil.WriteInt(os, keys[k]);
+                    }
+                    StreamUtil.WriteInt(os, ((JInteger)entry[1]).IntValue());
+                    StreamUtil.WriteString(os, entry[2] == null ? "" : (string)entry[2]);
+                    int[] args = (int[])entry[3];
+                    int argCount = args == null ? 0 : args.Length;
+                    StreamUtil.WriteByte(os, (sbyte)argCount);
+                    for (int k = 0; k < argCount; k++)
+                    {
+                        StreamUtil.WriteInt(os, args[k]);
+                    }
+                }
+            });
+            saveLine_ = 4;
+            this.save_.bins[17] = MakeBin(os => this.hangar_.Serialize(os));
+            this.save_.bins[2] = MakeBin(os =>
+            {
+                StreamUtil.WriteInt(os, this.characters_.Length);
+                for (int i = 0; i < this.characters_.Length; i++)
+                {
+                    StreamUtil.WriteBoolean(os, this.characters_[i] != null);
+                    if (this.characters_[i] != null)
+                    {
+                        this.characters_[i].Serialize(os);
+                    }
+                }
+            });
+            this.save_.bins[16] = MakeBin(os => WriteCharacterIds(os, this.members_, false));
+            // event counters go in sub-property 0
+            this.save_.pros[0] = new SecureProperty(null, this.eventNum_, new long[0], new string[0], new byte[0][]);
+            saveLine_ = 5;
+            this.save_.bins[8] = MakeBin(os =>
+            {
+                WriteList(os, this.airplanes_, o => ((Airplane)o).Serialize(os));
+                WriteList(os, this.salvageAirplanes_, o => ((Airplane)o).Serialize(os));
+                WriteList(os, this.trunkAirplanes_, o => ((Airplane)o).Serialize(os));
+            });
+            this.save_.bins[9] = MakeBin(os => WriteList(os, this.parts_, o => ((Parts)o).Serialize(os)));
+            this.save_.bins[15] = MakeBin(os =>
+            {
+                for (int j = 0; j < this.recordReports_.Length; j++)
+                {
+                    for (int m = 0; m < this.recordReports_[j].Length; m++)
+                    {
+                        for (int n = 0; n < this.recordReports_[j][m].Length; n++)
+                        {
+                            StreamUtil.WriteLong(os, this.recordReports_[j][m][n]);
+                        }
+                    }
+                }
+            });
+            saveLine_ = 6;
+            object[][] dataList = this.GetDataList();
+            for (int j = 0; j < dataList.Length; j++)
+            {
+                BaseData[] dataArray = (BaseData[])dataList[j][0];
+                int binIndex = ((JInteger)dataList[j][1]).IntValue();
+                if (binIndex == -1 || dataArray == null)
+                {
+                    continue;
+                }
+                this.save_.bins[binIndex] = MakeBin(os =>
+                {
+                    // short count, then for each record: short index, int size, body
+                    int count = 0;
+                    for (int m = 0; m < dataArray.Length; m++)
+                    {
+                        if (dataArray[m] != null)
+                        {
+                            count++;
+                        }
+                    }
+                    StreamUtil.WriteShort(os, (short)count);
+                    for (int m = 0; m < dataArray.Length; m++)
+                    {
+                        if (dataArray[m] != null)
+                        {
+                            BaseData data = dataArray[m];
+                            byte[] body = MakeBin(bos => data.Serialize(bos));
+                            StreamUtil.WriteShort(os, (short)m);
+                            StreamUtil.WriteInt(os, body.Length);
+                            StreamUtil.Write(os, body);
+                        }
+                    }
+                });
+            }
+            saveLine_ = 7;
+            this.save_.bins[13] = MakeBin(os =>
+            {
+                StreamUtil.WriteInt(os, this.objects_.Size());
+                for (int j = 0; j < this.objects_.Size(); j++)
+                {
+                    int[] values = (int[])this.objects_.ElementAt(j);
+                    StreamUtil.WriteInt(os, values.Length);
+                    for (int m = 0; m < values.Length; m++)
+                    {
+                        StreamUtil.WriteInt(os, values[m]);
+                    }
+                }
+            });
+            this.save_.bins[14] = MakeBin(os =>
+            {
+                StreamUtil.WriteInt(os, this.fukidashiHideFrame_.Length);
+                for (int j = 0; j < this.fukidashiHideFrame_.Length; j++)
+                {
+                    StreamUtil.WriteInt(os, this.fukidashiHideFrame_[j]);
+                }
+            });
+            this.save_.bins[20] = MakeBin(os => WriteList(os, this.cards_, o => ((Card)o).Serialize(os)));
+            this.save_.bins[22] = MakeBin(os => WriteList(os, this.shopGoods_, o => ((DataPack)o).Serialize(os)));
+            this.save_.bins[23] = MakeBin(os =>
+            {
+                for (int j = 0; j < this.sortiePilots_.Length; j++)
+                {
+                    StreamUtil.WriteInt(os, this.sortiePilots_[j] == null ? -1 : this.sortiePilots_[j].id_);
+                }
+                for (int j = 0; j < this.sortiePlanes_.Length; j++)
+                {
+                    StreamUtil.WriteInt(os, this.sortiePlanes_[j] == null ? -1 : this.sortiePlanes_[j].id_);
+                }
+                for (int j = 0; j < 3; j++)
+                {
+                    StreamUtil.WriteInt(os, this.battleTeam_[j] == null ? -1 : this.battleTeam_[j].id_);
+                }
+            });
+            saveLine_ = 8;
+            this.save_.bins[27] = MakeBin(os =>
+            {
+                StreamUtil.WriteByte(os, (sbyte)this.researchAirplaneBonus_.Length);
+                for (int j = 0; j < this.researchAirplaneBonus_.Length; j++)
+                {
+                    StreamUtil.WriteInt(os, this.researchAirplaneBonus_[j]);
+                }
+                StreamUtil.WriteByte(os, (sbyte)this.researchPartsBonus_.Length);
+                for (int j = 0; j < this.researchPartsBonus_.Length; j++)
+                {
+                    StreamUtil.WriteInt(os, this.researchPartsBonus_[j]);
+                }
+            });
+            this.save_.bins[28] = MakeBin(os =>
+            {
+                StreamUtil.WriteByte(os, (sbyte)this.roomObjectEmphasis_.Size());
+                for (int j = 0; j < this.roomObjectEmphasis_.Size(); j++)
+                {
+                    object[] entry = (object[])this.roomObjectEmphasis_.ElementAt(j);
+                    StreamUtil.WriteByte(os, (sbyte)((JInteger)entry[0]).IntValue());
+                    StreamUtil.WriteByte(os, (sbyte)((JInteger)entry[1]).IntValue());
+                    StreamUtil.WriteBoolean(os, entry[2] != null);
+                    if (entry[2] != null)
+                    {
+                        ((DataPack)entry[2]).Serialize(os);
+                    }
+                }
+            });
+            this.save_.bins[30] = MakeBin(os =>
+            {
+                StreamUtil.WriteBoolean(os, this.recruitRun_);
+                if (this.recruitRun_)
+                {
+                    StreamUtil.WriteInt(os, this.recruitRequire_.Length);
+                    for (int j = 0; j < this.recruitRequire_.Length; j++)
+                    {
+                        StreamUtil.WriteInt(os, this.recruitRequire_[j]);
+                    }
+                    StreamUtil.WriteString(os, this.recruitUser_ == null ? "" : this.recruitUser_);
+                    StreamUtil.WriteInt(os, this.recruitEntry_.Length);
+                    for (int j = 0; j < this.recruitEntry_.Length; j++)
+                    {
+                        StreamUtil.Write(os, this.recruitEntry_[j], true);
+                    }
+                    StreamUtil.WriteLong(os, this.recruitTimeMax_);
+                    StreamUtil.WriteLong(os, this.recruitBegin_);
+                }
+            });
+            this.save_.bins[31] = MakeBin(os => WriteList(os, this.mercenaryLog_, o => WriteInts(os, (int[])o)));
+            this.save_.bins[32] = MakeBin(os => WriteList(os, this.helperLog_, o => WriteInts(os, (int[])o)));
+            this.save_.bins[33] = MakeBin(os =>
+            {
+                WriteInts(os, this.pupilLoginInfo_);
+                WriteList(os, this.pupilLoginItems_, o => WriteInts(os, (int[])o));
+            });
+            this.save_.bins[40] = MakeBin(os => WriteCharacterIds(os, this.pupilList_, true));
+            saveLine_ = 9;
+            this.save_.bins[34] = MakeBin(os => WriteList(os, this.questList_, o => ((Quest)o).Serialize(os)));
+            this.save_.bins[38] = MakeBin(os =>
+            {
+                Vector stocks = new Vector();
+                for (int j = 0; j < this.items_.Length; j++)
+                {
+                    if (this.items_[j] != null)
+                    {
+                        stocks.AddElement(this.items_[j]);
+                    }
+                }
+                WriteList(os, stocks, o => ((Item)o).Serialize(os));
+            });
+            this.save_.bins[36] = MakeBin(os => WriteList(os, this.overflowGoods_, o => ((DataPack)o).Serialize(os)));
+            this.save_.bins[41] = MakeBin(os =>
+            {
+                StreamUtil.WriteLong(os, this.lastPlayPoint_);
+                for (int j = 0; j < this.lastPlayPointDetails_.Length; j++)
+                {
+                    for (int m = 0; m < this.lastPlayPointDetails_[j].Length; m++)
+                    {
+                        StreamUtil.WriteLong(os, this.lastPlayPointDetails_[j][m]);
+                    }
+                }
+                StreamUtil.WriteInt(os, this.playPointDecoId_);
+                StreamUtil.WriteInt(os, this.playPointDecoRank_);
+                StreamUtil.WriteInt(os, this.playPointClearArea_);
+                StreamUtil.WriteInt(os, this.playPointClearStage_);
+                StreamUtil.WriteLong(os, this.playPointHighScore_);
+            });
+            this.save_.bins[44] = MakeBin(os => WriteList(os, this.backnumber_, o =>
+            {
+                object[] entry = (object[])o;
+                StreamUtil.WriteInt(os, ((JInteger)entry[0]).IntValue());
+                StreamUtil.WriteString(os, entry[1] == null ? "" : (string)entry[1]);
+            }));
+            this.save_.bins[45] = MakeBin(os =>
+            {
+                StreamUtil.WriteInt(os, this.advInventoryRecord_.Length);
+                WriteInts(os, this.advInventoryRecord_);
+            });
+            this.save_.bins[47] = MakeBin(os =>
+            {
+                StreamUtil.WriteArray(os, this.challengePilots_, 4);
+                StreamUtil.WriteArray(os, this.challengePlanes_, 4);
+                StreamUtil.WriteInt(os, this.challengeStage_);
+                StreamUtil.WriteInt(os, this.challengeStart_);
+                StreamUtil.WriteArray(os, this.challengeItems_, 4);
+                StreamUtil.WriteInt(os, this.challengeLunch_);
+                StreamUtil.WriteBoolean(os, this.challengeLunchTicket_);
+                StreamUtil.WriteBoolean(os, this.challengeCoop_ != null);
+                if (this.challengeCoop_ != null)
+                {
+                    this.challengeCoop_.Serialize(os);
+                }
+            });
+            this.save_.bins[51] = MakeBin(os => StreamUtil.WriteArray(os, this.touchGuide_, 4));
+            this.save_.bins[53] = MakeBin(os =>
+            {
+                StreamUtil.WriteInt(os, this.lotteryGiftBuffer_.Count);
+                for (int j = 0; j < this.lotteryGiftBuffer_.Count; j++)
+                {
+                    this.lotteryGiftBuffer_[j].Serialize(os);
+                }
+            });
+            this.save_.bins[54] = MakeBin(os => StreamUtil.WriteArray(os, this.usingItems_.ToArray(), 4));
+            this.save_.bins[56] = MakeBin(os => StreamUtil.WriteArray(os, this.trialEvents_, 4));
+            this.save_.bins[57] = MakeBin(os => StreamUtil.WriteArray(os, this.compensations_.ToArray(), 4));
+            this.save_.bins[58] = MakeBin(os =>
+            {
+                StreamUtil.WriteArray(os, this.arenaLog_[0].ToArray(), 4);
+                StreamUtil.WriteArray(os, this.arenaLog_[1].ToArray(), 4);
+            });
+            this.save_.bins[0] = MakeBin(os => WriteList(os, this.delayEvents_, o => ((DelayEvent)o).Serialize(os)));
+            this.save_.bins[25] = MakeBin(os =>
+            {
+                StreamUtil.WriteInt(os, this.checkScriptWait_);
+                WriteInts(os, this.checkScriptIndex_);
+            });
+            saveLine_ = 10;
+            this.save_.bins[26] = KairoService.GetInstance().SaveGame();
+            saveLine_ = 11;
+            this.WriteSave(this.currentSaveSlot_, this.save_);
+            // the fields hold the game; the written sections are not kept
+            for (int i = 0; i < this.save_.bins.Length; i++)
+            {
+                this.save_.bins[i] = new byte[0];
+            }
+            saveLine_ = 12;
+            if (system)
+            {
+                this.sysSave_.ints[10] = (SecureInt)this.currentSaveSlot_;
+                base.SaveSystem();
+            }
+            if (auto)
+            {
+                this.showSave_ = true;
+                this.showSaveFrame_ = 0;
+            }
+            saveLine_ = 0;
+        }
+
+        /// <summary>
+        /// Saves the game with the save mark shown; a failure is logged, not thrown.
+        /// </summary>
+        public void AutoSave()
+        {
+            if (this.save_ == null)
+            {
+                return;
+            }
+            try
+            {
+                this.SaveGame(true, true);
+            }
+            catch (System.Exception e)
+            {
+                this.AddErrorLog("autosave:" + saveLine_ + ":" + e.Message + "\n");
+            }
+        }
+
+        /// <summary>
+        /// Bytes that write puts into a stream.
+        /// </summary>
+        private static byte[] MakeBin(System.Action<OutputStream> write)
+        {
+            ByteArrayOutputStream os = new ByteArrayOutputStream();
+            try
+            {
+                write(os);
+                return os.ToByteArray();
+            }
+            finally
+            {
+                os.Close();
+            }
+        }
+
+        /// <summary>
+        /// An int count, then each element as write puts it.
+        /// </summary>
+        private static void WriteList(OutputStream os, Vector list, System.Action<object> write)
+        {
+            StreamUtil.WriteInt(os, list.Size());
+            for (int i = 0; i < list.Size(); i++)
+            {
+                write(list.ElementAt(i));
+            }
+        }
+
+        private static void WriteInts(OutputStream os, int[] values)
+        {
+            for (int i = 0; i < values.Length; i++)
+            {
+                StreamUtil.WriteInt(os, values[i]);
+            }
+        }
+
+        /// <summary>
+        /// A count (one byte when byteCount, else an int), then the character index of each.
+        /// </summary>
+        private static void WriteCharacterIds(OutputStream os, Vector list, bool byteCount)
+        {
+            if (byteCount)
+            {
+                StreamUtil.WriteByte(os, (sbyte)list.Size());
+            }
+            else
+            {
+                StreamUtil.WriteInt(os, list.Size());
+            }
+            for (int i = 0; i < list.Size(); i++)
+            {
+                StreamUtil.WriteInt(os, ((Character)list.ElementAt(i)).id_);
+            }
+        }
+
+        /// <summary>
+        /// Puts the game in its new-game state: a save from the defaults when there is none,
+        /// every master table reset, and empty lists. LoadGame lays the saved sections over it.
+        /// </summary>
+        public void NewData()
+        {
+            if (this.save_ == null)
+            {
+                this.save_ = new SecureProperty(this.defSaveP_, this.defSaveI_, this.defSaveL_, this.defSaveS_, this.defSaveB_);
+            }
+            object[][] dataList = this.GetDataList();
+            for (int j = 0; j < dataList.Length; j++)
+            {
+                BaseData[] dataArray = (BaseData[])dataList[j][0];
+                for (int m = 0; dataArray != null && m < dataArray.Length; m++)
+                {
+                    if (dataArray[m] != null)
+                    {
+                        dataArray[m].NewGame();
+                    }
+                }
+            }
+            if (this.characterSource_ != null)
+            {
+                this.characters_ = new Character[this.characterSource_.Length];
+                for (int j = 0; j < this.characterSource_.Length; j++)
+                {
+                    this.characters_[j] = new Character(j, this.characterSource_[j]);
+                    this.characters_[j].NewGame();
+                }
+                this.characters_ = this.AdjustDataList(this.characters_, 0);
+            }
+            this.eventNum_ = new int[this.eventData_ == null ? 0 : this.eventData_.Length];
+            this.hangar_ = new Hangar();
+            this.hangar_.NewGame();
+            this.members_ = new Vector();
+            this.airplanes_ = new Vector();
+            this.salvageAirplanes_ = new Vector();
+            this.trunkAirplanes_ = new Vector();
+            this.parts_ = new Vector();
+            this.cards_ = new Vector();
+            this.questList_ = new Vector();
+            this.shopGoods_ = new Vector();
+            this.overflowGoods_ = new Vector();
+            this.pupilList_ = new Vector();
+            this.pupilLoginItems_ = new Vector();
+            this.popupScriptBuffer_ = new Vector();
+            this.strTable_ = new Vector();
+            this.backnumber_ = new Vector();
+            this.mercenaryLog_ = new Vector();
+            this.helperLog_ = new Vector();
+            this.roomObjectEmphasis_ = new Vector();
+            this.delayEvents_ = new Vector();
+            this.battleTeam_ = new Character[4];
+            this.sortiePilots_ = new Character[4];
+            this.sortiePlanes_ = new Airplane[4];
+            this.recordReports_ = JTool.MakeArray<long[][][]>(new int[] { 2, 2, 7 });
+            this.fukidashiHideFrame_ = new int[64];
+            this.researchAirplaneBonus_ = new int[7];
+            this.researchPartsBonus_ = new int[this.partsCategoryData_ == null ? 0 : this.partsCategoryData_.Length];
+            this.pupilLoginInfo_ = new int[5];
+            this.advInventoryRecord_ = new int[0];
+            this.touchGuide_ = JTool.MakeArray<int[][]>(new int[] { 31, 2 });
+            this.lotteryGiftBuffer_ = new List<DataPack>();
+            this.usingItems_ = new List<long[]>();
+            this.trialEvents_ = new TrialEvent[0];
+            this.compensations_ = new List<string>();
+            this.arenaLog_ = new List<ArenaLog>[] { new List<ArenaLog>(), new List<ArenaLog>() };
+            this.recruitRun_ = false;
+            this.lastPlayPoint_ = 0L;
+            this.lastPlayPointDetails_ = JTool.MakeArray<long[][]>(new int[] { 4, 2 });
+            this.playPointDecoId_ = -1;
+            this.playPointDecoRank_ = 0;
+            this.playPointClearArea_ = -1;
+            this.playPointClearStage_ = -1;
+            this.playPointHighScore_ = 0L;
+            this.challengePilots_ = new int[] { -1, -1, -1, -1 };
+            this.challengePlanes_ = new int[] { -1, -1, -1, -1 };
+            this.challengeStage_ = -1;
+            this.challengeStart_ = -1;
+            this.challengeItems_ = new int[] { -1, -1, -1, -1 };
+            this.challengeLunch_ = -1;
+            this.challengeLunchTicket_ = false;
+            this.challengeCoop_ = null;
+            for (int j = 0; this.items_ != null && j < this.items_.Length; j++)
+            {
+                if (this.items_[j] != null)
+                {
+                    this.items_[j].NewGame();
+                }
+            }
+            this.InitCheckScriptData();
+        }
+
+        /// <summary>
+        /// Lays a data table out by id: element i is the data whose id_ is i, the table is at least
+        /// minLength long, and slots without data stay null.
+        /// </summary>
+        public T[] AdjustDataList<T>(T[] list, int minLength) where T : BaseData
+        {
+            int length = minLength;
+            for (int i = 0; i < list.Length; i++)
+            {
+                if (list[i] != null && list[i].id_ + 1 > length)
+                {
+                    length = list[i].id_ + 1;
+                }
+            }
+            T[] result = new T[length];
+            for (int i = 0; i < list.Length; i++)
+            {
+                if (list[i] != null && list[i].id_ >= 0)
+                {
+                    result[list[i].id_] = list[i];
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Sorts the data that have term scripts by their timing: checkScriptData_[t] holds the
+        /// data of timing t (0 is never checked), and checkScriptIndex_[t] is how far the check of
+        /// that timing has got.
+        /// </summary>
+        public void InitCheckScriptData()
+        {
+            int timings = 7;
+            object[][] dataList = this.GetDataList();
+            for (int j = 0; j < dataList.Length; j++)
+            {
+                BaseData[] dataArray = (BaseData[])dataList[j][0];
+                for (int m = 0; dataArray != null && m < dataArray.Length; m++)
+                {
+                    if (dataArray[m] != null && dataArray[m].GetTiming() + 1 > timings)
+                    {
+                        timings = dataArray[m].GetTiming() + 1;
+                    }
+                }
+            }
+            List<BaseData>[] lists = new List<BaseData>[timings];
+            for (int t = 0; t < timings; t++)
+            {
+                lists[t] = new List<BaseData>();
+            }
+            for (int j = 0; j < dataList.Length; j++)
+            {
+                BaseData[] dataArray = (BaseData[])dataList[j][0];
+                for (int m = 0; dataArray != null && m < dataArray.Length; m++)
+                {
+                    if (dataArray[m] != null && dataArray[m].GetTiming() > 0 && !lists[dataArray[m].GetTiming()].Contains(dataArray[m]))
+                    {
+                        lists[dataArray[m].GetTiming()].Add(dataArray[m]);
+                    }
+                }
+            }
+            this.checkScriptData_ = new BaseData[timings][];
+            for (int t = 0; t < timings; t++)
+            {
+                this.checkScriptData_[t] = lists[t].ToArray();
+            }
+            this.checkScriptIndex_ = new int[timings];
         }
     }
 }
