@@ -7,19 +7,12 @@ using bririlin.unity.form;
 using bririlin.unity.surface;
 using bririlin.unity.graph;
 using bririlin.unity.util;
-using bririlin.unity.input;
 using UnityEngine;
-using bririlin.unity.device;
 using surface;
 using game;
 using game.field;
 using game.room;
 using data;
-using field;
-using field.chara;
-using game.tutorial;
-using com.vallador.aigamebasic;
-using main.billing;
 using java.util;
 using Graphics = bririlin.unity.ui.Graphics;
 
@@ -89,7 +82,7 @@ namespace form
                     {
                         // Medals have already been deducted by this point, so a failing script
                         // doesn't refund them.
-                        this.apdat_.ExecuteScript(itemData.execsScript_, true);
+                        this.apdat_.ExecuteScript(itemData.execsScript_, true, null, null, 0);
                     }
                     catch (Exception)
                     {

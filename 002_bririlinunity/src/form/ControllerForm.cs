@@ -1,13 +1,24 @@
 using bririlin.unity.form;
 using bririlin.unity.ui;
 using bririlin.unity.surface;
-using bririlin.unity.str;
-using R;
+using Library = R.Library;
 
 namespace bririlin.unity.form
 {
 	public class ControllerForm : LibraryFormBase
 	{
+		// Touch ids of this form.
+		internal enum TCID
+		{
+			SOFTKEY_DLG = ID_DLGCMD
+		}
+
+		// Keys this form reads: CURSOR is the button that turns the cursor mode on and off.
+		internal static class PR
+		{
+			public const int CURSOR = Canvas.KEY_CURSOR;
+		}
+
 		/// <summary>
 		/// While set, Start pushes no further overlay.
 		/// </summary>
