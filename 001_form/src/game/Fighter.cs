@@ -1855,11 +1855,12 @@ public class Fighter : GameObject
 			return 0;
 		}
 		int[] ratios = creature_.actionRatio_[actNo];
-		int[][][][] terms = creature_.actionTerm_[actNo];
+		int[][][] terms = creature_.actionTerm_[actNo];
 		for (int i = 0; i < ratios.Length; i++) {
-			int[][][] term = i < terms.Length ? terms[i] : null;
+			// 行動ごとに一つの条件式が付く
+			int[][] term = i < terms.Length ? terms[i] : null;
 			if (term == null || term.Length == 0
-					|| SkillData.CheckTermPotence(this, term, -1, null, null, -1, SkillData.TIMING_ALWAYS, SkillData.TIMING_ALWAYS) == 1) {
+					|| SkillData.CheckTermPotence(this, new int[][][] { term }, -1, null, null, -1, SkillData.TIMING_ALWAYS, SkillData.TIMING_ALWAYS) == 1) {
 				return ratios[i];
 			}
 		}
