@@ -52,13 +52,6 @@ namespace bririlin.unity.secure {
 			this.Value = value;
 		}
 
-		public XInt(XInt src) {
-			bitmask_ = 0;
-			original_ = 0;
-			value_ = 0;
-			lock_ = null;
-			this.Value = src.Value;
-		}
 
 		public override bool Equals(object obj) {
 			if (obj is XInt) return this.Value.Equals(((XInt)obj).Value);
@@ -94,15 +87,6 @@ namespace bririlin.unity.secure {
 			XInt[] result = new XInt[src.Length];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = new XInt(src[i]);
-			}
-			return result;
-		}
-
-		public static int[] ToArray(XInt[] src) {
-			if (src == null) return null;
-			int[] result = new int[src.Length];
-			for (int i = 0; i < result.Length; i++) {
-				result[i] = src[i].Value;
 			}
 			return result;
 		}

@@ -52,13 +52,6 @@ namespace bririlin.unity.secure {
 			this.Value = value;
 		}
 
-		public XLong(XLong src) {
-			bitmask_ = 0;
-			original_ = 0;
-			value_ = 0;
-			lock_ = null;
-			this.Value = src.Value;
-		}
 
 		public override bool Equals(object obj) {
 			if (obj is XLong) return this.Value.Equals(((XLong)obj).Value);
@@ -94,15 +87,6 @@ namespace bririlin.unity.secure {
 			XLong[] result = new XLong[src.Length];
 			for (int i = 0; i < result.Length; i++) {
 				result[i] = new XLong(src[i]);
-			}
-			return result;
-		}
-
-		public static long[] ToArray(XLong[] src) {
-			if (src == null) return null;
-			long[] result = new long[src.Length];
-			for (int i = 0; i < result.Length; i++) {
-				result[i] = src[i].Value;
 			}
 			return result;
 		}

@@ -52,13 +52,6 @@ namespace bririlin.unity.secure {
 			this.Value = value;
 		}
 
-		public XShort(XShort src) {
-			bitmask_ = 0;
-			original_ = 0;
-			value_ = 0;
-			lock_ = null;
-			this.Value = src.Value;
-		}
 
 		public override bool Equals(object obj) {
 			if (obj is XShort) return this.Value.Equals(((XShort)obj).Value);
