@@ -52,7 +52,6 @@ namespace bririlin.unity.secure {
 			this.Value = value;
 		}
 
-
 		public override bool Equals(object obj) {
 			if (obj is XByte) return this.Value.Equals(((XByte)obj).Value);
 			return this.Value.Equals(obj);

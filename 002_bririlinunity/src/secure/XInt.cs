@@ -52,7 +52,6 @@ namespace bririlin.unity.secure {
 			this.Value = value;
 		}
 
-
 		public override bool Equals(object obj) {
 			if (obj is XInt) return this.Value.Equals(((XInt)obj).Value);
 			return this.Value.Equals(obj);

@@ -52,7 +52,6 @@ namespace bririlin.unity.secure {
 			this.Value = value;
 		}
 
-
 		public override bool Equals(object obj) {
 			if (obj is XLong) return this.Value.Equals(((XLong)obj).Value);
 			return this.Value.Equals(obj);
