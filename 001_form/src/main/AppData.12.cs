@@ -1,12 +1,8 @@
 using System;
 using java.lang;
 using java.util;
-using java.util.zip;
 using bririlin.unity;
-using bririlin.unity.geom;
 using bririlin.unity.graph;
-using bririlin.unity.json;
-using bririlin.unity.mov;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using bririlin.unity.form;
@@ -15,10 +11,7 @@ using game;
 using game.field;
 using game.room;
 using main;
-using end;
 using form;
-using script;
-using store;
 namespace main
 {
     public partial class AppData:SaveRecorder

@@ -9,11 +9,9 @@ namespace main
     using bririlin.unity.ui;
     using bririlin.unity.util;
     using bririlin.unity.graph;
-    using game.conditions;
     using game;
     using form;
     using bririlin.unity;
-    using game.assist;
 
     public partial class AppData : SaveRecorder
 	{

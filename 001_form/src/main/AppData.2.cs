@@ -2,10 +2,10 @@ using bririlin.unity.ui;
 using bririlin.unity.form;
 using java.lang;
 using bririlin.unity;
-using main.data;
-using main.form;
-using main.game;
-using main.surface;
+using data;
+using form;
+using game;
+using surface;
 
 namespace main
 {

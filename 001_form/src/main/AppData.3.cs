@@ -2,12 +2,10 @@ using System;
 using java.util;
 using bririlin.unity.form;
 using bririlin.unity.graph;
-using bririlin.unity.graph.interpolate;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 using game;
 using data;
-using bririlin.unity.cg.anime;
 using form;
 
 namespace main

@@ -1,7 +1,6 @@
 using System;
 using java.util;
 using java.lang;
-using kairo;
 using bririlin.unity;
 using bririlin.unity.ui;
 using bririlin.unity.util;

@@ -1,28 +1,16 @@
 using java.util;
 
-using kairo;
 using bririlin.unity.util;
 using bririlin.unity.ui;
-using bririlin.unity.sound;
-using bririlin.unity.vector;
 using bririlin.unity.math;
-using bririlin.unity.m3d4.align;
-using bririlin.unity.m3d4.math;
-using bririlin.unity.m3d4.physics;
 using bririlin.unity.graph;
 using bririlin.unity.m3d4.util3d;
-using bririlin.unity.m3d4.hit3d;
 
 using form;
 using data;
 using game;
-using game.appearance;
-using game.intelligence;
-using game.ability;
-using game.effect.enchant;
 using game.room;
 using game.field;
-using game.battle;
 
 namespace main
 {

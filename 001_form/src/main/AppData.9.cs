@@ -1,7 +1,6 @@
 using System;
 using java.lang;
 using java.util;
-using bririlin.unity.m3d4.util3d;
 using bririlin.unity.ui;
 using bririlin.unity.util;
 

@@ -5,11 +5,9 @@ namespace main {
 
 	using System;
 
-	using UnityEngine;
 
 
 
-	using Object = UnityEngine.Object;
 
 	  /// <summary>
 	  /// Holds only fixed window sizes and event codes, plus four event lists set at run time.
