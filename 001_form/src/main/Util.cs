@@ -546,12 +546,23 @@ namespace main
 		}
 
 		/// <summary>
-		/// The inverse of matrix, to map screen points back into its local space.
+		/// The inverse of matrix, to map screen points back into its local space; a matrix that
+		/// cannot be inverted (zero scale) gives the identity.
 		/// </summary>
 		public static Matrix GetInvertMatrix(Matrix matrix)
 		{
 			Matrix inverse = new Matrix();
-			matrix.Invert(inverse);
+			float det = matrix.a_ * matrix.d_ - matrix.b_ * matrix.c_;
+			if (det == 0f)
+			{
+				return inverse;
+			}
+			inverse.a_ = matrix.d_ / det;
+			inverse.b_ = -matrix.b_ / det;
+			inverse.c_ = -matrix.c_ / det;
+			inverse.d_ = matrix.a_ / det;
+			inverse.tx_ = (matrix.c_ * matrix.ty_ - matrix.d_ * matrix.tx_) / det;
+			inverse.ty_ = (matrix.b_ * matrix.tx_ - matrix.a_ * matrix.ty_) / det;
 			return inverse;
 		}
 
