@@ -277,7 +277,7 @@ public class Fighter : GameObject
 		for (int i = 0; i < enchantTable_.Length; i++) {
 			enchantTable_[i] = new Vector();
 		}
-		enchantCount_ = new byte[apdat_.skillData_.Length];
+		enchantCount_ = new byte[apdat_.skillData_ != null ? apdat_.skillData_.Length : 0];
 		auraSkill_ = new SkillData[SkillData.AURAGROUP_MAX];
 		auraEffect_ = new Effect[SkillData.AURAGROUP_MAX];
 		shotScriptGroup_ = new Vector();
@@ -975,7 +975,7 @@ public class Fighter : GameObject
 			}
 		}
 		enchants_.AddElement(enchant);
-		if (skillId != -1 && enchantCount_[skillId] < byte.MaxValue) {
+		if (skillId != -1 && skillId < enchantCount_.Length && enchantCount_[skillId] < byte.MaxValue) {
 			enchantCount_[skillId]++;
 		}
 		SortEnchants();
