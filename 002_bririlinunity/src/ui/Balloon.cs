@@ -23,7 +23,7 @@ namespace bririlin.unity.ui
 		}
 
 		/// <summary>Draws the balloon centred above (x, y), the tail's tip at (x, y).</summary>
-		public void Draw(Graphics g, int x, int y)
+		public void Draw(Graphics g, float x, float y)
 		{
 			Font font = g.GetFont(null);
 			string[] lines = text_.Replace("\r", "").Split('\n');
@@ -35,8 +35,8 @@ namespace bririlin.unity.ui
 			int lineHeight = font.GetHeight() + 2;
 			int boxW = w + PADDING * 2;
 			int boxH = lines.Length * lineHeight - 2 + PADDING * 2;
-			int left = x - boxW / 2;
-			int top = y - TAIL - boxH;
+			float left = x - boxW / 2;
+			float top = y - TAIL - boxH;
 			int oldColor = g.GetColor();
 			g.SetColor(borderColor_);
 			g.FillRect(left - 1, top - 1, boxW + 2, boxH + 2);

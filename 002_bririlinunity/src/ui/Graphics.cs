@@ -342,6 +342,13 @@ namespace bririlin.unity.ui
 			y = 0;
 		}
 
+		public void BeginLocalCoordination(ref float x, ref float y)
+		{
+			PushMatrix(Matrix.Translate(x, y));
+			x = 0f;
+			y = 0f;
+		}
+
 		public void EndLocalCoordination()
 		{
 			PopMatrix();
@@ -950,6 +957,17 @@ namespace bririlin.unity.ui
 			}
 			float[] p = GetAnchorPositionF(x, y, font_.StringWidth(text), font_.GetHeight(), anchor);
 			Emit("text", MapRect(p[0], p[1], font_.StringWidth(text), font_.GetHeight()), text, false);
+		}
+
+		/// <summary>Draws a number as text.</summary>
+		public void DrawString(long value, float x, float y)
+		{
+			DrawString(value.ToString(CultureInfo.InvariantCulture), x, y, 0);
+		}
+
+		public void DrawString(long value, float x, float y, int anchor)
+		{
+			DrawString(value.ToString(CultureInfo.InvariantCulture), x, y, anchor);
 		}
 
 		/// <summary>Draws with a localized font spec "size,dx,dy" (each part optional, dx/dy relative).</summary>

@@ -146,6 +146,24 @@ namespace bririlin.unity.ui
 			PreConcat(m);
 		}
 
+		/// <summary>Writes the inverse into inverse; false (and nothing written) when there is none.</summary>
+		public bool Invert(Matrix inverse)
+		{
+			float det = a_ * d_ - b_ * c_;
+			if (det == 0f)
+			{
+				return false;
+			}
+			float a = d_ / det;
+			float b = -b_ / det;
+			float c = -c_ / det;
+			float d = a_ / det;
+			float tx = -(a * tx_ + c * ty_);
+			float ty = -(b * tx_ + d * ty_);
+			inverse.a_ = a; inverse.b_ = b; inverse.c_ = c; inverse.d_ = d; inverse.tx_ = tx; inverse.ty_ = ty;
+			return true;
+		}
+
 		/// <summary>Maps the x,y pairs of pts in place.</summary>
 		public void MapPoints(float[] pts)
 		{
