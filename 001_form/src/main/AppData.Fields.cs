@@ -549,7 +549,7 @@ namespace main
 		public Vector3D tmpPos_ = new Vector3D();
 		public Vector3D tmpLook_ = new Vector3D();
 		public Vector3D tmpUp_ = new Vector3D();
-		public Transform3D tmpTrans_ = new Transform3D();
+		public Transform tmpTrans_ = new Transform();
 
 		//================================
 		// Instance and clamps
