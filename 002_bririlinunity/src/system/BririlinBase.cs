@@ -107,6 +107,15 @@ namespace bririlin.unity.system {
 		}
 
 		/// <summary>
+		/// How many requests wait for the next ExecuteAsyncConnects.
+		/// </summary>
+		public int GetAsyncConnectNum() {
+			lock (asyncConnects_) {
+				return asyncConnects_.Count;
+			}
+		}
+
+		/// <summary>
 		/// The friend id ("" before the first connection).
 		/// </summary>
 		public string GetFriendId() {

@@ -35,6 +35,7 @@ namespace system.billing
 			if (BillingManager.instance_ == null)
 			{
 				BillingManager.instance_ = new MyBilling();
+				((MyBilling)BillingManager.instance_).Init();
 			}
 			return (MyBilling)BillingManager.instance_;
 		}
