@@ -28,6 +28,9 @@ namespace main
             
             form.FormManager formManager = form.FormManager.GetInstance();
             canvas.SetDisplayCurrent(this);
+            //起動画面(スプラッシュ)からタイトルメニューへ
+            appData.frmTitle_ = new form.SubForm(form.SubForm.TYPE_SAVE_MENU);
+            appData.frmBoot_ = new bririlin.unity.form.SplashForm() { nextForm_ = appData.frmTitle_ };
             formManager.ChangeCurrentForm(appData.frmBoot_, false);
             
             //言語ファイルの読み込み
