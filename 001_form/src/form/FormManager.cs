@@ -29,6 +29,25 @@ public class FormManager:FormManagerBase{
 		lastTopFormType_=-1;
 	}
 
+	/// <summary>
+	/// Push, Pop and RemoveAllForms as the screens call them: they answer true, so a form's
+	/// Update can return their result. Pop without a form closes the top one.
+	/// </summary>
+	public new bool Push(FormBase form){
+		base.Push(form);
+		return true;
+	}
+
+	public bool Pop(){
+		Pop(GetTopForm());
+		return true;
+	}
+
+	public new bool RemoveAllForms(){
+		base.RemoveAllForms();
+		return true;
+	}
+
 	public static FormManager GetInstance(){
 		if(instance_==null){
 			instance_=new FormManager();

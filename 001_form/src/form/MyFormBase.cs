@@ -158,6 +158,14 @@ namespace form
 		{
 			return apdat_.DrawCommand(g, str, x, y, w, anchor, active, cursor, this, loopCounter_);
 		}
+
+		/// <summary>
+		/// A command whose text takes selectTextColor while it is highlighted.
+		/// </summary>
+		public int[] DrawCommand(Graphics g, string str, int x, int y, int anchor, bool active, int margin, bool cursor, int selectTextColor)
+		{
+			return apdat_.DrawCommand(g, str, x, y, anchor, active, margin, cursor, this, loopCounter_, selectTextColor);
+		}
 #endregion
 
 #region Window
