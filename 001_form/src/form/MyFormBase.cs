@@ -59,8 +59,6 @@ namespace form
 			formMan_ = FormManager.GetInstance();
 			formManager_ = formMan_;
 			draw_ = 0;
-			// Touches on the game view reach this form while it is alive.
-			view_.RegistTouchEventHook(this, OnTouchEvent);
 			return true;
 		}
 
@@ -70,17 +68,8 @@ namespace form
 			draw_ = (draw_ + 1) % int.MaxValue;
 		}
 
-		public override bool Finish()
-		{
-			if (view_ != null)
-			{
-				view_.UnregistTouchEventHook(this);
-			}
-			return base.Finish();
-		}
-
 		/// <summary>
-		/// Touch hook; true lets the event go on to the surface's own handling.
+		/// The game view hands each touch to the top form first; true lets the view handle it.
 		/// </summary>
 		public virtual bool OnTouchEvent(TouchEvent e)
 		{
