@@ -57,7 +57,6 @@ namespace form
 			view_ = GameView.GetInstance();
 			pad_ = GamePad.GetInstance();
 			formMan_ = FormManager.GetInstance();
-			formManager_ = formMan_;
 			draw_ = 0;
 			return true;
 		}
