@@ -277,7 +277,7 @@ public class Fighter : GameObject
 		for (int i = 0; i < enchantTable_.Length; i++) {
 			enchantTable_[i] = new Vector();
 		}
-		enchantCount_ = new byte[apdat_.skillData_.Length];
+		enchantCount_ = new byte[apdat_.skillData_ != null ? apdat_.skillData_.Length : 0];
 		auraSkill_ = new SkillData[SkillData.AURAGROUP_MAX];
 		auraEffect_ = new Effect[SkillData.AURAGROUP_MAX];
 		shotScriptGroup_ = new Vector();
@@ -975,7 +975,7 @@ public class Fighter : GameObject
 			}
 		}
 		enchants_.AddElement(enchant);
-		if (skillId != -1 && enchantCount_[skillId] < byte.MaxValue) {
+		if (skillId != -1 && skillId < enchantCount_.Length && enchantCount_[skillId] < byte.MaxValue) {
 			enchantCount_[skillId]++;
 		}
 		SortEnchants();
@@ -1855,11 +1855,12 @@ public class Fighter : GameObject
 			return 0;
 		}
 		int[] ratios = creature_.actionRatio_[actNo];
-		int[][][][] terms = creature_.actionTerm_[actNo];
+		int[][][] terms = creature_.actionTerm_[actNo];
 		for (int i = 0; i < ratios.Length; i++) {
-			int[][][] term = i < terms.Length ? terms[i] : null;
+			// 行動ごとに一つの条件式が付く
+			int[][] term = i < terms.Length ? terms[i] : null;
 			if (term == null || term.Length == 0
-					|| SkillData.CheckTermPotence(this, term, -1, null, null, -1, SkillData.TIMING_ALWAYS, SkillData.TIMING_ALWAYS) == 1) {
+					|| SkillData.CheckTermPotence(this, new int[][][] { term }, -1, null, null, -1, SkillData.TIMING_ALWAYS, SkillData.TIMING_ALWAYS) == 1) {
 				return ratios[i];
 			}
 		}
