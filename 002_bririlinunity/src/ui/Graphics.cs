@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 
+using bririlin.unity.graphics;
 using bririlin.unity.util;
 
 namespace bririlin.unity.ui
@@ -435,6 +436,10 @@ namespace bririlin.unity.ui
 			blendModeStack_.Clear();
 			flipMode_ = 0;
 			fontStack_.Clear();
+			if (mesh_ != null)
+			{
+				mesh_.Reset();
+			}
 		}
 
 		public static Graphics GetCurrent()
