@@ -14,7 +14,6 @@ namespace bririlin.unity.graphics
 			depth_ = depth;
 		}
 
-
 		/// <summary>Back to depth 0, at the start of a draw pass.</summary>
 		internal void Reset()
 		{
