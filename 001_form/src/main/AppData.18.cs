@@ -116,7 +116,7 @@ namespace main
             {
                 // Keys only need to be unique per opponent within the offence list; the loop
                 // retries until no existing log has the same opponent and key.
-                log.key_ = bririlin.unity.util.Util.Random( 100000 );
+                log.key_ = Util.Random( 100000 );
                 bool same = false;
                 foreach ( ArenaLog al in arenaLog_[1] )
                 {

@@ -126,7 +126,7 @@ namespace main
 			airplaneImages_[image][color] = bririlin.unity.ui.Image.Load(jar.GetData(filename));
 			// This swaps the last three characters ("png") for "opt". It assumes a three-letter
 			// extension, so "a.png" becomes "a.opt".
-			string optimizeFile = filename.SubstringJ(0, filename.Length() - 3) + "opt"; //「png」を「opt」に拡張子を入れ替えたもの
+			string optimizeFile = filename.SubstringJ(0, filename.Length - 3) + "opt"; //「png」を「opt」に拡張子を入れ替えたもの
 			// The optimize data is optional. When that file is absent, the plain image is kept as
 			// loaded.
 			if (jar.Exist(optimizeFile))

@@ -6,6 +6,7 @@ using data;
 using game;
 using game.field;
 using game.room;
+using java.lang;
 using java.util;
 
 namespace main
@@ -73,17 +74,24 @@ namespace main
 		//================================
 		// Colours
 
-		public const int COLOR_SELECT_BG = 0x4a6ea8;
-		public const int COLOR_SELECT_TEXT = 0xffffff;
-		public const int COLOR_RULED_LINE = 0xc8b89a;
-		public const int COLOR_LINE = 0x704d4d;
-		public const int COLOR_FONT_BLACK = 0x2a2a2a;
-		public const int COLOR_COMMAND_TEXT = 0x3c2814;
-		public const int COLOR_COMMAND_BG = 0xf7efde;
+		public const int COLOR_SELECT_BG = unchecked((int)0xFF4A6EA8);
+		public const int COLOR_SELECT_TEXT = unchecked((int)0xFFFFFFFF);
+		public const int COLOR_RULED_LINE = unchecked((int)0xFFC8B89A);
+		public const int COLOR_LINE = unchecked((int)0xFF704D4D);
+		public const int COLOR_FONT_BLACK = unchecked((int)0xFF2A2A2A);
+		public const int COLOR_COMMAND_TEXT = unchecked((int)0xFF3C2814);
+		public const int COLOR_COMMAND_BG = unchecked((int)0xFFF7EFDE);
+		// info bar colour types: blue, red, green, grey
 		public const int INFO_BAR_COLOR_BLUE = 0;
-		public static readonly int[] DEF_GRADATION_START_COLORS = { 0x5a8ad2, 0xd25a5a, 0x5ab45a, 0x8c8c8c };
-		public static readonly int[] DEF_GRADATION_END_COLORS = { 0x284a8c, 0x8c2828, 0x287828, 0x4a4a4a };
-		public static readonly int[] DEF_INFO_BAR_BORDER_COLORS = { 0x1e3264, 0x641e1e, 0x1e501e, 0x323232 };
+		public static readonly int[][] DEF_GRADATION_START_COLORS = {
+			new int[] { 90, 138, 210 }, new int[] { 210, 90, 90 }, new int[] { 90, 180, 90 }, new int[] { 140, 140, 140 },
+		};
+		public static readonly int[][] DEF_GRADATION_END_COLORS = {
+			new int[] { 40, 74, 140 }, new int[] { 140, 40, 40 }, new int[] { 40, 120, 40 }, new int[] { 74, 74, 74 },
+		};
+		public static readonly int[] DEF_INFO_BAR_BORDER_COLORS = {
+			unchecked((int)0xFF1E3264), unchecked((int)0xFF641E1E), unchecked((int)0xFF1E501E), unchecked((int)0xFF323232),
+		};
 		public const int FILL_MARGIN_W = 2;
 		public const int FILL_MARGIN_H = 2;
 
@@ -644,9 +652,9 @@ namespace main
 		/// <summary>
 		/// Pushes a form over the current ones.
 		/// </summary>
-		public void Push(bririlin.unity.form.FormBase form)
+		public void Push(bririlin.unity.form.FormBase newForm)
 		{
-			form.FormManager.GetInstance().Push(form);
+			form.FormManager.GetInstance().Push(newForm);
 		}
 
 		/// <summary>
@@ -1278,6 +1286,224 @@ namespace main
 					unit.SetFukidashi(FUKIDASHI_AURA);
 				}
 			}
+		}
+
+		//================================
+		// 2D effects in effect_: {type, x, y, frame, value}
+
+		public const int EFFECT_FIREWORKS = 0;
+		public const int EFFECT_POINT = 1;
+		public const int EFFECT_SURPLUS = 2;
+		private const int EFFECT_LIFE = 20;
+
+		public int[] AddEffectFireworks(int x, int y)
+		{
+			return AddEffect2D(EFFECT_FIREWORKS, x, y, 0);
+		}
+
+		public int[] AddEffectPoint(int x, int y, int point)
+		{
+			return AddEffect2D(EFFECT_POINT, x, y, point);
+		}
+
+		public int[] AddEffectSurplus(int x, int y, int money)
+		{
+			return AddEffect2D(EFFECT_SURPLUS, x, y, money);
+		}
+
+		private int[] AddEffect2D(int type, int x, int y, int value)
+		{
+			int[] effect = new int[] { type, x, y, 0, value };
+			effect_.AddElement(effect);
+			return effect;
+		}
+
+		/// <summary>
+		/// Advances every 2D effect one frame.
+		/// </summary>
+		public void UpdateEffect()
+		{
+			for (int i = effect_.Size() - 1; i >= 0; i--) {
+				UpdateEffect((int[])effect_.ElementAt(i));
+			}
+		}
+
+		/// <summary>
+		/// Advances one 2D effect a frame; it leaves effect_ when its life is over.
+		/// </summary>
+		public void UpdateEffect(int[] effect)
+		{
+			effect[3]++;
+			if (effect[3] >= EFFECT_LIFE) {
+				effect_.RemoveElement(effect);
+			}
+		}
+
+		/// <summary>
+		/// Draws one 2D effect moved by (x, y).
+		/// </summary>
+		public void DrawEffect(Graphics g, int x, int y, int[] effect)
+		{
+			int ex = x + effect[1];
+			int ey = y + effect[2];
+			int frame = effect[3];
+			if (effect[0] == EFFECT_FIREWORKS) {
+				// eight sparks flying out
+				int r = frame * 2;
+				for (int i = 0; i < 8; i++) {
+					double a = i * System.Math.PI / 4;
+					g.SetColor(255, 120 + (i * 16), 60 + (frame * 8) % 160);
+					g.FillRect(ex + (int)(System.Math.Cos(a) * r) - 1, ey + (int)(System.Math.Sin(a) * r) - 1, 2, 2);
+				}
+			} else {
+				// the amount rises a pixel a frame
+				string text = effect[0] == EFFECT_POINT ? "+" + effect[4] + "pt" : "+" + form.MyFormBase.YEN(effect[4]);
+				g.SetColor(effect[0] == EFFECT_POINT ? unchecked((int)0xFF3C64C8) : unchecked((int)0xFFC88C14));
+				g.DrawString(text, ex, ey - frame, Graphics.HCENTER | Graphics.BOTTOM);
+			}
+		}
+
+		//================================
+		// Icons
+
+		/// <summary>
+		/// Icon of an enchant: its skill's icon (resCom_ seb 70), else its item's icon.
+		/// </summary>
+		public void DrawEnchantIcon(Graphics g, int x, int y, Fighter.Enchant enchant)
+		{
+			if (enchant.skillId_ != -1) {
+				resCom_.DrawSeb(g, x, y, 70, skillData_[enchant.skillId_].icon_);
+			} else if (enchant.itemId_ != -1) {
+				DrawItemIcon(g, x, y, itemData_[enchant.itemId_]);
+			}
+		}
+
+		/// <summary>
+		/// The enchant icon at half size.
+		/// </summary>
+		public void DrawEnchantMiniIcon(Graphics g, int x, int y, Fighter.Enchant enchant)
+		{
+			g.PushMatrix(Matrix.Scale(0.5f, 0.5f, x, y));
+			DrawEnchantIcon(g, x, y, enchant);
+			g.PopMatrix();
+		}
+
+		/// <summary>
+		/// Compatibility of an airplane with the ground (ground true) or the sea: a gauge of
+		/// width with level cells of AirplaneData.HITCONPATITABLE.
+		/// </summary>
+		public void DrawWideAreaCompati(Graphics g, int x, int y, bool ground, int compati, int width)
+		{
+			int levels = AirplaneData.HITCONPATITABLE.Length - 1;
+			g.SetColor(60, 60, 60);
+			g.DrawRect(x, y, width - 1, 5);
+			if (ground) {
+				g.SetColor(150, 110, 60);
+			} else {
+				g.SetColor(60, 110, 200);
+			}
+			g.FillRect(x + 1, y + 1, levels <= 0 ? 0 : (width - 2) * compati / levels, 4);
+		}
+
+		//================================
+		// Emblems (resCom_ seb RESCOM_EMBLEM, frame = emblem image id)
+
+		public const int RESCOM_EMBLEM = 139;
+		// {width, height} of each emblem size
+		private static readonly int[][] EMBLEM_SIZES = {
+			new int[] { 32, 32 }, new int[] { 24, 24 }, new int[] { 16, 16 }, new int[] { 48, 48 },
+		};
+
+		public int[] GetEmblemSize(int size)
+		{
+			return EMBLEM_SIZES[Clamp(size, 0, EMBLEM_SIZES.Length - 1)];
+		}
+
+		public void DrawEmblem(Graphics g, int x, int y, int emblem, int type)
+		{
+			DrawEmblem(g, x, y, emblem, type, 100);
+		}
+
+		/// <summary>
+		/// Draws an emblem centred on (x, y), at scale percent, turned a quarter when type is 1.
+		/// </summary>
+		public void DrawEmblem(Graphics g, int x, int y, int emblem, int type, int scale)
+		{
+			if (emblem < 0) {
+				return;
+			}
+			Image image = GetEmblemImage(emblem, type, 0, 0, scale, scale);
+			if (image != null) {
+				g.DrawImage(image, x - image.GetWidth() / 2, y - image.GetHeight() / 2);
+			}
+		}
+
+		/// <summary>
+		/// Renders an emblem of the given size into image at (x, y), scaled by percent, turned a
+		/// quarter when rotate.
+		/// </summary>
+		public void DrawEmblem(Image image, int x, int y, int emblem, int size, int scaleX, int scaleY, bool rotate)
+		{
+			int[] sizeData = GetEmblemSize(size);
+			bririlin.unity.graphics.Offscreen.Render(image, (Graphics g, bririlin.unity.graphics.Offscreen offscreen) =>
+			{
+				int w = rotate ? sizeData[1] : sizeData[0];
+				int h = rotate ? sizeData[0] : sizeData[1];
+				g.PushMatrix(Matrix.Scale(scaleX / 100f, scaleY / 100f, x, y));
+				if (rotate) {
+					g.PushMatrix(Matrix.Rotate(90f, x + w / 2, y + h / 2));
+				}
+				resCom_.DrawSeb(g, x + w / 2, y + h / 2, RESCOM_EMBLEM, emblem);
+				if (rotate) {
+					g.PopMatrix();
+				}
+				g.PopMatrix();
+				return true;
+			});
+		}
+
+		/// <summary>
+		/// Constants written by name in the parts: form ids, area ids, event ids and rates.
+		/// </summary>
+		public static class FormConst
+		{
+			public const int FORMID_MAIN = 2;		// GameForm
+			public const int FORMID_FIELD = 3;		// FieldForm
+			public const int FORMID_BATTLE = 4;		// BattleForm
+			public const int FORMID_STAGE = 7;		// RunwayForm
+			public const int FORMID_ADVERTISE = 32;	// SubForm type of the notice dialog
+		}
+
+		public static class FieldConst
+		{
+			// the guerrilla areas
+			public const int AREAID_GACHINKO = 61;
+			public const int AREAID_SARLLET = 63;
+		}
+
+		public static class CommuData
+		{
+			public const int COMMU_GUERRILLA_APPEAR = EVENT_GUERRILLA_APPEAR;
+			public const int COMMU_SARLLET_CLOSE = EVENT_GUERRILLA_HIDE;
+		}
+
+		public static class ArenaConst
+		{
+			// GetArenaRate results; events 612 + rate tell them
+			public const int SCORE_LOSE = 0;
+			public const int SCORE_SOSO = 1;
+			public const int SCORE_PERFECT = 2;
+		}
+
+		public static class GameConst
+		{
+			public const int MAX100 = 100;
+		}
+
+		public static class DebugForm
+		{
+			// debug switch: surfaces of emblems
+			public const bool SURFACE_ENABLE = false;
 		}
 
 		private static int[][] MakeTouchGuideParams()
