@@ -152,7 +152,7 @@ namespace main
 		// {soft key side (0 right, 1 left, -1 none), menu id (-1 none)} for each of the 31 touch guides
 		public static readonly int[][] TOUCHGUIDE_PARAMS = MakeTouchGuideParams();
 		// experience needed for each level; levels past the table grow by the last step
-		public static readonly long[] nextExpTable_ = {
+		public static readonly int[] nextExpTable_ = {
 			10, 30, 60, 100, 150, 220, 300, 400, 520, 660, 820, 1000, 1200, 1450, 1750, 2100, 2500, 2950, 3450, 4000,
 		};
 		// labels of the soft keys, by id
@@ -1240,6 +1240,27 @@ namespace main
 		}
 
 		/// <summary>
+		/// Adds to the gauge of every battle team member.
+		/// </summary>
+		public void AddAuraGauge(float add)
+		{
+			for (int i = 0; i < battleTeam_.Length; i++) {
+				AddAuraGauge(battleTeam_[i], add);
+			}
+		}
+
+		/// <summary>
+		/// Adds what a card combo gives; the card is kept in auraGaugeUpCardInfo_ to be shown.
+		/// </summary>
+		public void AddAuraGauge(Character chara, int add, bool silent, Card card)
+		{
+			AddAuraGauge(chara, (float)add);
+			if (!silent) {
+				auraGaugeUpCardInfo_ = card;
+			}
+		}
+
+		/// <summary>
 		/// Gauges of characters whose aura is at its top stop at 0.
 		/// </summary>
 		public void UpdateAuraGauge()
@@ -1336,6 +1357,16 @@ namespace main
 			effect[3]++;
 			if (effect[3] >= EFFECT_LIFE) {
 				effect_.RemoveElement(effect);
+			}
+		}
+
+		/// <summary>
+		/// Draws every 2D effect moved by (x, y).
+		/// </summary>
+		public void DrawEffect(Graphics g, int x, int y)
+		{
+			for (int i = 0; i < effect_.Size(); i++) {
+				DrawEffect(g, x, y, (int[])effect_.ElementAt(i));
 			}
 		}
 
