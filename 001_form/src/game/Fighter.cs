@@ -156,6 +156,7 @@ public class Fighter : GameObject
 	// ステータス
 	public int[] status_;
 	public int[] statusMax_;
+	private int[] calcStatusMax_;		// 最後に計算した最大値
 	public int[] resistEnchant_;
 	public int[] badEnchantRatio_;
 	public int badEnchantRatioNum_;
@@ -270,6 +271,7 @@ public class Fighter : GameObject
 		level_ = 1;
 		status_ = new int[STATUS_END];
 		statusMax_ = new int[STATUS_END];
+		calcStatusMax_ = new int[STATUS_END];
 		resistEnchant_ = new int[SkillData.BADENCHANT_MAX];
 		badEnchantRatio_ = new int[SkillData.BADENCHANT_MAX];
 		enchants_ = new Vector();
@@ -318,6 +320,7 @@ public class Fighter : GameObject
 		interpolation_ = copy.interpolation_;
 		status_ = (int[])copy.status_.Clone();
 		statusMax_ = (int[])copy.statusMax_.Clone();
+		calcStatusMax_ = (int[])copy.calcStatusMax_.Clone();
 		resistEnchant_ = (int[])copy.resistEnchant_.Clone();
 		badEnchantRatio_ = (int[])copy.badEnchantRatio_.Clone();
 		badEnchantRatioNum_ = copy.badEnchantRatioNum_;
@@ -451,6 +454,9 @@ public class Fighter : GameObject
 		scale_ = scale;
 		dir_ = dir;
 		name_ = null;
+		Util.ArrayInit(status_, 0);
+		Util.ArrayInit(statusMax_, 0);
+		Util.ArrayInit(calcStatusMax_, 0);
 		state_ = STATE_NORMAL;
 		frame_ = 0;
 		crashFrame_ = 0;
@@ -697,8 +703,11 @@ public class Fighter : GameObject
 			value[st] += number + value[st] * pv.GetPercent() / 100;
 		}
 
+		// 呼び出し側が最大値に直接足した分（敵チームの燃料10倍など）は残す
 		for (int i = 0; i < STATUS_END; i++) {
-			statusMax_[i] = AppData.ClampMin(value[i], 0);
+			int extra = statusMax_[i] - calcStatusMax_[i];
+			calcStatusMax_[i] = AppData.ClampMin(value[i], 0);
+			statusMax_[i] = AppData.ClampMin(calcStatusMax_[i] + extra, 0);
 		}
 		// AP と FP は今の値を残し、他は最大値そのもの
 		for (int i = 0; i < STATUS_END; i++) {
@@ -1262,8 +1271,9 @@ public class Fighter : GameObject
 		// 複数ロックオンできる武器は狙える数が増える
 		if (fighter != null && fighter.enchantPotence_ != null && parts != null && parts.Check(PartsData.FLAG_LOCKON)) {
 			int lockon = fighter.enchantPotence_[SkillData.CMDID_MULTI_LOCKON].GetNumber();
+			// 単体の武器が、ランダムに選んだ複数体を狙う
 			if (lockon > 0 && scope[0] == PartsData.SCOPE_ONE) {
-				scope[0] = PartsData.SCOPE_RANDOM;
+				scope[0] = PartsData.SCOPE_ALL;
 				scope[1] = 1 + lockon;
 			}
 		}
