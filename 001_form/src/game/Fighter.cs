@@ -13,45 +13,45 @@ using game.field;
 namespace game {
 
 /// <summary>
-/// 戦闘機（飛行機またはクリーチャー）
-/// フィールドや戦闘画面に出る一体分の位置・状態・能力を持つ
+/// A unit that flies and fights: an airplane with its pilot, or a creature.
+/// Holds one unit's position, state and abilities on the field and battle screens.
 /// </summary>
 public class Fighter : GameObject
 {
 	private static AppData apdat_;
 
-	// 生成ごとに振る番号
+	// number given to each new fighter
 	private static int ID_NUMBER = 0;
 
 	/////////////////////////////
-	// 座標系の種類（Init の第一引数）
-	public const int TYPE_SCREEN	= 0;	// 画面座標（滑走路など）
-	public const int TYPE_ENEMY		= 1;	// 敵側
-	public const int TYPE_MEMBER	= 2;	// 味方側・メニュー表示
-	public const int TYPE_TOKEN		= 3;	// 戦闘マップのトークン
+	// coordinate types (first argument of Init)
+	public const int TYPE_SCREEN	= 0;	// screen coordinates (runway)
+	public const int TYPE_ENEMY		= 1;	// enemy side
+	public const int TYPE_MEMBER	= 2;	// own side and menus
+	public const int TYPE_TOKEN		= 3;	// battle map token
 
 	/////////////////////////////
-	// 向き（Viewport と同じ値）
+	// directions (same values as Viewport)
 	public const int DIR_LEFT	= 0;
 	public const int DIR_RIGHT	= 1;
 
 	/////////////////////////////
-	// 状態
-	public const int STATE_NORMAL	= 0;	// 通常
-	public const int ATTACK			= 1;	// 攻撃動作中
-	public const int STATE_CRASH	= 2;	// 墜落中
-	public const int STATE_CRASHED	= 3;	// 墜落した
-	public const int STATE_ESCAPE	= 4;	// 戦闘から離脱した
-	public const int STATE_RETREAT	= 5;	// 退却した
+	// state
+	public const int STATE_NORMAL	= 0;	// normal
+	public const int ATTACK			= 1;	// attack motion
+	public const int STATE_CRASH	= 2;	// crashing
+	public const int STATE_CRASHED	= 3;	// crashed
+	public const int STATE_ESCAPE	= 4;	// left the battle
+	public const int STATE_RETREAT	= 5;	// retreated
 
 	/////////////////////////////
-	// ステータス（SkillData.CMDPARAMLIST の CPSTYPE_FIGHTER 番号と同じ）
+	// statuses (the CPSTYPE_FIGHTER numbers of SkillData.CMDPARAMLIST)
 	public const int STATUS_HP			= 0;	// AP
-	public const int STATUS_FP			= 1;	// 燃料
+	public const int STATUS_FP			= 1;	// fuel
 	public const int STATUS_STEALTH		= 2;
 	public const int STATUS_SPEED		= 3;
-	public const int STATUS_MOBILITY	= 4;	// 回避
-	public const int STATUS_HIT			= 5;	// 射撃
+	public const int STATUS_MOBILITY	= 4;	// evasion
+	public const int STATUS_HIT			= 5;	// aim
 	public const int STATUS_DEFENSE		= 6;
 	public const int STATUS_IQ			= 7;
 	public const int STATUS_LUCK		= 8;
@@ -62,7 +62,7 @@ public class Fighter : GameObject
 	public const int STATUS_HATE		= 13;
 	public const int STATUS_END			= 14;
 
-	// ダメージを受けるステータス（APが尽きると機体の耐久値が減る）
+	// the status damage is taken from (once AP is gone, the airframe's durability goes down)
 	public const int STATUS_HUNGER		= STATUS_HP;
 
 	public static readonly string[] STATUS_NAMES = {
@@ -71,7 +71,7 @@ public class Fighter : GameObject
 	};
 
 	/////////////////////////////
-	// 属性（AttributeData.ID_* と同じ）
+	// attributes (same as AttributeData.ID_*)
 	public const int ATTRIB_NONE	= 0;
 	public const int ATTRIB_FIRE	= 1;
 	public const int ATTRIB_THUNDER	= 2;
@@ -81,7 +81,7 @@ public class Fighter : GameObject
 	public const int ATTRIB_AP		= 6;
 	public const int ATTRIB_BEEM	= 7;
 
-	// 属性の相性（0 無効, 1 半減, 2 通常, 3 弱点）とダメージ率
+	// attribute affinity (0 immune, 1 resist, 2 normal, 3 weak) and its damage ratio
 	public const int AFFINITY_INVALID	= 0;
 	public const int AFFINITY_RESIST	= 1;
 	public const int AFFINITY_NORMAL	= 2;
@@ -89,31 +89,31 @@ public class Fighter : GameObject
 	private static readonly int[] AFFINITY_DAMAGE_RATIO = { 0, 50, 100, 150 };
 
 	/////////////////////////////
-	// 防御の状態
+	// defense modes
 	public const int DEFENSE_NONE		= 0;
-	public const int DEFENSE_BARRIER	= 1;	// バリアで防いだ
-	public const int DEFENSE_RECOIL		= 2;	// 不意をつかれた
+	public const int DEFENSE_BARRIER	= 1;	// blocked by a barrier
+	public const int DEFENSE_RECOIL		= 2;	// caught off guard
 
-	// 毒に当たる不具合（継続ダメージの燃焼）
+	// the poison-like bad enchant (burn, damage every turn)
 	public const int BADENCHANT_POISON	= SkillData.ID_BURN;
 
 	/////////////////////////////
-	// 行動の場面（SkillData.TIMING_* と合わせる）
+	// situation of an action (matches SkillData.TIMING_*)
 	public const int SITUATION_NONE			= SkillData.TIMING_ALWAYS;
 	public const int SITUATION_OFFENSE		= SkillData.TIMING_OFFENSE;
 	public const int SITUATION_DEFENSE		= SkillData.TIMING_DEFENSE;
-	public const int SITUATION_NEAR_GROUND	= SkillData.TIMING_HIT;		// 弾が届いた
-	public const int SITUATION_DAMAGE		= 5;						// ダメージを受けた後（常時の条件だけ）
+	public const int SITUATION_NEAR_GROUND	= SkillData.TIMING_HIT;		// the bullet has arrived
+	public const int SITUATION_DAMAGE		= 5;						// after the damage (only always-on terms pass)
 
-	// エンチャント表示の行
+	// rows of the enchant display
 	public const int ENCHANTTABLE_BUFF	= 0;
 	public const int ENCHANTTABLE_BAD	= 1;
 	public const int ENCHANTTABLE_END	= 2;
 
-	// 射撃スクリプトの命令
+	// shot script command
 	public const int SHOTSCR_SHOT = 2;
 
-	// 射撃スクリプトの値の位置
+	// positions in a shot script value
 	private const int SHOTV_TYPE	= 0;
 	private const int SHOTV_H		= 1;
 	private const int SHOTV_FRAME	= 2;
@@ -127,20 +127,20 @@ public class Fighter : GameObject
 	private const int SHOTV_WAIT	= 10;
 	private const int SHOTV_END		= 11;
 
-	// プロペラ停止時のフレーム
+	// propeller frame when stopped
 	public const int PROPELLER_STOP = 3;
 
-	// 飛行機雲の寿命
+	// life of a vapour trail point
 	public const int VAPOUR_LIFE = 12;
 
-	// 墜落演出の最大フレーム
+	// longest crash animation
 	public const int CRASH_FRAME_MAX = 60;
 
 	/////////////////////////////
-	// 本体
+	// body
 	public int id_;
 	public int useType_;
-	public string name_;				// 表示名（同種の敵に A, B を付ける時など）
+	public string name_;				// shown name (set when same enemies get A, B)
 	public Character pilot_;
 	public Airplane airplane_;
 	public CreatureData creature_;
@@ -148,15 +148,15 @@ public class Fighter : GameObject
 	public int level_;
 	public int area_;
 	public bool flying_;
-	public bool escort_;				// メンバー候補
-	public bool token_;					// 戦闘マップ用トークン
+	public bool escort_;				// member candidate
+	public bool token_;					// battle map token
 	public bool interpolation_;
 
 	/////////////////////////////
-	// ステータス
+	// status
 	public int[] status_;
 	public int[] statusMax_;
-	private int[] calcStatusMax_;		// 最後に計算した最大値
+	private int[] calcStatusMax_;		// last calculated maximum
 	public int[] resistEnchant_;
 	public int[] badEnchantRatio_;
 	public int badEnchantRatioNum_;
@@ -167,7 +167,7 @@ public class Fighter : GameObject
 	public int crashFrame_;
 
 	/////////////////////////////
-	// エンチャント
+	// enchants
 	public Vector enchants_;
 	public Vector[] enchantTable_;
 	public int enchantTableFrame_;
@@ -182,7 +182,7 @@ public class Fighter : GameObject
 	public Vector effectMoveBuffer_;
 
 	/////////////////////////////
-	// 行動の情報
+	// action info
 	public Parts actInfoArms_;
 	public Parts lastArms_;
 	private int actInfoCategory_;
@@ -198,9 +198,9 @@ public class Fighter : GameObject
 	public Vector shotScriptGroup_;
 
 	/////////////////////////////
-	// 移動
+	// movement
 	public float vx_, vy_, vh_;
-	public float qvx_, qvy_, qvh_;		// 前のフレームの移動量
+	public float qvx_, qvy_, qvh_;		// movement of the last frame
 	public float speed_;
 	public float rotate_;
 	public int dir_;
@@ -211,7 +211,7 @@ public class Fighter : GameObject
 	private float[] shock_;
 
 	/////////////////////////////
-	// 描画
+	// drawing
 	public int coordType_;
 	public int pattern_;
 	public int scale_;
@@ -236,7 +236,7 @@ public class Fighter : GameObject
 	public int[][] shapeReload_;
 
 	/////////////////////////////
-	// 飛行機の可動部
+	// moving parts of an airplane
 	public int propeller_;
 	public int propellerSpeed_;
 	public bool isRotatePropeller_;
@@ -247,19 +247,19 @@ public class Fighter : GameObject
 	public int subduction_;
 
 	/////////////////////////////
-	// 飛行機雲
+	// vapour trail
 	private bool vapour_;
 	private Vector vapours_;
 
 	/// <summary>
-	/// 空のファイター
+	/// An empty fighter.
 	/// </summary>
 	public Fighter () : this(-1)
 	{
 	}
 
 	/// <summary>
-	/// 用途を指定したファイター（格納庫の表示など）
+	/// A fighter with a use type (e.g. shown in a hangar).
 	/// </summary>
 	public Fighter (int useType)
 	{
@@ -301,7 +301,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 複製（戦闘中の動きの予測に使う）
+	/// A copy (used to simulate movement in battle).
 	/// </summary>
 	public Fighter (Fighter copy) : base(copy)
 	{
@@ -390,17 +390,17 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 飛行機として初期化する
+	/// Sets up as an airplane.
 	/// </summary>
-	/// <param name="type">座標系 TYPE_*</param>
-	/// <param name="airplane">機体</param>
-	/// <param name="pattern">形状パターン(ShapePattern.TYPE_*)</param>
-	/// <param name="pilot">パイロット（無しなら null）</param>
-	/// <param name="tireDown">脚の出し具合(0～100)</param>
-	/// <param name="propeller">プロペラの回転速度(0～100)</param>
-	/// <param name="scale">拡大率</param>
-	/// <param name="shadow">影を描くか</param>
-	/// <param name="dir">向き DIR_*</param>
+	/// <param name="type">coordinate type TYPE_*</param>
+	/// <param name="airplane">airplane</param>
+	/// <param name="pattern">shape pattern (ShapePattern.TYPE_*)</param>
+	/// <param name="pilot">pilot, or null</param>
+	/// <param name="tireDown">landing gear down ratio (0-100)</param>
+	/// <param name="propeller">propeller speed (0-100)</param>
+	/// <param name="scale">scale</param>
+	/// <param name="shadow">draw a shadow</param>
+	/// <param name="dir">direction DIR_*</param>
 	public void Init (int type, Airplane airplane, int pattern, Character pilot, int tireDown, int propeller, int scale, bool shadow, int dir)
 	{
 		InitCommon(type, scale, dir);
@@ -426,7 +426,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// クリーチャーとして初期化する
+	/// Sets up as a creature.
 	/// </summary>
 	public void Init (int type, CreatureData creature, int level, int scale, bool flying, int dir)
 	{
@@ -490,7 +490,7 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// 名前
+	// names
 
 	public string GetName ()
 	{
@@ -509,7 +509,7 @@ public class Fighter : GameObject
 		return string.Empty;
 	}
 
-	// パイロットは愛称で呼ぶ
+	// pilots go by their nickname
 	public string GetNameP ()
 	{
 		if (name_ == null && pilot_ != null) {
@@ -518,7 +518,7 @@ public class Fighter : GameObject
 		return GetName();
 	}
 
-	// 役職付きの名前
+	// name with the job title
 	public string GetNameLong ()
 	{
 		if (name_ == null && pilot_ != null) {
@@ -545,7 +545,7 @@ public class Fighter : GameObject
 		area_ = area;
 	}
 
-	// 属性
+	// attribute
 	public int GetAttribute ()
 	{
 		if (creature_ != null) {
@@ -557,7 +557,7 @@ public class Fighter : GameObject
 		return ATTRIB_NONE;
 	}
 
-	// メック（機械）かどうか
+	// whether it is a machine
 	public bool CheckMachine ()
 	{
 		if (creature_ != null) {
@@ -576,13 +576,13 @@ public class Fighter : GameObject
 		return visible_ && alpha_ > 0;
 	}
 
-	// 戦闘に参加中か（墜落・離脱していない）
+	// still fighting (not crashed, not gone)
 	public bool IsExistFront ()
 	{
 		return state_ == STATE_NORMAL || state_ == ATTACK;
 	}
 
-	// 戦場に残っているか（墜落していても残る）
+	// still on the battlefield (a crashed one stays)
 	public bool IsExistField ()
 	{
 		return state_ != STATE_ESCAPE && state_ != STATE_RETREAT;
@@ -596,7 +596,7 @@ public class Fighter : GameObject
 		return airplane_ != null && airplane_.state_ == Airplane.STATE_FALL;
 	}
 
-	// 動ける相手か（動かない標的には弾の当たり方を変える）
+	// whether it moves (bullets spread differently on still targets)
 	public bool IsMovable ()
 	{
 		return GetBattleMoveSpeedRevise() > 0;
@@ -613,14 +613,14 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// ステータス
+	// status
 
 	public int GetStatus (int id)
 	{
 		return status_[id];
 	}
 
-	// ステータスの範囲 {最小, 最大}
+	// range of a status {min, max}
 	public int[] GetStatusLimit (int id)
 	{
 		return new int[] { 0, statusMax_[id] };
@@ -637,10 +637,10 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// ステータスを減らす
-	/// 飛行機のAPが尽きた分は機体の耐久値から減る
+	/// Lowers a status.
+	/// For an airplane, what AP cannot take comes off the airframe's durability.
 	/// </summary>
-	/// <param name="pierce">APを無視して耐久値を直接減らす</param>
+	/// <param name="pierce">skip AP and take it straight from durability</param>
 	public void SubStatus (int id, int value, bool pierce)
 	{
 		if (id == STATUS_HUNGER && airplane_ != null) {
@@ -662,7 +662,7 @@ public class Fighter : GameObject
 		SubStatus(STATUS_FP, value);
 	}
 
-	// 残りの耐久（0以下で墜落）
+	// durability left (0 or less means crash)
 	public int GetDurability ()
 	{
 		if (airplane_ != null) {
@@ -677,9 +677,9 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// エンチャントを含めてステータスを計算し直す
+	/// Recalculates the statuses with the enchants.
 	/// </summary>
-	/// <param name="ignoreSituation">行動の場面を無視して常時の効果だけで計算する（メニュー表示）</param>
+	/// <param name="ignoreSituation">ignore the action's situation and use always-on effects only (menus)</param>
 	public void UpdateStatus (bool ignoreSituation)
 	{
 		int[] value = new int[STATUS_END];
@@ -689,7 +689,7 @@ public class Fighter : GameObject
 			UpdateEnchantPotence(ignoreSituation);
 		}
 
-		// ステータスを変える効果
+		// effects that change a status
 		for (int cmdId = 0; cmdId < SkillData.CMDID_END; cmdId++) {
 			int st = GetPotenceStatus(cmdId);
 			if (st == -1) {
@@ -703,13 +703,13 @@ public class Fighter : GameObject
 			value[st] += number + value[st] * pv.GetPercent() / 100;
 		}
 
-		// 呼び出し側が最大値に直接足した分（敵チームの燃料10倍など）は残す
+		// keep what callers added to a maximum themselves (e.g. ten times the fuel of another team)
 		for (int i = 0; i < STATUS_END; i++) {
 			int extra = statusMax_[i] - calcStatusMax_[i];
 			calcStatusMax_[i] = AppData.ClampMin(value[i], 0);
 			statusMax_[i] = AppData.ClampMin(calcStatusMax_[i] + extra, 0);
 		}
-		// AP と FP は今の値を残し、他は最大値そのもの
+		// AP and FP keep their current value; the others equal the maximum
 		for (int i = 0; i < STATUS_END; i++) {
 			if (i == STATUS_HP || i == STATUS_FP) {
 				status_[i] = AppData.Clamp(status_[i], 0, statusMax_[i]);
@@ -718,14 +718,14 @@ public class Fighter : GameObject
 			}
 		}
 
-		// エンチャント抵抗
+		// enchant resistance
 		SkillData.PotentValue resist = enchantPotence_[SkillData.CMDID_RESIST_ENCHANT];
 		for (int i = 0; i < resistEnchant_.Length; i++) {
 			resistEnchant_[i] = i < resist.data_.Length ? AppData.ClampMin(resist.GetNumber(i), 0) : 0;
 		}
 	}
 
-	// ステータスを変える効果の番号からステータスを返す（対象外は -1）
+	// the status an effect changes, or -1
 	private static int GetPotenceStatus (int cmdId)
 	{
 		switch (cmdId) {
@@ -751,7 +751,7 @@ public class Fighter : GameObject
 		return -1;
 	}
 
-	// 機体・パイロット・クリーチャーの素のステータス
+	// base statuses from the airplane and pilot, or the creature
 	private void GetBaseStatus (int[] value)
 	{
 		Util.ArrayInit(value, 0);
@@ -784,7 +784,7 @@ public class Fighter : GameObject
 			value[STATUS_HATE]		= airplane_.GetSpeck(AirplaneData.SPECK_HATE);
 		}
 		if (pilot_ != null) {
-			// パイロットの腕は半分だけ機体に乗る
+			// half of the pilot's skill adds to the airplane
 			value[STATUS_SPEED]		+= pilot_.GetStatus(Character.STATUS_SPEED) / 2;
 			value[STATUS_MOBILITY]	+= pilot_.GetStatus(Character.STATUS_REACT) / 2;
 			value[STATUS_HIT]		+= pilot_.GetStatus(Character.STATUS_AIM) / 2;
@@ -797,7 +797,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// エンチャントの効果量を集計する
+	/// Sums up the enchant effects.
 	/// </summary>
 	private void UpdateEnchantPotence (bool ignoreSituation)
 	{
@@ -819,7 +819,7 @@ public class Fighter : GameObject
 			}
 			for (int p = 0; p < potence.Length; p++) {
 				int cmdId = potence[p][0][0][0];
-				// 使った時に働く効果は ExecuteSkill で処理する
+				// effects that act when used are done by ExecuteSkill
 				if (SkillData.CheckCommand(cmdId, SkillData.CMDFLAG_ACTION)) {
 					continue;
 				}
@@ -836,7 +836,7 @@ public class Fighter : GameObject
 				int percent = v[1];
 				SkillData.PotentValue pv = enchantPotence_[cmdId];
 				int index = 0;
-				// 属性や不具合ごとに持つ効果は引数2で番号を指定する
+				// effects kept per attribute or bad enchant name the slot in argument 2
 				if (pv.data_.Length > 1) {
 					int[] iv = SkillData.GetPotentValue(enchant.from_, enchant.iq_, potence[p], 2, skill, enchant.level_, enchant.useAuraLevel_, item);
 					if (iv == null || iv[0] < 0 || iv[0] >= pv.data_.Length) {
@@ -854,19 +854,19 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// 行動の情報
+	// action info
 
 	/// <summary>
-	/// 行動の情報を設定する（効果の条件判定に使う）
+	/// Sets the action info (read by the effect terms).
 	/// </summary>
-	/// <param name="parts">使う武器</param>
-	/// <param name="armsCategory">武器のカテゴリ</param>
-	/// <param name="caction">クリーチャーの行動データ</param>
-	/// <param name="skill">スキル</param>
-	/// <param name="useAuraLevel">オーラの段階</param>
-	/// <param name="target">相手</param>
-	/// <param name="targetArmsCategory">相手の武器のカテゴリ</param>
-	/// <param name="situation">場面 SITUATION_*</param>
+	/// <param name="parts">arms used</param>
+	/// <param name="armsCategory">arms category</param>
+	/// <param name="caction">creature action data</param>
+	/// <param name="skill">skill</param>
+	/// <param name="useAuraLevel">aura level</param>
+	/// <param name="target">opponent</param>
+	/// <param name="targetArmsCategory">opponent's arms category</param>
+	/// <param name="situation">situation SITUATION_*</param>
 	public void SetActionInfo (Parts parts, int armsCategory, int[] caction, SkillData skill, int useAuraLevel, Fighter target, int targetArmsCategory, int situation)
 	{
 		actInfoArms_ = parts;
@@ -906,7 +906,7 @@ public class Fighter : GameObject
 		card_ = card;
 	}
 
-	// オーラの段階（その用途で使っていなければ -1）
+	// aura level, or -1 when the aura is not used for this
 	public int GetUseAuraLevel (int useType)
 	{
 		if (pilot_ == null || pilot_.useAuraType_ != useType) {
@@ -916,10 +916,10 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// エンチャント
+	// enchants
 
 	/// <summary>
-	/// お弁当などのアイテムの効果を付ける
+	/// Gives the effect of an item such as a lunch.
 	/// </summary>
 	public Enchant AddEnchant (Fighter from, ItemData item)
 	{
@@ -927,10 +927,10 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// エンチャントを付ける
-	/// 同じものは効果時間を延ばし、同じグループのものは置き換える
+	/// Gives an enchant.
+	/// The same one gets longer; one of the same group is replaced.
 	/// </summary>
-	/// <returns>付いたエンチャント。付かなければ null</returns>
+	/// <returns>the enchant, or null when it does not take</returns>
 	public Enchant AddEnchant (Fighter from, int skillId, int level, int useAuraLevel, ItemData item)
 	{
 		if (!CheckEnchantPossible(skillId, item)) {
@@ -938,7 +938,7 @@ public class Fighter : GameObject
 		}
 		SkillData data = skillId != -1 ? apdat_.skillData_[skillId] : null;
 
-		// 効果時間（-1 は永続）
+		// turns (-1 lasts for ever)
 		int turn = -1;
 		if (data != null) {
 			bool toEnemy = from != null && from.unit_ != null && unit_ != null && from.unit_.GetGroupType() != unit_.GetGroupType();
@@ -947,7 +947,7 @@ public class Fighter : GameObject
 			turn = item.lunchPotentTurn_;
 		}
 
-		// 同じものは強い方を残して時間を延ばす
+		// the same one keeps the stronger level and the longer time
 		Enchant enchant = data != null ? SearchEnchant(skillId) : SearchEnchantItem(item.id_);
 		if (enchant != null) {
 			enchant.level_ = AppData.ClampMin(level, enchant.level_);
@@ -959,7 +959,7 @@ public class Fighter : GameObject
 			return enchant;
 		}
 
-		// グループの競合
+		// same group
 		if (data != null && data.groupId_ != -1) {
 			Enchant rival = SearchEnchantGroup(data.groupId_);
 			if (rival != null) {
@@ -975,7 +975,7 @@ public class Fighter : GameObject
 		enchant.turn_ = turn;
 		enchant.iq_ = from != null ? from.GetStatus(STATUS_IQ) : 0;
 		enchant.useAuraLevel_ = useAuraLevel;
-		// 回数や吸収量のある効果は最初の効果量を持つ
+		// effects with a count or an amount to absorb keep the first effect's value
 		int[][][][] potence = enchant.GetPotence();
 		if (potence.Length > 0) {
 			int[] v = SkillData.GetPotentValue(from, enchant.iq_, potence[0], 1, data, level, useAuraLevel, item);
@@ -993,7 +993,7 @@ public class Fighter : GameObject
 		return enchant;
 	}
 
-	// 表示順に並べる
+	// sort in display order
 	private void SortEnchants ()
 	{
 		for (int i = 0; i < enchants_.Size() - 1; i++) {
@@ -1010,7 +1010,7 @@ public class Fighter : GameObject
 		}
 	}
 
-	// ステータスボックスの表示用に良い効果と悪い効果に分ける
+	// split good and bad effects for the status box
 	private void UpdateEnchantTable ()
 	{
 		for (int i = 0; i < enchantTable_.Length; i++) {
@@ -1103,7 +1103,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// エンチャントが付けられるか
+	/// Whether an enchant can be given.
 	/// </summary>
 	public bool CheckEnchantPossible (int skillId, ItemData item)
 	{
@@ -1115,7 +1115,7 @@ public class Fighter : GameObject
 		}
 		SkillData data = apdat_.skillData_[skillId];
 		if (data.IsBadEnchant()) {
-			// 護符があれば不具合にならない
+			// a talisman keeps bad enchants off
 			if (enchantPotence_ != null && enchantPotence_[SkillData.CMDID_TALISMAN].GetNumber() > 0) {
 				return false;
 			}
@@ -1123,7 +1123,7 @@ public class Fighter : GameObject
 				return false;
 			}
 		}
-		// 同じグループで優先度の高いものがあれば付かない
+		// a stronger one of the same group keeps it off
 		if (data.groupId_ != -1) {
 			Enchant rival = SearchEnchantGroup(data.groupId_);
 			if (rival != null && rival.skillId_ != skillId && apdat_.skillData_[rival.skillId_].priority_ > data.priority_) {
@@ -1134,12 +1134,12 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// エンチャントが付く確率を抵抗で補正する
+	/// The chance that an enchant takes, after resistance.
 	/// </summary>
-	/// <param name="skillId">エンチャントのスキル</param>
-	/// <param name="level">使い手のレベル</param>
-	/// <param name="ratio">元の確率（%）</param>
-	/// <param name="from">使い手</param>
+	/// <param name="skillId">enchant skill</param>
+	/// <param name="level">user's skill level</param>
+	/// <param name="ratio">base chance (%)</param>
+	/// <param name="from">user</param>
 	public int GetEnchantRatio (int skillId, int level, int ratio, Fighter from)
 	{
 		if (ratio <= 0) {
@@ -1151,7 +1151,7 @@ public class Fighter : GameObject
 		if (skillId < resistEnchant_.Length) {
 			ratio = ratio * (100 - AppData.Clamp(resistEnchant_[skillId], 0, 100)) / 100;
 		}
-		// 使い手のレベルが高いほど付きやすい
+		// a higher level takes more easily
 		if (level > 1) {
 			ratio += ratio * (level - 1) * 10 / 100;
 		}
@@ -1161,7 +1161,7 @@ public class Fighter : GameObject
 		return AppData.Clamp(ratio, 0, 100);
 	}
 
-	// 付いている不具合（スキル番号、無ければ -1）
+	// the bad enchant on it (skill id), or -1
 	public int GetBadEnchant ()
 	{
 		for (int i = 0; i < enchants_.Size(); i++) {
@@ -1174,7 +1174,7 @@ public class Fighter : GameObject
 		return -1;
 	}
 
-	// 行動できなくする不具合（スキル番号、無ければ -1）
+	// the enchant that stops actions (skill id), or -1
 	public int GetParalysisEnchant ()
 	{
 		for (int i = 0; i < enchants_.Size(); i++) {
@@ -1188,7 +1188,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 麻痺で行動できないかを判定する
+	/// Rolls whether paralysis stops this action.
 	/// </summary>
 	public bool ExecuteCheckParalysis ()
 	{
@@ -1208,7 +1208,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// ターンの始めの自動回復
+	/// Healing at the start of a turn.
 	/// </summary>
 	public void AutoHeal ()
 	{
@@ -1228,10 +1228,10 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// 攻撃と防御
+	// attack and defense
 
 	/// <summary>
-	/// 攻撃の属性（武器、クリーチャーの行動、スキルの順に見る）
+	/// Attribute of an attack (from the arms, else the creature action).
 	/// </summary>
 	public static int GetAttackAttribute (Parts parts, int[] caction, SkillData skill)
 	{
@@ -1252,7 +1252,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 攻撃の範囲 {範囲 PartsData.SCOPE_*, 対象数の上限（-1 は無制限）}
+	/// Scope of an attack {PartsData.SCOPE_*, most targets (-1 no limit)}.
 	/// </summary>
 	public static int[] GetAttackScope (Fighter fighter, Parts parts, int[] caction, SkillData skill)
 	{
@@ -1268,10 +1268,10 @@ public class Fighter : GameObject
 			scope[0] = data.scope_;
 			scope[1] = data.targetsLimit_;
 		}
-		// 複数ロックオンできる武器は狙える数が増える
+		// lock-on arms aim at more targets
 		if (fighter != null && fighter.enchantPotence_ != null && parts != null && parts.Check(PartsData.FLAG_LOCKON)) {
 			int lockon = fighter.enchantPotence_[SkillData.CMDID_MULTI_LOCKON].GetNumber();
-			// 単体の武器が、ランダムに選んだ複数体を狙う
+			// a single-target weapon aims at several picked at random
 			if (lockon > 0 && scope[0] == PartsData.SCOPE_ONE) {
 				scope[0] = PartsData.SCOPE_ALL;
 				scope[1] = 1 + lockon;
@@ -1286,12 +1286,12 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 攻撃力
+	/// Attack power.
 	/// </summary>
-	/// <param name="target">相手</param>
-	/// <param name="parts">武器</param>
-	/// <param name="caction">クリーチャーの行動データ</param>
-	/// <param name="card">使うカード（null なら持っているカード）</param>
+	/// <param name="target">opponent</param>
+	/// <param name="parts">arms</param>
+	/// <param name="caction">creature action data</param>
+	/// <param name="card">card used (null: the card held)</param>
 	public int GetAttackPower (Fighter target, Parts parts, int[] caction, Card card)
 	{
 		int power = 0;
@@ -1300,7 +1300,7 @@ public class Fighter : GameObject
 			power = parts.GetSpeck(PartsData.SPECK_OFFENSE);
 			category = parts.GetCategoryId();
 		} else if (caction != null) {
-			// クリーチャーはレベルで強くなる
+			// creatures grow with their level
 			power = caction[CreatureData.ACTDATA_POWER] * (100 + (GetLevel() - 1) * 10) / 100;
 		}
 		if (power <= 0) {
@@ -1321,14 +1321,14 @@ public class Fighter : GameObject
 			if (attr > ATTRIB_NONE && attr < attrOffense.data_.Length) {
 				power += attrOffense.GetNumber(attr) + power * attrOffense.GetPercent(attr) / 100;
 			}
-			// 相手の方が大きい時
+			// against a bigger opponent
 			if (target != null && target.GetBodySize() > GetBodySize()) {
 				SkillData.PotentValue size = enchantPotence_[SkillData.CMDID_SIZE_OFFENSE];
 				power += size.GetNumber() + power * size.GetPercent() / 100;
 			}
 		}
 
-		// 空と地上への攻撃力（100 が基準）
+		// power against air and ground (100 is plain)
 		if (target != null && airplane_ != null) {
 			int rate = GetStatus(target.GetArea() == CreatureData.AREA_SKY ? STATUS_TO_AIR : STATUS_TO_GROUND);
 			if (rate > 0) {
@@ -1336,7 +1336,7 @@ public class Fighter : GameObject
 			}
 		}
 
-		// 攻撃カードは数字の10%ずつ強くなる
+		// an attack card adds 10% per number
 		if (card == null) {
 			card = card_;
 		}
@@ -1347,21 +1347,21 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 受けるダメージ
+	/// Damage taken.
 	/// </summary>
-	/// <param name="from">攻撃した相手</param>
-	/// <param name="power">攻撃力</param>
-	/// <param name="attribute">属性</param>
-	/// <param name="attackTechnique">相手の攻撃技術</param>
-	/// <param name="armsBonus">武器ボーナス（%）</param>
-	/// <param name="critical">急所に当たったか</param>
+	/// <param name="from">attacker</param>
+	/// <param name="power">attack power</param>
+	/// <param name="attribute">attribute</param>
+	/// <param name="attackTechnique">attacker's attack technique</param>
+	/// <param name="armsBonus">arms bonus (%)</param>
+	/// <param name="critical">critical hit</param>
 	public int GetAttackDamage (Fighter from, int power, int attribute, int attackTechnique, int armsBonus, bool critical)
 	{
 		if (power <= 0) {
 			return 0;
 		}
 		int ratio = GetAttributeDamageRatio(attribute);
-		// 親和性を無視する攻撃
+		// attacks that ignore affinity
 		if (from != null && from.enchantPotence_ != null && from.enchantPotence_[SkillData.CMDID_INVALID_DAMAGE].GetNumber() > 0) {
 			ratio = AppData.ClampMin(ratio, 100);
 		}
@@ -1369,11 +1369,11 @@ public class Fighter : GameObject
 			return 0;
 		}
 
-		// 防御力の分だけ減る（防御力100で半分）
+		// defense lowers it (defense 100 halves it)
 		int dp = GetDefensePower(attribute);
 		int damage = power * 100 / (100 + AppData.ClampMin(dp, 0));
 
-		// 攻撃技術と防御技術の差
+		// attack technique against defense technique
 		int tec = AppData.Clamp(attackTechnique - GetStatus(STATUS_DEF_TEC), -100, 100);
 		damage += damage * tec / 200;
 		damage += damage * armsBonus / 100;
@@ -1383,10 +1383,10 @@ public class Fighter : GameObject
 		}
 
 		if (enchantPotence_ != null) {
-			// ダメージを減らす
+			// damage reduction
 			SkillData.PotentValue recv = enchantPotence_[SkillData.CMDID_DMG_RECV];
 			damage -= recv.GetNumber() + damage * recv.GetPercent() / 100;
-			// 属性のダメージを防ぐ
+			// attribute guard
 			SkillData.PotentValue guard = enchantPotence_[SkillData.CMDID_ATTR_GUARD];
 			if (attribute >= 0 && attribute < guard.data_.Length && guard.GetNumber(attribute) > 0) {
 				damage -= guard.GetNumber(attribute);
@@ -1396,7 +1396,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 防御力（-1 は属性なし）
+	/// Defense power (-1: no attribute).
 	/// </summary>
 	public int GetDefensePower (int attribute)
 	{
@@ -1411,7 +1411,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 属性の相性 AFFINITY_*
+	/// Attribute affinity AFFINITY_*.
 	/// </summary>
 	public int GetAttributAffinity (int attribute)
 	{
@@ -1419,7 +1419,7 @@ public class Fighter : GameObject
 			return AFFINITY_NORMAL;
 		}
 		if (airplane_ != null) {
-			// 機体は属性ごとの防御値（100 が基準）で決まる
+			// airplanes use their defense per attribute (100 is plain)
 			if (attribute >= AttributeData.AIRPLANE_DEFENSE_SPECK.Length) {
 				return AFFINITY_NORMAL;
 			}
@@ -1447,7 +1447,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 属性によるダメージ率（%）
+	/// Damage ratio of an attribute (%).
 	/// </summary>
 	public int GetAttributeDamageRatio (int attribute)
 	{
@@ -1461,7 +1461,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 事故によるダメージ
+	/// Damage from an accident.
 	/// </summary>
 	public int GetAccidentDamage (int attribute, int damage)
 	{
@@ -1477,7 +1477,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 命中力と誘導力 {命中力, 誘導力}
+	/// Hit power and homing {hit, homing}.
 	/// </summary>
 	public int[] GetHitPower (Fighter target, Parts parts, int[] caction, Card card)
 	{
@@ -1510,7 +1510,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 命中率（%）
+	/// Hit ratio (%).
 	/// </summary>
 	public int GetHitRatio (Fighter from, int hitPower, int homingPower, int attribute)
 	{
@@ -1525,7 +1525,7 @@ public class Fighter : GameObject
 			}
 		}
 		int ratio = 70 + (hitPower - evade) / 2 + homingPower / 4;
-		// 気絶などで動けなければ必ず当たる
+		// a unit that cannot move is always hit
 		int bad = GetBadEnchant();
 		if (bad == SkillData.ID_SHORT || bad == SkillData.ID_PARALYSIS || bad == SkillData.ID_FAINT) {
 			ratio = 100;
@@ -1534,10 +1534,10 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 対象の数が限られる攻撃の命中率
+	/// Hit ratio of an attack with a limited number of targets.
 	/// </summary>
-	/// <param name="targetsLimit">対象数の上限</param>
-	/// <param name="unitNum">相手の数</param>
+	/// <param name="targetsLimit">most targets</param>
+	/// <param name="unitNum">number of units</param>
 	public int GetHitRatio (Fighter from, int hitPower, int homingPower, int attribute, int targetsLimit, int unitNum)
 	{
 		int ratio = GetHitRatio(from, hitPower, homingPower, attribute);
@@ -1555,7 +1555,7 @@ public class Fighter : GameObject
 		return GetHitRatio(from, hitPower, homingPower, attribute);
 	}
 
-	// 急所に当てる力
+	// critical power
 	private int GetCriticalPower ()
 	{
 		int power = GetStatus(STATUS_LUCK) / 10;
@@ -1566,7 +1566,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 急所に当たる確率（%）
+	/// Chance of a critical hit (%).
 	/// </summary>
 	public int GetCriticalRatio (Fighter from, int criticalPower)
 	{
@@ -1578,21 +1578,21 @@ public class Fighter : GameObject
 		return AppData.Clamp(ratio, 0, 100);
 	}
 
-	// 狙われやすさ（1 が基準）
+	// how likely it is to be aimed at (1 is plain)
 	public int GetTargetRatio (Fighter from)
 	{
 		int ratio = 1 + AppData.ClampMin(GetStatus(STATUS_HATE), 0) / 100;
 		if (enchantPotence_ != null) {
 			ratio += AppData.ClampMin(enchantPotence_[SkillData.CMDID_ATTENTION].GetNumber(), 0);
 		}
-		// 見えにくい相手は狙われにくい
+		// a hard-to-see unit is aimed at less
 		if (from != null && GetStatus(STATUS_STEALTH) > from.GetStatus(STATUS_STEALTH) + 50) {
 			ratio = ratio / 2;
 		}
 		return AppData.ClampMin(ratio, 1);
 	}
 
-	// 体の大きさ
+	// body size
 	private int GetBodySize ()
 	{
 		if (creature_ != null) {
@@ -1605,7 +1605,7 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// 燃料
+	// fuel
 
 	public int GetFuelConsumeSkill (SkillData skill)
 	{
@@ -1615,7 +1615,7 @@ public class Fighter : GameObject
 		return AppData.ClampMin(skill.GetFuel(this), 0);
 	}
 
-	// 戦闘の1ターンで使う燃料
+	// fuel used in one battle turn
 	public int GetFuelConsumeActionTurn ()
 	{
 		if (airplane_ == null) {
@@ -1628,7 +1628,7 @@ public class Fighter : GameObject
 		return fuel;
 	}
 
-	// フィールドで1マス動くのに使う燃料
+	// fuel used for one field step
 	public int GetFuelConsumeMove ()
 	{
 		if (airplane_ == null) {
@@ -1642,15 +1642,15 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// スキル
+	// skills
 
 	/// <summary>
-	/// スキルが使えるか
+	/// Whether a skill can be used.
 	/// </summary>
-	/// <param name="skill">スキル</param>
-	/// <param name="field">フィールドで使うか（偽なら戦闘）</param>
-	/// <param name="card">使うカード</param>
-	/// <param name="item">アイテムから使う場合のアイテム</param>
+	/// <param name="skill">skill</param>
+	/// <param name="field">used on the field (false: in battle)</param>
+	/// <param name="card">card used</param>
+	/// <param name="item">item when used from an item</param>
 	public bool CheckUsableSkill (SkillData skill, bool field, Card card, ItemData item)
 	{
 		if (skill == null || !IsExistFront()) {
@@ -1662,19 +1662,19 @@ public class Fighter : GameObject
 		if (item != null) {
 			return true;
 		}
-		// 使える回数
+		// uses left
 		if (unit_ != null && unit_.skillUseNum_ != null && unit_.skillUseNum_[skill.id_] == 0) {
 			return false;
 		}
-		// 燃料
+		// fuel
 		if (status_[STATUS_FP] < GetFuelConsumeSkill(skill)) {
 			return false;
 		}
-		// スキルはスキルのカードでしか使えない
+		// skills need a skill card
 		if (card != null && card.type_ != Card.TYPE_SKILL) {
 			return false;
 		}
-		// 使用条件
+		// terms of use
 		for (int i = 0; i < skill.usePotentTerms_.Length; i++) {
 			int[][][] term = skill.usePotentTerms_[i];
 			if (term.Length > 0 && SkillData.CheckTermPotence(this, term, -1, null, null, -1, SkillData.TIMING_ALWAYS, SkillData.TIMING_ALWAYS) == 0) {
@@ -1685,9 +1685,9 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// スキルの効果のうち、このファイターに働くものを返す
+	/// The skill effects that work on this fighter.
 	/// </summary>
-	/// <returns>効果の一覧。効果を受けられない状態なら null</returns>
+	/// <returns>the effects, or null when it cannot take effects</returns>
 	public int[][][][] VerifySkill (FieldUnit from, SkillData skill, int level, bool isEnchant, ItemData item)
 	{
 		if (!IsExistFront()) {
@@ -1728,9 +1728,9 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// スキルの効果をこのファイターに与える
+	/// Applies a skill's effects to this fighter.
 	/// </summary>
-	/// <returns>起きたこと {効果番号 SkillData.CMDID_*, 値...} の一覧。効果を受けられなければ null</returns>
+	/// <returns>what happened {SkillData.CMDID_*, values...}, or null when it cannot take effects</returns>
 	public int[][] ExecuteSkill (FieldUnit from, int iq, SkillData skill, int level, int useAuraLevel, bool isEnchant, ItemData item)
 	{
 		int[][][][] list = VerifySkill(from, skill, level, isEnchant, item);
@@ -1785,7 +1785,7 @@ public class Fighter : GameObject
 				break;
 			}
 			case SkillData.CMDID_REMOVE_ENCHANT: {
-				// 不具合を治す（番号指定が無ければ全部）
+				// cure bad enchants (all of them unless one is named)
 				bool removed = false;
 				for (int n = enchants_.Size() - 1; n >= 0; n--) {
 					Enchant enchant = (Enchant)enchants_.ElementAt(n);
@@ -1831,7 +1831,7 @@ public class Fighter : GameObject
 		return result;
 	}
 
-	// 武器の弾を補充する（guns が真なら機銃だけ）
+	// refills the arms (guns only when guns is true)
 	private int ReplenishArms (bool guns, int number, int percent)
 	{
 		if (airplane_ == null) {
@@ -1857,7 +1857,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// クリーチャーの行動の選ばれやすさ（条件に合わなければ 0）
+	/// Weight of a creature action (0 when its term fails).
 	/// </summary>
 	public int GetCreatureActionRatio (int actNo)
 	{
@@ -1867,7 +1867,7 @@ public class Fighter : GameObject
 		int[] ratios = creature_.actionRatio_[actNo];
 		int[][][] terms = creature_.actionTerm_[actNo];
 		for (int i = 0; i < ratios.Length; i++) {
-			// 行動ごとに一つの条件式が付く
+			// each weight has one term
 			int[][] term = i < terms.Length ? terms[i] : null;
 			if (term == null || term.Length == 0
 					|| SkillData.CheckTermPotence(this, new int[][][] { term }, -1, null, null, -1, SkillData.TIMING_ALWAYS, SkillData.TIMING_ALWAYS) == 1) {
@@ -1877,7 +1877,7 @@ public class Fighter : GameObject
 		return 0;
 	}
 
-	// クリーチャーの行動に付いたスキルのレベル
+	// level of the skill on a creature action
 	public int GetCreatureActionPower (int actNo)
 	{
 		if (creature_ == null) {
@@ -1887,7 +1887,7 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// 状態
+	// state
 
 	public void ChangeState (int state)
 	{
@@ -1902,7 +1902,7 @@ public class Fighter : GameObject
 			vx_ = vy_ = vh_ = 0;
 			speed_ = 0;
 			SetVapour(false);
-			// 墜落した機体は回収待ちになる
+			// a crashed airplane waits for salvage
 			if (airplane_ != null && !token_) {
 				airplane_.ChangeState(Airplane.STATE_FALL);
 			}
@@ -1912,9 +1912,9 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 墜落を始める
+	/// Starts the crash.
 	/// </summary>
-	/// <param name="animate">墜落の様子を見せる画面か（偽なら消えていく）</param>
+	/// <param name="animate">a screen that shows the fall (false: it fades out)</param>
 	public void CrashMode (bool animate)
 	{
 		if (state_ == STATE_CRASH || state_ == STATE_CRASHED) {
@@ -1928,9 +1928,9 @@ public class Fighter : GameObject
 	private bool crashAnimate_;
 
 	/// <summary>
-	/// 墜落を進める
+	/// Advances the crash.
 	/// </summary>
-	/// <returns>墜落し終わったか</returns>
+	/// <returns>whether the crash has ended</returns>
 	public bool Crash ()
 	{
 		if (state_ != STATE_CRASH) {
@@ -1939,14 +1939,14 @@ public class Fighter : GameObject
 		crashFrame_++;
 		bool end = false;
 		if (!crashAnimate_) {
-			// 見せない時は消えていく
+			// fade out when not shown
 			alpha_ = Graph.Easing(255, 0, 20, crashFrame_, 0);
 			end = crashFrame_ >= 20;
 		} else if (crashEffect_ == 1) {
-			// 沈んでいく（沈み方は画面側で描く）
+			// sinking (the screen draws the sinking)
 			end = crashFrame_ >= CRASH_FRAME_MAX;
 		} else {
-			// 機首を下げて落ちる
+			// fall nose down
 			vh_ -= 0.5f;
 			h_ = AppData.ClampMin(h_ + vh_, 0f);
 			x_ += GetRotateSign() * speed_ / 2;
@@ -1960,7 +1960,7 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// 移動
+	// movement
 
 	public void SetPosition (float x, float y, float h)
 	{
@@ -1975,7 +1975,7 @@ public class Fighter : GameObject
 		SetDirection(dir, false);
 	}
 
-	/// <param name="resetRotate">角度を向きの基本角度に戻すか</param>
+	/// <param name="resetRotate">reset the angle to the base angle</param>
 	public void SetDirection (int dir, bool resetRotate)
 	{
 		dir_ = dir;
@@ -1984,7 +1984,7 @@ public class Fighter : GameObject
 		}
 	}
 
-	// 基本の角度（地上では形状の傾き）
+	// base angle (on the ground, the tilt of the shape)
 	public float GetBaseRotate ()
 	{
 		ShapePattern pat = GetShapePattern();
@@ -1994,34 +1994,34 @@ public class Fighter : GameObject
 		return 0;
 	}
 
-	// 向きの符号（右向きが正）
+	// sign of the direction (right is positive)
 	public float GetRotateSign ()
 	{
 		return dir_ == DIR_RIGHT ? 1f : -1f;
 	}
 
-	// 前方向の単位ベクトル {x, y, h}
+	// unit vector to the front {x, y, h}
 	public float[] GetFrontVector ()
 	{
 		double r = rotate_ * Math.PI / 180;
 		return new float[] { (float)Math.Cos(r) * GetRotateSign(), 0f, (float)Math.Sin(r) };
 	}
 
-	// 上方向の単位ベクトル {x, y, h}
+	// unit vector upward {x, y, h}
 	public float[] GetUpVector ()
 	{
 		double r = rotate_ * Math.PI / 180;
 		return new float[] { -(float)Math.Sin(r) * GetRotateSign(), 0f, (float)Math.Cos(r) };
 	}
 
-	// 速さによる移動量
+	// movement from the speed
 	public float[] GetMoveVectorBase ()
 	{
 		float[] front = GetFrontVector();
 		return new float[] { front[0] * speed_, front[1] * speed_, front[2] * speed_ };
 	}
 
-	// 衝撃を含めた移動量
+	// movement with the shock
 	public float[] GetMoveVector ()
 	{
 		float[] move = GetMoveVectorBase();
@@ -2031,13 +2031,13 @@ public class Fighter : GameObject
 		return move;
 	}
 
-	// 前のフレームで実際に動いた量
+	// movement of the last frame
 	public float[] GetMoveVectorSpeed ()
 	{
 		return new float[] { qvx_, qvy_, qvh_ };
 	}
 
-	// 移動の速さの補正（%）
+	// movement speed revise (%)
 	public int GetBattleMoveSpeedRevise ()
 	{
 		if (creature_ != null && creature_.speedRank_ <= 0) {
@@ -2056,7 +2056,7 @@ public class Fighter : GameObject
 		return speed * (100 + revise) / 100;
 	}
 
-	// 上下にゆれる
+	// bob up and down
 	public void UpdateUpDown ()
 	{
 		upDownAngle_++;
@@ -2071,9 +2071,9 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 1フレーム進める
+	/// Advances one frame.
 	/// </summary>
-	/// <param name="move">速さと角度から移動量を出すか（偽なら vx_ などをそのまま使う）</param>
+	/// <param name="move">work out the movement from speed and angle (false: use vx_ and the others as set)</param>
 	public void Update (bool move)
 	{
 		if (move) {
@@ -2092,7 +2092,7 @@ public class Fighter : GameObject
 		qvh_ = vh_;
 		frame_++;
 
-		// プロペラ
+		// propeller
 		if (propellerSpeed_ > 0) {
 			propellerCount_ += propellerSpeed_;
 			for (; propellerCount_ >= 100; propellerCount_ -= 100) {
@@ -2102,7 +2102,7 @@ public class Fighter : GameObject
 			propeller_ = PROPELLER_STOP;
 		}
 
-		// 脚の出し入れ
+		// landing gear
 		if (tireState_ > 0) {
 			tireDownRaio_ = AppData.ClampMax(tireDownRaio_ + 5, 100);
 			if (tireDownRaio_ == 100) {
@@ -2124,7 +2124,7 @@ public class Fighter : GameObject
 		enchantSlideFrame_++;
 	}
 
-	// 前の座標のずれを無くし、戦闘の開始に備える
+	// clears leftover movement before a battle starts
 	public void Ready ()
 	{
 		baseH_ = h_;
@@ -2135,7 +2135,7 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// 衝撃
+	// shock
 
 	public void SetShockRange ()
 	{
@@ -2167,7 +2167,7 @@ public class Fighter : GameObject
 		}
 	}
 
-	// 大きいものほど弾で揺れにくい
+	// bigger bodies are shaken less
 	public int GetReviseShock (int shock)
 	{
 		if (!IsMovable()) {
@@ -2176,7 +2176,7 @@ public class Fighter : GameObject
 		return shock * 100 / (100 + GetBodySize() * 50);
 	}
 
-	// 撃った反動で後ろに下がる
+	// recoil pushes it back
 	public void Reaction (int power)
 	{
 		float[] front = GetFrontVector();
@@ -2184,7 +2184,7 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// 描画の効果
+	// drawing effects
 
 	public void Shake ()
 	{
@@ -2209,12 +2209,12 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 一色で光らせる
+	/// Flashes in one colour.
 	/// </summary>
-	/// <param name="color">色</param>
-	/// <param name="length">フレーム数</param>
-	/// <param name="alpha">始めと終わりの濃さ</param>
-	/// <param name="cross">元の絵と重ねて描くか</param>
+	/// <param name="color">colour</param>
+	/// <param name="length">frames</param>
+	/// <param name="alpha">alpha at the start and the end</param>
+	/// <param name="cross">draw over the plain image</param>
 	public void SetSilhouette (int color, int length, int[] alpha, bool cross)
 	{
 		silhouette_ = true;
@@ -2225,7 +2225,7 @@ public class Fighter : GameObject
 		silhouetteCross_ = cross;
 	}
 
-	// 揺れによる描画位置のずれ {x, y}
+	// offset of the drawing from the shake {x, y}
 	public int[] GetCoordOffset ()
 	{
 		if (!shake_) {
@@ -2235,14 +2235,14 @@ public class Fighter : GameObject
 		return new int[] { shakeFrame_ % 2 == 0 ? amount : -amount, 0 };
 	}
 
-	// 影の濃さ（高いほど薄い）
+	// shadow alpha (fainter when higher)
 	public static int GetShadowAlpha (int h)
 	{
 		return AppData.Clamp(160 - h / 2, 0, 160);
 	}
 
 	/////////////////////////////
-	// 形状
+	// shape
 
 	public ShapeData GetShape ()
 	{
@@ -2255,7 +2255,7 @@ public class Fighter : GameObject
 		return null;
 	}
 
-	// 今の形状パターン（無ければ飛行、地上の順に探す）
+	// current shape pattern (else the flight, then the land pattern)
 	public ShapePattern GetShapePattern ()
 	{
 		ShapeData shape = GetShape();
@@ -2279,7 +2279,7 @@ public class Fighter : GameObject
 		}
 	}
 
-	// 絵を左右反転して描くか
+	// whether the image is drawn mirrored
 	public bool IsFlip ()
 	{
 		int baseDir = DIR_RIGHT;
@@ -2292,13 +2292,13 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 描画範囲 {x, y, 幅, 高さ}（位置からの相対）
+	/// Drawn rectangle {x, y, width, height} from the position.
 	/// </summary>
-	/// <param name="pattern">形状パターン</param>
-	/// <param name="coordType">座標系 TYPE_*（画面座標では上下をそのまま使う）</param>
-	/// <param name="scale">拡大率</param>
-	/// <param name="rotate">角度</param>
-	/// <param name="flip">左右反転</param>
+	/// <param name="pattern">shape pattern</param>
+	/// <param name="coordType">coordinate type TYPE_* (screen coordinates keep the rotation's sign)</param>
+	/// <param name="scale">scale</param>
+	/// <param name="rotate">angle</param>
+	/// <param name="flip">mirrored</param>
 	public static int[] GetRenderRect (ShapePattern pattern, int coordType, float scale, float rotate, bool flip)
 	{
 		if (pattern == null) {
@@ -2313,7 +2313,7 @@ public class Fighter : GameObject
 			x = -(x + w);
 		}
 		if (rotate != 0) {
-			// 回転した四隅を囲む
+			// box around the turned corners
 			double rad = rotate * Math.PI / 180;
 			if (coordType != TYPE_SCREEN) {
 				rad = -rad;
@@ -2349,7 +2349,7 @@ public class Fighter : GameObject
 		return GetRenderRect(GetShapePattern(), coordType_, scale / 100f, rotate_ - GetBaseRotate(), IsFlip());
 	}
 
-	// 画面上の範囲 {x, y, 幅, 高さ}（原点からの相対）
+	// rectangle on screen {x, y, width, height} from the origin
 	public int[] GetPerspectiveRect ()
 	{
 		int[] rect = GetRenderRect();
@@ -2357,7 +2357,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 当たり判定の辺 {x1, y1, x2, y2, 法線x, 法線y} の一覧（位置からの相対）
+	/// Edges of the hit area {x1, y1, x2, y2, normal x, normal y} from the position.
 	/// </summary>
 	public float[][] GetDomain ()
 	{
@@ -2389,7 +2389,7 @@ public class Fighter : GameObject
 		return list;
 	}
 
-	// 当たり判定を囲む範囲 {x, y, 幅, 高さ}
+	// box around the hit area {x, y, width, height}
 	public int[] GetDomainRect ()
 	{
 		float[][] domain = GetDomain();
@@ -2408,7 +2408,7 @@ public class Fighter : GameObject
 		return new int[] { (int)minX, (int)minY, (int)(maxX - minX), (int)(maxY - minY) };
 	}
 
-	// 左右の幅 {左, 右}（弾を避ける時に使う）
+	// width to each side {left, right} (used to dodge bullets)
 	public int[] GetWide ()
 	{
 		if (creature_ != null && creature_.wide_ != null && creature_.wide_.Length >= 2) {
@@ -2417,20 +2417,20 @@ public class Fighter : GameObject
 		return new int[] { 0, 0 };
 	}
 
-	// 台詞の吹き出しの位置 {x, y, h}
+	// position of the speech bubble {x, y, h}
 	public int[] GetFukidashiPosition ()
 	{
 		int[] rect = GetRenderRect();
 		return new int[] { (int)x_ + rect[0] + rect[2] / 2, (int)y_, (int)h_ - rect[1] };
 	}
 
-	// 描画の奥行き
+	// drawing depth
 	public int GetDepth ()
 	{
 		return depthOffset_ + (int)y_ * 200;
 	}
 
-	// 一番手前の奥行き（弾や吹き出しを重ねる）
+	// front-most depth (for bullets and bubbles on top)
 	public int GetFrontDepth ()
 	{
 		ShapePattern pat = GetShapePattern();
@@ -2439,7 +2439,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 描画するフレーム
+	/// Frame to draw.
 	/// </summary>
 	public int GetRenderFrame ()
 	{
@@ -2463,7 +2463,7 @@ public class Fighter : GameObject
 	private const int OBJTYPE_SHADOW = 12;
 
 	/// <summary>
-	/// Zソートに描画を登録する（apdat_.fighters_ に入っている時だけ描ける）
+	/// Adds the drawing to the z-sort list (only a fighter in apdat_.fighters_ can be drawn).
 	/// </summary>
 	public void Render (int ofsX, int ofsY)
 	{
@@ -2501,7 +2501,7 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// 搭載した武器の表示
+	// arms shown on the hardpoints
 
 	private void InitShapeParts ()
 	{
@@ -2535,9 +2535,9 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 武器をハードポイントに載せる
+	/// Puts the arms on the hardpoints.
 	/// </summary>
-	/// <param name="only">この武器だけ載せる（null なら全部）</param>
+	/// <param name="only">only this arms (null: all)</param>
 	public void SetShapeParts (Parts only)
 	{
 		for (int t = 0; t < shapeParts_.Length; t++) {
@@ -2577,7 +2577,7 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// 飛行機の可動部
+	// moving parts of an airplane
 
 	public void RotatePropeller (int speed)
 	{
@@ -2597,14 +2597,14 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 脚を出す(1)、そのまま(0)、しまう(-1)
+	/// Landing gear: lower (1), keep (0), raise (-1).
 	/// </summary>
 	public void SetTireState (int state)
 	{
 		tireState_ = state;
 	}
 
-	// タイヤの接地位置 {x, y} の一覧（位置からの相対）
+	// where the tyres touch the ground {x, y}, from the position
 	public int[][] GetTirePositions ()
 	{
 		if (airplane_ == null) {
@@ -2635,7 +2635,7 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// 飛行機雲
+	// vapour trail
 
 	public void InitVapour ()
 	{
@@ -2656,7 +2656,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 翼の端から飛行機雲を出す（古いものは消える）
+	/// Adds vapour from the wing tips (old points fade).
 	/// </summary>
 	public void AddVapour ()
 	{
@@ -2673,7 +2673,7 @@ public class Fighter : GameObject
 		AddVapourPoints(x_, y_, h_, VAPOUR_LIFE);
 	}
 
-	// 最初から後ろに伸びた飛行機雲を作る
+	// makes a trail already stretching behind
 	public void MakeInitialVapour ()
 	{
 		InitVapour();
@@ -2702,15 +2702,15 @@ public class Fighter : GameObject
 	}
 
 	/////////////////////////////
-	// 射撃
+	// shooting
 
-	// 弾を撃つ位置 {x, y} の一覧（形状の座標）
+	// where bullets leave {x, y}, in shape coordinates
 	private int[][] GetShotPoints (Parts parts, int[] caction)
 	{
 		Vector list = new Vector();
 		ShapePattern pat = GetShapePattern();
 		if (parts != null && pat != null) {
-			// 載せたハードポイントから撃つ
+			// from the hardpoints that carry it
 			for (int t = 0; t < shapeParts_.Length; t++) {
 				for (int i = 0; i < shapeParts_[t].Length; i++) {
 					if (shapeParts_[t][i] == parts && i < pat.points_[t].Length) {
@@ -2719,7 +2719,7 @@ public class Fighter : GameObject
 					}
 				}
 			}
-			// 機銃は銃口から撃つ
+			// guns fire from the muzzles
 			if (list.Size() == 0) {
 				ShapePoint[][] guns = pat.points_[ShapePoint.TYPE_GUN];
 				for (int i = 0; i < guns.Length; i++) {
@@ -2735,7 +2735,7 @@ public class Fighter : GameObject
 			}
 		}
 		if (list.Size() == 0) {
-			// 無ければ体の真ん中
+			// else from the middle of the body
 			int[] rect = GetRenderRect(100);
 			list.AddElement(new int[] { 0, rect[1] + rect[3] / 2 });
 		}
@@ -2747,7 +2747,7 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 射撃の予定を作る（shotScriptGroup_ に一斉射撃ごとに入る）
+	/// Plans the shots (shotScriptGroup_ gets one entry per volley).
 	/// </summary>
 	public void MakeShotScript (FieldUnit[] targets, SkillData skill, Parts parts, int[] caction)
 	{
@@ -2771,7 +2771,7 @@ public class Fighter : GameObject
 			setShot = caction[CreatureData.ACTDATA_SET_SHOT];
 			shotWait = caction[CreatureData.ACTDATA_SHOT_WAIT];
 		}
-		// スキルの弾数は10分の1単位
+		// a skill's shot count is in tenths
 		if (skill != null && skill.GetShotNum(this) != -1) {
 			bullets = bullets * skill.GetShotNum(this) / 10;
 		}
@@ -2808,9 +2808,9 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 射撃の予定をフレームごとに実行する
+	/// Runs the planned shots frame by frame.
 	/// </summary>
-	/// <returns>全部撃ち終わったか</returns>
+	/// <returns>whether every shot is done</returns>
 	public bool ExecuteShotScript (SkillData skill, Parts parts, int[] caction, int frame)
 	{
 		if (caction != null) {
@@ -2847,20 +2847,20 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 弾を1発撃つ
+	/// Fires one bullet.
 	/// </summary>
-	/// <param name="target">狙う相手</param>
-	/// <param name="targets">当たる相手</param>
-	/// <param name="x">撃つ位置（形状の座標）</param>
-	/// <param name="y">撃つ位置の奥行き</param>
-	/// <param name="h">撃つ位置の高さ</param>
-	/// <param name="depth">奥行きの補正</param>
-	/// <param name="dir">発射方式(0 ... 目標発射, 1 ... 正面発射)</param>
-	/// <param name="rotate">角度の補正</param>
-	/// <param name="influence">ダメージの影響力（%）</param>
-	/// <param name="number">何発目か</param>
-	/// <param name="delay">当たるまでの遅れ</param>
-	/// <param name="wait">次の弾までの間</param>
+	/// <param name="target">aimed opponent</param>
+	/// <param name="targets">opponents it can hit</param>
+	/// <param name="x">firing point (shape coordinates)</param>
+	/// <param name="y">depth of the firing point</param>
+	/// <param name="h">height of the firing point</param>
+	/// <param name="depth">depth revise</param>
+	/// <param name="dir">0 aims at the target, 1 fires to the front</param>
+	/// <param name="rotate">angle revise</param>
+	/// <param name="influence">damage influence (%)</param>
+	/// <param name="number">bullet number</param>
+	/// <param name="delay">delay before the hit</param>
+	/// <param name="wait">wait until the next bullet</param>
 	public Bullet Shot (Fighter target, Fighter[] targets, SkillData skill, Parts parts, int x, int y, int h, int depth, int dir, int rotate, int influence, int number, int delay, int wait)
 	{
 		float scale = scale_ / 100f;
@@ -2896,15 +2896,15 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// 弾に攻撃の情報を入れる
+	/// Fills a bullet with the attack info.
 	/// </summary>
-	/// <param name="index">この番号以降の相手に入れる</param>
+	/// <param name="index">first target index to fill</param>
 	public void SetBulletAttackInfo (int index, Bullet bullet, Parts parts, int[] cact)
 	{
 		bullet.attribute_ = GetAttackAttribute(parts, cact, actInfoSkill_);
 		bullet.armsBonus_ = (airplane_ != null && parts != null) ? airplane_.GetArmsBonus(parts) : 0;
 
-		// 不具合を起こす確率
+		// chances of bad enchants
 		int[] bad = new int[SkillData.BADENCHANT_MAX];
 		if (parts != null) {
 			SkillData.CalcBadEnchantRatio(bad, parts.GetData().badEnchantRatio_);
@@ -2942,18 +2942,18 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// ファイターに付いている効果（スキルかアイテムから付く）
+	/// An effect on a fighter, from a skill or an item.
 	/// </summary>
 	public class Enchant
 	{
-		public Fighter from_;		// 付けた者（無ければ null）
-		public int skillId_;		// スキル（アイテムなら -1）
-		public int itemId_;			// アイテム（スキルなら -1）
-		public int level_;			// 付けた時のスキルレベル
-		public int turn_;			// 残りターン（-1 は永続）
-		public int value_;			// 回数や吸収量のある効果の残り
-		public int iq_;				// 付けた者のIQ
-		public int useAuraLevel_;	// 付けた時のオーラの段階
+		public Fighter from_;		// giver, or null
+		public int skillId_;		// skill, -1 for an item
+		public int itemId_;			// item, -1 for a skill
+		public int level_;			// skill level when given
+		public int turn_;			// turns left (-1 lasts for ever)
+		public int value_;			// count or amount left of the effect
+		public int iq_;				// giver's IQ
+		public int useAuraLevel_;	// aura level when given
 
 		public Enchant ()
 		{
@@ -2996,7 +2996,7 @@ public class Fighter : GameObject
 			return GetItem().explain_;
 		}
 
-		// 効果の一覧
+		// the effects
 		public int[][][][] GetPotence ()
 		{
 			if (skillId_ != -1) {
