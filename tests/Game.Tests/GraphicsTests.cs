@@ -134,6 +134,9 @@ namespace Game.Tests
 			layout.Frame();
 			Assert.True(layout.IsEnd());
 			Assert.Equal(2, layout.GetHeight() / 12);
+			// Colour tags are not drawn and <br> breaks the line.
+			Assert.Equal(new[] { "text 0,0 ab", "text 0,12 c" },
+				Lines(g => TextLayout.Draw(g, "<co=255,0,0>ab</co><br>c", 0, 0, 100, 50, 0, 0, 0)));
 		}
 
 		[Fact]

@@ -18,7 +18,7 @@ namespace bririlin.unity.ui
 
 		public Balloon(string text, int borderColor)
 		{
-			text_ = text != null ? text : "";
+			text_ = text != null ? Font.Shown(text).Replace("<br>", "\n") : "";
 			borderColor_ = borderColor;
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 namespace bririlin.unity.ui
 {
@@ -66,7 +67,7 @@ namespace bririlin.unity.ui
 			}
 			int half = 0;
 			int full = 0;
-			foreach (char c in str)
+			foreach (char c in Shown(str))
 			{
 				if (c == '\n' || c == '\r')
 				{
@@ -82,6 +83,12 @@ namespace bririlin.unity.ui
 				}
 			}
 			return full * size_ + (half * size_ + 1) / 2;
+		}
+
+		/// <summary>Text as it is shown: the colour tags &lt;co=R,G,B&gt; and &lt;/co&gt; are not drawn.</summary>
+		internal static string Shown(string text)
+		{
+			return text.IndexOf("co", StringComparison.Ordinal) < 0 ? text : Regex.Replace(text, "</?co(=[^>]*)?>", "");
 		}
 
 		public void Dispose()

@@ -960,6 +960,7 @@ namespace bririlin.unity.ui
 			{
 				return;
 			}
+			text = Font.Shown(text);
 			float[] p = GetAnchorPositionF(x, y, font_.StringWidth(text), font_.GetHeight(), anchor);
 			Emit("text", MapRect(p[0], p[1], font_.StringWidth(text), font_.GetHeight()), text, false);
 		}
@@ -1005,7 +1006,7 @@ namespace bririlin.unity.ui
 			{
 				return;
 			}
-			string[] lines = text.Replace("\r", "").Split('\n');
+			string[] lines = text.Replace("\r", "").Replace("<br>", "\n").Split('\n');
 			int lineHeight = font_.GetHeight() + 2;
 			for (int i = 0; i < lines.Length; i++)
 			{

@@ -158,7 +158,7 @@ namespace bririlin.unity.ui
 		private static List<string> Wrap(string text, float width, Font font)
 		{
 			List<string> lines = new List<string>();
-			foreach (string para in text.Replace("\r", "").Split('\n'))
+			foreach (string para in Font.Shown(text).Replace("\r", "").Replace("<br>", "\n").Split('\n'))
 			{
 				StringBuilder line = new StringBuilder();
 				foreach (char c in para)
