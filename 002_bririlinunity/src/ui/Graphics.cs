@@ -26,10 +26,8 @@ namespace bririlin.unity.ui
 		public const int BOTTOM = 64;
 		public const int BASELINE = 128;
 
-		/// <summary>Render mode operators (SetRenderMode) and blend modes (PushBlendMode).</summary>
-		public const int RENDER_NORMAL = 0;
+		/// <summary>Additive render mode operator (SetRenderMode) and blend mode (PushBlendMode).</summary>
 		public const int RENDER_ADD = 1;
-		public const int BM_NORMAL = 0;
 		public const int BM_ADD = 1;
 
 		/// <summary>The Graphics of the draw pass in progress.</summary>

@@ -124,17 +124,6 @@ namespace bririlin.unity.ui
 			return new Image(texture, format, filter, name);
 		}
 
-		/// <summary>Loads from the engine's Resources folder (path without extension); a placeholder when absent.</summary>
-		internal static Image LoadResource(string path)
-		{
-			Texture2D texture = Resources.Load<Texture2D>(path);
-			if (texture == null)
-			{
-				texture = new Texture2D(PLACEHOLDER_SIZE, PLACEHOLDER_SIZE);
-			}
-			return new Image(texture, Format.Default, Filter.Default, path);
-		}
-
 		/// <summary>Width and height from a PNG header, or null.</summary>
 		private static int[] PngSize(byte[] data)
 		{

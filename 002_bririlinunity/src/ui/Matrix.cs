@@ -44,11 +44,6 @@ namespace bririlin.unity.ui
 			a_ = 1f; b_ = 0f; c_ = 0f; d_ = 1f; tx_ = 0f; ty_ = 0f;
 		}
 
-		public bool IsIdentity()
-		{
-			return a_ == 1f && b_ == 0f && c_ == 0f && d_ == 1f && tx_ == 0f && ty_ == 0f;
-		}
-
 		/// <summary>this = m * this (m applied after this).</summary>
 		internal void PostConcat(Matrix m)
 		{

@@ -131,7 +131,7 @@ namespace bririlin.unity.ui
 				{
 					if (names[i] != null && jar != null && jar.Exist(names[i]))
 					{
-						seb[i] = new Seb(this, jar.GetData(names[i]), names[i]);
+						seb[i] = new Seb(this, jar.GetData(names[i]));
 					}
 				}
 			}
@@ -148,7 +148,7 @@ namespace bririlin.unity.ui
 					// "name,loop" in an info file; numbered sounds play once.
 					string[] parts = names[i].Split(',');
 					int loop = parts.Length > 1 ? int.Parse(parts[1].Trim(), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture) : 1;
-					sound[i] = new SoundBase(parts[0].Trim(), loop);
+					sound[i] = new SoundBase(loop);
 				}
 			}
 		}

@@ -26,17 +26,15 @@ namespace bririlin.unity.ui
 		private const int SPRITE_LENGTH = 11;
 
 		private ResourceManager manager_;
-		private string name_;
 		/// <summary>[frame][layer] sprite arrays.</summary>
 		private int[][][] frames_;
 		private int layers_;
 		/// <summary>Animation frame advanced by Frame().</summary>
 		private int frame_;
 
-		public Seb(ResourceManager manager, byte[] data, string name)
+		public Seb(ResourceManager manager, byte[] data)
 		{
 			manager_ = manager;
-			name_ = name;
 			Parse(data != null ? Encoding.UTF8.GetString(data) : "");
 		}
 
@@ -381,11 +379,6 @@ namespace bririlin.unity.ui
 				}
 			}
 			g.PopClip();
-		}
-
-		public string GetName()
-		{
-			return name_;
 		}
 	}
 }

@@ -1,8 +1,8 @@
-// Sound is a device. This build has no sound output: a SoundBase keeps its name, loop count,
-// volume and play state, and plays nothing.
+// Sound is a device. This build has no sound output: a SoundBase keeps its loop count, volume
+// and play state, and plays nothing.
 namespace bririlin.unity.ui
 {
-	/// <summary>One sound of a resource manager. Plays nothing (no sound device here).</summary>
+	/// <summary>One sound of a resource manager. Plays nothing (no sound device here), so only its loop count is read.</summary>
 	public class SoundBase
 	{
 		public const int STATE_STOP = 0;
@@ -13,21 +13,14 @@ namespace bririlin.unity.ui
 		/// <summary>Loop count that never ends.</summary>
 		public const int LOOP_INFINITE = -1;
 
-		private string name_;
 		private int loop_;
 		private int volume_ = 255;
 		private bool mute_;
 		internal int state_ = STATE_READY;
 
-		public SoundBase(string name, int loop)
+		public SoundBase(int loop)
 		{
-			name_ = name;
 			loop_ = loop;
-		}
-
-		public string GetName()
-		{
-			return name_;
 		}
 
 		/// <summary>Times the sound is played; -1 loops until stopped.</summary>

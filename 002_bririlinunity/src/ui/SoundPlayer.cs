@@ -10,11 +10,9 @@ namespace bririlin.unity.ui
 	/// </summary>
 	public class SoundPlayer
 	{
-		/// <summary>Volume channels: 0 music, 1 effects.</summary>
-		public const int CHANNELS = 2;
-
 		private static SoundPlayer instance_;
 
+		/// <summary>Volume of each channel: 0 music, 1 effects.</summary>
 		private int[] volumes_ = { 255, 255 };
 		private List<SoundBase> playing_ = new List<SoundBase>();
 
