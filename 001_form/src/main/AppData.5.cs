@@ -366,7 +366,7 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
             } else if (FUKIDASHIPARAM[fukidashiId][FUKIDASHIPARAM_WARN] == 2) {
                 balloon.TextColor = bririlin.unity.ui.Graphics.GetColorOfRGB(55, 75, 255);
             }
-            balloon.Draw(g, (int)x, (int)fukiY);
+            balloon.Draw(g, x, fukiY);
         }
     }
     public void DrawFukidashiImage(bririlin.unity.ui.Graphics g, float x, float y, int fukidashiId, int time, bool clamp) {
