@@ -1761,8 +1761,6 @@ namespace main
                 this.characters_ = this.AdjustDataList(this.characters_, 0);
             }
             this.eventNum_ = new int[this.eventData_ == null ? 0 : this.eventData_.Length];
-            this.hangar_ = new Hangar();
-            this.hangar_.NewGame();
             this.members_ = new Vector();
             this.airplanes_ = new Vector();
             this.salvageAirplanes_ = new Vector();
@@ -1819,6 +1817,9 @@ namespace main
                     this.items_[j].NewGame();
                 }
             }
+            // the starting floors are built last: building updates the store from the lists above
+            this.hangar_ = new Hangar();
+            this.hangar_.NewGame();
             this.InitCheckScriptData();
         }
 
