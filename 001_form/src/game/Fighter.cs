@@ -2060,7 +2060,7 @@ public class Fighter : GameObject
 	public void UpdateUpDown ()
 	{
 		upDownAngle_++;
-		if (IsFlying()) {
+		if (IsFlying() || area_ == CreatureData.AREA_SKY) {
 			h_ = baseH_ + (float)Math.Sin(upDownAngle_ * 6 * Math.PI / 180) * 2;
 		}
 	}
