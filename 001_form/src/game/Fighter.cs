@@ -130,7 +130,7 @@ public class Fighter : GameObject
 	// propeller frame when stopped
 	public const int PROPELLER_STOP = 3;
 
-	// life of a vapour trail point
+	// pieces of a trail made at once
 	public const int VAPOUR_LIFE = 12;
 
 	// longest crash animation
@@ -249,7 +249,7 @@ public class Fighter : GameObject
 	/////////////////////////////
 	// vapour trail
 	private bool vapour_;
-	private Vector vapours_;
+	private int[][] lastVapour_;		// wing tips at the last AddVapour
 
 	/// <summary>
 	/// An empty fighter.
@@ -290,7 +290,6 @@ public class Fighter : GameObject
 		shapeFrame_ = new int[0][];
 		shapeLoaded_ = new bool[0][];
 		shapeReload_ = new int[0][];
-		vapours_ = new Vector();
 		scale_ = 100;
 		alpha_ = 255;
 		visible_ = true;
@@ -386,7 +385,6 @@ public class Fighter : GameObject
 		tireRoll_ = copy.tireRoll_;
 		tireState_ = copy.tireState_;
 		subduction_ = copy.subduction_;
-		vapours_ = new Vector();
 	}
 
 	/// <summary>
@@ -477,7 +475,7 @@ public class Fighter : GameObject
 		badEnchantRatioNum_ = 0;
 		Util.ArrayInit(badEnchantRatio_, 0);
 		vapour_ = false;
-		vapours_.RemoveAllElements();
+		lastVapour_ = null;
 		ClearActionInfo();
 	}
 
@@ -2639,7 +2637,7 @@ public class Fighter : GameObject
 
 	public void InitVapour ()
 	{
-		vapours_.RemoveAllElements();
+		lastVapour_ = null;
 	}
 
 	public void SetVapour (bool vapour)
@@ -2656,24 +2654,29 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// Adds vapour from the wing tips (old points fade).
+	/// Draws vapour from the wing tips: one trail piece (apdat_.AddVapour) per tip, from where
+	/// the tip was last time to where it is now.
 	/// </summary>
 	public void AddVapour ()
 	{
-		for (int i = vapours_.Size() - 1; i >= 0; i--) {
-			float[] v = (float[])vapours_.ElementAt(i);
-			v[3] -= 1;
-			if (v[3] <= 0) {
-				vapours_.RemoveElementAt(i);
-			}
-		}
 		if (!vapour_) {
 			return;
 		}
-		AddVapourPoints(x_, y_, h_, VAPOUR_LIFE);
+		int[][] now = GetVapourPoints(x_, y_, h_);
+		if (lastVapour_ != null && lastVapour_.Length == now.Length) {
+			for (int i = 0; i < now.Length; i++) {
+				int[] a = lastVapour_[i];
+				int[] b = now[i];
+				apdat_.AddVapour(GetViewport(), a[0], a[1], a[2], a[3], b[0], b[1], b[2], b[3], scale_, 0);
+			}
+		}
+		lastVapour_ = now;
 	}
 
-	// makes a trail already stretching behind
+	/// <summary>
+	/// Makes a trail that already reaches back along the way it flies, older pieces further
+	/// behind.
+	/// </summary>
 	public void MakeInitialVapour ()
 	{
 		InitVapour();
@@ -2681,24 +2684,42 @@ public class Fighter : GameObject
 			return;
 		}
 		float[] move = GetMoveVectorBase();
-		for (int i = VAPOUR_LIFE - 1; i >= 1; i--) {
-			AddVapourPoints(x_ - move[0] * i, y_ - move[1] * i, h_ - move[2] * i, VAPOUR_LIFE - i);
+		if (move[0] == 0 && move[1] == 0 && move[2] == 0) {
+			// a still fighter trails one step of its facing
+			move = GetFrontVector();
 		}
+		for (int step = VAPOUR_LIFE; step >= 1; step--) {
+			int[][] a = GetVapourPoints(x_ - move[0] * step, y_ - move[1] * step, h_ - move[2] * step);
+			int[][] b = GetVapourPoints(x_ - move[0] * (step - 1), y_ - move[1] * (step - 1), h_ - move[2] * (step - 1));
+			for (int i = 0; i < a.Length; i++) {
+				apdat_.AddVapour(GetViewport(), a[i][0], a[i][1], a[i][2], a[i][3], b[i][0], b[i][1], b[i][2], b[i][3], scale_, step);
+			}
+		}
+		lastVapour_ = GetVapourPoints(x_, y_, h_);
 	}
 
-	private void AddVapourPoints (float x, float y, float h, int life)
+	// wing tip positions {x, y, h, depth} for a fighter at x, y, h
+	private int[][] GetVapourPoints (float x, float y, float h)
 	{
 		ShapePattern pat = GetShapePattern();
 		if (pat == null) {
-			return;
+			return new int[0][];
 		}
 		ShapePoint[][] points = pat.points_[ShapePoint.TYPE_VAPOUR];
 		float scale = scale_ / 100f;
 		float sign = IsFlip() ? -1f : 1f;
+		int depth = depthOffset_ + (int)y * 200;
+		int[][] result = new int[points.Length][];
 		for (int i = 0; i < points.Length; i++) {
 			ShapePoint point = points[i][0];
-			vapours_.AddElement(new float[] { x + point.x_ * scale * sign, y, h - point.y_ * scale, life });
+			result[i] = new int[] {
+				(int)(x + point.x_ * scale * sign),
+				(int)y,
+				(int)(h - point.y_ * scale),
+				depth + point.GetDepth(pat)
+			};
 		}
+		return result;
 	}
 
 	/////////////////////////////
