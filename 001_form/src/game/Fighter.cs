@@ -2459,6 +2459,7 @@ public class Fighter : GameObject
 
 	private const int OBJTYPE_FIGHTER = 11;
 	private const int OBJTYPE_SHADOW = 12;
+	private const int OBJTYPE_PARTS = 13;
 
 	/// <summary>
 	/// Adds the drawing to the z-sort list (only a fighter in apdat_.fighters_ can be drawn).
@@ -2487,6 +2488,7 @@ public class Fighter : GameObject
 			}
 		}
 		apdat_.InsertGameObject(0, OBJTYPE_FIGHTER, id, depth, -1, GetRenderFrame(), x + offset[0], y + offset[1], 0, -1, scaleX, scale_, rotate, 0, 0, alpha, blend);
+		RenderShapeParts(x + offset[0], y + offset[1], depth, scaleX, rotate, alpha, blend);
 		if (shadow_) {
 			int shadowFrame = -1;
 			if (airplane_ != null) {
@@ -2495,6 +2497,42 @@ public class Fighter : GameObject
 				shadowFrame = GetRenderFrame();
 			}
 			apdat_.InsertGameObject(0, OBJTYPE_SHADOW, id, depth - 1000, -1, shadowFrame, x, ofsY + (int)y_ - shadowAltitude_, 0, -1, scaleX, scale_, 0f, 0, 0, alpha_, 0);
+		}
+	}
+
+	// draws the arms loaded on the rails, pylons and bays
+	private void RenderShapeParts (int x, int y, int depth, int scaleX, float rotate, int alpha, int blend)
+	{
+		ShapePattern pat = GetShapePattern();
+		if (pat == null) {
+			return;
+		}
+		float scale = scale_ / 100f;
+		double rad = rotate * Math.PI / 180;
+		float cos = (float)Math.Cos(rad);
+		float sin = (float)Math.Sin(rad);
+		for (int k = 0; k < PartsData.HARDPOINT.Length; k++) {
+			int type = PartsData.HARDPOINT[k];
+			for (int i = 0; i < shapeParts_[type].Length && i < pat.points_[type].Length; i++) {
+				Parts parts = shapeParts_[type][i];
+				if (parts == null || !shapeLoaded_[type][i]) {
+					continue;
+				}
+				PartsData data = parts.GetData();
+				if (data.image_ == -1) {
+					continue;
+				}
+				ShapePoint point = pat.points_[type][i][0];
+				int[] off = data.GetOffset(type);
+				float px = (point.x_ + off[0]) * scale;
+				float py = (point.y_ + off[1]) * scale;
+				if (scaleX < 0) {
+					px = -px;
+				}
+				int rx = x + (int)(px * cos - py * sin);
+				int ry = y + (int)(px * sin + py * cos);
+				apdat_.InsertGameObject(0, OBJTYPE_PARTS, -1, depth + point.GetDepth(pat), data.image_, shapeFrame_[type][i], rx, ry, 0, -1, scaleX, scale_, rotate, 0, 0, alpha, blend);
+			}
 		}
 	}
 
@@ -2566,7 +2604,7 @@ public class Fighter : GameObject
 						continue;
 					}
 					shapeParts_[type][i] = parts;
-					shapeFrame_[type][i] = hardpoint[k];
+					shapeFrame_[type][i] = 0;
 					shapeLoaded_[type][i] = parts.useNum_ > 0;
 					break;
 				}
