@@ -2513,6 +2513,9 @@ public class Fighter : GameObject
 		float sin = (float)Math.Sin(rad);
 		for (int k = 0; k < PartsData.HARDPOINT.Length; k++) {
 			int type = PartsData.HARDPOINT[k];
+			if (type >= shapeParts_.Length) {
+				continue;
+			}
 			for (int i = 0; i < shapeParts_[type].Length && i < pat.points_[type].Length; i++) {
 				Parts parts = shapeParts_[type][i];
 				if (parts == null || !shapeLoaded_[type][i]) {
@@ -2599,6 +2602,9 @@ public class Fighter : GameObject
 					continue;
 				}
 				int type = PartsData.HARDPOINT[k];
+				if (type >= shapeParts_.Length) {
+					continue;
+				}
 				for (int i = 0; i < shapeParts_[type].Length; i++) {
 					if (shapeParts_[type][i] != null) {
 						continue;
