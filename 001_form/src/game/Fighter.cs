@@ -821,9 +821,9 @@ public class Fighter : GameObject
 				if (SkillData.CheckCommand(cmdId, SkillData.CMDFLAG_ACTION)) {
 					continue;
 				}
+				// the timing is checked even when there are no terms
 				int[][][] term = p < terms.Length ? terms[p] : null;
-				if (term != null && term.Length > 0
-						&& SkillData.CheckTermPotence(this, term, actInfoCategory_, actInfoTarget_, null, actInfoTargetCategory_, timing, termTiming) != 1) {
+				if (SkillData.CheckTermPotence(this, term, actInfoCategory_, actInfoTarget_, null, actInfoTargetCategory_, timing, termTiming) != 1) {
 					continue;
 				}
 				int[] v = SkillData.GetPotentValue(enchant.from_, enchant.iq_, potence[p], 1, skill, enchant.level_, enchant.useAuraLevel_, item);
