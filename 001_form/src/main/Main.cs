@@ -78,6 +78,8 @@ namespace main
                     inf.Close();
                 }
             }
+            //マスターデータの読み込み
+            appData.LoadMasterData();
             if(string.Empty.Equals(system.form.LoginForm.GetKey()))
             {
                 system.form.LoginForm.SetKey();
