@@ -184,9 +184,9 @@ namespace bririlin.unity.form
 		}
 
 		/// <summary>Frames drawn in the last whole second.</summary>
-		public float GetFps()
+		public int GetFps()
 		{
-			return fps_;
+			return (int)fps_;
 		}
 
 		/// <summary>While paused the forms are drawn but not updated.</summary>

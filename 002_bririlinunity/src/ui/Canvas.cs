@@ -98,10 +98,15 @@ namespace bririlin.unity.ui
 			return surfaceManager_;
 		}
 
-		/// <summary>Opens the page in the device's browser.</summary>
-		public static void OpenBrowser(string url)
+		/// <summary>Opens the page in the device's browser; false when there is no address to open.</summary>
+		public static bool OpenBrowser(string url)
 		{
+			if (string.IsNullOrEmpty(url))
+			{
+				return false;
+			}
 			UnityEngine.Application.OpenURL(url);
+			return true;
 		}
 
 #region Screen

@@ -57,8 +57,21 @@ namespace bririlin.unity.util {
 			elementData[--size_] = null;
 		}
 
+		public void SetElementAt(object obj, int index) {
+			if (index < 0 || index >= size_) throw new ArgumentOutOfRangeException("index");
+			elementData[index] = obj;
+		}
+
 		public void RemoveAllElements() {
 			Array.Clear(elementData, 0, size_);
+			size_ = 0;
+		}
+
+		/// <summary>
+		/// Empties the list but keeps its storage (the old entries stay referenced until
+		/// overwritten).
+		/// </summary>
+		public void RemoveAllElementsKeep() {
 			size_ = 0;
 		}
 	}
@@ -90,6 +103,13 @@ namespace bririlin.unity.util {
 			if (index < 0 || index >= size_) throw new ArgumentOutOfRangeException("index");
 			Array.Copy(elementData_, index + 1, elementData_, index, size_ - index - 1);
 			elementData_[--size_] = default(T);
+		}
+
+		public bool Contains(T obj) {
+			for (int i = 0; i < size_; i++) {
+				if (Equals(elementData_[i], obj)) return true;
+			}
+			return false;
 		}
 
 		public bool RemoveElement(T obj) {

@@ -70,6 +70,42 @@ namespace bririlin.unity.m3d4.util3d {
 		}
 
 		/// <summary>
+		/// Sets the view transform of an eye at pos looking at the point look: in view space z runs
+		/// along the line of sight (depth is positive in front), x to the right and y downwards
+		/// (screen order), up giving the upward direction.
+		/// </summary>
+		public void LookAt(Vector3D pos, Vector3D look, Vector3D up) {
+			float zx = look.x_ - pos.x_, zy = look.y_ - pos.y_, zz = look.z_ - pos.z_;
+			float len = FastMath.Sqrt(zx * zx + zy * zy + zz * zz);
+			if (len > 0) {
+				zx /= len;
+				zy /= len;
+				zz /= len;
+			}
+			// x = z cross up, y = z cross x
+			float xx = zy * up.z_ - zz * up.y_, xy = zz * up.x_ - zx * up.z_, xz = zx * up.y_ - zy * up.x_;
+			len = FastMath.Sqrt(xx * xx + xy * xy + xz * xz);
+			if (len > 0) {
+				xx /= len;
+				xy /= len;
+				xz /= len;
+			}
+			float yx = zy * xz - zz * xy, yy = zz * xx - zx * xz, yz = zx * xy - zy * xx;
+			m_ = new float[] {
+				xx, xy, xz, -(xx * pos.x_ + xy * pos.y_ + xz * pos.z_),
+				yx, yy, yz, -(yx * pos.x_ + yy * pos.y_ + yz * pos.z_),
+				zx, zy, zz, -(zx * pos.x_ + zy * pos.y_ + zz * pos.z_)
+			};
+		}
+
+		/// <summary>
+		/// Copies the 3x4 matrix row by row (translation last in each row) into dst[0..11].
+		/// </summary>
+		public void Get(float[] dst) {
+			System.Array.Copy(m_, dst, 12);
+		}
+
+		/// <summary>
 		/// dst = this transform applied to the point src (dst may be src).
 		/// </summary>
 		public void TransVector(Vector3D src, Vector3D dst) {
