@@ -17,6 +17,7 @@ namespace bririlin.unity.ui
 			UnityEngine.KeyCode.Return, UnityEngine.KeyCode.Space,
 			UnityEngine.KeyCode.F1, UnityEngine.KeyCode.F2,
 			UnityEngine.KeyCode.Escape,
+			UnityEngine.KeyCode.N,
 		};
 		private static readonly int[] KEY_BITS = {
 			(int)Keys.Up, (int)Keys.Down,
@@ -24,6 +25,7 @@ namespace bririlin.unity.ui
 			(int)Keys.Select, (int)Keys.Select,
 			(int)Keys.Soft1, (int)Keys.Soft2,
 			(int)Keys.Back,
+			bririlin.unity.util.IKeyboardCode.KEY_N,
 		};
 
 		private static float lastX_;
