@@ -1,4 +1,3 @@
-using Lst=bririlin.unity.util.Lst;
 using System;
 using bririlin.unity.form;
 using bririlin.unity.graphics;
