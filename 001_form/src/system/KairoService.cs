@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.Json.Nodes;
 using java.io;
+using bririlin.unity.io;
 using bririlin.unity.system;
 using bririlin.unity.util;
 using game;
@@ -120,12 +121,32 @@ namespace system
 				return;
 			}
 			ByteArrayInputStream stream = new ByteArrayInputStream(data);
-			string[] arguments = new string[StreamUtil.ReadInt(stream)];
+			int count = StreamUtil.ReadInt(stream);
+			if (count == 0)
+			{
+				return;
+			}
+			string[] arguments = new string[count];
 			for (int i = 0; i < arguments.Length; i++)
 			{
 				arguments[i] = StreamUtil.ReadString(stream);
 			}
 			arguments_ = arguments;
+		}
+
+		/// <summary>
+		/// The arguments to keep with the game (what LoadGame reads); none when not read yet.
+		/// </summary>
+		public byte[] SaveGame()
+		{
+			ByteArrayOutputStream stream = new ByteArrayOutputStream();
+			string[] arguments = arguments_ ?? new string[0];
+			StreamUtil.WriteInt(stream, arguments.Length);
+			foreach (string argument in arguments)
+			{
+				StreamUtil.WriteString(stream, argument);
+			}
+			return stream.ToByteArray();
 		}
 
 		// reads the arguments from the server once; none when it cannot be reached

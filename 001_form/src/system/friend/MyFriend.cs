@@ -56,6 +56,11 @@ namespace system.friend
 			return null;
 		}
 
+		public Friend GetFriend(long friendId)
+		{
+			return GetFriend(friendId.ToString());
+		}
+
 		/// <summary>
 		/// How many friends the player of this friend id has (with apply, their applications
 		/// too).

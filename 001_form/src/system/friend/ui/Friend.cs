@@ -18,6 +18,11 @@ namespace system.friend.ui
 		public SecureString name_;
 		public SecureInt state_;
 
+		public Friend()
+			: this("", "", 0)
+		{
+		}
+
 		public Friend(string friendId, string name, int state)
 		{
 			friendId_ = new SecureString(friendId);
