@@ -53,6 +53,7 @@ namespace host
 				}
 			}
 			Application.persistentDataPath = save;
+			GameServer.Server.Start(Path.Combine(save, "server.json"));
 
 			new GameObject("Main").AddComponent<main.Main>();
 
