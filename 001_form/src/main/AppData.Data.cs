@@ -1,4 +1,6 @@
 using data;
+using bririlin.unity.io;
+using bririlin.unity.ui;
 using bririlin.unity.util;
 
 namespace main
@@ -81,6 +83,18 @@ namespace main
 			this.gameData_ = LoadMasterTable("game", (i, s) => new GameData(s));
 			this.campaignData_ = LoadMasterTable("campaign", (i, s) => new CampaignData(s));
 			this.trialData_ = LoadMasterTable("trial", (i, s) => new TrialData(s));
+		}
+
+		/// <summary>
+		/// Loads the common images and sprite sheets (record 1) and the residents' (record 2), the
+		/// records RecordStoreResume reloads them from.
+		/// </summary>
+		public void LoadCommonResources()
+		{
+			this.resCom_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
+			this.resCom_.Load(RecordStore.ReadRecord(1, 1), 3);
+			this.resResident_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
+			this.resResident_.Load(RecordStore.ReadRecord(1, 2), 3);
 		}
 	}
 }

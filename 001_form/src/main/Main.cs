@@ -80,6 +80,7 @@ namespace main
             }
             //マスターデータの読み込み
             appData.LoadMasterData();
+            appData.LoadCommonResources();
             if(string.Empty.Equals(system.form.LoginForm.GetKey()))
             {
                 system.form.LoginForm.SetKey();

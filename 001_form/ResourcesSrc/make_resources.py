@@ -1,0 +1,77 @@
+# Builds the resource archives (zip, as JarInflater reads them) under 001_form/Resources/:
+#   records/N.bytes  resource record N of RecordStore store 1
+#   NAME.bytes       a named archive (JarInflater("NAME"), Storage.Read(3, false, "NAME"))
+# Every archive is made here from the lists below, with fixed dates and order, so a rerun gives
+# the same bytes: python3 001_form/ResourcesSrc/make_resources.py
+# The art is a placeholder: one blank 16x16 PNG and one blank sprite sheet, listed once a slot.
+import os, struct, zipfile, zlib
+
+RES = os.path.join(os.path.dirname(os.path.abspath(__file__)), "..", "Resources")
+
+
+def blank_png(w=16, h=16):
+    def chunk(kind, data):
+        return struct.pack(">I", len(data)) + kind + data + struct.pack(">I", zlib.crc32(kind + data) & 0xffffffff)
+    raw = b"".join(b"\x00" + b"\x00\x00\x00\x00" * w for _ in range(h))
+    return (b"\x89PNG\r\n\x1a\n" + chunk(b"IHDR", struct.pack(">IIBBBBB", w, h, 8, 6, 0, 0, 0))
+            + chunk(b"IDAT", zlib.compress(raw, 9)) + chunk(b"IEND", b""))
+
+
+PNG = blank_png()
+# one frame: a 16x16 sprite of image 0 on layer 0; layers 1-3 empty
+SEB = b"layers 4\n0,0,0,16,16\n"
+
+
+def listing(name, count):
+    return ("\n".join([name] * count) + "\n").encode("utf-8")
+
+
+def images_and_sebs(img_count, seb_count, img_infos=("img.inf",), seb_infos=("seb.inf",)):
+    files = {"blank.png": PNG, "blank.seb": SEB}
+    for info in img_infos:
+        files[info] = listing("blank.png", img_count)
+    for info in seb_infos:
+        files[info] = listing("blank.seb", seb_count)
+    return files
+
+
+ARCHIVES = {
+    # 0: the text tables read by Main.OnCreate (Language); empty: every text shows as written
+    "records/0.bytes": {"text.txt": b"", "softkey.txt": b""},
+    # 1: the common images and sprite sheets (resCom_)
+    "records/1.bytes": images_and_sebs(256, 256),
+    # 2: the residents (resResident_)
+    "records/2.bytes": images_and_sebs(64, 64),
+    # 3: event pictures, imgN.inf / sebN.inf for event N (SubForm resEvents_)
+    "records/3.bytes": images_and_sebs(16, 16, ["img%d.inf" % i for i in range(7)], ["seb%d.inf" % i for i in range(7)]),
+    # 4: stage images, by the names in stageImageFiles_
+    "records/4.bytes": {"blank.png": PNG},
+    # 5: shape data (NAME.bin), by the names in airplaneShapeFiles_ / creatureShapeFiles_
+    "records/5.bytes": {},
+    # 23: lobby (resLobby_); 24: lottery (resLottery_); both also open img2.inf
+    "records/23.bytes": images_and_sebs(32, 32, ("img.inf", "img2.inf")),
+    "records/24.bytes": images_and_sebs(32, 32, ("img.inf", "img2.inf")),
+    # airplane and creature images, by the names in airplaneImageFiles_ / creatureImageFiles_
+    "airplane.bytes": {"blank.png": PNG},
+    "creature.bytes": {"blank.png": PNG},
+    # the surfaces' images (SurfaceManager: GameView, GamePad)
+    "system.dat.bytes": {"buttoneffect.png": PNG, "notes.png": PNG, "gamepad.png": PNG},
+    # friend and billing screens (FriendForm, TapjoyForm)
+    "friend.dat.bytes": images_and_sebs(16, 16),
+    "billing.dat.bytes": images_and_sebs(16, 16),
+}
+
+
+def write_zip(path, files):
+    os.makedirs(os.path.dirname(path), exist_ok=True)
+    with zipfile.ZipFile(path, "w") as z:
+        for name in sorted(files):
+            info = zipfile.ZipInfo(name, date_time=(1980, 1, 1, 0, 0, 0))
+            info.compress_type = zipfile.ZIP_DEFLATED
+            info.external_attr = 0o644 << 16
+            z.writestr(info, files[name])
+
+
+for rel, files in ARCHIVES.items():
+    write_zip(os.path.join(RES, rel), files)
+    print(rel, len(files), "files")
