@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 
+using bririlin.unity.graphics;
 using bririlin.unity.util;
 
 namespace bririlin.unity.ui
@@ -25,10 +26,8 @@ namespace bririlin.unity.ui
 		public const int BOTTOM = 64;
 		public const int BASELINE = 128;
 
-		/// <summary>Render mode operators (SetRenderMode) and blend modes (PushBlendMode).</summary>
-		public const int RENDER_NORMAL = 0;
+		/// <summary>Additive render mode operator (SetRenderMode) and blend mode (PushBlendMode).</summary>
 		public const int RENDER_ADD = 1;
-		public const int BM_NORMAL = 0;
 		public const int BM_ADD = 1;
 
 		/// <summary>The Graphics of the draw pass in progress.</summary>
@@ -342,6 +341,13 @@ namespace bririlin.unity.ui
 			y = 0;
 		}
 
+		public void BeginLocalCoordination(ref float x, ref float y)
+		{
+			PushMatrix(Matrix.Translate(x, y));
+			x = 0f;
+			y = 0f;
+		}
+
 		public void EndLocalCoordination()
 		{
 			PopMatrix();
@@ -428,6 +434,10 @@ namespace bririlin.unity.ui
 			blendModeStack_.Clear();
 			flipMode_ = 0;
 			fontStack_.Clear();
+			if (mesh_ != null)
+			{
+				mesh_.Reset();
+			}
 		}
 
 		public static Graphics GetCurrent()
@@ -948,8 +958,20 @@ namespace bririlin.unity.ui
 			{
 				return;
 			}
+			text = Font.Shown(text);
 			float[] p = GetAnchorPositionF(x, y, font_.StringWidth(text), font_.GetHeight(), anchor);
 			Emit("text", MapRect(p[0], p[1], font_.StringWidth(text), font_.GetHeight()), text, false);
+		}
+
+		/// <summary>Draws a number as text.</summary>
+		public void DrawString(long value, float x, float y)
+		{
+			DrawString(value.ToString(CultureInfo.InvariantCulture), x, y, 0);
+		}
+
+		public void DrawString(long value, float x, float y, int anchor)
+		{
+			DrawString(value.ToString(CultureInfo.InvariantCulture), x, y, anchor);
 		}
 
 		/// <summary>Draws with a localized font spec "size,dx,dy" (each part optional, dx/dy relative).</summary>
@@ -982,7 +1004,7 @@ namespace bririlin.unity.ui
 			{
 				return;
 			}
-			string[] lines = text.Replace("\r", "").Split('\n');
+			string[] lines = text.Replace("\r", "").Replace("<br>", "\n").Split('\n');
 			int lineHeight = font_.GetHeight() + 2;
 			for (int i = 0; i < lines.Length; i++)
 			{
