@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using data;
 using bririlin.unity.io;
 using bririlin.unity.ui;
@@ -58,6 +59,7 @@ namespace main
 			this.skillData_ = LoadMasterTable("skill", (i, s) => new SkillData(s));
 			this.jobData_ = LoadMasterTable("job", (i, s) => new JobData(i, s));
 			this.itemData_ = LoadMasterTable("item", (i, s) => new ItemData(s));
+			BuildItemTables();
 			this.bulletData_ = LoadMasterTable("bullet", (i, s) => new BulletData(i, s));
 			this.reinforceGroupData_ = LoadMasterTable("reinforce_group", (i, s) => new ReinforceGroupData(s));
 			this.partsCategoryData_ = LoadMasterTable("parts_category", (i, s) => new PartsCategoryData(s));
@@ -83,6 +85,102 @@ namespace main
 			this.gameData_ = LoadMasterTable("game", (i, s) => new GameData(s));
 			this.campaignData_ = LoadMasterTable("campaign", (i, s) => new CampaignData(s));
 			this.trialData_ = LoadMasterTable("trial", (i, s) => new TrialData(s));
+			BuildDataTables();
+		}
+
+		/// <summary>
+		/// A game.Item for each item and quality (qualities 0 to QUALITY_MAX for an item with
+		/// qualities, else 0 alone): items_ in id order, itemIndexTable_[id][quality] its index
+		/// there, itemTable_[id][quality] the item; and itemDataTable_ by category.
+		/// </summary>
+		private void BuildItemTables()
+		{
+			List<game.Item> items = new List<game.Item>();
+			this.itemIndexTable_ = new int[this.itemData_.Length][];
+			for (int i = 0; i < this.itemData_.Length; i++)
+			{
+				if (this.itemData_[i] != null)
+				{
+					this.itemIndexTable_[i] = new int[this.itemData_[i].IsQuality() ? ItemData.QUALITY_MAX + 1 : 1];
+					for (int q = 0; q < this.itemIndexTable_[i].Length; q++)
+					{
+						this.itemIndexTable_[i][q] = items.Count;
+						items.Add(null);
+					}
+				}
+			}
+			// Item.Init takes its index from itemIndexTable_, so the items are made after it is laid.
+			this.items_ = items.ToArray();
+			this.itemTable_ = new game.Item[this.itemData_.Length][];
+			List<ItemData>[] categories = NewLists<ItemData>(ItemData.CATEGORY_END);
+			for (int i = 0; i < this.itemData_.Length; i++)
+			{
+				if (this.itemData_[i] == null)
+				{
+					continue;
+				}
+				this.itemTable_[i] = new game.Item[this.itemIndexTable_[i].Length];
+				for (int q = 0; q < this.itemTable_[i].Length; q++)
+				{
+					this.itemTable_[i][q] = new game.Item(this.itemData_[i], q);
+					this.items_[this.itemIndexTable_[i][q]] = this.itemTable_[i][q];
+				}
+				categories[this.itemData_[i].category_].Add(this.itemData_[i]);
+			}
+			this.itemDataTable_ = ToArrays(categories);
+		}
+
+		/// <summary>
+		/// Parts by category, areas by base landform, skills by priority and by aura group, and
+		/// the tools (toolCafes_).
+		/// </summary>
+		private void BuildDataTables()
+		{
+			List<PartsData>[] parts = NewLists<PartsData>(this.partsCategoryData_.Length);
+			foreach (PartsData p in this.partsData_)
+			{
+				if (p != null) parts[p.category_].Add(p);
+			}
+			this.partsDataTable_ = ToArrays(parts);
+			List<AreaData>[] areas = NewLists<AreaData>(AreaData.LANDFORM_END);
+			foreach (AreaData a in this.areaData_)
+			{
+				if (a != null) areas[a.baseLandform_].Add(a);
+			}
+			this.landformAreas_ = ToArrays(areas);
+			List<SkillData> skills = new List<SkillData>();
+			List<SkillData>[] auras = NewLists<SkillData>(SkillData.AURAGROUP_MAX);
+			foreach (SkillData skill in this.skillData_)
+			{
+				if (skill == null) continue;
+				skills.Add(skill);
+				if (0 <= skill.auraGroup_ && skill.auraGroup_ < auras.Length) auras[skill.auraGroup_].Add(skill);
+			}
+			// by priority, equal priorities in id order
+			skills.Sort((a, b) => a.priority_ != b.priority_ ? a.priority_.CompareTo(b.priority_) : a.id_.CompareTo(b.id_));
+			this.sortedSkillData_ = skills.ToArray();
+			this.auraSkillData_ = ToArrays(auras);
+			this.toolCafes_ = this.itemDataTable_[ItemData.CATEGORY_ITEM];
+		}
+
+		private static List<T>[] NewLists<T>(int count)
+		{
+			List<T>[] lists = new List<T>[count];
+			for (int i = 0; i < count; i++)
+			{
+				lists[i] = new List<T>();
+			}
+			return lists;
+		}
+
+		private static T[][] ToArrays<T>(List<T>[] lists)
+		{
+			T[][] arrays = new T[lists.Length][];
+			for (int i = 0; i < lists.Length; i++)
+			{
+				arrays[i] = lists[i].ToArray();
+			}
+			return arrays;
 		}
 
 		/// <summary>
