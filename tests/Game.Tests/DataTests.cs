@@ -47,7 +47,7 @@ namespace Game.Tests
 			Assert.Equal(1, appData.stageData_[3].area_);
 			// Each item and quality has a game.Item at its index, and the items are grouped by category.
 			Assert.Same(appData.itemTable_[450][0], appData.items_[appData.GetItemIndex(450, 0)]);
-			Assert.Equal(450, appData.itemTable_[450][0].itemId_);
+			Assert.Same(appData.itemData_[450], appData.itemTable_[450][0].GetData());
 			Assert.Contains(appData.itemData_[2], appData.itemDataTable_[data.ItemData.CATEGORY_MATERIAL]);
 			Assert.Same(appData.partsData_[1], appData.partsDataTable_[1][0]);
 			// A plane's spec of -1 is filled in by its Load: strength 100.
