@@ -1,0 +1,166 @@
+using System;
+using System.IO;
+using bririlin.unity.io;
+using bririlin.unity.util;
+using data;
+using main;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// main.AppData: a new game saved and loaded back through its own save and load steps, and
+	/// the rules of its helpers.
+	/// </summary>
+	[Collection("Engine")]
+	public class AppDataTests
+	{
+		// The smallest tables a new game needs: floors 0, 1 and 4 (the starting hangar), the
+		// campaign and quest that LoadGame looks at (103 and 106), everything else empty.
+		private static AppData Setup()
+		{
+			AppData apdat = AppData.GetInstance();
+			FloorData.apdat_ = apdat;
+			QuestData.apdat_ = apdat;
+			CampaignData.apdat_ = apdat;
+			apdat.characterSource_ = new string[0];
+			apdat.characters_ = new Character[0];
+			apdat.eventData_ = new EventData[0];
+			apdat.itemData_ = new ItemData[0];
+			apdat.itemTable_ = new game.Item[0][];
+			apdat.itemDataTable_ = new ItemData[16][];
+			for (int i = 0; i < apdat.itemDataTable_.Length; i++) {
+				apdat.itemDataTable_[i] = new ItemData[0];
+			}
+			apdat.items_ = new game.Item[0];
+			apdat.jobData_ = new JobData[0];
+			apdat.airplaneData_ = new AirplaneData[0];
+			apdat.bulletData_ = new BulletData[0];
+			apdat.partsCategoryData_ = new PartsCategoryData[0];
+			apdat.partsData_ = new PartsData[0];
+			apdat.areaData_ = new AreaData[0];
+			apdat.stageData_ = new StageData[0];
+			apdat.creatureData_ = new CreatureData[0];
+			apdat.specialEffectData_ = new SpecialEffectData[0];
+			apdat.effectData_ = new EffectData[0];
+			apdat.attributeData_ = new AttributeData[0];
+			apdat.skillData_ = new SkillData[0];
+			apdat.mapEventData_ = new MapEventData[0];
+			apdat.trainingData_ = new TrainingData[0];
+			apdat.technologyData_ = new TechnologyData[0];
+			apdat.townData_ = new TownData[0];
+			apdat.decorationData_ = new DecorationData[0];
+			apdat.teamRatingData_ = new TeamRatingData[0];
+			apdat.residentTalkData_ = new ResidentTalkData[0];
+			apdat.photoBonusData_ = new PhotoBonusData[0];
+			apdat.lotData_ = new LotData[0];
+			apdat.wappenData_ = new WappenData[0];
+			apdat.gameData_ = new GameData[0];
+			apdat.airplaneImages_ = new bririlin.unity.ui.Image[0][];
+			apdat.floorData_ = new FloorData[5];
+			foreach (int id in new int[] { 0, 1, 4 }) {
+				apdat.floorData_[id] = new FloorData();
+				apdat.floorData_[id].id_ = id;
+				apdat.floorData_[id].data_ = new int[][] { new int[] { 0 } };
+			}
+			apdat.questData_ = new QuestData[107];
+			apdat.questData_[106] = new QuestData();
+			apdat.questData_[106].id_ = 106;
+			apdat.questData_[106].levelDefine_ = new int[] { 0, 1 };
+			apdat.questData_[106].prizeItems_ = new int[0];
+			apdat.campaignData_ = new CampaignData[104];
+			apdat.campaignData_[103] = new CampaignData();
+			apdat.campaignData_[103].id_ = 103;
+			apdat.campaignData_[103].begin_ = new int[] { 2020, 0, 1 };
+			apdat.campaignData_[103].platforms_ = new int[] { 1, 1, 1 };
+			return apdat;
+		}
+
+		[Fact]
+		public void ClampKeepsValuesInRange()
+		{
+			Assert.Equal(3, AppData.Clamp(5, 0, 3));
+			Assert.Equal(0, AppData.Clamp(-1, 0, 3));
+			Assert.Equal(2, AppData.Clamp(2, 0, 3));
+			Assert.Equal(5L, AppData.ClampMin(2L, 5L));
+			Assert.Equal(7L, AppData.ClampMin(7L, 5L));
+			Assert.Equal(1f, AppData.ClampMax(2.5f, 1f));
+			Assert.Equal(-4, AppData.ClampMax(-4, 1));
+		}
+
+		[Fact]
+		public void MoneyMedalsAndPointsNeverGoBelowZero()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "appdata-tests-" + Guid.NewGuid().ToString("N"));
+			UnityEngine.Application.persistentDataPath = dir;
+			RecordStore.Setup();
+			try {
+				AppData apdat = Setup();
+				apdat.save_ = null;
+				apdat.NewData();
+				apdat.AddMoney(500L, 2);
+				Assert.True(apdat.CheckMoney(500L));
+				Assert.False(apdat.CheckMoney(501L));
+				apdat.SubMoney(800L, 3);
+				Assert.Equal(0L, (long)apdat.save_.lngs[1]);
+				Assert.Equal(500L, apdat.recordReports_[0][0][2]);
+				Assert.Equal(800L, apdat.recordReports_[0][1][3]);
+				apdat.AddMedal(7, 1);
+				apdat.SubMedal(10, 4);
+				Assert.Equal(0, apdat.GetMedal());
+				apdat.AddPoint(30);
+				apdat.SubPoint(12);
+				Assert.Equal(18, (int)apdat.save_.ints[AppData.SAVEI_POINT]);
+			} finally {
+				if (Directory.Exists(dir)) {
+					Directory.Delete(dir, true);
+				}
+			}
+		}
+
+		[Fact]
+		public void NewGameIsSavedAndLoadedBack()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "appdata-tests-" + Guid.NewGuid().ToString("N"));
+			UnityEngine.Application.persistentDataPath = dir;
+			RecordStore.Setup();
+			// platform 2 has a patch of its own for item 485, which these tables do not hold
+			int platform = bririlin.common.cfg.Config.APPLI_TYPE;
+			bririlin.common.cfg.Config.APPLI_TYPE = 0;
+			try {
+				AppData apdat = Setup();
+				apdat.save_ = null;
+				apdat.NewData();
+				apdat.currentSaveSlot_ = 1;
+				apdat.AddMoney(12345L);
+				apdat.AddMedal(7, 1);
+				apdat.save_.lngs[0] = (SecureLong)AppData.FLAG_QUEST;
+				apdat.strTable_.AddElement("港");
+				apdat.AddMercenaryLog(11, 2, 3);
+				apdat.SaveGame(false, true);
+				Assert.NotNull(RecordStore.ReadRecord(0, 2));
+
+				// the game goes on, then the save is loaded back
+				apdat.SubMoney(345L);
+				apdat.strTable_.RemoveAllElements();
+				apdat.mercenaryLog_.RemoveAllElements();
+				apdat.LoadGame(1);
+
+				Assert.Equal(12345L, (long)apdat.save_.lngs[1]);
+				Assert.Equal(7, apdat.GetMedal());
+				Assert.True(apdat.Check(AppData.FLAG_QUEST));
+				Assert.Equal(1, apdat.strTable_.Size());
+				Assert.Equal("港", (string)apdat.strTable_.ElementAt(0));
+				Assert.NotNull(apdat.GetMercenaryLog(11, 2, 3));
+				Assert.Equal(AppData.SAVE_VERSION, (int)apdat.save_.ints[12]);
+				// the slot loaded is remembered in the system save
+				Assert.Equal(1, (int)apdat.sysSave_.ints[10]);
+			} finally {
+				bririlin.common.cfg.Config.APPLI_TYPE = platform;
+				if (Directory.Exists(dir)) {
+					Directory.Delete(dir, true);
+				}
+			}
+		}
+	}
+}
