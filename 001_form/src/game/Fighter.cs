@@ -130,7 +130,7 @@ public class Fighter : GameObject
 	// propeller frame when stopped
 	public const int PROPELLER_STOP = 3;
 
-	// life of a vapour trail point
+	// pieces of a trail made at once
 	public const int VAPOUR_LIFE = 12;
 
 	// longest crash animation
@@ -249,7 +249,7 @@ public class Fighter : GameObject
 	/////////////////////////////
 	// vapour trail
 	private bool vapour_;
-	private Vector vapours_;
+	private int[][] lastVapour_;		// wing tips at the last AddVapour
 
 	/// <summary>
 	/// An empty fighter.
@@ -290,7 +290,6 @@ public class Fighter : GameObject
 		shapeFrame_ = new int[0][];
 		shapeLoaded_ = new bool[0][];
 		shapeReload_ = new int[0][];
-		vapours_ = new Vector();
 		scale_ = 100;
 		alpha_ = 255;
 		visible_ = true;
@@ -386,7 +385,6 @@ public class Fighter : GameObject
 		tireRoll_ = copy.tireRoll_;
 		tireState_ = copy.tireState_;
 		subduction_ = copy.subduction_;
-		vapours_ = new Vector();
 	}
 
 	/// <summary>
@@ -477,7 +475,7 @@ public class Fighter : GameObject
 		badEnchantRatioNum_ = 0;
 		Util.ArrayInit(badEnchantRatio_, 0);
 		vapour_ = false;
-		vapours_.RemoveAllElements();
+		lastVapour_ = null;
 		ClearActionInfo();
 	}
 
@@ -823,9 +821,9 @@ public class Fighter : GameObject
 				if (SkillData.CheckCommand(cmdId, SkillData.CMDFLAG_ACTION)) {
 					continue;
 				}
+				// the timing is checked even when there are no terms
 				int[][][] term = p < terms.Length ? terms[p] : null;
-				if (term != null && term.Length > 0
-						&& SkillData.CheckTermPotence(this, term, actInfoCategory_, actInfoTarget_, null, actInfoTargetCategory_, timing, termTiming) != 1) {
+				if (SkillData.CheckTermPotence(this, term, actInfoCategory_, actInfoTarget_, null, actInfoTargetCategory_, timing, termTiming) != 1) {
 					continue;
 				}
 				int[] v = SkillData.GetPotentValue(enchant.from_, enchant.iq_, potence[p], 1, skill, enchant.level_, enchant.useAuraLevel_, item);
@@ -2060,7 +2058,7 @@ public class Fighter : GameObject
 	public void UpdateUpDown ()
 	{
 		upDownAngle_++;
-		if (IsFlying()) {
+		if (IsFlying() || area_ == CreatureData.AREA_SKY) {
 			h_ = baseH_ + (float)Math.Sin(upDownAngle_ * 6 * Math.PI / 180) * 2;
 		}
 	}
@@ -2461,6 +2459,7 @@ public class Fighter : GameObject
 
 	private const int OBJTYPE_FIGHTER = 11;
 	private const int OBJTYPE_SHADOW = 12;
+	private const int OBJTYPE_PARTS = 13;
 
 	/// <summary>
 	/// Adds the drawing to the z-sort list (only a fighter in apdat_.fighters_ can be drawn).
@@ -2489,6 +2488,7 @@ public class Fighter : GameObject
 			}
 		}
 		apdat_.InsertGameObject(0, OBJTYPE_FIGHTER, id, depth, -1, GetRenderFrame(), x + offset[0], y + offset[1], 0, -1, scaleX, scale_, rotate, 0, 0, alpha, blend);
+		RenderShapeParts(x + offset[0], y + offset[1], depth, scaleX, rotate, alpha, blend);
 		if (shadow_) {
 			int shadowFrame = -1;
 			if (airplane_ != null) {
@@ -2497,6 +2497,45 @@ public class Fighter : GameObject
 				shadowFrame = GetRenderFrame();
 			}
 			apdat_.InsertGameObject(0, OBJTYPE_SHADOW, id, depth - 1000, -1, shadowFrame, x, ofsY + (int)y_ - shadowAltitude_, 0, -1, scaleX, scale_, 0f, 0, 0, alpha_, 0);
+		}
+	}
+
+	// draws the arms loaded on the rails, pylons and bays
+	private void RenderShapeParts (int x, int y, int depth, int scaleX, float rotate, int alpha, int blend)
+	{
+		ShapePattern pat = GetShapePattern();
+		if (pat == null) {
+			return;
+		}
+		float scale = scale_ / 100f;
+		double rad = rotate * Math.PI / 180;
+		float cos = (float)Math.Cos(rad);
+		float sin = (float)Math.Sin(rad);
+		for (int k = 0; k < PartsData.HARDPOINT.Length; k++) {
+			int type = PartsData.HARDPOINT[k];
+			if (type >= shapeParts_.Length) {
+				continue;
+			}
+			for (int i = 0; i < shapeParts_[type].Length && i < pat.points_[type].Length; i++) {
+				Parts parts = shapeParts_[type][i];
+				if (parts == null || !shapeLoaded_[type][i]) {
+					continue;
+				}
+				PartsData data = parts.GetData();
+				if (data.image_ == -1) {
+					continue;
+				}
+				ShapePoint point = pat.points_[type][i][0];
+				int[] off = data.GetOffset(type);
+				float px = (point.x_ + off[0]) * scale;
+				float py = (point.y_ + off[1]) * scale;
+				if (scaleX < 0) {
+					px = -px;
+				}
+				int rx = x + (int)(px * cos - py * sin);
+				int ry = y + (int)(px * sin + py * cos);
+				apdat_.InsertGameObject(0, OBJTYPE_PARTS, -1, depth + point.GetDepth(pat), data.image_, shapeFrame_[type][i], rx, ry, 0, -1, scaleX, scale_, rotate, 0, 0, alpha, blend);
+			}
 		}
 	}
 
@@ -2563,12 +2602,15 @@ public class Fighter : GameObject
 					continue;
 				}
 				int type = PartsData.HARDPOINT[k];
+				if (type >= shapeParts_.Length) {
+					continue;
+				}
 				for (int i = 0; i < shapeParts_[type].Length; i++) {
 					if (shapeParts_[type][i] != null) {
 						continue;
 					}
 					shapeParts_[type][i] = parts;
-					shapeFrame_[type][i] = hardpoint[k];
+					shapeFrame_[type][i] = 0;
 					shapeLoaded_[type][i] = parts.useNum_ > 0;
 					break;
 				}
@@ -2639,7 +2681,7 @@ public class Fighter : GameObject
 
 	public void InitVapour ()
 	{
-		vapours_.RemoveAllElements();
+		lastVapour_ = null;
 	}
 
 	public void SetVapour (bool vapour)
@@ -2656,24 +2698,29 @@ public class Fighter : GameObject
 	}
 
 	/// <summary>
-	/// Adds vapour from the wing tips (old points fade).
+	/// Draws vapour from the wing tips: one trail piece (apdat_.AddVapour) per tip, from where
+	/// the tip was last time to where it is now.
 	/// </summary>
 	public void AddVapour ()
 	{
-		for (int i = vapours_.Size() - 1; i >= 0; i--) {
-			float[] v = (float[])vapours_.ElementAt(i);
-			v[3] -= 1;
-			if (v[3] <= 0) {
-				vapours_.RemoveElementAt(i);
-			}
-		}
 		if (!vapour_) {
 			return;
 		}
-		AddVapourPoints(x_, y_, h_, VAPOUR_LIFE);
+		int[][] now = GetVapourPoints(x_, y_, h_);
+		if (lastVapour_ != null && lastVapour_.Length == now.Length) {
+			for (int i = 0; i < now.Length; i++) {
+				int[] a = lastVapour_[i];
+				int[] b = now[i];
+				apdat_.AddVapour(GetViewport(), a[0], a[1], a[2], a[3], b[0], b[1], b[2], b[3], scale_, 0);
+			}
+		}
+		lastVapour_ = now;
 	}
 
-	// makes a trail already stretching behind
+	/// <summary>
+	/// Makes a trail that already reaches back along the way it flies, older pieces further
+	/// behind.
+	/// </summary>
 	public void MakeInitialVapour ()
 	{
 		InitVapour();
@@ -2681,24 +2728,42 @@ public class Fighter : GameObject
 			return;
 		}
 		float[] move = GetMoveVectorBase();
-		for (int i = VAPOUR_LIFE - 1; i >= 1; i--) {
-			AddVapourPoints(x_ - move[0] * i, y_ - move[1] * i, h_ - move[2] * i, VAPOUR_LIFE - i);
+		if (move[0] == 0 && move[1] == 0 && move[2] == 0) {
+			// a still fighter trails one step of its facing
+			move = GetFrontVector();
 		}
+		for (int step = VAPOUR_LIFE; step >= 1; step--) {
+			int[][] a = GetVapourPoints(x_ - move[0] * step, y_ - move[1] * step, h_ - move[2] * step);
+			int[][] b = GetVapourPoints(x_ - move[0] * (step - 1), y_ - move[1] * (step - 1), h_ - move[2] * (step - 1));
+			for (int i = 0; i < a.Length; i++) {
+				apdat_.AddVapour(GetViewport(), a[i][0], a[i][1], a[i][2], a[i][3], b[i][0], b[i][1], b[i][2], b[i][3], scale_, step);
+			}
+		}
+		lastVapour_ = GetVapourPoints(x_, y_, h_);
 	}
 
-	private void AddVapourPoints (float x, float y, float h, int life)
+	// wing tip positions {x, y, h, depth} for a fighter at x, y, h
+	private int[][] GetVapourPoints (float x, float y, float h)
 	{
 		ShapePattern pat = GetShapePattern();
 		if (pat == null) {
-			return;
+			return new int[0][];
 		}
 		ShapePoint[][] points = pat.points_[ShapePoint.TYPE_VAPOUR];
 		float scale = scale_ / 100f;
 		float sign = IsFlip() ? -1f : 1f;
+		int depth = depthOffset_ + (int)y * 200;
+		int[][] result = new int[points.Length][];
 		for (int i = 0; i < points.Length; i++) {
 			ShapePoint point = points[i][0];
-			vapours_.AddElement(new float[] { x + point.x_ * scale * sign, y, h - point.y_ * scale, life });
+			result[i] = new int[] {
+				(int)(x + point.x_ * scale * sign),
+				(int)y,
+				(int)(h - point.y_ * scale),
+				depth + point.GetDepth(pat)
+			};
 		}
+		return result;
 	}
 
 	/////////////////////////////

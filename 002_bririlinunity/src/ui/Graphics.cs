@@ -26,10 +26,8 @@ namespace bririlin.unity.ui
 		public const int BOTTOM = 64;
 		public const int BASELINE = 128;
 
-		/// <summary>Render mode operators (SetRenderMode) and blend modes (PushBlendMode).</summary>
-		public const int RENDER_NORMAL = 0;
+		/// <summary>Additive render mode operator (SetRenderMode) and blend mode (PushBlendMode).</summary>
 		public const int RENDER_ADD = 1;
-		public const int BM_NORMAL = 0;
 		public const int BM_ADD = 1;
 
 		/// <summary>The Graphics of the draw pass in progress.</summary>
@@ -960,6 +958,7 @@ namespace bririlin.unity.ui
 			{
 				return;
 			}
+			text = Font.Shown(text);
 			float[] p = GetAnchorPositionF(x, y, font_.StringWidth(text), font_.GetHeight(), anchor);
 			Emit("text", MapRect(p[0], p[1], font_.StringWidth(text), font_.GetHeight()), text, false);
 		}
@@ -1005,7 +1004,7 @@ namespace bririlin.unity.ui
 			{
 				return;
 			}
-			string[] lines = text.Replace("\r", "").Split('\n');
+			string[] lines = text.Replace("\r", "").Replace("<br>", "\n").Split('\n');
 			int lineHeight = font_.GetHeight() + 2;
 			for (int i = 0; i < lines.Length; i++)
 			{
