@@ -14,7 +14,8 @@ namespace bririlin.unity.ui
 	/// ("-" or an empty line leaves the slot empty; a sound line may end in ",LOOP", -1 looping).
 	/// A kind whose name bit is set (SetRecordNameBits) is instead read from numbered files,
 	/// img/0.png, img/1.png, seb/0.seb, snd/0.snd ..., up to the first missing number.
-	/// A listed image that is missing or unreadable becomes a blank placeholder.
+	/// A listed image that is missing or unreadable becomes a blank placeholder, a listed sheet an
+	/// empty one.
 	/// </summary>
 	public class ResourceManager
 	{
@@ -129,7 +130,8 @@ namespace bririlin.unity.ui
 				seb = new Seb[names.Count];
 				for (int i = 0; i < names.Count; i++)
 				{
-					if (names[i] != null && jar != null && jar.Exist(names[i]))
+					// A listed sheet that is missing is an empty one.
+					if (names[i] != null)
 					{
 						seb[i] = new Seb(this, jar.GetData(names[i]));
 					}

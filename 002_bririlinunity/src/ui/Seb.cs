@@ -11,7 +11,7 @@ namespace bririlin.unity.ui
 	/// layer count; every other line is one frame whose layers are separated by '|', each layer
 	/// "img,sx,sy,w,h,dx,dy,flipH,flipV,depth" (missing numbers are 0) or "-" when empty.
 	/// A sprite array is {layer, img, sx, sy, w, h, dx, dy, flipH, flipV, depth}; an empty layer
-	/// has img -1.
+	/// has img -1. Missing data gives one empty frame.
 	/// </summary>
 	public class Seb
 	{
@@ -62,6 +62,11 @@ namespace bririlin.unity.ui
 				}
 				frames.Add(frame);
 				layers = Math.Max(layers, parts.Length);
+			}
+			// A sheet with no frames (missing art) is one empty frame, a blank placeholder.
+			if (frames.Count == 0)
+			{
+				frames.Add(new int[0][]);
 			}
 			layers_ = layers;
 			frames_ = new int[frames.Count][][];
