@@ -51,6 +51,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ScaleAndRenderRectPlaceDrawsOnTheScreen()
+		{
+			string[] lines = Lines(g => {
+				g.SetRenderRect(10, 20, 480, 560);
+				g.Scale(200);
+				g.FillRect(5, 5, 10, 10);
+				g.Scale(100);
+				g.ClearRenderRect();
+				g.FillRect(5, 5, 10, 10);
+			});
+			Assert.Equal(new[] { "rect 20,30,20,20", "rect 5,5,10,10" }, lines);
+		}
+
+		[Fact]
 		public void ClipHidesDrawsOutsideItUntilPopped()
 		{
 			string[] lines = Lines(g => {

@@ -9,7 +9,7 @@ namespace bririlin.unity.ui
 {
 	/// <summary>
 	/// Drawing context. It keeps the real state (colour, font, clip, origin, matrix, render and
-	/// blend mode stacks) and hands every draw to the engine as one text line in game
+	/// blend mode stacks) and hands every draw to the engine as one text line in screen
 	/// coordinates ("text X,Y TEXT", "image NAME X,Y,W,H", "rect X,Y,W,H", ...); nothing is
 	/// rasterised. A Graphics that draws into an image (offscreen) keeps its draws in that image,
 	/// and they are handed on, moved to the image's place, when the image is drawn.
@@ -54,7 +54,7 @@ namespace bririlin.unity.ui
 		private List<Matrix> matrices_ = new List<Matrix>();
 		private Matrix composed_ = new Matrix();
 
-		/// <summary>Clip in game coordinates {x, y, w, h}, null when none.</summary>
+		/// <summary>Clip in screen coordinates {x, y, w, h}, null when none.</summary>
 		private float[] clip_;
 		private Stack<float[]> clipStack_ = new Stack<float[]>();
 		private float[] imageClip_;
@@ -362,16 +362,20 @@ namespace bririlin.unity.ui
 			}
 		}
 
-		/// <summary>Maps a local point to game coordinates: matrices, then origin.</summary>
+		/// <summary>
+		/// Maps a local point to the screen: matrices, then origin, then the global scale and the
+		/// render rect's corner. At scale 100 with no render rect this is the game point.
+		/// </summary>
 		private void Map(float x, float y, out float gx, out float gy)
 		{
 			float[] p = { x, y };
 			composed_.MapPoints(p);
-			gx = p[0] + originX_;
-			gy = p[1] + originY_;
+			float s = scale_ / 100f;
+			gx = (p[0] + originX_) * s + (renderRect_ != null ? renderRect_[0] : 0f);
+			gy = (p[1] + originY_) * s + (renderRect_ != null ? renderRect_[1] : 0f);
 		}
 
-		/// <summary>Maps a local rectangle to its bounds in game coordinates.</summary>
+		/// <summary>Maps a local rectangle to its bounds on the screen (see Map).</summary>
 		private float[] MapRect(float x, float y, float w, float h)
 		{
 			float[] p = { x, y, x + w, y, x, y + h, x + w, y + h };
@@ -384,7 +388,10 @@ namespace bririlin.unity.ui
 				minY = Math.Min(minY, p[i + 1]);
 				maxY = Math.Max(maxY, p[i + 1]);
 			}
-			return new float[] { minX + originX_, minY + originY_, maxX - minX, maxY - minY };
+			float s = scale_ / 100f;
+			float rx = renderRect_ != null ? renderRect_[0] : 0f;
+			float ry = renderRect_ != null ? renderRect_[1] : 0f;
+			return new float[] { (minX + originX_) * s + rx, (minY + originY_) * s + ry, (maxX - minX) * s, (maxY - minY) * s };
 		}
 
 		//--------------------
@@ -634,7 +641,7 @@ namespace bririlin.unity.ui
 			return new float[] { x1, y1, Math.Max(0f, x2 - x1), Math.Max(0f, y2 - y1) };
 		}
 
-		/// <summary>Whether a rectangle in game coordinates can be seen through the clips.</summary>
+		/// <summary>Whether a rectangle in screen coordinates can be seen through the clips.</summary>
 		private bool Visible(float[] r, bool image)
 		{
 			if (!Overlaps(clip_, r) || (image && !Overlaps(imageClip_, r)))
@@ -688,7 +695,7 @@ namespace bririlin.unity.ui
 		//--------------------
 		// Output
 		//--------------------
-		/// <summary>One draw in game coordinates, kept by an image rendered into.</summary>
+		/// <summary>One draw in screen coordinates (an image's own when drawn into an image).</summary>
 		internal class Drawn
 		{
 			internal string kind_;
@@ -705,7 +712,8 @@ namespace bririlin.unity.ui
 				switch (kind_)
 				{
 					case "text":
-						return "text " + N(x) + "," + N(y) + " " + text_;
+						// One line for each draw: a line break in the text is shown as a space.
+						return "text " + N(x) + "," + N(y) + " " + text_.Replace("\r", "").Replace('\n', ' ');
 					case "image":
 						return "image " + text_ + " " + N(x) + "," + N(y) + "," + N(w_ * sx) + "," + N(h_ * sy);
 					case "line":
