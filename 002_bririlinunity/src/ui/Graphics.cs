@@ -426,6 +426,8 @@ namespace bririlin.unity.ui
 		{
 			current_ = this;
 			color_ = unchecked((int)0xFF000000);
+			scale_ = 100f;
+			renderRect_ = null;
 			originX_ = 0f;
 			originY_ = 0f;
 			originStack_.Clear();
