@@ -49,8 +49,8 @@ namespace main
 		public const int SAVEI_GET_USETOOL = 118;
 		public const int SAVEI_CHALLENGE_CLOSE = 119;
 
-		public const int SAVEL_TOTAL_PLAY_MILLSTIME = 37;
-		public const int SAVEL_CONSIDER_PLAY_MILLSTIME = 38;
+		public const int SAVEL_TOTAL_PLAY_MILLSTIME = 37;		// play time up to the consider time
+		public const int SAVEL_CONSIDER_PLAY_MILLSTIME = 14;	// from when play time counts (set at load and at each start)
 		public const int SAVEL_NET_HIGHSCORE = 39;			// last play-point score sent to the ranking
 		/// <summary>Number of long slots in a game save.</summary>
 		public const int SAVEL_NUM = 48;

@@ -1738,6 +1738,7 @@ namespace main
             {
                 this.save_ = new SecureProperty(this.defSaveP_, this.defSaveI_, this.defSaveL_, this.defSaveS_, this.defSaveB_);
             }
+            this.save_.lngs[SAVEL_CONSIDER_PLAY_MILLSTIME] = (SecureLong)GetTimeMillis();
             object[][] dataList = this.GetDataList();
             for (int j = 0; j < dataList.Length; j++)
             {
