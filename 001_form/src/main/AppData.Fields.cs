@@ -1185,7 +1185,8 @@ namespace main
 		}
 
 		/// <summary>
-		/// Season of the current month: 0 spring (3-5), 1 summer, 2 autumn, 3 winter.
+		/// Season of the current month (ints[1], zero-based): 0 spring (March to May), 1 summer,
+		/// 2 autumn, 3 winter.
 		/// </summary>
 		public int GetSeason()
 		{
@@ -1194,7 +1195,7 @@ namespace main
 
 		public int GetSeason(int month)
 		{
-			return ((month + 9) % 12) / 3;
+			return ((month + 10) % 12) / 3;
 		}
 
 		/// <summary>
