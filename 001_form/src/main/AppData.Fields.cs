@@ -683,6 +683,9 @@ namespace main
 		/// </summary>
 		public bool IsPushSoftLabel(int label, int key)
 		{
+			if (label < 0 || label >= softLabels_.Length || softLabels_[label].Length == 0) {
+				return false;
+			}
 			Canvas canvas = Canvas.GetInstance();
 			string text = system.KairoText.LT(softLabels_[label]);
 			bool left = text == canvas.GetSoftLabelL();
@@ -1561,11 +1564,13 @@ namespace main
 			labels[8] = "メニュー";
 			labels[15] = "はい";
 			labels[16] = "いいえ";
+			labels[10] = "送信";
 			labels[19] = "終了";
-			labels[29] = "オーラ";
+			labels[29] = "エンカウント";
 			labels[37] = "オーラ";
+			labels[39] = "撮影";
 			labels[42] = "選択";
-			labels[51] = "詳細";
+			labels[51] = "情報";
 			return labels;
 		}
 	}
