@@ -81,6 +81,7 @@ namespace main
 			this.gameData_ = LoadMasterTable("game", (i, s) => new GameData(s));
 			this.campaignData_ = LoadMasterTable("campaign", (i, s) => new CampaignData(s));
 			this.trialData_ = LoadMasterTable("trial", (i, s) => new TrialData(s));
+			this.MakeDataTables();
 		}
 	}
 }

@@ -332,8 +332,9 @@ namespace main
 		public Item[] items_;
 		public Item[][] itemTable_;
 		public int[][] itemIndexTable_;
-		public int[] sitResidents_;
-		public int[] walkResidents_;
+		// residents (character ids) who sit in and walk through the pub; the tables name none
+		public int[] sitResidents_ = new int[0];
+		public int[] walkResidents_ = new int[0];
 
 		// texts
 		public string[] eventMsgs_;
@@ -1539,6 +1540,111 @@ namespace main
 		{
 			// debug switch: surfaces of emblems
 			public const bool SURFACE_ENABLE = false;
+		}
+
+		//================================
+		// Tables built from the master data
+
+		/// <summary>
+		/// Builds the tables derived from the master data: the items by index (one per item and
+		/// quality), the items and parts by category, the cafe tools, the skills in id order and
+		/// by aura group, and the areas by landform. Runs after the master data are read.
+		/// </summary>
+		public void MakeDataTables()
+		{
+			// item index: a running number over (item, quality); -1 where an item has no such quality
+			int count = 0;
+			itemIndexTable_ = new int[itemData_.Length][];
+			for (int i = 0; i < itemData_.Length; i++) {
+				itemIndexTable_[i] = new int[ItemData.QUALITY_MAX];
+				for (int q = 0; q < itemIndexTable_[i].Length; q++) {
+					itemIndexTable_[i][q] = -1;
+				}
+				if (itemData_[i] == null) {
+					continue;
+				}
+				int qualities = itemData_[i].IsQuality() ? ItemData.QUALITY_MAX : 1;
+				for (int q = 0; q < qualities; q++) {
+					itemIndexTable_[i][q] = count++;
+				}
+			}
+			items_ = new Item[count];
+			itemTable_ = new Item[itemData_.Length][];
+			for (int i = 0; i < itemData_.Length; i++) {
+				if (itemData_[i] == null) {
+					itemTable_[i] = new Item[0];
+					continue;
+				}
+				int qualities = itemData_[i].IsQuality() ? ItemData.QUALITY_MAX : 1;
+				itemTable_[i] = new Item[qualities];
+				for (int q = 0; q < qualities; q++) {
+					Item item = new Item(itemData_[i], q);
+					item.stock_ = 0;
+					items_[item.id_] = item;
+					itemTable_[i][q] = item;
+				}
+			}
+			itemDataTable_ = new ItemData[ItemData.CATEGORY_END][];
+			for (int c = 0; c < itemDataTable_.Length; c++) {
+				List<ItemData> list = new List<ItemData>();
+				for (int i = 0; i < itemData_.Length; i++) {
+					if (itemData_[i] != null && itemData_[i].category_ == c) {
+						list.Add(itemData_[i]);
+					}
+				}
+				itemDataTable_[c] = list.ToArray();
+			}
+			List<ItemData> cafes = new List<ItemData>();
+			for (int i = 0; i < itemData_.Length; i++) {
+				if (itemData_[i] != null && itemData_[i].IsUseCafe()) {
+					cafes.Add(itemData_[i]);
+				}
+			}
+			toolCafes_ = cafes.ToArray();
+			partsDataTable_ = new PartsData[partsCategoryData_.Length][];
+			for (int c = 0; c < partsDataTable_.Length; c++) {
+				List<PartsData> list = new List<PartsData>();
+				for (int i = 0; i < partsData_.Length; i++) {
+					if (partsData_[i] != null && partsData_[i].category_ == c) {
+						list.Add(partsData_[i]);
+					}
+				}
+				partsDataTable_[c] = list.ToArray();
+			}
+			List<SkillData> skills = new List<SkillData>();
+			for (int i = 0; i < skillData_.Length; i++) {
+				if (skillData_[i] != null) {
+					skills.Add(skillData_[i]);
+				}
+			}
+			sortedSkillData_ = skills.ToArray();
+			auraSkillData_ = new SkillData[SkillData.AURAGROUP_MAX][];
+			for (int g = 0; g < auraSkillData_.Length; g++) {
+				List<SkillData> list = new List<SkillData>();
+				for (int i = 0; i < skillData_.Length; i++) {
+					if (skillData_[i] != null && skillData_[i].auraEffect_ != -1 && skillData_[i].auraGroup_ == g) {
+						list.Add(skillData_[i]);
+					}
+				}
+				auraSkillData_[g] = list.ToArray();
+			}
+			// areas by their base landform, in id order
+			int landforms = 10;
+			for (int i = 0; i < areaData_.Length; i++) {
+				if (areaData_[i] != null && areaData_[i].baseLandform_ + 1 > landforms) {
+					landforms = areaData_[i].baseLandform_ + 1;
+				}
+			}
+			landformAreas_ = new AreaData[landforms][];
+			for (int l = 0; l < landforms; l++) {
+				List<AreaData> list = new List<AreaData>();
+				for (int i = 0; i < areaData_.Length; i++) {
+					if (areaData_[i] != null && areaData_[i].baseLandform_ == l) {
+						list.Add(areaData_[i]);
+					}
+				}
+				landformAreas_[l] = list.ToArray();
+			}
 		}
 
 		private static int[][] MakeTouchGuideParams()
