@@ -133,6 +133,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OffscreenKeepsItsLastDynamicRender()
+		{
+			int n = 0;
+			bririlin.unity.graphics.Offscreen off = bririlin.unity.graphics.Offscreen.CreateOffscreen((g, o) => {
+				n++;
+				if (n > 2)
+				{
+					return false;
+				}
+				g.DrawString("n" + n, 0, 0);
+				return true;
+			}, null, (out int w, out int h, out Image.Format f, out Image.Filter m) => {
+				w = 50; h = 20; f = Image.Format.Default; m = Image.Filter.Default;
+			}, 0, 1);
+			Assert.True(off.IsEmpty);
+			for (int i = 0; i < 3; i++)
+			{
+				UnityEngine.Engine.Frame();
+			}
+			Assert.Equal(3, n);
+			Assert.False(off.IsEmpty);
+			// The third render drew nothing new, so the second one's text stays.
+			Assert.Equal(new[] { "image " + off.Image.GetName() + " 0,0,50,20", "text 0,0 n2" },
+				Lines(g => g.DrawImage(off.Image, 0, 0)));
+			off.Dispose();
+			UnityEngine.Object.Destroy(off.gameObject);
+		}
+
+		[Fact]
 		public void SteppingTextLayoutShowsTheTextAFewCharactersAFrame()
 		{
 			TextLayout layout = new TextLayout(true, false);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using bririlin.unity.ui;
 
@@ -72,7 +73,10 @@ namespace bririlin.unity.graphics
 			Offscreen offscreen = new Offscreen();
 			offscreen.Image = image;
 			offscreen.graphics_ = new Graphics(image);
-			offscreen.RenderInto(method);
+			if (offscreen.RenderWith(offscreen.graphics_, method))
+			{
+				offscreen.IsEmpty = false;
+			}
 		}
 
 		/// <summary>Whether a Render or an offscreen's render is in progress.</summary>
@@ -101,15 +105,18 @@ namespace bririlin.unity.graphics
 			}
 			if (dynamicRender_ != null)
 			{
-				RenderInto(dynamicRender_);
-			}
-		}
-
-		private void RenderInto(RenderMethod method)
-		{
-			if (RenderWith(graphics_, method))
-			{
-				IsEmpty = false;
+				// A dynamic render that returns true has drawn the image anew; one that returns
+				// false keeps what the image held.
+				List<Graphics.Drawn> old = Image.drawn_;
+				Image.drawn_ = new List<Graphics.Drawn>();
+				if (RenderWith(graphics_, dynamicRender_))
+				{
+					IsEmpty = false;
+				}
+				else
+				{
+					Image.drawn_ = old;
+				}
 			}
 		}
 
