@@ -57,10 +57,7 @@ namespace form
 			view_ = GameView.GetInstance();
 			pad_ = GamePad.GetInstance();
 			formMan_ = FormManager.GetInstance();
-			formManager_ = formMan_;
 			draw_ = 0;
-			// Touches on the game view reach this form while it is alive.
-			view_.RegistTouchEventHook(this, OnTouchEvent);
 			return true;
 		}
 
@@ -70,17 +67,8 @@ namespace form
 			draw_ = (draw_ + 1) % int.MaxValue;
 		}
 
-		public override bool Finish()
-		{
-			if (view_ != null)
-			{
-				view_.UnregistTouchEventHook(this);
-			}
-			return base.Finish();
-		}
-
 		/// <summary>
-		/// Touch hook; true lets the event go on to the surface's own handling.
+		/// The game view hands each touch to the top form first; true lets the view handle it.
 		/// </summary>
 		public virtual bool OnTouchEvent(TouchEvent e)
 		{
@@ -157,6 +145,14 @@ namespace form
 		public virtual int[] DrawCommand(Graphics g, string str, int x, int y, int w, int anchor, bool active, bool cursor)
 		{
 			return apdat_.DrawCommand(g, str, x, y, w, anchor, active, cursor, this, loopCounter_);
+		}
+
+		/// <summary>
+		/// A command whose text takes selectTextColor while it is highlighted.
+		/// </summary>
+		public int[] DrawCommand(Graphics g, string str, int x, int y, int anchor, bool active, int margin, bool cursor, int selectTextColor)
+		{
+			return apdat_.DrawCommand(g, str, x, y, anchor, active, margin, cursor, this, loopCounter_, selectTextColor);
 		}
 #endregion
 
