@@ -813,6 +813,19 @@ namespace main
 			return (int)save_.ints[SAVEI_MEDAL];
 		}
 
+		public void AddMedal(int medal)
+		{
+			AddMedal(medal, 0);
+		}
+
+		/// <summary>
+		/// Adds medals bought with a billing item.
+		/// </summary>
+		public void AddMedal(int medal, system.billing.ui.BillingItem item)
+		{
+			AddMedal(medal, 3);
+		}
+
 		/// <summary>
 		/// Adds medals; type tells where they came from, args carries what the caller logs with it.
 		/// </summary>
