@@ -49,8 +49,8 @@ namespace main
 		public const int SAVEI_GET_USETOOL = 118;
 		public const int SAVEI_CHALLENGE_CLOSE = 119;
 
-		public const int SAVEL_TOTAL_PLAY_MILLSTIME = 37;
-		public const int SAVEL_CONSIDER_PLAY_MILLSTIME = 38;
+		public const int SAVEL_TOTAL_PLAY_MILLSTIME = 37;		// play time up to the consider time
+		public const int SAVEL_CONSIDER_PLAY_MILLSTIME = 14;	// from when play time counts (set at load and at each start)
 		public const int SAVEL_NET_HIGHSCORE = 39;			// last play-point score sent to the ranking
 		/// <summary>Number of long slots in a game save.</summary>
 		public const int SAVEL_NUM = 48;
@@ -332,8 +332,9 @@ namespace main
 		public Item[] items_;
 		public Item[][] itemTable_;
 		public int[][] itemIndexTable_;
-		public int[] sitResidents_;
-		public int[] walkResidents_;
+		// residents (character ids) who sit in and walk through the pub; the tables name none
+		public int[] sitResidents_ = new int[0];
+		public int[] walkResidents_ = new int[0];
 
 		// texts
 		public string[] eventMsgs_;
@@ -683,6 +684,9 @@ namespace main
 		/// </summary>
 		public bool IsPushSoftLabel(int label, int key)
 		{
+			if (label < 0 || label >= softLabels_.Length || softLabels_[label].Length == 0) {
+				return false;
+			}
 			Canvas canvas = Canvas.GetInstance();
 			string text = system.KairoText.LT(softLabels_[label]);
 			bool left = text == canvas.GetSoftLabelL();
@@ -807,6 +811,19 @@ namespace main
 		public int GetMedal()
 		{
 			return (int)save_.ints[SAVEI_MEDAL];
+		}
+
+		public void AddMedal(int medal)
+		{
+			AddMedal(medal, 0);
+		}
+
+		/// <summary>
+		/// Adds medals bought with a billing item.
+		/// </summary>
+		public void AddMedal(int medal, system.billing.ui.BillingItem item)
+		{
+			AddMedal(medal, 3);
 		}
 
 		/// <summary>
@@ -1185,7 +1202,8 @@ namespace main
 		}
 
 		/// <summary>
-		/// Season of the current month: 0 spring (3-5), 1 summer, 2 autumn, 3 winter.
+		/// Season of the current month (ints[1], zero-based): 0 spring (March to May), 1 summer,
+		/// 2 autumn, 3 winter.
 		/// </summary>
 		public int GetSeason()
 		{
@@ -1194,7 +1212,7 @@ namespace main
 
 		public int GetSeason(int month)
 		{
-			return ((month + 9) % 12) / 3;
+			return ((month + 10) % 12) / 3;
 		}
 
 		/// <summary>
@@ -1560,11 +1578,13 @@ namespace main
 			labels[8] = "メニュー";
 			labels[15] = "はい";
 			labels[16] = "いいえ";
+			labels[10] = "送信";
 			labels[19] = "終了";
-			labels[29] = "オーラ";
+			labels[29] = "エンカウント";
 			labels[37] = "オーラ";
+			labels[39] = "撮影";
 			labels[42] = "選択";
-			labels[51] = "詳細";
+			labels[51] = "情報";
 			return labels;
 		}
 	}
