@@ -225,6 +225,16 @@ namespace data
 		public const int	TRAJECT_VERTICAL_FALL	= 6;
 
 		/// <summary>
+		/// 下降弾
+		/// </summary>
+		public const int	TRAJECT_DOWN			= 7;
+
+		/// <summary>
+		/// 追従後下降弾
+		/// </summary>
+		public const int	TRAJECT_NEW_DOWN		= 8;
+
+		/// <summary>
 		/// 小
 		/// </summary>
 		public const int	SIZE_SMALL		= 0;

@@ -1,4 +1,5 @@
 using System;
+using CmdBox = game.CommandBox;
 using bririlin.unity.form;
 using kairo.common.cfg;
 using bririlin.unity;
@@ -683,7 +684,7 @@ namespace form {
 								// 一発目のときだけ吹き出し
 								target.hitCount_ ++;
 
-								if(target.enchantPotence_[Skill.POTENCE_REPEL].GetNumber() > 0) {
+								if(target.enchantPotence_[SkillData.CMDID_ATTR_GUARD].GetNumber() > 0) {
 									// 「リペル」スキル
 									int min = int.MinValue;
 									Fighter.Enchant enchantMin = null;
@@ -699,7 +700,7 @@ namespace form {
 											potence = apdat_.itemData_[e.itemId_].lunchPotence_;
 										}
 
-										if(SkillData.CheckContainsPotence(potence, Skill.POTENCE_REPEL)) {
+										if(SkillData.CheckContainsPotence(potence, SkillData.CMDID_ATTR_GUARD)) {
 											int v = damage - e.value_;
 											v = -AppData.ClampMin(v, 0);
 											if(e.turn_ != -1) v ++;
@@ -970,8 +971,8 @@ namespace form {
 						photoRank_ = photoTargetGauge_[photoTarget_] - 1;
 						photoPointAdd_ = 0;
 						if(photoRank_ != -1) {
-							photoPointAdd_ = CreatureData.PHOTORANKPOINT[photoRank_] + activeUnit_.fighter_.enchantPotence_[Skill.POTENCE_PHOTOBONUS].GetNumber();
-							photoPointAdd_ += photoPointAdd_ * activeUnit_.fighter_.enchantPotence_[Skill.POTENCE_PHOTOBONUS].GetPercent() / 100;
+							photoPointAdd_ = CreatureData.PHOTORANKPOINT[photoRank_] + activeUnit_.fighter_.enchantPotence_[SkillData.CMDID_PHOTO].GetNumber();
+							photoPointAdd_ += photoPointAdd_ * activeUnit_.fighter_.enchantPotence_[SkillData.CMDID_PHOTO].GetPercent() / 100;
 
 							photoPointAdd_ = AppData.ClampMax(photoPointAdd_, c.GetPhotoPointMax() - c.photoPoint_);
 						}
@@ -1079,7 +1080,7 @@ namespace form {
 					if(fu == null) continue;
 					fu.frame_ ++;
 					Fighter token = fu.token_;
-					if(token.state_ == MoveToken.STATE_IDLE || (token.state_ == MoveToken.STATE_ACTION && token.IsLoopAttackAnimation())) {
+					if(token.state_ == Fighter.STATE_NORMAL || (token.state_ == Fighter.ATTACK && token.IsLoopAttackAnimation())) {
 						fu.token_.frame_ ++;
 					}
 

@@ -434,7 +434,7 @@ namespace form {
                             if (this.select_ < 0) {
                                 this.select_ = 0;
                             }
-                            base.ScrollUpdate(this.lobbyList_.Length, 7);
+                            this.ScrollUpdate(this.lobbyList_.Length, 7);
                         }
                         else if (this.thMode_ == 16) {
                             this.apdat_.save_.ints[SubForm.TYPE_CARD_REPAINT] = 1;
@@ -1731,10 +1731,10 @@ namespace form {
                         }
                         // Reopens the list at the row the detail view was last on.
                         this.select_ = this.dialog_.page_;
-                        base.ScrollUpdate(this.list1_.Length, 6);
+                        this.ScrollUpdate(this.list1_.Length, 6);
                         this.dialog_ = null;
                     }
-                    base.ScrollControl(this.list1_.Length, 6);
+                    this.ScrollControl(this.list1_.Length, 6);
                     if (this.canvas_.CheckKeyRepeat(65536)) {
                         this.page_ = (this.page_ - 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
@@ -1763,14 +1763,14 @@ namespace form {
                                 return base.Pop();
                             }
                             this.select_ = this.dialog_.page_;
-                            base.ScrollUpdate(this.ary1_.Size(), 6);
+                            this.ScrollUpdate(this.ary1_.Size(), 6);
                         }
                         else if (this.dialog_.result_ == 0) {
                             return base.Pop();
                         }
                         this.dialog_ = null;
                     }
-                    base.ScrollControl(this.ary1_.Size(), 6);
+                    this.ScrollControl(this.ary1_.Size(), 6);
                     if (this.canvas_.CheckKeyRepeat(65536)) {
                         this.page_ = (this.page_ - 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
@@ -1903,7 +1903,7 @@ namespace form {
                         }
                         this.dialog_ = null;
                     }
-                    base.ScrollControl(this.list1_.Length, 4);
+                    this.ScrollControl(this.list1_.Length, 4);
                     if (this.canvas_.CheckKeyRepeat(65536)) {
                         this.page_ = (this.page_ - 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
@@ -2609,7 +2609,7 @@ namespace form {
                                     this.select_ = index;
                                 }
                             }
-                            base.ScrollUpdate(this.aryList_[this.page_].Size(), 5);
+                            this.ScrollUpdate(this.aryList_[this.page_].Size(), 5);
                             if (this.dialog_.result_ != -1) {
                                 return base.Pop();
                             }
@@ -2661,7 +2661,7 @@ namespace form {
                             // Selection is clamped to the list, never below 0.
                             this.select_ = global::main.AppData.ClampMax(this.select_, this.aryList_[this.page_].Size() - 1);
                             this.select_ = global::main.AppData.ClampMin(this.select_, 0);
-                            base.ScrollUpdate(this.aryList_[this.page_].Size(), 5);
+                            this.ScrollUpdate(this.aryList_[this.page_].Size(), 5);
                             // A shop whose first page is empty runs its closing event and shuts.
                             if (this.list5_[5] != -1 && this.aryList_[0].Size() == 0) {
                                 this.apdat_.ExecEvent(this.list5_[5]);
@@ -2708,7 +2708,7 @@ namespace form {
                         }
                         java.util.Vector goodsList = this.aryList_[this.page_];
                         if (goodsList.Size() > 0) {
-                            base.ScrollControl(goodsList.Size(), 5);
+                            this.ScrollControl(goodsList.Size(), 5);
                             if (this.canvas_.CheckKeyPulse(1048576)) {
                                 game.DataPack dataPack = (game.DataPack)goodsList.ElementAt(this.select_);
                                 // Entry type -1 is the sell entry: planes in the plane shop, items
@@ -2917,7 +2917,7 @@ namespace form {
                             }
                             this.select_ = global::main.AppData.ClampMax(this.select_, this.aryList_[this.page_].Size() - 1);
                             this.select_ = global::main.AppData.ClampMin(this.select_, 0);
-                            base.ScrollUpdate(this.aryList_[this.page_].Size(), SHOW_MEDALSHOP_H);
+                            this.ScrollUpdate(this.aryList_[this.page_].Size(), SHOW_MEDALSHOP_H);
                             if (this.list5_[5] != -1 && this.aryList_[0].Size() == 0) {
                                 this.apdat_.ExecEvent(this.list5_[5]);
                                 return base.Pop();
@@ -2972,7 +2972,7 @@ namespace form {
                                 }
                             }
                             else if (this.mode_ == 1) {
-                                base.ScrollControl(goodsList.Size(), SHOW_MEDALSHOP_H);
+                                this.ScrollControl(goodsList.Size(), SHOW_MEDALSHOP_H);
                             }
                             if (this.canvas_.CheckKeyPulse(1048576)) {
                                 game.DataPack dataPack = (game.DataPack)goodsList.ElementAt(this.select_);
@@ -3251,7 +3251,7 @@ namespace form {
                                     data.AreaData areaData = this.apdat_.areaData_[this.qlist1_[this.page_][index]];
                                     if (areaData.GetTown() == townData) {
                                         this.select_ = index;
-                                        base.ScrollUpdate(this.qlist1_[this.page_].Length, 4);
+                                        this.ScrollUpdate(this.qlist1_[this.page_].Length, 4);
                                     }
                                 }
                             }
@@ -3307,7 +3307,7 @@ namespace form {
                         }
                         int[] areas = this.qlist1_[this.page_];
                         if (areas.Length > 0) {
-                            base.ScrollControl(areas.Length, 4);
+                            this.ScrollControl(areas.Length, 4);
                         }
                         if (this.canvas_.CheckKeyPulse(1048576)) {
                             if (this.select_ < areas.Length) {
@@ -3441,7 +3441,7 @@ namespace form {
                                 this.frame3_ = 0;
                             }
                         }
-                        base.ScrollControl(2, 1);
+                        this.ScrollControl(2, 1);
                         if (this.canvas_.CheckKeyPulse(1048576)) {
                             if (this.page_ < this.list1_.Length) {
                                 this.stage_ = this.apdat_.stageData_[this.list1_[this.page_]];
@@ -3498,7 +3498,7 @@ namespace form {
                     if (this.dialog_ != null) {
                         if (this.dialog_.type_ == SubForm.TYPE_TRUNK_PUSH_SELECT || this.dialog_.type_ == SubForm.TYPE_TRUNK_POP_SELECT) {
                             this.select_ = this.dialog_.page_;
-                            base.ScrollUpdate(this.list1_.Length, 6);
+                            this.ScrollUpdate(this.list1_.Length, 6);
                         }
                         else {
                             // The sale list keeps running after a sale; other lists close with the
@@ -3511,7 +3511,7 @@ namespace form {
                                 for (int index = 0; index < this.list1_.Length; index++) {
                                     if (this.list1_[index] == planeId) {
                                         this.select_ = index;
-                                        base.ScrollUpdate(this.list1_.Length, 6);
+                                        this.ScrollUpdate(this.list1_.Length, 6);
                                     }
                                 }
                             }
@@ -3519,7 +3519,7 @@ namespace form {
                                 this.list1_ = this.dialog_.list1_;
                                 this.select_ = this.dialog_.page_;
                                 this.select_ = global::main.AppData.ClampMin(this.select_, 0);
-                                base.ScrollUpdate(this.list1_.Length, 6);
+                                this.ScrollUpdate(this.list1_.Length, 6);
                             }
                         }
                         this.dialog_ = null;
@@ -3531,7 +3531,7 @@ namespace form {
                         this.page_ = (this.page_ + 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
                     if (this.list1_.Length > 0) {
-                        base.ScrollControl(this.list1_.Length, 6);
+                        this.ScrollControl(this.list1_.Length, 6);
                     }
                     // Images load only for the 6 visible rows when the scroll moves.
                     if (this.oldScrollValue_ != this.scrollValue_) {
@@ -3644,7 +3644,7 @@ namespace form {
                             }
                         }
                         this.select_ = global::main.AppData.ClampMax(this.select_, quests.Size() - 1);
-                        base.ScrollUpdate(quests.Size(), 4);
+                        this.ScrollUpdate(quests.Size(), 4);
                         this.dialog_ = null;
                     }
                     this.apdat_.PlayBgm(2);
@@ -3665,7 +3665,7 @@ namespace form {
                     if (this.page_ == 2) {
                         rows *= 2;
                     }
-                    base.ScrollControl(this.aryList_[this.page_].Size(), rows);
+                    this.ScrollControl(this.aryList_[this.page_].Size(), rows);
                     if (this.canvas_.CheckKeyPulse(1048576)) {
                         if (this.page_ < 2 && this.aryList_[this.page_].Size() > 0) {
                             this.dialog_ = new SubForm(31);
@@ -4747,7 +4747,7 @@ namespace form {
                     }
                 }
                 else if (this.type_ == 46) {
-                    base.ScrollControl(this.list1_.Length, 6);
+                    this.ScrollControl(this.list1_.Length, 6);
                     if (this.canvas_.CheckKeyPulse(1048576) && this.select_ < this.list1_.Length) {
                         int skillId = this.list1_[this.select_];
                         if (skillId == -1) {
@@ -4775,7 +4775,7 @@ namespace form {
                     }
                     this.oldPage_ = this.page_;
                     int[] skills = this.qlist1_[this.page_];
-                    base.ScrollControl(skills.Length, 5);
+                    this.ScrollControl(skills.Length, 5);
                     if (this.canvas_.CheckKeyPulse(1048576)) {
                         int skillId = this.qlist1_[this.page_][this.select_];
                         if (skillId != -1) {

@@ -1127,7 +1127,7 @@ namespace form
                         apdat_.SubMoney(cost);
                         // Only units on the field are refuelled, each up to its own fuel limit
                         // (GetStatusLimit(1)[1]).
-                        for (int i = 0; i < this.apdat_.field_.myGroup_.units_.Count; i++)
+                        for (int i = 0; i < this.apdat_.field_.myGroup_.units_.Length; i++)
                         {
                             game.field.FieldUnit unit = this.apdat_.field_.myGroup_.units_[i];
                             if (unit != null)

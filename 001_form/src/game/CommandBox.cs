@@ -41,6 +41,12 @@ public class CommandBox {
     public const int MODE_CARD_SKILL = 6;
     public const int MODE_PARALLEL   = 7;	// commands while the battle runs on
     public const int MODE_PHOTO_SULF = 8;	// the photo shutter
+    // The battle's names for what Update gives back in info[0]: a card chosen for the unit, a
+    // cancel, the special action; and the command mode it returns to.
+    public const int INFO1_FORM = COMMAND_BATTLE;
+    public const int INFO1_CANCEL = COMMAND_IDLE;
+    public const int INFO1_SPECIAL = COMMAND_SKILL;
+    public const int MODE_COMMAND_FRONT = MODE_COMMAND;
 
     public int mode_;
     

@@ -984,6 +984,11 @@ namespace bririlin.unity.ui
 			DrawString(value.ToString(CultureInfo.InvariantCulture), x, y, anchor);
 		}
 
+		public void DrawString(string localize, string text, float x, float y)
+		{
+			DrawString(localize, text, x, y, 0);
+		}
+
 		/// <summary>Draws with a localized font spec "size,dx,dy" (each part optional, dx/dy relative).</summary>
 		public void DrawString(string localize, string text, float x, float y, int anchor)
 		{

@@ -41,6 +41,11 @@ namespace bririlin.unity.ui
 		private byte[] archive_;
 		private string archiveName_;
 
+		public ResourceManager(string imgInfo)
+			: this(imgInfo, null, null, null, null, null, null)
+		{
+		}
+
 		public ResourceManager(string imgInfo, string sebInfo)
 			: this(imgInfo, sebInfo, null, null, null, null, null)
 		{

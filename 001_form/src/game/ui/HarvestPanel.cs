@@ -220,7 +220,7 @@ namespace game.ui
 					if(obj != null)
 					{
 						int[] floorPosition = floor.GetRenderPosition();
-						if(overedState) g.PushBlendMode(BlendMode.ADD_ALPHA, 255, 255, 255, 128);
+						if(overedState) g.PushBlendMode(Graphics.BM_ADD, 255, 255, 255, 128);
 						// Offsets are taken relative to the floor's render position, so the object
 						// keeps its placement on the floor while being redrawn inside the cell.
 						apdat_.resHangar_.DrawSeb(g, curIndex + (obj.x_ - floorPosition[0]), stIndex + (obj.y_ - floorPosition[1]) - (obj.h_ - floorPosition[2]), obj.seb_, obj.frame_);
