@@ -115,6 +115,7 @@ namespace UnityEngine
 				string value = Convert.ToString(e.Value, CultureInfo.InvariantCulture);
 				sb.Append(type).Append(' ').Append(Uri.EscapeDataString(e.Key)).Append(' ').Append(Uri.EscapeDataString(value)).Append('\n');
 			}
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
 			File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));
 		}
 	}
