@@ -1549,12 +1549,6 @@ namespace main
 			public const int MAX100 = 100;
 		}
 
-		public static class DebugForm
-		{
-			// debug switch: surfaces of emblems
-			public const bool SURFACE_ENABLE = false;
-		}
-
 		private static int[][] MakeTouchGuideParams()
 		{
 			// every guide points at the right soft key and no menu
