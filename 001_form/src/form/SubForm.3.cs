@@ -119,6 +119,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		else if(type_ == 5) {
 			AddMenu(6, 1);
 			AddMenu(8, 1);
+			InitTitle();
 		}
 		else if(type_ == 0) {
 			if(humanCharaIndex_ == 3) {

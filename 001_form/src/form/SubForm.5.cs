@@ -998,8 +998,8 @@ namespace form {
             }
             else if (this.type_ == 5) {
                 if (this.dialog_ != null) {
-                    if (this.dialog_.result_ == 0) {
-                        return base.Pop();
+                    if (this.dialog_.result_ == 0 || this.dialog_.type_ == SubForm.TYPE_CREATE_PC) {
+                        return this.PopTitle();
                     }
                     this.dialog_ = null;
                 }
@@ -1008,7 +1008,7 @@ namespace form {
                     int command = menu[0];
                     if (command == 6) {
                         this.result_ = 0;
-                        return base.Pop();
+                        return this.PopTitle();
                     }
                     if (command == 7) {
                         this.result_ = 1;

@@ -21,6 +21,8 @@ namespace main
             native.AppPlugin.Init(bririlin.unity.util.Language.Get(), kairo.common.cfg.Config.PRINT, kairo.common.cfg.Config.BASE64_PUBLIC_KEY);
             
             SetViewport(240, 280);
+            //the surfaces (view, pad, front, banner) that draw the forms and take the touches
+            surface.SurfaceManager.Setup();
             
             AppData appData = AppData.GetInstance();
             bririlin.unity.ui.Canvas canvas = bririlin.unity.ui.Canvas.GetInstance();
