@@ -115,6 +115,8 @@ namespace UnityEngine
 				string value = Convert.ToString(e.Value, CultureInfo.InvariantCulture);
 				sb.Append(type).Append(' ').Append(Uri.EscapeDataString(e.Key)).Append(' ').Append(Uri.EscapeDataString(value)).Append('\n');
 			}
+			// The engine's persistent folder always exists.
+			Directory.CreateDirectory(Application.persistentDataPath);
 			File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));
 		}
 	}

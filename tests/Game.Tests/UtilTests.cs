@@ -8,6 +8,8 @@ using Xunit;
 
 namespace Game.Tests
 {
+	// Sets the engine's persistentDataPath, so it runs apart from the other engine tests.
+	[Collection("Engine")]
 	public class UtilTests
 	{
 		[Fact]
