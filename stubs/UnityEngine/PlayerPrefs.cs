@@ -115,8 +115,7 @@ namespace UnityEngine
 				string value = Convert.ToString(e.Value, CultureInfo.InvariantCulture);
 				sb.Append(type).Append(' ').Append(Uri.EscapeDataString(e.Key)).Append(' ').Append(Uri.EscapeDataString(value)).Append('\n');
 			}
-			// The engine's persistent folder always exists.
-			Directory.CreateDirectory(Application.persistentDataPath);
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
 			File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));
 		}
 	}
