@@ -8,6 +8,7 @@ using System.Threading;
 using bririlin.common.cfg;
 using bririlin.unity.form;
 using bririlin.unity.io;
+using bririlin.unity.native;
 using bririlin.unity.system;
 using bririlin.unity.ui;
 using system.billing.ui;
@@ -15,13 +16,15 @@ using system.coin;
 using system.coin.ui;
 using system.friend;
 using system.friend.ui;
+using system.panel;
 using Xunit;
 
 namespace Game.Tests
 {
 	/// <summary>
-	/// The outside services: the coin wallet's rules, a purchase the store leaves unpaid, and a
-	/// friendship made through the game's server (its stand-in on 127.0.0.1).
+	/// The outside services: the coin wallet's rules, a purchase the store leaves unpaid, a
+	/// friendship made through the game's server (its stand-in on 127.0.0.1), and text entered in
+	/// the native text-entry panel.
 	/// </summary>
 	[Collection("Engine")]
 	public class ServiceTests
@@ -133,6 +136,35 @@ namespace Game.Tests
 				Assert.Null(item.GetPurchase());
 				Assert.Equal(0, store.GetPurchaseLog().Size());
 				Assert.Empty(store.GetReceipts());
+			}
+			finally
+			{
+				UnityEngine.Object.Destroy(go);
+				UnityEngine.Engine.Frame();
+			}
+		}
+
+		[Fact]
+		public void TextEnteredInThePanelReachesTheForm()
+		{
+			UseSaveFolder();
+			UnityEngine.GameObject go = new UnityEngine.GameObject("main");
+			go.AddComponent<ServiceApp>();
+			try
+			{
+				UnityEngine.Engine.Frame();
+				string entered = null;
+				new InputPanel("ID", "", 9, 0, "ID").Show(Canvas.GetInstance(), delegate(string text) { entered = text; });
+				Assert.True(BririlinPlugin.IsFepPanelOpen());
+				UnityEngine.Engine.Frame();
+				Assert.Null(entered);
+
+				// as the host's type command answers it
+				BririlinPlugin.FinishFepPanel(" 100001 ", true);
+				UnityEngine.Engine.Frame();
+				UnityEngine.Engine.Frame();
+				Assert.Equal("100001", entered);
+				Assert.False(BririlinPlugin.IsFepPanelOpen());
 			}
 			finally
 			{

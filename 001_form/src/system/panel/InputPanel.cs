@@ -1,3 +1,5 @@
+using System.Collections;
+using bririlin.unity.panel;
 using bririlin.unity.ui;
 using dalviren.panel;
 
@@ -31,12 +33,29 @@ namespace system.panel
 		}
 
 		/// <summary>
-		/// Opens the panel over the canvas; onFinish gets the text entered.
+		/// Opens the panel over the canvas; onFinish gets the text entered. The native panel
+		/// answers later, so it is looked at each frame until the entry is done (an entry the
+		/// panel refuses opens it again).
 		/// </summary>
 		public void Show(Canvas canvas, MainPanel.OnFinishMethod onFinish)
 		{
 			MainPanel panel = new MainPanel(label_, text_, maxLength_, inputMode_, itemName_);
-			panel.Show(canvas, onFinish);
+			bool[] finished = new bool[1];
+			panel.Show(canvas, delegate(string result)
+			{
+				finished[0] = true;
+				onFinish(result);
+			});
+			IApplication.GetCurrentApp().StartCoroutine(WaitAnswer(panel, finished));
+		}
+
+		private static IEnumerator WaitAnswer(FepPanel panel, bool[] finished)
+		{
+			while (!finished[0])
+			{
+				yield return null;
+				panel.Update();
+			}
 		}
 	}
 }

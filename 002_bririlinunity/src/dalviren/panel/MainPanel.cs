@@ -198,7 +198,7 @@ namespace dalviren.panel
 						}
 						// With the end mark off, every trailing '\b' is stripped, including ones
 						// the user typed.
-						while (!endMark_ && (result_.EndsWith("\b"))) {
+						while (!endMark_ && (result_.EndsWith('\b'))) {
 							result_ = StringEx.SubstringJ(result_, 0, StringEx.Length(result_) - 1);
 						}
 						Display.SetCurrent(bkCanvas_);
