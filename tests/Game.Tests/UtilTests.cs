@@ -8,6 +8,8 @@ using Xunit;
 
 namespace Game.Tests
 {
+	// the save folder (Application.persistentDataPath) is shared with the engine's tests
+	[Collection("Engine")]
 	public class UtilTests
 	{
 		[Fact]
