@@ -56,6 +56,14 @@ ARCHIVES = {
     "creature.bytes": {"blank.png": PNG},
     # the surfaces' images (SurfaceManager: GameView, GamePad)
     "system.dat.bytes": {"buttoneffect.png": PNG, "notes.png": PNG, "gamepad.png": PNG},
+    # the framework's own library (R.Library.Kairolib: splash, dialog windows, connecting animation)
+    "kairolib.bytes": images_and_sebs(20, 20),
+    # the screens' images and sprite sheets, loaded at boot (AppData.LoadResources)
+    **{"%s.bytes" % name: images_and_sebs(256, 256) for name in (
+        "game", "field", "hangar", "effect", "battle", "pub", "stage", "body", "runway", "deco", "mapchip",
+        "result", "airplane_seb", "bullet", "parts", "connect", "creature_seb", "head", "cap")},
+    # the background music and sound effects (resSound_): silent, one a slot
+    "sound.bytes": {"blank.snd": b"", "snd.inf": listing("blank.snd", 64)},
     # friend and billing screens (FriendForm, TapjoyForm)
     "friend.dat.bytes": images_and_sebs(16, 16),
     "billing.dat.bytes": images_and_sebs(16, 16),

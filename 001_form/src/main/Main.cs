@@ -23,6 +23,9 @@ namespace main
             SetViewport(240, 280);
             //the surfaces (view, pad, front, banner) that draw the forms and take the touches
             surface.SurfaceManager.Setup();
+            //the library's images (splash, dialog windows, connecting animation)
+            R.Library.Kairolib.resource = new bririlin.unity.ui.ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
+            R.Library.Kairolib.resource.Load("kairolib", 3);
             
             AppData appData = AppData.GetInstance();
             bririlin.unity.ui.Canvas canvas = bririlin.unity.ui.Canvas.GetInstance();
@@ -86,6 +89,7 @@ namespace main
             //マスターデータの読み込み
             appData.LoadMasterData();
             appData.LoadCommonResources();
+            appData.LoadResources();
             if(string.Empty.Equals(system.form.LoginForm.GetKey()))
             {
                 system.form.LoginForm.SetKey();
