@@ -29,9 +29,12 @@ namespace system.billing.ui
 		// a purchase flow is running
 		private bool purchasing_;
 
+		/// <summary>
+		/// The game's billing (made on first use).
+		/// </summary>
 		public static BillingManager GetInstance()
 		{
-			return instance_;
+			return instance_ ?? global::system.billing.MyBilling.GetInstance();
 		}
 
 		/// <summary>

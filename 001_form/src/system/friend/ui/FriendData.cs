@@ -50,9 +50,12 @@ namespace system.friend.ui
 			}
 		}
 
+		/// <summary>
+		/// The game's friends (made on first use).
+		/// </summary>
 		public static FriendData GetInstance()
 		{
-			return instance_;
+			return instance_ ?? global::system.friend.MyFriend.GetInstance();
 		}
 
 		protected void SaveFriend()
