@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// the save folder (Application.persistentDataPath) is shared with the engine's tests
+	// Sets the engine's persistentDataPath, so it runs apart from the other engine tests.
 	[Collection("Engine")]
 	public class UtilTests
 	{
