@@ -1,4 +1,3 @@
-using bririlin.common.cfg;
 using bririlin.unity.util;
 
 namespace system.billing.ui
@@ -42,12 +41,12 @@ namespace system.billing.ui
 		}
 
 		/// <summary>
-		/// The store's product id on this platform: the table's ids are those of the Android
-		/// store (APPLI_TYPE 2); the iOS store (3) takes them in lower case.
+		/// The store's product id on this platform: the table's ids are registered under the same
+		/// id in every store (StoreBase registers one id for both), so it is the id itself.
 		/// </summary>
 		public static string GetPlatformProductID(string itemId)
 		{
-			return Config.APPLI_TYPE == 3 ? itemId.ToLowerInvariant() : itemId;
+			return itemId;
 		}
 
 		public int GetId()
