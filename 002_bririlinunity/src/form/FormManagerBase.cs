@@ -223,7 +223,8 @@ namespace bririlin.unity.form
 
 		/// <summary>
 		/// One update: the input, then the top form's Init (when it was just pushed) or Update.
-		/// A form whose Init or Update returns false is popped.
+		/// A form whose Init returns false is popped; a form closes itself with Pop (Update's
+		/// false only means the frame did nothing more, e.g. after it pushed an event).
 		/// </summary>
 		public void Execute()
 		{
@@ -243,10 +244,7 @@ namespace bririlin.unity.form
 				currentForm_ = top;
 				try
 				{
-					if (!top.Update())
-					{
-						Pop(top);
-					}
+					top.Update();
 				}
 				finally
 				{
