@@ -148,6 +148,11 @@ namespace bririlin.unity.ui
 		private void Update()
 		{
 			Dialog.ProcessInput();
+			// an open text-entry panel takes its answer once the plug-in has it
+			if (bririlin.unity.panel.FepPanel.Current != null)
+			{
+				bririlin.unity.panel.FepPanel.Current.Update();
+			}
 			lock (sync_)
 			{
 				uiFrame_++;
