@@ -13,7 +13,7 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class FormTests
 	{
-		/// <summary>A form that logs its calls; Update returns false once ending is set.</summary>
+		/// <summary>A form that logs its calls; Update pops it once ending is set.</summary>
 		private class LogForm : FormBase
 		{
 			public readonly List<string> log_;
@@ -25,7 +25,7 @@ namespace Game.Tests
 			}
 
 			public override bool Init() { log_.Add(GetId() + ":init"); return true; }
-			public override bool Update() { log_.Add(GetId() + ":update"); return !ending_; }
+			public override bool Update() { log_.Add(GetId() + ":update"); return !ending_ || Pop(); }
 			public override bool Resume() { log_.Add(GetId() + ":resume"); return true; }
 			public override void Suspend() { log_.Add(GetId() + ":suspend"); }
 			public override bool Finish() { log_.Add(GetId() + ":finish"); return true; }

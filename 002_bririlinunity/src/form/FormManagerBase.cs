@@ -223,7 +223,7 @@ namespace bririlin.unity.form
 
 		/// <summary>
 		/// One update: the input, then the top form's Init (when it was just pushed) or Update.
-		/// A form whose Init or Update returns false is popped.
+		/// A form whose Init returns false is popped.
 		/// </summary>
 		public void Execute()
 		{
@@ -243,10 +243,9 @@ namespace bririlin.unity.form
 				currentForm_ = top;
 				try
 				{
-					if (!top.Update())
-					{
-						Pop(top);
-					}
+					// a form leaves the stack through Pop only: its screens answer false from
+					// Update when nothing more is to be done this frame (a fade that has ended)
+					top.Update();
 				}
 				finally
 				{
