@@ -144,6 +144,11 @@ namespace main
 		public static readonly int[][] BODY_PARAMS = {
 			new int[] { 1, 0, 0, 0, 0 }, new int[] { 1, 0, 0, 0, 0 }, new int[] { 1, 1, 0, 0, 0 }, new int[] { 1, 1, 0, 0, 0 },
 			new int[] { 2, 2, 0, 0, 1 }, new int[] { 2, 2, 0, 0, 2 }, new int[] { 1, 3, 0, 0, 0 }, new int[] { 1, 3, 0, 0, 0 },
+			// the sheets the code names beyond these (the seated 10, 22 ...) turn with no set
+			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
+			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
+			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
+			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
 		};
 		// body seb ids of a set, by direction
 		public static readonly int[][] BODY_SETS = {
