@@ -223,8 +223,7 @@ namespace bririlin.unity.form
 
 		/// <summary>
 		/// One update: the input, then the top form's Init (when it was just pushed) or Update.
-		/// A form whose Init returns false is popped; a form closes itself with Pop (Update's
-		/// false only means the frame did nothing more, e.g. after it pushed an event).
+		/// A form whose Init returns false is popped.
 		/// </summary>
 		public void Execute()
 		{
@@ -244,6 +243,8 @@ namespace bririlin.unity.form
 				currentForm_ = top;
 				try
 				{
+					// a form leaves the stack through Pop only: its screens answer false from
+					// Update when nothing more is to be done this frame (a fade that has ended)
 					top.Update();
 				}
 				finally
