@@ -57,7 +57,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PopTakesTheFormsAboveAlong()
+		public void FormThatPushesTheNextScreenAndPopsItselfLeavesThatScreenOnTop()
 		{
 			List<string> log = new List<string>();
 			Manager manager = new Manager();
@@ -66,13 +66,16 @@ namespace Game.Tests
 			LogForm c = new LogForm(3, log);
 			manager.Push(a);
 			manager.Push(b);
-			manager.Push(c);
 			manager.Execute();
+			// b hands over to c: c goes right above b, then b closes
+			manager.Push(b, c);
 			manager.Pop(b);
-			Assert.Same(a, manager.GetTopForm());
-			Assert.Null(manager.GetForm(1));
-			// Only the form that had started is finished; a and b never ran.
-			Assert.Equal(new[] { "3:init", "3:update", "3:finish" }, log);
+			Assert.Same(c, manager.GetTopForm());
+			Assert.Same(a, manager.GetForm(0));
+			Assert.Equal(2, manager.GetFormsNum());
+			manager.Execute();
+			// Only the form that had started is finished; a never ran.
+			Assert.Equal(new[] { "2:init", "2:update", "2:finish", "3:init", "3:update" }, log);
 		}
 
 		[Fact]

@@ -75,18 +75,27 @@ namespace bririlin.unity.form
 			}
 		}
 
-		/// <summary>Takes the form and every form above it off the stack, the top one first.</summary>
+		/// <summary>
+		/// Takes the form off the stack; a form it has just pushed above itself stays (a form
+		/// pushes the next screen, then pops itself).
+		/// </summary>
 		public bool Pop(FormBase form)
 		{
 			int index = forms_.IndexOf(form);
 			if (index >= 0)
 			{
-				RemoveFrom(index);
+				forms_.RemoveAt(index);
+				bool started = form.formProcMode_ != FormBase.INIT;
+				form.formProcMode_ = FormBase.KILL;
+				if (started)
+				{
+					form.Finish();
+				}
 			}
 			return true;
 		}
 
-		/// <summary>Takes the current form (and the forms above it) off the stack.</summary>
+		/// <summary>Takes the current form off the stack.</summary>
 		public bool Pop()
 		{
 			return Pop(GetCurrentForm());
