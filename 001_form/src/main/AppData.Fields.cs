@@ -1581,7 +1581,7 @@ namespace main
 			labels[16] = "いいえ";
 			labels[10] = "送信";
 			labels[19] = "終了";
-			labels[29] = "エンカウント";
+			labels[29] = "退却";
 			labels[37] = "オーラ";
 			labels[39] = "撮影";
 			labels[42] = "選択";
