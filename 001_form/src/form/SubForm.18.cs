@@ -490,6 +490,32 @@ namespace form
                 }
                 GameView.AddTouch(2);
             }
+            else if (type_ == TYPE_RANKUP)
+            {
+                // The rank-up window, drawn like the event window: the old and the new rank, then
+                // (mode 1) the stamina the new rank gives. Update takes the key from frame 17.
+                if (!apdat_.IsTopForm(this))
+                {
+                    return;
+                }
+                apdat_.DrawWindow(g, TYPE_TRIAL_LIST, TYPE_PHOTO_BONUS, 0, MyFormBase.LT("階級アップ"));
+                apdat_.DrawBox(g, 26, TYPE_TARGET_SELECT, TYPE_JOB_TEST, TYPE_FRIEND_INVITE);
+                int en = eventIds_[page_];
+                int ypos = TYPE_CREATE_PC;
+                resEvents_[en].seb[0].DrawFrame(g, 29, ypos + 2, resEvents_[en].img, frame2_, -1);
+                frame2_ = (frame2_ + 1) % resEvents_[en].seb[0].GetMaxFrame();
+                frame_++;
+                g.SetColor(37, 35, TYPE_TARGET_SELECT);
+                if (mode_ == 0)
+                {
+                    g.DrawString(MyFormBase.LT("階級が<0>から<1>に上がった！", value1_ + "\t" + value2_), 120, ypos + TYPE_POWERUP_CHARA_PLAN, 2);
+                }
+                else
+                {
+                    g.DrawString(MyFormBase.LT("スタミナ上限が<0>になった！", apdat_.GetStaminaMax(value2_).ToString()), 120, ypos + TYPE_POWERUP_CHARA_PLAN, 2);
+                }
+                GameView.AddTouch(2);
+            }
             else if (type_ == 8)
             {
                 int[] drawRect = DrawWindow(g, TYPE_ARENA_EXPLAIN, TYPE_LOGIN_BONUS, MyFormBase.LT("設定"), 4, 4, 39, 4);
