@@ -326,7 +326,8 @@ namespace form
 			new int[2], new int[2], new int[2],
 			new int[] {37, SCR_ADD_AURAGAUGE},
 			new int[2], new int[2], new int[2], new int[2],
-			new int[] {0, 39}, new int[2]
+			new int[] {0, 39}, new int[2],
+			new int[2]	// STATE_MOVE: no labels while the enemies come in
 		};
 
 		void SetPhotoMode(int photoMode)

@@ -557,7 +557,7 @@ namespace main
 		public static float[] getTransPoint_result = new float[2];
 		public float[] getPerspectivePoints_last = new float[3];
 		public float[] getPerspectiveRender_pos = new float[3];
-		public float[] getPerspectiveRender_result = new float[3];
+		public float[] getPerspectiveRender_result = new float[4];
 		public float[] pt3_ = new float[3];
 		public float[] tmpTransMatrix_ = new float[16];
 		public Vector3D tmpPos_ = new Vector3D();
