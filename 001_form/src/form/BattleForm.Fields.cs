@@ -75,7 +75,8 @@ namespace form {
 		/// <summary>
 		/// Per-frame entry: a running fade counts its 20 frames and then enters its state; the
 		/// encounter mosaic (state 0, drawn from battleFrame_) runs 16 frames into the start; an
-		/// answered leave dialog leaves with the active unit (id 8) or the whole team (id 9); then the
+		/// answered leave dialog leaves with the active unit (id 8) or the whole team (id 9), an
+		/// answered weapon choice (the action card) starts the attack; then the
 		/// battle steps once, or twice at 10 fps or less while it stays on top.
 		/// </summary>
 		public override bool Update() {
@@ -103,6 +104,21 @@ namespace form {
 				}
 				else if (dialog.result_ == 0 && dialog.dialogId_ == 9) {
 					AddScriptChangeResult(RES_DRAW);
+				}
+				else if (dialog.type_ == SubForm.TYPE_ARMS_SELECT && dialog.result_ != -1 && card_ != null) {
+					// the action card's weapon and target are chosen: the card fills the aura gauge
+					// and counts its combo as the other cards do, then the unit attacks (battle
+					// mode), or a skill that stays out of battle mode runs at once
+					int q = GetCardAuraGaugeUp(card_);
+					if (q > 0) apdat_.AddAuraGauge(activeUnit_.fighter_.pilot_, q, false, card_);
+					card_.comboLevel_ = apdat_.GetCardComboLevel(card_.type_, card_.value_)[1];
+					if (dialog.skill_ != null && !dialog.skill_.CheckTransitionBattle()) {
+						ExecuteSkill(activeUnit_, dialog.skill_, dialog.parts_, dialog.battleTarget_, card_.value_ + card_.comboLevel_, null);
+						ChangeState(STATE_ACTION);
+					}
+					else {
+						AddScriptBattleMode(activeUnit_, dialog.battleTarget_, card_);
+					}
 				}
 			}
 			int steps = (formMan_.GetTargetFps() <= 10) ? 2 : 1;
