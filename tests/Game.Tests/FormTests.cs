@@ -74,8 +74,8 @@ namespace Game.Tests
 			Assert.Same(a, manager.GetForm(0));
 			Assert.Equal(2, manager.GetFormsNum());
 			manager.Execute();
-			// Only the form that had started is finished; a never ran.
-			Assert.Equal(new[] { "2:init", "2:update", "2:finish", "3:init", "3:update" }, log);
+			// b, covered by c, was suspended, then finished; a never ran.
+			Assert.Equal(new[] { "2:init", "2:update", "2:suspend", "2:finish", "3:init", "3:update" }, log);
 		}
 
 		[Fact]

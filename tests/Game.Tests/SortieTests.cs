@@ -1,0 +1,167 @@
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using bririlin.common.cfg;
+using form;
+using main;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The sortie as a player starts it: the game runs as the host runs it (main.Main on a
+	/// GameObject, a frame at a time), a new game, then the sortie plan of a stage, the
+	/// departure and the runway; and the rank-up window a cleared stage opens.
+	/// </summary>
+	[Collection("Engine")]
+	public class SortieTests
+	{
+		private static int FreePort()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
+		// a frame as the host runs it, with time for the forms' worker threads
+		private static void Frames(int n)
+		{
+			for (int i = 0; i < n; i++)
+			{
+				UnityEngine.Engine.Frame();
+				UnityEngine.Frame.Next();
+				Thread.Sleep(5);
+			}
+		}
+
+		private static void Key(UnityEngine.KeyCode key)
+		{
+			UnityEngine.Input.SetKey(key, true);
+			Frames(1);
+			UnityEngine.Input.SetKey(key, false);
+			Frames(1);
+		}
+
+		/// <summary>
+		/// Boots the game and starts a new one: the title finds no save and opens the leader's
+		/// creation, which is answered as done; the hangar (GameForm) follows.
+		/// </summary>
+		private static UnityEngine.GameObject StartNewGame()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "sortie-tests-" + System.Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			UnityEngine.Application.persistentDataPath = dir;
+			UnityEngine.GameObject go = new UnityEngine.GameObject("Main");
+			go.AddComponent<main.Main>();
+			FormManager forms = FormManager.GetInstance();
+			for (int i = 0; i < 400 && !(forms.GetTopForm() is SubForm create && create.type_ == SubForm.TYPE_CREATE_PC); i++)
+			{
+				Frames(1);
+			}
+			SubForm creation = (SubForm)forms.GetTopForm();
+			Assert.Equal(SubForm.TYPE_CREATE_PC, creation.type_);
+			creation.Pop(1);
+			Frames(2);
+			Assert.Same(AppData.GetInstance().frmGame_, forms.GetTopForm());
+			return go;
+		}
+
+		private static void Quit(UnityEngine.GameObject go)
+		{
+			FormManager.GetInstance().RemoveAllForms();
+			UnityEngine.Object.Destroy(go);
+			UnityEngine.Engine.Frame();
+		}
+
+		[Fact]
+		public void DeparturePutsTheRunwayOnTopAndChargesTheStage()
+		{
+			string url = Config.NUMB_SERVER;
+			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			{
+				Config.NUMB_SERVER = server.Url;
+				UnityEngine.GameObject go = StartNewGame();
+				try
+				{
+					AppData apdat = AppData.GetInstance();
+					FormManager forms = FormManager.GetInstance();
+					// a new game has no pupil, and the leader gets a plane as the maintenance
+					// script gives one
+					Assert.Null(apdat.GetPupil());
+					game.Airplane plane = new game.Airplane();
+					plane.Init(apdat.airplaneData_[0]);
+					plane.Regist();
+					apdat.AddAirplane(plane);
+					int stamina = (int)apdat.save_.ints[25];
+
+					// the stage select opens the plan of the chosen stage
+					SubForm plan = new SubForm(SubForm.TYPE_ADVENTURE_PLAN);
+					plan.area_ = apdat.areaData_[0];
+					plan.stage_ = apdat.stageData_[0];
+					forms.Push(plan);
+					Frames(5);
+					Assert.Equal(apdat.GetLeader().id_, plan.qlist1_[0][0]);
+					Assert.Equal(0, plan.qlist1_[0][1]);
+
+					// the plan's cursor starts on "depart": the key sends the sortie to the
+					// server, and the runway takes over when it has answered
+					Key(UnityEngine.KeyCode.Return);
+					for (int i = 0; i < 400 && !(forms.GetTopForm() is RunwayForm); i++)
+					{
+						Frames(1);
+					}
+					Assert.True(forms.GetTopForm() is RunwayForm, "top: " + forms.GetTopForm() + " " + (forms.GetTopForm() is SubForm sf ? sf.type_ + " " + string.Join("|", UnityEngine.Frame.Last) : ""));
+					Assert.Equal(2, forms.GetFormsNum());
+					Assert.Same(apdat.frmGame_, forms.GetForm(0));
+					Assert.Equal(1, plan.result_);
+					Assert.Same(apdat.GetLeader(), apdat.battleTeam_[0]);
+					Assert.Same(plane, apdat.battleTeam_[0].plane_);
+					Assert.NotNull(apdat.field_);
+					Assert.Equal(stamina - apdat.stageData_[0].GetStaminaCost(), (int)apdat.save_.ints[25]);
+					Assert.Equal(apdat.areaData_[0].id_, (int)apdat.save_.ints[26]);
+					Assert.Equal(apdat.stageData_[0].id_, (int)apdat.save_.ints[27]);
+				}
+				finally
+				{
+					Quit(go);
+					Config.NUMB_SERVER = url;
+				}
+			}
+		}
+
+		[Fact]
+		public void RankUpWindowTakesTheKeyAfterItsOpeningAndRaisesTheStamina()
+		{
+			UnityEngine.GameObject go = StartNewGame();
+			try
+			{
+				AppData apdat = AppData.GetInstance();
+				FormManager forms = FormManager.GetInstance();
+				// the rank-up script (16) of a cleared stage pushes the window
+				apdat.ExecuteScript(new int[] { 16, 1 }, false, null, null, null);
+				SubForm rankUp = (SubForm)forms.GetTopForm();
+				Assert.Equal(SubForm.TYPE_RANKUP, rankUp.type_);
+				int newRank = rankUp.value2_;
+
+				// a key during the opening does nothing
+				Key(UnityEngine.KeyCode.Return);
+				Assert.Same(rankUp, forms.GetTopForm());
+				Assert.Equal(0, rankUp.mode_);
+				Frames(20);
+				Key(UnityEngine.KeyCode.Return);
+				Assert.Equal(1, rankUp.mode_);
+				Assert.Contains(UnityEngine.Frame.Last, d => d.Contains("スタミナ上限が" + apdat.GetStaminaMax(newRank)));
+				Key(UnityEngine.KeyCode.Return);
+				Assert.NotSame(rankUp, forms.GetTopForm());
+				Assert.Equal(apdat.GetStaminaMax(newRank), (int)apdat.save_.ints[25]);
+			}
+			finally
+			{
+				Quit(go);
+			}
+		}
+	}
+}
