@@ -4,6 +4,8 @@
 # Every archive is made here from the lists below, with fixed dates and order, so a rerun gives
 # the same bytes: python3 001_form/ResourcesSrc/make_resources.py
 # The art is a placeholder: one blank 16x16 PNG and one blank sprite sheet, listed once a slot.
+# A name list (img.inf of records 4 and the image archives, airplane.inf / creature.inf of record 5)
+# has one line a slot: "-" is no file, an empty line the slot's default name (AppData.LoadFileList).
 import os, struct, zipfile, zlib
 
 RES = os.path.join(os.path.dirname(os.path.abspath(__file__)), "..", "Resources")
@@ -35,6 +37,35 @@ def images_and_sebs(img_count, seb_count, img_infos=("img.inf",), seb_infos=("se
     return files
 
 
+def slots(first, count, line):
+    """A name list: slots below first empty ("-"), then count slots of line."""
+    return ("\n".join(["-"] * first + [line] * count) + "\n").encode("utf-8")
+
+
+# numbered slots from 100 on: airplanes, creatures (AirplaneData/CreatureData.GetShapeIndex)
+MODELS = 28
+# a shape with its three patterns (flight, land, other), each a 16x16 render rect and no points
+SHAPE = bytes([3]) + b"".join(bytes([t]) + struct.pack(">hhhhhhh", 0, 0, 16, 16, 0, 0, 0) + bytes([0, 0])
+                              for t in range(3)) + bytes([0])
+
+
+def airplane_sheets():
+    """Record 18: images below 100 (pilot, tires, propellers), sheet 100+N drawing image 100+N."""
+    files = images_and_sebs(100, 0)
+    names = ["blank.seb"] * 100
+    for n in range(100, 100 + MODELS):
+        files["plane%d.seb" % n] = ("layers 4\n%d,0,0,16,16\n" % n).encode("utf-8")
+        names.append("plane%d.seb" % n)
+    files["seb.inf"] = ("\n".join(names) + "\n").encode("utf-8")
+    return files
+
+
+def sounds(bgm, se):
+    """Record 27: the music (looping) then the sound effects (once), as snd.inf lists them."""
+    lines = ["bgm.snd,-1"] * bgm + ["se.snd"] * se
+    return {"bgm.snd": b"", "se.snd": b"", "snd.inf": ("\n".join(lines) + "\n").encode("utf-8")}
+
+
 ARCHIVES = {
     # 0: the text tables read by Main.OnCreate (Language); empty: every text shows as written
     "records/0.bytes": {"text.txt": b"", "softkey.txt": b""},
@@ -44,16 +75,31 @@ ARCHIVES = {
     "records/2.bytes": images_and_sebs(64, 64),
     # 3: event pictures, imgN.inf / sebN.inf for event N (SubForm resEvents_)
     "records/3.bytes": images_and_sebs(16, 16, ["img%d.inf" % i for i in range(7)], ["seb%d.inf" % i for i in range(7)]),
-    # 4: stage images, by the names in stageImageFiles_
-    "records/4.bytes": {"blank.png": PNG},
+    # 4: stage images, by the names in stageImageFiles_ (its img.inf)
+    "records/4.bytes": {"blank.png": PNG, "img.inf": listing("blank.png", 64)},
     # 5: shape data (NAME.bin), by the names in airplaneShapeFiles_ / creatureShapeFiles_
-    "records/5.bytes": {},
+    "records/5.bytes": {"shape.bin": SHAPE, "airplane.inf": slots(100, MODELS, "shape"),
+                        "creature.inf": slots(100, MODELS, "shape")},
+    # 6-16, 20-22, 25, 26: the screens' images and sheets (AppData.LoadCommonResources): game, hangar,
+    # pub, runway, decorations, field, battle, bullets, effects, map chips, result, parts, bodies,
+    # heads, caps, connecting
+    **{"records/%d.bytes" % n: images_and_sebs(256, 256) for n in list(range(6, 17)) + [20, 21, 22, 25, 26]},
+    # 17: the stage sheets (resStage_), their images from record 4
+    "records/17.bytes": {"blank.seb": SEB, "seb.inf": listing("blank.seb", 64)},
+    # 18: airplanes (resAirplane_); 19: creatures (resCreature_), sheets 100+N
+    "records/18.bytes": airplane_sheets(),
+    "records/19.bytes": images_and_sebs(100, 100 + MODELS),
+    # 27: the sounds (resSound_): AppData.BGM's 12 musics, then the effects
+    "records/27.bytes": sounds(12, 52),
     # 23: lobby (resLobby_); 24: lottery (resLottery_); both also open img2.inf
     "records/23.bytes": images_and_sebs(32, 32, ("img.inf", "img2.inf")),
     "records/24.bytes": images_and_sebs(32, 32, ("img.inf", "img2.inf")),
     # airplane and creature images, by the names in airplaneImageFiles_ / creatureImageFiles_
-    "airplane.bytes": {"blank.png": PNG},
-    "creature.bytes": {"blank.png": PNG},
+    # (img.inf: one line an image number, an airplane's 16 colours split by tabs)
+    "airplane.bytes": {"blank.png": PNG, "img.inf": slots(100, MODELS, "\t".join(["blank.png"] * 16))},
+    "creature.bytes": {"blank.png": PNG, "img.inf": slots(100, MODELS, "blank.png")},
+    # the framework's library resources (R.Library.Kairolib): window, buttons, splash character
+    "Library/Kairolib.bytes": images_and_sebs(32, 20),
     # the surfaces' images (SurfaceManager: GameView, GamePad)
     "system.dat.bytes": {"buttoneffect.png": PNG, "notes.png": PNG, "gamepad.png": PNG},
     # friend and billing screens (FriendForm, TapjoyForm)

@@ -184,15 +184,110 @@ namespace main
 		}
 
 		/// <summary>
-		/// Loads the common images and sprite sheets (record 1) and the residents' (record 2), the
-		/// records RecordStoreResume reloads them from.
+		/// Loads every screen's images, sprite sheets and sounds once at boot, each from its record
+		/// of store 1 (ReadyResource later swaps the images of the home and the adventure screens),
+		/// the name lists of the airplane, creature and stage images and shapes, and the
+		/// framework's library resources (R.Library.Kairolib).
 		/// </summary>
 		public void LoadCommonResources()
 		{
-			this.resCom_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-			this.resCom_.Load(RecordStore.ReadRecord(1, 1), 3);
-			this.resResident_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-			this.resResident_.Load(RecordStore.ReadRecord(1, 2), 3);
+			this.resCom_ = LoadRecordResource(1, 3);
+			this.resResident_ = LoadRecordResource(2, 3);
+			this.resGame_ = LoadRecordResource(6, 3);
+			this.resHangar_ = LoadRecordResource(7, 3);
+			this.resPub_ = LoadRecordResource(8, 3);
+			this.resRunway_ = LoadRecordResource(9, 3);
+			this.resDeco_ = LoadRecordResource(10, 3);
+			this.resField_ = LoadRecordResource(11, 3);
+			this.resBattle_ = LoadRecordResource(12, 3);
+			this.resBullet_ = LoadRecordResource(13, 3);
+			this.resEffect_ = LoadRecordResource(14, 3);
+			this.resMapChip_ = LoadRecordResource(15, 3);
+			this.resResult_ = LoadRecordResource(16, 3);
+			this.resAirplane_ = LoadRecordResource(18, 3);
+			this.resCreature_ = LoadRecordResource(19, 3);
+			this.resParts_ = LoadRecordResource(20, 3);
+			this.resBody_ = LoadRecordResource(21, 3);
+			this.resHead_ = LoadRecordResource(22, 3);
+			this.resCap_ = LoadRecordResource(25, 3);
+			this.resConnect_ = LoadRecordResource(26, 3);
+			this.resSound_ = LoadRecordResource(27, ResourceManager.KIND_SOUND);
+			// A bullet sheet's hit domains, one line a sheet: "x,y,w,h:x,y,w,h"; none gives the
+			// bounds of its first frame (BulletData.NewGame).
+			string[] domains = LoadFileList(new JarInflater(RecordStore.ReadRecord(1, 13)), "domain.inf");
+			this.resBulletDomains_ = new int[this.resBullet_.seb.Length][][];
+			for (int i = 0; i < this.resBulletDomains_.Length; i++)
+			{
+				this.resBulletDomains_[i] = main.Util.GetInt2Array(i < domains.Length ? domains[i] : null);
+			}
+			// The stage sheets; their images are loaded by name from record 4 while a field is
+			// used (stageImageFiles_), so the slots start empty.
+			this.resStage_ = LoadRecordResource(17, ResourceManager.KIND_SEB);
+			this.stageImageFiles_ = LoadFileList(new JarInflater(RecordStore.ReadRecord(1, 4)), "img.inf");
+			this.resStage_.img = new Image[this.stageImageFiles_.Length];
+			// The shapes (NAME.bin in record 5) by sheet number of resAirplane_ / resCreature_.
+			JarInflater shapes = new JarInflater(RecordStore.ReadRecord(1, 5));
+			this.airplaneShapeFiles_ = LoadFileList(shapes, "airplane.inf");
+			this.creatureShapeFiles_ = LoadFileList(shapes, "creature.inf");
+			this.airplaneShape_ = new game.ShapeData[this.airplaneShapeFiles_.Length];
+			this.creatureShape_ = new game.ShapeData[this.creatureShapeFiles_.Length];
+			// The airplane images: one line an image number, its colours' files split by tabs.
+			string[] airplanes = LoadFileList(new JarInflater("airplane"), "img.inf");
+			this.airplaneImageFiles_ = new string[airplanes.Length][];
+			this.airplaneImages_ = new Image[airplanes.Length][];
+			for (int i = 0; i < airplanes.Length; i++)
+			{
+				this.airplaneImageFiles_[i] = airplanes[i] != null ? StringUtil.Split(airplanes[i], "\t") : null;
+				this.airplaneImages_[i] = new Image[AIRPLANE_COLOR_MAX];
+			}
+			this.creatureImageFiles_ = LoadFileList(new JarInflater("creature"), "img.inf");
+			this.creatureImages_ = new Image[this.creatureImageFiles_.Length];
+			R.Library.Kairolib.resource = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
+			R.Library.Kairolib.resource.Load("Library/Kairolib", 3);
+		}
+
+		/// <summary>
+		/// The colour slots of an airplane image (UpdateAirplaneImages marks 16 a model).
+		/// </summary>
+		public const int AIRPLANE_COLOR_MAX = 16;
+
+		/// <summary>
+		/// A resource record of store 1 loaded into a new manager; its images and sheets are listed
+		/// in its img.inf and seb.inf, its sounds in snd.inf.
+		/// </summary>
+		private static ResourceManager LoadRecordResource(int record, int mode)
+		{
+			ResourceManager res = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
+			res.Load(RecordStore.ReadRecord(1, record), mode);
+			return res;
+		}
+
+		/// <summary>
+		/// The lines of a list in an archive, one slot a line: "-" is no file (null), an empty line
+		/// the slot's default file name (""). The archive is closed; no list gives no slots.
+		/// </summary>
+		public static string[] LoadFileList(JarInflater jar, string name)
+		{
+			try
+			{
+				string[] lines = StringUtil.LoadStringArray(jar, name);
+				if (lines == null)
+				{
+					return new string[0];
+				}
+				for (int i = 0; i < lines.Length; i++)
+				{
+					if (lines[i] == "-")
+					{
+						lines[i] = null;
+					}
+				}
+				return lines;
+			}
+			finally
+			{
+				jar.Close();
+			}
 		}
 	}
 }
