@@ -50,7 +50,7 @@ SHAPE = bytes([3]) + b"".join(bytes([t]) + struct.pack(">hhhhhhh", 0, 0, 16, 16,
 
 
 def airplane_sheets():
-    """Record 18: images below 100 (pilot, tires, propellers), sheet 100+N drawing image 100+N."""
+    """resAirplane_: images below 100 (pilot, tires, propellers), sheet 100+N drawing image 100+N."""
     files = images_and_sebs(100, 0)
     names = ["blank.seb"] * 100
     for n in range(100, 100 + MODELS):
@@ -61,7 +61,7 @@ def airplane_sheets():
 
 
 def sounds(bgm, se):
-    """Record 27: the music (looping) then the sound effects (once), as snd.inf lists them."""
+    """resSound_: the music (looping) then the sound effects (once), as snd.inf lists them."""
     lines = ["bgm.snd,-1"] * bgm + ["se.snd"] * se
     return {"bgm.snd": b"", "se.snd": b"", "snd.inf": ("\n".join(lines) + "\n").encode("utf-8")}
 
@@ -80,17 +80,6 @@ ARCHIVES = {
     # 5: shape data (NAME.bin), by the names in airplaneShapeFiles_ / creatureShapeFiles_
     "records/5.bytes": {"shape.bin": SHAPE, "airplane.inf": slots(100, MODELS, "shape"),
                         "creature.inf": slots(100, MODELS, "shape")},
-    # 6-16, 20-22, 25, 26: the screens' images and sheets (AppData.LoadCommonResources): game, hangar,
-    # pub, runway, decorations, field, battle, bullets, effects, map chips, result, parts, bodies,
-    # heads, caps, connecting
-    **{"records/%d.bytes" % n: images_and_sebs(256, 256) for n in list(range(6, 17)) + [20, 21, 22, 25, 26]},
-    # 17: the stage sheets (resStage_), their images from record 4
-    "records/17.bytes": {"blank.seb": SEB, "seb.inf": listing("blank.seb", 64)},
-    # 18: airplanes (resAirplane_); 19: creatures (resCreature_), sheets 100+N
-    "records/18.bytes": airplane_sheets(),
-    "records/19.bytes": images_and_sebs(100, 100 + MODELS),
-    # 27: the sounds (resSound_): AppData.BGM's 12 musics, then the effects
-    "records/27.bytes": sounds(12, 52),
     # 23: lobby (resLobby_); 24: lottery (resLottery_); both also open img2.inf
     "records/23.bytes": images_and_sebs(32, 32, ("img.inf", "img2.inf")),
     "records/24.bytes": images_and_sebs(32, 32, ("img.inf", "img2.inf")),
@@ -98,10 +87,19 @@ ARCHIVES = {
     # (img.inf: one line an image number, an airplane's 16 colours split by tabs)
     "airplane.bytes": {"blank.png": PNG, "img.inf": slots(100, MODELS, "\t".join(["blank.png"] * 16))},
     "creature.bytes": {"blank.png": PNG, "img.inf": slots(100, MODELS, "blank.png")},
-    # the framework's library resources (R.Library.Kairolib): window, buttons, splash character
-    "Library/Kairolib.bytes": images_and_sebs(32, 20),
     # the surfaces' images (SurfaceManager: GameView, GamePad)
     "system.dat.bytes": {"buttoneffect.png": PNG, "notes.png": PNG, "gamepad.png": PNG},
+    # the framework's own library (R.Library.Kairolib: splash, dialog windows, connecting animation)
+    "kairolib.bytes": images_and_sebs(20, 20),
+    # the screens' images and sprite sheets, loaded at boot (AppData.LoadResources)
+    **{"%s.bytes" % name: images_and_sebs(256, 256) for name in (
+        "game", "field", "hangar", "effect", "battle", "pub", "stage", "body", "runway", "deco", "mapchip",
+        "result", "bullet", "parts", "connect", "head", "cap")},
+    # airplanes (resAirplane_) and creatures (resCreature_), sheets 100+N (GetShapeIndex)
+    "airplane_seb.bytes": airplane_sheets(),
+    "creature_seb.bytes": images_and_sebs(100, 100 + MODELS),
+    # the sounds (resSound_): AppData.BGM's 12 musics (looping), then the effects
+    "sound.bytes": sounds(12, 52),
     # friend and billing screens (FriendForm, TapjoyForm)
     "friend.dat.bytes": images_and_sebs(16, 16),
     "billing.dat.bytes": images_and_sebs(16, 16),
