@@ -73,5 +73,24 @@ namespace Game.Tests
 			// A record the code never opens is not there.
 			Assert.Null(RecordStore.ReadRecord(1, 99));
 		}
+
+		[Fact]
+		public void NameListsKeepTheirSlotsAndTheShapesLoadByThem()
+		{
+			AppData appData = AppData.GetInstance();
+			appData.LoadCommonResources();
+			appData.LoadResources();
+			// "-" leaves a slot without a file; airplane image 100 names a file for each colour.
+			Assert.Null(appData.airplaneImageFiles_[99]);
+			Assert.Equal(AppData.AIRPLANE_COLOR_MAX, appData.airplaneImageFiles_[100].Length);
+			Assert.Equal(appData.airplaneImageFiles_.Length, appData.airplaneImages_.Length);
+			Assert.Null(appData.creatureShapeFiles_[0]);
+			Assert.Equal(appData.creatureShapeFiles_.Length, appData.creatureShape_.Length);
+			// A shape is read from record 5 by its listed name, only when asked for.
+			appData.airplaneShape_[100] = null;
+			appData.LoadShapeData(new int[] { 100 }, null);
+			Assert.NotNull(appData.airplaneShape_[100]);
+			Assert.Null(appData.airplaneShape_[101]);
+		}
 	}
 }
