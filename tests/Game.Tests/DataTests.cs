@@ -78,8 +78,9 @@ namespace Game.Tests
 		public void NameListsKeepTheirSlotsAndTheShapesLoadByThem()
 		{
 			AppData appData = AppData.GetInstance();
-			appData.LoadCommonResources();
+			// the sheets a shape is fitted to (resAirplane_), then the name lists
 			appData.LoadResources();
+			appData.LoadCommonResources();
 			// "-" leaves a slot without a file; airplane image 100 names a file for each colour.
 			Assert.Null(appData.airplaneImageFiles_[99]);
 			Assert.Equal(AppData.AIRPLANE_COLOR_MAX, appData.airplaneImageFiles_[100].Length);
