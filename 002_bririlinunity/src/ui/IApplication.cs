@@ -269,6 +269,11 @@ namespace bririlin.unity.ui
 						OnCreate();
 					}
 					totalFrames_++;
+					// an answered text-entry panel hands its text over before the frame
+					if (bririlin.unity.panel.FepPanel.Current != null)
+					{
+						bririlin.unity.panel.FepPanel.Current.Update();
+					}
 					OnUpdate();
 					OnDraw();
 				}
