@@ -113,8 +113,9 @@ namespace main
 		public const int IMG_H = 58;
 		public const float SCALE = 208.05f;
 		public const string NEWS_NAME = "ニュース";
-		public const int VTID_SKILL_SELECT = 0x7f01;
-		public const int VTID_CHARGE_GETMEDAL = 0x7f02;
+		// touch ids of GameView: a target picked by a key click (VALUE_SELECTS), the medal button
+		public const int VTID_SKILL_SELECT = surface.GameView.ID_KEYCLICK;
+		public const int VTID_CHARGE_GETMEDAL = surface.GameView.ID_MEDALGET;
 		public static readonly int[] RANDOM_QUEST_HOURS = { 9, 13, 18, 22 };
 		public static readonly string[] WEEKS = { "日", "月", "火", "水", "木", "金", "土" };
 		public static readonly string[] CALBONUSTEXT = {
@@ -144,10 +145,16 @@ namespace main
 		public static readonly int[][] BODY_PARAMS = {
 			new int[] { 1, 0, 0, 0, 0 }, new int[] { 1, 0, 0, 0, 0 }, new int[] { 1, 1, 0, 0, 0 }, new int[] { 1, 1, 0, 0, 0 },
 			new int[] { 2, 2, 0, 0, 1 }, new int[] { 2, 2, 0, 0, 2 }, new int[] { 1, 3, 0, 0, 0 }, new int[] { 1, 3, 0, 0, 0 },
+			// the sitting guests (10) and the mechanics (22) turn in four directions
+			new int[] { 1, 4, 0, 0, 0 }, new int[] { 1, 4, 0, 0, 0 }, new int[] { 1, 4, 0, 0, 0 }, new int[] { 1, 4, 0, 0, 0 },
+			new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 },
+			new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 },
+			new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 },
 		};
 		// body seb ids of a set, by direction
 		public static readonly int[][] BODY_SETS = {
 			new int[] { 0, 1, 0, 1 }, new int[] { 2, 3, 2, 3 }, new int[] { 4, 5, 4, 5 }, new int[] { 6, 7, 6, 7 },
+			new int[] { 8, 9, 10, 11 }, new int[] { 12, 13, 14, 15 }, new int[] { 16, 17, 18, 19 }, new int[] { 20, 21, 22, 23 },
 		};
 		// {soft key side (0 right, 1 left, -1 none), menu id (-1 none)} for each of the 31 touch guides
 		public static readonly int[][] TOUCHGUIDE_PARAMS = MakeTouchGuideParams();
