@@ -137,9 +137,9 @@ namespace main
 		public static readonly long[][] SHOPCHARAS = {
 			new long[] { 12, 0L }, new long[] { 13, 1L << 19 }, new long[] { 25, FLAG_CUSTOM_SHOP }, new long[] { 26, 0L }, new long[] { 17, 1L << 42 },
 		};
-		// {character id, flag bit}; bit i of save int 135 marks row i as spoken to
+		// {character id, flag bit, place in the guest list}; bit i of save int 135 marks row i as spoken to
 		public static readonly long[][] GUESTCHARAS = {
-			new long[] { 6, 256L }, new long[] { 27, 1L << 36 }, new long[] { 30, 4L }, new long[] { 33, 0L },
+			new long[] { 6, 256L, 0 }, new long[] { 27, 1L << 36, 1 }, new long[] { 30, 4L, 2 }, new long[] { 33, 0L, 3 },
 		};
 		// {repeat times, BODY_SETS row, 0, 0, draw mode (0 always, 1 main form only, 2 also not form 10)}
 		public static readonly int[][] BODY_PARAMS = {
