@@ -587,6 +587,8 @@ namespace main
 		{
 			defSaveP_ = new SecureProperty[] { new SecureProperty(null, new int[0], new long[0], new string[0], new byte[0][]) };
 			defSaveI_ = new int[SAVEI_NUM];
+			// a new game has no pupil (ints[72] is the pupil's character id, -1 for none)
+			defSaveI_[72] = -1;
 			defSaveL_ = new long[SAVEL_NUM];
 			defSaveS_ = new string[SAVES_NUM];
 			for (int i = 0; i < defSaveS_.Length; i++) {
