@@ -37,20 +37,6 @@ namespace main
 			this.resHead_ = LoadResource("head", ResourceManager.KIND_IMAGE | ResourceManager.KIND_SEB);
 			this.resCap_ = LoadResource("cap", ResourceManager.KIND_IMAGE | ResourceManager.KIND_SEB);
 			this.resSound_ = LoadResource("sound", ResourceManager.KIND_SOUND);
-			// the files of the airplanes' and creatures' images and shapes and of the stages'
-			// images, a slot for each sprite sheet (16 colours an airplane); a slot that names
-			// no file (null) has none to load
-			int planes = this.resAirplane_.seb.Length;
-			this.airplaneImageFiles_ = new string[planes][];
-			this.airplaneImages_ = java.util.JTool.MakeArray<Image[][]>(new int[] { planes, 16 });
-			this.airplaneShapeFiles_ = new string[planes];
-			this.airplaneShape_ = new game.ShapeData[planes];
-			int creatures = this.resCreature_.seb.Length;
-			this.creatureImageFiles_ = new string[creatures];
-			this.creatureImages_ = new Image[creatures];
-			this.creatureShapeFiles_ = new string[creatures];
-			this.creatureShape_ = new game.ShapeData[creatures];
-			this.stageImageFiles_ = new string[this.resStage_.seb.Length];
 		}
 
 		private static ResourceManager LoadResource(string name, int kinds)
