@@ -331,7 +331,8 @@ namespace form
 					string[] page_split = StringUtil.Split(lines[0], ",");
 					rankPage_ = JInteger.ParseInt(page_split[0]);
 					rankPageNext_ = JInteger.ParseInt(page_split[1]);
-					string[] sep = StringUtil.Split(lines[1], ",");
+					// A period nobody has scored in gives an empty line: no entries.
+					string[] sep = StringUtil.Split(lines[1], ",", false, true, false);
 					rankData_ = new string[sep.Length][];
 					for (int i = 0; i < rankData_.Length; i++)
 					{

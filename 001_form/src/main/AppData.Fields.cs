@@ -1581,7 +1581,8 @@ namespace main
 			labels[8] = "メニュー";
 			labels[15] = "はい";
 			labels[16] = "いいえ";
-			labels[10] = "送信";
+			labels[9] = "自分";
+			labels[10] = "上位";
 			labels[19] = "終了";
 			labels[29] = "エンカウント";
 			labels[37] = "オーラ";
