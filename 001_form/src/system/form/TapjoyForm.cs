@@ -98,6 +98,8 @@ namespace system.form
             else if (type_ == TYPE_CURRENCYSALE)
             {
                 process_ = 0;
+                // Update closes the notice through the "back" soft label.
+                SetSoftLabel(0, 3);
                 resBilling_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
                 resBilling_.Load(Storage.Read(3, false, "billing.dat"), 3);
             }
@@ -119,7 +121,7 @@ namespace system.form
                     string s = KairoText.LT("報告");
                     int n = 4;
                     int[] t = DrawWindow(g, 214, 118, s, 6, 4, 7, n);
-                    apdat_.resBilling_.DrawSeb(g, t[9] + 4, t[6] + 6, 5, 0);
+                    resBilling_.DrawSeb(g, t[9] + 4, t[6] + 6, 5, 0);
                     int k = 20;
                     int l = t[9] + 46;
                     int m = t[6] + 70;
@@ -137,19 +139,19 @@ namespace system.form
                     }
                     else
                     {
-                        int o = apdat_.resBilling_.seb[RESBILLING_JUMP_ASSIST00].GetMaxFrame();
-                        apdat_.resBilling_.seb[RESBILLING_JUMP_ASSIST00].DrawFrame(g, l, m, apdat_.resBilling_.img, j % o);
+                        int o = resBilling_.seb[RESBILLING_JUMP_ASSIST00].GetMaxFrame();
+                        resBilling_.seb[RESBILLING_JUMP_ASSIST00].DrawFrame(g, l, m, resBilling_.img, j % o);
                     }
                     l = t[9] + 14 + 10;
                     m = t[6] + 15;
-                    apdat_.resBilling_.DrawSeb(g, l, m, RESBILLING_TICKET);
-                    apdat_.resBilling_.DrawSeb(g, l + 20, m + 3, RESBILLING_GET);
+                    resBilling_.DrawSeb(g, l, m, RESBILLING_TICKET);
+                    resBilling_.DrawSeb(g, l + 20, m + 3, RESBILLING_GET);
                     // Frames 4-19 give effect frames (frame-4)/4 = 0..3. The sound at frame 4
                     // comes after the one Update plays at frame 0.
                     if (frame_ >= 4 && frame_ < 20)
                     {
                         j = (frame_ - 4) / 4;
-                        apdat_.resBilling_.DrawSeb(g, l + 8, m + 8, RESBILLING_EFFECT00, j);
+                        resBilling_.DrawSeb(g, l + 8, m + 8, RESBILLING_EFFECT00, j);
                         if (frame_ == 4)
                         {
                             apdat_.PlaySe(SE_GET);
@@ -206,7 +208,7 @@ namespace system.form
                     string s = KairoText.LT("報告");
                     int n = 4;
                     int[] t = DrawWindow(g, 214, 118, s, 6, 4, 7, n);
-                    apdat_.resBilling_.DrawSeb(g, t[9] + 4, t[6] + 6, 5, 0);
+                    resBilling_.DrawSeb(g, t[9] + 4, t[6] + 6, 5, 0);
                     int k = 20;
                     int l = t[9] + 46;
                     int m = t[6] + 70;
@@ -222,16 +224,16 @@ namespace system.form
                     }
                     else
                     {
-                        int o = apdat_.resBilling_.seb[RESBILLING_JUMP_ASSIST00].GetMaxFrame();
-                        apdat_.resBilling_.seb[RESBILLING_JUMP_ASSIST00].DrawFrame(g, l, m, apdat_.resBilling_.img, j % o);
+                        int o = resBilling_.seb[RESBILLING_JUMP_ASSIST00].GetMaxFrame();
+                        resBilling_.seb[RESBILLING_JUMP_ASSIST00].DrawFrame(g, l, m, resBilling_.img, j % o);
                     }
                     l = t[9] + 14 + 10;
                     m = t[6] + 15;
-                    apdat_.resBilling_.DrawSeb(g, l + 20, m + 3, RESBILLING_GET);
+                    resBilling_.DrawSeb(g, l + 20, m + 3, RESBILLING_GET);
                     if (frame_ >= 4 && frame_ < 20)
                     {
                         j = (frame_ - 4) / 4;
-                        apdat_.resBilling_.DrawSeb(g, l + 8, m + 8, RESBILLING_EFFECT00, j);
+                        resBilling_.DrawSeb(g, l + 8, m + 8, RESBILLING_EFFECT00, j);
                         if (frame_ == 4)
                         {
                             apdat_.PlaySe(SE_GET);
