@@ -117,7 +117,10 @@ namespace form
 			try
 			{
 				int[] rect = DrawWindow(g, 220, 220, LT("エラー情報"), 8, 8, 24, 0);
+				// a long report is cut at the window's text area, above the commands
+				g.SetClip(rect[9], rect[6], rect[10], rect[11]);
 				TextLayout.Draw(g, report_, rect[9], rect[6], rect[10], rect[11], Graphics.GetColorOfRGB(30, 30, 30), 0, 0);
+				g.ClearClip();
 				int y = GetBoxFooterY(rect[8]);
 				g.SetColor(30, 30, 30);
 				string send = sent_ ? LT("送信済み") : LT("送信");

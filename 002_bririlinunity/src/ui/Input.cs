@@ -18,6 +18,7 @@ namespace bririlin.unity.ui
 			UnityEngine.KeyCode.F1, UnityEngine.KeyCode.F2,
 			UnityEngine.KeyCode.Escape,
 			UnityEngine.KeyCode.N,
+			UnityEngine.KeyCode.Hash,
 		};
 		private static readonly int[] KEY_BITS = {
 			(int)Keys.Up, (int)Keys.Down,
@@ -26,6 +27,7 @@ namespace bririlin.unity.ui
 			(int)Keys.Soft1, (int)Keys.Soft2,
 			(int)Keys.Back,
 			bririlin.unity.util.IKeyboardCode.KEY_N,
+			(int)Keys.Pound,
 		};
 
 		private static float lastX_;
