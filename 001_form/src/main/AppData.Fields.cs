@@ -114,7 +114,7 @@ namespace main
 		public const float SCALE = 208.05f;
 		public const string NEWS_NAME = "ニュース";
 		public const int VTID_SKILL_SELECT = 0x7f01;
-		public const int VTID_CHARGE_GETMEDAL = 0x7f02;
+		public const int VTID_CHARGE_GETMEDAL = surface.GameView.ID_MEDALGET;
 		public static readonly int[] RANDOM_QUEST_HOURS = { 9, 13, 18, 22 };
 		public static readonly string[] WEEKS = { "日", "月", "火", "水", "木", "金", "土" };
 		public static readonly string[] CALBONUSTEXT = {
