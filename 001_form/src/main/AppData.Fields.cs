@@ -384,7 +384,7 @@ namespace main
 		public ItemData[] advInventory_;
 		public int advMyFriendNum_;
 		public int advConsortFriendNum_;
-		public int[][] touchGuide_;
+		public int[][] touchGuide_ = JTool.MakeArray<int[][]>(new int[] { 31, 2 }); // none shown before a game is loaded (the title menu)
 		public List<DataPack> lotteryGiftBuffer_;
 		public List<long[]> usingItems_ = new List<long[]>();
 		public TrialEvent[] trialEvents_ = new TrialEvent[0];
