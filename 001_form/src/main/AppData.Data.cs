@@ -185,14 +185,75 @@ namespace main
 
 		/// <summary>
 		/// Loads the common images and sprite sheets (record 1) and the residents' (record 2), the
-		/// records RecordStoreResume reloads them from.
+		/// records RecordStoreResume reloads them from, and the name lists of the airplane, creature
+		/// and stage images and of the shapes, which are loaded by these names when used.
 		/// </summary>
 		public void LoadCommonResources()
 		{
-			this.resCom_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-			this.resCom_.Load(RecordStore.ReadRecord(1, 1), 3);
-			this.resResident_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
-			this.resResident_.Load(RecordStore.ReadRecord(1, 2), 3);
+			this.resCom_ = LoadRecordResource(1, 3);
+			this.resResident_ = LoadRecordResource(2, 3);
+			// The stage images in record 4, by the image numbers of the stage sheets (resStage_).
+			this.stageImageFiles_ = LoadFileList(new JarInflater(RecordStore.ReadRecord(1, 4)), "img.inf");
+			// The shapes (NAME.bin in record 5) by sheet number of resAirplane_ / resCreature_.
+			this.airplaneShapeFiles_ = LoadFileList(new JarInflater(RecordStore.ReadRecord(1, 5)), "airplane.inf");
+			this.creatureShapeFiles_ = LoadFileList(new JarInflater(RecordStore.ReadRecord(1, 5)), "creature.inf");
+			this.airplaneShape_ = new game.ShapeData[this.airplaneShapeFiles_.Length];
+			this.creatureShape_ = new game.ShapeData[this.creatureShapeFiles_.Length];
+			// The airplane images: one line an image number, its colours' files split by tabs.
+			string[] airplanes = LoadFileList(new JarInflater("airplane"), "img.inf");
+			this.airplaneImageFiles_ = new string[airplanes.Length][];
+			this.airplaneImages_ = new Image[airplanes.Length][];
+			for (int i = 0; i < airplanes.Length; i++)
+			{
+				this.airplaneImageFiles_[i] = airplanes[i] != null ? StringUtil.Split(airplanes[i], "\t") : null;
+				this.airplaneImages_[i] = new Image[AIRPLANE_COLOR_MAX];
+			}
+			this.creatureImageFiles_ = LoadFileList(new JarInflater("creature"), "img.inf");
+			this.creatureImages_ = new Image[this.creatureImageFiles_.Length];
+		}
+
+		/// <summary>
+		/// The colour slots of an airplane image (UpdateAirplaneImages marks 16 a model).
+		/// </summary>
+		public const int AIRPLANE_COLOR_MAX = 16;
+
+		/// <summary>
+		/// A resource record of store 1 loaded into a new manager; its images and sheets are listed
+		/// in its img.inf and seb.inf.
+		/// </summary>
+		private static ResourceManager LoadRecordResource(int record, int mode)
+		{
+			ResourceManager res = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
+			res.Load(RecordStore.ReadRecord(1, record), mode);
+			return res;
+		}
+
+		/// <summary>
+		/// The lines of a list in an archive, one slot a line: "-" is no file (null), an empty line
+		/// the slot's default file name (""). The archive is closed; no list gives no slots.
+		/// </summary>
+		public static string[] LoadFileList(JarInflater jar, string name)
+		{
+			try
+			{
+				string[] lines = StringUtil.LoadStringArray(jar, name);
+				if (lines == null)
+				{
+					return new string[0];
+				}
+				for (int i = 0; i < lines.Length; i++)
+				{
+					if (lines[i] == "-")
+					{
+						lines[i] = null;
+					}
+				}
+				return lines;
+			}
+			finally
+			{
+				jar.Close();
+			}
 		}
 	}
 }

@@ -113,7 +113,8 @@ namespace main
 		public const int IMG_H = 58;
 		public const float SCALE = 208.05f;
 		public const string NEWS_NAME = "ニュース";
-		public const int VTID_SKILL_SELECT = 0x7f01;
+		// touch ids of GameView: a target picked by a key click (VALUE_SELECTS), the medal button
+		public const int VTID_SKILL_SELECT = surface.GameView.ID_KEYCLICK;
 		public const int VTID_CHARGE_GETMEDAL = surface.GameView.ID_MEDALGET;
 		public static readonly int[] RANDOM_QUEST_HOURS = { 9, 13, 18, 22 };
 		public static readonly string[] WEEKS = { "日", "月", "火", "水", "木", "金", "土" };
@@ -136,23 +137,24 @@ namespace main
 		public static readonly long[][] SHOPCHARAS = {
 			new long[] { 12, 0L }, new long[] { 13, 1L << 19 }, new long[] { 25, FLAG_CUSTOM_SHOP }, new long[] { 26, 0L }, new long[] { 17, 1L << 42 },
 		};
-		// {character id, flag bit}; bit i of save int 135 marks row i as spoken to
+		// {character id, flag bit, place in the guest list}; bit i of save int 135 marks row i as spoken to
 		public static readonly long[][] GUESTCHARAS = {
-			new long[] { 6, 256L }, new long[] { 27, 1L << 36 }, new long[] { 30, 4L }, new long[] { 33, 0L },
+			new long[] { 6, 256L, 0 }, new long[] { 27, 1L << 36, 1 }, new long[] { 30, 4L, 2 }, new long[] { 33, 0L, 3 },
 		};
 		// {repeat times, BODY_SETS row, 0, 0, draw mode (0 always, 1 main form only, 2 also not form 10)}
 		public static readonly int[][] BODY_PARAMS = {
 			new int[] { 1, 0, 0, 0, 0 }, new int[] { 1, 0, 0, 0, 0 }, new int[] { 1, 1, 0, 0, 0 }, new int[] { 1, 1, 0, 0, 0 },
 			new int[] { 2, 2, 0, 0, 1 }, new int[] { 2, 2, 0, 0, 2 }, new int[] { 1, 3, 0, 0, 0 }, new int[] { 1, 3, 0, 0, 0 },
-			// the sheets the code names beyond these (the seated 10, 22 ...) turn with no set
-			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
-			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
-			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
-			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
+			// the sitting guests (10) and the mechanics (22) turn in four directions
+			new int[] { 1, 4, 0, 0, 0 }, new int[] { 1, 4, 0, 0, 0 }, new int[] { 1, 4, 0, 0, 0 }, new int[] { 1, 4, 0, 0, 0 },
+			new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 },
+			new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 },
+			new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 },
 		};
 		// body seb ids of a set, by direction
 		public static readonly int[][] BODY_SETS = {
 			new int[] { 0, 1, 0, 1 }, new int[] { 2, 3, 2, 3 }, new int[] { 4, 5, 4, 5 }, new int[] { 6, 7, 6, 7 },
+			new int[] { 8, 9, 10, 11 }, new int[] { 12, 13, 14, 15 }, new int[] { 16, 17, 18, 19 }, new int[] { 20, 21, 22, 23 },
 		};
 		// {soft key side (0 right, 1 left, -1 none), menu id (-1 none)} for each of the 31 touch guides
 		public static readonly int[][] TOUCHGUIDE_PARAMS = MakeTouchGuideParams();
@@ -585,6 +587,8 @@ namespace main
 		{
 			defSaveP_ = new SecureProperty[] { new SecureProperty(null, new int[0], new long[0], new string[0], new byte[0][]) };
 			defSaveI_ = new int[SAVEI_NUM];
+			// a new game has no pupil (ints[72] is the pupil's character id, -1 for none)
+			defSaveI_[72] = -1;
 			defSaveL_ = new long[SAVEL_NUM];
 			defSaveS_ = new string[SAVES_NUM];
 			for (int i = 0; i < defSaveS_.Length; i++) {
