@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+
+using bririlin.common.cfg;
+using bririlin.unity.io;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The program from its start, as the host runs it: main.Main on a GameObject, the splash, the
+	/// title, a new game through the leader's creation, the main screen and its save.
+	/// </summary>
+	[Collection("Engine")]
+	public class StartTests
+	{
+		/// <summary>How long the main screen may take to get ready (its own thread, the server).</summary>
+		private const int READY_MILLIS = 60000;
+
+		[Fact]
+		public void NewGameFromTheTitleReachesTheGameFormAndSaves()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
+			UnityEngine.Application.persistentDataPath = dir;
+			RecordStore.Setup();
+			string url = Config.NUMB_SERVER;
+			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			{
+				Config.NUMB_SERVER = server.Url;
+				UnityEngine.GameObject go = new UnityEngine.GameObject("Main");
+				go.AddComponent<main.Main>();
+				form.FormManager formManager = form.FormManager.GetInstance();
+				main.AppData appData = main.AppData.GetInstance();
+				try
+				{
+					// the splash, then the title: the slot is empty, so the leader's creation opens
+					Frames(85);
+					form.SubForm creation = Assert.IsType<form.SubForm>(formManager.GetTopForm());
+					Assert.Equal(form.SubForm.TYPE_CREATE_PC, creation.type_);
+
+					// the name through the text-entry panel, the next page, start, yes
+					Tap(150, 87);
+					bririlin.unity.native.BririlinPlugin.FinishFepPanel("隊長", true);
+					Frames(3);
+					Tap(120, 205);
+					Frames(5);
+					Tap(120, 226);
+					Frames(5);
+					Tap(80, 160);
+
+					DateTime end = DateTime.Now.AddMilliseconds(READY_MILLIS);
+					while (DateTime.Now < end && !(formManager.GetForm(0) is form.GameForm && HasSave()))
+					{
+						Frames(10);
+					}
+					Assert.Same(appData.frmGame_, formManager.GetForm(0));
+					// a name typed in ends in the panel's end mark
+					Assert.Equal("隊長\b", appData.GetLeader().name_);
+					Assert.True(HasSave());
+				}
+				finally
+				{
+					UnityEngine.Object.Destroy(go);
+					UnityEngine.Engine.Frame();
+					formManager.RemoveAllForms();
+					Config.NUMB_SERVER = url;
+				}
+			}
+		}
+
+		private static bool HasSave()
+		{
+			byte[] save = RecordStore.ReadRecord(0, 1);
+			return save != null && save.Length > 0;
+		}
+
+		private static void Frames(int n)
+		{
+			for (int i = 0; i < n; i++)
+			{
+				UnityEngine.Engine.Frame();
+				UnityEngine.Frame.Next();
+			}
+		}
+
+		// A tap at game point x,y (from the top), as the host's "tap" does.
+		private static void Tap(float x, float y)
+		{
+			UnityEngine.Input.SetTouch(UnityEngine.TouchPhase.Began, x, UnityEngine.Screen.height - y);
+			Frames(1);
+			UnityEngine.Input.SetTouch(UnityEngine.TouchPhase.Ended, x, UnityEngine.Screen.height - y);
+			Frames(1);
+		}
+
+		private static int FreePort()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+	}
+}
