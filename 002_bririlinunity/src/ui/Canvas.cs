@@ -221,6 +221,8 @@ namespace bririlin.unity.ui
 				}
 			}
 			surfaceManager_.BeginTouchRegist(g);
+			// the touch areas of the last frame are locked above; this frame's drawing lays them anew
+			surfaceManager_.ClearTouchComponent();
 			surfaceManager_.Draw(g);
 			surfaceManager_.EndTouchRegist(g);
 			surfaceManager_.DrawComponents(g);
