@@ -666,13 +666,24 @@ namespace main
 		}
 
 		/// <summary>
-		/// Closes every form above the base form.
+		/// Closes every form above the base form, the menus and what they had open; a form a menu
+		/// has just pushed (not yet started) stays and opens over the base form.
 		/// </summary>
 		public bool RemoveAllMenuForms()
 		{
 			form.FormManager formManager = form.FormManager.GetInstance();
+			List<bririlin.unity.form.FormBase> opened = new List<bririlin.unity.form.FormBase>();
+			for (int i = 1; i < formManager.GetFormsNum(); i++) {
+				bririlin.unity.form.FormBase f = formManager.GetForm(i);
+				if (f.GetProcessMode() == bririlin.unity.form.FormBase.INIT && !(f is form.SubForm && ((form.SubForm)f).IsMenu())) {
+					opened.Add(f);
+				}
+			}
 			for (int i = formManager.GetFormsNum() - 1; i >= 1; i--) {
 				formManager.Pop(formManager.GetForm(i));
+			}
+			foreach (bririlin.unity.form.FormBase f in opened) {
+				formManager.Push(f);
 			}
 			return true;
 		}
