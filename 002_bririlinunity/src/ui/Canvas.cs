@@ -221,7 +221,7 @@ namespace bririlin.unity.ui
 				}
 			}
 			surfaceManager_.BeginTouchRegist(g);
-			// the touch areas of the last frame are locked above; this frame's drawing lays them anew
+			// the touch areas of the last frame go; this frame's drawing registers them anew
 			surfaceManager_.ClearTouchComponent();
 			surfaceManager_.Draw(g);
 			surfaceManager_.EndTouchRegist(g);
