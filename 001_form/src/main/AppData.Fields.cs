@@ -386,7 +386,8 @@ namespace main
 		public ItemData[] advInventory_;
 		public int advMyFriendNum_;
 		public int advConsortFriendNum_;
-		public int[][] touchGuide_;
+		// {flag, ...} of each touch guide; empty until a game is made or loaded, as the title's menus read it
+		public int[][] touchGuide_ = JTool.MakeArray<int[][]>(new int[] { 31, 2 });
 		public List<DataPack> lotteryGiftBuffer_;
 		public List<long[]> usingItems_ = new List<long[]>();
 		public TrialEvent[] trialEvents_ = new TrialEvent[0];
