@@ -386,7 +386,7 @@ namespace main
 		public ItemData[] advInventory_;
 		public int advMyFriendNum_;
 		public int advConsortFriendNum_;
-		public int[][] touchGuide_;
+		public int[][] touchGuide_ = JTool.MakeArray<int[][]>(new int[] { 31, 2 }); // none shown before a game is loaded (the title menu)
 		public List<DataPack> lotteryGiftBuffer_;
 		public List<long[]> usingItems_ = new List<long[]>();
 		public TrialEvent[] trialEvents_ = new TrialEvent[0];
@@ -559,7 +559,7 @@ namespace main
 		public static float[] getTransPoint_result = new float[2];
 		public float[] getPerspectivePoints_last = new float[3];
 		public float[] getPerspectiveRender_pos = new float[3];
-		public float[] getPerspectiveRender_result = new float[3];
+		public float[] getPerspectiveRender_result = new float[4];
 		public float[] pt3_ = new float[3];
 		public float[] tmpTransMatrix_ = new float[16];
 		public Vector3D tmpPos_ = new Vector3D();
@@ -668,13 +668,24 @@ namespace main
 		}
 
 		/// <summary>
-		/// Closes every form above the base form.
+		/// Closes every form above the base form, the menus and what they had open; a form a menu
+		/// has just pushed (not yet started) stays and opens over the base form.
 		/// </summary>
 		public bool RemoveAllMenuForms()
 		{
 			form.FormManager formManager = form.FormManager.GetInstance();
+			List<bririlin.unity.form.FormBase> opened = new List<bririlin.unity.form.FormBase>();
+			for (int i = 1; i < formManager.GetFormsNum(); i++) {
+				bririlin.unity.form.FormBase f = formManager.GetForm(i);
+				if (f.GetProcessMode() == bririlin.unity.form.FormBase.INIT && !(f is form.SubForm && ((form.SubForm)f).IsMenu())) {
+					opened.Add(f);
+				}
+			}
 			for (int i = formManager.GetFormsNum() - 1; i >= 1; i--) {
 				formManager.Pop(formManager.GetForm(i));
+			}
+			foreach (bririlin.unity.form.FormBase f in opened) {
+				formManager.Push(f);
 			}
 			return true;
 		}
@@ -1584,7 +1595,7 @@ namespace main
 			labels[9] = "自分";
 			labels[10] = "上位";
 			labels[19] = "終了";
-			labels[29] = "エンカウント";
+			labels[29] = "退却";
 			labels[37] = "オーラ";
 			labels[39] = "撮影";
 			labels[42] = "選択";
