@@ -536,7 +536,7 @@ namespace main
 		public int[] getBRectSeb_tmp = new int[4];
 		public int[] getContainRect_tmp = new int[4];
 		public int[] getEvenlyDivisionArea_tmp_ = new int[4];
-		public int[] getDurabilityGauge_result = new int[4];
+		public int[] getDurabilityGauge_result = new int[5];
 		public int[] getHighValueFromPlanes_result = new int[8];
 		public int[] getLayerRange_result = new int[2];
 		public int[] getCardComboLevel_reuslt = new int[2];
