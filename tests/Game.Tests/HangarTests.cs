@@ -1,0 +1,283 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+using bririlin.common.cfg;
+using game.room;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The hangar as a player uses it. The game starts as the host starts it (main.Main on a new
+	/// GameObject, the server stand-in on 127.0.0.1); on the empty save slot the title makes a new
+	/// game and the leader is named through the text-entry panel; then the hangar's menus and the
+	/// people in it are tapped.
+	/// </summary>
+	[Collection("Engine")]
+	public class HangarTests : IClassFixture<HangarTests.Hangar>
+	{
+		private const string LEADER = "Taro";
+
+		// the tool shop's keeper, the plane-less mercenary (the captain) and his room object type
+		private const int TOOL_SHOP_CHARA = 26;
+		private const int CAPTAIN = 0;
+		private const int TYPE_FREE_MERCENARY = 14;
+		// the repair kit, a tool sold for money
+		private const int REPAIR_KIT = 1;
+
+		/// <summary>The running game, from the title to the hangar, shared by the tests.</summary>
+		public class Hangar : IDisposable
+		{
+			public readonly string save_;
+			private readonly string server_url_;
+			private readonly GameServer.Server server_;
+			private readonly GameObject main_;
+
+			public Hangar()
+			{
+				save_ = Path.Combine(Path.GetTempPath(), "hangar-tests-" + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(save_);
+				Application.persistentDataPath = save_;
+				server_url_ = Config.NUMB_SERVER;
+				server_ = GameServer.Server.Start(FreePort(), null);
+				Config.NUMB_SERVER = server_.Url;
+				main_ = new GameObject("Main");
+				main_.AddComponent<main.Main>();
+				// the splash, then the title opens the leader's creation on the empty slot
+				Frames(200);
+				Key(KeyCode.Return);
+				Assert.True(bririlin.unity.native.BririlinPlugin.IsFepPanelOpen());
+				bririlin.unity.native.BririlinPlugin.FinishFepPanel(LEADER, true);
+				Frames(2);
+				// "next", then "start the game", then yes to the points left over
+				Key(KeyCode.UpArrow);
+				Key(KeyCode.Return);
+				Key(KeyCode.UpArrow);
+				Key(KeyCode.Return);
+				Key(KeyCode.LeftArrow);
+				Key(KeyCode.Return);
+				WaitHangar();
+			}
+
+			public void Dispose()
+			{
+				UnityEngine.Object.Destroy(main_);
+				Frames(1);
+				server_.Dispose();
+				Config.NUMB_SERVER = server_url_;
+			}
+		}
+
+		private readonly Hangar hangar_;
+
+		public HangarTests(Hangar hangar)
+		{
+			hangar_ = hangar;
+			Application.persistentDataPath = hangar.save_;
+			// each test starts in the hangar with nothing open over it
+			form.FormManager forms = form.FormManager.GetInstance();
+			if (forms.GetFormsNum() > 1)
+			{
+				forms.Pop(forms.GetForm(1));
+			}
+			WaitHangar();
+		}
+
+		private static main.AppData App()
+		{
+			return main.AppData.GetInstance();
+		}
+
+		private static int FreePort()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
+		private static void Frames(int n)
+		{
+			for (int i = 0; i < n; i++)
+			{
+				Engine.Frame();
+				Frame.Next();
+			}
+		}
+
+		// frames that leave the game's own threads (loading, server calls) time to run
+		private static bool WaitFor(Func<bool> done)
+		{
+			for (int i = 0; i < 600; i++)
+			{
+				Frames(1);
+				if (done())
+				{
+					return true;
+				}
+				Thread.Sleep(5);
+			}
+			return false;
+		}
+
+		// waits for done; else fails with what the screen shows
+		private static void WaitUntil(Func<bool> done)
+		{
+			if (!WaitFor(done))
+			{
+				Assert.Fail("the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop form: " + form.FormManager.GetInstance().GetTopForm());
+			}
+		}
+
+		private static void WaitHangar()
+		{
+			WaitUntil(() => form.FormManager.GetInstance().GetTopForm() == App().frmGame_ && Drawn("メニュー") && Drawn("円"));
+		}
+
+		private static void Tap(int x, int y)
+		{
+			Input.SetTouch(TouchPhase.Began, x, Screen.height - y);
+			Frames(1);
+			Input.SetTouch(TouchPhase.Ended, x, Screen.height - y);
+			Frames(1);
+		}
+
+		private static void Key(KeyCode key)
+		{
+			Input.SetKey(key, true);
+			Frames(1);
+			Input.SetKey(key, false);
+			Frames(1);
+		}
+
+		// whether the last frame drew a text holding s
+		private static bool Drawn(string s)
+		{
+			foreach (string drawn in Frame.Last)
+			{
+				if (drawn.StartsWith("text ") && drawn.Contains(s))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		// taps the person chara (as the room object of the type, -1 any) where the hangar shows it
+		private static void TapChara(int chara, int type)
+		{
+			form.GameForm game = App().frmGame_;
+			int scene = game.GetSceneType();
+			java.util.Vector objects = game.GetRoomObjects();
+			for (int i = 0; i < objects.Size(); i++)
+			{
+				RoomObject o = (RoomObject)objects.ElementAt(i);
+				if (o.GetChara() == null || o.GetChara().id_ != chara || (type != -1 && o.type_ != type))
+				{
+					continue;
+				}
+				int[] r = o.GetBoundRect();
+				int x = o.GetX() + r[0] + r[2] / 2 - game.cam_[scene][0];
+				int y = o.GetY() - o.GetH() + r[1] + r[3] / 2 - game.cam_[scene][1] + form.GameForm.VIEW_Y;
+				Tap(x, y);
+				Frames(3);
+				return;
+			}
+			Assert.Fail("person " + chara + " is not in the hangar");
+		}
+
+		// the hangar's menu (the right soft key), then one of its entries
+		private static void OpenMenu(int y)
+		{
+			WaitUntil(() =>
+			{
+				Key(KeyCode.F2);
+				return Drawn("ｼｽﾃﾑ");
+			});
+			Tap(40, y);
+			Frames(3);
+		}
+
+		private static bool IsMember(int chara)
+		{
+			for (int i = 0; i < App().members_.Size(); i++)
+			{
+				if (((data.Character)App().members_.ElementAt(i)).id_ == chara)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		private const int MENU_PILOT = 89;
+		private const int MENU_SYSTEM = 134;
+
+		[Fact]
+		public void LeaderNamedThroughTheTextEntryPanelShowsInThePilotsMenu()
+		{
+			Assert.StartsWith(LEADER, App().GetLeader().name_);
+			OpenMenu(MENU_PILOT);
+			WaitUntil(() => Drawn("キャラクタの情報"));
+			Assert.True(Drawn(LEADER));
+		}
+
+		[Fact]
+		public void ToolShopSellsAToolForMoney()
+		{
+			// a tool on sale once the game has found it
+			App().itemData_[REPAIR_KIT].Find(false);
+			App().AddMoney(1000);
+			long money = (long)App().save_.lngs[1];
+			long stock = App().GetStockItem(REPAIR_KIT);
+			TapChara(TOOL_SHOP_CHARA, -1);
+			WaitUntil(() => Drawn("道具屋"));
+			// the first tap picks the kit, the second buys it
+			Tap(100, 104);
+			Frames(3);
+			Tap(100, 104);
+			Frames(3);
+			Assert.Equal(stock + 1, App().GetStockItem(REPAIR_KIT));
+			Assert.Equal(money - App().itemData_[REPAIR_KIT].GetPrice(), (long)App().save_.lngs[1]);
+		}
+
+		[Fact]
+		public void MercenaryIsHiredForMoney()
+		{
+			App().AddMoney(5000);
+			long money = (long)App().save_.lngs[1];
+			TapChara(CAPTAIN, TYPE_FREE_MERCENARY);
+			WaitUntil(() => Drawn("傭兵の契約"));
+			// 契約する, then yes
+			Tap(168, 227);
+			Frames(3);
+			Tap(90, 175);
+			WaitUntil(() => IsMember(CAPTAIN));
+			Assert.True((long)App().save_.lngs[1] < money);
+		}
+
+		[Fact]
+		public void SaveFromTheSystemMenuLoadsBack()
+		{
+			App().AddMoney(1234);
+			long money = (long)App().save_.lngs[1];
+			OpenMenu(MENU_SYSTEM);
+			// セーブ, the first entry of the system menu
+			Tap(100, 133);
+			WaitUntil(() => Drawn("ゲームセーブ完了"));
+			App().SubMoney(money);
+			Assert.Equal(0L, (long)App().save_.lngs[1]);
+			// the title's continue: the slot is loaded and the hangar opens on it
+			App().LoadGame(App().currentSaveSlot_);
+			form.FormManager.GetInstance().ChangeCurrentForm(App().frmGame_, false);
+			WaitHangar();
+			Assert.Equal(money, (long)App().save_.lngs[1]);
+			Assert.StartsWith(LEADER, App().GetLeader().name_);
+		}
+	}
+}
