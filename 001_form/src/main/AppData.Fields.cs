@@ -386,8 +386,7 @@ namespace main
 		public ItemData[] advInventory_;
 		public int advMyFriendNum_;
 		public int advConsortFriendNum_;
-		// {flag, ...} of each touch guide; empty until a game is made or loaded, as the title's menus read it
-		public int[][] touchGuide_ = JTool.MakeArray<int[][]>(new int[] { 31, 2 });
+		public int[][] touchGuide_ = JTool.MakeArray<int[][]>(new int[] { 31, 2 }); // none shown before a game is loaded (the title menu)
 		public List<DataPack> lotteryGiftBuffer_;
 		public List<long[]> usingItems_ = new List<long[]>();
 		public TrialEvent[] trialEvents_ = new TrialEvent[0];
@@ -560,7 +559,7 @@ namespace main
 		public static float[] getTransPoint_result = new float[2];
 		public float[] getPerspectivePoints_last = new float[3];
 		public float[] getPerspectiveRender_pos = new float[3];
-		public float[] getPerspectiveRender_result = new float[3];
+		public float[] getPerspectiveRender_result = new float[4];
 		public float[] pt3_ = new float[3];
 		public float[] tmpTransMatrix_ = new float[16];
 		public Vector3D tmpPos_ = new Vector3D();
@@ -1595,7 +1594,7 @@ namespace main
 			labels[16] = "いいえ";
 			labels[10] = "送信";
 			labels[19] = "終了";
-			labels[29] = "エンカウント";
+			labels[29] = "退却";
 			labels[37] = "オーラ";
 			labels[39] = "撮影";
 			labels[42] = "選択";
