@@ -42,15 +42,17 @@ namespace Game.Tests
 				save_ = Path.Combine(Path.GetTempPath(), "hangar-tests-" + Guid.NewGuid().ToString("N"));
 				Directory.CreateDirectory(save_);
 				Application.persistentDataPath = save_;
+				bririlin.unity.io.RecordStore.Setup();
 				server_url_ = Config.NUMB_SERVER;
 				server_ = GameServer.Server.Start(FreePort(), null);
 				Config.NUMB_SERVER = server_.Url;
 				main_ = new GameObject("Main");
 				main_.AddComponent<main.Main>();
 				// the splash, then the title opens the leader's creation on the empty slot
-				Frames(200);
+				WaitUntil(() => form.FormManager.GetInstance().GetTopForm() is form.SubForm creation && creation.type_ == form.SubForm.TYPE_CREATE_PC);
+				Frames(5);
 				Key(KeyCode.Return);
-				Assert.True(bririlin.unity.native.BririlinPlugin.IsFepPanelOpen());
+				Assert.True(bririlin.unity.native.BririlinPlugin.IsFepPanelOpen(), "no text entry; the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop form: " + form.FormManager.GetInstance().GetTopForm());
 				bririlin.unity.native.BririlinPlugin.FinishFepPanel(LEADER, true);
 				Frames(2);
 				// "next", then "start the game", then yes to the points left over
@@ -67,6 +69,7 @@ namespace Game.Tests
 			{
 				UnityEngine.Object.Destroy(main_);
 				Frames(1);
+				form.FormManager.GetInstance().RemoveAllForms();
 				server_.Dispose();
 				Config.NUMB_SERVER = server_url_;
 			}
@@ -78,11 +81,12 @@ namespace Game.Tests
 		{
 			hangar_ = hangar;
 			Application.persistentDataPath = hangar.save_;
+			bririlin.unity.io.RecordStore.Setup();
 			// each test starts in the hangar with nothing open over it
 			form.FormManager forms = form.FormManager.GetInstance();
-			if (forms.GetFormsNum() > 1)
+			while (forms.GetFormsNum() > 1)
 			{
-				forms.Pop(forms.GetForm(1));
+				forms.Pop(forms.GetTopForm());
 			}
 			WaitHangar();
 		}

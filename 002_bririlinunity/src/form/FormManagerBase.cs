@@ -30,9 +30,14 @@ namespace bririlin.unity.form
 			instance_ = this;
 		}
 
+		/// <summary>
+		/// The running application's form manager; the last one made while no application runs.
+		/// </summary>
 		public static FormManagerBase GetInstance()
 		{
-			return instance_;
+			IApplication app = IApplication.GetCurrentApp();
+			FormManagerBase manager = app != null ? app.GetFormManager() : null;
+			return manager ?? instance_;
 		}
 
 #region Stack
