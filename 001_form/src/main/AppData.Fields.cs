@@ -1592,7 +1592,8 @@ namespace main
 			labels[8] = "メニュー";
 			labels[15] = "はい";
 			labels[16] = "いいえ";
-			labels[10] = "送信";
+			labels[9] = "自分";
+			labels[10] = "上位";
 			labels[19] = "終了";
 			labels[29] = "退却";
 			labels[37] = "オーラ";
