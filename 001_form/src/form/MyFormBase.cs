@@ -68,6 +68,45 @@ namespace form
 		}
 
 		/// <summary>
+		/// The settings every screen shares, kept in the system save: BGM volume (ints[3]),
+		/// effect volume (ints[4]) and vibration (ints[16], 1 on).
+		/// </summary>
+		public override int GetTouchValue(int type, int index)
+		{
+			AppData apdat = AppData.GetInstance();
+			switch (type & unchecked((int)0xFFFF0000))
+			{
+				case GameView.VALUE_BGM_VOLUME:
+					return (int)apdat.sysSave_.ints[3];
+				case GameView.VALUE_SE_VOLUME:
+					return (int)apdat.sysSave_.ints[4];
+				case GameView.VALUE_VIBRATION:
+					return (int)apdat.sysSave_.ints[16];
+			}
+			return base.GetTouchValue(type, index);
+		}
+
+		public override void SetTouchValue(int type, int value)
+		{
+			AppData apdat = AppData.GetInstance();
+			switch (type & unchecked((int)0xFFFF0000))
+			{
+				case GameView.VALUE_BGM_VOLUME:
+					apdat.sysSave_.ints[3] = (SecureInt)value;
+					// the music playing now follows the new volume
+					SoundPlayer.GetInstance().SetVolume(0, value * 51);
+					return;
+				case GameView.VALUE_SE_VOLUME:
+					apdat.sysSave_.ints[4] = (SecureInt)value;
+					return;
+				case GameView.VALUE_VIBRATION:
+					apdat.sysSave_.ints[16] = (SecureInt)value;
+					return;
+			}
+			base.SetTouchValue(type, value);
+		}
+
+		/// <summary>
 		/// The game view hands each touch to the top form first; true lets the view handle it.
 		/// </summary>
 		public virtual bool OnTouchEvent(TouchEvent e)
