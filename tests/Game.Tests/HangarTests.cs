@@ -283,5 +283,36 @@ namespace Game.Tests
 			Assert.Equal(money, (long)App().save_.lngs[1]);
 			Assert.StartsWith(LEADER, App().GetLeader().name_);
 		}
+
+		[Fact]
+		public void SettingsFromTheSystemMenuChangeTheBgmVolume()
+		{
+			int volume = (int)App().sysSave_.ints[3];
+			OpenMenu(MENU_SYSTEM);
+			// 設定変更, the second entry of the system menu; the BGM row is picked first
+			Tap(100, 156);
+			WaitUntil(() => Drawn("効果音"));
+			Key(KeyCode.LeftArrow);
+			// 戻る keeps the settings
+			Tap(180, 265);
+			WaitHangar();
+			Assert.Equal((volume + 5) % 6, (int)App().sysSave_.ints[3]);
+		}
+
+		[Fact]
+		public void FriendsFromTheSystemMenuShowTheIdTheServerGave()
+		{
+			// the team is known to the friend server, as the lobby registers it
+			system.friend.MyFriend me = system.friend.MyFriend.GetInstance();
+			me.CgiRegistFriend("Team T", -1);
+			me.SetFriendName("Team T");
+			OpenMenu(MENU_SYSTEM);
+			// フレンド, the fourth entry; its help comes first
+			Tap(100, 200);
+			WaitUntil(() => Drawn("フレンドについて"));
+			Tap(119, 189);
+			WaitUntil(() => Drawn("あなたのID"));
+			Assert.True(Drawn(long.Parse(me.GetFriendID()).ToString("#,0", System.Globalization.CultureInfo.InvariantCulture)));
+		}
 	}
 }
