@@ -89,6 +89,13 @@ namespace Game.Tests
 				forms.Pop(forms.GetTopForm());
 			}
 			WaitHangar();
+			// in the pub, where the people are
+			if (App().frmGame_.GetSceneType() == 1)
+			{
+				Tap(60, 265);
+				WaitUntil(() => App().frmGame_.GetSceneType() == 0);
+				Slow(30);
+			}
 		}
 
 		private static main.AppData App()
@@ -138,6 +145,16 @@ namespace Game.Tests
 			}
 		}
 
+		// frames at about the game's own pace, while the view moves
+		private static void Slow(int n)
+		{
+			for (int i = 0; i < n; i++)
+			{
+				Frames(1);
+				Thread.Sleep(5);
+			}
+		}
+
 		private static void WaitHangar()
 		{
 			WaitUntil(() => form.FormManager.GetInstance().GetTopForm() == App().frmGame_ && Drawn("メニュー") && Drawn("円"));
@@ -175,13 +192,19 @@ namespace Game.Tests
 		// taps the person chara (as the room object of the type, -1 any) where the hangar shows it
 		private static void TapChara(int chara, int type)
 		{
+			TapObject(o => o.GetChara() != null && o.GetChara().id_ == chara && (type == -1 || o.type_ == type));
+		}
+
+		// taps the first room object in view that is wanted, where the screen shows it
+		private static void TapObject(Func<RoomObject, bool> wanted)
+		{
 			form.GameForm game = App().frmGame_;
 			int scene = game.GetSceneType();
 			java.util.Vector objects = game.GetRoomObjects();
 			for (int i = 0; i < objects.Size(); i++)
 			{
 				RoomObject o = (RoomObject)objects.ElementAt(i);
-				if (o.GetChara() == null || o.GetChara().id_ != chara || (type != -1 && o.type_ != type))
+				if (!wanted(o))
 				{
 					continue;
 				}
@@ -192,7 +215,7 @@ namespace Game.Tests
 				Frames(3);
 				return;
 			}
-			Assert.Fail("person " + chara + " is not in the hangar");
+			Assert.Fail("nothing such is in the hangar");
 		}
 
 		// the hangar's menu (the right soft key), then one of its entries
@@ -313,6 +336,18 @@ namespace Game.Tests
 			Tap(119, 189);
 			WaitUntil(() => Drawn("あなたのID"));
 			Assert.True(Drawn(long.Parse(me.GetFriendID()).ToString("#,0", System.Globalization.CultureInfo.InvariantCulture)));
+		}
+
+		[Fact]
+		public void HangarFloorShowsItsRoomInformation()
+		{
+			// the left soft key turns from the pub to the hangar's floors
+			Tap(60, 265);
+			WaitUntil(() => App().frmGame_.GetSceneType() == 1);
+			Slow(30);
+			TapObject(o => o.type_ == RoomObject.TYPE_FLOOR && o.data_.GetFloor().modelId_ == 1);
+			WaitUntil(() => Drawn("部屋の情報"));
+			Assert.True(Drawn(App().floorData_[1].name_));
 		}
 	}
 }
