@@ -242,6 +242,7 @@ namespace Game.Tests
 			return false;
 		}
 
+		private const int MENU_PLANE = 67;
 		private const int MENU_PILOT = 89;
 		private const int MENU_SYSTEM = 134;
 
@@ -348,6 +349,25 @@ namespace Game.Tests
 			TapObject(o => o.type_ == RoomObject.TYPE_FLOOR && o.data_.GetFloor().modelId_ == 1);
 			WaitUntil(() => Drawn("部屋の情報"));
 			Assert.True(Drawn(App().floorData_[1].name_));
+		}
+
+		[Fact]
+		public void PlaneRenamedThroughTheTextEntryPanel()
+		{
+			// a trainer in the hangar, as a delivered plane joins it
+			game.Airplane plane = new game.Airplane(App().airplaneData_[0]);
+			plane.Regist();
+			App().AddAirplane(plane);
+			OpenMenu(MENU_PLANE);
+			WaitUntil(() => Drawn("飛行機の一覧"));
+			// the plane's row, then its name on the plane's information
+			Tap(100, 96);
+			WaitUntil(() => Drawn("飛行機の情報"));
+			Tap(130, 66);
+			WaitUntil(() => bririlin.unity.native.BririlinPlugin.IsFepPanelOpen());
+			bririlin.unity.native.BririlinPlugin.FinishFepPanel("Hayate", true);
+			WaitUntil(() => Drawn("Hayate"));
+			Assert.StartsWith("Hayate", plane.name_);
 		}
 	}
 }
