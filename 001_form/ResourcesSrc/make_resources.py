@@ -22,6 +22,7 @@ def blank_png(w=16, h=16):
 PNG = blank_png()
 # one frame: a 16x16 sprite of image 0 on layer 0; layers 1-3 empty
 SEB = b"layers 4\n0,0,0,16,16\n"
+LOTTERY_SEB = b"layers 5\n" + b"|".join([b"0,0,0,16,16"] * 5) + b"\n"
 
 
 def listing(name, count):
@@ -82,7 +83,8 @@ ARCHIVES = {
                         "creature.inf": slots(100, MODELS, "shape")},
     # 23: lobby (resLobby_); 24: lottery (resLottery_); both also open img2.inf
     "records/23.bytes": images_and_sebs(32, 32, ("img.inf", "img2.inf")),
-    "records/24.bytes": images_and_sebs(32, 32, ("img.inf", "img2.inf")),
+    # (a lottery sheet has five sprites a frame: the container's floor, walls and doors)
+    "records/24.bytes": {**images_and_sebs(32, 32, ("img.inf", "img2.inf")), "blank.seb": LOTTERY_SEB},
     # airplane and creature images, by the names in airplaneImageFiles_ / creatureImageFiles_
     # (img.inf: one line an image number, an airplane's 16 colours split by tabs)
     "airplane.bytes": {"blank.png": PNG, "img.inf": slots(100, MODELS, "\t".join(["blank.png"] * 16))},
