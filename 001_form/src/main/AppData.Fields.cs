@@ -164,8 +164,8 @@ namespace main
 		};
 		// labels of the soft keys, by id
 		public static readonly string[] softLabels_ = MakeSoftLabels();
-		// texts shown in a balloon; null draws resCom_ seb 4, frame = id
-		public static readonly string[] talks_ = new string[0];
+		// talk rows (data/talk.txt, a row a message id): chara, fallback chara, talk type, next row, lines
+		public static readonly string[] talks_ = LoadMasterRows("talk");
 		public static Vector registStringTable_ = new Vector();
 		public static int saveLine_;
 
@@ -589,6 +589,8 @@ namespace main
 			defSaveI_ = new int[SAVEI_NUM];
 			// a new game has no pupil (ints[72] is the pupil's character id, -1 for none)
 			defSaveI_[72] = -1;
+			// nor a guest in the pub (ints[64]), nor a quest or stage result waiting (ints[28], [29], [75])
+			defSaveI_[64] = defSaveI_[28] = defSaveI_[29] = defSaveI_[75] = -1;
 			defSaveL_ = new long[SAVEL_NUM];
 			defSaveS_ = new string[SAVES_NUM];
 			for (int i = 0; i < defSaveS_.Length; i++) {
