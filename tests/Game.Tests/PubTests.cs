@@ -1,0 +1,230 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+using bririlin.common.cfg;
+using bririlin.unity.io;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The pub (GameForm) as a player uses it after a new game: the opening event's talk, the quest
+	/// board, the lottery guest, the lobby and the passing of game time.
+	/// </summary>
+	[Collection("Engine")]
+	public class PubTests
+	{
+		/// <summary>How long the main screen may take to get ready (its own thread, the server).</summary>
+		private const int READY_MILLIS = 60000;
+
+		/// <summary>A form just opened drops input for 300 ms (SubForm.touchInvalidTime_).</summary>
+		private const int INPUT_GUARD_MILLIS = 350;
+
+		[Fact]
+		public void OpeningEventTalksToItsEndThenPostsAQuestAndBringsAGuest()
+		{
+			InPub(appData =>
+			{
+				// the event stopped at its talk window; the rest of its script waits for the talk
+				form.SubForm talk = Assert.IsType<form.SubForm>(form.FormManager.GetInstance().GetTopForm());
+				Assert.Equal(0, talk.type_);
+				Assert.False(appData.Check(main.AppData.FLAG_QUEST));
+
+				CloseTalk();
+				Assert.Same(appData.frmGame_, form.FormManager.GetInstance().GetTopForm());
+				Assert.True(appData.Check(main.AppData.FLAG_QUEST));
+				Assert.True(appData.questList_.Size() > 0);
+				Assert.Equal(10, (int)appData.save_.ints[64]);
+			});
+		}
+
+		[Fact]
+		public void AQuestOnTheBoardIsTakenAndListed()
+		{
+			InPub(appData =>
+			{
+				CloseTalk();
+				game.room.RoomObject.Talk(game.room.RoomObject.TYPE_QUEST);
+				Frames(30);
+				Assert.Equal(form.SubForm.TYPE_QUEST_LIST, Top().type_);
+				// the quest's row, then its page's "引き受ける"
+				Tap(120, 98);
+				Frames(30);
+				Assert.Equal(form.SubForm.TYPE_QUEST_INFO, Top().type_);
+				Thread.Sleep(INPUT_GUARD_MILLIS);
+				Tap(110, 210);
+				Frames(30);
+				Assert.Equal(1, appData.GetAcceptQuestNum());
+				Assert.Equal(form.SubForm.TYPE_QUEST_LIST, Top().type_);
+			});
+		}
+
+		[Fact]
+		public void TheGuestOffersTheLotteryAndADrawIsMade()
+		{
+			InPub(appData =>
+			{
+				CloseTalk();
+				// the guest sits at 202,46 of the room; the first talk is its event's
+				Tap(202, 77);
+				Frames(30);
+				Assert.Equal(0, Top().type_);
+				CloseTalk();
+				Tap(202, 77);
+				Frames(30);
+				Assert.Equal(form.SubForm.TYPE_LOTTERY_SELECT, Top().type_);
+
+				// the normal lottery: its samples are made on a thread, then a draw
+				Tap(75, 106);
+				form.SubForm lottery = WaitFor(() => Top().type_ == form.SubForm.TYPE_LOTTERY && Top().mode_ == 3) ? Top() : null;
+				Assert.NotNull(lottery);
+				Thread.Sleep(INPUT_GUARD_MILLIS);
+				Key(UnityEngine.KeyCode.Return);
+				Assert.True(WaitFor(() => lottery.mode_ == 5));
+				Assert.NotEmpty(appData.lotteryGiftBuffer_);
+			});
+		}
+
+		[Fact]
+		public void TheLobbyOpensOverThePub()
+		{
+			InPub(appData =>
+			{
+				CloseTalk();
+				// as the challenge's plan opens it, with the server's (here empty) list of players
+				form.SubForm lobby = new form.SubForm(form.SubForm.TYPE_LOBBY);
+				lobby.lobbyList_ = game.LobbyPlayer.MakePlayer(new bririlin.unity.system.GameDataRecord[0]);
+				appData.Push(lobby);
+				Frames(60);
+				Assert.Same(lobby, Top());
+				Assert.Equal(1, lobby.mode_);
+				Assert.NotNull(appData.resLobby_);
+			});
+		}
+
+		[Fact]
+		public void GameTimePassesInThePub()
+		{
+			InPub(appData =>
+			{
+				CloseTalk();
+				long before = GameSeconds(appData);
+				Frames(400);
+				Assert.True(GameSeconds(appData) - before >= 86400);
+			});
+		}
+
+		// Game time in seconds: year, month, week (ints 0-2) and the seconds of the day (ints 3).
+		private static long GameSeconds(main.AppData appData)
+		{
+			return (((long)(int)appData.save_.ints[0] * 12 + (int)appData.save_.ints[1]) * 4 + (int)appData.save_.ints[2]) * 86400L + (int)appData.save_.ints[3];
+		}
+
+		/// <summary>
+		/// A new game from the title as the host runs it, up to the pub with the opening event's
+		/// talk, then the test's part; the engine and server are torn down after.
+		/// </summary>
+		private static void InPub(Action<main.AppData> part)
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "pub-" + Guid.NewGuid().ToString("N"));
+			UnityEngine.Application.persistentDataPath = dir;
+			RecordStore.Setup();
+			string url = Config.NUMB_SERVER;
+			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			{
+				Config.NUMB_SERVER = server.Url;
+				UnityEngine.GameObject go = new UnityEngine.GameObject("Main");
+				go.AddComponent<main.Main>();
+				form.FormManager formManager = form.FormManager.GetInstance();
+				main.AppData appData = main.AppData.GetInstance();
+				try
+				{
+					Frames(85);
+					Tap(150, 87);
+					bririlin.unity.native.BririlinPlugin.FinishFepPanel("隊長", true);
+					Frames(3);
+					Tap(120, 205);
+					Frames(5);
+					Tap(120, 226);
+					Frames(5);
+					Tap(80, 160);
+					Assert.True(WaitFor(() => formManager.GetForm(0) is form.GameForm && appData.CheckAlreadyEvent(100)));
+					Frames(10);
+					part(appData);
+				}
+				finally
+				{
+					UnityEngine.Object.Destroy(go);
+					UnityEngine.Engine.Frame();
+					formManager.RemoveAllForms();
+					Config.NUMB_SERVER = url;
+				}
+			}
+		}
+
+		private static form.SubForm Top()
+		{
+			return Assert.IsType<form.SubForm>(form.FormManager.GetInstance().GetTopForm());
+		}
+
+		// Reads the talk window on top to its end: each line shows whole at once, a press moves on.
+		private static void CloseTalk()
+		{
+			while (form.FormManager.GetInstance().GetTopForm() is form.SubForm talk && talk.type_ == 0)
+			{
+				Thread.Sleep(INPUT_GUARD_MILLIS);
+				Key(UnityEngine.KeyCode.Return);
+				Frames(20);
+			}
+		}
+
+		private static bool WaitFor(Func<bool> done)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(READY_MILLIS);
+			while (!done() && DateTime.Now < end)
+			{
+				Frames(10);
+			}
+			return done();
+		}
+
+		private static void Frames(int n)
+		{
+			for (int i = 0; i < n; i++)
+			{
+				UnityEngine.Engine.Frame();
+				UnityEngine.Frame.Next();
+			}
+		}
+
+		// A tap at game point x,y (from the top), as the host's "tap" does.
+		private static void Tap(float x, float y)
+		{
+			UnityEngine.Input.SetTouch(UnityEngine.TouchPhase.Began, x, UnityEngine.Screen.height - y);
+			Frames(1);
+			UnityEngine.Input.SetTouch(UnityEngine.TouchPhase.Ended, x, UnityEngine.Screen.height - y);
+			Frames(1);
+		}
+
+		// A key pressed and let go, as the host's "key" does.
+		private static void Key(UnityEngine.KeyCode key)
+		{
+			UnityEngine.Input.SetKey(key, true);
+			Frames(1);
+			UnityEngine.Input.SetKey(key, false);
+			Frames(1);
+		}
+
+		private static int FreePort()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+	}
+}
