@@ -113,8 +113,9 @@ namespace main
 		public const int IMG_H = 58;
 		public const float SCALE = 208.05f;
 		public const string NEWS_NAME = "ニュース";
-		public const int VTID_SKILL_SELECT = 0x7f01;
-		public const int VTID_CHARGE_GETMEDAL = 0x7f02;
+		// touch ids of GameView: a target picked by a key click (VALUE_SELECTS), the medal button
+		public const int VTID_SKILL_SELECT = surface.GameView.ID_KEYCLICK;
+		public const int VTID_CHARGE_GETMEDAL = surface.GameView.ID_MEDALGET;
 		public static readonly int[] RANDOM_QUEST_HOURS = { 9, 13, 18, 22 };
 		public static readonly string[] WEEKS = { "日", "月", "火", "水", "木", "金", "土" };
 		public static readonly string[] CALBONUSTEXT = {
@@ -136,23 +137,24 @@ namespace main
 		public static readonly long[][] SHOPCHARAS = {
 			new long[] { 12, 0L }, new long[] { 13, 1L << 19 }, new long[] { 25, FLAG_CUSTOM_SHOP }, new long[] { 26, 0L }, new long[] { 17, 1L << 42 },
 		};
-		// {character id, flag bit}; bit i of save int 135 marks row i as spoken to
+		// {character id, flag bit, place in the guest list}; bit i of save int 135 marks row i as spoken to
 		public static readonly long[][] GUESTCHARAS = {
-			new long[] { 6, 256L }, new long[] { 27, 1L << 36 }, new long[] { 30, 4L }, new long[] { 33, 0L },
+			new long[] { 6, 256L, 0 }, new long[] { 27, 1L << 36, 1 }, new long[] { 30, 4L, 2 }, new long[] { 33, 0L, 3 },
 		};
 		// {repeat times, BODY_SETS row, 0, 0, draw mode (0 always, 1 main form only, 2 also not form 10)}
 		public static readonly int[][] BODY_PARAMS = {
 			new int[] { 1, 0, 0, 0, 0 }, new int[] { 1, 0, 0, 0, 0 }, new int[] { 1, 1, 0, 0, 0 }, new int[] { 1, 1, 0, 0, 0 },
 			new int[] { 2, 2, 0, 0, 1 }, new int[] { 2, 2, 0, 0, 2 }, new int[] { 1, 3, 0, 0, 0 }, new int[] { 1, 3, 0, 0, 0 },
-			// the sheets the code names beyond these (the seated 10, 22 ...) turn with no set
-			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
-			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
-			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
-			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
+			// the sitting guests (10) and the mechanics (22) turn in four directions
+			new int[] { 1, 4, 0, 0, 0 }, new int[] { 1, 4, 0, 0, 0 }, new int[] { 1, 4, 0, 0, 0 }, new int[] { 1, 4, 0, 0, 0 },
+			new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 },
+			new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 },
+			new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 },
 		};
 		// body seb ids of a set, by direction
 		public static readonly int[][] BODY_SETS = {
 			new int[] { 0, 1, 0, 1 }, new int[] { 2, 3, 2, 3 }, new int[] { 4, 5, 4, 5 }, new int[] { 6, 7, 6, 7 },
+			new int[] { 8, 9, 10, 11 }, new int[] { 12, 13, 14, 15 }, new int[] { 16, 17, 18, 19 }, new int[] { 20, 21, 22, 23 },
 		};
 		// {soft key side (0 right, 1 left, -1 none), menu id (-1 none)} for each of the 31 touch guides
 		public static readonly int[][] TOUCHGUIDE_PARAMS = MakeTouchGuideParams();
@@ -162,8 +164,8 @@ namespace main
 		};
 		// labels of the soft keys, by id
 		public static readonly string[] softLabels_ = MakeSoftLabels();
-		// texts shown in a balloon; null draws resCom_ seb 4, frame = id
-		public static readonly string[] talks_ = new string[0];
+		// talk rows (data/talk.txt, a row a message id): chara, fallback chara, talk type, next row, lines
+		public static readonly string[] talks_ = LoadMasterRows("talk");
 		public static Vector registStringTable_ = new Vector();
 		public static int saveLine_;
 
@@ -384,7 +386,7 @@ namespace main
 		public ItemData[] advInventory_;
 		public int advMyFriendNum_;
 		public int advConsortFriendNum_;
-		public int[][] touchGuide_;
+		public int[][] touchGuide_ = JTool.MakeArray<int[][]>(new int[] { 31, 2 }); // none shown before a game is loaded (the title menu)
 		public List<DataPack> lotteryGiftBuffer_;
 		public List<long[]> usingItems_ = new List<long[]>();
 		public TrialEvent[] trialEvents_ = new TrialEvent[0];
@@ -587,6 +589,8 @@ namespace main
 			defSaveI_ = new int[SAVEI_NUM];
 			// a new game has no pupil (ints[72] is the pupil's character id, -1 for none)
 			defSaveI_[72] = -1;
+			// nor a guest in the pub (ints[64]), nor a quest or stage result waiting (ints[28], [29], [75])
+			defSaveI_[64] = defSaveI_[28] = defSaveI_[29] = defSaveI_[75] = -1;
 			defSaveL_ = new long[SAVEL_NUM];
 			defSaveS_ = new string[SAVES_NUM];
 			for (int i = 0; i < defSaveS_.Length; i++) {
@@ -666,13 +670,24 @@ namespace main
 		}
 
 		/// <summary>
-		/// Closes every form above the base form.
+		/// Closes every form above the base form, the menus and what they had open; a form a menu
+		/// has just pushed (not yet started) stays and opens over the base form.
 		/// </summary>
 		public bool RemoveAllMenuForms()
 		{
 			form.FormManager formManager = form.FormManager.GetInstance();
+			List<bririlin.unity.form.FormBase> opened = new List<bririlin.unity.form.FormBase>();
+			for (int i = 1; i < formManager.GetFormsNum(); i++) {
+				bririlin.unity.form.FormBase f = formManager.GetForm(i);
+				if (f.GetProcessMode() == bririlin.unity.form.FormBase.INIT && !(f is form.SubForm && ((form.SubForm)f).IsMenu())) {
+					opened.Add(f);
+				}
+			}
 			for (int i = formManager.GetFormsNum() - 1; i >= 1; i--) {
 				formManager.Pop(formManager.GetForm(i));
+			}
+			foreach (bririlin.unity.form.FormBase f in opened) {
+				formManager.Push(f);
 			}
 			return true;
 		}
@@ -1579,7 +1594,8 @@ namespace main
 			labels[8] = "メニュー";
 			labels[15] = "はい";
 			labels[16] = "いいえ";
-			labels[10] = "送信";
+			labels[9] = "自分";
+			labels[10] = "上位";
 			labels[19] = "終了";
 			labels[29] = "退却";
 			labels[37] = "オーラ";
