@@ -54,6 +54,7 @@ namespace Game.Tests
 			string dir = Path.Combine(Path.GetTempPath(), "sortie-tests-" + System.Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			UnityEngine.Application.persistentDataPath = dir;
+			bririlin.unity.io.RecordStore.Setup();
 			UnityEngine.GameObject go = new UnityEngine.GameObject("Main");
 			go.AddComponent<main.Main>();
 			FormManager forms = FormManager.GetInstance();
@@ -76,10 +77,44 @@ namespace Game.Tests
 			UnityEngine.Engine.Frame();
 		}
 
+		/// <summary>
+		/// A copy of the game's resources whose stages paint their land with chip 0: the shipped
+		/// stage rows give no land chip frames yet (stage.txt columns 21-22, land and scene chips),
+		/// and the field of a sortie is built from them.
+		/// </summary>
+		private static string ResourcesWithLandChips()
+		{
+			string from = UnityEngine.Application.dataPath;
+			string to = Path.Combine(Path.GetTempPath(), "sortie-data-" + System.Guid.NewGuid().ToString("N"));
+			foreach (string file in Directory.GetFiles(Path.Combine(from, "Resources"), "*", SearchOption.AllDirectories))
+			{
+				string copy = Path.Combine(to, Path.GetRelativePath(from, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy);
+			}
+			string stages = Path.Combine(to, "Resources", "data", "stage.txt");
+			string[] rows = File.ReadAllLines(stages);
+			for (int i = 0; i < rows.Length; i++)
+			{
+				string[] columns = rows[i].Split('\t');
+				if (columns.Length > 21)
+				{
+					// {fill ratio, fill pattern, lines, frames}: chip 0 everywhere
+					columns[20] = "100:0::0";
+					columns[21] = "";
+					rows[i] = string.Join("\t", columns);
+				}
+			}
+			File.WriteAllLines(stages, rows);
+			return to;
+		}
+
 		[Fact]
 		public void DeparturePutsTheRunwayOnTopAndChargesTheStage()
 		{
 			string url = Config.NUMB_SERVER;
+			string dataPath = UnityEngine.Application.dataPath;
+			UnityEngine.Application.dataPath = ResourcesWithLandChips();
 			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
 			{
 				Config.NUMB_SERVER = server.Url;
@@ -128,6 +163,7 @@ namespace Game.Tests
 				{
 					Quit(go);
 					Config.NUMB_SERVER = url;
+					UnityEngine.Application.dataPath = dataPath;
 				}
 			}
 		}
@@ -135,32 +171,38 @@ namespace Game.Tests
 		[Fact]
 		public void RankUpWindowTakesTheKeyAfterItsOpeningAndRaisesTheStamina()
 		{
-			UnityEngine.GameObject go = StartNewGame();
-			try
+			string url = Config.NUMB_SERVER;
+			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
 			{
-				AppData apdat = AppData.GetInstance();
-				FormManager forms = FormManager.GetInstance();
-				// the rank-up script (16) of a cleared stage pushes the window
-				apdat.ExecuteScript(new int[] { 16, 1 }, false, null, null, null);
-				SubForm rankUp = (SubForm)forms.GetTopForm();
-				Assert.Equal(SubForm.TYPE_RANKUP, rankUp.type_);
-				int newRank = rankUp.value2_;
+				Config.NUMB_SERVER = server.Url;
+				UnityEngine.GameObject go = StartNewGame();
+				try
+				{
+					AppData apdat = AppData.GetInstance();
+					FormManager forms = FormManager.GetInstance();
+					// the rank-up script (16) of a cleared stage pushes the window
+					apdat.ExecuteScript(new int[] { 16, 1 }, false, null, null, null);
+					SubForm rankUp = (SubForm)forms.GetTopForm();
+					Assert.Equal(SubForm.TYPE_RANKUP, rankUp.type_);
+					int newRank = rankUp.value2_;
 
-				// a key during the opening does nothing
-				Key(UnityEngine.KeyCode.Return);
-				Assert.Same(rankUp, forms.GetTopForm());
-				Assert.Equal(0, rankUp.mode_);
-				Frames(20);
-				Key(UnityEngine.KeyCode.Return);
-				Assert.Equal(1, rankUp.mode_);
-				Assert.Contains(UnityEngine.Frame.Last, d => d.Contains("スタミナ上限が" + apdat.GetStaminaMax(newRank)));
-				Key(UnityEngine.KeyCode.Return);
-				Assert.NotSame(rankUp, forms.GetTopForm());
-				Assert.Equal(apdat.GetStaminaMax(newRank), (int)apdat.save_.ints[25]);
-			}
-			finally
-			{
-				Quit(go);
+					// a key during the opening does nothing
+					Key(UnityEngine.KeyCode.Return);
+					Assert.Same(rankUp, forms.GetTopForm());
+					Assert.Equal(0, rankUp.mode_);
+					Frames(20);
+					Key(UnityEngine.KeyCode.Return);
+					Assert.Equal(1, rankUp.mode_);
+					Assert.Contains(UnityEngine.Frame.Last, d => d.Contains("スタミナ上限が" + apdat.GetStaminaMax(newRank)));
+					Key(UnityEngine.KeyCode.Return);
+					Assert.NotSame(rankUp, forms.GetTopForm());
+					Assert.Equal(apdat.GetStaminaMax(newRank), (int)apdat.save_.ints[25]);
+				}
+				finally
+				{
+					Quit(go);
+					Config.NUMB_SERVER = url;
+				}
 			}
 		}
 	}
