@@ -51,13 +51,29 @@ namespace Game.Tests
 					Tap(80, 160);
 
 					DateTime end = DateTime.Now.AddMilliseconds(READY_MILLIS);
-					while (DateTime.Now < end && !(formManager.GetForm(0) is form.GameForm && HasSave()))
+					while (DateTime.Now < end && !(formManager.GetTopForm() is form.GameForm && appData.CheckAlreadyEvent(100)))
 					{
+						// the opening event (100) talks in the main screen: a press moves its talk on
+						if (formManager.GetTopForm() is form.SubForm talk && talk.type_ == 0)
+						{
+							UnityEngine.Input.SetKey(UnityEngine.KeyCode.Return, true);
+							Frames(1);
+							UnityEngine.Input.SetKey(UnityEngine.KeyCode.Return, false);
+						}
 						Frames(10);
 					}
 					Assert.Same(appData.frmGame_, formManager.GetForm(0));
 					// a name typed in ends in the panel's end mark
 					Assert.Equal("隊長\b", appData.GetLeader().name_);
+					// to the hangar, then save from the menu: メニュー, ｼｽﾃﾑ, セーブ
+					Tap(60, 265);
+					Frames(60);
+					Tap(180, 265);
+					Frames(10);
+					Tap(50, 140);
+					Frames(10);
+					Tap(120, 135);
+					Frames(40);
 					Assert.True(HasSave());
 				}
 				finally
