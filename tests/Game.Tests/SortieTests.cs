@@ -12,7 +12,8 @@ namespace Game.Tests
 	/// <summary>
 	/// The sortie as a player starts it: the game runs as the host runs it (main.Main on a
 	/// GameObject, a frame at a time), a new game, then the sortie plan of a stage, the
-	/// departure and the runway; and the rank-up window a cleared stage opens.
+	/// departure, the runway, a move on the field to the goal and the stage's result; and the
+	/// rank-up window a cleared stage opens.
 	/// </summary>
 	[Collection("Engine")]
 	public class SortieTests
@@ -110,7 +111,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DeparturePutsTheRunwayOnTopAndChargesTheStage()
+		public void DepartureChargesTheStageAndTheFieldReachesTheGoal()
 		{
 			string url = Config.NUMB_SERVER;
 			string dataPath = UnityEngine.Application.dataPath;
@@ -158,6 +159,40 @@ namespace Game.Tests
 					Assert.Equal(stamina - apdat.stageData_[0].GetStaminaCost(), (int)apdat.save_.ints[25]);
 					Assert.Equal(apdat.areaData_[0].id_, (int)apdat.save_.ints[26]);
 					Assert.Equal(apdat.stageData_[0].id_, (int)apdat.save_.ints[27]);
+
+					// the runway's take-off hands over to the field, waiting for a command
+					for (int i = 0; i < 400 && !(forms.GetForm(0) is FieldForm && apdat.frmField_.state_ == 1); i++)
+					{
+						Frames(1);
+					}
+					Assert.Same(apdat.frmField_, forms.GetForm(0));
+					Assert.Equal(1, apdat.frmField_.state_);
+					// the field's opening (the goal shown) plays first
+					Frames(100);
+
+					// move (いどう) with the first card; the route goes right twice, onto the goal
+					// of the first stage's map, and is confirmed there
+					Key(UnityEngine.KeyCode.Return);
+					Frames(20);
+					Key(UnityEngine.KeyCode.Return);
+					Frames(20);
+					Assert.Equal(2, apdat.frmField_.state_);
+					for (int step = 0; step < 2; step++)
+					{
+						Key(UnityEngine.KeyCode.RightArrow);
+						Frames(15);
+					}
+					Key(UnityEngine.KeyCode.Return);
+					for (int i = 0; i < 200 && !(forms.GetTopForm() is SubForm result && result.type_ == SubForm.TYPE_ADVENTURE_RESULT); i++)
+					{
+						Frames(1);
+					}
+					SubForm clear = Assert.IsType<SubForm>(forms.GetTopForm());
+					Assert.Equal(SubForm.TYPE_ADVENTURE_RESULT, clear.type_);
+					// the window names the stage and the clear
+					Frames(10);
+					Assert.Contains(UnityEngine.Frame.Last, d => d.StartsWith("text") && d.EndsWith(" " + apdat.stageData_[0].name_));
+					Assert.Contains(UnityEngine.Frame.Last, d => d.StartsWith("text") && d.EndsWith(" ｸﾘｱ!!"));
 				}
 				finally
 				{
