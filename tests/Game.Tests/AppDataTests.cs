@@ -58,6 +58,7 @@ namespace Game.Tests
 			apdat.gameData_ = new GameData[0];
 			apdat.airplaneImages_ = new bririlin.unity.ui.Image[0][];
 			apdat.updateAirplaneImageTable_ = null;
+			apdat.fighters_.RemoveAllElements();
 			apdat.floorData_ = new FloorData[5];
 			foreach (int id in new int[] { 0, 1, 4 }) {
 				apdat.floorData_[id] = new FloorData();
