@@ -83,12 +83,7 @@ namespace Game.Tests
 			Application.persistentDataPath = hangar.save_;
 			bririlin.unity.io.RecordStore.Setup();
 			// each test starts in the hangar with nothing open over it
-			form.FormManager forms = form.FormManager.GetInstance();
-			while (forms.GetFormsNum() > 1)
-			{
-				forms.Pop(forms.GetTopForm());
-			}
-			WaitHangar();
+			CloseAll();
 			// in the pub, where the people are
 			if (App().frmGame_.GetSceneType() == 1)
 			{
@@ -124,7 +119,12 @@ namespace Game.Tests
 		// frames that leave the game's own threads (loading, server calls) time to run
 		private static bool WaitFor(Func<bool> done)
 		{
-			for (int i = 0; i < 600; i++)
+			return WaitFor(done, 600);
+		}
+
+		private static bool WaitFor(Func<bool> done, int frames)
+		{
+			for (int i = 0; i < frames; i++)
 			{
 				Frames(1);
 				if (done())
@@ -189,15 +189,42 @@ namespace Game.Tests
 			return false;
 		}
 
-		// taps the person chara (as the room object of the type, -1 any) where the hangar shows it
-		private static void TapChara(int chara, int type)
+		private static void CloseAll()
 		{
-			TapObject(o => o.GetChara() != null && o.GetChara().id_ == chara && (type == -1 || o.type_ == type));
+			form.FormManager forms = form.FormManager.GetInstance();
+			while (forms.GetFormsNum() > 1)
+			{
+				forms.Pop(forms.GetTopForm());
+			}
+			WaitHangar();
+		}
+
+		// taps the person chara (as the room object of the type, -1 any) where the hangar shows
+		// it, till the screen with the title opens: people walk about and pass one another
+		private static void TapChara(int chara, int type, string title)
+		{
+			for (int i = 0; i < 5; i++)
+			{
+				TapObject(o => o.GetChara() != null && o.GetChara().id_ == chara && (type == -1 || o.type_ == type), i);
+				if (WaitFor(() => Drawn(title), 100))
+				{
+					return;
+				}
+				CloseAll();
+			}
+			Assert.Fail("no " + title + " from person " + chara);
 		}
 
 		// taps the first room object in view that is wanted, where the screen shows it
 		private static void TapObject(Func<RoomObject, bool> wanted)
 		{
+			TapObject(wanted, 0);
+		}
+
+		// part 0 is the middle of the object, 1 to 4 its upper, lower, left and right halves
+		private static void TapObject(Func<RoomObject, bool> wanted, int part)
+		{
+			int[][] parts = { new int[] { 2, 2 }, new int[] { 2, 1 }, new int[] { 2, 3 }, new int[] { 1, 2 }, new int[] { 3, 2 } };
 			form.GameForm game = App().frmGame_;
 			int scene = game.GetSceneType();
 			java.util.Vector objects = game.GetRoomObjects();
@@ -209,8 +236,8 @@ namespace Game.Tests
 					continue;
 				}
 				int[] r = o.GetBoundRect();
-				int x = o.GetX() + r[0] + r[2] / 2 - game.cam_[scene][0];
-				int y = o.GetY() - o.GetH() + r[1] + r[3] / 2 - game.cam_[scene][1] + form.GameForm.VIEW_Y;
+				int x = o.GetX() + r[0] + r[2] * parts[part][0] / 4 - game.cam_[scene][0];
+				int y = o.GetY() - o.GetH() + r[1] + r[3] * parts[part][1] / 4 - game.cam_[scene][1] + form.GameForm.VIEW_Y;
 				Tap(x, y);
 				Frames(3);
 				return;
@@ -263,8 +290,7 @@ namespace Game.Tests
 			App().AddMoney(1000);
 			long money = (long)App().save_.lngs[1];
 			long stock = App().GetStockItem(REPAIR_KIT);
-			TapChara(TOOL_SHOP_CHARA, -1);
-			WaitUntil(() => Drawn("道具屋"));
+			TapChara(TOOL_SHOP_CHARA, -1, "道具屋");
 			// the first tap picks the kit, the second buys it
 			Tap(100, 104);
 			Frames(3);
@@ -279,8 +305,7 @@ namespace Game.Tests
 		{
 			App().AddMoney(5000);
 			long money = (long)App().save_.lngs[1];
-			TapChara(CAPTAIN, TYPE_FREE_MERCENARY);
-			WaitUntil(() => Drawn("傭兵の契約"));
+			TapChara(CAPTAIN, TYPE_FREE_MERCENARY, "傭兵の契約");
 			// 契約する, then yes
 			Tap(168, 227);
 			Frames(3);
