@@ -155,9 +155,18 @@ namespace Game.Tests
 			}
 		}
 
+		// the hangar ready for a tap; a talk that comes up (the opening's welcome) is read on
 		private static void WaitHangar()
 		{
-			WaitUntil(() => form.FormManager.GetInstance().GetTopForm() == App().frmGame_ && Drawn("メニュー") && Drawn("円"));
+			WaitUntil(() =>
+			{
+				form.SubForm talk = form.FormManager.GetInstance().GetTopForm() as form.SubForm;
+				if (talk != null && talk.type_ == 0)
+				{
+					Key(KeyCode.Return);
+				}
+				return form.FormManager.GetInstance().GetTopForm() == App().frmGame_ && Drawn("メニュー") && Drawn("円");
+			});
 		}
 
 		private static void Tap(int x, int y)
