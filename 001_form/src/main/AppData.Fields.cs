@@ -535,7 +535,7 @@ namespace main
 		public int[] getBRectSeb_tmp = new int[4];
 		public int[] getContainRect_tmp = new int[4];
 		public int[] getEvenlyDivisionArea_tmp_ = new int[4];
-		public int[] getDurabilityGauge_result = new int[4];
+		public int[] getDurabilityGauge_result = new int[5];
 		public int[] getHighValueFromPlanes_result = new int[8];
 		public int[] getLayerRange_result = new int[2];
 		public int[] getCardComboLevel_reuslt = new int[2];
@@ -1594,7 +1594,8 @@ namespace main
 			labels[8] = "メニュー";
 			labels[15] = "はい";
 			labels[16] = "いいえ";
-			labels[10] = "送信";
+			labels[9] = "自分";
+			labels[10] = "上位";
 			labels[19] = "終了";
 			labels[29] = "退却";
 			labels[37] = "オーラ";
