@@ -589,8 +589,8 @@ namespace main
 			defSaveI_ = new int[SAVEI_NUM];
 			// a new game has no pupil (ints[72] is the pupil's character id, -1 for none)
 			defSaveI_[72] = -1;
-			// nor a guest in the pub (ints[64]), nor a quest waiting for its result (ints[28], [75])
-			defSaveI_[64] = defSaveI_[28] = defSaveI_[75] = -1;
+			// nor a guest in the pub (ints[64]), nor a quest or stage result waiting (ints[28], [29], [75])
+			defSaveI_[64] = defSaveI_[28] = defSaveI_[29] = defSaveI_[75] = -1;
 			defSaveL_ = new long[SAVEL_NUM];
 			defSaveS_ = new string[SAVES_NUM];
 			for (int i = 0; i < defSaveS_.Length; i++) {
