@@ -2778,17 +2778,20 @@ public class Fighter : GameObject
 			// from the hardpoints that carry it
 			for (int t = 0; t < shapeParts_.Length; t++) {
 				for (int i = 0; i < shapeParts_[t].Length; i++) {
-					if (shapeParts_[t][i] == parts && i < pat.points_[t].Length) {
+					if (shapeParts_[t][i] == parts && i < pat.points_[t].Length && pat.points_[t][i].Length > 0) {
 						ShapePoint point = pat.points_[t][i][0];
 						list.AddElement(new int[] { point.x_, point.y_ });
 					}
 				}
 			}
-			// guns fire from the muzzles
+			// guns fire from the muzzles (the shape keeps them in one row; a shape without
+			// muzzles has an empty row)
 			if (list.Size() == 0) {
 				ShapePoint[][] guns = pat.points_[ShapePoint.TYPE_GUN];
 				for (int i = 0; i < guns.Length; i++) {
-					list.AddElement(new int[] { guns[i][0].x_, guns[i][0].y_ });
+					for (int j = 0; j < guns[i].Length; j++) {
+						list.AddElement(new int[] { guns[i][j].x_, guns[i][j].y_ });
+					}
 				}
 			}
 		} else if (caction != null && creature_ != null) {
