@@ -403,5 +403,36 @@ namespace Game.Tests
 			WaitUntil(() => Drawn("Hayate"));
 			Assert.StartsWith("Hayate", plane.name_);
 		}
+
+		[Fact]
+		public void FirstPlaneBoughtFromTheDealerArrivesInThePlanesList()
+		{
+			// the dealer's list of planes for sale, with a trainer on it
+			App().AddMoney(100000);
+			long money = (long)App().save_.lngs[1];
+			int planes = App().airplanes_.Size();
+			game.Airplane plane = new game.Airplane(App().airplaneData_[0]);
+			form.SubForm buy = new form.SubForm(form.SubForm.TYPE_BUY_PLANE_SELECT);
+			buy.ary1_ = new java.util.Vector();
+			buy.ary1_.AddElement(plane);
+			App().Push(buy);
+			Frames(3);
+			// yes to the purchase: the first one is paid, then delivered by its event
+			buy.dialog_ = form.SubForm.MakeDialog("", "はい\tいいえ");
+			App().Push(buy.dialog_);
+			Frames(3);
+			Key(KeyCode.Return);
+			WaitUntil(() => App().airplanes_.Size() == planes + 1);
+			Assert.True((long)App().save_.lngs[1] < money);
+			game.Airplane delivered = (game.Airplane)App().airplanes_.ElementAt(planes);
+			Assert.Equal(plane.modelId_, delivered.modelId_);
+			CloseAll();
+			OpenMenu(MENU_PLANE);
+			WaitUntil(() => Drawn("飛行機の一覧"));
+			Assert.True(Drawn(delivered.GetName()));
+			// the hangar as the other tests had it
+			CloseAll();
+			App().RemoveAirplane(delivered);
+		}
 	}
 }

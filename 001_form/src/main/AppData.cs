@@ -1739,6 +1739,8 @@ namespace main
                 this.save_ = new SecureProperty(this.defSaveP_, this.defSaveI_, this.defSaveL_, this.defSaveS_, this.defSaveB_);
             }
             this.save_.lngs[SAVEL_CONSIDER_PLAY_MILLSTIME] = (SecureLong)GetTimeMillis();
+            // a stored item's first stock counts into the store once the parts and the hangar are made
+            this.updateStoreEnable_ = false;
             object[][] dataList = this.GetDataList();
             for (int j = 0; j < dataList.Length; j++)
             {
@@ -1819,6 +1821,7 @@ namespace main
                 }
             }
             // the starting floors are built last: building updates the store from the lists above
+            this.updateStoreEnable_ = true;
             this.hangar_ = new Hangar();
             this.hangar_.NewGame();
             this.InitCheckScriptData();
