@@ -38,6 +38,11 @@ namespace Game.Tests
 				Assert.True(appData.Check(main.AppData.FLAG_QUEST));
 				Assert.True(appData.questList_.Size() > 0);
 				Assert.Equal(10, (int)appData.save_.ints[64]);
+				// the posted quests stay on the board; their "arrived" notes show, then go
+				int posted = appData.questList_.Size();
+				Frames(200);
+				Assert.Equal(posted, appData.questList_.Size());
+				Assert.Equal(0, appData.popupMessages_.Size());
 			});
 		}
 

@@ -998,6 +998,8 @@ namespace main
 			if (quest == null) {
 				quest = new Quest();
 				quest.Init(data);
+				// posted with no time limit; a re-post with a window sets its length after
+				quest.postTimeLength_ = -1;
 			} else {
 				quest.data_ = data;
 				if (quest.questData_ == null) {
@@ -1009,6 +1011,8 @@ namespace main
 			save_.ints[SAVEI_QUEST_SERIAL] = (SecureInt)((int)save_.ints[SAVEI_QUEST_SERIAL] + 1);
 			quest.postTimeBegin_ = beginTime;
 			questList_.AddElement(quest);
+			// the data is on the board now; it comes back (state 1 or 4) when the quest leaves it
+			data.ChangeState(QuestData.STATE_POST);
 			if (popup) {
 				AddPopupMessage(-1, Language.LT("依頼『<0>』が届きました", quest.GetName()));
 			}
