@@ -78,44 +78,10 @@ namespace Game.Tests
 			UnityEngine.Engine.Frame();
 		}
 
-		/// <summary>
-		/// A copy of the game's resources whose stages paint their land with chip 0: the shipped
-		/// stage rows give no land chip frames yet (stage.txt columns 21-22, land and scene chips),
-		/// and the field of a sortie is built from them.
-		/// </summary>
-		private static string ResourcesWithLandChips()
-		{
-			string from = UnityEngine.Application.dataPath;
-			string to = Path.Combine(Path.GetTempPath(), "sortie-data-" + System.Guid.NewGuid().ToString("N"));
-			foreach (string file in Directory.GetFiles(Path.Combine(from, "Resources"), "*", SearchOption.AllDirectories))
-			{
-				string copy = Path.Combine(to, Path.GetRelativePath(from, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
-			string stages = Path.Combine(to, "Resources", "data", "stage.txt");
-			string[] rows = File.ReadAllLines(stages);
-			for (int i = 0; i < rows.Length; i++)
-			{
-				string[] columns = rows[i].Split('\t');
-				if (columns.Length > 21)
-				{
-					// {fill ratio, fill pattern, lines, frames}: chip 0 everywhere
-					columns[20] = "100:0::0";
-					columns[21] = "";
-					rows[i] = string.Join("\t", columns);
-				}
-			}
-			File.WriteAllLines(stages, rows);
-			return to;
-		}
-
 		[Fact]
 		public void DepartureChargesTheStageAndTheFieldReachesTheGoal()
 		{
 			string url = Config.NUMB_SERVER;
-			string dataPath = UnityEngine.Application.dataPath;
-			UnityEngine.Application.dataPath = ResourcesWithLandChips();
 			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
 			{
 				Config.NUMB_SERVER = server.Url;
@@ -198,7 +164,6 @@ namespace Game.Tests
 				{
 					Quit(go);
 					Config.NUMB_SERVER = url;
-					UnityEngine.Application.dataPath = dataPath;
 				}
 			}
 		}
