@@ -420,7 +420,7 @@ namespace form {
 					BulletData bulletData = bullet.data_;
 
 					// 球のショット直後の処理
-					if(state_ == 6 && bullet.state_ == Bullet.STATE_SHOT) {
+					if(state_ == 6 && bullet.state_ == Bullet.STATE_FOLLOW_READY) {
 						bullet.hitFrame_ --;
 						int shotSeHitFrame = AppData.ClampMin((int)(70 / bullet.speed_) + 2, 0);
 						if(!bullet.isPlayedShotSe_ && bullet.hitFrame_ <= shotSeHitFrame && bulletData.shotSe_ != -1) {

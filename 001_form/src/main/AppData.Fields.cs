@@ -196,7 +196,6 @@ namespace main
 		public const int FUKIDASHI_ATATTE = 21;
 		public const int FUKIDASHI_OSOI = 22;
 		public const int FUKIDASHI_TODOME = 23;
-		public const int FUKIDASHI_END = 24;
 		public const int FUKIDASHI_KARUI = 25;
 		public const int FUKIDASHI_ITE = 26;
 		public const int FUKIDASHI_ITETE = 27;
@@ -225,6 +224,7 @@ namespace main
 		public const int FUKIDASHI_YOUKOSO = 50;
 		public const int FUKIDASHI_WARN_DURA = 51;
 		public const int FUKIDASHI_WEIGHTOVER = 52;
+		public const int FUKIDASHI_END = 53;
 		public const bool debugFuki = false;
 
 		public const int FUKIDASHIPARAM_TYPE = 0;	// 0 still, 1 bob at start, 2 rise, 3 sink, 4 bob
