@@ -84,7 +84,7 @@ namespace form
 					}
 					Fighter fighter = unit.fighter_;
 					// Assumes every non-null unit has a fighter.
-					if (fighter.state_ == Fighter.STATE_CRASHED) {
+					if (fighter.state_ == Fighter.STATE_CRASH) {
 						return true;
 					}
 				}
