@@ -78,6 +78,82 @@ namespace Game.Tests
 			UnityEngine.Engine.Frame();
 		}
 
+		/// <summary>
+		/// A new game's leader with a plane departs on the first stage; returns when the field
+		/// waits for a command after its opening.
+		/// </summary>
+		private static void DepartToTheField()
+		{
+			AppData apdat = AppData.GetInstance();
+			FormManager forms = FormManager.GetInstance();
+			game.Airplane plane = new game.Airplane();
+			plane.Init(apdat.airplaneData_[0]);
+			plane.Regist();
+			apdat.AddAirplane(plane);
+			SubForm plan = new SubForm(SubForm.TYPE_ADVENTURE_PLAN);
+			plan.area_ = apdat.areaData_[0];
+			plan.stage_ = apdat.stageData_[0];
+			forms.Push(plan);
+			Frames(5);
+			Key(UnityEngine.KeyCode.Return);
+			for (int i = 0; i < 800 && !(forms.GetForm(0) is FieldForm && apdat.frmField_.state_ == 1); i++)
+			{
+				Frames(1);
+			}
+			Assert.Equal(1, apdat.frmField_.state_);
+			Frames(100);
+		}
+
+		/// <summary>
+		/// A battle met on the field runs through BattleForm's own steps (opening, commands,
+		/// the shots and their hits, the enemy's turns) until the enemy is down and the result
+		/// window opens.
+		/// </summary>
+		[Fact]
+		public void BattleRunsItsStepsToTheResult()
+		{
+			string url = Config.NUMB_SERVER;
+			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			{
+				Config.NUMB_SERVER = server.Url;
+				UnityEngine.GameObject go = StartNewGame();
+				try
+				{
+					AppData apdat = AppData.GetInstance();
+					FormManager forms = FormManager.GetInstance();
+					DepartToTheField();
+					apdat.frmField_.AddScriptBattle();
+					for (int i = 0; i < 3000 && !(forms.GetTopForm() is ResultForm); i++)
+					{
+						if (i % 10 == 0)
+						{
+							// the hand holds attack cards only, so every command is the gun
+							for (int c = 0; c < apdat.cards_.Size(); c++)
+							{
+								((game.Card)apdat.cards_.ElementAt(c)).type_ = game.Card.TYPE_ACTION;
+							}
+							Key(UnityEngine.KeyCode.Return);
+						}
+						Frames(1);
+					}
+					Assert.IsType<ResultForm>(forms.GetTopForm());
+					Assert.Equal(0, apdat.frmBattle_.battleResult_);
+					// the result window's keys lead back to the field
+					for (int i = 0; i < 100 && !(forms.GetTopForm() is FieldForm); i++)
+					{
+						Key(UnityEngine.KeyCode.Return);
+						Frames(8);
+					}
+					Assert.Same(apdat.frmField_, forms.GetTopForm());
+				}
+				finally
+				{
+					Quit(go);
+					Config.NUMB_SERVER = url;
+				}
+			}
+		}
+
 		[Fact]
 		public void DepartureChargesTheStageAndTheFieldReachesTheGoal()
 		{
@@ -137,7 +213,9 @@ namespace Game.Tests
 					Frames(100);
 
 					// move (いどう) with the first card; the route goes right twice, onto the goal
-					// of the first stage's map, and is confirmed there
+					// of the first stage's map, and is confirmed there (the card's value is the
+					// distance: the dealt cards are random, so it is set to the two cells)
+					((game.Card)apdat.cards_.ElementAt(0)).value_ = 2;
 					Key(UnityEngine.KeyCode.Return);
 					Frames(20);
 					Key(UnityEngine.KeyCode.Return);
