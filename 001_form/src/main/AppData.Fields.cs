@@ -339,9 +339,9 @@ namespace main
 		public Item[] items_;
 		public Item[][] itemTable_;
 		public int[][] itemIndexTable_;
-		// residents (character ids) who sit in and walk through the pub; the tables name none
-		public int[] sitResidents_ = new int[0];
-		public int[] walkResidents_ = new int[0];
+		// residents (character ids) who sit in and walk through the pub
+		public int[] sitResidents_ = { 28, 29 };
+		public int[] walkResidents_ = { 32, 34 };
 
 		// texts
 		public string[] eventMsgs_;
@@ -589,8 +589,8 @@ namespace main
 			defSaveI_ = new int[SAVEI_NUM];
 			// a new game has no pupil (ints[72] is the pupil's character id, -1 for none)
 			defSaveI_[72] = -1;
-			// nor a guest in the pub (ints[64]), nor a quest or stage result waiting (ints[28], [29], [75])
-			defSaveI_[64] = defSaveI_[28] = defSaveI_[29] = defSaveI_[75] = -1;
+			// nor a guest or free mercenary in the pub (ints[64], [91]), nor a quest or stage result waiting (ints[28], [29], [75])
+			defSaveI_[64] = defSaveI_[91] = defSaveI_[28] = defSaveI_[29] = defSaveI_[75] = -1;
 			defSaveL_ = new long[SAVEL_NUM];
 			defSaveS_ = new string[SAVES_NUM];
 			for (int i = 0; i < defSaveS_.Length; i++) {
