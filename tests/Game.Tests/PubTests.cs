@@ -94,6 +94,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ResidentsSitAndWalkThroughAndASittingOneTalks()
+		{
+			InPub(appData =>
+			{
+				CloseTalk();
+				game.room.RoomObject sitting = null;
+				game.room.RoomObject walking = null;
+				Assert.True(WaitFor(() => (sitting = Find(appData, game.room.RoomObject.TYPE_RESIDENT)) != null && (walking = Find(appData, game.room.RoomObject.TYPE_PASSERS)) != null));
+				float x = walking.x_;
+				Frames(10);
+				Assert.NotEqual(x, walking.x_);
+
+				// a tap on the resident once seated (the room from the camera, under the top bar)
+				Frames(60);
+				int[] cam = appData.frmGame_.cam_[0];
+				Thread.Sleep(INPUT_GUARD_MILLIS);
+				Tap(sitting.x_ - cam[0], sitting.y_ - cam[1] + form.GameForm.VIEW_Y - 10);
+				Frames(20);
+				Assert.Equal(0, Top().type_);
+			});
+		}
+
+		[Fact]
 		public void TheLobbyOpensOverThePub()
 		{
 			InPub(appData =>
@@ -168,6 +191,19 @@ namespace Game.Tests
 					Config.NUMB_SERVER = url;
 				}
 			}
+		}
+
+		private static game.room.RoomObject Find(main.AppData appData, int type)
+		{
+			for (int i = 0; i < appData.pubObjects_.Size(); i++)
+			{
+				game.room.RoomObject o = (game.room.RoomObject)appData.pubObjects_.ElementAt(i);
+				if (o.type_ == type)
+				{
+					return o;
+				}
+			}
+			return null;
 		}
 
 		private static form.SubForm Top()
