@@ -68,6 +68,51 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATakenQuestShowsItsBalloonWhenDoneAndIsHandedIn()
+		{
+			InPub(appData =>
+			{
+				CloseTalk();
+				game.room.RoomObject.Talk(game.room.RoomObject.TYPE_QUEST);
+				Frames(30);
+				Tap(120, 98);
+				Frames(30);
+				Thread.Sleep(INPUT_GUARD_MILLIS);
+				Tap(110, 210);
+				Frames(30);
+				Tap(60, 265);
+				Frames(30);
+				game.Quest quest = null;
+				for (int i = 0; i < appData.questList_.Size(); i++)
+				{
+					if (((game.Quest)appData.questList_.ElementAt(i)).state_ == 1)
+					{
+						quest = (game.Quest)appData.questList_.ElementAt(i);
+					}
+				}
+				Assert.NotNull(quest);
+
+				// the quest's goods in hand: the board's balloon says a quest can be reported
+				appData.itemData_[quest.questData_[0]].AddStock(quest.questData_[1]);
+				Frames(10);
+				Assert.Equal(main.AppData.FUKIDASHI_QUEST_OK, Find(appData, game.room.RoomObject.TYPE_QUEST).GetFukidashiInfo(false)[0]);
+
+				// the board's "受注" tab, the quest, "依頼品を渡す"
+				game.room.RoomObject.Talk(game.room.RoomObject.TYPE_QUEST);
+				Frames(30);
+				Tap(52, 68);
+				Frames(20);
+				Tap(120, 98);
+				Frames(30);
+				Thread.Sleep(INPUT_GUARD_MILLIS);
+				Tap(110, 210);
+				Frames(60);
+				Assert.Equal(0, appData.GetAcceptQuestNum());
+				Assert.Equal(data.QuestData.STATE_COMPLETED, quest.data_.state_);
+			});
+		}
+
+		[Fact]
 		public void TheGuestOffersTheLotteryAndADrawIsMade()
 		{
 			InPub(appData =>
