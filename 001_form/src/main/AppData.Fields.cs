@@ -589,9 +589,9 @@ namespace main
 			defSaveI_ = new int[SAVEI_NUM];
 			// a new game has no pupil (ints[72] is the pupil's character id, -1 for none)
 			defSaveI_[72] = -1;
-			// nor a guest, free mercenary or resident's present in the pub (ints[64], [91], [97]), nor a quest or
+			// nor a guest or resident's present in the pub (ints[64], [97]), nor a quest or
 			// stage result waiting (ints[28], [29], [75])
-			defSaveI_[64] = defSaveI_[91] = defSaveI_[97] = defSaveI_[28] = defSaveI_[29] = defSaveI_[75] = -1;
+			defSaveI_[64] = defSaveI_[97] = defSaveI_[28] = defSaveI_[29] = defSaveI_[75] = -1;
 			defSaveL_ = new long[SAVEL_NUM];
 			defSaveS_ = new string[SAVES_NUM];
 			for (int i = 0; i < defSaveS_.Length; i++) {
