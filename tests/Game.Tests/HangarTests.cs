@@ -8,6 +8,7 @@ using bririlin.common.cfg;
 using game.room;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -98,24 +99,6 @@ namespace Game.Tests
 			return main.AppData.GetInstance();
 		}
 
-		private static int FreePort()
-		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
-		private static void Frames(int n)
-		{
-			for (int i = 0; i < n; i++)
-			{
-				Engine.Frame();
-				Frame.Next();
-			}
-		}
-
 		// frames that leave the game's own threads (loading, server calls) time to run
 		private static bool WaitFor(Func<bool> done)
 		{
@@ -167,22 +150,6 @@ namespace Game.Tests
 				}
 				return form.FormManager.GetInstance().GetTopForm() == App().frmGame_ && Drawn("メニュー") && Drawn("円");
 			});
-		}
-
-		private static void Tap(int x, int y)
-		{
-			Input.SetTouch(TouchPhase.Began, x, Screen.height - y);
-			Frames(1);
-			Input.SetTouch(TouchPhase.Ended, x, Screen.height - y);
-			Frames(1);
-		}
-
-		private static void Key(KeyCode key)
-		{
-			Input.SetKey(key, true);
-			Frames(1);
-			Input.SetKey(key, false);
-			Frames(1);
 		}
 
 		// whether the last frame drew a text holding s

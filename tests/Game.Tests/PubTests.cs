@@ -7,6 +7,7 @@ using System.Threading;
 using bririlin.common.cfg;
 using bririlin.unity.io;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -275,42 +276,6 @@ namespace Game.Tests
 				Frames(10);
 			}
 			return done();
-		}
-
-		private static void Frames(int n)
-		{
-			for (int i = 0; i < n; i++)
-			{
-				UnityEngine.Engine.Frame();
-				UnityEngine.Frame.Next();
-			}
-		}
-
-		// A tap at game point x,y (from the top), as the host's "tap" does.
-		private static void Tap(float x, float y)
-		{
-			UnityEngine.Input.SetTouch(UnityEngine.TouchPhase.Began, x, UnityEngine.Screen.height - y);
-			Frames(1);
-			UnityEngine.Input.SetTouch(UnityEngine.TouchPhase.Ended, x, UnityEngine.Screen.height - y);
-			Frames(1);
-		}
-
-		// A key pressed and let go, as the host's "key" does.
-		private static void Key(UnityEngine.KeyCode key)
-		{
-			UnityEngine.Input.SetKey(key, true);
-			Frames(1);
-			UnityEngine.Input.SetKey(key, false);
-			Frames(1);
-		}
-
-		private static int FreePort()
-		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
 		}
 	}
 }

@@ -18,6 +18,7 @@ using system.friend;
 using system.friend.ui;
 using system.panel;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -171,15 +172,6 @@ namespace Game.Tests
 				UnityEngine.Object.Destroy(go);
 				UnityEngine.Engine.Frame();
 			}
-		}
-
-		private static int FreePort()
-		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
 		}
 
 		// a request of another device, straight to the server

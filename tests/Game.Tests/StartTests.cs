@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using bririlin.common.cfg;
 using bririlin.unity.io;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -90,33 +91,6 @@ namespace Game.Tests
 		{
 			byte[] save = RecordStore.ReadRecord(0, 1);
 			return save != null && save.Length > 0;
-		}
-
-		private static void Frames(int n)
-		{
-			for (int i = 0; i < n; i++)
-			{
-				UnityEngine.Engine.Frame();
-				UnityEngine.Frame.Next();
-			}
-		}
-
-		// A tap at game point x,y (from the top), as the host's "tap" does.
-		private static void Tap(float x, float y)
-		{
-			UnityEngine.Input.SetTouch(UnityEngine.TouchPhase.Began, x, UnityEngine.Screen.height - y);
-			Frames(1);
-			UnityEngine.Input.SetTouch(UnityEngine.TouchPhase.Ended, x, UnityEngine.Screen.height - y);
-			Frames(1);
-		}
-
-		private static int FreePort()
-		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
 		}
 	}
 }

@@ -9,6 +9,7 @@ using bririlin.unity.form;
 using bririlin.unity.io;
 using bririlin.unity.ui;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -174,41 +175,6 @@ namespace Game.Tests
 				System.Threading.Thread.Sleep(5);
 			}
 			return Texts().Contains(text);
-		}
-
-		private static void Frames(int n)
-		{
-			for (int i = 0; i < n; i++)
-			{
-				UnityEngine.Engine.Frame();
-				UnityEngine.Frame.Next();
-			}
-		}
-
-		private static void Key(UnityEngine.KeyCode key)
-		{
-			UnityEngine.Input.SetKey(key, true);
-			Frames(1);
-			UnityEngine.Input.SetKey(key, false);
-			Frames(1);
-		}
-
-		// A tap at game point x,y (from the top), as the host's "tap" does.
-		private static void Tap(float x, float y)
-		{
-			UnityEngine.Input.SetTouch(UnityEngine.TouchPhase.Began, x, UnityEngine.Screen.height - y);
-			Frames(1);
-			UnityEngine.Input.SetTouch(UnityEngine.TouchPhase.Ended, x, UnityEngine.Screen.height - y);
-			Frames(1);
-		}
-
-		private static int FreePort()
-		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
 		}
 	}
 }
