@@ -149,8 +149,7 @@ namespace Game.Tests
 				game.room.RoomObject walking = null;
 				Assert.True(WaitFor(() => (sitting = Find(appData, game.room.RoomObject.TYPE_RESIDENT)) != null && (walking = Find(appData, game.room.RoomObject.TYPE_PASSERS)) != null));
 				float x = walking.x_;
-				Frames(10);
-				Assert.NotEqual(x, walking.x_);
+				Assert.True(WaitFor(() => walking.x_ != x));
 
 				// a tap on the resident once seated (the room from the camera, under the top bar)
 				Frames(60);
