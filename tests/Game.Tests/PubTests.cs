@@ -148,8 +148,9 @@ namespace Game.Tests
 				game.room.RoomObject sitting = null;
 				game.room.RoomObject walking = null;
 				Assert.True(WaitFor(() => (sitting = Find(appData, game.room.RoomObject.TYPE_RESIDENT)) != null && (walking = Find(appData, game.room.RoomObject.TYPE_PASSERS)) != null));
+				// it walks on (or has walked through and left)
 				float x = walking.x_;
-				Assert.True(WaitFor(() => walking.x_ != x));
+				Assert.True(WaitFor(() => Find(appData, game.room.RoomObject.TYPE_PASSERS) != walking || walking.x_ != x));
 
 				// a tap on the resident once seated (the room from the camera, under the top bar)
 				Frames(60);
