@@ -7,6 +7,7 @@ using System.Threading;
 using bririlin.common.cfg;
 using bririlin.unity.io;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -68,6 +69,51 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATakenQuestShowsItsBalloonWhenDoneAndIsHandedIn()
+		{
+			InPub(appData =>
+			{
+				CloseTalk();
+				game.room.RoomObject.Talk(game.room.RoomObject.TYPE_QUEST);
+				Frames(30);
+				Tap(120, 98);
+				Frames(30);
+				Thread.Sleep(INPUT_GUARD_MILLIS);
+				Tap(110, 210);
+				Frames(30);
+				Tap(60, 265);
+				Frames(30);
+				game.Quest quest = null;
+				for (int i = 0; i < appData.questList_.Size(); i++)
+				{
+					if (((game.Quest)appData.questList_.ElementAt(i)).state_ == 1)
+					{
+						quest = (game.Quest)appData.questList_.ElementAt(i);
+					}
+				}
+				Assert.NotNull(quest);
+
+				// the quest's goods in hand: the board's balloon says a quest can be reported
+				appData.itemData_[quest.questData_[0]].AddStock(quest.questData_[1]);
+				Frames(10);
+				Assert.Equal(main.AppData.FUKIDASHI_QUEST_OK, Find(appData, game.room.RoomObject.TYPE_QUEST).GetFukidashiInfo(false)[0]);
+
+				// the board's "受注" tab, the quest, "依頼品を渡す"
+				game.room.RoomObject.Talk(game.room.RoomObject.TYPE_QUEST);
+				Frames(30);
+				Tap(52, 68);
+				Frames(20);
+				Tap(120, 98);
+				Frames(30);
+				Thread.Sleep(INPUT_GUARD_MILLIS);
+				Tap(110, 210);
+				Frames(60);
+				Assert.Equal(0, appData.GetAcceptQuestNum());
+				Assert.Equal(data.QuestData.STATE_COMPLETED, quest.data_.state_);
+			});
+		}
+
+		[Fact]
 		public void TheGuestOffersTheLotteryAndADrawIsMade()
 		{
 			InPub(appData =>
@@ -90,6 +136,29 @@ namespace Game.Tests
 				Key(UnityEngine.KeyCode.Return);
 				Assert.True(WaitFor(() => lottery.mode_ == 5));
 				Assert.NotEmpty(appData.lotteryGiftBuffer_);
+			});
+		}
+
+		[Fact]
+		public void ResidentsSitAndWalkThroughAndASittingOneTalks()
+		{
+			InPub(appData =>
+			{
+				CloseTalk();
+				game.room.RoomObject sitting = null;
+				game.room.RoomObject walking = null;
+				Assert.True(WaitFor(() => (sitting = Find(appData, game.room.RoomObject.TYPE_RESIDENT)) != null && (walking = Find(appData, game.room.RoomObject.TYPE_PASSERS)) != null));
+				// it walks on (or has walked through and left)
+				float x = walking.x_;
+				Assert.True(WaitFor(() => Find(appData, game.room.RoomObject.TYPE_PASSERS) != walking || walking.x_ != x));
+
+				// a tap on the resident once seated (the room from the camera, under the top bar)
+				Frames(60);
+				int[] cam = appData.frmGame_.cam_[0];
+				Thread.Sleep(INPUT_GUARD_MILLIS);
+				Tap(sitting.x_ - cam[0], sitting.y_ - cam[1] + form.GameForm.VIEW_Y - 10);
+				Frames(20);
+				Assert.Equal(0, Top().type_);
 			});
 		}
 
@@ -170,6 +239,19 @@ namespace Game.Tests
 			}
 		}
 
+		private static game.room.RoomObject Find(main.AppData appData, int type)
+		{
+			for (int i = 0; i < appData.pubObjects_.Size(); i++)
+			{
+				game.room.RoomObject o = (game.room.RoomObject)appData.pubObjects_.ElementAt(i);
+				if (o.type_ == type)
+				{
+					return o;
+				}
+			}
+			return null;
+		}
+
 		private static form.SubForm Top()
 		{
 			return Assert.IsType<form.SubForm>(form.FormManager.GetInstance().GetTopForm());
@@ -194,42 +276,6 @@ namespace Game.Tests
 				Frames(10);
 			}
 			return done();
-		}
-
-		private static void Frames(int n)
-		{
-			for (int i = 0; i < n; i++)
-			{
-				UnityEngine.Engine.Frame();
-				UnityEngine.Frame.Next();
-			}
-		}
-
-		// A tap at game point x,y (from the top), as the host's "tap" does.
-		private static void Tap(float x, float y)
-		{
-			UnityEngine.Input.SetTouch(UnityEngine.TouchPhase.Began, x, UnityEngine.Screen.height - y);
-			Frames(1);
-			UnityEngine.Input.SetTouch(UnityEngine.TouchPhase.Ended, x, UnityEngine.Screen.height - y);
-			Frames(1);
-		}
-
-		// A key pressed and let go, as the host's "key" does.
-		private static void Key(UnityEngine.KeyCode key)
-		{
-			UnityEngine.Input.SetKey(key, true);
-			Frames(1);
-			UnityEngine.Input.SetKey(key, false);
-			Frames(1);
-		}
-
-		private static int FreePort()
-		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
 		}
 	}
 }
