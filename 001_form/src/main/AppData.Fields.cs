@@ -592,6 +592,8 @@ namespace main
 			// nor a guest or resident's present in the pub (ints[64], [97]), nor a quest or
 			// stage result waiting (ints[28], [29], [75])
 			defSaveI_[64] = defSaveI_[97] = defSaveI_[28] = defSaveI_[29] = defSaveI_[75] = -1;
+			// nor a tool in use (ints[117])
+			defSaveI_[117] = -1;
 			defSaveL_ = new long[SAVEL_NUM];
 			defSaveS_ = new string[SAVES_NUM];
 			for (int i = 0; i < defSaveS_.Length; i++) {
