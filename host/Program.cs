@@ -1,7 +1,9 @@
 // The host: does the Unity engine's part. It builds the scene (a GameObject "Main" holding
 // main.Main), then reads commands from the script file given as argument, or from standard
 // input, one a line:
-//   frames N             run N frames
+//   frames N             run N frames (as fast as they go)
+//   wait MS              run frames at the game's frame rate for MS milliseconds of real time (the
+//                        game's own threads and the time a new screen ignores input run on real time)
 //   tap X Y              touch down and up at game point X,Y
 //   drag X1 Y1 X2 Y2     touch down at X1,Y1, move to X2,Y2, up
 //   key NAME             press and release a key (BACK, MENU, ENTER, UP, DOWN, LEFT, RIGHT or a KeyCode name)
@@ -89,6 +91,13 @@ namespace host
 						return false;
 					}
 					Frames(int.Parse(w[1], CultureInfo.InvariantCulture));
+					return true;
+				case "wait":
+					if (w.Length != 2)
+					{
+						return false;
+					}
+					Wait(int.Parse(w[1], CultureInfo.InvariantCulture));
 					return true;
 				case "tap":
 					if (w.Length != 3)
@@ -178,6 +187,20 @@ namespace host
 				Engine.Frame();
 				Frame.Next();
 				frame_++;
+			}
+		}
+
+		/// <summary>
+		/// Runs frames at Application.targetFrameRate until ms milliseconds of real time have passed.
+		/// </summary>
+		private static void Wait(int ms)
+		{
+			System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+			int step = 1000 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
+			while (watch.ElapsedMilliseconds < ms && !Engine.QuitRequested)
+			{
+				Frames(1);
+				System.Threading.Thread.Sleep(step);
 			}
 		}
 	}
