@@ -18,15 +18,6 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class SortieTests
 	{
-		private static int FreePort()
-		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
 		// a frame as the host runs it, with time for the forms' worker threads
 		private static void Frames(int n)
 		{
@@ -113,7 +104,7 @@ namespace Game.Tests
 		public void BattleRunsItsStepsToTheResult()
 		{
 			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
 			{
 				Config.NUMB_SERVER = server.Url;
 				UnityEngine.GameObject go = StartNewGame();
@@ -158,7 +149,7 @@ namespace Game.Tests
 		public void DepartureChargesTheStageAndTheFieldReachesTheGoal()
 		{
 			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
 			{
 				Config.NUMB_SERVER = server.Url;
 				UnityEngine.GameObject go = StartNewGame();
@@ -250,7 +241,7 @@ namespace Game.Tests
 		public void RankUpWindowTakesTheKeyAfterItsOpeningAndRaisesTheStamina()
 		{
 			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
 			{
 				Config.NUMB_SERVER = server.Url;
 				UnityEngine.GameObject go = StartNewGame();
