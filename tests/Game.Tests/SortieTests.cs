@@ -19,7 +19,7 @@ namespace Game.Tests
 	public class SortieTests
 	{
 		// a frame as the host runs it, with time for the forms' worker threads
-		private static void Frames(int n)
+		internal static void Frames(int n)
 		{
 			for (int i = 0; i < n; i++)
 			{
@@ -29,7 +29,7 @@ namespace Game.Tests
 			}
 		}
 
-		private static void Key(UnityEngine.KeyCode key)
+		internal static void Key(UnityEngine.KeyCode key)
 		{
 			UnityEngine.Input.SetKey(key, true);
 			Frames(1);
@@ -41,7 +41,7 @@ namespace Game.Tests
 		/// Boots the game and starts a new one: the title finds no save and opens the leader's
 		/// creation, which is answered as done; the hangar (GameForm) follows.
 		/// </summary>
-		private static UnityEngine.GameObject StartNewGame()
+		internal static UnityEngine.GameObject StartNewGame()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "sortie-tests-" + System.Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
@@ -62,7 +62,7 @@ namespace Game.Tests
 			return go;
 		}
 
-		private static void Quit(UnityEngine.GameObject go)
+		internal static void Quit(UnityEngine.GameObject go)
 		{
 			FormManager.GetInstance().RemoveAllForms();
 			UnityEngine.Object.Destroy(go);
@@ -73,7 +73,7 @@ namespace Game.Tests
 		/// A new game's leader with a plane departs on the first stage; returns when the field
 		/// waits for a command after its opening.
 		/// </summary>
-		private static void DepartToTheField()
+		internal static void DepartToTheField()
 		{
 			AppData apdat = AppData.GetInstance();
 			FormManager forms = FormManager.GetInstance();

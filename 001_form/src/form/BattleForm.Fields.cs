@@ -76,7 +76,8 @@ namespace form {
 		/// Per-frame entry: a running fade counts its 20 frames and then enters its state; the
 		/// encounter mosaic (state 0, drawn from battleFrame_) runs 16 frames into the start; an
 		/// answered leave dialog leaves with the active unit (id 8) or the whole team (id 9), an
-		/// answered weapon choice (the action card) starts the attack; then the
+		/// answered weapon choice (the action card) or skill choice (the skill card) starts the attack or the
+		/// skill; then the
 		/// battle steps once, or twice at 10 fps or less while it stays on top.
 		/// </summary>
 		public override bool Update() {
@@ -105,10 +106,11 @@ namespace form {
 				else if (dialog.result_ == 0 && dialog.dialogId_ == 9) {
 					AddScriptChangeResult(RES_DRAW);
 				}
-				else if (dialog.type_ == SubForm.TYPE_ARMS_SELECT && dialog.result_ != -1 && card_ != null) {
-					// the action card's weapon and target are chosen: the card fills the aura gauge
-					// and counts its combo as the other cards do, then the unit attacks (battle
-					// mode), or a skill that stays out of battle mode runs at once
+				else if ((dialog.type_ == SubForm.TYPE_ARMS_SELECT || dialog.type_ == SubForm.TYPE_SKILL_SELECT) && dialog.result_ != -1 && card_ != null) {
+					// the action card's weapon and target, or the skill card's skill and target,
+					// are chosen: the card fills the aura gauge and counts its combo as the other
+					// cards do, then the unit attacks (battle mode), or a skill that stays out of
+					// battle mode runs at once
 					int q = GetCardAuraGaugeUp(card_);
 					if (q > 0) apdat_.AddAuraGauge(activeUnit_.fighter_.pilot_, q, false, card_);
 					card_.comboLevel_ = apdat_.GetCardComboLevel(card_.type_, card_.value_)[1];

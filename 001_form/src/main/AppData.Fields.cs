@@ -150,6 +150,8 @@ namespace main
 			new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 },
 			new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 },
 			new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 },
+			// the small faces of the retry button (24) and of the result windows (25): no set
+			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
 		};
 		// body seb ids of a set, by direction
 		public static readonly int[][] BODY_SETS = {

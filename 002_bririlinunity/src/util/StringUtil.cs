@@ -9,7 +9,8 @@ namespace bririlin.unity.util {
 	public class StringUtil {
 
 		/// <summary>
-		/// Splits src at each sep; empty fields are kept ("a,,b" gives "a", "", "b").
+		/// Splits src at each sep; empty fields are kept ("a,,b" gives "a", "", "b"), and an
+		/// empty src has no fields (a skill's empty text column gives no lines).
 		/// </summary>
 		public static string[] Split(string src, string sep) {
 			return Split(src, sep, false, false, false);
@@ -18,10 +19,10 @@ namespace bririlin.unity.util {
 		/// <summary>
 		/// Splits src at each sep. trim trims each field, removeEmpty drops empty fields and
 		/// removeLastEmpty drops only the empty fields at the end (as Java's split does).
-		/// A null src gives no fields.
+		/// A null or empty src gives no fields.
 		/// </summary>
 		public static string[] Split(string src, string sep, bool trim, bool removeEmpty, bool removeLastEmpty) {
-			if (src == null) {
+			if (src == null || src.Length == 0) {
 				return new string[0];
 			}
 			List<string> list = new List<string>();

@@ -1,0 +1,214 @@
+using System.Linq;
+using bririlin.common.cfg;
+using form;
+using game.field;
+using main;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// A battle on the first stage as a player meets it: a new game whose leader is made on the
+	/// creation screen, the departure, a move that meets the stage's raid, then the command
+	/// cards (weapon, skill, item), a win or a loss and what follows.
+	/// </summary>
+	[Collection("Engine")]
+	public class BattleTests
+	{
+		private static AppData App()
+		{
+			return AppData.GetInstance();
+		}
+
+		private static FormManager Forms()
+		{
+			return FormManager.GetInstance();
+		}
+
+		private static void Until(System.Func<bool> done, int frames = 1500)
+		{
+			for (int i = 0; i < frames && !done(); i++)
+			{
+				SortieTests.Frames(1);
+			}
+			Assert.True(done(), "top: " + Forms().GetTopForm() + " " + string.Join("|", UnityEngine.Frame.Last.Where(d => d.StartsWith("text"))));
+		}
+
+		private static bool Drawn(string text)
+		{
+			return UnityEngine.Frame.Last.Any(d => d.StartsWith("text") && d.EndsWith(" " + text));
+		}
+
+		private static BattleForm Battle()
+		{
+			return App().frmBattle_;
+		}
+
+		private static FieldUnit Leader()
+		{
+			return Battle().groups_[0].units_[0];
+		}
+
+		private static FieldUnit Enemy()
+		{
+			return Battle().groups_[1].units_.First(u => u != null);
+		}
+
+		/// <summary>
+		/// A new game (the leader with its job's skills, as the creation screen gives them), a
+		/// plane for the leader, the first stage's departure, and a one-cell move: the stage's
+		/// raid comes and the battle waits for the leader's command.
+		/// </summary>
+		private static void MeetTheRaid(System.Action<AppData> test)
+		{
+			string url = Config.NUMB_SERVER;
+			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
+			{
+				Config.NUMB_SERVER = server.Url;
+				UnityEngine.GameObject go = SortieTests.StartNewGame();
+				try
+				{
+					// the creation screen's confirmation gives the leader its job's skills
+					App().GetLeader().ChangeJob(App().GetLeader().job_, false);
+					SortieTests.DepartToTheField();
+					// いどう with a one-cell card, one cell right, confirmed: the landing fills the
+					// first stage's encounter gauge
+					((game.Card)App().cards_.ElementAt(0)).value_ = 1;
+					SortieTests.Key(UnityEngine.KeyCode.Return);
+					SortieTests.Frames(20);
+					SortieTests.Key(UnityEngine.KeyCode.Return);
+					SortieTests.Frames(20);
+					SortieTests.Key(UnityEngine.KeyCode.RightArrow);
+					SortieTests.Frames(15);
+					SortieTests.Key(UnityEngine.KeyCode.Return);
+					// the raid's notice takes a key
+					Until(() => Drawn("敵の襲撃だ!!"), 300);
+					SortieTests.Key(UnityEngine.KeyCode.Return);
+					// the enemy holds out until the leader's turn (the team mate may move first)
+					Until(() => Forms().GetTopForm() is BattleForm && Battle().groups_ != null);
+					Enemy().fighter_.status_[0] = Enemy().fighter_.statusMax_[0] = 5000;
+					Until(() => Forms().GetTopForm() is BattleForm && Battle().state_ == BattleForm.STATE_COMMAND
+						&& Battle().activeUnit_ == Leader() && game.CommandBox.GetInstance().IsActive());
+					SortieTests.Frames(10);
+					test(App());
+				}
+				finally
+				{
+					SortieTests.Quit(go);
+					Config.NUMB_SERVER = url;
+				}
+			}
+		}
+
+		// every card of the hand becomes one type; the command (戦闘) opens the cards and the
+		// first is played
+		private static void PlayCard(int type)
+		{
+			for (int c = 0; c < App().cards_.Size(); c++)
+			{
+				((game.Card)App().cards_.ElementAt(c)).type_ = type;
+			}
+			SortieTests.Key(UnityEngine.KeyCode.Return);
+			SortieTests.Frames(10);
+			SortieTests.Key(UnityEngine.KeyCode.Return);
+			SortieTests.Frames(10);
+		}
+
+		private static void Enter(int frames = 10)
+		{
+			SortieTests.Key(UnityEngine.KeyCode.Return);
+			SortieTests.Frames(frames);
+		}
+
+		[Fact]
+		public void TheWeaponShootsTheEnemyDownAndTheWinPaysExperience()
+		{
+			MeetTheRaid(apdat =>
+			{
+				int level = apdat.GetLeader().level_;
+				long exp = apdat.GetLeader().exp_;
+				Enemy().fighter_.status_[0] = Enemy().fighter_.statusMax_[0] = 1;
+				PlayCard(game.Card.TYPE_ACTION);
+				Assert.Equal(SubForm.TYPE_ARMS_SELECT, ((SubForm)Forms().GetTopForm()).type_);
+				Enter();
+				// the target choice offers the enemy, not the own team
+				Assert.Equal(SubForm.TYPE_TARGET_SELECT, ((SubForm)Forms().GetTopForm()).type_);
+				Assert.Same(Enemy(), game.CommandBox.GetInstance().GetSelectTarget().units_.FirstElement());
+				Enter();
+				Until(() => Forms().GetTopForm() is ResultForm);
+				Assert.Equal(BattleForm.RES_WIN, Battle().battleResult_);
+				Assert.Equal(Leader().fighter_.statusMax_[0], Leader().fighter_.status_[0]);
+				for (int i = 0; i < 100 && !(Forms().GetTopForm() is FieldForm); i++)
+				{
+					Enter(8);
+				}
+				Assert.Same(apdat.frmField_, Forms().GetTopForm());
+				Assert.True(apdat.GetLeader().level_ > level || apdat.GetLeader().exp_ > exp);
+			});
+		}
+
+		[Fact]
+		public void TheItemCardRepairsTheActiveUnit()
+		{
+			MeetTheRaid(apdat =>
+			{
+				Leader().fighter_.status_[0] = 1;
+				PlayCard(game.Card.TYPE_ITEM);
+				Until(() => Leader().fighter_.status_[0] > 1);
+				Assert.DoesNotContain(UnityEngine.Frame.Last, d => d.EndsWith(" エラーが発生しました。"));
+			});
+		}
+
+		[Fact]
+		public void TheSkillCardShootsWithTheLeadersSkill()
+		{
+			MeetTheRaid(apdat =>
+			{
+				PlayCard(game.Card.TYPE_CALL);
+				SubForm skills = (SubForm)Forms().GetTopForm();
+				Assert.Equal(SubForm.TYPE_SKILL_SELECT, skills.type_);
+				// the leader's skills (from its job) sit apart from the ids the battle keeps for
+				// the bad enchants and the item and throw cards
+				data.SkillData shoot = apdat.skillData_[skills.list1_[0]];
+				Assert.Equal("射撃", shoot.name_);
+				Assert.All(skills.list1_.Where(id => id != -1), id => Assert.True(id >= data.SkillData.BADENCHANT_MAX && id != data.SkillData.ID_CARD_HEAL && id != data.SkillData.ID_CARD_TROUBLE));
+				// 射撃 chooses a weapon, then the target; the window closes and the unit attacks
+				Enter();
+				Assert.Equal(SubForm.TYPE_ARMS_SELECT, ((SubForm)Forms().GetTopForm()).type_);
+				Enter();
+				Enter();
+				Assert.Same(Battle(), Forms().GetTopForm());
+				Until(() => Battle().state_ == BattleForm.STATE_BATTLE, 100);
+			});
+		}
+
+		[Fact]
+		public void TheEnemyShootsBackAndTheLostBattleLeavesTheStage()
+		{
+			MeetTheRaid(apdat =>
+			{
+				// the team's airframes at their last point and no AP left
+				foreach (FieldUnit unit in Battle().groups_[0].units_.Where(u => u != null))
+				{
+					unit.fighter_.status_[0] = 0;
+					unit.fighter_.airplane_.durability_ = 1;
+				}
+				for (int turn = 0; turn < 30 && !(Forms().GetTopForm() is SubForm && Drawn("全滅しました…")); turn++)
+				{
+					if (Battle().state_ == BattleForm.STATE_COMMAND && game.CommandBox.GetInstance().IsActive())
+					{
+						PlayCard(game.Card.TYPE_ACTION);
+						Enter();
+						Enter();
+					}
+					SortieTests.Frames(100);
+				}
+				Assert.True(Drawn("全滅しました…"), Forms().GetTopForm() + " " + Battle().state_ + " " + string.Join(",", Battle().groups_[0].units_.Where(u => u != null).Select(u => u.fighter_.status_[0] + "/" + u.fighter_.airplane_.durability_ + "/" + u.fighter_.state_)));
+				Assert.Equal(BattleForm.RES_LOSE, Battle().battleResult_);
+				// the window draws the team's faces on its retry button, and its label after them
+				SortieTests.Frames(30);
+				Assert.True(Drawn("続けるよ!"));
+			});
+		}
+	}
+}
