@@ -203,7 +203,7 @@ namespace Game.Tests
 					}
 					SortieTests.Frames(100);
 				}
-				Assert.True(Drawn("全滅しました…"), Forms().GetTopForm() + " " + Battle().state_ + " " + string.Join(",", Battle().groups_[0].units_.Where(u => u != null).Select(u => u.fighter_.status_[0] + "/" + u.fighter_.airplane_.durability_ + "/" + u.fighter_.state_)));
+				Assert.True(Drawn("全滅しました…"), "top: " + Forms().GetTopForm());
 				Assert.Equal(BattleForm.RES_LOSE, Battle().battleResult_);
 				// the window draws the team's faces on its retry button, and its label after them
 				SortieTests.Frames(30);
