@@ -406,10 +406,13 @@ namespace bririlin.unity.form
 
 		/// <summary>
 		/// Draws the forms from the highest one that fills the screen up to the top; forms not yet
-		/// initialised are left out.
+		/// initialised are left out. Only the top form registers touch areas on the surface being
+		/// drawn, and a form below it only where the surface's CanForceRegistTouch allows it.
 		/// </summary>
 		public void Draw(Graphics g)
 		{
+			bririlin.unity.surface.SurfaceBase surface = bririlin.unity.surface.SurfaceManagerBase.CurrentSurface;
+			FormBase top = GetTopForm();
 			int first = 0;
 			if (!drawAll_)
 			{
@@ -434,6 +437,10 @@ namespace bririlin.unity.form
 				currentForm_ = form;
 				try
 				{
+					if (surface != null)
+					{
+						surface.SetTouchRegistEnable(form == top || surface.CanForceRegistTouch());
+					}
 					form.Draw(g);
 				}
 				finally

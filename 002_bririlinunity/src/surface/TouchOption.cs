@@ -19,7 +19,9 @@ namespace bririlin.unity.surface {
 		public const int FLAG_SCROLL_BAR_ADD_MARGIN = 512;
 		public const int FLAG_SAME_ID = 1024;
 		public const int FLAG_TOUCH_LIGHT = 2048;
-		public const int SOUND_PUSH_OK = 4096;
+		// A push button over a view that takes the rest of the screen (the medal "+"): above the
+		// view's camera and key areas drawn after it, as the header's other buttons (Create(4)).
+		public const int SOUND_PUSH_OK = FLAG_MAX_PRIORITY;
 		// Priority flags read by TouchComponent.GetPriority.
 		public const int T_C = FLAG_MIN_PRIORITY;
 		public const int T_CP1 = FLAG_MAX_PRIORITY;
