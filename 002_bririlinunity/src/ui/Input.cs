@@ -16,6 +16,7 @@ namespace bririlin.unity.ui
 			UnityEngine.KeyCode.LeftArrow, UnityEngine.KeyCode.RightArrow,
 			UnityEngine.KeyCode.Return, UnityEngine.KeyCode.Space,
 			UnityEngine.KeyCode.F1, UnityEngine.KeyCode.F2,
+			UnityEngine.KeyCode.Menu,
 			UnityEngine.KeyCode.Escape,
 			UnityEngine.KeyCode.N,
 			UnityEngine.KeyCode.Hash,
@@ -25,6 +26,8 @@ namespace bririlin.unity.ui
 			(int)Keys.Left, (int)Keys.Right,
 			(int)Keys.Select, (int)Keys.Select,
 			(int)Keys.Soft1, (int)Keys.Soft2,
+			// the device's menu key is the right soft key (CanvasImpl.RKEY), where the menu is
+			(int)Keys.Soft2,
 			(int)Keys.Back,
 			bririlin.unity.util.IKeyboardCode.KEY_N,
 			(int)Keys.Pound,
