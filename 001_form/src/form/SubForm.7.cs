@@ -668,9 +668,10 @@ namespace form
                 {
                     this.selects_[1] = (this.selects_[1] + 1 + max) % max;
                 }
+                // a new row starts at its first slot (the rows have other lengths)
                 if (menuSelect != this.selects_[1])
                 {
-                    this.selects_[1] = 0;
+                    this.selects_[0] = 0;
                 }
                 max = 1;
                 if (this.selects_[1] == 0)
