@@ -105,8 +105,8 @@ namespace bririlin.unity.util {
 		}
 
 		/// <summary>
-		/// The translated text with the tab-separated parameters put into &lt;0&gt;, &lt;1&gt;, ...
-		/// An empty text stands for the parameters alone.
+		/// The translated text with the tab-separated parameters put into its places (&lt;0&gt;,
+		/// {0}, {0,s}: StringUtil.Replace). An empty text stands for the parameters alone.
 		/// </summary>
 		public static string LT(string text, string param) {
 			if (text == null || text.Length == 0) {

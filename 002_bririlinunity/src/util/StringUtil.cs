@@ -67,7 +67,8 @@ namespace bririlin.unity.util {
 
 		/// <summary>
 		/// Puts the tab-separated parameters into &lt;0&gt;, &lt;1&gt;, ... of src
-		/// ("&lt;0&gt; of &lt;1&gt;", "a\tb" gives "a of b"). A null args leaves src as it is.
+		/// ("&lt;0&gt; of &lt;1&gt;", "a\tb" gives "a of b"), and likewise into {0}, {1}, ...;
+		/// a {0,s} place takes the parameter as it is. A null args leaves src as it is.
 		/// </summary>
 		public static string Replace(string src, string args) {
 			if (src == null || args == null) {
@@ -77,11 +78,15 @@ namespace bririlin.unity.util {
 			StringBuilder sb = new StringBuilder();
 			int i = 0;
 			while (i < src.Length) {
-				if (src[i] == '<') {
-					int end = src.IndexOf('>', i + 1);
+				if (src[i] == '<' || src[i] == '{') {
+					char close = src[i] == '<' ? '>' : '}';
+					int end = src.IndexOf(close, i + 1);
+					string place = end > i + 1 ? src.Substring(i + 1, end - i - 1) : "";
+					if (close == '}' && place.IndexOf(',') > 0) {
+						place = place.Substring(0, place.IndexOf(','));
+					}
 					int n;
-					if (end > i + 1 && int.TryParse(src.Substring(i + 1, end - i - 1), out n) && n >= 0 && n < values.Length
-						&& char.IsDigit(src[i + 1])) {
+					if (place.Length > 0 && char.IsDigit(place[0]) && int.TryParse(place, out n) && n < values.Length) {
 						sb.Append(values[n]);
 						i = end + 1;
 						continue;
