@@ -182,13 +182,24 @@ namespace Game.Tests
 			for (int i = 0; i < 5; i++)
 			{
 				TapObject(o => o.GetChara() != null && o.GetChara().id_ == chara && (type == -1 || o.type_ == type), i);
-				if (WaitFor(() => Drawn(title), 100))
+				if (WaitFor(() => ReadTalk() && Drawn(title), 100))
 				{
 					return;
 				}
 				CloseAll();
 			}
 			Assert.Fail("no " + title + " from person " + chara);
+		}
+
+		// presses on through a talk on top (an event's talk shows before the screen opened with
+		// it); true
+		private static bool ReadTalk()
+		{
+			if (form.FormManager.GetInstance().GetTopForm() is form.SubForm talk && talk.type_ == 0)
+			{
+				Key(KeyCode.Return);
+			}
+			return true;
 		}
 
 		// taps the first room object in view that is wanted, where the screen shows it

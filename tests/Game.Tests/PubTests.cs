@@ -191,6 +191,29 @@ namespace Game.Tests
 			});
 		}
 
+		/// <summary>
+		/// Tapping the free mercenary runs his events, then opens the contract: the events' talks
+		/// show first, the contract screen after them.
+		/// </summary>
+		[Fact]
+		public void TheFreeMercenarysTalkComesBeforeHisContract()
+		{
+			InPub(appData =>
+			{
+				CloseTalk();
+				game.room.RoomObject mercenary = Find(appData, game.room.RoomObject.TYPE_FREE_MERCENARY);
+				int[] r = mercenary.GetBoundRect();
+				int[] cam = appData.frmGame_.cam_[0];
+				Tap(mercenary.GetX() + r[0] + r[2] / 2 - cam[0], mercenary.GetY() - mercenary.GetH() + r[1] + r[3] / 2 - cam[1] + form.GameForm.VIEW_Y);
+				Frames(20);
+				Assert.Equal(0, Top().type_);
+				Assert.Contains(UnityEngine.Frame.Last, d => d.EndsWith(" 傭兵契約はいかがですか？"));
+				CloseTalk();
+				Assert.Equal(16, Top().type_);
+				Assert.Contains(UnityEngine.Frame.Last, d => d.EndsWith(" 傭兵の契約"));
+			});
+		}
+
 		// Game time in seconds: year, month, week (ints 0-2) and the seconds of the day (ints 3).
 		private static long GameSeconds(main.AppData appData)
 		{

@@ -665,11 +665,14 @@ namespace main
 		// Forms and keys
 
 		/// <summary>
-		/// Pushes a form over the current ones.
+		/// Pushes a form right above the form running now, as that form's own Push does: forms
+		/// pushed in one step show in the order pushed (an event's talk, then the screen opened
+		/// after it). A form pushed while a closing talk goes on with its event goes on top.
 		/// </summary>
 		public void Push(bririlin.unity.form.FormBase newForm)
 		{
-			form.FormManager.GetInstance().Push(newForm);
+			form.FormManager formManager = form.FormManager.GetInstance();
+			formManager.Push(formManager.GetCurrentForm(), newForm);
 		}
 
 		/// <summary>
