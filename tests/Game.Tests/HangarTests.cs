@@ -346,6 +346,16 @@ namespace Game.Tests
 			// the left soft key turns from the pub to the hangar's floors
 			Tap(60, 265);
 			WaitUntil(() => App().frmGame_.GetSceneType() == 1);
+			// the first visit's news about the base: 戻る closes it
+			WaitUntil(() =>
+			{
+				form.SubForm news = form.FormManager.GetInstance().GetTopForm() as form.SubForm;
+				if (news != null && news.type_ == 11)
+				{
+					Tap(180, 265);
+				}
+				return App().CheckAlreadyEvent(346) && form.FormManager.GetInstance().GetTopForm() == App().frmGame_;
+			});
 			Slow(30);
 			TapObject(o => o.type_ == RoomObject.TYPE_FLOOR && o.data_.GetFloor().modelId_ == 1);
 			WaitUntil(() => Drawn("部屋の情報"));

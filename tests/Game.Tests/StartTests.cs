@@ -69,6 +69,9 @@ namespace Game.Tests
 					// to the hangar, then save from the menu: メニュー, ｼｽﾃﾑ, セーブ
 					Tap(60, 265);
 					Frames(60);
+					// the first visit's news about the base: 戻る closes it
+					Tap(180, 265);
+					Frames(10);
 					Tap(180, 265);
 					Frames(10);
 					Tap(50, 140);

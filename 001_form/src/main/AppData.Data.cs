@@ -85,6 +85,19 @@ namespace main
 			this.gameData_ = LoadMasterTable("game", (i, s) => new GameData(s));
 			this.campaignData_ = LoadMasterTable("campaign", (i, s) => new CampaignData(s));
 			this.trialData_ = LoadMasterTable("trial", (i, s) => new TrialData(s));
+			// the manual's pages, one a row; the news by id (row): type, title, text
+			this.manualTexts_ = LoadMasterRows("manual");
+			string[] news = LoadMasterRows("news");
+			this.newsTypes_ = new int[news.Length];
+			this.newsTitles_ = new string[news.Length];
+			this.newsTexts_ = new string[news.Length];
+			for (int i = 0; i < news.Length; i++)
+			{
+				string[] cols = StringUtil.Split(news[i], "\t");
+				this.newsTypes_[i] = java.lang.JInteger.ParseInt(cols[0]);
+				this.newsTitles_[i] = cols[1];
+				this.newsTexts_[i] = cols[2];
+			}
 			BuildDataTables();
 		}
 

@@ -1737,6 +1737,8 @@ namespace main
             if (this.save_ == null)
             {
                 this.save_ = new SecureProperty(this.defSaveP_, this.defSaveI_, this.defSaveL_, this.defSaveS_, this.defSaveB_);
+                // when the game began (the time since counts the days and the presents)
+                this.save_.lngs[13] = (SecureLong)GetTimeMillis();
             }
             this.save_.lngs[SAVEL_CONSIDER_PLAY_MILLSTIME] = (SecureLong)GetTimeMillis();
             // a stored item's first stock counts into the store once the parts and the hangar are made
