@@ -86,6 +86,7 @@ namespace form
 			if (result_ == 0)
 			{
 				apdat_.LoadGame(slot);
+				apdat_.frmGame_.openPub_ = true;
 				return formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
 			}
 			int result = result_;
