@@ -1826,6 +1826,19 @@ namespace main
             this.updateStoreEnable_ = true;
             this.hangar_ = new Hangar();
             this.hangar_.NewGame();
+            // what is found at start (flag 1) is found, as LoadGame marks it for a save
+            for (int j = this.airplaneData_.Length - 1; j >= 0; j--)
+            {
+                if (this.airplaneData_[j] != null && this.airplaneData_[j].state_ == 0 && this.airplaneData_[j].Check(1)) this.airplaneData_[j].Find(false);
+            }
+            for (int j = this.partsData_.Length - 1; j >= 0; j--)
+            {
+                if (this.partsData_[j] != null && this.partsData_[j].state_ == 0 && this.partsData_[j].Check(1)) this.partsData_[j].Find(false);
+            }
+            for (int j = this.itemData_.Length - 1; j >= 0; j--)
+            {
+                if (this.itemData_[j] != null && this.itemData_[j].state_ == 0 && this.itemData_[j].Check(1)) this.itemData_[j].Find(false);
+            }
             this.InitCheckScriptData();
         }
 
