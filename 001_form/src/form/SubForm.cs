@@ -332,7 +332,8 @@ namespace form {
 	public object object_;
 	bool invalidKey_;
 	int focus_;
-	int minimapScale_;
+	// the minimap's scale in percent, unscaled till DynamicRender first draws the map
+	int minimapScale_ = 100;
 	Image imgTmp_;
 	public string text_;
 	public string[] textAry_;
