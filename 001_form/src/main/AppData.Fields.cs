@@ -1605,7 +1605,8 @@ namespace main
 			labels[10] = "上位";
 			labels[19] = "終了";
 			labels[29] = "退却";
-			labels[37] = "オーラ";
+			// the field's left key opens 機体の状態一覧 (SubForm 93)
+			labels[37] = "状態";
 			labels[39] = "撮影";
 			labels[42] = "選択";
 			labels[51] = "情報";
