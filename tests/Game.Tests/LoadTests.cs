@@ -1,0 +1,230 @@
+using System;
+using System.IO;
+using System.Threading;
+
+using bririlin.common.cfg;
+using form;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Play;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// What a game loads and keeps: the tables read at boot, a new game's start, what a save
+	/// brings back after 続きから. One new game (main.Main on a GameObject, the title's leader
+	/// creation) is shared by the tests.
+	/// </summary>
+	[Collection("Engine")]
+	public class LoadTests : IClassFixture<LoadTests.Game>
+	{
+		/// <summary>The running game, from the title to the main screen.</summary>
+		public class Game : IDisposable
+		{
+			public readonly string save_;
+			private readonly string server_url_;
+			private readonly GameServer.Server server_;
+			private GameObject main_;
+
+			public Game()
+			{
+				save_ = Path.Combine(Path.GetTempPath(), "load-tests-" + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(save_);
+				Application.persistentDataPath = save_;
+				bririlin.unity.io.RecordStore.Setup();
+				server_url_ = Config.NUMB_SERVER;
+				server_ = GameServer.Server.Start(FreePort(), null);
+				Config.NUMB_SERVER = server_.Url;
+				main_ = new GameObject("Main");
+				main_.AddComponent<main.Main>();
+				WaitUntil(() => Top() is SubForm creation && creation.type_ == SubForm.TYPE_CREATE_PC);
+				((SubForm)Top()).Pop(1);
+				Frames(2);
+			}
+
+			// the program ends and starts again on its save, as the host's second run
+			public void Restart()
+			{
+				UnityEngine.Object.Destroy(main_);
+				Frames(1);
+				FormManager.GetInstance().RemoveAllForms();
+				main_ = new GameObject("Main");
+				main_.AddComponent<main.Main>();
+			}
+
+			public void Dispose()
+			{
+				UnityEngine.Object.Destroy(main_);
+				Frames(1);
+				FormManager.GetInstance().RemoveAllForms();
+				server_.Dispose();
+				Config.NUMB_SERVER = server_url_;
+			}
+		}
+
+		private readonly Game game_;
+
+		public LoadTests(Game game)
+		{
+			game_ = game;
+			Application.persistentDataPath = game.save_;
+			bririlin.unity.io.RecordStore.Setup();
+			CloseAll();
+		}
+
+		private static main.AppData App()
+		{
+			return main.AppData.GetInstance();
+		}
+
+		private static bririlin.unity.form.FormBase Top()
+		{
+			return FormManager.GetInstance().GetTopForm();
+		}
+
+		// frames that leave the game's own threads time to run, till done; else fails with the screen
+		private static void WaitUntil(Func<bool> done)
+		{
+			for (int i = 0; i < 1000; i++)
+			{
+				Frames(1);
+				if (done())
+				{
+					return;
+				}
+				Thread.Sleep(5);
+			}
+			Assert.Fail("the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop form: " + Top());
+		}
+
+		// the main screen with nothing over it; talks that come up are read on
+		private static void CloseAll()
+		{
+			FormManager forms = FormManager.GetInstance();
+			WaitUntil(() =>
+			{
+				if (Top() is SubForm talk && talk.type_ == 0)
+				{
+					Key(KeyCode.Return);
+				}
+				else if (forms.GetFormsNum() > 1)
+				{
+					forms.Pop(Top());
+				}
+				// the opening event (100) has talked
+				return Top() == App().frmGame_ && Drawn("メニュー") && App().CheckAlreadyEvent(100);
+			});
+		}
+
+		// whether the last frame drew a text holding s
+		private static bool Drawn(string s)
+		{
+			foreach (string drawn in Frame.Last)
+			{
+				if (drawn.StartsWith("text ") && drawn.Contains(s))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		// talks to the pub's room object of the type, as a tap on it does
+		private static void TalkTo(int type)
+		{
+			java.util.Vector objects = App().frmGame_.GetRoomObjects();
+			for (int i = 0; i < objects.Size(); i++)
+			{
+				game.room.RoomObject o = (game.room.RoomObject)objects.ElementAt(i);
+				if (o.type_ == type)
+				{
+					o.Talk();
+					return;
+				}
+			}
+			Assert.Fail("no room object of type " + type);
+		}
+
+		[Fact]
+		public void ManualShowsItsPages()
+		{
+			App().Push(new SubForm(SubForm.TYPE_MANUAL));
+			WaitUntil(() => Drawn("遊び方 1/" + App().manualTexts_.Length));
+			Key(KeyCode.RightArrow);
+			WaitUntil(() => Drawn("遊び方 2/"));
+			Assert.True(Drawn("酒場では"));
+		}
+
+		[Fact]
+		public void HangarsFirstVisitShowsTheNewsAndContinueTheLoginNews()
+		{
+			// the left soft key: to the hangar, where the news about the base comes
+			Tap(60, 265);
+			WaitUntil(() => Top() is SubForm news && news.type_ == 11 && Drawn("基地について"));
+			// 戻る closes it
+			WaitUntil(() =>
+			{
+				if (Top() is SubForm news && news.type_ == 11)
+				{
+					Tap(180, 265);
+				}
+				return Top() == App().frmGame_;
+			});
+			App().SaveGame(false, false);
+			// the program again, and the title's 続きから
+			game_.Restart();
+			WaitUntil(() => Drawn("続きから"));
+			Thread.Sleep(350);
+			Tap(50, 25);
+			WaitUntil(() => Top() is SubForm login && login.type_ == SubForm.TYPE_LOGIN_NEWS && Drawn("おしらせ"));
+		}
+
+		[Fact]
+		public void NewGamesDealerSellsTheTrainer()
+		{
+			App().Push(new SubForm(97));
+			WaitUntil(() => Drawn("飛行機ディーラー"));
+			Assert.True(Drawn("T-1"));
+		}
+
+		[Fact]
+		public void HiredMercenaryKeepsHisSortiesAfterContinue()
+		{
+			// the free mercenary a new save seats in the pub
+			data.Character chara = App().characters_[(int)App().save_.ints[91]];
+			App().Employ(chara);
+			App().SaveGame(false, false);
+			App().LoadGame(App().currentSaveSlot_);
+			Assert.Equal(16, App().characters_[chara.id_].GetSortieMax());
+		}
+
+		[Fact]
+		public void TownInformationListsItsGoods()
+		{
+			SubForm info = new SubForm(SubForm.TYPE_TOWN_INFO);
+			App().Push(info);
+			WaitUntil(() => Top() == info);
+			// the town's goods: the repair kit
+			game.DataPack goods = (game.DataPack)info.aryList_[0].ElementAt(0);
+			Assert.Equal(1, goods.GetItemData(true).id_);
+		}
+
+		[Fact]
+		public void StageSelectDrawsFromItsFirstFrame()
+		{
+			SubForm select = new SubForm(27);
+			select.area_ = App().areaData_[0];
+			App().Push(select);
+			Frames(1);
+			Assert.True(Drawn("探索率"));
+		}
+
+		[Fact]
+		public void TrialBoardsPersonStartsTheTasks()
+		{
+			TalkTo(game.room.RoomObject.TYPE_TRIAL);
+			WaitUntil(() => Top() is SubForm board && board.type_ == SubForm.TYPE_TRIAL_LIST);
+			Assert.NotNull(App().trialEvents_[0]);
+		}
+	}
+}
