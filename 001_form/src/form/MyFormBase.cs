@@ -124,12 +124,12 @@ namespace form
 
 #region Dialogs
 		/// <summary>
-		/// Shows a message dialog over this form.
+		/// Shows a message with one button over this form. It is not kept in dialog_: the form
+		/// reads no answer from it, only from its own questions.
 		/// </summary>
 		public bool Push(string text)
 		{
-			dialog_ = SubForm.MakeDialog(text);
-			return Push(dialog_);
+			return Push(SubForm.MakeDialog(text));
 		}
 
 		/// <summary>
