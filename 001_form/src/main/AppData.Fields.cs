@@ -704,25 +704,25 @@ namespace main
 		}
 
 		/// <summary>
-		/// True when the soft key showing softLabels_[label] is pushed, or, while that label is
-		/// shown, the given key.
+		/// True when the soft key showing softLabels_[label] is pushed, or the given key (a screen
+		/// without soft labels, such as the save message, closes with it).
 		/// </summary>
 		public bool IsPushSoftLabel(int label, int key)
 		{
+			Canvas canvas = Canvas.GetInstance();
+			if (key != 0 && canvas.CheckKeyPulse(key)) {
+				return true;
+			}
 			if (label < 0 || label >= softLabels_.Length || softLabels_[label].Length == 0) {
 				return false;
 			}
-			Canvas canvas = Canvas.GetInstance();
 			string text = system.KairoText.LT(softLabels_[label]);
 			bool left = text == canvas.GetSoftLabelL();
 			bool right = text == canvas.GetSoftLabelR();
 			if (left && canvas.CheckKeyPulse(1 << surface.GameView.KEYID_SOFT1)) {
 				return true;
 			}
-			if (right && canvas.CheckKeyPulse(1 << surface.GameView.KEYID_SOFT2)) {
-				return true;
-			}
-			return key != 0 && (left || right) && canvas.CheckKeyPulse(key);
+			return right && canvas.CheckKeyPulse(1 << surface.GameView.KEYID_SOFT2);
 		}
 
 		//================================
