@@ -1004,6 +1004,10 @@ namespace form {
                     this.dialog_ = null;
                 }
                 int[] menu = this.FrameMenu();
+                if (menu == null && !this.Active()) {
+                    // its 戻る took it off the screen
+                    return this.BackTitle();
+                }
                 if (menu != null) {
                     int command = menu[0];
                     if (command == 6) {

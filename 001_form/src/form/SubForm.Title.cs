@@ -55,6 +55,16 @@ namespace form
 		}
 
 		/// <summary>
+		/// The title's 戻る has taken the only form away: the application ends, as Main ends it
+		/// when no form is left.
+		/// </summary>
+		bool BackTitle()
+		{
+			app_.Terminate();
+			return true;
+		}
+
+		/// <summary>
 		/// The save menu closes with its answer in result_ (0 continue, 1 new game, 2 delete), or
 		/// the leader's creation has closed. The title acts on it; any other save menu pops.
 		/// </summary>
