@@ -39,6 +39,8 @@ namespace bririlin.unity.ui
 		public static Process LastProcess { get; private set; }
 
 		private static readonly List<Dialog> open_ = new List<Dialog>();
+		// the engine frame whose tap or key an open dialog took
+		private static int inputFrame_ = -1;
 
 		private int type_;
 		private string title_;
@@ -204,6 +206,15 @@ namespace bririlin.unity.ui
 		}
 
 		/// <summary>
+		/// Whether this frame's taps and keys belong to an open dialog or text-entry panel, as
+		/// on a device, where they cover the screen: the game under them gets none.
+		/// </summary>
+		internal static bool HasInput()
+		{
+			return inputFrame_ == UnityEngine.Time.frameCount || native.BririlinPlugin.IsFepPanelOpen();
+		}
+
+		/// <summary>
 		/// Gives this frame's tap or key to the newest open dialog. Runs on the UI thread.
 		/// </summary>
 		internal static void ProcessInput()
@@ -217,6 +228,7 @@ namespace bririlin.unity.ui
 				}
 				dialog = open_[open_.Count - 1];
 			}
+			inputFrame_ = UnityEngine.Time.frameCount;
 			if (UnityEngine.Input.GetMouseButtonUp(0))
 			{
 				int x = (int)UnityEngine.Input.mousePosition.x;

@@ -6,7 +6,8 @@ namespace bririlin.unity.ui
 {
 	/// <summary>
 	/// Reads the engine's input once a frame: the first finger (or mouse button 0) as motion
-	/// events in screen points from the top-left corner, and the device keys as Keys bits.
+	/// events in screen points from the top-left corner, and the device keys as Keys bits; none
+	/// while an open dialog takes them (Dialog.HasInput).
 	/// </summary>
 	public static class Input
 	{
@@ -41,6 +42,10 @@ namespace bririlin.unity.ui
 		public static List<MotionEvent> GetMotionEvents()
 		{
 			List<MotionEvent> events = new List<MotionEvent>();
+			if (Dialog.HasInput())
+			{
+				return events;
+			}
 			bool touch = UnityEngine.Input.touchCount > 0;
 			float x;
 			float y;
@@ -94,6 +99,10 @@ namespace bririlin.unity.ui
 		public static int GetKeyState()
 		{
 			int state = 0;
+			if (Dialog.HasInput())
+			{
+				return state;
+			}
 			for (int i = 0; i < KEY_CODES.Length; i++)
 			{
 				if (UnityEngine.Input.GetKey(KEY_CODES[i]))
@@ -108,6 +117,10 @@ namespace bririlin.unity.ui
 		public static int GetKeyDownState()
 		{
 			int state = 0;
+			if (Dialog.HasInput())
+			{
+				return state;
+			}
 			for (int i = 0; i < KEY_CODES.Length; i++)
 			{
 				if (UnityEngine.Input.GetKeyDown(KEY_CODES[i]))
@@ -121,7 +134,7 @@ namespace bririlin.unity.ui
 		/// <summary>Whether the device's back key went down this frame.</summary>
 		public static bool IsBackKeyDown()
 		{
-			return UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.Escape);
+			return !Dialog.HasInput() && UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.Escape);
 		}
 	}
 }
