@@ -29,19 +29,148 @@ namespace form {
 	}
 
 	/// <summary>
-	/// Last step of the draw chain (_draw ... _draw5a): kinds with no layout of their own are drawn
-	/// as a message window with their text_ and, when they have them, their choice buttons.
+	/// Last step of the draw chain (_draw ... _draw5a): the kinds that have no layout there, each
+	/// drawn from what its update reads, in the manner of their neighbours (the rank-up and
+	/// repair windows, the skill list). Any other kind shows its text_ in a message window, with
+	/// its choice buttons when it has them.
 	/// </summary>
 	private void Draw6(Graphics g)
+	{
+		switch (type_)
+		{
+		case TYPE_TARGET_SELECT:
+		case TYPE_CARD_SELECT:
+			// the command box of the field or battle below shows the choice
+			return;
+		case TYPE_CHARA_COMMAND_MENU:
+		case TYPE_PLANE_SORT_MENU:
+		case TYPE_LOST_COMMAND_MENU:
+			DrawMenu(g, 1);
+			surface.GameView.AddTouch(6, 22, bririlin.unity.surface.TouchOption.Create(2));
+			return;
+		case TYPE_EMPLOY:
+			DrawAnnounce(g, LT("契約"), LT("<co=60,100,200><0></co>が\n仲間になりました!!", chara_.name_));
+			return;
+		case TYPE_CONTRACT_CONTINUE:
+			DrawAnnounce(g, LT("契約更新"), LT("<co=60,100,200><0></co>との\n契約を更新しました!!", chara_.name_));
+			return;
+		case TYPE_GUEST:
+			DrawAnnounce(g, LT("来客"), LT("<co=60,100,200><0></co>が\nやって来ました!!", chara_.name_));
+			return;
+		case TYPE_GET_AIRPLANE:
+			DrawAnnounce(g, LT("機体の入手"), LT("<co=60,100,200><0></co>を\n手に入れました!!", airplane_.GetName()));
+			return;
+		case TYPE_SALVAGE:
+			DrawAnnounce(g, LT("機体の回収"), LT("<co=60,100,200><0></co>を\n回収しました!!", ((game.Airplane)ary1_.ElementAt(select_)).GetName()));
+			return;
+		case TYPE_NEW_AIRPLANE:
+		case TYPE_NEW_PARTS:
+			DrawAnnounce(g, LT("設計図"), LT("<co=60,100,200><0></co>が\n店に並ぶようになりました!!", data_.GetName()));
+			return;
+		case TYPE_GIFT:
+		case TYPE_PHOTO_BONUS:
+		case TYPE_WAIRO_GIFT:
+			DrawAnnounce(g, LT("アイテムの入手"), LT("<co=60,100,200><0></co>を\n手に入れました!!", data_.GetName()));
+			return;
+		case TYPE_NEW_LUNCH:
+			DrawAnnounce(g, LT("お弁当"), LT("<co=60,100,200><0></co>を\n作れるようになりました!!", itemData_.GetName()));
+			return;
+		case TYPE_NEW_TRAINING:
+			DrawAnnounce(g, LT("カレッジ"), LT("<co=60,100,200><0></co>を\n受けられるようになりました!!", training_.name_));
+			return;
+		case TYPE_NEW_FLOOR:
+		case TYPE_ADD_FLOOR:
+			DrawAnnounce(g, LT("部屋"), LT(type_ == TYPE_NEW_FLOOR ? "<co=60,100,200><0></co>を\n建てられるようになりました!!" : "<co=60,100,200><0></co>を\nもう1つ建てられるようになりました!!", floorData_.name_));
+			return;
+		case TYPE_BUILD_FINISH:
+			DrawAnnounce(g, LT("建築完了"), LT("<co=60,100,200><0></co>が\n完成しました!!", ((game.room.HangarFloor)ary1_.FirstElement()).GetName()));
+			return;
+		case TYPE_NEW_FIELD:
+			DrawAnnounce(g, LT("新しい地域"), LT("<co=60,100,200><0></co>を\n発見しました!!", area_.name_));
+			return;
+		case TYPE_TECHNOLOGY_LVUP:
+			DrawAnnounce(g, LT("研究完了"), LT("<co=60,100,200><0></co>のレベルが\n上がりました!!", technology_.name_));
+			return;
+		case TYPE_ARENA_RESULT:
+			DrawAnnounce(g, LT("対戦結果"), LT(value1_ == 1 ? "勝利!!\nスコア <0>" : "敗北…\nスコア <0>", value2_));
+			return;
+		case TYPE_SE_BOOK:
+			DrawRows(g, LT("特性図鑑"), list1_.Length, 6, true, i => apdat_.specialEffectData_[list1_[i]].name_, null, list1_.Length > 0 ? apdat_.specialEffectData_[list1_[select_]].explain_ : LT("まだ見つけた特性がありません"));
+			return;
+		case TYPE_ATTRIBUTE_CHART:
+			DrawRows(g, LT("属性"), list1_.Length, 6, true, i => apdat_.attributeData_[list1_[i]].name_, null, apdat_.attributeData_[list1_[select_]].explain_);
+			return;
+		case TYPE_CREATURE_LIST:
+			DrawRows(g, apdat_.attributeData_[list1_[page_]].name_, qlist1_[page_].Length, 6, true, i => apdat_.creatureData_[qlist1_[page_][i]].state_ == 1 ? apdat_.creatureData_[qlist1_[page_][i]].name_ : LT("？？？？"), null, null);
+			DrawPages(g, list1_.Length);
+			return;
+		case TYPE_EQUIP_ITEM:
+			DrawRows(g, LT("アイテムの装備"), ary1_.Size(), 6, true, i => ary1_.ElementAt(i) == null ? LT("[装備を外す]") : ((game.DataPack)ary1_.ElementAt(i)).GetName(), i => ary1_.ElementAt(i) == null ? null : Comma(((game.DataPack)ary1_.ElementAt(i)).GetItem().GetStock()), null);
+			return;
+		case TYPE_INVENTORY_SELECT:
+			DrawRows(g, LT("持ち込むアイテム"), list1_.Length, 6, true, i => list1_[i] == -1 ? LT("[外す]") : apdat_.itemData_[list1_[i]].GetName(), i => list1_[i] == -1 ? null : Comma(apdat_.itemData_[list1_[i]].GetStock()), null);
+			return;
+		case TYPE_USE_INVENTORY_SELECT:
+			DrawRows(g, LT("アイテムを使う"), list1_.Length, list1_.Length, true, i => apdat_.advInventory_[i] == null ? "-----" : apdat_.advInventory_[i].GetName(), null, null);
+			return;
+		case TYPE_USE_TOOL_SELECT:
+			DrawRows(g, LT("道具を使う"), qlist1_.Length, 5, true, i => apdat_.itemData_[qlist1_[i][0]].GetName(), i => qlist1_[i][1] == -1 ? Comma(apdat_.itemData_[qlist1_[i][0]].GetStock()) : AppData.GetTimeTextUnit(qlist1_[i][1] * 1000L), null);
+			return;
+		case TYPE_TOWN_INFO:
+			java.util.Vector sales = aryList_[page_];
+			DrawRows(g, apdat_.townData_[list1_[page_]].name_, sales.Size(), 5, false, i => ((game.DataPack)sales.ElementAt(i)).GetName(), i => LT("残り<0>", ((game.DataPack)sales.ElementAt(i)).opt_[0]), null);
+			DrawPages(g, list1_.Length);
+			return;
+		case TYPE_AIRPLANE_BOOK:
+			DrawBook(g, LT("飛行機図鑑"), airplane_.GetName(), airplane_.GetData().explain_);
+			apdat_.DrawAirplane(g, 120, 95, 0, 2, airplane_, 0, (data.Character)null, 3, 100, true, 0, false);
+			return;
+		case TYPE_CREATURE_BOOK:
+			data.CreatureData creature = apdat_.creatureData_[list1_[page_]];
+			DrawBook(g, LT("生物図鑑"), creature.name_, creature.explain_);
+			if (imgTmp_ != null)
+			{
+				g.DrawImage(imgTmp_, 120 - imgTmp_.GetWidth() / 2, 60);
+			}
+			return;
+		case TYPE_LOGIN_BONUS:
+		case TYPE_ESTIMATE_BONUS:
+			DrawBonus(g, type_ == TYPE_LOGIN_BONUS ? mode_ == 2 : textLay_.IsEnd());
+			return;
+		case TYPE_BUILD_CONFIRM:
+			DrawSpeedup(g, LT("部屋の建築"), floorData_.name_, LT("費用 <0>", YEN(floorData_.GetBuildCost())), floorData_.GetBuildTimeLength(value3_), value3_);
+			return;
+		case TYPE_WORK_SPEEDUP:
+			DrawSpeedup(g, LT("スピードアップ"), floor_.GetName(), null, valueL1_ - value3_ * 3600000L, value3_);
+			return;
+		case TYPE_USE_TOOL:
+			if (mode_ == 0)
+			{
+				DrawSpeedup(g, LT("道具を使う"), itemData_.GetName(), null, itemData_.GetUseItemTime(value1_), value1_);
+				return;
+			}
+			DrawAnnounce(g, LT("道具を使う"), data_ == null ? itemData_.GetName() : LT("<co=60,100,200><0></co>を\n手に入れました!!", data_.GetName()));
+			return;
+		}
+		DrawMessage(g);
+	}
+
+	// The kinds with no layout of their own: text_ (and, for a medal dialog, the medals it takes)
+	// in a message window, and its choice buttons. Without buttons any tap closes it.
+	private void DrawMessage(Graphics g)
 	{
 		int[] rect = DrawWindow(g, 210, 120, LT("メッセージ"), 8, 8, (selectButtons_ != null) ? 24 : 8, 0);
 		if (text_ != null)
 		{
 			TextLayout.Draw(g, text_, rect[9], rect[6], rect[10], rect[11], Graphics.GetColorOfRGB(6, 6, 6), 0, 0);
 		}
+		if (type_ == TYPE_DIALOG_MEDAL)
+		{
+			g.SetColor(value1_ > apdat_.GetMedal() ? Graphics.GetColorOfRGB(255, 0, 0) : Graphics.GetColorOfRGB(30, 30, 30));
+			g.DrawString(LT("<pic=medal><0>枚 (所持<1>枚)", value1_ + "\t" + apdat_.GetMedal()), 120, rect[8] - 14, 2);
+		}
 		if (selectButtons_ == null)
 		{
-			// Without buttons any tap closes it, as a message does.
 			surface.GameView.AddTouch(2);
 			return;
 		}
@@ -53,6 +182,167 @@ namespace form {
 			int[] r = DrawCommand(g, selectButtons_[i], rect[9] + step * i + step / 2, y, 2, select_ == i, 6, select_ == i);
 			surface.GameView.AddTouch(g, 2, r[0], r[1], r[2], r[3], 131072 | i, bririlin.unity.surface.TouchOption.Create(2));
 		}
+	}
+
+	// An announcement, as the rank-up and repair windows: the event picture with what was got
+	// on it, a line of text, and the continue mark once the update takes the key. The kinds
+	// whose update waits for frame_ 17 without counting it have it counted here, as the rank-up
+	// window does; the others count their own and show the mark with switch1_.
+	private void DrawAnnounce(Graphics g, string title, string text)
+	{
+		if (!apdat_.IsTopForm(this))
+		{
+			return;
+		}
+		bool counted = type_ != TYPE_NEW_FIELD && type_ != TYPE_TECHNOLOGY_LVUP && type_ != TYPE_USE_TOOL;
+		if (counted)
+		{
+			frame_++;
+		}
+		apdat_.DrawWindow(g, 200, 170, 0, title);
+		apdat_.DrawBox(g, 26, 54, 212, 199);
+		int by = 56;
+		bririlin.unity.ui.ResourceManager res = resEvents_[eventIds_[page_]];
+		res.seb[0].DrawFrame(g, 29, by + 2, res.img, draw_ % res.seb[0].GetMaxFrame(), -1);
+		g.SetClip(30, by + 3, 177, 78);
+		if (type_ == TYPE_EMPLOY || type_ == TYPE_CONTRACT_CONTINUE || type_ == TYPE_GUEST)
+		{
+			apdat_.DrawHuman(g, 120, by + 70, 1, 2, chara_);
+		}
+		else if (type_ == TYPE_GET_AIRPLANE || type_ == TYPE_NEW_AIRPLANE || type_ == TYPE_SALVAGE)
+		{
+			apdat_.DrawAirplane(g, 120, by + 68, 0, 2, type_ == TYPE_SALVAGE ? (game.Airplane)ary1_.ElementAt(select_) : airplane_, 0, (data.Character)null, 3, 100, true, 0, false);
+		}
+		else if (type_ == TYPE_GIFT || type_ == TYPE_PHOTO_BONUS || type_ == TYPE_WAIRO_GIFT || (type_ == TYPE_USE_TOOL && data_ != null))
+		{
+			DrawIcon(g, data_, 120, by + 50, 2);
+		}
+		else if (type_ == TYPE_NEW_PARTS)
+		{
+			apdat_.DrawIcon(g, 112, by + 42, data_.GetPartsData());
+		}
+		else if (type_ == TYPE_NEW_LUNCH || type_ == TYPE_USE_TOOL)
+		{
+			apdat_.DrawIcon(g, 113, by + 43, itemData_);
+		}
+		g.ClearClip();
+		TextLayout.Draw(g, text, 28, by + 90, 182, 44, Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
+		if (counted ? frame_ >= 17 : switch1_)
+		{
+			apdat_.resCom_.seb[42].Draw(g, 203, by + 138, apdat_.resCom_.img, -1);
+		}
+		surface.GameView.AddTouch(2);
+	}
+
+	// A list as the skill list draws it: showMax rows from scrollValue_ (select: the row at
+	// select_ marked, a row tap picks it), a value at the right of each row, the scroll bar, and
+	// under a ruled line the explanation of the chosen row.
+	private void DrawRows(Graphics g, string title, int num, int showMax, bool select, System.Func<int, string> name, System.Func<int, string> value, string explain)
+	{
+		int[] rect = DrawWindow(g, 218, 60 + showMax * 20 + (explain != null ? 30 : 0), title, 8, 24, 21 + (explain != null ? 30 : 0), 4);
+		int x = rect[9] + 10;
+		int y = rect[6] + 10;
+		DrawScroll(g, rect, num, showMax, 0, 131072);
+		for (int i = scrollValue_; i < scrollValue_ + showMax && i < num; i++)
+		{
+			bool chosen = select && select_ == i;
+			if (chosen)
+			{
+				g.SetColor(AppData.COLOR_SELECT_BG);
+				g.FillRect(x - 1, y - 1, rect[7] - 10 - x + 2, 14);
+				apdat_.resCom_.seb[2].Draw(g, x - 10, y + 6, apdat_.resCom_.img, -1);
+			}
+			if (select)
+			{
+				surface.GameView.AddTouch(g, 13, x - 1, y - 1, rect[7] - 10 - x + 2, 14, 131072 | i);
+			}
+			g.SetColor(chosen ? AppData.COLOR_SELECT_TEXT : Graphics.GetColorOfRGB(30, 30, 30));
+			g.DrawString(name(i), x, y);
+			string v = (value != null) ? value(i) : null;
+			if (v != null)
+			{
+				g.DrawString(v, rect[7] - 10, y, 4);
+			}
+			y += 20;
+		}
+		if (explain != null)
+		{
+			y = rect[8] + 4;
+			g.SetColor(AppData.COLOR_RULED_LINE);
+			g.DrawLine(rect[9] + 2, y, rect[7] - 2, y, 1);
+			TextLayout.Draw(g, explain, x, y + 4, rect[7] - 10 - x, 26, Graphics.GetColorOfRGB(30, 30, 30), 0, 0);
+		}
+	}
+
+	// The arrows that turn the pages (the update reads left and right).
+	private void DrawPages(Graphics g, int pages)
+	{
+		if (pages > 1)
+		{
+			surface.GameView.AddTouch(g, 1, 8 - draw_ % 20 / 5, 4, apdat_.resCom_.seb[0], 3, 16);
+			surface.GameView.AddTouch(g, 1, 224 + draw_ % 20 / 5, 4, apdat_.resCom_.seb[0], 1, 18);
+		}
+	}
+
+	// A book's page: the name over the picture, the explanation under it, the page arrows.
+	private void DrawBook(Graphics g, string title, string name, string explain)
+	{
+		int[] rect = DrawWindow(g, 218, 200, title, 8, 24, 21, 4, page_, list1_.Length);
+		g.SetColor(30, 30, 30);
+		g.DrawString(name, 120, GetBoxHeaderY(rect[6]), 2);
+		TextLayout.Draw(g, explain, rect[9] + 4, rect[6] + 96, rect[10] - 8, 60, Graphics.GetColorOfRGB(30, 30, 30), 0, 0);
+		DrawPages(g, list1_.Length);
+	}
+
+	// The bonuses of the day (ary2_): each counts up to its amount (opt_[0] to opt_[1]); the
+	// continue mark and a tap once they are all given.
+	private void DrawBonus(Graphics g, bool end)
+	{
+		int[] rect = DrawWindow(g, 200, 70 + ary2_.Size() * 20 + (textLay_ != null ? 40 : 0), type_ == TYPE_LOGIN_BONUS ? LT("ログインボーナス") : LT("ボーナス"), 8, 8, 8, 4);
+		int y = rect[6] + 4;
+		if (textLay_ != null)
+		{
+			textLay_.Draw(g, rect[9], y);
+			y += 40;
+		}
+		for (int i = 0; i < ary2_.Size(); i++)
+		{
+			game.DataPack bonus = (game.DataPack)ary2_.ElementAt(i);
+			apdat_.DrawIcon(g, rect[9] + 4, y, bonus.GetItemData());
+			g.SetColor(30, 30, 30);
+			g.DrawString(bonus.GetName(), rect[9] + 24, y + 2);
+			g.DrawString(Comma(bonus.opt_[0]), rect[7] - 4, y + 2, 4);
+			y += 20;
+		}
+		if (end)
+		{
+			apdat_.resCom_.seb[42].Draw(g, rect[7] - 12, rect[8] - 10, apdat_.resCom_.img, -1);
+		}
+		surface.GameView.AddTouch(2);
+	}
+
+	// Medals spent to shorten a time (the update moves them with left and right, OK asks): what
+	// it is for, the time left after them, the medals, and the button that asks.
+	private void DrawSpeedup(Graphics g, string title, string name, string cost, long time, int medals)
+	{
+		int[] rect = DrawWindow(g, 200, 150, title, 8, 8, 8, 4);
+		int y = rect[6] + 6;
+		g.SetColor(60, 100, 200);
+		g.DrawString(name, 120, y, 2);
+		g.SetColor(30, 30, 30);
+		if (cost != null)
+		{
+			y += 18;
+			g.DrawString(cost, 120, y, 2);
+		}
+		y += 18;
+		g.DrawString(LT("時間 <0>", AppData.GetTimeTextUnit(time)), 120, y, 2);
+		y += 24;
+		g.DrawString(LT("<pic=medal><0>枚", medals), 120, y, 2);
+		surface.GameView.AddTouch(g, 1, 70, y + 4, apdat_.resCom_.seb[0], 3, 16);
+		surface.GameView.AddTouch(g, 1, 170, y + 4, apdat_.resCom_.seb[0], 1, 18);
+		int[] r = DrawCommand(g, LT("決定"), 120, rect[8] - 16, 2, true, 10, true);
+		surface.GameView.AddTouch(g, 2, r[0], r[1], r[2], r[3]);
 	}
     }
 }
