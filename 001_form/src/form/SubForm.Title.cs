@@ -55,13 +55,20 @@ namespace form
 		}
 
 		/// <summary>
-		/// The title's 戻る has taken the only form away: the application ends, as Main ends it
-		/// when no form is left.
+		/// The title's 戻る has taken the only form away. As BACK on the main screen does, the game
+		/// asks whether to end; if not, a new title takes the screen.
 		/// </summary>
 		bool BackTitle()
 		{
-			app_.Terminate();
-			return true;
+			bririlin.unity.ui.Dialog dialog = new bririlin.unity.ui.Dialog(bririlin.unity.ui.Dialog.TYPE_YES_NO, LT("確認"));
+			dialog.SetText(LT("ゲームを終了します"));
+			if (dialog.Show() == bririlin.unity.ui.Dialog.BUTTON_YES)
+			{
+				app_.Terminate();
+				return true;
+			}
+			apdat_.frmTitle_ = new SubForm(TYPE_SAVE_MENU);
+			return formMan_.ChangeCurrentForm(apdat_.frmTitle_, false);
 		}
 
 		/// <summary>
