@@ -1,0 +1,182 @@
+using System;
+using System.Linq;
+using System.Threading;
+
+using bririlin.unity.ui;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Play;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Messages and the screens over the game, in the game the host starts (HangarTests.Hangar):
+	/// a message's OK is no answer to the question of the form below, a dialog takes its own tap,
+	/// the save message and the announcements close, the title's 戻る leaves no dead screen.
+	/// </summary>
+	[Collection("Engine")]
+	public class MessageTests : IClassFixture<HangarTests.Hangar>
+	{
+		public MessageTests(HangarTests.Hangar hangar)
+		{
+			UnityEngine.Application.persistentDataPath = hangar.save_;
+			bririlin.unity.io.RecordStore.Setup();
+			form.FormManager forms = form.FormManager.GetInstance();
+			while (forms.GetFormsNum() > 1)
+			{
+				forms.Pop(forms.GetTopForm());
+			}
+			WaitGame();
+		}
+
+		private static main.AppData App()
+		{
+			return main.AppData.GetInstance();
+		}
+
+		private static bririlin.unity.form.FormBase Top()
+		{
+			return form.FormManager.GetInstance().GetTopForm();
+		}
+
+		// frames that leave the game's own threads time to run, till done or a failure that tells
+		// what the screen shows
+		private static void WaitUntil(Func<bool> done)
+		{
+			for (int i = 0; i < 600; i++)
+			{
+				Frames(1);
+				if (done())
+				{
+					return;
+				}
+				Thread.Sleep(5);
+			}
+			Assert.Fail("the screen shows:\n" + string.Join("\n", UnityEngine.Frame.Last) + "\ntop form: " + Top());
+		}
+
+		private static bool Drawn(string s)
+		{
+			foreach (string drawn in UnityEngine.Frame.Last)
+			{
+				if (drawn.StartsWith("text ") && drawn.Contains(s))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		// the main screen ready for input; a talk that comes up is read on
+		private static void WaitGame()
+		{
+			WaitUntil(() =>
+			{
+				if (Top() is form.SubForm talk && talk.type_ == 0)
+				{
+					Key(KeyCode.Return);
+				}
+				return Top() == App().frmGame_ && Drawn("メニュー");
+			});
+		}
+
+		private static form.SubForm OpenCreation()
+		{
+			form.SubForm creation = new form.SubForm(form.SubForm.TYPE_CREATE_PC);
+			App().Push(creation);
+			WaitUntil(() => Drawn("外見と職業を設定しましょう"));
+			return creation;
+		}
+
+		[Fact]
+		public void OkOfAMessageIsNoYesToTheFormBelow()
+		{
+			form.SubForm creation = OpenCreation();
+			// 次へ (the last row) with no name, then 了解
+			Key(KeyCode.UpArrow);
+			Key(KeyCode.Return);
+			WaitUntil(() => Drawn("名前を入力してください"));
+			Key(KeyCode.Return);
+			WaitUntil(() => Drawn("外見と職業を設定しましょう"));
+			Assert.Same(creation, Top());
+			Assert.Equal(0, creation.page_);
+		}
+
+		[Fact]
+		public void DialogOfTheTextEntryPanelTakesItsTap()
+		{
+			form.SubForm creation = OpenCreation();
+			string[] drawn = UnityEngine.Frame.Last.ToArray();
+			// the name row, then an empty name: the panel refuses it in a dialog
+			Key(KeyCode.Return);
+			WaitUntil(() => bririlin.unity.native.BririlinPlugin.IsFepPanelOpen());
+			bririlin.unity.native.BririlinPlugin.FinishFepPanel("", true);
+			WaitUntil(() => Dialog.IsOpen());
+			Rectangle ok = Assert.Single(Dialog.GetOpenDialogs()).GetButtonRects()[0];
+			// an arrow of the creation (a row's left or right) under the dialog's 了解
+			int[] arrow = drawn.Where(d => d.StartsWith("image image1 ")).Select(d => Array.ConvertAll(d.Split(' ')[2].Split(','), int.Parse)).First(r => ok.Contains(r[0] + r[2] / 2, r[1] + r[3] / 2));
+			// gender, face and job
+			string rows = creation.clist1_[0][2][1] + "," + creation.clist1_[0][3][1] + "," + creation.clist1_[0][4][1];
+			Tap(arrow[0] + arrow[2] / 2, arrow[1] + arrow[3] / 2);
+			Frames(3);
+			Assert.False(Dialog.IsOpen());
+			Assert.Equal(rows, creation.clist1_[0][2][1] + "," + creation.clist1_[0][3][1] + "," + creation.clist1_[0][4][1]);
+			// the panel asks again; backing out closes it
+			bririlin.unity.native.BririlinPlugin.FinishFepPanel(null, false);
+			Frames(3);
+		}
+
+		[Fact]
+		public void SaveMessageClosesWithOk()
+		{
+			// メニュー, ｼｽﾃﾑ, セーブ
+			WaitUntil(() =>
+			{
+				Key(KeyCode.F2);
+				return Drawn("ｼｽﾃﾑ");
+			});
+			Tap(40, 134);
+			Frames(3);
+			Tap(100, 133);
+			WaitUntil(() => Drawn("ゲームセーブ完了"));
+			Key(KeyCode.Return);
+			WaitUntil(() => !Drawn("ゲームセーブ完了"));
+			Assert.Same(App().frmGame_, form.FormManager.GetInstance().GetForm(0));
+		}
+
+		[Fact]
+		public void TitleBackAsksToEndTheGame()
+		{
+			App().SaveGame(false, true);
+			form.SubForm title = new form.SubForm(form.SubForm.TYPE_SAVE_MENU);
+			App().frmTitle_ = title;
+			form.FormManager.GetInstance().ChangeCurrentForm(title, false);
+			WaitUntil(() => Drawn("続きから"));
+			Tap(180, 265);
+			WaitUntil(() => Dialog.IsOpen());
+			Dialog dialog = Assert.Single(Dialog.GetOpenDialogs());
+			Assert.Equal("ゲームを終了します", dialog.GetText());
+			// いいえ: a title again, whose 続きから goes on with the game
+			Rectangle no = dialog.GetButtonRects()[1];
+			Tap(no.X + no.Width / 2, no.Y + no.Height / 2);
+			WaitUntil(() => Drawn("続きから"));
+			Assert.False(UnityEngine.Engine.QuitRequested);
+			Key(KeyCode.Return);
+			WaitGame();
+		}
+
+		[Fact]
+		public void HireAnnouncementDrawsAndCloses()
+		{
+			form.SubForm employ = new form.SubForm(form.SubForm.TYPE_EMPLOY);
+			employ.chara_ = App().GetLeader();
+			App().Push(employ);
+			WaitUntil(() => Drawn("仲間になりました"));
+			WaitUntil(() =>
+			{
+				Key(KeyCode.Return);
+				return Top() != employ;
+			});
+		}
+	}
+}
