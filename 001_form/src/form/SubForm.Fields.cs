@@ -31,8 +31,9 @@ namespace form {
 	/// <summary>
 	/// Last step of the draw chain (_draw ... _draw5a): the kinds that have no layout there, each
 	/// drawn from what its update reads, in the manner of their neighbours (the rank-up and
-	/// repair windows, the skill list). Any other kind shows its text_ in a message window, with
-	/// its choice buttons when it has them.
+	/// repair windows, the skill list). The others (the medal dialog, and the net, store, lobby,
+	/// arena, minstrel, trunk, compose, contact and debug screens) show their text_ in a message
+	/// window, with their choice buttons when they have them.
 	/// </summary>
 	private void Draw6(Graphics g)
 	{
@@ -91,6 +92,9 @@ namespace form {
 		case TYPE_TECHNOLOGY_LVUP:
 			DrawAnnounce(g, LT("研究完了"), LT("<co=60,100,200><0></co>のレベルが\n上がりました!!", technology_.name_));
 			return;
+		case TYPE_BELL_EXEC:
+			DrawAnnounce(g, LT("鐘"), LT("鐘を鳴らしました\nレベル <0> → <1>", qlist1_[0][0] + "\t" + qlist1_[0][1]));
+			return;
 		case TYPE_ARENA_RESULT:
 			DrawAnnounce(g, LT("対戦結果"), LT(value1_ == 1 ? "勝利!!\nスコア <0>" : "敗北…\nスコア <0>", value2_));
 			return;
@@ -120,6 +124,10 @@ namespace form {
 			java.util.Vector sales = aryList_[page_];
 			DrawRows(g, apdat_.townData_[list1_[page_]].name_, sales.Size(), 5, false, i => ((game.DataPack)sales.ElementAt(i)).GetName(), i => LT("残り<0>", ((game.DataPack)sales.ElementAt(i)).opt_[0]), null);
 			DrawPages(g, list1_.Length);
+			return;
+		case TYPE_TRIAL_LIST:
+			game.TrialEvent[] trials = apdat_.trialEvents_;
+			DrawRows(g, LT("任務"), trials.Length, trials.Length, false, i => trials[i] == null ? "-----" : trials[i].GetExplain(), i => trials[i] == null ? null : (trials[i].achieve_ ? LT("達成") : LT("<pic=medal><0>枚", trials[i].medal_)), null);
 			return;
 		case TYPE_AIRPLANE_BOOK:
 			DrawBook(g, LT("飛行機図鑑"), airplane_.GetName(), airplane_.GetData().explain_);
