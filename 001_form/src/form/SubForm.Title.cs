@@ -55,6 +55,23 @@ namespace form
 		}
 
 		/// <summary>
+		/// The title's 戻る has taken the only form away. As BACK on the main screen does, the game
+		/// asks whether to end; if not, a new title takes the screen.
+		/// </summary>
+		bool BackTitle()
+		{
+			bririlin.unity.ui.Dialog dialog = new bririlin.unity.ui.Dialog(bririlin.unity.ui.Dialog.TYPE_YES_NO, LT("確認"));
+			dialog.SetText(LT("ゲームを終了します"));
+			if (dialog.Show() == bririlin.unity.ui.Dialog.BUTTON_YES)
+			{
+				app_.Terminate();
+				return true;
+			}
+			apdat_.frmTitle_ = new SubForm(TYPE_SAVE_MENU);
+			return formMan_.ChangeCurrentForm(apdat_.frmTitle_, false);
+		}
+
+		/// <summary>
 		/// The save menu closes with its answer in result_ (0 continue, 1 new game, 2 delete), or
 		/// the leader's creation has closed. The title acts on it; any other save menu pops.
 		/// </summary>
