@@ -64,7 +64,7 @@ namespace main
 
 		public const long FLAG_LABORATORY = 1L << 10;
 		public const long FLAG_QUEST_RANDOM = 1L << 16;
-		public const long FLAG_QUEST = 1L << 29;
+		public const long FLAG_QUEST = 16L;
 		public const long FLAG_CUSTOM_SHOP = 1L << 32;
 		public const long FLAG_DURABILITY_UP = 1L << 45;
 		public const long FLAG_ARENA = 1L << 48;
@@ -137,9 +137,13 @@ namespace main
 		public static readonly long[][] SHOPCHARAS = {
 			new long[] { 12, 0L }, new long[] { 13, 1L << 19 }, new long[] { 25, FLAG_CUSTOM_SHOP }, new long[] { 26, 0L }, new long[] { 17, 1L << 42 },
 		};
+		// The guests that RoomObject serves as TYPE_GUEST: the lottery (10), the floor editor (15,
+		// once the laboratory is allowed), paint (14, once a plane is bought), the power-up (11, once
+		// recruiting is open) and the lunch seller (4, once the lunch slot is open).
 		// {character id, flag bit, place in the guest list}; bit i of save int 135 marks row i as spoken to
 		public static readonly long[][] GUESTCHARAS = {
-			new long[] { 6, 256L, 0 }, new long[] { 27, 1L << 36, 1 }, new long[] { 30, 4L, 2 }, new long[] { 33, 0L, 3 },
+			new long[] { 10, 0L, 0 }, new long[] { 15, FLAG_LABORATORY, 1 }, new long[] { 14, 1L << 23, 2 },
+			new long[] { 11, 1L << 6, 3 }, new long[] { 4, 1L << 17, 4 },
 		};
 		// {repeat times, BODY_SETS row, 0, 0, draw mode (0 always, 1 main form only, 2 also not form 10)}
 		public static readonly int[][] BODY_PARAMS = {
