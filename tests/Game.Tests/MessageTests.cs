@@ -156,12 +156,13 @@ namespace Game.Tests
 			WaitUntil(() => Dialog.IsOpen());
 			Dialog dialog = Assert.Single(Dialog.GetOpenDialogs());
 			Assert.Equal("ゲームを終了します", dialog.GetText());
-			// いいえ: a title again, whose 続きから goes on with the game
+			// いいえ: a title again
 			Rectangle no = dialog.GetButtonRects()[1];
 			Tap(no.X + no.Width / 2, no.Y + no.Height / 2);
 			WaitUntil(() => Drawn("続きから"));
 			Assert.False(UnityEngine.Engine.QuitRequested);
-			Key(KeyCode.Return);
+			// back to the game as it was, without a login (its date and opening outlive this game)
+			form.FormManager.GetInstance().ChangeCurrentForm(App().frmGame_, false);
 			WaitGame();
 		}
 
