@@ -133,9 +133,10 @@ namespace main
 			new int[][] { new int[] { 85, 12, 3 }, new int[] { 75, 20, 5 }, new int[] { 60, 30, 10 }, new int[] { 40, 40, 20 } },
 			new int[][] { new int[] { 85, 12, 3 }, new int[] { 75, 20, 5 }, new int[] { 60, 30, 10 }, new int[] { 40, 40, 20 } },
 		};
+		// The shops that RoomObject serves as TYPE_SHOP: planes (12), weapons (13), custom parts (25), tools (26).
 		// {character id, flag bit needed to sit in the pub (0 = always)}
 		public static readonly long[][] SHOPCHARAS = {
-			new long[] { 12, 0L }, new long[] { 13, 1L << 19 }, new long[] { 25, FLAG_CUSTOM_SHOP }, new long[] { 26, 0L }, new long[] { 17, 1L << 42 },
+			new long[] { 12, 0L }, new long[] { 13, 1L << 19 }, new long[] { 25, FLAG_CUSTOM_SHOP }, new long[] { 26, 0L },
 		};
 		// The guests that RoomObject serves as TYPE_GUEST: the lottery (10), the floor editor (15,
 		// once the laboratory is allowed), paint (14, once a plane is bought), the power-up (11, once
@@ -154,8 +155,9 @@ namespace main
 			new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 }, new int[] { 1, 5, 0, 0, 0 },
 			new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 }, new int[] { 1, 6, 0, 0, 0 },
 			new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 }, new int[] { 1, 7, 0, 0, 0 },
-			// the small faces of the retry button (24) and of the result windows (25): no set
-			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
+			// the small faces of the retry button (24) and of the result windows (25), the pose of a
+			// skill learnt (26): no set
+			new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 }, new int[] { 1, -1, 0, 0, 0 },
 		};
 		// body seb ids of a set, by direction
 		public static readonly int[][] BODY_SETS = {
@@ -557,7 +559,7 @@ namespace main
 		public bool[] getAirplaneImproveInfo_buffer = new bool[8];
 		public Vector[] getAirplaneImproveInfo_result = { new Vector(), new Vector(), new Vector(), new Vector(), new Vector(), new Vector(), new Vector(), new Vector() };
 		public static int[] getCalendar_result = new int[8];
-		public static int[] getTimeElements_result = new int[4];
+		public static int[] getTimeElements_result = new int[5];
 		public static float[] getInscribedCircle_result = new float[3];
 		public static float[] getCircumscribedCircle_result = new float[3];
 		public static float[] getEscribedCircle_result = new float[3];
