@@ -131,8 +131,16 @@ namespace Game.Tests
 						return InMain() && App().Check(1L << 6);
 					}, 300));
 					Assert.Equal(data.StageData.STATE_CLEAR, App().stageData_[0].state_);
-					// the clear put the attack plane on sale and opened recruiting
-					Assert.True(WaitFor(() => App().airplaneData_[1].shopSale_));
+					// the clear put the attack plane on sale and opened recruiting (the guild's talk read first)
+					Assert.True(WaitFor(() =>
+					{
+						if (Top() is form.SubForm talk && talk.type_ == 0)
+						{
+							Key(UnityEngine.KeyCode.Return);
+							Thread.Sleep(40);
+						}
+						return App().airplaneData_[1].shopSale_;
+					}));
 					Assert.True(App().Check(4L));
 				}
 				finally

@@ -235,8 +235,10 @@ namespace Game.Tests
 		// the hangar's menu (the right soft key), then one of its entries
 		private static void OpenMenu(int y)
 		{
+			// a talk that the last step's event opened is read first
 			WaitUntil(() =>
 			{
+				ReadTalk();
 				Key(KeyCode.F2);
 				return Drawn("ｼｽﾃﾑ");
 			});
