@@ -126,6 +126,9 @@ namespace Game.Tests
 				TapObject(game.room.RoomObject.TYPE_FREE_MERCENARY);
 				CloseTalks();
 				Screen(TopIs(16));
+				// its left key lists the members (label 34)
+				Frames(5);
+				Screen(UnityEngine.Frame.Last.Any(d => d.EndsWith(" メンバー")));
 				TapLater(168, 227);
 				TapLater(90, 175);
 				Screen(WaitFor(() => App().members_.Size() == 2));
