@@ -95,6 +95,7 @@ namespace form
 								int[] initialPos = new int[4];
 								initialPos [2] = 2;
 								turnObjects_.AddElement (new object[]{initialPos, unit});
+								GetUnitOrderImage (unit, true);
 								entryMotionObj ++;
 							}
 						}

@@ -78,7 +78,8 @@ namespace form {
 		/// answered leave dialog leaves with the active unit (id 8) or the whole team (id 9), an
 		/// answered weapon choice (the action card) or skill choice (the skill card) starts the attack or the
 		/// skill; then the
-		/// battle steps once, or twice at 10 fps or less while it stays on top.
+		/// battle steps once, or twice at 10 fps or less while it stays on top, and the soft labels
+		/// are set for the state.
 		/// </summary>
 		public override bool Update() {
 			base.Update();
@@ -131,6 +132,9 @@ namespace form {
 				}
 				result = __update(i);
 			}
+			// as the field does each frame: the labels follow the command box (blank while its
+			// script runs, 状態 and 退却 when the command waits)
+			SetStateSoftLabel();
 			return result;
 		}
 
@@ -143,7 +147,8 @@ namespace form {
 
 		/// <summary>
 		/// The whole battle screen: the battle viewports in the battle state, otherwise the enemy
-		/// side with the friend side over its left part.
+		/// side with the friend side over its left part, the turn order and the status boxes;
+		/// then, as the field's HUD does, the command box (the cards and the battle messages).
 		/// </summary>
 		bool DynamicRender(Graphics g, Offscreen offscreen) {
 			if (!offscreen.IsEmpty && !IsActive()) {
@@ -151,18 +156,34 @@ namespace form {
 			}
 			if (state_ == STATE_BATTLE) {
 				DrawViewport(g);
-				return true;
-			}
-			g.SetColor(0, 0, 0);
-			g.FillRect(0, 0, view_.GetGameWidth(), view_.GetGameHeight());
-			if (offEnemy_ != null && !offEnemy_.IsEmpty) {
-				g.DrawImage(offEnemy_.Image, VIEW_X + VIEW_W - BORDERRIGHT_WIDTH, VIEW_Y, 0, 0, BORDERRIGHT_WIDTH, VIEW_H);
 			}
 			else {
-				RenderViewport(g, commandView_[1], VIEW_X + VIEW_W - BORDERRIGHT_WIDTH, VIEW_Y, false);
+				g.SetColor(0, 0, 0);
+				g.FillRect(0, 0, view_.GetGameWidth(), view_.GetGameHeight());
+				if (offEnemy_ != null && !offEnemy_.IsEmpty) {
+					g.DrawImage(offEnemy_.Image, VIEW_X + VIEW_W - BORDERRIGHT_WIDTH, VIEW_Y, 0, 0, BORDERRIGHT_WIDTH, VIEW_H);
+				}
+				else {
+					RenderViewport(g, commandView_[1], VIEW_X + VIEW_W - BORDERRIGHT_WIDTH, VIEW_Y, false);
+				}
+				if (offLeft_ != null && !offLeft_.IsEmpty) {
+					g.DrawImage(offLeft_.Image, VIEW_X, VIEW_Y, 0, 0, FRIENDVIEW_RIGHT, VIEW_H);
+				}
+				if (showTurnObjects_) {
+					DrawTurnOrder(g);
+				}
+				for (int i = 0; i < 2; i++) {
+					for (int j = 0; j < apdat_.statusBox_.Length; j++) {
+						game.StatusBox sb = apdat_.statusBox_[j];
+						sb.Draw(g, 0, 0, i, activeUnit_ != null && sb.unit_ == activeUnit_, -1, false);
+					}
+				}
 			}
-			if (offLeft_ != null && !offLeft_.IsEmpty) {
-				g.DrawImage(offLeft_.Image, VIEW_X, VIEW_Y, 0, 0, FRIENDVIEW_RIGHT, VIEW_H);
+			if (IsCmdBoxEnable()) {
+				cmdBox_.Draw(g, 0, VIEW_Y + VIEW_H);
+			}
+			else {
+				cmdBox_.Draw(g, 0, VIEW_Y + VIEW_H, false);
 			}
 			return true;
 		}
