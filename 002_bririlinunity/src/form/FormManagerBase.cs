@@ -236,8 +236,8 @@ namespace bririlin.unity.form
 		}
 
 		/// <summary>
-		/// One update: the input, then the top form's Init (when it was just pushed) or Update.
-		/// A form whose Init returns false is popped.
+		/// One update: the input, then the top form's Init (when it was just pushed) or Update,
+		/// then the Init of a form that update pushed. A form whose Init returns false is popped.
 		/// </summary>
 		public void Execute()
 		{
@@ -267,6 +267,9 @@ namespace bririlin.unity.form
 				}
 			}
 			Updated();
+			// a form pushed by this update is initialised before the frame is drawn: the forms
+			// under it read it when they draw (the battle reads the weapon window's list)
+			StartTopForm();
 		}
 
 		/// <summary>
