@@ -124,7 +124,7 @@ public class Fighter : GameObject
 	private const int SHOTV_ROTATE	= 7;
 	private const int SHOTV_INFLUENCE = 8;
 	private const int SHOTV_NUMBER	= 9;
-	private const int SHOTV_WAIT	= 10;
+	private const int SHOTV_SET		= 10;
 	private const int SHOTV_END		= 11;
 
 	// propeller frame when stopped
@@ -2849,7 +2849,7 @@ public class Fighter : GameObject
 		int[][] points = GetShotPoints(parts, caction);
 		int frame = AppData.ClampMin(chargeWait, 0);
 		int number = 0;
-		while (number < bullets) {
+		for (int set = 0; number < bullets; set++) {
 			Vector[] wall = new Vector[points.Length];
 			for (int g = 0; g < wall.Length; g++) {
 				wall[g] = new Vector();
@@ -2867,7 +2867,7 @@ public class Fighter : GameObject
 				value[SHOTV_ROTATE] = 0;
 				value[SHOTV_INFLUENCE] = 100;
 				value[SHOTV_NUMBER] = number;
-				value[SHOTV_WAIT] = shotWait;
+				value[SHOTV_SET] = set;
 				wall[g].AddElement(new object[] { value, new object[] { targets[number % targets.Length] } });
 			}
 			shotScriptGroup_.AddElement(wall);
@@ -2904,7 +2904,7 @@ public class Fighter : GameObject
 					object[] arg = (object[])os[1];
 					FieldUnit unit = arg == null ? null : (FieldUnit)arg[0];
 					Fighter target = unit == null ? null : unit.fighter_;
-					Shot(target, new Fighter[] { target }, skill, parts, value[SHOTV_X], value[SHOTV_Y], value[SHOTV_H], value[SHOTV_DEPTH], value[SHOTV_DIR], value[SHOTV_ROTATE], value[SHOTV_INFLUENCE], value[SHOTV_NUMBER], 0, value[SHOTV_WAIT]);
+					Shot(target, new Fighter[] { target }, skill, parts, value[SHOTV_X], value[SHOTV_Y], value[SHOTV_H], value[SHOTV_DEPTH], value[SHOTV_DIR], value[SHOTV_ROTATE], value[SHOTV_INFLUENCE], value[SHOTV_NUMBER], 0, value[SHOTV_SET]);
 				}
 			}
 		}
@@ -2928,8 +2928,8 @@ public class Fighter : GameObject
 	/// <param name="influence">damage influence (%)</param>
 	/// <param name="number">bullet number</param>
 	/// <param name="delay">delay before the hit</param>
-	/// <param name="wait">wait until the next bullet</param>
-	public Bullet Shot (Fighter target, Fighter[] targets, SkillData skill, Parts parts, int x, int y, int h, int depth, int dir, int rotate, int influence, int number, int delay, int wait)
+	/// <param name="set">volley (set) the bullet belongs to: the battle view lays its bullets out per set</param>
+	public Bullet Shot (Fighter target, Fighter[] targets, SkillData skill, Parts parts, int x, int y, int h, int depth, int dir, int rotate, int influence, int number, int delay, int set)
 	{
 		float scale = scale_ / 100f;
 		float sign = IsFlip() ? -1f : 1f;
@@ -2957,7 +2957,7 @@ public class Fighter : GameObject
 			return null;
 		}
 		bullet.shotCount_ = number;
-		bullet.shotSet_ = wait;
+		bullet.shotSet_ = set;
 		bullet.hitFrame_ += delay;
 		SetBulletAttackInfo(0, bullet, parts, cact);
 		return bullet;
