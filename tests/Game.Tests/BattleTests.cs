@@ -39,6 +39,11 @@ namespace Game.Tests
 			return UnityEngine.Frame.Last.Any(d => d.StartsWith("text") && d.EndsWith(" " + text));
 		}
 
+		private static bool Shown(string part)
+		{
+			return UnityEngine.Frame.Last.Any(d => d.StartsWith("text") && d.Contains(part));
+		}
+
 		private static BattleForm Battle()
 		{
 			return App().frmBattle_;
@@ -179,7 +184,119 @@ namespace Game.Tests
 				Enter();
 				Assert.Same(Battle(), Forms().GetTopForm());
 				Until(() => Battle().state_ == BattleForm.STATE_BATTLE, 100);
+				// the full battle view lays the shot out and its bullet reaches the enemy
+				Until(() => Shown("のダメージ") || Shown("全て回避した") || Shown("損傷なし"), 600);
 			});
+		}
+
+		[Fact]
+		public void TheBattleScreenShowsTheCommandBoxAndTheStatusBoxes()
+		{
+			MeetTheRaid(apdat =>
+			{
+				// drawn into the battle's offscreen as the field's HUD is: the commands, the
+				// question and the team mate's box under its short name
+				Assert.True(Drawn("戦闘") && Shown("はどうする？"), string.Join("|", UnityEngine.Frame.Last.Where(d => d.StartsWith("text"))));
+				Assert.True(Drawn("副長"));
+			});
+		}
+
+		[Fact]
+		public void TheRightSoftKeyLeavesTheBattle()
+		{
+			MeetTheRaid(apdat =>
+			{
+				Assert.True(Drawn("状態") && Drawn("退却"));
+				Play.Tap(180, 265);
+				SortieTests.Frames(10);
+				// no one else to fight on: the whole team leaves and the sortie ends
+				Assert.True(Shown("戦闘から離脱し、"));
+				Enter();
+				Until(() => Battle().battleResult_ == BattleForm.RES_DRAW, 300);
+			});
+		}
+
+		[Fact]
+		public void TheWeaponWindowIsDrawnInTheFrameThatOpensIt()
+		{
+			MeetTheRaid(apdat =>
+			{
+				for (int c = 0; c < apdat.cards_.Size(); c++)
+				{
+					((game.Card)apdat.cards_.ElementAt(c)).type_ = game.Card.TYPE_ACTION;
+				}
+				Enter();
+				// the action card is played in this frame's update; the battle under the window
+				// reads the window's list when the frame is drawn
+				UnityEngine.Input.SetKey(UnityEngine.KeyCode.Return, true);
+				SortieTests.Frames(1);
+				UnityEngine.Input.SetKey(UnityEngine.KeyCode.Return, false);
+				// the frame is drawn to its end: the window's soft label comes after the forms
+				Assert.Equal(SubForm.TYPE_ARMS_SELECT, ((SubForm)Forms().GetTopForm()).type_);
+				Assert.True(Drawn("戻る"));
+				SortieTests.Frames(1);
+			});
+		}
+
+		[Fact]
+		public void TheTrainersMachineGunLeavesItsCompatibilityPlain()
+		{
+			MeetTheRaid(apdat =>
+			{
+				// the gun's air/ground use is its own: the plane fights at 100% either way
+				Assert.Equal(100, Leader().fighter_.GetStatus(game.Fighter.STATUS_TO_AIR));
+				Assert.Equal(100, Leader().fighter_.GetStatus(game.Fighter.STATUS_TO_GROUND));
+			});
+		}
+
+		/// <summary>
+		/// The first stage cleared at once (a two-cell card onto the goal): the adventure result,
+		/// the rank-up and the town's growth show their figures, the money goes up, and the first
+		/// clear finds the desert (the new-field screen).
+		/// </summary>
+		[Fact]
+		public void TheFirstClearShowsTheResultsAndANewArea()
+		{
+			string url = Config.NUMB_SERVER;
+			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
+			{
+				Config.NUMB_SERVER = server.Url;
+				UnityEngine.GameObject go = SortieTests.StartNewGame();
+				try
+				{
+					long money = (long)App().save_.lngs[1];
+					SortieTests.DepartToTheField();
+					((game.Card)App().cards_.ElementAt(0)).value_ = 2;
+					Enter(20);
+					Enter(20);
+					for (int i = 0; i < 2; i++)
+					{
+						SortieTests.Key(UnityEngine.KeyCode.RightArrow);
+						SortieTests.Frames(15);
+					}
+					Enter(100);
+					System.Collections.Generic.HashSet<string> seen = new System.Collections.Generic.HashSet<string>();
+					for (int i = 0; i < 300 && !Shown("発見しました"); i++)
+					{
+						foreach (string d in UnityEngine.Frame.Last.Where(d => d.StartsWith("text")))
+						{
+							seen.Add(d.Substring(d.IndexOf(' ', 5) + 1));
+						}
+						Enter(15);
+					}
+					Assert.True(Shown("砂漠を"), string.Join("|", seen));
+					// the adventure result's figures, the rank-up and the town's growth
+					Assert.True(seen.Contains("1 ﾀｰﾝ") && seen.Contains("66.66%") && seen.Contains("300円"), string.Join("|", seen));
+					Assert.Contains("階級が0から1に上がった！", seen);
+					Assert.Contains("3.50%", seen);
+					Assert.True((long)App().save_.lngs[1] > money);
+				}
+				finally
+				{
+					SortieTests.Quit(go);
+					Config.NUMB_SERVER = url;
+				}
+			}
 		}
 
 		[Fact]
