@@ -220,6 +220,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FieldsStateKeyOpensTheStatusList()
+		{
+			SortieTests.DepartToTheField();
+			// the left soft key (状態): the whole list is drawn, up to the soft keys after it
+			Key(KeyCode.F1);
+			WaitUntil(() => Top() is SubForm list && list.type_ == SubForm.TYPE_FIGHTER_STATUS_LIST && Drawn("誰の状態を見ますか"));
+			Assert.True(Drawn("戻る"), string.Join("\n", Frame.Last));
+			FormManager.GetInstance().Pop(Top());
+			FormManager.GetInstance().ChangeCurrentForm(App().frmGame_, false);
+		}
+
+		[Fact]
 		public void TrialBoardsPersonStartsTheTasks()
 		{
 			TalkTo(game.room.RoomObject.TYPE_TRIAL);

@@ -1454,10 +1454,14 @@ namespace main
 		// Icons
 
 		/// <summary>
-		/// Icon of an enchant: its skill's icon (resCom_ seb 70), else its item's icon.
+		/// Icon of an enchant: its skill's icon (resCom_ seb 70), else its item's icon; none for
+		/// an empty slot (null: 機体の状態一覧 passes its slots past the last enchant).
 		/// </summary>
 		public void DrawEnchantIcon(Graphics g, int x, int y, Fighter.Enchant enchant)
 		{
+			if (enchant == null) {
+				return;
+			}
 			if (enchant.skillId_ != -1) {
 				resCom_.DrawSeb(g, x, y, 70, skillData_[enchant.skillId_].icon_);
 			} else if (enchant.itemId_ != -1) {
