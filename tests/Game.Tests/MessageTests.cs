@@ -167,6 +167,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void JobChangeOfTheCommandMenuTellsItsLevel()
+		{
+			// the pilot page's 選択: 転職する, not open to a 戦闘機乗り below level 10, says from
+			// which level it is
+			data.Character leader = App().GetLeader();
+			int job = leader.job_;
+			leader.job_ = 1;
+			try
+			{
+				form.SubForm menu = new form.SubForm(form.SubForm.TYPE_CHARA_COMMAND_MENU, 0, 250);
+				menu.chara_ = leader;
+				App().Push(menu);
+				WaitUntil(() => Drawn("転職する"));
+				Key(KeyCode.Return);
+				WaitUntil(() => Drawn("10レベルで転職出来ます"));
+			}
+			finally
+			{
+				leader.job_ = job;
+			}
+		}
+
+		[Fact]
 		public void HireAnnouncementDrawsAndCloses()
 		{
 			form.SubForm employ = new form.SubForm(form.SubForm.TYPE_EMPLOY);

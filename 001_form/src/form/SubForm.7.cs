@@ -3940,7 +3940,7 @@ namespace form
                             {
                                 return this.Push(MyFormBase.LT("これ以上転職出来ません"));
                             }
-                            return this.Push(MyFormBase.LT("", (long)level));
+                            return this.Push(MyFormBase.LT("<0>レベルで転職出来ます", (long)level));
                         }
                         return this.Pop(44);
                     }
