@@ -190,6 +190,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ExpiredContractEndsWithItsKey()
+		{
+			// the free mercenary, hired, his sorties flown: the expiry screen's right key ends it
+			data.Character chara = App().characters_[(int)App().save_.ints[91]];
+			App().Employ(chara);
+			chara.sortieCount_ = chara.GetSortieMax();
+			form.SubForm expired = new form.SubForm(form.SubForm.TYPE_MERCENARY_EXPIRED);
+			expired.chara_ = chara;
+			App().Push(expired);
+			WaitUntil(() => Drawn("契約終了"));
+			Key(KeyCode.F2);
+			WaitUntil(() => Top() != expired);
+			Assert.False(App().members_.Contains(chara));
+		}
+
+		[Fact]
 		public void HireAnnouncementDrawsAndCloses()
 		{
 			form.SubForm employ = new form.SubForm(form.SubForm.TYPE_EMPLOY);

@@ -1618,6 +1618,8 @@ namespace main
 			labels[10] = "上位";
 			labels[19] = "終了";
 			labels[29] = "退却";
+			// the right key of a mercenary's expired contract (SubForm 87) ends it
+			labels[35] = "契約終了";
 			// the field's left key opens 機体の状態一覧 (SubForm 93)
 			labels[37] = "状態";
 			labels[39] = "撮影";
