@@ -1456,10 +1456,14 @@ namespace main
 		// Icons
 
 		/// <summary>
-		/// Icon of an enchant: its skill's icon (resCom_ seb 70), else its item's icon.
+		/// Icon of an enchant: its skill's icon (resCom_ seb 70), else its item's icon; none for
+		/// an empty slot (null: 機体の状態一覧 passes its slots past the last enchant).
 		/// </summary>
 		public void DrawEnchantIcon(Graphics g, int x, int y, Fighter.Enchant enchant)
 		{
+			if (enchant == null) {
+				return;
+			}
 			if (enchant.skillId_ != -1) {
 				resCom_.DrawSeb(g, x, y, 70, skillData_[enchant.skillId_].icon_);
 			} else if (enchant.itemId_ != -1) {
@@ -1621,6 +1625,8 @@ namespace main
 			labels[34] = "メンバー";
 			labels[35] = "解約";
 			labels[29] = "退却";
+			// the right key of a mercenary's expired contract (SubForm 87) ends it
+			labels[35] = "契約終了";
 			// the field's left key opens 機体の状態一覧 (SubForm 93)
 			labels[37] = "状態";
 			labels[39] = "撮影";
