@@ -1619,14 +1619,12 @@ namespace main
 			labels[9] = "自分";
 			labels[10] = "上位";
 			labels[19] = "終了";
-			// the applicants' list ends the recruiting (20); a contract's list of members (34); a
-			// contract not renewed (35)
+			// the applicants' list ends the recruiting (20); a contract's list of members (34); the
+			// right key of a mercenary's expired contract (SubForm 87) ends it (35)
 			labels[20] = "募集終了";
 			labels[34] = "メンバー";
-			labels[35] = "解約";
-			labels[29] = "退却";
-			// the right key of a mercenary's expired contract (SubForm 87) ends it
 			labels[35] = "契約終了";
+			labels[29] = "退却";
 			// the field's left key opens 機体の状態一覧 (SubForm 93)
 			labels[37] = "状態";
 			labels[39] = "撮影";
