@@ -557,7 +557,7 @@ namespace main
 		public bool[] getAirplaneImproveInfo_buffer = new bool[8];
 		public Vector[] getAirplaneImproveInfo_result = { new Vector(), new Vector(), new Vector(), new Vector(), new Vector(), new Vector(), new Vector(), new Vector() };
 		public static int[] getCalendar_result = new int[8];
-		public static int[] getTimeElements_result = new int[4];
+		public static int[] getTimeElements_result = new int[5];
 		public static float[] getInscribedCircle_result = new float[3];
 		public static float[] getCircumscribedCircle_result = new float[3];
 		public static float[] getEscribedCircle_result = new float[3];
