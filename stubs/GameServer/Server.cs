@@ -239,6 +239,7 @@ namespace GameServer
 				Users[friendId] = user = new JsonObject();
 			}
 			user["key"] = key;
+			user["pid"] = Str(q, "pid");
 			return new JsonObject { ["friendId"] = friendId };
 		}
 
@@ -271,7 +272,8 @@ namespace GameServer
 			return table;
 		}
 
-		// a column of a row: its friend id, number, owner's name or the value kept
+		// a column of a row: its friend id, number, owner's name, owner's game (pid), whether the
+		// owner has registered with the friends (reg_friend), or the value kept
 		private string Column(string rowKey, JsonObject row, string column)
 		{
 			string[] id = rowKey.Split(':');
@@ -280,6 +282,8 @@ namespace GameServer
 				case "friendid": return id[0];
 				case "number": return id[1];
 				case "t_user.name": return UserName(id[0]);
+				case "pid": return Users[id[0]] is JsonObject user ? Str(user, "pid") : null;
+				case "reg_friend": return UserName(id[0]) == null ? "0" : "1";
 			}
 			return Str(row, column);
 		}
@@ -328,7 +332,9 @@ namespace GameServer
 			return new JsonObject { ["records"] = answers };
 		}
 
-		// the rows of table matching where ("a=1, b!=2"; a missing column counts as 0)
+		private static readonly Regex TERM = new Regex("^\\s*([A-Za-z_][A-Za-z_0-9.]*)\\s*(!=|<=|>=|=|<|>)\\s*(.*?)\\s*$");
+
+		// the rows of table matching where ("a=1, b!=2, c<=3"; a missing column counts as 0)
 		private List<KeyValuePair<string, JsonObject>> Rows(string tableName, string where)
 		{
 			List<KeyValuePair<string, JsonObject>> rows = new List<KeyValuePair<string, JsonObject>>();
@@ -337,16 +343,22 @@ namespace GameServer
 				bool match = true;
 				foreach (string term in (where ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 				{
-					bool not = term.Contains("!=");
-					string[] kv = term.Split(new[] { not ? "!=" : "=" }, 2, StringSplitOptions.None);
-					if (kv.Length != 2)
+					Match m = TERM.Match(term);
+					if (!m.Success)
 					{
 						continue;
 					}
-					string value = Column(r.Key, (JsonObject)r.Value, kv[0].Trim()) ?? "0";
-					if ((value == kv[1].Trim()) == not)
+					string value = Column(r.Key, (JsonObject)r.Value, m.Groups[1].Value) ?? "0";
+					string op = m.Groups[2].Value, wanted = m.Groups[3].Value;
+					long a = Num(value), b = Num(wanted);
+					switch (op)
 					{
-						match = false;
+						case "=": match &= value == wanted; break;
+						case "!=": match &= value != wanted; break;
+						case "<=": match &= a <= b; break;
+						case ">=": match &= a >= b; break;
+						case "<": match &= a < b; break;
+						case ">": match &= a > b; break;
 					}
 				}
 				if (match)
@@ -377,7 +389,8 @@ namespace GameServer
 		{
 			string key = Str(q, "key");
 			long center = Num(Str(q, "center")), min = Num(Str(q, "min")), max = Num(Str(q, "max"));
-			List<KeyValuePair<string, JsonObject>> rows = Rows(Str(q, "table"), Str(q, "where"))
+			List<KeyValuePair<string, JsonObject>> all = Rows(Str(q, "table"), Str(q, "where"));
+			List<KeyValuePair<string, JsonObject>> rows = all
 				.Where(r => { long v = Num(Column(r.Key, r.Value, key)); return v >= min && v <= max; }).ToList();
 			string order = Str(q, "order");
 			if (!string.IsNullOrEmpty(order))
@@ -394,6 +407,12 @@ namespace GameServer
 				rows = rows.OrderBy(r => Math.Abs(Num(Column(r.Key, r.Value, key)) - center)).ToList();
 			}
 			int limit = (Str(q, "limit") ?? "").Split(',').Sum(n => (int)Num(n));
+			if (Str(q, "mode") == "2")
+			{
+				// mode 2 (the arena's opponents): too few in min..max are made up with the rows
+				// nearest to center outside it
+				rows.AddRange(all.Except(rows).OrderBy(r => Math.Abs(Num(Column(r.Key, r.Value, key)) - center)).Take(Math.Max(0, limit - rows.Count)));
+			}
 			JsonArray records = new JsonArray();
 			foreach (KeyValuePair<string, JsonObject> row in rows.Take(limit))
 			{

@@ -32,7 +32,7 @@ namespace form {
 	/// Last step of the draw chain (_draw ... _draw5a): the kinds that have no layout there, each
 	/// drawn from what its update reads, in the manner of their neighbours (the rank-up and
 	/// repair windows, the skill list). The others (the medal dialog, and the net, store, lobby,
-	/// arena, minstrel, trunk, compose, contact and debug screens) show their text_ in a message
+	/// minstrel, trunk, compose, contact and debug screens) show their text_ in a message
 	/// window, with their choice buttons when they have them.
 	/// </summary>
 	private void Draw6(Graphics g)
@@ -94,6 +94,22 @@ namespace form {
 			return;
 		case TYPE_BELL_EXEC:
 			DrawAnnounce(g, LT("鐘"), LT("鐘を鳴らしました\nレベル <0> → <1>", qlist1_[0][0] + "\t" + qlist1_[0][1]));
+			return;
+		case TYPE_ARENA:
+		case TYPE_ARENA_REVANGE:
+			DrawArena(g);
+			return;
+		case TYPE_ARENA_LOG:
+			// page 0: the fights (ary1_), page 1: the ranking the update fetches
+			if (page_ == 0)
+			{
+				DrawRows(g, LT("対戦履歴"), ary1_.Size(), 4, true, i => ((game.ArenaLog)ary1_.ElementAt(i)).teamName_, i => LT(((game.ArenaLog)ary1_.ElementAt(i)).result_ == 1 ? "勝利" : "敗北"), null);
+			}
+			else
+			{
+				DrawRows(g, LT("ランキング"), arenaRanking_[0].Length, 7, true, i => arenaRanking_[0][i].rank_ + " " + arenaRanking_[0][i].teamName_, i => Comma(arenaRanking_[0][i].score_), null);
+			}
+			DrawPages(g, 2);
 			return;
 		case TYPE_ARENA_RESULT:
 			DrawAnnounce(g, LT("対戦結果"), LT(value1_ == 1 ? "勝利!!\nスコア <0>" : "敗北…\nスコア <0>", value2_));
@@ -245,7 +261,7 @@ namespace form {
 	// A list as the skill list draws it: showMax rows from scrollValue_ (select: the row at
 	// select_ marked, a row tap picks it), a value at the right of each row, the scroll bar, and
 	// under a ruled line the explanation of the chosen row.
-	private void DrawRows(Graphics g, string title, int num, int showMax, bool select, System.Func<int, string> name, System.Func<int, string> value, string explain)
+	private int[] DrawRows(Graphics g, string title, int num, int showMax, bool select, System.Func<int, string> name, System.Func<int, string> value, string explain)
 	{
 		int[] rect = DrawWindow(g, 218, 60 + showMax * 20 + (explain != null ? 30 : 0), title, 8, 24, 21 + (explain != null ? 30 : 0), 4);
 		int x = rect[9] + 10;
@@ -279,6 +295,24 @@ namespace form {
 			g.SetColor(AppData.COLOR_RULED_LINE);
 			g.DrawLine(rect[9] + 2, y, rect[7] - 2, y, 1);
 			TextLayout.Draw(g, explain, x, y + 4, rect[7] - 10 - x, 26, Graphics.GetColorOfRGB(30, 30, 30), 0, 0);
+		}
+		return rect;
+	}
+
+	// The arena's opponent on page_ (its pilots, its team, rank and score), then the choices its
+	// update takes with left, right and OK: 挑戦する (select_ 0) and 次の相手 (1).
+	private void DrawArena(Graphics g)
+	{
+		game.ArenaTeam team = arenaTeams_ != null && page_ < arenaTeams_.Length ? arenaTeams_[page_] : null;
+		int num = team != null && team.exist_ ? team.pilots_.Length : 0;
+		int[] rect = DrawRows(g, LT("アリーナ"), num, 3, false, i => team.pilots_[i].name_, i => LT("Lv<0>", team.pilots_[i].level_),
+			team == null ? LT("対戦相手がいません") : LT("<0>\nランク<1>  スコア<2>", team.teamName_ + "\t" + team.teamRank_ + "\t" + team.score_));
+		string[] choices = { LT("挑戦する"), LT("次の相手") };
+		for (int i = 0; i < choices.Length; i++)
+		{
+			g.SetColor(30, 30, 30);
+			int[] r = DrawCommand(g, choices[i], rect[9] + rect[10] / 4 + rect[10] / 2 * i, rect[2] + 8, 2, select_ == i, 6, select_ == i);
+			surface.GameView.AddTouch(g, 2, r[0], r[1], r[2], r[3], 131072 | i, bririlin.unity.surface.TouchOption.Create(2));
 		}
 	}
 

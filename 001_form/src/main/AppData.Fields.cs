@@ -1619,6 +1619,8 @@ namespace main
 			labels[39] = "撮影";
 			labels[42] = "選択";
 			labels[51] = "情報";
+			// the arena's left key opens its log at the ranking page
+			labels[54] = "ランキング";
 			return labels;
 		}
 	}

@@ -37,6 +37,9 @@ namespace main
 			this.resHead_ = LoadResource("head", ResourceManager.KIND_IMAGE | ResourceManager.KIND_SEB);
 			this.resCap_ = LoadResource("cap", ResourceManager.KIND_IMAGE | ResourceManager.KIND_SEB);
 			this.resSound_ = LoadResource("sound", ResourceManager.KIND_SOUND);
+			// the medal shop's pictures, from the store's own file (as its forms load it)
+			this.resBilling_ = new ResourceManager(null, null, null, null, null, null, null).SetRecordNameBits(0);
+			this.resBilling_.Load(bririlin.unity.io.Storage.Read(3, false, "billing.dat"), 3);
 		}
 
 		private static ResourceManager LoadResource(string name, int kinds)

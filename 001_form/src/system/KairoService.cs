@@ -83,7 +83,8 @@ namespace system
 		/// <summary>
 		/// Rows of table whose columns match where ("a=1, b!=2"), whose key column is within
 		/// min..max, nearest to center first (or in order, "column DESC"), at most limit
-		/// ("n" or "n,m": n before center and m after); with the columns asked for.
+		/// ("n" or "n,m": n before center and m after; mode 2 makes up too few with the rows nearest
+		/// to center outside min..max); with the columns asked for.
 		/// </summary>
 		public GameDataRecord[] ConnectGameDataSearch(string table, string columns, string where, string order, string key, long center, long min, long max, string limit, int mode)
 		{

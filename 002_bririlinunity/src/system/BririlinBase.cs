@@ -9,7 +9,7 @@ namespace bririlin.unity.system {
 	/// The player's account on the game's server: the friend id, game data rows, payments and
 	/// access counts. The service classes extend it; the instance made last is the one
 	/// GetInstance gives. Requests (Http, JSON bodies):
-	///   account/connect {key, friendId} -> {friendId}
+	///   account/connect {key, friendId, pid} -> {friendId}
 	///   gamedata {table, records: [GameDataRecord]} -> {records: [{exist, values}]}
 	///   payment/add {friendId, productId, orderId, token, value, count, test} -> {}
 	///   payment/money {friendId} -> {money}
@@ -76,6 +76,7 @@ namespace bririlin.unity.system {
 			JsonObject body = new JsonObject();
 			body["key"] = key ?? GetKey();
 			body["friendId"] = self.friendId_;
+			body["pid"] = bririlin.common.cfg.Config.PID;
 			JsonObject answer = Request("account/connect", body);
 			if (answer["friendId"] != null) {
 				self.friendId_ = answer["friendId"].ToString();
