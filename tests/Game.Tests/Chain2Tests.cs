@@ -11,8 +11,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// After the first clear, by play from a new game through Main: the second sortie and its
-	/// helper's estimate, team registration and friends (event 701), then rank 2 (event 703): the
-	/// medal shop and its offers, the arena and its ranking.
+	/// helper's estimate, team registration and friends (event 701), the medal store, then rank 2
+	/// (event 703): the medal shop and its offers, the arena and its ranking.
 	/// </summary>
 	[Collection("Engine")]
 	public class Chain2Tests
@@ -174,6 +174,18 @@ namespace Game.Tests
 					Expect(() => Shows("チーム『翼の会") && Shows("を登録"));
 					Assert.True(system.friend.MyFriend.GetInstance().CheckRegistFriend());
 					PlayUntil(Idle);
+
+					// before rank 2 the medal "+" opens the medal store: its row opens the medals on sale
+					Tap(135, 30);
+					Expect(() => TopType() == form.SubForm.TYPE_MEDAL_SHOP2 && Shows("メダルを買う"));
+					Thread.Sleep(350);
+					Key(KeyCode.Return);
+					Expect(() => ((form.SubForm)Top()).page_ == 1);
+					Expect(() =>
+					{
+						Tap(180, 265);
+						return WaitFor(Idle, 20);
+					});
 
 					// 草原2 again: rank 2, event 703
 					Sortie(102, () => App().Check(1L << 48) && Idle());
