@@ -154,10 +154,10 @@ namespace Game.Tests
 					PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
 					Sortie(102, () => App().Check(1L << 6) && Idle());
 
-					// 草原2 with the helper: its estimate and bonus (313), the area cleared, event
+					// 草原2 (below 砂漠, found by the first clear) with the helper: its estimate and bonus (313), the area cleared, event
 					// 701's talk, then team registration (42,3) with plane 89
 					long money = (long)App().save_.lngs[1];
-					Sortie(102, () => TopType() == form.SubForm.TYPE_TEAM_REGIST);
+					Sortie(128, () => TopType() == form.SubForm.TYPE_TEAM_REGIST);
 					Assert.Equal(data.StageData.STATE_CLEAR, App().stageData_[1].state_);
 					Assert.True((long)App().save_.lngs[1] > money + 450);
 					// the name row (the form takes taps a moment after it opens)
@@ -188,7 +188,7 @@ namespace Game.Tests
 					});
 
 					// 草原2 again: rank 2, event 703
-					Sortie(102, () => App().Check(1L << 48) && Idle());
+					Sortie(128, () => App().Check(1L << 48) && Idle());
 					Assert.True(App().Check(1L << 42));
 
 					// the medal "+": ワイロ商会 draws through (its pictures loaded), its offers page
