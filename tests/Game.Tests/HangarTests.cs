@@ -297,6 +297,8 @@ namespace Game.Tests
 			TapChara(CAPTAIN, TYPE_FREE_MERCENARY, "傭兵の契約");
 			// 契約する, then yes
 			Tap(168, 227);
+			WaitUntil(() => Drawn("はい"));
+			Thread.Sleep(350);
 			Frames(3);
 			Tap(90, 175);
 			WaitUntil(() => IsMember(CAPTAIN));
