@@ -1,0 +1,193 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using bririlin.common.cfg;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Play;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Floors by play from a new game through Main: the guild met after the first clear finds the
+	/// 工房 (740) and seats the floor editor; a 工房 built (a medal makes it at once) runs event
+	/// 702: analysis and technology, the 研究所 and an item to analyse.
+	/// </summary>
+	[Collection("Engine")]
+	public class FloorChainTests
+	{
+		private static main.AppData App()
+		{
+			return main.AppData.GetInstance();
+		}
+
+		private static bririlin.unity.form.FormBase Top()
+		{
+			return form.FormManager.GetInstance().GetTopForm();
+		}
+
+		private static int TopType()
+		{
+			return Top() is form.SubForm s ? s.type_ : -1;
+		}
+
+		private static bool Shows(string text)
+		{
+			return Frame.Last.Any(l => l.Contains(text));
+		}
+
+		private static bool WaitFor(Func<bool> done, int frames = 600)
+		{
+			for (int i = 0; i < frames; i++)
+			{
+				Frames(1);
+				if (done())
+				{
+					return true;
+				}
+				Thread.Sleep(5);
+			}
+			return false;
+		}
+
+		private static void Expect(Func<bool> done)
+		{
+			Assert.True(WaitFor(done), "the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop: " + Top());
+		}
+
+		private static bool Idle()
+		{
+			return Top() == App().frmGame_ && form.FormManager.GetInstance().GetFormsNum() == 1;
+		}
+
+		// OK until done (talks, notices, the field's turns: a move to the right)
+		private static void PlayUntil(Func<bool> done)
+		{
+			Assert.True(WaitFor(() =>
+			{
+				if (!done() && !Idle())
+				{
+					if (Top() == App().frmField_ && App().frmField_.state_ == form.FieldForm.STATE_MOVE_SELECT)
+					{
+						Key(KeyCode.RightArrow);
+						Frames(15);
+					}
+					Key(KeyCode.Return);
+					Thread.Sleep(40);
+				}
+				return done();
+			}, 2500), "the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop: " + Top());
+		}
+
+		private static void TapLater(float x, float y)
+		{
+			Thread.Sleep(350);
+			Tap(x, y);
+			Frames(5);
+		}
+
+		// the seated guest
+		private static void TapGuest()
+		{
+			game.room.RoomObject o = null;
+			for (int i = 0; i < App().pubObjects_.Size() && o == null; i++)
+			{
+				game.room.RoomObject each = (game.room.RoomObject)App().pubObjects_.ElementAt(i);
+				o = each.type_ == game.room.RoomObject.TYPE_GUEST ? each : null;
+			}
+			Assert.NotNull(o);
+			int[] r = o.GetBoundRect();
+			int[] cam = App().frmGame_.cam_[0];
+			TapLater(o.GetX() + r[0] + r[2] / 2 - cam[0], o.GetY() - o.GetH() + r[1] + r[3] / 2 - cam[1] + form.GameForm.VIEW_Y);
+		}
+
+		// the floor build: a free room of the floor editor, the 工房's page (RIGHT), 次へ
+		private static void ChooseWorkshop(float x, string cost)
+		{
+			TapLater(x, 182);
+			Expect(() => TopType() == form.SubForm.TYPE_CREATE_FLOOR_SELECT);
+			Thread.Sleep(350);
+			Key(KeyCode.RightArrow);
+			Expect(() => Shows(" 工房") && Shows(" " + cost));
+			TapLater(109, 208);
+		}
+
+		[Fact]
+		public void TheGuildFindsTheWorkshopAndItsBuildOpensAnalysis()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "floors-" + Guid.NewGuid().ToString("N"));
+			UnityEngine.Application.persistentDataPath = dir;
+			bririlin.unity.io.RecordStore.Setup();
+			string url = Config.NUMB_SERVER;
+			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			{
+				Config.NUMB_SERVER = server.Url;
+				GameObject go = new GameObject("Main");
+				go.AddComponent<main.Main>();
+				try
+				{
+					// a new game; 探検 with no plane hands over a T-1; 草原1 cleared
+					Frames(85);
+					Tap(150, 87);
+					bririlin.unity.native.BririlinPlugin.FinishFepPanel("隊長", true);
+					Frames(3);
+					Tap(120, 205);
+					Frames(5);
+					Tap(120, 226);
+					Frames(5);
+					Tap(80, 160);
+					Assert.True(WaitFor(() => App().CheckAlreadyEvent(100), 3000));
+					PlayUntil(Idle);
+					TapLater(180, 265);
+					TapLater(40, 44);
+					PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
+					TapLater(40, 44);
+					TapLater(126, 102);
+					TapLater(91, 208);
+					PlayUntil(() => App().CheckAlreadyEvent(750) && Idle());
+
+					// the guild's welcome (239): the 工房 is found (740) with a medal, the floor editor sits
+					TapGuest();
+					PlayUntil(() => App().CheckAlreadyEvent(740) && Idle());
+					Assert.Equal(1, App().floorData_[2].haveNum_);
+					Assert.Equal(15, (int)App().save_.ints[64]);
+					TapGuest();
+					Expect(() => TopType() == form.SubForm.TYPE_FLOOR_EDIT);
+
+					// a 工房: its build with the medal takes no time
+					long money = (long)App().save_.lngs[1];
+					ChooseWorkshop(66, "1,000円");
+					Expect(() => TopType() == form.SubForm.TYPE_BUILD_CONFIRM);
+					Key(KeyCode.RightArrow);
+					Expect(() => Shows(" 0SEC"));
+					TapLater(109, 185);
+					TapLater(80, 176);
+					Expect(() => App().hangar_.GetFloorNum(2, true) == 1 && TopType() == form.SubForm.TYPE_FLOOR_EDIT && ((form.SubForm)Top()).mode_ == 0);
+					Assert.Equal(money - 1000, (long)App().save_.lngs[1]);
+
+					// no 工房 left in stock: the message, 了解, back on the build screen
+					ChooseWorkshop(151, "2,000円");
+					Expect(() => Shows("在庫がありません"));
+					TapLater(109, 171);
+					Expect(() => TopType() == form.SubForm.TYPE_CREATE_FLOOR_SELECT && !Shows("在庫がありません"));
+
+					// back in the pub, event 702: analysis, the 研究所 and an item to analyse
+					TapLater(180, 265);
+					TapLater(180, 265);
+					PlayUntil(() => App().CheckAlreadyEvent(702) && Idle());
+					Assert.True(App().Check(1L << 12));
+					Assert.Equal(1, App().floorData_[3].haveNum_);
+					Assert.True(App().itemData_[21].GetStock() > 0);
+				}
+				finally
+				{
+					UnityEngine.Object.Destroy(go);
+					UnityEngine.Engine.Frame();
+					form.FormManager.GetInstance().RemoveAllForms();
+					Config.NUMB_SERVER = url;
+				}
+			}
+		}
+	}
+}
