@@ -139,10 +139,15 @@ namespace Game.Tests
 					Tap(80, 160);
 					Assert.True(WaitFor(() => App().CheckAlreadyEvent(100), 3000));
 					PlayUntil(Idle);
-					TapLater(180, 265);
+					Expect(() =>
+					{
+						Tap(180, 265);
+						return WaitFor(() => TopType() == 2, 20);
+					});
 					TapLater(40, 44);
 					PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
 					TapLater(40, 44);
+					Expect(() => TopType() == 26);
 					TapLater(126, 102);
 					TapLater(91, 208);
 					PlayUntil(() => App().CheckAlreadyEvent(750) && Idle());
