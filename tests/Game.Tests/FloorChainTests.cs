@@ -12,7 +12,8 @@ namespace Game.Tests
 	/// <summary>
 	/// Floors by play from a new game through Main: the guild met after the first clear finds the
 	/// 工房 (740) and seats the floor editor; a 工房 built (a medal makes it at once) runs event
-	/// 702: analysis and technology, the 研究所 and an item to analyse.
+	/// 702: analysis and technology, the 研究所 and an item to analyse; a 研究所 built opens the
+	/// technologies (their levels ask for iron, which analysis gives).
 	/// </summary>
 	[Collection("Engine")]
 	public class FloorChainTests
@@ -184,6 +185,27 @@ namespace Game.Tests
 					Assert.True(App().Check(1L << 12));
 					Assert.Equal(1, App().floorData_[3].haveNum_);
 					Assert.True(App().itemData_[21].GetStock() > 0);
+
+					// a 研究所 with 702's medal, then ﾃｸﾉﾛｼﾞｰ (メニュー, 行動) lists the technologies
+					TapGuest();
+					Expect(() => TopType() == form.SubForm.TYPE_FLOOR_EDIT);
+					TapLater(151, 182);
+					Expect(() => TopType() == form.SubForm.TYPE_CREATE_FLOOR_SELECT);
+					Thread.Sleep(350);
+					Key(KeyCode.LeftArrow);
+					Expect(() => Shows(" 研究所"));
+					TapLater(109, 208);
+					Expect(() => TopType() == form.SubForm.TYPE_BUILD_CONFIRM);
+					Key(KeyCode.RightArrow);
+					TapLater(109, 185);
+					TapLater(80, 176);
+					Expect(() => App().hangar_.GetFloorNum(3, true) == 1 && TopType() == form.SubForm.TYPE_FLOOR_EDIT && ((form.SubForm)Top()).mode_ == 0);
+					TapLater(180, 265);
+					Expect(Idle);
+					TapLater(180, 265);
+					TapLater(38, 111);
+					TapLater(100, 156);
+					Expect(() => TopType() == form.SubForm.TYPE_LVUP_TECHNOLOGY_LIST && Shows(" 機体技術"));
 				}
 				finally
 				{
