@@ -32,7 +32,7 @@ namespace form {
 	/// Last step of the draw chain (_draw ... _draw5a): the kinds that have no layout there, each
 	/// drawn from what its update reads, in the manner of their neighbours (the rank-up and
 	/// repair windows, the skill list). The others (the medal dialog, and the net, store, lobby,
-	/// minstrel, trunk, compose, contact and debug screens) show their text_ in a message
+	/// trunk, compose, contact and debug screens) show their text_ in a message
 	/// window, with their choice buttons when they have them.
 	/// </summary>
 	private void Draw6(Graphics g)
@@ -110,6 +110,9 @@ namespace form {
 				DrawRows(g, LT("ランキング"), arenaRanking_[0].Length, 7, true, i => arenaRanking_[0][i].rank_ + " " + arenaRanking_[0][i].teamName_, i => Comma(arenaRanking_[0][i].score_), null);
 			}
 			DrawPages(g, 2);
+			return;
+		case TYPE_MINSTREL:
+			DrawMinstrel(g);
 			return;
 		case TYPE_ARENA_RESULT:
 			DrawAnnounce(g, LT("対戦結果"), LT(value1_ == 1 ? "勝利!!\nスコア <0>" : "敗北…\nスコア <0>", value2_));
@@ -308,6 +311,28 @@ namespace form {
 		int[] rect = DrawRows(g, LT("アリーナ"), num, 3, false, i => team.pilots_[i].name_, i => LT("Lv<0>", team.pilots_[i].level_),
 			team == null ? LT("対戦相手がいません") : LT("<0>\nランク<1>  スコア<2>", team.teamName_ + "\t" + team.teamRank_ + "\t" + team.score_));
 		string[] choices = { LT("挑戦する"), LT("次の相手") };
+		for (int i = 0; i < choices.Length; i++)
+		{
+			g.SetColor(30, 30, 30);
+			int[] r = DrawCommand(g, choices[i], rect[9] + rect[10] / 4 + rect[10] / 2 * i, rect[2] + 8, 2, select_ == i, 6, select_ == i);
+			surface.GameView.AddTouch(g, 2, r[0], r[1], r[2], r[3], 131072 | i, bririlin.unity.surface.TouchOption.Create(2));
+		}
+	}
+
+	// The minstrel's play points: each part of GetPlayPointDetails counting up (qlistL1_[i][1]),
+	// their sum so far (valueL2_), a new best (value4_); once the update takes the key
+	// (switch1_), the choices it takes with left, right and OK: 登録する (0) and ランキング (1).
+	private void DrawMinstrel(Graphics g)
+	{
+		string[] parts = { LT("戦闘レベル"), LT("所持金"), LT("飾り物"), LT("ステージ攻略") };
+		int[] rect = DrawRows(g, LT("プレイポイント"), qlistL1_.Length, qlistL1_.Length, false, i => parts[i], i => Comma(qlistL1_[i][1]) + "P",
+			LT("合計 <0>P", Comma(valueL2_)) + (value4_ == 1 ? LT("  最高記録!!") : string.Empty));
+		if (!switch1_)
+		{
+			surface.GameView.AddTouch(2);
+			return;
+		}
+		string[] choices = { LT("登録する"), LT("ランキング") };
 		for (int i = 0; i < choices.Length; i++)
 		{
 			g.SetColor(30, 30, 30);
