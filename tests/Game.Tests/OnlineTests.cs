@@ -11,7 +11,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The online jobs by play from a new game through Main, once the team is registered
-	/// (event 701): friends from the system menu, the minstrel (event 780) and the score ranking.
+	/// (event 701): friends from the system menu, the minstrel (event 780) and the score ranking,
+	/// then the challenge area he tells of (event 781) and its lobby.
 	/// </summary>
 	[Collection("Engine")]
 	public class OnlineTests
@@ -138,7 +139,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TeamRegisteredOpensFriendsAndTheMinstrelSendsTheScoreToTheRanking()
+		public void TeamRegisteredOpensFriendsTheScoreRankingAndTheLobby()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid().ToString("N"));
 			UnityEngine.Application.persistentDataPath = dir;
@@ -222,6 +223,27 @@ namespace Game.Tests
 					});
 					Assert.True(drawn);
 					Expect(() => Shows("1位/1位"));
+					Thread.Sleep(350);
+					Tap(180, 265);
+					Expect(() => TopType() == 139);
+					Thread.Sleep(350);
+					Tap(180, 265);
+					Expect(() => Shows("また歌を聞きに来てね"));
+					PlayUntil(Idle);
+
+					// his talk tells of the challenge area (event 781): it tops the area select; its
+					// stage's plan goes to the lobby (待合室へ)
+					Expect(() => Shows("腕試しの地の噂"));
+					PlayUntil(() => App().challengeArea_.IsAppear() && Idle());
+					Explore(102);
+					Expect(() => TopType() == form.SubForm.TYPE_CHALLENGE_AREA);
+					Thread.Sleep(350);
+					Key(KeyCode.Return);
+					Expect(() => TopType() == form.SubForm.TYPE_ADVENTURE_PLAN && Shows("待合室へ"));
+					Thread.Sleep(350);
+					Tap(98, 233);
+					Expect(() => TopType() == form.SubForm.TYPE_LOBBY);
+					Assert.NotNull(((form.SubForm)Top()).lobbyList_);
 				}
 				finally
 				{

@@ -159,6 +159,8 @@ namespace main
 			foreach (AreaData a in this.areaData_)
 			{
 				if (a != null) areas[a.baseLandform_].Add(a);
+				// the one challenge area, whose stages MakeChallengeStage makes as they are reached
+				if (a != null && a.IsChallenge()) this.challengeArea_ = a;
 			}
 			this.landformAreas_ = ToArrays(areas);
 			List<SkillData> skills = new List<SkillData>();
