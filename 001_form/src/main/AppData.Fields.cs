@@ -1012,8 +1012,9 @@ namespace main
 			if (quest == null) {
 				quest = new Quest();
 				quest.Init(data);
-				// posted with no time limit; a re-post with a window sets its length after
-				quest.postTimeLength_ = -1;
+				// posted for its data's window (plus the three minutes that a re-post adds), or with
+				// no time limit if it has none; a re-post with a window sets its length after
+				quest.postTimeLength_ = data.postHour_.Length == 0 ? -1 : GetRandomTime(data.postHour_) + 180000L;
 			} else {
 				quest.data_ = data;
 				if (quest.questData_ == null) {

@@ -1,0 +1,203 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using bririlin.common.cfg;
+using Xunit;
+using static Game.Tests.Play;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The quest chain by play from a new game: the first clear's iron, quest 0 handed in, quest 106
+	/// and what it opens; a posted quest's time limit on the board.
+	/// </summary>
+	[Collection("Engine")]
+	public class QuestChainTests
+	{
+		private static main.AppData App()
+		{
+			return main.AppData.GetInstance();
+		}
+
+		private static bririlin.unity.form.FormBase Top()
+		{
+			return form.FormManager.GetInstance().GetTopForm();
+		}
+
+		private static bool InMain()
+		{
+			return Top() == App().frmGame_;
+		}
+
+		private static bool WaitFor(Func<bool> done, int frames = 600)
+		{
+			for (int i = 0; i < frames; i++)
+			{
+				Frames(1);
+				if (done())
+				{
+					return true;
+				}
+				Thread.Sleep(5);
+			}
+			return false;
+		}
+
+		// keys until done; fails with what the screen shows
+		private static void PressUntil(UnityEngine.KeyCode key, Func<bool> done)
+		{
+			Assert.True(WaitFor(() =>
+			{
+				if (!done())
+				{
+					Key(key);
+					Thread.Sleep(40);
+				}
+				return done();
+			}, 1500), "the screen shows:\n" + string.Join("\n", UnityEngine.Frame.Last) + "\ntop: " + Top());
+		}
+
+		// waits out a new form's input guard, then taps
+		private static void TapLater(float x, float y)
+		{
+			Thread.Sleep(350);
+			Tap(x, y);
+			Frames(5);
+		}
+
+		// the quest board in the pub
+		private static void OpenBoard()
+		{
+			game.room.RoomObject board = null;
+			for (int i = 0; i < App().pubObjects_.Size(); i++)
+			{
+				game.room.RoomObject each = (game.room.RoomObject)App().pubObjects_.ElementAt(i);
+				board = each.type_ == game.room.RoomObject.TYPE_QUEST ? each : board;
+			}
+			int[] r = board.GetBoundRect();
+			int[] cam = App().frmGame_.cam_[0];
+			TapLater(board.GetX() + r[0] + r[2] / 2 - cam[0], board.GetY() - board.GetH() + r[1] + r[3] / 2 - cam[1] + form.GameForm.VIEW_Y);
+			Assert.True(WaitFor(() => Top() is form.SubForm list && list.type_ == form.SubForm.TYPE_QUEST_LIST));
+		}
+
+		private static void InNewGame(Action part)
+		{
+			UnityEngine.Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "quests-" + Guid.NewGuid().ToString("N"));
+			bririlin.unity.io.RecordStore.Setup();
+			string url = Config.NUMB_SERVER;
+			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			{
+				Config.NUMB_SERVER = server.Url;
+				UnityEngine.GameObject go = new UnityEngine.GameObject("Main");
+				go.AddComponent<main.Main>();
+				try
+				{
+					Frames(85);
+					Tap(150, 87);
+					bririlin.unity.native.BririlinPlugin.FinishFepPanel("隊長", true);
+					Frames(3);
+					Tap(120, 205);
+					Frames(5);
+					Tap(120, 226);
+					Frames(5);
+					Tap(80, 160);
+					Assert.True(WaitFor(() => App().CheckAlreadyEvent(100), 3000));
+					PressUntil(UnityEngine.KeyCode.Return, InMain);
+					part();
+				}
+				finally
+				{
+					UnityEngine.Object.Destroy(go);
+					UnityEngine.Engine.Frame();
+					form.FormManager.GetInstance().RemoveAllForms();
+					Config.NUMB_SERVER = url;
+				}
+			}
+		}
+
+		// the main menu, then 探検
+		private static void Explore()
+		{
+			Assert.True(WaitFor(() =>
+			{
+				Tap(180, 265);
+				return WaitFor(() => Top() is form.SubForm menu && menu.type_ == 2, 20);
+			}), "the screen shows:\n" + string.Join("\n", UnityEngine.Frame.Last) + "\ntop: " + Top());
+			TapLater(40, 44);
+		}
+
+		[Fact]
+		public void TheFirstClearBringsIronAndTheQuestsOpenTheCustomShop()
+		{
+			InNewGame(() =>
+			{
+				// 探検 with no plane hands over a trainer; then 草原1, cleared a cell a turn
+				Explore();
+				PressUntil(UnityEngine.KeyCode.Return, () => App().airplanes_.Size() == 1);
+				Assert.True(WaitFor(() => !(Top() is form.RunwayForm)));
+				Explore();
+				Assert.True(WaitFor(() => Top() is form.SubForm select && select.type_ != 2));
+				TapLater(126, 102);
+				TapLater(91, 208);
+				Thread.Sleep(350);
+				Key(UnityEngine.KeyCode.Return);
+				Assert.True(WaitFor(() => form.FormManager.GetInstance().GetForm(0) is form.FieldForm && App().frmField_.state_ == 1, 3000));
+				Assert.True(WaitFor(() =>
+				{
+					Key(UnityEngine.KeyCode.Return);
+					Frames(20);
+					Key(UnityEngine.KeyCode.Return);
+					Frames(20);
+					Key(UnityEngine.KeyCode.RightArrow);
+					Frames(15);
+					Key(UnityEngine.KeyCode.Return);
+					Thread.Sleep(40);
+					return InMain() && App().Check(1L << 6);
+				}, 300));
+				// the first clear's bonus: the iron that quest 0 asks for
+				Assert.Equal(1L, App().itemData_[2].GetStock());
+				PressUntil(UnityEngine.KeyCode.Return, () => InMain() && App().CheckAlreadyEvent(750));
+				Frames(60);
+				PressUntil(UnityEngine.KeyCode.Return, InMain);
+
+				// quest 0: 依頼品を渡す; quests are found from now on, and quest 106 is posted
+				OpenBoard();
+				TapLater(120, 95);
+				TapLater(110, 210);
+				Assert.Equal(data.QuestData.STATE_COMPLETED, App().questData_[0].state_);
+				TapLater(180, 265);
+				Assert.True(WaitFor(() => App().questData_[106].state_ == data.QuestData.STATE_POST));
+
+				// quest 106 takes 100円; its talk, then the custom shop opens (752) with its keeper
+				long money = (long)App().save_.lngs[1];
+				OpenBoard();
+				TapLater(120, 95);
+				TapLater(110, 210);
+				Assert.Equal(money - 100, (long)App().save_.lngs[1]);
+				PressUntil(UnityEngine.KeyCode.Return, () => App().Check(main.AppData.FLAG_LABORATORY) && !(Top() is form.SubForm talk && talk.type_ == 0));
+				TapLater(180, 265);
+				Assert.True(WaitFor(() =>
+				{
+					if (Top() is form.SubForm talk && talk.type_ == 0)
+					{
+						Key(UnityEngine.KeyCode.Return);
+						Thread.Sleep(40);
+					}
+					return App().Check(main.AppData.FLAG_CUSTOM_SHOP);
+				}, 1500));
+			});
+		}
+
+		[Fact]
+		public void AQuestWithATimeLimitShowsItsTimeOnTheBoard()
+		{
+			InNewGame(() =>
+			{
+				// quest 1 is posted for three minutes: its row tells the minutes left
+				OpenBoard();
+				Assert.True(WaitFor(() => UnityEngine.Frame.Last.Any(d => d.EndsWith("MIN") && char.IsDigit(d[d.Length - 4])), 60));
+			});
+		}
+	}
+}
