@@ -186,6 +186,13 @@ namespace Game.Tests
 					}
 					return App().Check(main.AppData.FLAG_CUSTOM_SHOP);
 				}, 1500));
+
+				// 行動, ﾊﾟｰﾂ改良 with no 工房 yet: the receptionist says so (event 321)
+				PressUntil(UnityEngine.KeyCode.Return, InMain);
+				TapLater(180, 265);
+				TapLater(38, 134);
+				TapLater(100, 156);
+				Assert.True(WaitFor(() => UnityEngine.Frame.Last.Any(d => d.EndsWith(" 工房がありません"))), "the screen shows:\n" + string.Join("\n", UnityEngine.Frame.Last));
 			});
 		}
 
