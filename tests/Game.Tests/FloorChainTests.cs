@@ -186,7 +186,7 @@ namespace Game.Tests
 					Assert.Equal(1, App().floorData_[3].haveNum_);
 					Assert.True(App().itemData_[21].GetStock() > 0);
 
-					// a 研究所 with 702's medal, then ﾃｸﾉﾛｼﾞｰ (メニュー, 行動) lists the technologies
+					// a 研究所 with 702's medal, then ﾃｸﾉﾛｼﾞｰ (メニュー, 行動 below 合成) lists the technologies
 					TapGuest();
 					Expect(() => TopType() == form.SubForm.TYPE_FLOOR_EDIT);
 					TapLater(151, 182);
@@ -203,8 +203,8 @@ namespace Game.Tests
 					TapLater(180, 265);
 					Expect(Idle);
 					TapLater(180, 265);
-					TapLater(38, 111);
-					TapLater(100, 156);
+					TapLater(38, 134);
+					TapLater(100, 178);
 					Expect(() => TopType() == form.SubForm.TYPE_LVUP_TECHNOLOGY_LIST && Shows(" 機体技術"));
 				}
 				finally

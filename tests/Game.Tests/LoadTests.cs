@@ -238,5 +238,18 @@ namespace Game.Tests
 			WaitUntil(() => Top() is SubForm board && board.type_ == SubForm.TYPE_TRIAL_LIST);
 			Assert.NotNull(App().trialEvents_[0]);
 		}
+
+		// the lunch seller's arrival (event 754, guest 4) stocks the pumpkin shop: one material
+		// (flag 16) or one seed (flag 8) of the shipped items, whichever the save's seed draws
+		[Fact]
+		public void GuestFourStocksThePumpkinShop()
+		{
+			for (int seed = 0; seed < 8; seed++)
+			{
+				App().save_.ints[66] = seed;
+				App().SetGuestChara(4);
+				Assert.NotEqual(0, App().shopGoods_.Size());
+			}
+		}
 	}
 }

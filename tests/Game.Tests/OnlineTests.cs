@@ -189,17 +189,18 @@ namespace Game.Tests
 					// back in the pub the minstrel comes (event 780, flag 1<<33)
 					PlayUntil(() => App().Check(1L << 33) && Idle());
 
-					// メニュー, ｼｽﾃﾑ, フレンド (open once the team is registered): its help, then the id
+					// メニュー, ｼｽﾃﾑ (below 合成, which the first iron opened), フレンド (open once the team is registered): its help, then the id
 					Expect(() =>
 					{
 						Tap(180, 265);
 						return WaitFor(() => TopType() == 2, 20);
 					});
 					Thread.Sleep(350);
-					Tap(40, 156);
+					Tap(40, 178);
 					Expect(() => TopType() == 4);
 					Thread.Sleep(350);
-					Tap(100, 222);
+					string[] at = Frame.Last.First(l => l.EndsWith(" フレンド")).Split(' ')[1].Split(',');
+					Tap(int.Parse(at[0]) + 5, int.Parse(at[1]) + 5);
 					Expect(() => Shows("フレンドについて"));
 					Tap(119, 189);
 					Expect(() => Shows("あなたのID"));
