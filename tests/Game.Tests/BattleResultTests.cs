@@ -1,0 +1,87 @@
+using System.Linq;
+using bririlin.common.cfg;
+using form;
+using main;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// A later stage's battle as a player meets it: 砂漠1's goal holds the desert's creatures,
+	/// which a leader who only waits cannot outlast; the crashed plane waits to be salvaged.
+	/// </summary>
+	[Collection("Engine")]
+	public class BattleResultTests
+	{
+		private static bool Drawn(string part)
+		{
+			return UnityEngine.Frame.Last.Any(d => d.StartsWith("text") && d.Contains(part));
+		}
+
+		private static void Enter(int frames = 15)
+		{
+			SortieTests.Key(UnityEngine.KeyCode.Return);
+			SortieTests.Frames(frames);
+		}
+
+		[Fact]
+		public void TheDesertGoalsCreaturesWinAgainstALeaderWhoOnlyWaits()
+		{
+			string url = Config.NUMB_SERVER;
+			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
+			{
+				Config.NUMB_SERVER = server.Url;
+				UnityEngine.GameObject go = SortieTests.StartNewGame();
+				try
+				{
+					AppData apdat = AppData.GetInstance();
+					game.Airplane plane = new game.Airplane();
+					plane.Init(apdat.airplaneData_[0]);
+					plane.Regist();
+					apdat.AddAirplane(plane);
+					SubForm plan = new SubForm(SubForm.TYPE_ADVENTURE_PLAN);
+					plan.area_ = apdat.areaData_[1];
+					plan.stage_ = apdat.stageData_[2];
+					FormManager.GetInstance().Push(plan);
+					SortieTests.Frames(5);
+					Enter(0);
+					for (int i = 0; i < 800 && !(apdat.frmField_ != null && apdat.frmField_.state_ == 1); i++)
+					{
+						SortieTests.Frames(1);
+					}
+					SortieTests.Frames(100);
+					// いどう two cells to the goal: its creatures meet the leader there
+					((game.Card)apdat.cards_.ElementAt(0)).value_ = 2;
+					Enter(20);
+					Enter(20);
+					SortieTests.Key(UnityEngine.KeyCode.RightArrow);
+					SortieTests.Frames(15);
+					SortieTests.Key(UnityEngine.KeyCode.RightArrow);
+					SortieTests.Frames(15);
+					Enter(300);
+					Assert.True(Drawn("敵と遭遇した!!"));
+					Enter(300);
+					BattleForm battle = apdat.frmBattle_;
+					Assert.All(battle.groups_[1].units_.Where(u => u != null), u => Assert.Equal("サソリ", u.fighter_.creature_.name_));
+					// 待機 at each command until the team is down
+					for (int i = 0; i < 200 && battle.battleResult_ != BattleForm.RES_LOSE; i++)
+					{
+						if (battle.state_ == BattleForm.STATE_COMMAND && game.CommandBox.GetInstance().IsActive())
+						{
+							SortieTests.Key(UnityEngine.KeyCode.DownArrow);
+							SortieTests.Key(UnityEngine.KeyCode.Return);
+						}
+						SortieTests.Frames(50);
+					}
+					Assert.Equal(BattleForm.RES_LOSE, battle.battleResult_);
+					Assert.Equal(0, plane.durability_);
+				}
+				finally
+				{
+					SortieTests.Quit(go);
+					Config.NUMB_SERVER = url;
+				}
+			}
+		}
+	}
+}
