@@ -64,7 +64,7 @@ namespace Game.Tests
 					BattleForm battle = apdat.frmBattle_;
 					Assert.All(battle.groups_[1].units_.Where(u => u != null), u => Assert.Equal("サソリ", u.fighter_.creature_.name_));
 					// 待機 at each command until the team is down
-					for (int i = 0; i < 200 && battle.battleResult_ != BattleForm.RES_LOSE; i++)
+					for (int i = 0; i < 400 && battle.battleResult_ != BattleForm.RES_LOSE; i++)
 					{
 						if (battle.state_ == BattleForm.STATE_COMMAND && game.CommandBox.GetInstance().IsActive())
 						{

@@ -207,10 +207,10 @@ namespace Game.Tests
 						return WaitFor(Idle, 20);
 					});
 
-					// a sortie enters the team in the arena; the arena's row tops the area select,
+					// a sortie (草原, below the arena and 砂漠) enters the team in the arena; the arena's row tops the area select,
 					// its first visit (615) talks and opens it; its ランキング lists the team
 					money = (long)App().save_.lngs[1];
-					Sortie(128, () => Idle() && (long)App().save_.lngs[1] > money);
+					Sortie(154, () => Idle() && (long)App().save_.lngs[1] > money);
 					Explore(102);
 					PlayUntil(() => TopType() == form.SubForm.TYPE_ARENA);
 					Expect(() => Shows("対戦相手がいません"));
