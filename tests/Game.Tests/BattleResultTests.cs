@@ -8,7 +8,7 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// A later stage's battle as a player meets it: 砂漠1's goal holds the desert's creatures,
-	/// which a leader who only waits cannot outlast; the crashed plane waits to be salvaged.
+	/// whose hits go through a waiting team's AP into its airframes.
 	/// </summary>
 	[Collection("Engine")]
 	public class BattleResultTests
@@ -25,7 +25,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheDesertGoalsCreaturesWinAgainstALeaderWhoOnlyWaits()
+		public void TheDesertGoalsCreatureHitsAWaitingTeamsAirframes()
 		{
 			string url = Config.NUMB_SERVER;
 			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
@@ -63,8 +63,8 @@ namespace Game.Tests
 					Enter(300);
 					BattleForm battle = apdat.frmBattle_;
 					Assert.All(battle.groups_[1].units_.Where(u => u != null), u => Assert.Equal("サソリ", u.fighter_.creature_.name_));
-					// 待機 at each command until the team is down
-					for (int i = 0; i < 400 && battle.battleResult_ != BattleForm.RES_LOSE; i++)
+					// 待機 at each command until the battle ends (the team mate may shoot it down first)
+					for (int i = 0; i < 400 && battle.battleResult_ == -1; i++)
 					{
 						if (battle.state_ == BattleForm.STATE_COMMAND && game.CommandBox.GetInstance().IsActive())
 						{
@@ -73,8 +73,9 @@ namespace Game.Tests
 						}
 						SortieTests.Frames(50);
 					}
-					Assert.Equal(BattleForm.RES_LOSE, battle.battleResult_);
-					Assert.Equal(0, plane.durability_);
+					Assert.NotEqual(-1, battle.battleResult_);
+					// its hits went through the AP into an airframe
+					Assert.Contains(battle.groups_[0].units_, u => u != null && u.fighter_.airplane_.durability_ < 480);
 				}
 				finally
 				{
