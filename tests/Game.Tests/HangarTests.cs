@@ -233,6 +233,16 @@ namespace Game.Tests
 		}
 
 		// the hangar's menu (the right soft key), then one of its entries
+		// taps (again, on a busy machine a new screen takes no input for a moment) till done
+		private static void TapUntil(int x, int y, Func<bool> done)
+		{
+			WaitUntil(() =>
+			{
+				Tap(x, y);
+				return WaitFor(done, 30);
+			});
+		}
+
 		private static void OpenMenu(int y)
 		{
 			// a talk that the last step's event opened is read first
@@ -296,12 +306,8 @@ namespace Game.Tests
 			long money = (long)App().save_.lngs[1];
 			TapChara(CAPTAIN, TYPE_FREE_MERCENARY, "傭兵の契約");
 			// 契約する, then yes
-			Tap(168, 227);
-			WaitUntil(() => Drawn("はい"));
-			Thread.Sleep(350);
-			Frames(3);
-			Tap(90, 175);
-			WaitUntil(() => IsMember(CAPTAIN));
+			TapUntil(168, 227, () => Drawn("はい"));
+			TapUntil(90, 175, () => IsMember(CAPTAIN));
 			Assert.True((long)App().save_.lngs[1] < money);
 		}
 
@@ -348,10 +354,8 @@ namespace Game.Tests
 			me.SetFriendName("Team T");
 			OpenMenu(MENU_SYSTEM);
 			// フレンド, the fourth entry; its help comes first
-			Tap(100, 200);
-			WaitUntil(() => Drawn("フレンドについて"));
-			Tap(119, 189);
-			WaitUntil(() => Drawn("あなたのID"));
+			TapUntil(100, 200, () => Drawn("フレンドについて"));
+			TapUntil(119, 189, () => Drawn("あなたのID"));
 			Assert.True(Drawn(long.Parse(me.GetFriendID()).ToString("#,0", System.Globalization.CultureInfo.InvariantCulture)));
 		}
 
@@ -372,8 +376,11 @@ namespace Game.Tests
 				return App().CheckAlreadyEvent(346) && form.FormManager.GetInstance().GetTopForm() == App().frmGame_;
 			});
 			Slow(30);
-			TapObject(o => o.type_ == RoomObject.TYPE_FLOOR && o.data_.GetFloor().modelId_ == 1);
-			WaitUntil(() => Drawn("部屋の情報"));
+			WaitUntil(() =>
+			{
+				TapObject(o => o.type_ == RoomObject.TYPE_FLOOR && o.data_.GetFloor().modelId_ == 1);
+				return WaitFor(() => Drawn("部屋の情報"), 30);
+			});
 			Assert.True(Drawn(App().floorData_[1].name_));
 		}
 
