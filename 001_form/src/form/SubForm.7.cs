@@ -5122,7 +5122,7 @@ namespace form
                         }
                         this.dialog_ = (SubForm)null;
                     }
-                    this.ScrollControl(7, this.lobbyList_.Length);
+                    this.ScrollControl(this.lobbyList_.Length, 7);
                     if (this.focus_ == 1)
                     {
                         if (this.canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))

@@ -31,8 +31,8 @@ namespace form {
 	/// <summary>
 	/// Last step of the draw chain (_draw ... _draw5a): the kinds that have no layout there, each
 	/// drawn from what its update reads, in the manner of their neighbours (the rank-up and
-	/// repair windows, the skill list). The others (the medal dialog, and the net, store, lobby,
-	/// trunk, compose, contact and debug screens) show their text_ in a message
+	/// repair windows, the skill list). The others (the medal dialog, and the net, store,
+	/// trunk, contact and debug screens) show their text_ in a message
 	/// window, with their choice buttons when they have them.
 	/// </summary>
 	private void Draw6(Graphics g)
@@ -113,6 +113,15 @@ namespace form {
 			return;
 		case TYPE_MINSTREL:
 			DrawMinstrel(g);
+			return;
+		case TYPE_COMPOSE_MATERIAL:
+			DrawComposeMaterial(g);
+			return;
+		case TYPE_COMPOSE_EXECUTE:
+			DrawComposeExecute(g);
+			return;
+		case TYPE_LOBBY:
+			DrawLobby(g);
 			return;
 		case TYPE_ARENA_RESULT:
 			DrawAnnounce(g, LT("対戦結果"), LT(value1_ == 1 ? "勝利!!\nスコア <0>" : "敗北…\nスコア <0>", value2_));
@@ -281,7 +290,8 @@ namespace form {
 			}
 			if (select)
 			{
-				surface.GameView.AddTouch(g, 13, x - 1, y - 1, rect[7] - 10 - x + 2, 14, 131072 | i);
+				// a row takes the focus (focus_ 0) from the choices under a list, as the lobby's
+				surface.GameView.AddTouch(g, 13, x - 1, y - 1, rect[7] - 10 - x + 2, 14, 131072 | i, bririlin.unity.surface.TouchOption.Create().ExtendValues(0x160000));
 			}
 			g.SetColor(chosen ? AppData.COLOR_SELECT_TEXT : Graphics.GetColorOfRGB(30, 30, 30));
 			g.DrawString(name(i), x, y);
@@ -339,6 +349,126 @@ namespace form {
 			int[] r = DrawCommand(g, choices[i], rect[9] + rect[10] / 4 + rect[10] / 2 * i, rect[2] + 8, 2, select_ == i, 6, select_ == i);
 			surface.GameView.AddTouch(g, 2, r[0], r[1], r[2], r[3], 131072 | i, bririlin.unity.surface.TouchOption.Create(2));
 		}
+	}
+
+	// Reinforcing a plane or part: the materials (ary2_, opt_[0] put in of opt_[1]) that OK or
+	// right puts in its five slots (ary1_) and left takes out, the experience and cost of what is
+	// in them, and 合成する (the check key). A material put in or taken out (ary3_, 100 or -100
+	// from the update) moves between its row and its slot for six frames, which the update counts.
+	private void DrawComposeMaterial(Graphics g)
+	{
+		int exp = 0;
+		int cost = 0;
+		for (int i = 0; i < ary1_.Size(); i++)
+		{
+			game.DataPack pack = (game.DataPack)ary1_.ElementAt(i);
+			exp += apdat_.GetComposeExp(pack);
+			cost += airplane_ != null ? airplane_.GetComposeCost(pack) : parts_.GetComposeCost(pack);
+		}
+		int level = airplane_ != null ? airplane_.level_ : parts_.level_;
+		int[] up = airplane_ != null ? airplane_.GetLevelUpInfo(exp) : parts_.GetLevelUpInfo(exp);
+		int[] rect = DrawRows(g, LT("強化"), ary2_.Size(), 5, true, i => ((game.DataPack)ary2_.ElementAt(i)).GetName(), i => ((game.DataPack)ary2_.ElementAt(i)).opt_[0] + "/" + ((game.DataPack)ary2_.ElementAt(i)).opt_[1],
+			ary2_.Size() == 0 ? LT("素材がありません") : LT("経験値 +<0>  Lv<1>→<2>\n費用 <3>", exp + "\t" + level + "\t" + (level + up[0]) + "\t" + YEN(cost)));
+		int y = GetBoxHeaderY(rect[6]);
+		g.SetColor(60, 100, 200);
+		g.DrawString((airplane_ != null ? airplane_.GetName() : parts_.GetName()) + " Lv" + level, rect[9], y);
+		for (int i = 0; i < ary1_.Size(); i++)
+		{
+			int x = rect[7] - (ary1_.Size() - i) * 18;
+			g.SetColor(AppData.COLOR_RULED_LINE);
+			g.DrawRect(x, y - 1, 16, 16);
+			if (ary1_.ElementAt(i) != null)
+			{
+				DrawIcon(g, (game.DataPack)ary1_.ElementAt(i), x, y - 1);
+			}
+		}
+		for (int i = 0; i < ary3_.Size(); i++)
+		{
+			int[] move = (int[])ary3_.ElementAt(i);
+			if (move[0] == 100 || move[0] == -100)
+			{
+				move = new int[] { move[0] / 100, move[1], move[2], 0, 6 };
+				ary3_.SetElementAt(move, i);
+			}
+			int t = move[0] > 0 ? move[3] : move[4] - move[3];
+			int rowY = rect[6] + 10 + (move[2] - scrollValue_) * 20;
+			int slotX = rect[7] - (ary1_.Size() - move[1]) * 18;
+			DrawIcon(g, (game.DataPack)ary2_.ElementAt(move[2]), rect[9] + 10 + (slotX - rect[9] - 10) * t / move[4], rowY + (y - 1 - rowY) * t / move[4]);
+		}
+		int[] r = DrawCommand(g, LT("合成する"), 120, rect[2] + 8, 2, cost > 0, 10, cost > 0);
+		surface.GameView.AddTouch(g, 2, r[0], r[1], r[2], r[3], 0, bririlin.unity.surface.TouchOption.Create().Keys(Canvas.KEY_CHECK));
+	}
+
+	// The materials fly into the plane or part (objMan_: the target 0, the materials 1 on their
+	// angles, the sparks -1 and the result -2), then its level and what it gained (text_); once
+	// that is shown the update takes OK (switch1_).
+	private void DrawComposeExecute(Graphics g)
+	{
+		int[] rect = DrawWindow(g, 200, 170, LT("強化"), 8, 8, 8, 4);
+		int cy = rect[6] + 60;
+		foreach (MyObject o in objMan_.list_)
+		{
+			if (o.type == 0 && airplane_ != null)
+			{
+				apdat_.DrawAirplane(g, 120, cy + 12, 0, 2, airplane_, 0, (data.Character)null, 3, 100, true, 0, false);
+			}
+			else if (o.type == 0)
+			{
+				DrawIcon(g, o.data, 120, cy, 34);
+			}
+			else if (o.type == 1 && o.state != 2)
+			{
+				int radius = o.state == 0 ? 60 : 60 * (10 - AppData.Clamp(o.count, 0, 10)) / 10;
+				double a = o.angle * System.Math.PI / 180;
+				DrawIcon(g, o.data, 120 + (int)(radius * System.Math.Sin(a)), cy - (int)(radius * System.Math.Cos(a)), 34);
+			}
+			else if ((o.type == -1 || o.type == -2) && o.seb != null)
+			{
+				o.seb.DrawFrame(g, o.x, cy + 16 - o.h, (o.type == -2 && value1_ == 0 ? apdat_.resCom_ : apdat_.resEffect_).img, o.frame, -1);
+			}
+		}
+		g.SetColor(30, 30, 30);
+		g.DrawString(LT("Lv<0>", airplane_ != null ? airplane_.level_ : parts_.level_), 120, rect[8] - 42, 2);
+		if (mode_ == 5)
+		{
+			TextLayout.Draw(g, text_, rect[9], rect[8] - 24, rect[10], 24, Graphics.GetColorOfRGB(30, 30, 30), 0, 0);
+			apdat_.resCom_.seb[42].Draw(g, rect[7] - 4, rect[8] - 4, apdat_.resCom_.img, -1);
+			switch1_ = true;
+		}
+		surface.GameView.AddTouch(2);
+	}
+
+	// The lobby: with no call for help out (save_.ints[121] 0) the teams waiting (lobbyList_,
+	// a row tap or OK picks one) and the two choices that ask first (select2_ with focus_ 1);
+	// with a call out, the team that answered (lobbyCoop_) and 出発する or 取り消す. It slides
+	// in and out over its first and last 15 frames (mode_ 0 and 2).
+	private void DrawLobby(Graphics g)
+	{
+		bool waiting = (int)apdat_.save_.ints[TYPE_CARD_REPAINT] != 0;
+		g.PushMatrix(Matrix.Translate(0f, mode_ == 1 ? 0f : 240f - 16 * (mode_ == 0 ? frame_ : 15 - frame_)));
+		int[] rect;
+		string[] choices;
+		if (!waiting)
+		{
+			rect = DrawRows(g, LT("待合室"), lobbyList_.Length, 7, true, i => lobbyList_[i].teamName_, i => LT("ランク<0>", lobbyList_[i].rank_), lobbyList_.Length == 0 ? LT("待っているチームはいません") : null);
+			choices = new string[] { LT("協力を求める"), LT("自分たちだけ") };
+		}
+		else
+		{
+			rect = DrawRows(g, LT("待合室"), 0, 7, false, null, null, lobbyCoop_ == null ? LT("協力してくれるチームを待っています") : LT("<0>が協力してくれます", lobbyCoop_.teamName_));
+			choices = new string[] { LT("出発する"), LT("取り消す") };
+		}
+		for (int i = 0; i < choices.Length; i++)
+		{
+			bool chosen = select2_ == i && (waiting || focus_ == 1);
+			g.SetColor(30, 30, 30);
+			int[] r = DrawCommand(g, choices[i], rect[9] + rect[10] / 4 + rect[10] / 2 * i, rect[2] + 8, 2, chosen, 6, chosen);
+			if (mode_ == 1)
+			{
+				surface.GameView.AddTouch(g, 2, r[0], r[1], r[2], r[3], 0xC0000 | i, bririlin.unity.surface.TouchOption.Create(2).ExtendValues(0x160001));
+			}
+		}
+		g.PopMatrix();
 	}
 
 	// The arrows that turn the pages (the update reads left and right).

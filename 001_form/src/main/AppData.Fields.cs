@@ -1630,6 +1630,8 @@ namespace main
 			labels[37] = "状態";
 			labels[39] = "撮影";
 			labels[42] = "選択";
+			// the lobby's left key fetches its list again (the arena's ranking page its ranking)
+			labels[49] = "更新";
 			labels[51] = "情報";
 			// the arena's left key opens its log at the ranking page
 			labels[54] = "ランキング";
