@@ -245,6 +245,11 @@ namespace Game.Tests
 					Tap(98, 233);
 					Expect(() => TopType() == form.SubForm.TYPE_LOBBY);
 					Assert.NotNull(((form.SubForm)Top()).lobbyList_);
+					// once slid in: its list (no team waits but ours), its choices and keys; 戻る slides it out
+					Expect(() => Shows(" 待合室") && Shows(" 待っているチームはいません") && Shows(" 協力を求める") && Shows(" 更新"));
+					Thread.Sleep(350);
+					Tap(180, 265);
+					Expect(() => TopType() == form.SubForm.TYPE_ADVENTURE_PLAN);
 				}
 				finally
 				{
