@@ -446,17 +446,13 @@ namespace form {
 	{
 		bool waiting = (int)apdat_.save_.ints[TYPE_CARD_REPAINT] != 0;
 		g.PushMatrix(Matrix.Translate(0f, mode_ == 1 ? 0f : 240f - 16 * (mode_ == 0 ? frame_ : 15 - frame_)));
-		int[] rect;
-		string[] choices;
-		if (!waiting)
+		int[] rect = DrawRows(g, LT("待合室"), waiting ? 0 : lobbyList_.Length, 7, !waiting, i => lobbyList_[i].teamName_, i => LT("ランク<0>", lobbyList_[i].rank_), null);
+		string[] choices = waiting ? new string[] { LT("出発する"), LT("取り消す") } : new string[] { LT("協力を求める"), LT("自分たちだけ") };
+		string note = !waiting ? (lobbyList_.Length == 0 ? LT("待っているチームはいません") : null) : (lobbyCoop_ == null ? LT("協力してくれるチームを待っています") : LT("<0>が協力してくれます", lobbyCoop_.teamName_));
+		if (note != null)
 		{
-			rect = DrawRows(g, LT("待合室"), lobbyList_.Length, 7, true, i => lobbyList_[i].teamName_, i => LT("ランク<0>", lobbyList_[i].rank_), lobbyList_.Length == 0 ? LT("待っているチームはいません") : null);
-			choices = new string[] { LT("協力を求める"), LT("自分たちだけ") };
-		}
-		else
-		{
-			rect = DrawRows(g, LT("待合室"), 0, 7, false, null, null, lobbyCoop_ == null ? LT("協力してくれるチームを待っています") : LT("<0>が協力してくれます", lobbyCoop_.teamName_));
-			choices = new string[] { LT("出発する"), LT("取り消す") };
+			g.SetColor(30, 30, 30);
+			g.DrawString(note, rect[9] + 10, rect[6] + 10);
 		}
 		for (int i = 0; i < choices.Length; i++)
 		{
