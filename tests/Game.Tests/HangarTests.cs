@@ -353,9 +353,12 @@ namespace Game.Tests
 			me.CgiRegistFriend("Team T", -1);
 			me.SetFriendName("Team T");
 			OpenMenu(MENU_SYSTEM);
-			// フレンド, the fourth entry; its help comes first
-			TapUntil(100, 200, () => Drawn("フレンドについて"));
-			TapUntil(119, 189, () => Drawn("あなたのID"));
+			// フレンド, the fourth entry; its help comes the first time only (another test may have read it)
+			TapUntil(100, 200, () => Drawn("フレンドについて") || Drawn("あなたのID"));
+			if (Drawn("フレンドについて"))
+			{
+				TapUntil(119, 189, () => Drawn("あなたのID"));
+			}
 			Assert.True(Drawn(long.Parse(me.GetFriendID()).ToString("#,0", System.Globalization.CultureInfo.InvariantCulture)));
 		}
 
