@@ -25,7 +25,7 @@ namespace Game.Tests
 			return FormManager.GetInstance();
 		}
 
-		private static void Until(System.Func<bool> done, int frames = 1500)
+		internal static void Until(System.Func<bool> done, int frames = 1500)
 		{
 			for (int i = 0; i < frames && !done(); i++)
 			{
@@ -64,7 +64,7 @@ namespace Game.Tests
 		/// plane for the leader, the first stage's departure, and a one-cell move: the stage's
 		/// raid comes and the battle waits for the leader's command.
 		/// </summary>
-		private static void MeetTheRaid(System.Action<AppData> test)
+		internal static void MeetTheRaid(System.Action<AppData> test)
 		{
 			string url = Config.NUMB_SERVER;
 			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
@@ -107,7 +107,7 @@ namespace Game.Tests
 
 		// every card of the hand becomes one type; the command (戦闘) opens the cards and the
 		// first is played
-		private static void PlayCard(int type)
+		internal static void PlayCard(int type)
 		{
 			for (int c = 0; c < App().cards_.Size(); c++)
 			{
