@@ -1,9 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
-using bririlin.common.cfg;
 using Xunit;
+using static Game.Tests.Chain;
 using static Game.Tests.Play;
 
 namespace Game.Tests
@@ -15,16 +14,6 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class Chain4Tests
 	{
-		private static main.AppData App()
-		{
-			return main.AppData.GetInstance();
-		}
-
-		private static bririlin.unity.form.FormBase Top()
-		{
-			return form.FormManager.GetInstance().GetTopForm();
-		}
-
 		private static bool TopIs(int type)
 		{
 			return Top() is form.SubForm sub && sub.type_ == type;
@@ -44,14 +33,6 @@ namespace Game.Tests
 				Thread.Sleep(5);
 			}
 			return done();
-		}
-
-		// waits out a new form's input guard, then taps
-		private static void TapLater(float x, float y)
-		{
-			Thread.Sleep(350);
-			Tap(x, y);
-			Frames(5);
 		}
 
 		// reads the talk windows on top to their end
@@ -82,39 +63,12 @@ namespace Game.Tests
 		/// <summary>A new game through Main, its opening read to the end; then the test's part.</summary>
 		private static void InNewGame(Action part)
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "chain4-" + Guid.NewGuid().ToString("N"));
-			UnityEngine.Application.persistentDataPath = dir;
-			bririlin.unity.io.RecordStore.Setup();
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			Chain.InNewGame("chain4", () =>
 			{
-				Config.NUMB_SERVER = server.Url;
-				UnityEngine.GameObject go = new UnityEngine.GameObject("Main");
-				go.AddComponent<main.Main>();
-				try
-				{
-					Frames(85);
-					Tap(150, 87);
-					bririlin.unity.native.BririlinPlugin.FinishFepPanel("隊長", true);
-					Frames(3);
-					Tap(120, 205);
-					Frames(5);
-					Tap(120, 226);
-					Frames(5);
-					Tap(80, 160);
-					Assert.True(WaitFor(() => App().CheckAlreadyEvent(100), 3000));
-					CloseTalks();
-					Assert.True(WaitFor(() => Top() == App().frmGame_));
-					part();
-				}
-				finally
-				{
-					UnityEngine.Object.Destroy(go);
-					UnityEngine.Engine.Frame();
-					form.FormManager.GetInstance().RemoveAllForms();
-					Config.NUMB_SERVER = url;
-				}
-			}
+				CloseTalks();
+				Assert.True(WaitFor(() => Top() == App().frmGame_));
+				part();
+			});
 		}
 
 		[Fact]

@@ -1,10 +1,8 @@
 using System;
-using System.IO;
-using System.Linq;
 using System.Threading;
-using bririlin.common.cfg;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Chain;
 using static Game.Tests.Play;
 
 namespace Game.Tests
@@ -18,50 +16,6 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class FloorChainTests
 	{
-		private static main.AppData App()
-		{
-			return main.AppData.GetInstance();
-		}
-
-		private static bririlin.unity.form.FormBase Top()
-		{
-			return form.FormManager.GetInstance().GetTopForm();
-		}
-
-		private static int TopType()
-		{
-			return Top() is form.SubForm s ? s.type_ : -1;
-		}
-
-		private static bool Shows(string text)
-		{
-			return Frame.Last.Any(l => l.Contains(text));
-		}
-
-		private static bool WaitFor(Func<bool> done, int frames = 600)
-		{
-			for (int i = 0; i < frames; i++)
-			{
-				Frames(1);
-				if (done())
-				{
-					return true;
-				}
-				Thread.Sleep(5);
-			}
-			return false;
-		}
-
-		private static void Expect(Func<bool> done)
-		{
-			Assert.True(WaitFor(done), "the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop: " + Top());
-		}
-
-		private static bool Idle()
-		{
-			return Top() == App().frmGame_ && form.FormManager.GetInstance().GetFormsNum() == 1;
-		}
-
 		// OK until done (talks, notices, the field's turns: a move to the right)
 		private static void PlayUntil(Func<bool> done)
 		{
@@ -79,13 +33,6 @@ namespace Game.Tests
 				}
 				return done();
 			}, 2500), "the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop: " + Top());
-		}
-
-		private static void TapLater(float x, float y)
-		{
-			Thread.Sleep(350);
-			Tap(x, y);
-			Frames(5);
 		}
 
 		// the seated guest
@@ -117,104 +64,77 @@ namespace Game.Tests
 		[Fact]
 		public void TheGuildFindsTheWorkshopAndItsBuildOpensAnalysis()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "floors-" + Guid.NewGuid().ToString("N"));
-			UnityEngine.Application.persistentDataPath = dir;
-			bririlin.unity.io.RecordStore.Setup();
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			InNewGame("floors", () =>
 			{
-				Config.NUMB_SERVER = server.Url;
-				GameObject go = new GameObject("Main");
-				go.AddComponent<main.Main>();
-				try
+				// a new game; 探検 with no plane hands over a T-1; 草原1 cleared
+				PlayUntil(Idle);
+				Expect(() =>
 				{
-					// a new game; 探検 with no plane hands over a T-1; 草原1 cleared
-					Frames(85);
-					Tap(150, 87);
-					bririlin.unity.native.BririlinPlugin.FinishFepPanel("隊長", true);
-					Frames(3);
-					Tap(120, 205);
-					Frames(5);
-					Tap(120, 226);
-					Frames(5);
-					Tap(80, 160);
-					Assert.True(WaitFor(() => App().CheckAlreadyEvent(100), 3000));
-					PlayUntil(Idle);
-					Expect(() =>
-					{
-						Tap(180, 265);
-						return WaitFor(() => TopType() == 2, 20);
-					});
-					TapLater(40, 44);
-					PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
-					TapLater(40, 44);
-					Expect(() => TopType() == 26);
-					TapLater(126, 102);
-					TapLater(91, 208);
-					PlayUntil(() => App().CheckAlreadyEvent(750) && Idle());
+					Tap(180, 265);
+					return WaitFor(() => TopType() == 2, 20);
+				});
+				TapLater(40, 44);
+				PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
+				TapLater(40, 44);
+				Expect(() => TopType() == 26);
+				TapLater(126, 102);
+				TapLater(91, 208);
+				PlayUntil(() => App().CheckAlreadyEvent(750) && Idle());
 
-					// the guild's welcome (239): the 工房 is found (740) with a medal, the floor editor sits
-					TapGuest();
-					PlayUntil(() => App().CheckAlreadyEvent(740) && Idle());
-					Assert.Equal(1, App().floorData_[2].haveNum_);
-					Assert.Equal(15, (int)App().save_.ints[64]);
-					TapGuest();
-					Expect(() => TopType() == form.SubForm.TYPE_FLOOR_EDIT);
+				// the guild's welcome (239): the 工房 is found (740) with a medal, the floor editor sits
+				TapGuest();
+				PlayUntil(() => App().CheckAlreadyEvent(740) && Idle());
+				Assert.Equal(1, App().floorData_[2].haveNum_);
+				Assert.Equal(15, (int)App().save_.ints[64]);
+				TapGuest();
+				Expect(() => TopType() == form.SubForm.TYPE_FLOOR_EDIT);
 
-					// a 工房: its build with the medal takes no time
-					long money = (long)App().save_.lngs[1];
-					ChooseWorkshop(66, "1,000円");
-					Expect(() => TopType() == form.SubForm.TYPE_BUILD_CONFIRM);
-					Key(KeyCode.RightArrow);
-					Expect(() => Shows(" 0SEC"));
-					TapLater(109, 185);
-					TapLater(80, 176);
-					Expect(() => App().hangar_.GetFloorNum(2, true) == 1 && TopType() == form.SubForm.TYPE_FLOOR_EDIT && ((form.SubForm)Top()).mode_ == 0);
-					Assert.Equal(money - 1000, (long)App().save_.lngs[1]);
+				// a 工房: its build with the medal takes no time
+				long money = (long)App().save_.lngs[1];
+				ChooseWorkshop(66, "1,000円");
+				Expect(() => TopType() == form.SubForm.TYPE_BUILD_CONFIRM);
+				Key(KeyCode.RightArrow);
+				Expect(() => Shows(" 0SEC"));
+				TapLater(109, 185);
+				TapLater(80, 176);
+				Expect(() => App().hangar_.GetFloorNum(2, true) == 1 && TopType() == form.SubForm.TYPE_FLOOR_EDIT && ((form.SubForm)Top()).mode_ == 0);
+				Assert.Equal(money - 1000, (long)App().save_.lngs[1]);
 
-					// no 工房 left in stock: the message, 了解, back on the build screen
-					ChooseWorkshop(151, "2,000円");
-					Expect(() => Shows("在庫がありません"));
-					TapLater(109, 171);
-					Expect(() => TopType() == form.SubForm.TYPE_CREATE_FLOOR_SELECT && !Shows("在庫がありません"));
+				// no 工房 left in stock: the message, 了解, back on the build screen
+				ChooseWorkshop(151, "2,000円");
+				Expect(() => Shows("在庫がありません"));
+				TapLater(109, 171);
+				Expect(() => TopType() == form.SubForm.TYPE_CREATE_FLOOR_SELECT && !Shows("在庫がありません"));
 
-					// back in the pub, event 702: analysis, the 研究所 and an item to analyse
-					TapLater(180, 265);
-					TapLater(180, 265);
-					PlayUntil(() => App().CheckAlreadyEvent(702) && Idle());
-					Assert.True(App().Check(1L << 12));
-					Assert.Equal(1, App().floorData_[3].haveNum_);
-					Assert.True(App().itemData_[21].GetStock() > 0);
+				// back in the pub, event 702: analysis, the 研究所 and an item to analyse
+				TapLater(180, 265);
+				TapLater(180, 265);
+				PlayUntil(() => App().CheckAlreadyEvent(702) && Idle());
+				Assert.True(App().Check(1L << 12));
+				Assert.Equal(1, App().floorData_[3].haveNum_);
+				Assert.True(App().itemData_[21].GetStock() > 0);
 
-					// a 研究所 with 702's medal, then ﾃｸﾉﾛｼﾞｰ (メニュー, 行動 below 合成) lists the technologies
-					TapGuest();
-					Expect(() => TopType() == form.SubForm.TYPE_FLOOR_EDIT);
-					TapLater(151, 182);
-					Expect(() => TopType() == form.SubForm.TYPE_CREATE_FLOOR_SELECT);
-					Thread.Sleep(350);
-					Key(KeyCode.LeftArrow);
-					Expect(() => Shows(" 研究所"));
-					TapLater(109, 208);
-					Expect(() => TopType() == form.SubForm.TYPE_BUILD_CONFIRM);
-					Key(KeyCode.RightArrow);
-					TapLater(109, 185);
-					TapLater(80, 176);
-					Expect(() => App().hangar_.GetFloorNum(3, true) == 1 && TopType() == form.SubForm.TYPE_FLOOR_EDIT && ((form.SubForm)Top()).mode_ == 0);
-					TapLater(180, 265);
-					Expect(Idle);
-					TapLater(180, 265);
-					TapLater(38, 134);
-					TapLater(100, 178);
-					Expect(() => TopType() == form.SubForm.TYPE_LVUP_TECHNOLOGY_LIST && Shows(" 機体技術"));
-				}
-				finally
-				{
-					UnityEngine.Object.Destroy(go);
-					UnityEngine.Engine.Frame();
-					form.FormManager.GetInstance().RemoveAllForms();
-					Config.NUMB_SERVER = url;
-				}
-			}
+				// a 研究所 with 702's medal, then ﾃｸﾉﾛｼﾞｰ (メニュー, 行動 below 合成) lists the technologies
+				TapGuest();
+				Expect(() => TopType() == form.SubForm.TYPE_FLOOR_EDIT);
+				TapLater(151, 182);
+				Expect(() => TopType() == form.SubForm.TYPE_CREATE_FLOOR_SELECT);
+				Thread.Sleep(350);
+				Key(KeyCode.LeftArrow);
+				Expect(() => Shows(" 研究所"));
+				TapLater(109, 208);
+				Expect(() => TopType() == form.SubForm.TYPE_BUILD_CONFIRM);
+				Key(KeyCode.RightArrow);
+				TapLater(109, 185);
+				TapLater(80, 176);
+				Expect(() => App().hangar_.GetFloorNum(3, true) == 1 && TopType() == form.SubForm.TYPE_FLOOR_EDIT && ((form.SubForm)Top()).mode_ == 0);
+				TapLater(180, 265);
+				Expect(Idle);
+				TapLater(180, 265);
+				TapLater(38, 134);
+				TapLater(100, 178);
+				Expect(() => TopType() == form.SubForm.TYPE_LVUP_TECHNOLOGY_LIST && Shows(" 機体技術"));
+			});
 		}
 	}
 }

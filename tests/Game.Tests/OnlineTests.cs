@@ -1,10 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
-using bririlin.common.cfg;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Chain;
 using static Game.Tests.Play;
 
 namespace Game.Tests
@@ -17,107 +16,6 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class OnlineTests
 	{
-		private static main.AppData App()
-		{
-			return main.AppData.GetInstance();
-		}
-
-		private static bririlin.unity.form.FormBase Top()
-		{
-			return form.FormManager.GetInstance().GetTopForm();
-		}
-
-		private static int TopType()
-		{
-			return Top() is form.SubForm s ? s.type_ : -1;
-		}
-
-		private static bool Shows(string text)
-		{
-			return Frame.Last.Any(l => l.Contains(text));
-		}
-
-		private static bool WaitFor(Func<bool> done, int frames = 600)
-		{
-			for (int i = 0; i < frames; i++)
-			{
-				Frames(1);
-				if (done())
-				{
-					return true;
-				}
-				Thread.Sleep(5);
-			}
-			return false;
-		}
-
-		private static void Expect(Func<bool> done)
-		{
-			Assert.True(WaitFor(done), "the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop: " + Top());
-		}
-
-		// keys until done: on the field's turn a move to the right (いどう, the cells, OK),
-		// anything else (talks, results, a battle's commands) takes OK
-		private static void PlayUntil(Func<bool> done)
-		{
-			Assert.True(WaitFor(() =>
-			{
-				if (!done())
-				{
-					if (Top() == App().frmField_ && App().frmField_.state_ == form.FieldForm.STATE_COMMAND)
-					{
-						Key(KeyCode.Return);
-						Frames(20);
-						Key(KeyCode.Return);
-						Frames(20);
-					}
-					if (Top() == App().frmField_ && App().frmField_.state_ == form.FieldForm.STATE_MOVE_SELECT)
-					{
-						for (int i = 0; i < 5; i++)
-						{
-							Key(KeyCode.RightArrow);
-							Frames(15);
-						}
-					}
-					Key(KeyCode.Return);
-					Thread.Sleep(40);
-				}
-				return done();
-			}, 2500), "the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop: " + Top());
-		}
-
-		private static bool Idle()
-		{
-			return Top() == App().frmGame_ && form.FormManager.GetInstance().GetFormsNum() == 1;
-		}
-
-		// the menu (the right soft key), 探検, then a row of the area select
-		private static void Explore(int y)
-		{
-			Expect(() =>
-			{
-				Tap(180, 265);
-				return WaitFor(() => TopType() == 2, 20);
-			});
-			Thread.Sleep(350);
-			Tap(40, 44);
-			Expect(() => TopType() == 26);
-			Thread.Sleep(350);
-			Tap(126, y);
-			Frames(5);
-		}
-
-		// the area's last stage (草原2): depart, take the helper offered, play it through
-		private static void Sortie(int y, Func<bool> done)
-		{
-			Explore(y);
-			Thread.Sleep(350);
-			Tap(91, 208);
-			Frames(5);
-			Thread.Sleep(350);
-			PlayUntil(done);
-		}
-
 		// part of the room object at its middle, as HangarTests taps one
 		private static void TapObject(Func<game.room.RoomObject, bool> wanted)
 		{
@@ -141,124 +39,97 @@ namespace Game.Tests
 		[Fact]
 		public void TeamRegisteredOpensFriendsTheScoreRankingAndTheLobby()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid().ToString("N"));
-			UnityEngine.Application.persistentDataPath = dir;
-			bririlin.unity.io.RecordStore.Setup();
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			InNewGame("online", () =>
 			{
-				Config.NUMB_SERVER = server.Url;
-				GameObject go = new GameObject("Main");
-				go.AddComponent<main.Main>();
-				try
+				// a new game; a T-1 from 探検; the first clear, then 草原2 (event 701): team registration
+				PlayUntil(Idle);
+				Expect(() =>
 				{
-					// a new game; a T-1 from 探検; the first clear, then 草原2 (event 701): team registration
-					Frames(85);
-					Tap(150, 87);
-					bririlin.unity.native.BririlinPlugin.FinishFepPanel("隊長", true);
-					Frames(3);
-					Tap(120, 205);
-					Frames(5);
-					Tap(120, 226);
-					Frames(5);
-					Tap(80, 160);
-					Assert.True(WaitFor(() => App().CheckAlreadyEvent(100), 3000));
-					PlayUntil(Idle);
-					Expect(() =>
-					{
-						Tap(180, 265);
-						return WaitFor(() => TopType() == 2, 20);
-					});
-					Thread.Sleep(350);
-					Tap(40, 44);
-					PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
-					Sortie(102, () => App().Check(1L << 6) && Idle());
-					Sortie(128, () => TopType() == form.SubForm.TYPE_TEAM_REGIST);
-					Thread.Sleep(600);
-					Frames(5);
-					Tap(150, 104);
-					Assert.True(WaitFor(() => bririlin.unity.native.BririlinPlugin.IsFepPanelOpen(), 60));
-					bririlin.unity.native.BririlinPlugin.FinishFepPanel("翼の会", true);
-					Frames(5);
-					Tap(110, 214);
-					Expect(() => Shows("この内容で宜しいですか？"));
-					Thread.Sleep(350);
-					Tap(86, 171);
-					Expect(() => Shows("を登録"));
-
-					// back in the pub the minstrel comes (event 780, flag 1<<33)
-					PlayUntil(() => App().Check(1L << 33) && Idle());
-
-					// メニュー, ｼｽﾃﾑ (below 合成, which the first iron opened), フレンド (open once the team is registered): its help, then the id
-					Expect(() =>
-					{
-						Tap(180, 265);
-						return WaitFor(() => TopType() == 2, 20);
-					});
-					Thread.Sleep(350);
-					Tap(40, 178);
-					Expect(() => TopType() == 4);
-					Thread.Sleep(350);
-					string[] at = Frame.Last.First(l => l.EndsWith(" フレンド")).Split(' ')[1].Split(',');
-					Tap(int.Parse(at[0]) + 5, int.Parse(at[1]) + 5);
-					Expect(() => Shows("フレンドについて"));
-					Tap(119, 189);
-					Expect(() => Shows("あなたのID"));
-					Expect(() =>
-					{
-						Tap(180, 265);
-						return WaitFor(Idle, 20);
-					});
-
-					// the minstrel: his play points count up, 登録する (OK) sends them and shows the places
-					Expect(() =>
-					{
-						TapObject(o => o.type_ == game.room.RoomObject.TYPE_MINSTREL);
-						return WaitFor(() => TopType() == 139, 20);
-					});
-					bool drawn = false;
-					PlayUntil(() =>
-					{
-						drawn |= TopType() == 139 && Shows("合計");
-						return Top() is form.RankForm;
-					});
-					Assert.True(drawn);
-					Expect(() => Shows("1位/1位"));
-					Thread.Sleep(350);
 					Tap(180, 265);
-					Expect(() => TopType() == 139);
-					Thread.Sleep(350);
-					Tap(180, 265);
-					Expect(() => Shows("また歌を聞きに来てね"));
-					PlayUntil(Idle);
+					return WaitFor(() => TopType() == 2, 20);
+				});
+				Thread.Sleep(350);
+				Tap(40, 44);
+				PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
+				Sortie(102, () => App().Check(1L << 6) && Idle());
+				Sortie(128, () => TopType() == form.SubForm.TYPE_TEAM_REGIST);
+				Thread.Sleep(600);
+				Frames(5);
+				Tap(150, 104);
+				Assert.True(WaitFor(() => bririlin.unity.native.BririlinPlugin.IsFepPanelOpen(), 60));
+				bririlin.unity.native.BririlinPlugin.FinishFepPanel("翼の会", true);
+				Frames(5);
+				Tap(110, 214);
+				Expect(() => Shows("この内容で宜しいですか？"));
+				Thread.Sleep(350);
+				Tap(86, 171);
+				Expect(() => Shows("を登録"));
 
-					// his talk tells of the challenge area (event 781): it tops the area select; its
-					// stage's plan goes to the lobby (待合室へ)
-					Expect(() => Shows("腕試しの地の噂"));
-					PlayUntil(() => App().challengeArea_.IsAppear() && Idle());
-					Explore(102);
-					Expect(() => TopType() == form.SubForm.TYPE_CHALLENGE_AREA);
-					Thread.Sleep(350);
-					Key(KeyCode.Return);
-					Expect(() => TopType() == form.SubForm.TYPE_ADVENTURE_PLAN && Shows("待合室へ"));
-					Thread.Sleep(350);
-					Tap(98, 233);
-					Expect(() => TopType() == form.SubForm.TYPE_LOBBY);
-					Assert.NotNull(((form.SubForm)Top()).lobbyList_);
-					// once slid in: its list (no team waits but ours), its choices and keys; 戻る slides it out
-					Expect(() => Shows(" 待合室") && Shows(" 待っているチームはいません") && Shows(" 協力を求める") && Shows(" 更新"));
-					Thread.Sleep(350);
-					Tap(180, 265);
-					Expect(() => TopType() == form.SubForm.TYPE_ADVENTURE_PLAN);
-				}
-				finally
+				// back in the pub the minstrel comes (event 780, flag 1<<33)
+				PlayUntil(() => App().Check(1L << 33) && Idle());
+
+				// メニュー, ｼｽﾃﾑ (below 合成, which the first iron opened), フレンド (open once the team is registered): its help, then the id
+				Expect(() =>
 				{
-					UnityEngine.Object.Destroy(go);
-					UnityEngine.Engine.Frame();
-					form.FormManager.GetInstance().RemoveAllForms();
-					Config.NUMB_SERVER = url;
-				}
-			}
+					Tap(180, 265);
+					return WaitFor(() => TopType() == 2, 20);
+				});
+				Thread.Sleep(350);
+				Tap(40, 178);
+				Expect(() => TopType() == 4);
+				Thread.Sleep(350);
+				string[] at = Frame.Last.First(l => l.EndsWith(" フレンド")).Split(' ')[1].Split(',');
+				Tap(int.Parse(at[0]) + 5, int.Parse(at[1]) + 5);
+				Expect(() => Shows("フレンドについて"));
+				Tap(119, 189);
+				Expect(() => Shows("あなたのID"));
+				Expect(() =>
+				{
+					Tap(180, 265);
+					return WaitFor(Idle, 20);
+				});
+
+				// the minstrel: his play points count up, 登録する (OK) sends them and shows the places
+				Expect(() =>
+				{
+					TapObject(o => o.type_ == game.room.RoomObject.TYPE_MINSTREL);
+					return WaitFor(() => TopType() == 139, 20);
+				});
+				bool drawn = false;
+				PlayUntil(() =>
+				{
+					drawn |= TopType() == 139 && Shows("合計");
+					return Top() is form.RankForm;
+				});
+				Assert.True(drawn);
+				Expect(() => Shows("1位/1位"));
+				Thread.Sleep(350);
+				Tap(180, 265);
+				Expect(() => TopType() == 139);
+				Thread.Sleep(350);
+				Tap(180, 265);
+				Expect(() => Shows("また歌を聞きに来てね"));
+				PlayUntil(Idle);
+
+				// his talk tells of the challenge area (event 781): it tops the area select; its
+				// stage's plan goes to the lobby (待合室へ)
+				Expect(() => Shows("腕試しの地の噂"));
+				PlayUntil(() => App().challengeArea_.IsAppear() && Idle());
+				Explore(102);
+				Expect(() => TopType() == form.SubForm.TYPE_CHALLENGE_AREA);
+				Thread.Sleep(350);
+				Key(KeyCode.Return);
+				Expect(() => TopType() == form.SubForm.TYPE_ADVENTURE_PLAN && Shows("待合室へ"));
+				Thread.Sleep(350);
+				Tap(98, 233);
+				Expect(() => TopType() == form.SubForm.TYPE_LOBBY);
+				Assert.NotNull(((form.SubForm)Top()).lobbyList_);
+				// once slid in: its list (no team waits but ours), its choices and keys; 戻る slides it out
+				Expect(() => Shows(" 待合室") && Shows(" 待っているチームはいません") && Shows(" 協力を求める") && Shows(" 更新"));
+				Thread.Sleep(350);
+				Tap(180, 265);
+				Expect(() => TopType() == form.SubForm.TYPE_ADVENTURE_PLAN);
+			});
 		}
 	}
 }

@@ -1,9 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
-using bririlin.common.cfg;
 using Xunit;
+using static Game.Tests.Chain;
 using static Game.Tests.Play;
 
 namespace Game.Tests
@@ -15,33 +14,9 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class QuestChainTests
 	{
-		private static main.AppData App()
-		{
-			return main.AppData.GetInstance();
-		}
-
-		private static bririlin.unity.form.FormBase Top()
-		{
-			return form.FormManager.GetInstance().GetTopForm();
-		}
-
 		private static bool InMain()
 		{
 			return Top() == App().frmGame_;
-		}
-
-		private static bool WaitFor(Func<bool> done, int frames = 600)
-		{
-			for (int i = 0; i < frames; i++)
-			{
-				Frames(1);
-				if (done())
-				{
-					return true;
-				}
-				Thread.Sleep(5);
-			}
-			return false;
 		}
 
 		// keys until done; fails with what the screen shows
@@ -56,14 +31,6 @@ namespace Game.Tests
 				}
 				return done();
 			}, 1500), "the screen shows:\n" + string.Join("\n", UnityEngine.Frame.Last) + "\ntop: " + Top());
-		}
-
-		// waits out a new form's input guard, then taps
-		private static void TapLater(float x, float y)
-		{
-			Thread.Sleep(350);
-			Tap(x, y);
-			Frames(5);
 		}
 
 		// the quest board in the pub
@@ -83,37 +50,11 @@ namespace Game.Tests
 
 		private static void InNewGame(Action part)
 		{
-			UnityEngine.Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "quests-" + Guid.NewGuid().ToString("N"));
-			bririlin.unity.io.RecordStore.Setup();
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			Chain.InNewGame("quests", () =>
 			{
-				Config.NUMB_SERVER = server.Url;
-				UnityEngine.GameObject go = new UnityEngine.GameObject("Main");
-				go.AddComponent<main.Main>();
-				try
-				{
-					Frames(85);
-					Tap(150, 87);
-					bririlin.unity.native.BririlinPlugin.FinishFepPanel("隊長", true);
-					Frames(3);
-					Tap(120, 205);
-					Frames(5);
-					Tap(120, 226);
-					Frames(5);
-					Tap(80, 160);
-					Assert.True(WaitFor(() => App().CheckAlreadyEvent(100), 3000));
-					PressUntil(UnityEngine.KeyCode.Return, InMain);
-					part();
-				}
-				finally
-				{
-					UnityEngine.Object.Destroy(go);
-					UnityEngine.Engine.Frame();
-					form.FormManager.GetInstance().RemoveAllForms();
-					Config.NUMB_SERVER = url;
-				}
-			}
+				PressUntil(UnityEngine.KeyCode.Return, InMain);
+				part();
+			});
 		}
 
 		// the main menu, then 探検
