@@ -118,8 +118,11 @@ namespace main
 		public const int VTID_CHARGE_GETMEDAL = surface.GameView.ID_MEDALGET;
 		public static readonly int[] RANDOM_QUEST_HOURS = { 9, 13, 18, 22 };
 		public static readonly string[] WEEKS = { "日", "月", "火", "水", "木", "金", "土" };
+		// what each calendar bonus does (the wrappers GetRevise*Ratio): 0 selling, 1 buying, 2 stamina,
+		// 3 experience, 4 drops, 5 the clear reward, 6 the skills' mile points
 		public static readonly string[] CALBONUSTEXT = {
-			"", "お金がもらえます", "メダルがもらえます", "ポイントがもらえます", "経験値が増えます", "スタミナが回復します", "レアアイテムが出やすくなります"
+			"売却額が2倍になります", "購入価格が3割引きになります", "スタミナの回復が2倍速くなります", "獲得経験値が2倍になります",
+			"アイテムのドロップ率が2倍になります", "ｸﾘｱ報酬が2倍になります", "ｽｷﾙ習得のﾏｲﾙﾎﾟｲﾝﾄが2割減ります"
 		};
 		// BGM sound ids of resSound_ that can be playing when a jingle starts.
 		public static readonly int[] BGM = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 };
