@@ -111,6 +111,18 @@ namespace form {
 			}
 			DrawPages(g, 2);
 			return;
+		case TYPE_MARKET_RIREKI:
+			// page 0: the medals bought (ary1_), page 1: every medal added (the wallet's log)
+			System.Collections.Generic.List<system.coin.ui.CoinSet> log = system.coin.MyCoin.GetInstance().GetLog();
+			int coins = page_ == 0 ? ary1_.Size() : log.Count;
+			System.Func<int, system.coin.ui.CoinSet> coin = i => page_ == 0 ? (system.coin.ui.CoinSet)ary1_.ElementAt(i) : log[i];
+			DrawRows(g, LT(page_ == 0 ? "過去の購入履歴" : "メダルの入手履歴"), coins, 7, false, i =>
+			{
+				int[] c = apdat_.GetCalendar(coin(i).Time, false);
+				return c[0] + "/" + Format(c[1], 2, '0') + "/" + Format(c[2], 2, '0');
+			}, i => LT("<pic=medal><0>枚", (int)coin(i).Num), coins == 0 ? LT("購入履歴はありません") : null);
+			DrawPages(g, 2);
+			return;
 		case TYPE_MINSTREL:
 			DrawMinstrel(g);
 			return;
