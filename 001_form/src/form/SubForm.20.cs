@@ -102,7 +102,7 @@ private void _draw2a(Graphics g){
 					g.SetColor (Graphics.GetColorOfRGB (255, 0, 0));
 				}
 				g.DrawString (MyFormBase.YEN ((long)apdat_.save_.lngs [1]), rect [7] - 6, yy, 4);
-				if (apdat_.GetRevisePriceRatio () > TYPE_PAWN_SHOP) {
+				if (apdat_.GetRevisePriceRatio () < TYPE_PAWN_SHOP) {
 					apdat_.resCom_.DrawSebAnchor (g, rect [7] - 10, yy+13, TYPE_TARGET_SELECT, 3, 4);
 				}
 			} else {
@@ -112,7 +112,7 @@ private void _draw2a(Graphics g){
 					wx -= 15;
 				}
 				g.DrawString (LT ("価格"), rect [7] - 10 + wx, yy, 4);
-				if (apdat_.GetRevisePriceRatio () > TYPE_PAWN_SHOP) {
+				if (apdat_.GetRevisePriceRatio () < TYPE_PAWN_SHOP) {
 					apdat_.resCom_.DrawSebAnchor (g, rect [7] - 10 + wx, yy+13, TYPE_TARGET_SELECT, 3, 4);
 				}
 				if (type_ != TYPE_WEAPON_SHOP && type_ != 99) {
