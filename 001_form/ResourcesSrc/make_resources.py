@@ -38,6 +38,16 @@ def images_and_sebs(img_count, seb_count, img_infos=("img.inf",), seb_infos=("se
     return files
 
 
+def guest_bar_sheets():
+    """resGame_: sheet 99 is the menu's guest bar (SubForm type 2): it is as wide as the five guests
+    (AppData.GUESTCHARAS, 24 pixels each, and 7 of margin) and as high as a guest, so each guest
+    met gets a place to tap."""
+    files = images_and_sebs(256, 256)
+    files["guestbar.seb"] = b"layers 4\n0,0,0,127,32\n"
+    files["seb.inf"] = ("\n".join(["blank.seb"] * 99 + ["guestbar.seb"] + ["blank.seb"] * 156) + "\n").encode("utf-8")
+    return files
+
+
 def slots(first, count, line):
     """A name list: slots below first empty ("-"), then count slots of line."""
     return ("\n".join(["-"] * first + [line] * count) + "\n").encode("utf-8")
@@ -94,8 +104,9 @@ ARCHIVES = {
     # the framework's own library (R.Library.Kairolib: splash, dialog windows, connecting animation)
     "kairolib.bytes": images_and_sebs(20, 20),
     # the screens' images and sprite sheets, loaded at boot (AppData.LoadResources)
+    "game.bytes": guest_bar_sheets(),
     **{"%s.bytes" % name: images_and_sebs(256, 256) for name in (
-        "game", "field", "hangar", "effect", "battle", "pub", "stage", "body", "runway", "deco", "mapchip",
+        "field", "hangar", "effect", "battle", "pub", "stage", "body", "runway", "deco", "mapchip",
         "result", "bullet", "parts", "connect", "head", "cap")},
     # airplanes (resAirplane_) and creatures (resCreature_), sheets 100+N (GetShapeIndex)
     "airplane_seb.bytes": airplane_sheets(),
