@@ -1021,6 +1021,8 @@ namespace main
 					quest.questData_ = Util.ArrayCopy(data.questData_);
 				}
 				quest.client_ = data.client_;
+				// a random quest stays on the board for the default time
+				quest.postTimeLength_ = Quest.DEFAULT_POST_LENGTH;
 			}
 			quest.id_ = (int)save_.ints[SAVEI_QUEST_SERIAL];
 			save_.ints[SAVEI_QUEST_SERIAL] = (SecureInt)((int)save_.ints[SAVEI_QUEST_SERIAL] + 1);
