@@ -48,14 +48,11 @@ namespace main
 				if (fighter.airplane_ == null)
 					continue;
 				data.AirplaneData airplaneData = fighter.airplane_.GetData();
-				// This marks by airplaneData.id_, but the loaded slot is checked at 100 + image_.
-				// The cleanup below then disposes every loaded slot whose [index][color] was not
-				// marked.
-				updateAirplaneImageTable_[airplaneData.id_][fighter.airplane_.color_] = true;
-
 				// Aircraft images are stored from index 100 upward. For example, image_ 3 uses
 				// slot 103.
 				int image = 100 + airplaneData.image_;
+				// the slot in use is marked, so the cleanup below keeps it
+				updateAirplaneImageTable_[image][fighter.airplane_.color_] = true;
 				if (airplaneImages_[image][fighter.airplane_.color_] == null)
 				{
 					if (noImage == null) noImage = new Vector();
