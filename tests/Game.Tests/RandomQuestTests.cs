@@ -1,0 +1,119 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Xunit;
+using static Game.Tests.Chain;
+using static Game.Tests.Play;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Random quests by play from a new game: after the second quest handed in they come to the
+	/// board, and one is flown and handed in for the reward its own code drew.
+	/// </summary>
+	[Collection("Engine")]
+	public class RandomQuestTests
+	{
+		// keys until done (talks, results) and a quest board left open closed; none on the main
+		// screen, where a key would open the board
+		private static void Enter(Func<bool> done)
+		{
+			Expect(() =>
+			{
+				if (!done() && TopType() == form.SubForm.TYPE_QUEST_LIST)
+				{
+					TapLater(180, 265);
+				}
+				else if (!done() && !Idle())
+				{
+					Key(UnityEngine.KeyCode.Return);
+					Thread.Sleep(40);
+				}
+				return done();
+			});
+		}
+
+		// the quest board in the pub
+		private static void OpenBoard()
+		{
+			Thread.Sleep(350);
+			Expect(() =>
+			{
+				game.room.RoomObject board = null;
+				for (int i = 0; i < App().pubObjects_.Size(); i++)
+				{
+					game.room.RoomObject each = (game.room.RoomObject)App().pubObjects_.ElementAt(i);
+					board = each.type_ == game.room.RoomObject.TYPE_QUEST ? each : board;
+				}
+				int[] r = board.GetBoundRect();
+				int[] cam = App().frmGame_.cam_[0];
+				Tap(board.GetX() + r[0] + r[2] / 2 - cam[0], board.GetY() - board.GetH() + r[1] + r[3] / 2 - cam[1] + form.GameForm.VIEW_Y);
+				return WaitFor(() => TopType() == form.SubForm.TYPE_QUEST_LIST, 20);
+			});
+		}
+
+		// the last text drawn on the line at y (a value after its label)
+		private static string TextAt(int y)
+		{
+			string line = UnityEngine.Frame.Last.LastOrDefault(l => l.StartsWith("text ") && l.Split(' ')[1].EndsWith("," + y));
+			return line == null ? null : line.Substring(line.IndexOf(' ', 5) + 1);
+		}
+
+		// taps the line of the first text that passes (a row of the board)
+		private static void TapText(Func<string, bool> text)
+		{
+			string line = UnityEngine.Frame.Last.First(l => l.StartsWith("text ") && text(l.Substring(l.IndexOf(' ', 5) + 1)));
+			TapLater(120, int.Parse(line.Split(' ')[1].Split(',')[1]) + 6);
+		}
+
+		[Fact]
+		public void ARandomQuestComesAfterTheSecondQuestAndIsHandedIn()
+		{
+			InNewGame("random", () =>
+			{
+				Enter(Idle);
+				// 探検 with no plane hands over a trainer; 草原1 cleared brings the iron for quest 0
+				Expect(() =>
+				{
+					Tap(180, 265);
+					return WaitFor(() => TopType() == 2, 20);
+				});
+				TapLater(40, 44);
+				Enter(() => App().airplanes_.Size() == 1);
+				Expect(() => !(Top() is form.RunwayForm));
+				Sortie(102, () => Idle() && App().Check(1L << 6));
+				Enter(() => Idle() && App().CheckAlreadyEvent(750));
+
+				// quest 0 says what it gives (the next quest), then quest 106: 依頼品を渡す
+				OpenBoard();
+				TapText(t => t == "鉄材集め");
+				Expect(() => TextAt(185) == "新しい依頼");
+				TapLater(110, 210);
+				Enter(() => Idle() && App().questData_[106].state_ == data.QuestData.STATE_POST);
+				OpenBoard();
+				TapText(t => t == "研究所の依頼");
+				TapLater(110, 210);
+				Enter(() => Idle() && App().Check(main.AppData.FLAG_CUSTOM_SHOP));
+
+				// the second hand-in turns random quests on: one is on the board (討伐 or 護衛)
+				Func<string, bool> random = t => t.EndsWith("退治") || t.EndsWith("の護衛");
+				Expect(() =>
+				{
+					Enter(Idle);
+					OpenBoard();
+					return WaitFor(() => UnityEngine.Frame.Last.Any(l => l.StartsWith("text ") && random(l)), 20);
+				});
+				TapText(random);
+				Expect(() => TextAt(167) == "草原");
+				string prize = TextAt(185);
+				int parts = App().parts_.Size();
+				// 開始する, then 草原1 flown through: the client's reward
+				TapLater(120, 208);
+				Expect(() => TopType() == form.SubForm.TYPE_ADVENTURE_PLAN);
+				PlayUntil(() => TopType() == form.SubForm.TYPE_QUEST_PRIZE && Shows("成功報酬") && Shows(" " + prize));
+				Enter(Idle);
+				Assert.Equal(parts + 1, App().parts_.Size());
+			});
+		}
+	}
+}
