@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -10,12 +11,19 @@ using static Game.Tests.Play;
 namespace Game.Tests
 {
 	/// <summary>
-	/// What the tests that walk a new game by play share: the game's state, waiting on the
-	/// screen, the field's turns, a sortie from the menu, and a new game made through Main
-	/// with the server stand-in.
+	/// What the tests that walk the game by play share: the program started as the host starts it,
+	/// a new game, the game's state, waiting on the screen (the form on top, the text drawn), the
+	/// field's turns and a sortie from the menu. All waiting is done here.
 	/// </summary>
 	internal static class Chain
 	{
+		// The game runs 20 frames a second (Main sets it). A wait of N frames runs at least N
+		// frames and N of the game's frame times of real time; the default is the one limit for
+		// what a step waits on, long enough for a loaded machine, where the game's own threads
+		// (the main screen's preparation, the server's calls) and its input guard take their time.
+		internal const int FRAME_MILLIS = 50;
+		internal const int LIMIT_FRAMES = 2400;
+
 		internal static main.AppData App()
 		{
 			return main.AppData.GetInstance();
@@ -36,30 +44,169 @@ namespace Game.Tests
 			return Frame.Last.Any(l => l.Contains(text));
 		}
 
-		internal static bool WaitFor(Func<bool> done, int frames = 600)
+		// what the last frame drew and the form on top, for a step that failed
+		internal static string Screen()
 		{
-			for (int i = 0; i < frames; i++)
+			return "the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop: " + Top();
+		}
+
+		// frames at about the game's pace until done; false once the wait's frames and time are out
+		internal static bool WaitFor(Func<bool> done, int frames = LIMIT_FRAMES)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			int start = Time.frameCount;
+			while (true)
 			{
 				Frames(1);
 				if (done())
 				{
 					return true;
 				}
+				if (Time.frameCount - start >= frames && watch.ElapsedMilliseconds >= (long)frames * FRAME_MILLIS)
+				{
+					return false;
+				}
 				Thread.Sleep(5);
 			}
-			return false;
 		}
 
 		internal static void Expect(Func<bool> done)
 		{
-			Assert.True(WaitFor(done), "the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop: " + Top());
+			if (!WaitFor(done))
+			{
+				Assert.Fail(Screen());
+			}
+		}
+
+		// whether the form on top takes input now: no form's job runs (a form draws the connecting
+		// mark while its thread works, and takes no input), the form has started and has run its
+		// update since the last look (the main screen skips it while it prepares on its thread),
+		// it waits out no frames (wait_; the main screen hides its soft keys for openWait_), and a
+		// talk opened over the main screen is past its guard (FormManager sets its
+		// touchInvalidTime_; the talk drops keys for 300 ms and touches for 500 ms after it)
+		private static int connectFrame_;
+		private static bririlin.unity.form.FormBase lastTop_;
+		private static int lastLoop_;
+
+		internal static bool Ready()
+		{
+			int connect = App().connectFrame_;
+			bool idle = connect == connectFrame_;
+			connectFrame_ = connect;
+			bririlin.unity.form.FormBase top = Top();
+			int loop = top is form.MyFormBase my ? my.loopCounter_ : 0;
+			bool updated = !(top is form.GameForm || top is form.SubForm) || top == lastTop_ && loop != lastLoop_;
+			lastTop_ = top;
+			lastLoop_ = loop;
+			if (!idle || !updated || top == null || top.GetProcessMode() != bririlin.unity.form.FormBase.RUN)
+			{
+				return false;
+			}
+			if (top is form.GameForm game && game.openWait_ > 0)
+			{
+				return false;
+			}
+			form.SubForm sub = top as form.SubForm;
+			return sub == null || sub.wait_ == 0 && (sub.touchInvalidTime_ == 0 || java.lang.JSystem.CurrentTimeMillis() - sub.touchInvalidTime_ >= 500);
+		}
+
+		// taps once the form on top takes input
+		internal static void TapLater(float x, float y)
+		{
+			Expect(Ready);
+			Tap(x, y);
+			Frames(5);
+		}
+
+		// a key once the form on top takes input
+		internal static void KeyLater(KeyCode key)
+		{
+			Expect(Ready);
+			Key(key);
+			Frames(5);
+		}
+
+		// taps till done (a screen that opens on the game's own thread, a person that walks); a
+		// talk that comes up first (a visitor's) is read on
+		internal static void TapUntil(float x, float y, Func<bool> done)
+		{
+			Expect(() =>
+			{
+				if (TopType() == 0)
+				{
+					KeyLater(KeyCode.Return);
+				}
+				else if (Ready())
+				{
+					Tap(x, y);
+				}
+				return WaitFor(done, 20);
+			});
+		}
+
+		// the room point where a tap reaches the object: its part (0 the middle, 1 to 4 its upper,
+		// lower, left and right halves), else the first point of it that the game gives to it (a
+		// tap goes to the nearest object hit, which may be another one in front); null if none
+		internal static int[] TouchPoint(game.room.RoomObject o, int part = 0)
+		{
+			int[][] parts = { new int[] { 2, 2 }, new int[] { 2, 1 }, new int[] { 2, 3 }, new int[] { 1, 2 }, new int[] { 3, 2 } };
+			int[] r = o.GetBoundRect();
+			int[] p = { o.GetX() + r[0] + r[2] * parts[part][0] / 4, o.GetY() - o.GetH() + r[1] + r[3] * parts[part][1] / 4 };
+			for (int n = 0; n < 64 && App().frmGame_.GetTouchObject(p[0], p[1], true) != o; n++)
+			{
+				p = new[] { o.GetX() + r[0] + r[2] * (n % 8 * 2 + 1) / 16, o.GetY() - o.GetH() + r[1] + r[3] * (n / 8 * 2 + 1) / 16 };
+			}
+			return App().frmGame_.GetTouchObject(p[0], p[1], true) == o ? p : null;
+		}
+
+		// taps the first room object in view that is wanted, where a tap reaches it (its part
+		// where none does). A seat by a shop's counter lies under the shop's touch area: a person
+		// seated there takes no tap, so the game seats him again.
+		internal static void TapObject(Func<game.room.RoomObject, bool> wanted, int part = 0)
+		{
+			Expect(Ready);
+			form.GameForm game = App().frmGame_;
+			int[] cam = game.cam_[game.GetSceneType()];
+			java.util.Vector objects = game.GetRoomObjects();
+			for (int i = 0; i < objects.Size(); i++)
+			{
+				game.room.RoomObject o = (game.room.RoomObject)objects.ElementAt(i);
+				if (wanted(o))
+				{
+					for (int n = 0; n < 20 && o.GetChara() != null && game.SearchSeatChara(o.GetChara()) != null && TouchPoint(o) == null; n++)
+					{
+						game.RemoveSeatChara(o.GetChara());
+						game.SetSeatChara(o.GetChara());
+					}
+					int[] r = o.GetBoundRect();
+					int[] p = TouchPoint(o, part) ?? new[] { o.GetX() + r[0] + r[2] / 2, o.GetY() - o.GetH() + r[1] + r[3] / 2 };
+					Tap(p[0] - cam[0], p[1] - cam[1] + form.GameForm.VIEW_Y);
+					Frames(5);
+					return;
+				}
+			}
+			Assert.Fail("nothing such is in view");
+		}
+
+		// reads the talks on top to their end: a press moves a talk on
+		internal static void ReadTalks()
+		{
+			Expect(() =>
+			{
+				if (TopType() == 0)
+				{
+					KeyLater(KeyCode.Return);
+					Frames(15);
+				}
+				return TopType() != 0;
+			});
 		}
 
 		// keys until done: on the field's turn a move to the right (いどう, the cells, OK),
 		// anything else (talks, results, a battle's commands) takes OK
 		internal static void PlayUntil(Func<bool> done)
 		{
-			Assert.True(WaitFor(() =>
+			Expect(() =>
 			{
 				if (!done())
 				{
@@ -82,7 +229,7 @@ namespace Game.Tests
 					Thread.Sleep(40);
 				}
 				return done();
-			}, 2500), "the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop: " + Top());
+			});
 		}
 
 		internal static bool Idle()
@@ -90,74 +237,113 @@ namespace Game.Tests
 			return Top() == App().frmGame_ && form.FormManager.GetInstance().GetFormsNum() == 1;
 		}
 
-		// the menu (the right soft key), 探検, then a row of the area select
+		// the menu (the right soft key)
+		internal static void Menu()
+		{
+			TapUntil(180, 265, () => TopType() == 2);
+		}
+
+		// the menu, 探検, then a row of the area select
 		internal static void Explore(int y)
 		{
-			Expect(() =>
-			{
-				Tap(180, 265);
-				return WaitFor(() => TopType() == 2, 20);
-			});
-			Thread.Sleep(350);
-			Tap(40, 44);
+			Menu();
+			TapLater(40, 44);
 			Expect(() => TopType() == 26);
-			Thread.Sleep(350);
-			Tap(126, y);
-			Frames(5);
+			TapLater(126, y);
 		}
 
 		// the area's last stage (草原2): depart, take the helper offered, play it through
 		internal static void Sortie(int y, Func<bool> done)
 		{
 			Explore(y);
-			Thread.Sleep(350);
-			Tap(91, 208);
-			Frames(5);
-			Thread.Sleep(350);
+			TapLater(91, 208);
 			PlayUntil(done);
 		}
 
-		// waits out a new form's input guard, then taps
-		internal static void TapLater(float x, float y)
+		/// <summary>
+		/// The program as the host starts it: a new save folder (NAME-*), the server stand-in on a
+		/// free port with the game's setting pointed at it, main.Main on a new GameObject. Dispose
+		/// ends Main, its forms and the server.
+		/// </summary>
+		internal sealed class Program : IDisposable
 		{
-			Thread.Sleep(350);
-			Tap(x, y);
-			Frames(5);
+			internal readonly string save_;
+			private readonly string url_;
+			private readonly GameServer.Server server_;
+			private GameObject main_;
+
+			internal Program(string name)
+			{
+				save_ = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(save_);
+				Use();
+				url_ = Config.NUMB_SERVER;
+				server_ = GameServer.Server.Start(FreePort(), null);
+				Config.NUMB_SERVER = server_.Url;
+				Restart();
+			}
+
+			// its save folder, again for each test of a class that shares the game
+			internal void Use()
+			{
+				Application.persistentDataPath = save_;
+				bririlin.unity.io.RecordStore.Setup();
+			}
+
+			// the program ends and starts again on its save, as the host's second run
+			internal void Restart()
+			{
+				End();
+				main_ = new GameObject("Main");
+				main_.AddComponent<main.Main>();
+			}
+
+			private void End()
+			{
+				if (main_ != null)
+				{
+					UnityEngine.Object.Destroy(main_);
+					Engine.Frame();
+					form.FormManager.GetInstance().RemoveAllForms();
+				}
+			}
+
+			public void Dispose()
+			{
+				End();
+				server_.Dispose();
+				Config.NUMB_SERVER = url_;
+			}
+		}
+
+		// the splash and the title: with no save the title opens the leader's creation
+		internal static form.SubForm Creation()
+		{
+			Expect(() => TopType() == form.SubForm.TYPE_CREATE_PC && Shows("外見と職業を設定しましょう"));
+			return (form.SubForm)Top();
+		}
+
+		// the leader's creation by taps: the name through the text-entry panel, the next page,
+		// start, yes to the points left over
+		internal static void CreateLeader(string name)
+		{
+			Creation();
+			TapUntil(150, 87, bririlin.unity.native.BririlinPlugin.IsFepPanelOpen);
+			bririlin.unity.native.BririlinPlugin.FinishFepPanel(name, true);
+			TapUntil(120, 205, () => Shows("ゲームを開始する"));
+			TapUntil(120, 226, () => Shows("完了しますか？"));
+			TapUntil(80, 160, () => !Shows("完了しますか？"));
 		}
 
 		// a new game through Main (save folder NAME-*, its own server stand-in): the leader's
 		// creation, then part from the opening event (100) on; the game is ended after it
 		internal static void InNewGame(string name, Action part)
 		{
-			UnityEngine.Application.persistentDataPath = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
-			bririlin.unity.io.RecordStore.Setup();
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			using (new Program(name))
 			{
-				Config.NUMB_SERVER = server.Url;
-				GameObject go = new GameObject("Main");
-				go.AddComponent<main.Main>();
-				try
-				{
-					Frames(85);
-					Tap(150, 87);
-					bririlin.unity.native.BririlinPlugin.FinishFepPanel("隊長", true);
-					Frames(3);
-					Tap(120, 205);
-					Frames(5);
-					Tap(120, 226);
-					Frames(5);
-					Tap(80, 160);
-					Assert.True(WaitFor(() => App().CheckAlreadyEvent(100), 3000));
-					part();
-				}
-				finally
-				{
-					UnityEngine.Object.Destroy(go);
-					UnityEngine.Engine.Frame();
-					form.FormManager.GetInstance().RemoveAllForms();
-					Config.NUMB_SERVER = url;
-				}
+				CreateLeader("隊長");
+				Expect(() => App().CheckAlreadyEvent(100));
+				part();
 			}
 		}
 	}
