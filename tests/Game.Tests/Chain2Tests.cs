@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Chain;
@@ -23,13 +21,8 @@ namespace Game.Tests
 			{
 				// a new game, its opening; 探検 with no plane hands over a T-1; the first clear
 				PlayUntil(Idle);
-				Expect(() =>
-				{
-					Tap(180, 265);
-					return WaitFor(() => TopType() == 2, 20);
-				});
-				Thread.Sleep(350);
-				Tap(40, 44);
+				Menu();
+				TapLater(40, 44);
 				PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
 				Sortie(102, () => App().Check(1L << 6) && Idle());
 
@@ -39,52 +32,33 @@ namespace Game.Tests
 				Sortie(128, () => TopType() == form.SubForm.TYPE_TEAM_REGIST);
 				Assert.Equal(data.StageData.STATE_CLEAR, App().stageData_[1].state_);
 				Assert.True((long)App().save_.lngs[1] > money + 450);
-				// the name row (the form takes taps a moment after it opens)
-				Thread.Sleep(600);
-				Frames(5);
-				Tap(150, 104);
-				Assert.True(WaitFor(() => bririlin.unity.native.BririlinPlugin.IsFepPanelOpen(), 60));
+				// the name row
+				TapUntil(150, 104, bririlin.unity.native.BririlinPlugin.IsFepPanelOpen);
 				bririlin.unity.native.BririlinPlugin.FinishFepPanel("翼の会", true);
-				Frames(5);
-				Tap(110, 214);
-				Expect(() => Shows("この内容で宜しいですか？"));
-				Thread.Sleep(350);
-				Tap(86, 171);
+				TapUntil(110, 214, () => Shows("この内容で宜しいですか？"));
+				TapLater(86, 171);
 				Expect(() => Shows("チーム『翼の会") && Shows("を登録"));
 				Assert.True(system.friend.MyFriend.GetInstance().CheckRegistFriend());
 				PlayUntil(Idle);
 
 				// before rank 2 the medal "+" opens the medal store: its row opens the medals on sale
-				Tap(135, 30);
-				Expect(() => TopType() == form.SubForm.TYPE_MEDAL_SHOP2 && Shows("メダルを買う"));
-				Thread.Sleep(350);
-				Key(KeyCode.Return);
+				TapUntil(135, 30, () => TopType() == form.SubForm.TYPE_MEDAL_SHOP2 && Shows("メダルを買う"));
+				KeyLater(KeyCode.Return);
 				Expect(() => ((form.SubForm)Top()).page_ == 1);
-				Expect(() =>
-				{
-					Tap(180, 265);
-					return WaitFor(Idle, 20);
-				});
+				TapUntil(180, 265, Idle);
 
 				// 草原2 again: rank 2, event 703
 				Sortie(128, () => App().Check(1L << 48) && Idle());
 				Assert.True(App().Check(1L << 42));
 
 				// the medal "+": ワイロ商会 draws through (its pictures loaded), its offers page
-				Tap(135, 30);
-				Expect(() => TopType() == form.SubForm.TYPE_MEDAL_SHOP && Shows("メダルの購入履歴"));
-				Thread.Sleep(350);
-				Key(KeyCode.DownArrow);
-				Frames(3);
+				TapUntil(135, 30, () => TopType() == form.SubForm.TYPE_MEDAL_SHOP && Shows("メダルの購入履歴"));
+				KeyLater(KeyCode.DownArrow);
 				Key(KeyCode.Return);
 				Expect(() => Shows("無料メダル"));
 				Frames(5);
 				Assert.Equal(486, ((game.DataPack)((form.SubForm)Top()).aryList_[((form.SubForm)Top()).page_].ElementAt(0)).GetItemData().id_);
-				Expect(() =>
-				{
-					Tap(180, 265);
-					return WaitFor(Idle, 20);
-				});
+				TapUntil(180, 265, Idle);
 
 				// a sortie (草原, below the arena and 砂漠) enters the team in the arena; the arena's row tops the area select,
 				// its first visit (615) talks and opens it; its ランキング lists the team
@@ -93,8 +67,7 @@ namespace Game.Tests
 				Explore(102);
 				PlayUntil(() => TopType() == form.SubForm.TYPE_ARENA);
 				Expect(() => Shows("対戦相手がいません"));
-				Thread.Sleep(350);
-				Tap(60, 265);
+				TapLater(60, 265);
 				Expect(() => TopType() == form.SubForm.TYPE_ARENA_LOG && Shows("翼の会"));
 			});
 		}

@@ -19,7 +19,7 @@ namespace Game.Tests
 		// OK until done (talks, notices, the field's turns: a move to the right)
 		private static void PlayUntil(Func<bool> done)
 		{
-			Assert.True(WaitFor(() =>
+			Expect(() =>
 			{
 				if (!done() && !Idle())
 				{
@@ -32,22 +32,13 @@ namespace Game.Tests
 					Thread.Sleep(40);
 				}
 				return done();
-			}, 2500), "the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop: " + Top());
+			});
 		}
 
 		// the seated guest
 		private static void TapGuest()
 		{
-			game.room.RoomObject o = null;
-			for (int i = 0; i < App().pubObjects_.Size() && o == null; i++)
-			{
-				game.room.RoomObject each = (game.room.RoomObject)App().pubObjects_.ElementAt(i);
-				o = each.type_ == game.room.RoomObject.TYPE_GUEST ? each : null;
-			}
-			Assert.NotNull(o);
-			int[] r = o.GetBoundRect();
-			int[] cam = App().frmGame_.cam_[0];
-			TapLater(o.GetX() + r[0] + r[2] / 2 - cam[0], o.GetY() - o.GetH() + r[1] + r[3] / 2 - cam[1] + form.GameForm.VIEW_Y);
+			TapObject(o => o.type_ == game.room.RoomObject.TYPE_GUEST);
 		}
 
 		// the floor build: a free room of the floor editor, the 工房's page (RIGHT), 次へ
@@ -55,8 +46,7 @@ namespace Game.Tests
 		{
 			TapLater(x, 182);
 			Expect(() => TopType() == form.SubForm.TYPE_CREATE_FLOOR_SELECT);
-			Thread.Sleep(350);
-			Key(KeyCode.RightArrow);
+			KeyLater(KeyCode.RightArrow);
 			Expect(() => Shows(" 工房") && Shows(" " + cost));
 			TapLater(109, 208);
 		}
@@ -68,11 +58,7 @@ namespace Game.Tests
 			{
 				// a new game; 探検 with no plane hands over a T-1; 草原1 cleared
 				PlayUntil(Idle);
-				Expect(() =>
-				{
-					Tap(180, 265);
-					return WaitFor(() => TopType() == 2, 20);
-				});
+				Menu();
 				TapLater(40, 44);
 				PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
 				TapLater(40, 44);
@@ -93,7 +79,7 @@ namespace Game.Tests
 				long money = (long)App().save_.lngs[1];
 				ChooseWorkshop(66, "1,000円");
 				Expect(() => TopType() == form.SubForm.TYPE_BUILD_CONFIRM);
-				Key(KeyCode.RightArrow);
+				KeyLater(KeyCode.RightArrow);
 				Expect(() => Shows(" 0SEC"));
 				TapLater(109, 185);
 				TapLater(80, 176);
@@ -119,18 +105,17 @@ namespace Game.Tests
 				Expect(() => TopType() == form.SubForm.TYPE_FLOOR_EDIT);
 				TapLater(151, 182);
 				Expect(() => TopType() == form.SubForm.TYPE_CREATE_FLOOR_SELECT);
-				Thread.Sleep(350);
-				Key(KeyCode.LeftArrow);
+				KeyLater(KeyCode.LeftArrow);
 				Expect(() => Shows(" 研究所"));
 				TapLater(109, 208);
 				Expect(() => TopType() == form.SubForm.TYPE_BUILD_CONFIRM);
-				Key(KeyCode.RightArrow);
+				KeyLater(KeyCode.RightArrow);
 				TapLater(109, 185);
 				TapLater(80, 176);
 				Expect(() => App().hangar_.GetFloorNum(3, true) == 1 && TopType() == form.SubForm.TYPE_FLOOR_EDIT && ((form.SubForm)Top()).mode_ == 0);
 				TapLater(180, 265);
 				Expect(Idle);
-				TapLater(180, 265);
+				Menu();
 				TapLater(38, 134);
 				TapLater(100, 178);
 				Expect(() => TopType() == form.SubForm.TYPE_LVUP_TECHNOLOGY_LIST && Shows(" 機体技術"));

@@ -22,7 +22,7 @@ namespace Game.Tests
 		// keys until done; fails with what the screen shows
 		private static void PressUntil(UnityEngine.KeyCode key, Func<bool> done)
 		{
-			Assert.True(WaitFor(() =>
+			Expect(() =>
 			{
 				if (!done())
 				{
@@ -30,22 +30,14 @@ namespace Game.Tests
 					Thread.Sleep(40);
 				}
 				return done();
-			}, 1500), "the screen shows:\n" + string.Join("\n", UnityEngine.Frame.Last) + "\ntop: " + Top());
+			});
 		}
 
 		// the quest board in the pub
 		private static void OpenBoard()
 		{
-			game.room.RoomObject board = null;
-			for (int i = 0; i < App().pubObjects_.Size(); i++)
-			{
-				game.room.RoomObject each = (game.room.RoomObject)App().pubObjects_.ElementAt(i);
-				board = each.type_ == game.room.RoomObject.TYPE_QUEST ? each : board;
-			}
-			int[] r = board.GetBoundRect();
-			int[] cam = App().frmGame_.cam_[0];
-			TapLater(board.GetX() + r[0] + r[2] / 2 - cam[0], board.GetY() - board.GetH() + r[1] + r[3] / 2 - cam[1] + form.GameForm.VIEW_Y);
-			Assert.True(WaitFor(() => Top() is form.SubForm list && list.type_ == form.SubForm.TYPE_QUEST_LIST));
+			TapObject(o => o.type_ == game.room.RoomObject.TYPE_QUEST);
+			Expect(() => Top() is form.SubForm list && list.type_ == form.SubForm.TYPE_QUEST_LIST);
 		}
 
 		private static void InNewGame(Action part)
@@ -60,11 +52,7 @@ namespace Game.Tests
 		// the main menu, then 探検
 		private static void Explore()
 		{
-			Assert.True(WaitFor(() =>
-			{
-				Tap(180, 265);
-				return WaitFor(() => Top() is form.SubForm menu && menu.type_ == 2, 20);
-			}), "the screen shows:\n" + string.Join("\n", UnityEngine.Frame.Last) + "\ntop: " + Top());
+			Menu();
 			TapLater(40, 44);
 		}
 
@@ -76,15 +64,14 @@ namespace Game.Tests
 				// 探検 with no plane hands over a trainer; then 草原1, cleared a cell a turn
 				Explore();
 				PressUntil(UnityEngine.KeyCode.Return, () => App().airplanes_.Size() == 1);
-				Assert.True(WaitFor(() => !(Top() is form.RunwayForm)));
+				Expect(() => !(Top() is form.RunwayForm));
 				Explore();
-				Assert.True(WaitFor(() => Top() is form.SubForm select && select.type_ != 2));
+				Expect(() => Top() is form.SubForm select && select.type_ != 2);
 				TapLater(126, 102);
 				TapLater(91, 208);
-				Thread.Sleep(350);
-				Key(UnityEngine.KeyCode.Return);
-				Assert.True(WaitFor(() => form.FormManager.GetInstance().GetForm(0) is form.FieldForm && App().frmField_.state_ == 1, 3000));
-				Assert.True(WaitFor(() =>
+				KeyLater(UnityEngine.KeyCode.Return);
+				Expect(() => form.FormManager.GetInstance().GetForm(0) is form.FieldForm && App().frmField_.state_ == 1);
+				Expect(() =>
 				{
 					Key(UnityEngine.KeyCode.Return);
 					Frames(20);
@@ -95,7 +82,7 @@ namespace Game.Tests
 					Key(UnityEngine.KeyCode.Return);
 					Thread.Sleep(40);
 					return InMain() && App().Check(1L << 6);
-				}, 300));
+				});
 				// the first clear's bonus: the iron that quest 0 asks for
 				Assert.Equal(1L, App().itemData_[2].GetStock());
 				PressUntil(UnityEngine.KeyCode.Return, () => InMain() && App().CheckAlreadyEvent(750));
@@ -108,7 +95,7 @@ namespace Game.Tests
 				TapLater(110, 210);
 				Assert.Equal(data.QuestData.STATE_COMPLETED, App().questData_[0].state_);
 				TapLater(180, 265);
-				Assert.True(WaitFor(() => App().questData_[106].state_ == data.QuestData.STATE_POST));
+				Expect(() => App().questData_[106].state_ == data.QuestData.STATE_POST);
 
 				// quest 106 takes 100円; its talk, then the custom shop opens (752) with its keeper
 				long money = (long)App().save_.lngs[1];
@@ -118,7 +105,7 @@ namespace Game.Tests
 				Assert.Equal(money - 100, (long)App().save_.lngs[1]);
 				PressUntil(UnityEngine.KeyCode.Return, () => App().Check(main.AppData.FLAG_LABORATORY) && !(Top() is form.SubForm talk && talk.type_ == 0));
 				TapLater(180, 265);
-				Assert.True(WaitFor(() =>
+				Expect(() =>
 				{
 					if (Top() is form.SubForm talk && talk.type_ == 0)
 					{
@@ -126,14 +113,14 @@ namespace Game.Tests
 						Thread.Sleep(40);
 					}
 					return App().Check(main.AppData.FLAG_CUSTOM_SHOP);
-				}, 1500));
+				});
 
 				// 行動, ﾊﾟｰﾂ改良 with no 工房 yet: the receptionist says so (event 321)
 				PressUntil(UnityEngine.KeyCode.Return, InMain);
-				TapLater(180, 265);
+				Menu();
 				TapLater(38, 134);
 				TapLater(100, 156);
-				Assert.True(WaitFor(() => UnityEngine.Frame.Last.Any(d => d.EndsWith(" 工房がありません"))), "the screen shows:\n" + string.Join("\n", UnityEngine.Frame.Last));
+				Expect(() => UnityEngine.Frame.Last.Any(d => d.EndsWith(" 工房がありません")));
 			});
 		}
 
@@ -144,7 +131,7 @@ namespace Game.Tests
 			{
 				// quest 1 is posted for three minutes: its row tells the minutes left
 				OpenBoard();
-				Assert.True(WaitFor(() => UnityEngine.Frame.Last.Any(d => d.EndsWith("MIN") && char.IsDigit(d[d.Length - 4])), 60));
+				Expect(() => UnityEngine.Frame.Last.Any(d => d.EndsWith("MIN") && char.IsDigit(d[d.Length - 4])));
 			});
 		}
 	}
