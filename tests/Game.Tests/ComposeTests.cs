@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Xunit;
 using static Game.Tests.Chain;
 using static Game.Tests.Play;
@@ -17,14 +16,8 @@ namespace Game.Tests
 		// the menu (the right soft key), then one of its rows
 		private static void Menu(int x, int y)
 		{
-			Expect(() =>
-			{
-				Tap(180, 265);
-				return WaitFor(() => TopType() == 2, 20);
-			});
-			Thread.Sleep(350);
-			Tap(x, y);
-			Frames(5);
+			Chain.Menu();
+			TapLater(x, y);
 		}
 
 		[Fact]
@@ -54,8 +47,19 @@ namespace Game.Tests
 				TapLater(120, 233);
 				Expect(() => Shows("合成を開始します"));
 				TapLater(86, 171);
-				Expect(() => TopType() == form.SubForm.TYPE_COMPOSE_EXECUTE && Shows("経験値を 20 獲得しました"));
-				Assert.Equal(20, plane.exp_);
+				Expect(() => TopType() == form.SubForm.TYPE_COMPOSE_EXECUTE);
+				// one in eight is a great success (value1_): twice the experience, a level here
+				form.SubForm execute = (form.SubForm)Top();
+				if (execute.value1_ == 0)
+				{
+					Expect(() => Shows("経験値を 20 獲得しました"));
+					Assert.Equal(20, plane.exp_);
+				}
+				else
+				{
+					Expect(() => Shows("レベルが") && Shows("アップしました!!"));
+					Assert.Equal(2, plane.level_);
+				}
 				Assert.Equal(0L, App().itemData_[2].GetStock());
 				Assert.Equal(money - 400, (long)App().save_.lngs[1]);
 				TapLater(120, 150);
