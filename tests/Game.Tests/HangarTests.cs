@@ -1,13 +1,9 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 
-using bririlin.common.cfg;
 using game.room;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Chain;
 using static Game.Tests.Play;
 
 namespace Game.Tests
@@ -34,45 +30,39 @@ namespace Game.Tests
 		public class Hangar : IDisposable
 		{
 			public readonly string save_;
-			private readonly string server_url_;
-			private readonly GameServer.Server server_;
-			private readonly GameObject main_;
+			private readonly Chain.Program program_;
 
 			public Hangar()
 			{
-				save_ = Path.Combine(Path.GetTempPath(), "hangar-tests-" + Guid.NewGuid().ToString("N"));
-				Directory.CreateDirectory(save_);
-				Application.persistentDataPath = save_;
-				bririlin.unity.io.RecordStore.Setup();
-				server_url_ = Config.NUMB_SERVER;
-				server_ = GameServer.Server.Start(FreePort(), null);
-				Config.NUMB_SERVER = server_.Url;
-				main_ = new GameObject("Main");
-				main_.AddComponent<main.Main>();
+				program_ = new Chain.Program("hangar-tests");
+				save_ = program_.save_;
 				// the splash, then the title opens the leader's creation on the empty slot
-				WaitUntil(() => form.FormManager.GetInstance().GetTopForm() is form.SubForm creation && creation.type_ == form.SubForm.TYPE_CREATE_PC);
-				Frames(5);
-				Key(KeyCode.Return);
-				Assert.True(bririlin.unity.native.BririlinPlugin.IsFepPanelOpen(), "no text entry; the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop form: " + form.FormManager.GetInstance().GetTopForm());
+				Creation();
+				KeyLater(KeyCode.Return);
+				Expect(bririlin.unity.native.BririlinPlugin.IsFepPanelOpen);
 				bririlin.unity.native.BririlinPlugin.FinishFepPanel(LEADER, true);
 				Frames(2);
 				// "next", then "start the game", then yes to the points left over
 				Key(KeyCode.UpArrow);
 				Key(KeyCode.Return);
+				Expect(() => Shows("ゲームを開始する"));
 				Key(KeyCode.UpArrow);
 				Key(KeyCode.Return);
+				Expect(() => Shows("完了しますか？"));
 				Key(KeyCode.LeftArrow);
 				Key(KeyCode.Return);
 				WaitHangar();
 			}
 
+			// the game's save folder, for each test
+			public void Use()
+			{
+				program_.Use();
+			}
+
 			public void Dispose()
 			{
-				UnityEngine.Object.Destroy(main_);
-				Frames(1);
-				form.FormManager.GetInstance().RemoveAllForms();
-				server_.Dispose();
-				Config.NUMB_SERVER = server_url_;
+				program_.Dispose();
 			}
 		}
 
@@ -81,74 +71,26 @@ namespace Game.Tests
 		public HangarTests(Hangar hangar)
 		{
 			hangar_ = hangar;
-			Application.persistentDataPath = hangar.save_;
-			bririlin.unity.io.RecordStore.Setup();
+			hangar.Use();
 			// each test starts in the hangar with nothing open over it
 			CloseAll();
 			// in the pub, where the people are
 			if (App().frmGame_.GetSceneType() == 1)
 			{
-				Tap(60, 265);
-				WaitUntil(() => App().frmGame_.GetSceneType() == 0);
-				Slow(30);
-			}
-		}
-
-		private static main.AppData App()
-		{
-			return main.AppData.GetInstance();
-		}
-
-		// frames that leave the game's own threads (loading, server calls) time to run
-		private static bool WaitFor(Func<bool> done)
-		{
-			return WaitFor(done, 600);
-		}
-
-		private static bool WaitFor(Func<bool> done, int frames)
-		{
-			for (int i = 0; i < frames; i++)
-			{
-				Frames(1);
-				if (done())
-				{
-					return true;
-				}
-				Thread.Sleep(5);
-			}
-			return false;
-		}
-
-		// waits for done; else fails with what the screen shows
-		private static void WaitUntil(Func<bool> done)
-		{
-			if (!WaitFor(done))
-			{
-				Assert.Fail("the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop form: " + form.FormManager.GetInstance().GetTopForm());
-			}
-		}
-
-		// frames at about the game's own pace, while the view moves
-		private static void Slow(int n)
-		{
-			for (int i = 0; i < n; i++)
-			{
-				Frames(1);
-				Thread.Sleep(5);
+				TapLater(60, 265);
+				Expect(() => App().frmGame_.GetSceneType() == 0);
+				// the view moves
+				Frames(30);
 			}
 		}
 
 		// the hangar ready for a tap; a talk that comes up (the opening's welcome) is read on
 		private static void WaitHangar()
 		{
-			WaitUntil(() =>
+			Expect(() =>
 			{
-				form.SubForm talk = form.FormManager.GetInstance().GetTopForm() as form.SubForm;
-				if (talk != null && talk.type_ == 0)
-				{
-					Key(KeyCode.Return);
-				}
-				return form.FormManager.GetInstance().GetTopForm() == App().frmGame_ && Drawn("メニュー") && Drawn("円");
+				ReadTalk();
+				return Top() == App().frmGame_ && Drawn("メニュー") && Drawn("円");
 			});
 		}
 
@@ -176,15 +118,21 @@ namespace Game.Tests
 		}
 
 		// taps the person chara (as the room object of the type, -1 any) where the hangar shows
-		// it, till the screen with the title opens: people walk about and pass one another
+		// it, till the screen with the title opens: people walk about and pass one another, so a
+		// tap that opens nothing, or another one's screen, is tried again on another part of it
 		private static void TapChara(int chara, int type, string title)
 		{
 			for (int i = 0; i < 5; i++)
 			{
 				TapObject(o => o.GetChara() != null && o.GetChara().id_ == chara && (type == -1 || o.type_ == type), i);
-				if (WaitFor(() => ReadTalk() && Drawn(title), 100))
+				if (WaitFor(() => Top() != App().frmGame_, 20))
 				{
-					return;
+					// its talks read on, the screen that opens
+					Expect(() => ReadTalk() && (Drawn(title) || Top() != App().frmGame_ && TopType() != 0 && Ready()));
+					if (Drawn(title))
+					{
+						return;
+					}
 				}
 				CloseAll();
 			}
@@ -195,65 +143,23 @@ namespace Game.Tests
 		// it); true
 		private static bool ReadTalk()
 		{
-			if (form.FormManager.GetInstance().GetTopForm() is form.SubForm talk && talk.type_ == 0)
+			if (TopType() == 0 && Ready())
 			{
 				Key(KeyCode.Return);
 			}
 			return true;
 		}
 
-		// taps the first room object in view that is wanted, where the screen shows it
-		private static void TapObject(Func<RoomObject, bool> wanted)
-		{
-			TapObject(wanted, 0);
-		}
-
-		// part 0 is the middle of the object, 1 to 4 its upper, lower, left and right halves
-		private static void TapObject(Func<RoomObject, bool> wanted, int part)
-		{
-			int[][] parts = { new int[] { 2, 2 }, new int[] { 2, 1 }, new int[] { 2, 3 }, new int[] { 1, 2 }, new int[] { 3, 2 } };
-			form.GameForm game = App().frmGame_;
-			int scene = game.GetSceneType();
-			java.util.Vector objects = game.GetRoomObjects();
-			for (int i = 0; i < objects.Size(); i++)
-			{
-				RoomObject o = (RoomObject)objects.ElementAt(i);
-				if (!wanted(o))
-				{
-					continue;
-				}
-				int[] r = o.GetBoundRect();
-				int x = o.GetX() + r[0] + r[2] * parts[part][0] / 4 - game.cam_[scene][0];
-				int y = o.GetY() - o.GetH() + r[1] + r[3] * parts[part][1] / 4 - game.cam_[scene][1] + form.GameForm.VIEW_Y;
-				Tap(x, y);
-				Frames(3);
-				return;
-			}
-			Assert.Fail("nothing such is in the hangar");
-		}
-
-		// the hangar's menu (the right soft key), then one of its entries
-		// taps (again, on a busy machine a new screen takes no input for a moment) till done
-		private static void TapUntil(int x, int y, Func<bool> done)
-		{
-			WaitUntil(() =>
-			{
-				Tap(x, y);
-				return WaitFor(done, 30);
-			});
-		}
-
 		private static void OpenMenu(int y)
 		{
 			// a talk that the last step's event opened is read first
-			WaitUntil(() =>
+			Expect(() =>
 			{
 				ReadTalk();
 				Key(KeyCode.F2);
 				return Drawn("ｼｽﾃﾑ");
 			});
-			Tap(40, y);
-			Frames(3);
+			TapLater(40, y);
 		}
 
 		private static bool IsMember(int chara)
@@ -277,7 +183,7 @@ namespace Game.Tests
 		{
 			Assert.StartsWith(LEADER, App().GetLeader().name_);
 			OpenMenu(MENU_PILOT);
-			WaitUntil(() => Drawn("キャラクタの情報"));
+			Expect(() => Drawn("キャラクタの情報"));
 			Assert.True(Drawn(LEADER));
 		}
 
@@ -291,11 +197,9 @@ namespace Game.Tests
 			long stock = App().GetStockItem(REPAIR_KIT);
 			TapChara(TOOL_SHOP_CHARA, -1, "道具屋");
 			// the first tap picks the kit, the second buys it
-			Tap(100, 104);
-			Frames(3);
-			Tap(100, 104);
-			Frames(3);
-			Assert.Equal(stock + 1, App().GetStockItem(REPAIR_KIT));
+			TapLater(100, 104);
+			TapLater(100, 104);
+			Expect(() => App().GetStockItem(REPAIR_KIT) == stock + 1);
 			Assert.Equal(money - App().itemData_[REPAIR_KIT].GetPrice(), (long)App().save_.lngs[1]);
 		}
 
@@ -318,8 +222,8 @@ namespace Game.Tests
 			long money = (long)App().save_.lngs[1];
 			OpenMenu(MENU_SYSTEM);
 			// セーブ, the first entry of the system menu
-			Tap(100, 133);
-			WaitUntil(() => Drawn("ゲームセーブ完了"));
+			TapLater(100, 133);
+			Expect(() => Drawn("ゲームセーブ完了"));
 			App().SubMoney(money);
 			Assert.Equal(0L, (long)App().save_.lngs[1]);
 			// the title's continue: the slot is loaded and the hangar opens on it
@@ -336,11 +240,11 @@ namespace Game.Tests
 			int volume = (int)App().sysSave_.ints[3];
 			OpenMenu(MENU_SYSTEM);
 			// 設定変更, the second entry of the system menu; the BGM row is picked first
-			Tap(100, 156);
-			WaitUntil(() => Drawn("効果音"));
-			Key(KeyCode.LeftArrow);
+			TapLater(100, 156);
+			Expect(() => Drawn("効果音"));
+			KeyLater(KeyCode.LeftArrow);
 			// 戻る keeps the settings
-			Tap(180, 265);
+			TapLater(180, 265);
 			WaitHangar();
 			Assert.Equal((volume + 5) % 6, (int)App().sysSave_.ints[3]);
 		}
@@ -366,23 +270,23 @@ namespace Game.Tests
 		public void HangarFloorShowsItsRoomInformation()
 		{
 			// the left soft key turns from the pub to the hangar's floors
-			Tap(60, 265);
-			WaitUntil(() => App().frmGame_.GetSceneType() == 1);
+			TapLater(60, 265);
+			Expect(() => App().frmGame_.GetSceneType() == 1);
 			// the first visit's news about the base: 戻る closes it
-			WaitUntil(() =>
+			Expect(() =>
 			{
-				form.SubForm news = form.FormManager.GetInstance().GetTopForm() as form.SubForm;
-				if (news != null && news.type_ == 11)
+				if (TopType() == 11 && Ready())
 				{
 					Tap(180, 265);
 				}
-				return App().CheckAlreadyEvent(346) && form.FormManager.GetInstance().GetTopForm() == App().frmGame_;
+				return App().CheckAlreadyEvent(346) && Top() == App().frmGame_;
 			});
-			Slow(30);
-			WaitUntil(() =>
+			// the view moves
+			Frames(30);
+			Expect(() =>
 			{
 				TapObject(o => o.type_ == RoomObject.TYPE_FLOOR && o.data_.GetFloor().modelId_ == 1);
-				return WaitFor(() => Drawn("部屋の情報"), 30);
+				return WaitFor(() => Drawn("部屋の情報"), 20);
 			});
 			Assert.True(Drawn(App().floorData_[1].name_));
 		}
@@ -395,14 +299,14 @@ namespace Game.Tests
 			plane.Regist();
 			App().AddAirplane(plane);
 			OpenMenu(MENU_PLANE);
-			WaitUntil(() => Drawn("飛行機の一覧"));
+			Expect(() => Drawn("飛行機の一覧"));
 			// the plane's row, then its name on the plane's information
-			Tap(100, 96);
-			WaitUntil(() => Drawn("飛行機の情報"));
-			Tap(130, 66);
-			WaitUntil(() => bririlin.unity.native.BririlinPlugin.IsFepPanelOpen());
+			TapLater(100, 96);
+			Expect(() => Drawn("飛行機の情報"));
+			TapLater(130, 66);
+			Expect(bririlin.unity.native.BririlinPlugin.IsFepPanelOpen);
 			bririlin.unity.native.BririlinPlugin.FinishFepPanel("Hayate", true);
-			WaitUntil(() => Drawn("Hayate"));
+			Expect(() => Drawn("Hayate"));
 			Assert.StartsWith("Hayate", plane.name_);
 		}
 
@@ -419,18 +323,20 @@ namespace Game.Tests
 			buy.ary1_.AddElement(plane);
 			App().Push(buy);
 			Frames(3);
+			Expect(() => Top() == buy);
 			// yes to the purchase: the first one is paid, then delivered by its event
 			buy.dialog_ = form.SubForm.MakeDialog("", "はい\tいいえ");
 			App().Push(buy.dialog_);
 			Frames(3);
-			Key(KeyCode.Return);
-			WaitUntil(() => App().airplanes_.Size() == planes + 1);
+			Expect(() => Top() == buy.dialog_);
+			KeyLater(KeyCode.Return);
+			Expect(() => App().airplanes_.Size() == planes + 1);
 			Assert.True((long)App().save_.lngs[1] < money);
 			game.Airplane delivered = (game.Airplane)App().airplanes_.ElementAt(planes);
 			Assert.Equal(plane.modelId_, delivered.modelId_);
 			CloseAll();
 			OpenMenu(MENU_PLANE);
-			WaitUntil(() => Drawn("飛行機の一覧"));
+			Expect(() => Drawn("飛行機の一覧"));
 			Assert.True(Drawn(delivered.GetName()));
 			// the hangar as the other tests had it
 			CloseAll();

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
-using System.Threading;
 
 using bririlin.unity.ui;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Chain;
 using static Game.Tests.Play;
 
 namespace Game.Tests
@@ -19,40 +19,13 @@ namespace Game.Tests
 	{
 		public MessageTests(HangarTests.Hangar hangar)
 		{
-			UnityEngine.Application.persistentDataPath = hangar.save_;
-			bririlin.unity.io.RecordStore.Setup();
+			hangar.Use();
 			form.FormManager forms = form.FormManager.GetInstance();
 			while (forms.GetFormsNum() > 1)
 			{
 				forms.Pop(forms.GetTopForm());
 			}
 			WaitGame();
-		}
-
-		private static main.AppData App()
-		{
-			return main.AppData.GetInstance();
-		}
-
-		private static bririlin.unity.form.FormBase Top()
-		{
-			return form.FormManager.GetInstance().GetTopForm();
-		}
-
-		// frames that leave the game's own threads time to run, till done or a failure that tells
-		// what the screen shows
-		private static void WaitUntil(Func<bool> done)
-		{
-			for (int i = 0; i < 600; i++)
-			{
-				Frames(1);
-				if (done())
-				{
-					return;
-				}
-				Thread.Sleep(5);
-			}
-			Assert.Fail("the screen shows:\n" + string.Join("\n", UnityEngine.Frame.Last) + "\ntop form: " + Top());
 		}
 
 		private static bool Drawn(string s)
@@ -70,9 +43,9 @@ namespace Game.Tests
 		// the main screen ready for input; a talk that comes up is read on
 		private static void WaitGame()
 		{
-			WaitUntil(() =>
+			Expect(() =>
 			{
-				if (Top() is form.SubForm talk && talk.type_ == 0)
+				if (TopType() == 0 && Ready())
 				{
 					Key(KeyCode.Return);
 				}
@@ -84,7 +57,7 @@ namespace Game.Tests
 		{
 			form.SubForm creation = new form.SubForm(form.SubForm.TYPE_CREATE_PC);
 			App().Push(creation);
-			WaitUntil(() => Drawn("外見と職業を設定しましょう"));
+			Expect(() => Drawn("外見と職業を設定しましょう"));
 			return creation;
 		}
 
@@ -93,11 +66,11 @@ namespace Game.Tests
 		{
 			form.SubForm creation = OpenCreation();
 			// 次へ (the last row) with no name, then 了解
-			Key(KeyCode.UpArrow);
+			KeyLater(KeyCode.UpArrow);
 			Key(KeyCode.Return);
-			WaitUntil(() => Drawn("名前を入力してください"));
-			Key(KeyCode.Return);
-			WaitUntil(() => Drawn("外見と職業を設定しましょう"));
+			Expect(() => Drawn("名前を入力してください"));
+			KeyLater(KeyCode.Return);
+			Expect(() => Drawn("外見と職業を設定しましょう"));
 			Assert.Same(creation, Top());
 			Assert.Equal(0, creation.page_);
 		}
@@ -108,10 +81,10 @@ namespace Game.Tests
 			form.SubForm creation = OpenCreation();
 			string[] drawn = UnityEngine.Frame.Last.ToArray();
 			// the name row, then an empty name: the panel refuses it in a dialog
-			Key(KeyCode.Return);
-			WaitUntil(() => bririlin.unity.native.BririlinPlugin.IsFepPanelOpen());
+			KeyLater(KeyCode.Return);
+			Expect(bririlin.unity.native.BririlinPlugin.IsFepPanelOpen);
 			bririlin.unity.native.BririlinPlugin.FinishFepPanel("", true);
-			WaitUntil(() => Dialog.IsOpen());
+			Expect(Dialog.IsOpen);
 			Rectangle ok = Assert.Single(Dialog.GetOpenDialogs()).GetButtonRects()[0];
 			// an arrow of the creation (a row's left or right) under the dialog's 了解
 			int[] arrow = drawn.Where(d => d.StartsWith("image image1 ")).Select(d => Array.ConvertAll(d.Split(' ')[2].Split(','), int.Parse)).First(r => ok.Contains(r[0] + r[2] / 2, r[1] + r[3] / 2));
@@ -119,7 +92,7 @@ namespace Game.Tests
 			string rows = creation.clist1_[0][2][1] + "," + creation.clist1_[0][3][1] + "," + creation.clist1_[0][4][1];
 			Tap(arrow[0] + arrow[2] / 2, arrow[1] + arrow[3] / 2);
 			Frames(3);
-			Assert.False(Dialog.IsOpen());
+			Expect(() => !Dialog.IsOpen());
 			Assert.Equal(rows, creation.clist1_[0][2][1] + "," + creation.clist1_[0][3][1] + "," + creation.clist1_[0][4][1]);
 			// the panel asks again; backing out closes it
 			bririlin.unity.native.BririlinPlugin.FinishFepPanel(null, false);
@@ -130,17 +103,16 @@ namespace Game.Tests
 		public void SaveMessageClosesWithOk()
 		{
 			// メニュー, ｼｽﾃﾑ, セーブ
-			WaitUntil(() =>
+			Expect(() =>
 			{
 				Key(KeyCode.F2);
 				return Drawn("ｼｽﾃﾑ");
 			});
-			Tap(40, 134);
-			Frames(3);
-			Tap(100, 133);
-			WaitUntil(() => Drawn("ゲームセーブ完了"));
-			Key(KeyCode.Return);
-			WaitUntil(() => !Drawn("ゲームセーブ完了"));
+			TapLater(40, 134);
+			TapLater(100, 133);
+			Expect(() => Drawn("ゲームセーブ完了"));
+			KeyLater(KeyCode.Return);
+			Expect(() => !Drawn("ゲームセーブ完了"));
 			Assert.Same(App().frmGame_, form.FormManager.GetInstance().GetForm(0));
 		}
 
@@ -151,15 +123,15 @@ namespace Game.Tests
 			form.SubForm title = new form.SubForm(form.SubForm.TYPE_SAVE_MENU);
 			App().frmTitle_ = title;
 			form.FormManager.GetInstance().ChangeCurrentForm(title, false);
-			WaitUntil(() => Drawn("続きから"));
-			Tap(180, 265);
-			WaitUntil(() => Dialog.IsOpen());
+			Expect(() => Drawn("続きから"));
+			TapLater(180, 265);
+			Expect(Dialog.IsOpen);
 			Dialog dialog = Assert.Single(Dialog.GetOpenDialogs());
 			Assert.Equal("ゲームを終了します", dialog.GetText());
 			// いいえ: a title again
 			Rectangle no = dialog.GetButtonRects()[1];
 			Tap(no.X + no.Width / 2, no.Y + no.Height / 2);
-			WaitUntil(() => Drawn("続きから"));
+			Expect(() => Drawn("続きから"));
 			Assert.False(UnityEngine.Engine.QuitRequested);
 			// back to the game as it was, without a login (its date and opening outlive this game)
 			form.FormManager.GetInstance().ChangeCurrentForm(App().frmGame_, false);
@@ -179,9 +151,9 @@ namespace Game.Tests
 				form.SubForm menu = new form.SubForm(form.SubForm.TYPE_CHARA_COMMAND_MENU, 0, 250);
 				menu.chara_ = leader;
 				App().Push(menu);
-				WaitUntil(() => Drawn("転職する"));
-				Key(KeyCode.Return);
-				WaitUntil(() => Drawn("10レベルで転職出来ます"));
+				Expect(() => Drawn("転職する"));
+				KeyLater(KeyCode.Return);
+				Expect(() => Drawn("10レベルで転職出来ます"));
 			}
 			finally
 			{
@@ -199,9 +171,9 @@ namespace Game.Tests
 			form.SubForm expired = new form.SubForm(form.SubForm.TYPE_MERCENARY_EXPIRED);
 			expired.chara_ = chara;
 			App().Push(expired);
-			WaitUntil(() => Drawn("契約終了"));
-			Key(KeyCode.F2);
-			WaitUntil(() => Top() != expired);
+			Expect(() => Drawn("契約終了"));
+			KeyLater(KeyCode.F2);
+			Expect(() => Top() != expired);
 			Assert.False(App().members_.Contains(chara));
 		}
 
@@ -211,8 +183,8 @@ namespace Game.Tests
 			form.SubForm employ = new form.SubForm(form.SubForm.TYPE_EMPLOY);
 			employ.chara_ = App().GetLeader();
 			App().Push(employ);
-			WaitUntil(() => Drawn("仲間になりました"));
-			WaitUntil(() =>
+			Expect(() => Drawn("仲間になりました"));
+			Expect(() =>
 			{
 				Key(KeyCode.Return);
 				return Top() != employ;
