@@ -1,11 +1,9 @@
 using System;
-using System.IO;
-using System.Threading;
 
-using bririlin.common.cfg;
 using form;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Chain;
 using static Game.Tests.Play;
 
 namespace Game.Tests
@@ -22,43 +20,31 @@ namespace Game.Tests
 		public class Game : IDisposable
 		{
 			public readonly string save_;
-			private readonly string server_url_;
-			private readonly GameServer.Server server_;
-			private GameObject main_;
+			private readonly Chain.Program program_;
 
 			public Game()
 			{
-				save_ = Path.Combine(Path.GetTempPath(), "load-tests-" + Guid.NewGuid().ToString("N"));
-				Directory.CreateDirectory(save_);
-				Application.persistentDataPath = save_;
-				bririlin.unity.io.RecordStore.Setup();
-				server_url_ = Config.NUMB_SERVER;
-				server_ = GameServer.Server.Start(FreePort(), null);
-				Config.NUMB_SERVER = server_.Url;
-				main_ = new GameObject("Main");
-				main_.AddComponent<main.Main>();
-				WaitUntil(() => Top() is SubForm creation && creation.type_ == SubForm.TYPE_CREATE_PC);
-				((SubForm)Top()).Pop(1);
+				program_ = new Chain.Program("load-tests");
+				save_ = program_.save_;
+				Creation().Pop(1);
 				Frames(2);
 			}
 
 			// the program ends and starts again on its save, as the host's second run
 			public void Restart()
 			{
-				UnityEngine.Object.Destroy(main_);
-				Frames(1);
-				FormManager.GetInstance().RemoveAllForms();
-				main_ = new GameObject("Main");
-				main_.AddComponent<main.Main>();
+				program_.Restart();
+			}
+
+			// the game's save folder, for each test
+			public void Use()
+			{
+				program_.Use();
 			}
 
 			public void Dispose()
 			{
-				UnityEngine.Object.Destroy(main_);
-				Frames(1);
-				FormManager.GetInstance().RemoveAllForms();
-				server_.Dispose();
-				Config.NUMB_SERVER = server_url_;
+				program_.Dispose();
 			}
 		}
 
@@ -67,45 +53,19 @@ namespace Game.Tests
 		public LoadTests(Game game)
 		{
 			game_ = game;
-			Application.persistentDataPath = game.save_;
-			bririlin.unity.io.RecordStore.Setup();
+			game.Use();
 			CloseAll();
-		}
-
-		private static main.AppData App()
-		{
-			return main.AppData.GetInstance();
-		}
-
-		private static bririlin.unity.form.FormBase Top()
-		{
-			return FormManager.GetInstance().GetTopForm();
-		}
-
-		// frames that leave the game's own threads time to run, till done; else fails with the screen
-		private static void WaitUntil(Func<bool> done)
-		{
-			for (int i = 0; i < 1000; i++)
-			{
-				Frames(1);
-				if (done())
-				{
-					return;
-				}
-				Thread.Sleep(5);
-			}
-			Assert.Fail("the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop form: " + Top());
 		}
 
 		// the main screen with nothing over it; talks that come up are read on
 		private static void CloseAll()
 		{
 			FormManager forms = FormManager.GetInstance();
-			WaitUntil(() =>
+			Expect(() =>
 			{
-				if (Top() is SubForm talk && talk.type_ == 0)
+				if (TopType() == 0)
 				{
-					Key(KeyCode.Return);
+					KeyLater(KeyCode.Return);
 				}
 				else if (forms.GetFormsNum() > 1)
 				{
@@ -149,9 +109,9 @@ namespace Game.Tests
 		public void ManualShowsItsPages()
 		{
 			App().Push(new SubForm(SubForm.TYPE_MANUAL));
-			WaitUntil(() => Drawn("遊び方 1/" + App().manualTexts_.Length));
-			Key(KeyCode.RightArrow);
-			WaitUntil(() => Drawn("遊び方 2/"));
+			Expect(() => Drawn("遊び方 1/" + App().manualTexts_.Length));
+			KeyLater(KeyCode.RightArrow);
+			Expect(() => Drawn("遊び方 2/"));
 			Assert.True(Drawn("酒場では"));
 		}
 
@@ -159,31 +119,23 @@ namespace Game.Tests
 		public void HangarsFirstVisitShowsTheNewsAndContinueTheLoginNews()
 		{
 			// the left soft key: to the hangar, where the news about the base comes
-			Tap(60, 265);
-			WaitUntil(() => Top() is SubForm news && news.type_ == 11 && Drawn("基地について"));
+			TapLater(60, 265);
+			Expect(() => TopType() == 11 && Drawn("基地について"));
 			// 戻る closes it
-			WaitUntil(() =>
-			{
-				if (Top() is SubForm news && news.type_ == 11)
-				{
-					Tap(180, 265);
-				}
-				return Top() == App().frmGame_;
-			});
+			TapUntil(180, 265, () => Top() == App().frmGame_);
 			App().SaveGame(false, false);
 			// the program again, and the title's 続きから
 			game_.Restart();
-			WaitUntil(() => Drawn("続きから"));
-			Thread.Sleep(350);
-			Tap(50, 25);
-			WaitUntil(() => Top() is SubForm login && login.type_ == SubForm.TYPE_LOGIN_NEWS && Drawn("おしらせ"));
+			Expect(() => Drawn("続きから"));
+			TapLater(50, 25);
+			Expect(() => TopType() == SubForm.TYPE_LOGIN_NEWS && Drawn("おしらせ"));
 		}
 
 		[Fact]
 		public void NewGamesDealerSellsTheTrainer()
 		{
 			App().Push(new SubForm(97));
-			WaitUntil(() => Drawn("飛行機ディーラー"));
+			Expect(() => Drawn("飛行機ディーラー"));
 			Assert.True(Drawn("T-1"));
 		}
 
@@ -203,7 +155,7 @@ namespace Game.Tests
 		{
 			SubForm info = new SubForm(SubForm.TYPE_TOWN_INFO);
 			App().Push(info);
-			WaitUntil(() => Top() == info);
+			Expect(() => Top() == info);
 			// the town's goods: the repair kit
 			game.DataPack goods = (game.DataPack)info.aryList_[0].ElementAt(0);
 			Assert.Equal(1, goods.GetItemData(true).id_);
@@ -224,8 +176,8 @@ namespace Game.Tests
 		{
 			SortieTests.DepartToTheField();
 			// the left soft key (状態): the whole list is drawn, up to the soft keys after it
-			Key(KeyCode.F1);
-			WaitUntil(() => Top() is SubForm list && list.type_ == SubForm.TYPE_FIGHTER_STATUS_LIST && Drawn("誰の状態を見ますか"));
+			KeyLater(KeyCode.F1);
+			Expect(() => TopType() == SubForm.TYPE_FIGHTER_STATUS_LIST && Drawn("誰の状態を見ますか"));
 			Assert.True(Drawn("戻る"), string.Join("\n", Frame.Last));
 			FormManager.GetInstance().Pop(Top());
 			FormManager.GetInstance().ChangeCurrentForm(App().frmGame_, false);
@@ -235,7 +187,7 @@ namespace Game.Tests
 		public void TrialBoardsPersonStartsTheTasks()
 		{
 			TalkTo(game.room.RoomObject.TYPE_TRIAL);
-			WaitUntil(() => Top() is SubForm board && board.type_ == SubForm.TYPE_TRIAL_LIST);
+			Expect(() => TopType() == SubForm.TYPE_TRIAL_LIST);
 			Assert.NotNull(App().trialEvents_[0]);
 		}
 

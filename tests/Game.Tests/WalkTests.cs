@@ -24,10 +24,7 @@ namespace Game.Tests
 			improve.parts_ = new game.Parts(App().partsData_[0]);
 			improve.floor_ = App().hangar_.GetFloors(1)[0];
 			App().Push(improve);
-			for (int i = 0; i < 600 && FormManager.GetInstance().GetTopForm() != improve; i++)
-			{
-				Frames(1);
-			}
+			Chain.Expect(() => FormManager.GetInstance().GetTopForm() == improve);
 			Frames(2);
 			Assert.True(UnityEngine.Frame.Last.Any(d => d.EndsWith(" スタートする")), string.Join("\n", UnityEngine.Frame.Last));
 			FormManager.GetInstance().Pop(improve);
