@@ -1,12 +1,8 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
+using System.Linq;
 
-using bririlin.common.cfg;
-using bririlin.unity.io;
 using Xunit;
+using static Game.Tests.Chain;
 using static Game.Tests.Play;
 
 namespace Game.Tests
@@ -18,12 +14,6 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class PubTests
 	{
-		/// <summary>How long the main screen may take to get ready (its own thread, the server).</summary>
-		private const int READY_MILLIS = 60000;
-
-		/// <summary>A form just opened drops input for 300 ms (SubForm.touchInvalidTime_).</summary>
-		private const int INPUT_GUARD_MILLIS = 350;
-
 		[Fact]
 		public void OpeningEventTalksToItsEndThenPostsAQuestAndBringsAGuest()
 		{
@@ -55,16 +45,14 @@ namespace Game.Tests
 				CloseTalk();
 				game.room.RoomObject.Talk(game.room.RoomObject.TYPE_QUEST);
 				Frames(30);
-				Assert.Equal(form.SubForm.TYPE_QUEST_LIST, Top().type_);
+				Expect(() => TopType() == form.SubForm.TYPE_QUEST_LIST);
 				// the quest's row, then its page's "引き受ける"
-				Tap(120, 98);
-				Frames(30);
-				Assert.Equal(form.SubForm.TYPE_QUEST_INFO, Top().type_);
-				Thread.Sleep(INPUT_GUARD_MILLIS);
-				Tap(110, 210);
-				Frames(30);
-				Assert.Equal(1, appData.GetAcceptQuestNum());
-				Assert.Equal(form.SubForm.TYPE_QUEST_LIST, Top().type_);
+				TapLater(120, 98);
+				Frames(25);
+				Expect(() => TopType() == form.SubForm.TYPE_QUEST_INFO);
+				TapLater(110, 210);
+				Frames(25);
+				Expect(() => appData.GetAcceptQuestNum() == 1 && TopType() == form.SubForm.TYPE_QUEST_LIST);
 			});
 		}
 
@@ -76,13 +64,15 @@ namespace Game.Tests
 				CloseTalk();
 				game.room.RoomObject.Talk(game.room.RoomObject.TYPE_QUEST);
 				Frames(30);
-				Tap(120, 98);
-				Frames(30);
-				Thread.Sleep(INPUT_GUARD_MILLIS);
-				Tap(110, 210);
-				Frames(30);
-				Tap(60, 265);
-				Frames(30);
+				Expect(() => TopType() == form.SubForm.TYPE_QUEST_LIST);
+				TapLater(120, 98);
+				Frames(25);
+				Expect(() => TopType() == form.SubForm.TYPE_QUEST_INFO);
+				TapLater(110, 210);
+				Frames(25);
+				Expect(() => appData.GetAcceptQuestNum() == 1 && TopType() == form.SubForm.TYPE_QUEST_LIST);
+				TapLater(60, 265);
+				Frames(25);
 				game.Quest quest = null;
 				for (int i = 0; i < appData.questList_.Size(); i++)
 				{
@@ -96,20 +86,20 @@ namespace Game.Tests
 				// the quest's goods in hand: the board's balloon says a quest can be reported
 				appData.itemData_[quest.questData_[0]].AddStock(quest.questData_[1]);
 				Frames(10);
-				Assert.Equal(main.AppData.FUKIDASHI_QUEST_OK, Find(appData, game.room.RoomObject.TYPE_QUEST).GetFukidashiInfo(false)[0]);
+				Expect(() => Find(appData, game.room.RoomObject.TYPE_QUEST).GetFukidashiInfo(false)[0] == main.AppData.FUKIDASHI_QUEST_OK);
 
 				// the board's "受注" tab, the quest, "依頼品を渡す"
 				game.room.RoomObject.Talk(game.room.RoomObject.TYPE_QUEST);
 				Frames(30);
-				Tap(52, 68);
-				Frames(20);
-				Tap(120, 98);
-				Frames(30);
-				Thread.Sleep(INPUT_GUARD_MILLIS);
-				Tap(110, 210);
-				Frames(60);
-				Assert.Equal(0, appData.GetAcceptQuestNum());
-				Assert.Equal(data.QuestData.STATE_COMPLETED, quest.data_.state_);
+				Expect(() => TopType() == form.SubForm.TYPE_QUEST_LIST);
+				TapLater(52, 68);
+				Frames(15);
+				TapLater(120, 98);
+				Frames(25);
+				Expect(() => TopType() == form.SubForm.TYPE_QUEST_INFO);
+				TapLater(110, 210);
+				Frames(55);
+				Expect(() => appData.GetAcceptQuestNum() == 0 && quest.data_.state_ == data.QuestData.STATE_COMPLETED);
 			});
 		}
 
@@ -120,21 +110,20 @@ namespace Game.Tests
 			{
 				CloseTalk();
 				// the guest sits at 202,46 of the room; the first talk is its event's
-				Tap(202, 77);
-				Frames(30);
-				Assert.Equal(0, Top().type_);
+				TapLater(202, 77);
+				Frames(25);
+				Expect(() => TopType() == 0);
 				CloseTalk();
-				Tap(202, 77);
-				Frames(30);
-				Assert.Equal(form.SubForm.TYPE_LOTTERY_SELECT, Top().type_);
+				TapLater(202, 77);
+				Frames(25);
+				Expect(() => TopType() == form.SubForm.TYPE_LOTTERY_SELECT);
 
 				// the normal lottery: its samples are made on a thread, then a draw
-				Tap(75, 106);
-				form.SubForm lottery = WaitFor(() => Top().type_ == form.SubForm.TYPE_LOTTERY && Top().mode_ == 3) ? Top() : null;
-				Assert.NotNull(lottery);
-				Thread.Sleep(INPUT_GUARD_MILLIS);
-				Key(UnityEngine.KeyCode.Return);
-				Assert.True(WaitFor(() => lottery.mode_ == 5));
+				TapLater(75, 106);
+				Expect(() => TopType() == form.SubForm.TYPE_LOTTERY && Top().mode_ == 3);
+				form.SubForm lottery = Top();
+				KeyLater(UnityEngine.KeyCode.Return);
+				Expect(() => lottery.mode_ == 5);
 				Assert.NotEmpty(appData.lotteryGiftBuffer_);
 			});
 		}
@@ -147,18 +136,17 @@ namespace Game.Tests
 				CloseTalk();
 				game.room.RoomObject sitting = null;
 				game.room.RoomObject walking = null;
-				Assert.True(WaitFor(() => (sitting = Find(appData, game.room.RoomObject.TYPE_RESIDENT)) != null && (walking = Find(appData, game.room.RoomObject.TYPE_PASSERS)) != null));
+				Expect(() => (sitting = Find(appData, game.room.RoomObject.TYPE_RESIDENT)) != null && (walking = Find(appData, game.room.RoomObject.TYPE_PASSERS)) != null);
 				// it walks on (or has walked through and left)
 				float x = walking.x_;
-				Assert.True(WaitFor(() => Find(appData, game.room.RoomObject.TYPE_PASSERS) != walking || walking.x_ != x));
+				Expect(() => Find(appData, game.room.RoomObject.TYPE_PASSERS) != walking || walking.x_ != x);
 
 				// a tap on the resident once seated (the room from the camera, under the top bar)
 				Frames(60);
 				int[] cam = appData.frmGame_.cam_[0];
-				Thread.Sleep(INPUT_GUARD_MILLIS);
-				Tap(sitting.x_ - cam[0], sitting.y_ - cam[1] + form.GameForm.VIEW_Y - 10);
-				Frames(20);
-				Assert.Equal(0, Top().type_);
+				TapLater(sitting.x_ - cam[0], sitting.y_ - cam[1] + form.GameForm.VIEW_Y - 10);
+				Frames(15);
+				Expect(() => TopType() == 0);
 			});
 		}
 
@@ -173,8 +161,7 @@ namespace Game.Tests
 				lobby.lobbyList_ = game.LobbyPlayer.MakePlayer(new bririlin.unity.system.GameDataRecord[0]);
 				appData.Push(lobby);
 				Frames(60);
-				Assert.Same(lobby, Top());
-				Assert.Equal(1, lobby.mode_);
+				Expect(() => Chain.Top() == lobby && lobby.mode_ == 1);
 				Assert.NotNull(appData.resLobby_);
 			});
 		}
@@ -201,16 +188,11 @@ namespace Game.Tests
 			InPub(appData =>
 			{
 				CloseTalk();
-				game.room.RoomObject mercenary = Find(appData, game.room.RoomObject.TYPE_FREE_MERCENARY);
-				int[] r = mercenary.GetBoundRect();
-				int[] cam = appData.frmGame_.cam_[0];
-				Tap(mercenary.GetX() + r[0] + r[2] / 2 - cam[0], mercenary.GetY() - mercenary.GetH() + r[1] + r[3] / 2 - cam[1] + form.GameForm.VIEW_Y);
-				Frames(20);
-				Assert.Equal(0, Top().type_);
-				Assert.Contains(UnityEngine.Frame.Last, d => d.EndsWith(" 傭兵契約はいかがですか？"));
+				TapObject(o => o.type_ == game.room.RoomObject.TYPE_FREE_MERCENARY);
+				Frames(15);
+				Expect(() => TopType() == 0 && UnityEngine.Frame.Last.Any(d => d.EndsWith(" 傭兵契約はいかがですか？")));
 				CloseTalk();
-				Assert.Equal(16, Top().type_);
-				Assert.Contains(UnityEngine.Frame.Last, d => d.EndsWith(" 傭兵の契約"));
+				Expect(() => TopType() == 16 && UnityEngine.Frame.Last.Any(d => d.EndsWith(" 傭兵の契約")));
 			});
 		}
 
@@ -226,40 +208,11 @@ namespace Game.Tests
 		/// </summary>
 		private static void InPub(Action<main.AppData> part)
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "pub-" + Guid.NewGuid().ToString("N"));
-			UnityEngine.Application.persistentDataPath = dir;
-			RecordStore.Setup();
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			InNewGame("pub", () =>
 			{
-				Config.NUMB_SERVER = server.Url;
-				UnityEngine.GameObject go = new UnityEngine.GameObject("Main");
-				go.AddComponent<main.Main>();
-				form.FormManager formManager = form.FormManager.GetInstance();
-				main.AppData appData = main.AppData.GetInstance();
-				try
-				{
-					Frames(85);
-					Tap(150, 87);
-					bririlin.unity.native.BririlinPlugin.FinishFepPanel("隊長", true);
-					Frames(3);
-					Tap(120, 205);
-					Frames(5);
-					Tap(120, 226);
-					Frames(5);
-					Tap(80, 160);
-					Assert.True(WaitFor(() => formManager.GetForm(0) is form.GameForm && appData.CheckAlreadyEvent(100)));
-					Frames(10);
-					part(appData);
-				}
-				finally
-				{
-					UnityEngine.Object.Destroy(go);
-					UnityEngine.Engine.Frame();
-					formManager.RemoveAllForms();
-					Config.NUMB_SERVER = url;
-				}
-			}
+				Expect(() => form.FormManager.GetInstance().GetForm(0) is form.GameForm && TopType() == 0);
+				part(App());
+			});
 		}
 
 		private static game.room.RoomObject Find(main.AppData appData, int type)
@@ -283,22 +236,7 @@ namespace Game.Tests
 		// Reads the talk window on top to its end: each line shows whole at once, a press moves on.
 		private static void CloseTalk()
 		{
-			while (form.FormManager.GetInstance().GetTopForm() is form.SubForm talk && talk.type_ == 0)
-			{
-				Thread.Sleep(INPUT_GUARD_MILLIS);
-				Key(UnityEngine.KeyCode.Return);
-				Frames(20);
-			}
-		}
-
-		private static bool WaitFor(Func<bool> done)
-		{
-			DateTime end = DateTime.Now.AddMilliseconds(READY_MILLIS);
-			while (!done() && DateTime.Now < end)
-			{
-				Frames(10);
-			}
-			return done();
+			ReadTalks();
 		}
 	}
 }

@@ -1,14 +1,10 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 
-using bririlin.common.cfg;
 using bririlin.unity.form;
-using bririlin.unity.io;
 using bririlin.unity.ui;
 using Xunit;
+using static Game.Tests.Chain;
 using static Game.Tests.Play;
 
 namespace Game.Tests
@@ -21,11 +17,6 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class SystemTests
 	{
-		/// <summary>Frames the splash and the title take to open the leader's creation.</summary>
-		private const int BOOT_FRAMES = 85;
-		/// <summary>How long a screen may wait for its server request (frames).</summary>
-		private const int WAIT_FRAMES = 600;
-
 		/// <summary>A form whose update fails, as a fault in any screen would.</summary>
 		private class FailingForm : FormBase
 		{
@@ -47,23 +38,23 @@ namespace Game.Tests
 				main.AppData.GetInstance().playPointHighScore_ = 1234;
 				form.FormManager.GetInstance().Push(new form.RankForm());
 				Frames(3);
-				Assert.Contains("自分の順位を表示", Texts());
+				ExpectText("自分の順位を表示");
 
 				// "my place": the score goes to the server, which gives the places back
-				Key(UnityEngine.KeyCode.Return);
-				Assert.True(WaitFor("1位/1位"));
+				KeyLater(UnityEngine.KeyCode.Return);
+				ExpectText("1位/1位");
 				Assert.Equal("1/1", (string)main.AppData.GetInstance().sysSave_.strs[13]);
 
 				// back, "ranking", "all time": the list holds the score sent
-				Tap(180, 265);
-				Tap(120, 190);
-				Assert.Contains("いつのﾗﾝｷﾝｸﾞ", Texts());
-				Tap(120, 190);
-				Assert.True(WaitFor("1,234P"));
+				TapLater(180, 265);
+				TapLater(120, 190);
+				ExpectText("いつのﾗﾝｷﾝｸﾞ");
+				TapLater(120, 190);
+				ExpectText("1,234P");
 				Assert.Contains("歴代のランキング", Texts());
 				// the left soft key asks for the top of the list; then it offers the player's own page
-				Tap(60, 265);
-				Assert.True(WaitFor("自分"));
+				TapLater(60, 265);
+				ExpectText("自分");
 			});
 		}
 
@@ -76,16 +67,14 @@ namespace Game.Tests
 				int forms = manager.GetFormsNum();
 				system.form.TapjoyForm.ShowCurrencySale("currencysale_x2");
 				Frames(60);
-				Assert.Contains("カレンシーセールが", Texts());
-				Assert.Contains("x2", Texts());
+				ExpectText("カレンシーセールが");
+				ExpectText("x2");
 
 				// "back": the offer wall opens; no offer service answers, so it says so and closes
-				Tap(180, 265);
-				Frames(3);
-				Assert.Contains("通信に失敗しました", Texts());
-				Key(UnityEngine.KeyCode.Return);
-				Frames(3);
-				Assert.Equal(forms, manager.GetFormsNum());
+				TapLater(180, 265);
+				ExpectText("通信に失敗しました");
+				KeyLater(UnityEngine.KeyCode.Return);
+				Expect(() => manager.GetFormsNum() == forms);
 				Assert.False(system.form.TapjoyForm.AlreadyTapjoyForm(system.form.TapjoyForm.TYPE_OFFERWALL));
 			});
 		}
@@ -100,6 +89,7 @@ namespace Game.Tests
 				UnityEngine.Input.SetKey(UnityEngine.KeyCode.Hash, true);
 				manager.Push(new FailingForm());
 				Frames(3);
+				Expect(Dialog.IsOpen);
 				UnityEngine.Input.SetKey(UnityEngine.KeyCode.Hash, false);
 				Dialog dialog = Assert.Single(Dialog.GetOpenDialogs());
 				Assert.StartsWith("エラーが発生しました。", dialog.GetText());
@@ -107,7 +97,7 @@ namespace Game.Tests
 				Rectangle ok = dialog.GetButtonRects()[0];
 				Tap(ok.X + ok.Width / 2, ok.Y + ok.Height / 2);
 				Frames(3);
-				Assert.IsType<form.SpForm>(manager.GetTopForm());
+				Expect(() => manager.GetTopForm() is form.SpForm && Texts().Contains("エラー情報"));
 				Assert.Equal(1, manager.GetFormsNum());
 				Assert.Contains("failed in a frame", (string)main.AppData.GetInstance().sysSave_.strs[5]);
 				Assert.Contains("エラー情報", Texts());
@@ -122,12 +112,12 @@ namespace Game.Tests
 			{
 				DialogForm.Start(DialogForm.STYLE_YESNO, "メッセージ", "削除しますか？", null);
 				Frames(3);
-				Assert.Contains("削除しますか？", Texts());
+				ExpectText("削除しますか？");
 				Assert.Contains("いいえ", Texts());
-				Key(UnityEngine.KeyCode.RightArrow);
+				KeyLater(UnityEngine.KeyCode.RightArrow);
 				Key(UnityEngine.KeyCode.Return);
 				Frames(2);
-				Assert.True(DialogForm.IsEnd());
+				Expect(DialogForm.IsEnd);
 				Assert.Equal(8, DialogForm.GetResult());
 			});
 		}
@@ -138,26 +128,10 @@ namespace Game.Tests
 		/// </summary>
 		private static void Run(Action test)
 		{
-			UnityEngine.Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "system-" + Guid.NewGuid().ToString("N"));
-			RecordStore.Setup();
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			using (new Program("system"))
 			{
-				Config.NUMB_SERVER = server.Url;
-				UnityEngine.GameObject go = new UnityEngine.GameObject("Main");
-				go.AddComponent<main.Main>();
-				try
-				{
-					Frames(BOOT_FRAMES);
-					test();
-				}
-				finally
-				{
-					UnityEngine.Object.Destroy(go);
-					UnityEngine.Engine.Frame();
-					form.FormManager.GetInstance().RemoveAllForms();
-					Config.NUMB_SERVER = url;
-				}
+				Creation();
+				test();
 			}
 		}
 
@@ -166,15 +140,10 @@ namespace Game.Tests
 			return string.Join("\n", UnityEngine.Frame.Last.Where(line => line.StartsWith("text")));
 		}
 
-		// Runs frames until text is drawn; false when it never is.
-		private static bool WaitFor(string text)
+		// frames until text is drawn; fails when it never is
+		private static void ExpectText(string text)
 		{
-			for (int i = 0; i < WAIT_FRAMES && !Texts().Contains(text); i++)
-			{
-				Frames(1);
-				System.Threading.Thread.Sleep(5);
-			}
-			return Texts().Contains(text);
+			Expect(() => Texts().Contains(text));
 		}
 	}
 }

@@ -1,10 +1,8 @@
-using System.IO;
-using System.Threading;
-using bririlin.common.cfg;
 using form;
 using main;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Chain;
 using static Game.Tests.Play;
 
 namespace Game.Tests
@@ -18,16 +16,6 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class TouchTests
 	{
-		// frames with time for the forms' worker threads and a new screen's input wait
-		private static void Slow(int n)
-		{
-			for (int i = 0; i < n; i++)
-			{
-				Frames(1);
-				Thread.Sleep(20);
-			}
-		}
-
 		private static bool Drawn(string s)
 		{
 			foreach (string drawn in Frame.Last)
@@ -60,13 +48,8 @@ namespace Game.Tests
 			while (forms.GetFormsNum() > 1)
 			{
 				forms.Pop(forms.GetTopForm());
-				Slow(2);
+				Frames(2);
 			}
-		}
-
-		private static int TopType()
-		{
-			return FormManager.GetInstance().GetTopForm() is SubForm top ? top.type_ : -1;
 		}
 
 		/// <summary>
@@ -74,45 +57,23 @@ namespace Game.Tests
 		/// </summary>
 		private static void OnTheMainScreen(System.Action<AppData, FormManager> test)
 		{
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(FreePort(), null))
+			using (new Program("touch-tests"))
 			{
-				Config.NUMB_SERVER = server.Url;
-				string dir = Path.Combine(Path.GetTempPath(), "touch-tests-" + System.Guid.NewGuid().ToString("N"));
-				Directory.CreateDirectory(dir);
-				Application.persistentDataPath = dir;
-				bririlin.unity.io.RecordStore.Setup();
-				GameObject go = new GameObject("Main");
-				go.AddComponent<main.Main>();
 				FormManager forms = FormManager.GetInstance();
-				try
+				Creation().Pop(1);
+				AppData apdat = AppData.GetInstance();
+				// the main screen, steady for a while after the opening talk, which comes a moment after it
+				int steady = 0;
+				Expect(() =>
 				{
-					for (int i = 0; i < 400 && TopType() != SubForm.TYPE_CREATE_PC; i++)
+					if (TopType() == 0 && Ready())
 					{
-						Slow(1);
+						Key(KeyCode.Return);
 					}
-					((SubForm)forms.GetTopForm()).Pop(1);
-					AppData apdat = AppData.GetInstance();
-					// the main screen, steady for a while: the opening talk comes a moment after it
-					for (int i = 0, steady = 0; i < 800 && steady < 40; i++)
-					{
-						if (TopType() == 0)
-						{
-							Key(KeyCode.Return);
-						}
-						Slow(1);
-						steady = forms.GetTopForm() == apdat.frmGame_ && Drawn("メニュー") ? steady + 1 : 0;
-					}
-					Assert.True(Drawn("メニュー"), string.Join("\n", Frame.Last));
-					test(apdat, forms);
-				}
-				finally
-				{
-					forms.RemoveAllForms();
-					Object.Destroy(go);
-					Engine.Frame();
-					Config.NUMB_SERVER = url;
-				}
+					steady = forms.GetTopForm() == apdat.frmGame_ && Drawn("メニュー") && apdat.CheckAlreadyEvent(100) ? steady + 1 : 0;
+					return steady >= 40;
+				});
+				test(apdat, forms);
 			}
 		}
 
@@ -123,23 +84,23 @@ namespace Game.Tests
 			{
 				// the medal "+" over the view's key area, drawn after it, opens the medal shop (its
 				// keeper greets over it)
-				Tap(135, 30);
-				Slow(10);
-				Assert.True(Open(SubForm.TYPE_MEDAL_SHOP2) || Open(SubForm.TYPE_MEDAL_SHOP), "top: " + forms.GetTopForm() + " n=" + forms.GetFormsNum() + " " + forms.GetForm(1) + "\n" + string.Join("\n", Frame.Last));
+				TapLater(135, 30);
+				Frames(5);
+				Expect(() => Open(SubForm.TYPE_MEDAL_SHOP2) || Open(SubForm.TYPE_MEDAL_SHOP));
 				CloseAll();
 				// the menu key opens the menu, its ﾊﾟｲﾛｯﾄ the leader's page
-				Key(KeyCode.Menu);
-				Slow(10);
-				Assert.Equal(2, TopType());
-				Tap(40, 89);
-				Slow(10);
-				Assert.Equal(SubForm.TYPE_CHARA_INFO, TopType());
+				KeyLater(KeyCode.Menu);
+				Frames(5);
+				Expect(() => TopType() == 2);
+				TapLater(40, 89);
+				Frames(5);
+				Expect(() => TopType() == SubForm.TYPE_CHARA_INFO);
 				// the main screen under it has no camera area, so the page's own (lowest
 				// priority) button takes the tap
 				Assert.Null(surface.GameView.GetInstance().GetComponentId(surface.GameView.ID_CAMERA));
-				Tap(160, 226);
-				Slow(10);
-				Assert.Equal(SubForm.TYPE_TRAINING, TopType());
+				TapLater(160, 226);
+				Frames(5);
+				Expect(() => TopType() == SubForm.TYPE_TRAINING);
 			});
 		}
 
@@ -158,24 +119,25 @@ namespace Game.Tests
 				apdat.AddAirplane(plane);
 				apdat.On(131072L);
 				// each case opens a new plan, its cursor on "depart"
-				void Expect(int picker, System.Action act)
+				void Opens(int picker, System.Action act)
 				{
 					SubForm plan = new SubForm(SubForm.TYPE_ADVENTURE_PLAN);
 					plan.area_ = apdat.areaData_[0];
 					plan.stage_ = apdat.stageData_[0];
 					forms.Push(plan);
-					Slow(10);
+					Frames(10);
+					Expect(() => forms.GetTopForm() == plan && Ready());
 					act();
-					Slow(10);
-					Assert.Equal(picker, TopType());
+					Frames(10);
+					Expect(() => TopType() == picker);
 					CloseAll();
 				}
-				Expect(29, () => Tap(55, 80));
-				Expect(44, () => Tap(34, 126));
-				Expect(SubForm.TYPE_LUNCH_SELECT, () => Tap(143, 184));
-				Expect(29, () => { Key(KeyCode.DownArrow); Key(KeyCode.Return); });
-				Expect(44, () => { Key(KeyCode.DownArrow); Key(KeyCode.DownArrow); Key(KeyCode.Return); });
-				Expect(SubForm.TYPE_LUNCH_SELECT, () => { Key(KeyCode.UpArrow); Key(KeyCode.LeftArrow); Key(KeyCode.Return); });
+				Opens(29, () => Tap(55, 80));
+				Opens(44, () => Tap(34, 126));
+				Opens(SubForm.TYPE_LUNCH_SELECT, () => Tap(143, 184));
+				Opens(29, () => { Key(KeyCode.DownArrow); Key(KeyCode.Return); });
+				Opens(44, () => { Key(KeyCode.DownArrow); Key(KeyCode.DownArrow); Key(KeyCode.Return); });
+				Opens(SubForm.TYPE_LUNCH_SELECT, () => { Key(KeyCode.UpArrow); Key(KeyCode.LeftArrow); Key(KeyCode.Return); });
 			});
 		}
 	}
