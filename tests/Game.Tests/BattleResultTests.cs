@@ -1,5 +1,4 @@
 using System.Linq;
-using bririlin.common.cfg;
 using form;
 using main;
 using Xunit;
@@ -27,44 +26,40 @@ namespace Game.Tests
 		[Fact]
 		public void TheDesertGoalsCreatureHitsAWaitingTeamsAirframes()
 		{
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
+			using (SortieTests.StartNewGame())
 			{
-				Config.NUMB_SERVER = server.Url;
-				UnityEngine.GameObject go = SortieTests.StartNewGame();
-				try
+				AppData apdat = AppData.GetInstance();
+				game.Airplane plane = new game.Airplane();
+				plane.Init(apdat.airplaneData_[0]);
+				plane.Regist();
+				apdat.AddAirplane(plane);
+				SubForm plan = new SubForm(SubForm.TYPE_ADVENTURE_PLAN);
+				plan.area_ = apdat.areaData_[1];
+				plan.stage_ = apdat.stageData_[2];
+				FormManager.GetInstance().Push(plan);
+				SortieTests.Frames(5);
+				Chain.Expect(() => FormManager.GetInstance().GetTopForm() == plan && Chain.Ready());
+				Enter(0);
+				Chain.Expect(() => apdat.frmField_ != null && apdat.frmField_.state_ == 1);
+				SortieTests.Frames(100);
+				// いどう two cells to the goal: its creatures meet the leader there
+				((game.Card)apdat.cards_.ElementAt(0)).value_ = 2;
+				Enter(20);
+				Enter(20);
+				SortieTests.Key(UnityEngine.KeyCode.RightArrow);
+				SortieTests.Frames(15);
+				SortieTests.Key(UnityEngine.KeyCode.RightArrow);
+				SortieTests.Frames(15);
+				Enter(300);
+				Chain.Expect(() => Drawn("敵と遭遇した!!"));
+				Enter(300);
+				Chain.Expect(() => apdat.frmBattle_ != null && apdat.frmBattle_.groups_ != null);
+				BattleForm battle = apdat.frmBattle_;
+				Assert.All(battle.groups_[1].units_.Where(u => u != null), u => Assert.Equal("サソリ", u.fighter_.creature_.name_));
+				// 待機 at each command until the battle ends (the team mate may shoot it down first)
+				Chain.Expect(() =>
 				{
-					AppData apdat = AppData.GetInstance();
-					game.Airplane plane = new game.Airplane();
-					plane.Init(apdat.airplaneData_[0]);
-					plane.Regist();
-					apdat.AddAirplane(plane);
-					SubForm plan = new SubForm(SubForm.TYPE_ADVENTURE_PLAN);
-					plan.area_ = apdat.areaData_[1];
-					plan.stage_ = apdat.stageData_[2];
-					FormManager.GetInstance().Push(plan);
-					SortieTests.Frames(5);
-					Enter(0);
-					for (int i = 0; i < 800 && !(apdat.frmField_ != null && apdat.frmField_.state_ == 1); i++)
-					{
-						SortieTests.Frames(1);
-					}
-					SortieTests.Frames(100);
-					// いどう two cells to the goal: its creatures meet the leader there
-					((game.Card)apdat.cards_.ElementAt(0)).value_ = 2;
-					Enter(20);
-					Enter(20);
-					SortieTests.Key(UnityEngine.KeyCode.RightArrow);
-					SortieTests.Frames(15);
-					SortieTests.Key(UnityEngine.KeyCode.RightArrow);
-					SortieTests.Frames(15);
-					Enter(300);
-					Assert.True(Drawn("敵と遭遇した!!"));
-					Enter(300);
-					BattleForm battle = apdat.frmBattle_;
-					Assert.All(battle.groups_[1].units_.Where(u => u != null), u => Assert.Equal("サソリ", u.fighter_.creature_.name_));
-					// 待機 at each command until the battle ends (the team mate may shoot it down first)
-					for (int i = 0; i < 400 && battle.battleResult_ == -1; i++)
+					if (battle.battleResult_ == -1)
 					{
 						if (battle.state_ == BattleForm.STATE_COMMAND && game.CommandBox.GetInstance().IsActive())
 						{
@@ -73,15 +68,10 @@ namespace Game.Tests
 						}
 						SortieTests.Frames(50);
 					}
-					Assert.NotEqual(-1, battle.battleResult_);
-					// its hits went through the AP into an airframe
-					Assert.Contains(battle.groups_[0].units_, u => u != null && u.fighter_.airplane_.durability_ < 480);
-				}
-				finally
-				{
-					SortieTests.Quit(go);
-					Config.NUMB_SERVER = url;
-				}
+					return battle.battleResult_ != -1;
+				});
+				// its hits went through the AP into an airframe
+				Assert.Contains(battle.groups_[0].units_, u => u != null && u.fighter_.airplane_.durability_ < 480);
 			}
 		}
 	}

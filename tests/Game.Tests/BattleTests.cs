@@ -1,5 +1,4 @@
 using System.Linq;
-using bririlin.common.cfg;
 using form;
 using game.field;
 using main;
@@ -25,13 +24,12 @@ namespace Game.Tests
 			return FormManager.GetInstance();
 		}
 
-		internal static void Until(System.Func<bool> done, int frames = 1500)
+		internal static void Until(System.Func<bool> done, int frames = Chain.LIMIT_FRAMES)
 		{
-			for (int i = 0; i < frames && !done(); i++)
+			if (!Chain.WaitFor(done, frames))
 			{
-				SortieTests.Frames(1);
+				Assert.Fail(Chain.Screen());
 			}
-			Assert.True(done(), "top: " + Forms().GetTopForm() + " " + string.Join("|", UnityEngine.Frame.Last.Where(d => d.StartsWith("text"))));
 		}
 
 		private static bool Drawn(string text)
@@ -66,42 +64,31 @@ namespace Game.Tests
 		/// </summary>
 		internal static void MeetTheRaid(System.Action<AppData> test)
 		{
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
+			using (SortieTests.StartNewGame())
 			{
-				Config.NUMB_SERVER = server.Url;
-				UnityEngine.GameObject go = SortieTests.StartNewGame();
-				try
-				{
-					// the creation screen's confirmation gives the leader its job's skills
-					App().GetLeader().ChangeJob(App().GetLeader().job_, false);
-					SortieTests.DepartToTheField();
-					// いどう with a one-cell card, one cell right, confirmed: the landing fills the
-					// first stage's encounter gauge
-					((game.Card)App().cards_.ElementAt(0)).value_ = 1;
-					SortieTests.Key(UnityEngine.KeyCode.Return);
-					SortieTests.Frames(20);
-					SortieTests.Key(UnityEngine.KeyCode.Return);
-					SortieTests.Frames(20);
-					SortieTests.Key(UnityEngine.KeyCode.RightArrow);
-					SortieTests.Frames(15);
-					SortieTests.Key(UnityEngine.KeyCode.Return);
-					// the raid's notice takes a key
-					Until(() => Drawn("敵の襲撃だ!!"), 300);
-					SortieTests.Key(UnityEngine.KeyCode.Return);
-					// the enemy holds out until the leader's turn (the team mate may move first)
-					Until(() => Forms().GetTopForm() is BattleForm && Battle().groups_ != null);
-					Enemy().fighter_.status_[0] = Enemy().fighter_.statusMax_[0] = 5000;
-					Until(() => Forms().GetTopForm() is BattleForm && Battle().state_ == BattleForm.STATE_COMMAND
-						&& Battle().activeUnit_ == Leader() && game.CommandBox.GetInstance().IsActive());
-					SortieTests.Frames(10);
-					test(App());
-				}
-				finally
-				{
-					SortieTests.Quit(go);
-					Config.NUMB_SERVER = url;
-				}
+				// the creation screen's confirmation gives the leader its job's skills
+				App().GetLeader().ChangeJob(App().GetLeader().job_, false);
+				SortieTests.DepartToTheField();
+				// いどう with a one-cell card, one cell right, confirmed: the landing fills the
+				// first stage's encounter gauge
+				((game.Card)App().cards_.ElementAt(0)).value_ = 1;
+				SortieTests.Key(UnityEngine.KeyCode.Return);
+				SortieTests.Frames(20);
+				SortieTests.Key(UnityEngine.KeyCode.Return);
+				SortieTests.Frames(20);
+				SortieTests.Key(UnityEngine.KeyCode.RightArrow);
+				SortieTests.Frames(15);
+				SortieTests.Key(UnityEngine.KeyCode.Return);
+				// the raid's notice takes a key
+				Until(() => Drawn("敵の襲撃だ!!"), 300);
+				SortieTests.Key(UnityEngine.KeyCode.Return);
+				// the enemy holds out until the leader's turn (the team mate may move first)
+				Until(() => Forms().GetTopForm() is BattleForm && Battle().groups_ != null);
+				Enemy().fighter_.status_[0] = Enemy().fighter_.statusMax_[0] = 5000;
+				Until(() => Forms().GetTopForm() is BattleForm && Battle().state_ == BattleForm.STATE_COMMAND
+					&& Battle().activeUnit_ == Leader() && game.CommandBox.GetInstance().IsActive());
+				SortieTests.Frames(10);
+				test(App());
 			}
 		}
 
@@ -143,10 +130,14 @@ namespace Game.Tests
 				Until(() => Forms().GetTopForm() is ResultForm);
 				Assert.Equal(BattleForm.RES_WIN, Battle().battleResult_);
 				Assert.Equal(Leader().fighter_.statusMax_[0], Leader().fighter_.status_[0]);
-				for (int i = 0; i < 100 && !(Forms().GetTopForm() is FieldForm); i++)
+				Until(() =>
 				{
-					Enter(8);
-				}
+					if (!(Forms().GetTopForm() is FieldForm))
+					{
+						Enter(8);
+					}
+					return Forms().GetTopForm() is FieldForm;
+				});
 				Assert.Same(apdat.frmField_, Forms().GetTopForm());
 				Assert.True(apdat.GetLeader().level_ > level || apdat.GetLeader().exp_ > exp);
 			});
@@ -210,7 +201,7 @@ namespace Game.Tests
 				Play.Tap(180, 265);
 				SortieTests.Frames(10);
 				// no one else to fight on: the whole team leaves and the sortie ends
-				Assert.True(Shown("戦闘から離脱し、"));
+				Until(() => Shown("戦闘から離脱し、"));
 				Enter();
 				Until(() => Battle().battleResult_ == BattleForm.RES_DRAW, 300);
 			});
@@ -257,26 +248,23 @@ namespace Game.Tests
 		[Fact]
 		public void TheFirstClearShowsTheResultsAndANewArea()
 		{
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
+			using (SortieTests.StartNewGame())
 			{
-				Config.NUMB_SERVER = server.Url;
-				UnityEngine.GameObject go = SortieTests.StartNewGame();
-				try
+				long money = (long)App().save_.lngs[1];
+				SortieTests.DepartToTheField();
+				((game.Card)App().cards_.ElementAt(0)).value_ = 2;
+				Enter(20);
+				Enter(20);
+				for (int i = 0; i < 2; i++)
 				{
-					long money = (long)App().save_.lngs[1];
-					SortieTests.DepartToTheField();
-					((game.Card)App().cards_.ElementAt(0)).value_ = 2;
-					Enter(20);
-					Enter(20);
-					for (int i = 0; i < 2; i++)
-					{
-						SortieTests.Key(UnityEngine.KeyCode.RightArrow);
-						SortieTests.Frames(15);
-					}
-					Enter(100);
-					System.Collections.Generic.HashSet<string> seen = new System.Collections.Generic.HashSet<string>();
-					for (int i = 0; i < 300 && !Shown("発見しました"); i++)
+					SortieTests.Key(UnityEngine.KeyCode.RightArrow);
+					SortieTests.Frames(15);
+				}
+				Enter(100);
+				System.Collections.Generic.HashSet<string> seen = new System.Collections.Generic.HashSet<string>();
+				Chain.WaitFor(() =>
+				{
+					if (!Shown("発見しました"))
 					{
 						foreach (string d in UnityEngine.Frame.Last.Where(d => d.StartsWith("text")))
 						{
@@ -284,18 +272,14 @@ namespace Game.Tests
 						}
 						Enter(15);
 					}
-					Assert.True(Shown("砂漠を"), string.Join("|", seen));
-					// the adventure result's figures, the rank-up and the town's growth
-					Assert.True(seen.Contains("1 ﾀｰﾝ") && seen.Contains("66.66%") && seen.Contains("300円"), string.Join("|", seen));
-					Assert.Contains("階級が0から1に上がった！", seen);
-					Assert.Contains("3.50%", seen);
-					Assert.True((long)App().save_.lngs[1] > money);
-				}
-				finally
-				{
-					SortieTests.Quit(go);
-					Config.NUMB_SERVER = url;
-				}
+					return Shown("発見しました");
+				});
+				Assert.True(Shown("砂漠を"), string.Join("|", seen));
+				// the adventure result's figures, the rank-up and the town's growth
+				Assert.True(seen.Contains("1 ﾀｰﾝ") && seen.Contains("66.66%") && seen.Contains("300円"), string.Join("|", seen));
+				Assert.Contains("階級が0から1に上がった！", seen);
+				Assert.Contains("3.50%", seen);
+				Assert.True((long)App().save_.lngs[1] > money);
 			}
 		}
 
@@ -310,17 +294,21 @@ namespace Game.Tests
 					unit.fighter_.status_[0] = 0;
 					unit.fighter_.airplane_.durability_ = 1;
 				}
-				for (int turn = 0; turn < 30 && !(Forms().GetTopForm() is SubForm && Drawn("全滅しました…")); turn++)
+				Chain.WaitFor(() =>
 				{
-					if (Battle().state_ == BattleForm.STATE_COMMAND && game.CommandBox.GetInstance().IsActive())
+					if (!(Forms().GetTopForm() is SubForm && Drawn("全滅しました…")))
 					{
-						PlayCard(game.Card.TYPE_ACTION);
-						Enter();
-						Enter();
+						if (Battle().state_ == BattleForm.STATE_COMMAND && game.CommandBox.GetInstance().IsActive())
+						{
+							PlayCard(game.Card.TYPE_ACTION);
+							Enter();
+							Enter();
+						}
+						SortieTests.Frames(100);
 					}
-					SortieTests.Frames(100);
-				}
-				Assert.True(Drawn("全滅しました…"), "top: " + Forms().GetTopForm());
+					return Forms().GetTopForm() is SubForm && Drawn("全滅しました…");
+				});
+				Assert.True(Drawn("全滅しました…"), Chain.Screen());
 				Assert.Equal(BattleForm.RES_LOSE, Battle().battleResult_);
 				// the window draws the team's faces on its retry button, and its label after them
 				SortieTests.Frames(30);

@@ -1,8 +1,4 @@
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using bririlin.common.cfg;
+using System.Linq;
 using form;
 using main;
 using Xunit;
@@ -18,55 +14,27 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class SortieTests
 	{
-		// a frame as the host runs it, with time for the forms' worker threads
+		// frames as the host runs them
 		internal static void Frames(int n)
 		{
-			for (int i = 0; i < n; i++)
-			{
-				UnityEngine.Engine.Frame();
-				UnityEngine.Frame.Next();
-				Thread.Sleep(5);
-			}
+			Play.Frames(n);
 		}
 
 		internal static void Key(UnityEngine.KeyCode key)
 		{
-			UnityEngine.Input.SetKey(key, true);
-			Frames(1);
-			UnityEngine.Input.SetKey(key, false);
-			Frames(1);
+			Play.Key(key);
 		}
 
 		/// <summary>
 		/// Boots the game and starts a new one: the title finds no save and opens the leader's
-		/// creation, which is answered as done; the hangar (GameForm) follows.
+		/// creation, which is answered as done; the hangar (GameForm) follows. Dispose ends it.
 		/// </summary>
-		internal static UnityEngine.GameObject StartNewGame()
+		internal static Chain.Program StartNewGame()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "sortie-tests-" + System.Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			UnityEngine.Application.persistentDataPath = dir;
-			bririlin.unity.io.RecordStore.Setup();
-			UnityEngine.GameObject go = new UnityEngine.GameObject("Main");
-			go.AddComponent<main.Main>();
-			FormManager forms = FormManager.GetInstance();
-			for (int i = 0; i < 400 && !(forms.GetTopForm() is SubForm create && create.type_ == SubForm.TYPE_CREATE_PC); i++)
-			{
-				Frames(1);
-			}
-			SubForm creation = (SubForm)forms.GetTopForm();
-			Assert.Equal(SubForm.TYPE_CREATE_PC, creation.type_);
-			creation.Pop(1);
-			Frames(2);
-			Assert.Same(AppData.GetInstance().frmGame_, forms.GetTopForm());
-			return go;
-		}
-
-		internal static void Quit(UnityEngine.GameObject go)
-		{
-			FormManager.GetInstance().RemoveAllForms();
-			UnityEngine.Object.Destroy(go);
-			UnityEngine.Engine.Frame();
+			Chain.Program game = new Chain.Program("sortie-tests");
+			Chain.Creation().Pop(1);
+			Chain.Expect(() => FormManager.GetInstance().GetTopForm() == AppData.GetInstance().frmGame_);
+			return game;
 		}
 
 		/// <summary>
@@ -86,12 +54,9 @@ namespace Game.Tests
 			plan.stage_ = apdat.stageData_[0];
 			forms.Push(plan);
 			Frames(5);
+			Chain.Expect(() => forms.GetTopForm() == plan && Chain.Ready());
 			Key(UnityEngine.KeyCode.Return);
-			for (int i = 0; i < 800 && !(forms.GetForm(0) is FieldForm && apdat.frmField_.state_ == 1); i++)
-			{
-				Frames(1);
-			}
-			Assert.Equal(1, apdat.frmField_.state_);
+			Chain.Expect(() => forms.GetForm(0) is FieldForm && apdat.frmField_.state_ == 1);
 			Frames(100);
 		}
 
@@ -103,175 +68,135 @@ namespace Game.Tests
 		[Fact]
 		public void BattleRunsItsStepsToTheResult()
 		{
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
+			using (StartNewGame())
 			{
-				Config.NUMB_SERVER = server.Url;
-				UnityEngine.GameObject go = StartNewGame();
-				try
+				AppData apdat = AppData.GetInstance();
+				FormManager forms = FormManager.GetInstance();
+				DepartToTheField();
+				apdat.frmField_.AddScriptBattle();
+				int i = 0;
+				Chain.Expect(() =>
 				{
-					AppData apdat = AppData.GetInstance();
-					FormManager forms = FormManager.GetInstance();
-					DepartToTheField();
-					apdat.frmField_.AddScriptBattle();
-					for (int i = 0; i < 3000 && !(forms.GetTopForm() is ResultForm); i++)
+					if (i++ % 10 == 0)
 					{
-						if (i % 10 == 0)
+						// the hand holds attack cards only, so every command is the gun
+						for (int c = 0; c < apdat.cards_.Size(); c++)
 						{
-							// the hand holds attack cards only, so every command is the gun
-							for (int c = 0; c < apdat.cards_.Size(); c++)
-							{
-								((game.Card)apdat.cards_.ElementAt(c)).type_ = game.Card.TYPE_ACTION;
-							}
-							Key(UnityEngine.KeyCode.Return);
+							((game.Card)apdat.cards_.ElementAt(c)).type_ = game.Card.TYPE_ACTION;
 						}
-						Frames(1);
+						Key(UnityEngine.KeyCode.Return);
 					}
-					Assert.IsType<ResultForm>(forms.GetTopForm());
-					Assert.Equal(0, apdat.frmBattle_.battleResult_);
-					// the result window's keys lead back to the field
-					for (int i = 0; i < 100 && !(forms.GetTopForm() is FieldForm); i++)
+					return forms.GetTopForm() is ResultForm;
+				});
+				Assert.Equal(0, apdat.frmBattle_.battleResult_);
+				// the result window's keys lead back to the field
+				Chain.Expect(() =>
+				{
+					if (!(forms.GetTopForm() is FieldForm))
 					{
 						Key(UnityEngine.KeyCode.Return);
 						Frames(8);
 					}
-					Assert.Same(apdat.frmField_, forms.GetTopForm());
-				}
-				finally
-				{
-					Quit(go);
-					Config.NUMB_SERVER = url;
-				}
+					return forms.GetTopForm() is FieldForm;
+				});
+				Assert.Same(apdat.frmField_, forms.GetTopForm());
 			}
 		}
 
 		[Fact]
 		public void DepartureChargesTheStageAndTheFieldReachesTheGoal()
 		{
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
+			using (StartNewGame())
 			{
-				Config.NUMB_SERVER = server.Url;
-				UnityEngine.GameObject go = StartNewGame();
-				try
+				AppData apdat = AppData.GetInstance();
+				FormManager forms = FormManager.GetInstance();
+				// a new game has no pupil, and the leader gets a plane as the maintenance
+				// script gives one
+				Assert.Null(apdat.GetPupil());
+				game.Airplane plane = new game.Airplane();
+				plane.Init(apdat.airplaneData_[0]);
+				plane.Regist();
+				apdat.AddAirplane(plane);
+				int stamina = (int)apdat.save_.ints[25];
+
+				// the stage select opens the plan of the chosen stage
+				SubForm plan = new SubForm(SubForm.TYPE_ADVENTURE_PLAN);
+				plan.area_ = apdat.areaData_[0];
+				plan.stage_ = apdat.stageData_[0];
+				forms.Push(plan);
+				Frames(5);
+				Chain.Expect(() => forms.GetTopForm() == plan && Chain.Ready());
+				Assert.Equal(apdat.GetLeader().id_, plan.qlist1_[0][0]);
+				Assert.Equal(0, plan.qlist1_[0][1]);
+
+				// the plan's cursor starts on "depart": the key sends the sortie to the
+				// server, and the runway takes over when it has answered
+				Key(UnityEngine.KeyCode.Return);
+				Chain.Expect(() => forms.GetTopForm() is RunwayForm);
+				Assert.Equal(2, forms.GetFormsNum());
+				Assert.Same(apdat.frmGame_, forms.GetForm(0));
+				Assert.Equal(1, plan.result_);
+				Assert.Same(apdat.GetLeader(), apdat.battleTeam_[0]);
+				Assert.Same(plane, apdat.battleTeam_[0].plane_);
+				Assert.NotNull(apdat.field_);
+				Assert.Equal(stamina - apdat.stageData_[0].GetStaminaCost(), (int)apdat.save_.ints[25]);
+				Assert.Equal(apdat.areaData_[0].id_, (int)apdat.save_.ints[26]);
+				Assert.Equal(apdat.stageData_[0].id_, (int)apdat.save_.ints[27]);
+
+				// the runway's take-off hands over to the field, waiting for a command
+				Chain.Expect(() => forms.GetForm(0) is FieldForm && apdat.frmField_.state_ == 1);
+				Assert.Same(apdat.frmField_, forms.GetForm(0));
+				// the field's opening (the goal shown) plays first
+				Frames(100);
+
+				// move (いどう) with the first card; the route goes right twice, onto the goal
+				// of the first stage's map, and is confirmed there (the card's value is the
+				// distance: the dealt cards are random, so it is set to the two cells)
+				((game.Card)apdat.cards_.ElementAt(0)).value_ = 2;
+				Key(UnityEngine.KeyCode.Return);
+				Frames(20);
+				Key(UnityEngine.KeyCode.Return);
+				Frames(20);
+				Assert.Equal(2, apdat.frmField_.state_);
+				for (int step = 0; step < 2; step++)
 				{
-					AppData apdat = AppData.GetInstance();
-					FormManager forms = FormManager.GetInstance();
-					// a new game has no pupil, and the leader gets a plane as the maintenance
-					// script gives one
-					Assert.Null(apdat.GetPupil());
-					game.Airplane plane = new game.Airplane();
-					plane.Init(apdat.airplaneData_[0]);
-					plane.Regist();
-					apdat.AddAirplane(plane);
-					int stamina = (int)apdat.save_.ints[25];
-
-					// the stage select opens the plan of the chosen stage
-					SubForm plan = new SubForm(SubForm.TYPE_ADVENTURE_PLAN);
-					plan.area_ = apdat.areaData_[0];
-					plan.stage_ = apdat.stageData_[0];
-					forms.Push(plan);
-					Frames(5);
-					Assert.Equal(apdat.GetLeader().id_, plan.qlist1_[0][0]);
-					Assert.Equal(0, plan.qlist1_[0][1]);
-
-					// the plan's cursor starts on "depart": the key sends the sortie to the
-					// server, and the runway takes over when it has answered
-					Key(UnityEngine.KeyCode.Return);
-					for (int i = 0; i < 400 && !(forms.GetTopForm() is RunwayForm); i++)
-					{
-						Frames(1);
-					}
-					Assert.True(forms.GetTopForm() is RunwayForm, "top: " + forms.GetTopForm() + " " + (forms.GetTopForm() is SubForm sf ? sf.type_ + " " + string.Join("|", UnityEngine.Frame.Last) : ""));
-					Assert.Equal(2, forms.GetFormsNum());
-					Assert.Same(apdat.frmGame_, forms.GetForm(0));
-					Assert.Equal(1, plan.result_);
-					Assert.Same(apdat.GetLeader(), apdat.battleTeam_[0]);
-					Assert.Same(plane, apdat.battleTeam_[0].plane_);
-					Assert.NotNull(apdat.field_);
-					Assert.Equal(stamina - apdat.stageData_[0].GetStaminaCost(), (int)apdat.save_.ints[25]);
-					Assert.Equal(apdat.areaData_[0].id_, (int)apdat.save_.ints[26]);
-					Assert.Equal(apdat.stageData_[0].id_, (int)apdat.save_.ints[27]);
-
-					// the runway's take-off hands over to the field, waiting for a command
-					for (int i = 0; i < 400 && !(forms.GetForm(0) is FieldForm && apdat.frmField_.state_ == 1); i++)
-					{
-						Frames(1);
-					}
-					Assert.Same(apdat.frmField_, forms.GetForm(0));
-					Assert.Equal(1, apdat.frmField_.state_);
-					// the field's opening (the goal shown) plays first
-					Frames(100);
-
-					// move (いどう) with the first card; the route goes right twice, onto the goal
-					// of the first stage's map, and is confirmed there (the card's value is the
-					// distance: the dealt cards are random, so it is set to the two cells)
-					((game.Card)apdat.cards_.ElementAt(0)).value_ = 2;
-					Key(UnityEngine.KeyCode.Return);
-					Frames(20);
-					Key(UnityEngine.KeyCode.Return);
-					Frames(20);
-					Assert.Equal(2, apdat.frmField_.state_);
-					for (int step = 0; step < 2; step++)
-					{
-						Key(UnityEngine.KeyCode.RightArrow);
-						Frames(15);
-					}
-					Key(UnityEngine.KeyCode.Return);
-					for (int i = 0; i < 200 && !(forms.GetTopForm() is SubForm result && result.type_ == SubForm.TYPE_ADVENTURE_RESULT); i++)
-					{
-						Frames(1);
-					}
-					SubForm clear = Assert.IsType<SubForm>(forms.GetTopForm());
-					Assert.Equal(SubForm.TYPE_ADVENTURE_RESULT, clear.type_);
-					// the window names the stage and the clear
-					Frames(10);
-					Assert.Contains(UnityEngine.Frame.Last, d => d.StartsWith("text") && d.EndsWith(" " + apdat.stageData_[0].name_));
-					Assert.Contains(UnityEngine.Frame.Last, d => d.StartsWith("text") && d.EndsWith(" ｸﾘｱ!!"));
+					Key(UnityEngine.KeyCode.RightArrow);
+					Frames(15);
 				}
-				finally
-				{
-					Quit(go);
-					Config.NUMB_SERVER = url;
-				}
+				Key(UnityEngine.KeyCode.Return);
+				Chain.Expect(() => forms.GetTopForm() is SubForm result && result.type_ == SubForm.TYPE_ADVENTURE_RESULT);
+				// the window names the stage and the clear
+				Frames(10);
+				Chain.Expect(() => forms.GetTopForm() is SubForm result && result.type_ == SubForm.TYPE_ADVENTURE_RESULT
+					&& UnityEngine.Frame.Last.Any(d => d.StartsWith("text") && d.EndsWith(" " + apdat.stageData_[0].name_))
+					&& UnityEngine.Frame.Last.Any(d => d.StartsWith("text") && d.EndsWith(" ｸﾘｱ!!")));
 			}
 		}
 
 		[Fact]
 		public void RankUpWindowTakesTheKeyAfterItsOpeningAndRaisesTheStamina()
 		{
-			string url = Config.NUMB_SERVER;
-			using (GameServer.Server server = GameServer.Server.Start(Play.FreePort(), null))
+			using (StartNewGame())
 			{
-				Config.NUMB_SERVER = server.Url;
-				UnityEngine.GameObject go = StartNewGame();
-				try
-				{
-					AppData apdat = AppData.GetInstance();
-					FormManager forms = FormManager.GetInstance();
-					// the rank-up script (16) of a cleared stage pushes the window
-					apdat.ExecuteScript(new int[] { 16, 1 }, false, null, null, null);
-					SubForm rankUp = (SubForm)forms.GetTopForm();
-					Assert.Equal(SubForm.TYPE_RANKUP, rankUp.type_);
-					int newRank = rankUp.value2_;
+				AppData apdat = AppData.GetInstance();
+				FormManager forms = FormManager.GetInstance();
+				// the rank-up script (16) of a cleared stage pushes the window
+				apdat.ExecuteScript(new int[] { 16, 1 }, false, null, null, null);
+				SubForm rankUp = (SubForm)forms.GetTopForm();
+				Assert.Equal(SubForm.TYPE_RANKUP, rankUp.type_);
+				int newRank = rankUp.value2_;
 
-					// a key during the opening does nothing
-					Key(UnityEngine.KeyCode.Return);
-					Assert.Same(rankUp, forms.GetTopForm());
-					Assert.Equal(0, rankUp.mode_);
-					Frames(20);
-					Key(UnityEngine.KeyCode.Return);
-					Assert.Equal(1, rankUp.mode_);
-					Assert.Contains(UnityEngine.Frame.Last, d => d.Contains("スタミナ上限が" + apdat.GetStaminaMax(newRank)));
-					Key(UnityEngine.KeyCode.Return);
-					Assert.NotSame(rankUp, forms.GetTopForm());
-					Assert.Equal(apdat.GetStaminaMax(newRank), (int)apdat.save_.ints[25]);
-				}
-				finally
-				{
-					Quit(go);
-					Config.NUMB_SERVER = url;
-				}
+				// a key during the opening does nothing
+				Key(UnityEngine.KeyCode.Return);
+				Assert.Same(rankUp, forms.GetTopForm());
+				Assert.Equal(0, rankUp.mode_);
+				Frames(20);
+				Key(UnityEngine.KeyCode.Return);
+				Assert.Equal(1, rankUp.mode_);
+				Assert.Contains(UnityEngine.Frame.Last, d => d.Contains("スタミナ上限が" + apdat.GetStaminaMax(newRank)));
+				Key(UnityEngine.KeyCode.Return);
+				Assert.NotSame(rankUp, forms.GetTopForm());
+				Assert.Equal(apdat.GetStaminaMax(newRank), (int)apdat.save_.ints[25]);
 			}
 		}
 	}
