@@ -126,11 +126,7 @@ namespace Game.Tests
 				bool bought = true;
 				Thread buyer = new Thread(() => bought = store.LaunchPurchaseFlow(item));
 				buyer.Start();
-				for (int i = 0; i < 200 && buyer.IsAlive; i++)
-				{
-					UnityEngine.Engine.Frame();
-					Thread.Sleep(5);
-				}
+				Chain.WaitFor(() => !buyer.IsAlive);
 				Assert.False(buyer.IsAlive);
 				Assert.False(bought);
 				Assert.Equal(0, item.GetState());
