@@ -56,7 +56,13 @@ namespace Game.Tests
 				Chain.Expect(() => apdat.frmBattle_ != null && apdat.frmBattle_.groups_ != null);
 				BattleForm battle = apdat.frmBattle_;
 				Assert.All(battle.groups_[1].units_.Where(u => u != null), u => Assert.Equal("サソリ", u.fighter_.creature_.name_));
-				// 待機 at each command until the battle ends (the team mate may shoot it down first)
+				// the creatures hold out, as MeetTheRaid's enemy does: the team mate shot them down
+				// before their hits got through the AP in some runs (the battle's draws are random)
+				foreach (game.field.FieldUnit u in battle.groups_[1].units_.Where(u => u != null))
+				{
+					u.fighter_.status_[0] = u.fighter_.statusMax_[0] = 5000;
+				}
+				// 待機 at each command until a hit reaches an airframe or the battle ends
 				Chain.Expect(() =>
 				{
 					if (battle.battleResult_ == -1)
@@ -68,7 +74,7 @@ namespace Game.Tests
 						}
 						SortieTests.Frames(50);
 					}
-					return battle.battleResult_ != -1;
+					return battle.battleResult_ != -1 || battle.groups_[0].units_.Any(u => u != null && u.fighter_.airplane_.durability_ < 480);
 				});
 				// its hits went through the AP into an airframe
 				Assert.Contains(battle.groups_[0].units_, u => u != null && u.fighter_.airplane_.durability_ < 480);
