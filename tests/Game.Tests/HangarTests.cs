@@ -122,6 +122,7 @@ namespace Game.Tests
 		// tap that opens nothing, or another one's screen, is tried again on another part of it
 		private static void TapChara(int chara, int type, string title)
 		{
+			string opened = "";
 			for (int i = 0; i < 5; i++)
 			{
 				TapObject(o => o.GetChara() != null && o.GetChara().id_ == chara && (type == -1 || o.type_ == type), i);
@@ -134,9 +135,10 @@ namespace Game.Tests
 						return;
 					}
 				}
+				opened += "\n" + Screen();
 				CloseAll();
 			}
-			Assert.Fail("no " + title + " from person " + chara);
+			Assert.Fail("no " + title + " from person " + chara + ", the taps opened:" + opened);
 		}
 
 		// presses on through a talk on top (an event's talk shows before the screen opened with
