@@ -107,14 +107,20 @@ namespace Game.Tests
 			return false;
 		}
 
+		// nothing open over the hangar: talks are read on, other screens (also one that an event
+		// opens after them) are closed
 		private static void CloseAll()
 		{
 			form.FormManager forms = form.FormManager.GetInstance();
-			while (forms.GetFormsNum() > 1)
+			Expect(() =>
 			{
-				forms.Pop(forms.GetTopForm());
-			}
-			WaitHangar();
+				ReadTalk();
+				if (TopType() != 0 && forms.GetFormsNum() > 1)
+				{
+					forms.Pop(forms.GetTopForm());
+				}
+				return Top() == App().frmGame_ && Drawn("メニュー") && Drawn("円");
+			});
 		}
 
 		// taps the person chara (as the room object of the type, -1 any) where the hangar shows
@@ -128,8 +134,14 @@ namespace Game.Tests
 				TapObject(o => o.GetChara() != null && o.GetChara().id_ == chara && (type == -1 || o.type_ == type), i);
 				if (WaitFor(() => Top() != App().frmGame_, 20))
 				{
-					// its talks read on, the screen that opens
-					Expect(() => ReadTalk() && (Drawn(title) || Top() != App().frmGame_ && TopType() != 0 && Ready()));
+					// its talks read on, the screen that opens, if one does
+					int idle = 0;
+					Expect(() =>
+					{
+						ReadTalk();
+						idle = Top() == App().frmGame_ ? idle + 1 : 0;
+						return Drawn(title) || idle >= 20 || Top() != App().frmGame_ && TopType() != 0 && Ready();
+					});
 					if (Drawn(title))
 					{
 						return;
