@@ -145,18 +145,21 @@ namespace Game.Tests
 		}
 
 		// the room point where a tap reaches the object: its part (0 the middle, 1 to 4 its upper,
-		// lower, left and right halves), else the first point of it that the game gives to it (a
-		// tap goes to the nearest object hit, which may be another one in front); null if none
+		// lower, left and right halves) or a point of a grid over it, first one where no other
+		// object is hit (one that walks may come in front by the time the tap is read), else one
+		// that the game gives to it (a tap goes to the nearest object hit); null if none
 		internal static int[] TouchPoint(game.room.RoomObject o, int part = 0)
 		{
 			int[][] parts = { new int[] { 2, 2 }, new int[] { 2, 1 }, new int[] { 2, 3 }, new int[] { 1, 2 }, new int[] { 3, 2 } };
 			int[] r = o.GetBoundRect();
-			int[] p = { o.GetX() + r[0] + r[2] * parts[part][0] / 4, o.GetY() - o.GetH() + r[1] + r[3] * parts[part][1] / 4 };
-			for (int n = 0; n < 64 && App().frmGame_.GetTouchObject(p[0], p[1], true) != o; n++)
+			System.Collections.Generic.List<int[]> points = new System.Collections.Generic.List<int[]> { new[] { o.GetX() + r[0] + r[2] * parts[part][0] / 4, o.GetY() - o.GetH() + r[1] + r[3] * parts[part][1] / 4 } };
+			for (int n = 0; n < 64; n++)
 			{
-				p = new[] { o.GetX() + r[0] + r[2] * (n % 8 * 2 + 1) / 16, o.GetY() - o.GetH() + r[1] + r[3] * (n / 8 * 2 + 1) / 16 };
+				points.Add(new[] { o.GetX() + r[0] + r[2] * (n % 8 * 2 + 1) / 16, o.GetY() - o.GetH() + r[1] + r[3] * (n / 8 * 2 + 1) / 16 });
 			}
-			return App().frmGame_.GetTouchObject(p[0], p[1], true) == o ? p : null;
+			java.util.Vector objects = App().frmGame_.GetRoomObjects();
+			int[] alone = points.FirstOrDefault(p => Enumerable.Range(0, objects.Size()).All(i => (objects.ElementAt(i) == o) == (((game.room.RoomObject)objects.ElementAt(i)).CheckHit(p[0], p[1], true) != -1)));
+			return alone ?? points.FirstOrDefault(p => App().frmGame_.GetTouchObject(p[0], p[1], true) == o);
 		}
 
 		// taps the first room object in view that is wanted, where a tap reaches it (its part
@@ -263,10 +266,14 @@ namespace Game.Tests
 		/// <summary>
 		/// The program as the host starts it: a new save folder (NAME-*), the server stand-in on a
 		/// free port with the game's setting pointed at it, main.Main on a new GameObject. Dispose
-		/// ends Main, its forms and the server.
+		/// ends Main and its forms; the server answers what the ended game's threads still ask
+		/// until the next program starts (a request the stand-in serves while it is closed fails
+		/// the whole run).
 		/// </summary>
 		internal sealed class Program : IDisposable
 		{
+			private static GameServer.Server ended_;
+
 			internal readonly string save_;
 			private readonly string url_;
 			private readonly GameServer.Server server_;
@@ -278,6 +285,8 @@ namespace Game.Tests
 				Directory.CreateDirectory(save_);
 				Use();
 				url_ = Config.NUMB_SERVER;
+				ended_?.Dispose();
+				ended_ = null;
 				server_ = GameServer.Server.Start(FreePort(), null);
 				Config.NUMB_SERVER = server_.Url;
 				Restart();
@@ -311,7 +320,7 @@ namespace Game.Tests
 			public void Dispose()
 			{
 				End();
-				server_.Dispose();
+				ended_ = server_;
 				Config.NUMB_SERVER = url_;
 			}
 		}
