@@ -162,27 +162,23 @@ namespace Game.Tests
 			return alone ?? points.FirstOrDefault(p => App().frmGame_.GetTouchObject(p[0], p[1], true) == o);
 		}
 
-		// taps the first room object in view that is wanted, where a tap reaches it (its part
-		// where none does). A seat by a shop's counter lies under the shop's touch area: a person
-		// seated there takes no tap, so the game seats him again.
+		// taps the first room object in view that is wanted, where a tap reaches it (one that walks
+		// in front of it is given time to pass; its middle if none does)
 		internal static void TapObject(Func<game.room.RoomObject, bool> wanted, int part = 0)
 		{
-			Expect(Ready);
 			form.GameForm game = App().frmGame_;
-			int[] cam = game.cam_[game.GetSceneType()];
 			java.util.Vector objects = game.GetRoomObjects();
 			for (int i = 0; i < objects.Size(); i++)
 			{
 				game.room.RoomObject o = (game.room.RoomObject)objects.ElementAt(i);
 				if (wanted(o))
 				{
-					for (int n = 0; n < 20 && o.GetChara() != null && game.SearchSeatChara(o.GetChara()) != null && TouchPoint(o) == null; n++)
-					{
-						game.RemoveSeatChara(o.GetChara());
-						game.SetSeatChara(o.GetChara());
-					}
+					int[] p = null;
+					Expect(Ready);
+					WaitFor(() => (p = TouchPoint(o, part)) != null && Ready(), 100);
 					int[] r = o.GetBoundRect();
-					int[] p = TouchPoint(o, part) ?? new[] { o.GetX() + r[0] + r[2] / 2, o.GetY() - o.GetH() + r[1] + r[3] / 2 };
+					p = p ?? new[] { o.GetX() + r[0] + r[2] / 2, o.GetY() - o.GetH() + r[1] + r[3] / 2 };
+					int[] cam = game.cam_[game.GetSceneType()];
 					Tap(p[0] - cam[0], p[1] - cam[1] + form.GameForm.VIEW_Y);
 					Frames(5);
 					return;
@@ -317,8 +313,11 @@ namespace Game.Tests
 				}
 			}
 
+			// the game's own threads end first (one that is still asking the server writes the
+			// answer into the save folder of whatever runs next)
 			public void Dispose()
 			{
+				WaitFor(Ready, 100);
 				End();
 				ended_ = server_;
 				Config.NUMB_SERVER = url_;
