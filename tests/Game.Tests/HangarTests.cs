@@ -240,7 +240,10 @@ namespace Game.Tests
 			Expect(() => Drawn("ゲームセーブ完了"));
 			App().SubMoney(money);
 			Assert.Equal(0L, (long)App().save_.lngs[1]);
-			// the title's continue: the slot is loaded and the hangar opens on it
+			// the title's continue: the game's data anew (the title's AllInit, as on a return to
+			// it: else the pub's people are added a second time, the free mercenary on a seat
+			// inside a shop's counter), the slot loaded, the hangar opened on it
+			App().AllInit();
 			App().LoadGame(App().currentSaveSlot_);
 			form.FormManager.GetInstance().ChangeCurrentForm(App().frmGame_, false);
 			WaitHangar();
