@@ -9,7 +9,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Random quests by play from a new game: after the second quest handed in they come to the
-	/// board, and one is flown and handed in for the reward its own code drew.
+	/// board (a 収集 of the parts that battles dropped among them), and one is flown and handed in
+	/// for the reward its own code drew.
 	/// </summary>
 	[Collection("Engine")]
 	public class RandomQuestTests
@@ -36,7 +37,7 @@ namespace Game.Tests
 		// the quest board in the pub
 		private static void OpenBoard()
 		{
-			Thread.Sleep(350);
+			Expect(Ready);
 			Expect(() =>
 			{
 				game.room.RoomObject board = null;
@@ -83,6 +84,8 @@ namespace Game.Tests
 				Expect(() => !(Top() is form.RunwayForm));
 				Sortie(102, () => Idle() && App().Check(1L << 6));
 				Enter(() => Idle() && App().CheckAlreadyEvent(750));
+				// 砂漠1, now the first row: the サソリ on its way drops its parts (four of them kept)
+				Sortie(102, () => Idle() && Enumerable.Range(331, 7).Any(i => App().GetStockItem(i) > 0));
 
 				// quest 0 says what it gives (the next quest), then quest 106: 依頼品を渡す
 				OpenBoard();
@@ -93,9 +96,11 @@ namespace Game.Tests
 				OpenBoard();
 				TapText(t => t == "研究所の依頼");
 				TapLater(110, 210);
-				Enter(() => Idle() && App().Check(main.AppData.FLAG_CUSTOM_SHOP));
 
-				// the second hand-in turns random quests on: one is on the board (討伐 or 護衛)
+				// the second hand-in turns random quests on: a 収集 of one of the parts arrives (made
+				// for an hour of the last 64, it may be off the board again at once), and a 討伐 or
+				// 護衛 is on the board
+				Enter(() => UnityEngine.Frame.Last.Any(l => l.Contains(" 依頼『サソリの") && l.EndsWith("集め』が届きました")));
 				Func<string, bool> random = t => t.EndsWith("退治") || t.EndsWith("の護衛");
 				Expect(() =>
 				{
