@@ -155,10 +155,17 @@ namespace GameServer
 				text = e.Message;
 			}
 			byte[] data = Encoding.UTF8.GetBytes(text);
-			response.StatusCode = status;
-			response.ContentLength64 = data.Length;
-			response.OutputStream.Write(data, 0, data.Length);
-			response.Close();
+			try
+			{
+				response.StatusCode = status;
+				response.ContentLength64 = data.Length;
+				response.OutputStream.Write(data, 0, data.Length);
+				response.Close();
+			}
+			catch (ObjectDisposedException)
+			{
+				// the server was closed as it answered (Dispose): the request ends unanswered
+			}
 		}
 
 		private JsonObject Answer(string path, JsonObject q)
