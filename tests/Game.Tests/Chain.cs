@@ -262,14 +262,10 @@ namespace Game.Tests
 		/// <summary>
 		/// The program as the host starts it: a new save folder (NAME-*), the server stand-in on a
 		/// free port with the game's setting pointed at it, main.Main on a new GameObject. Dispose
-		/// ends Main and its forms; the server answers what the ended game's threads still ask
-		/// until the next program starts (a request the stand-in serves while it is closed fails
-		/// the whole run).
+		/// ends Main and its forms, then the server.
 		/// </summary>
 		internal sealed class Program : IDisposable
 		{
-			private static GameServer.Server ended_;
-
 			internal readonly string save_;
 			private readonly string url_;
 			private readonly GameServer.Server server_;
@@ -281,8 +277,6 @@ namespace Game.Tests
 				Directory.CreateDirectory(save_);
 				Use();
 				url_ = Config.NUMB_SERVER;
-				ended_?.Dispose();
-				ended_ = null;
 				server_ = GameServer.Server.Start(FreePort(), null);
 				Config.NUMB_SERVER = server_.Url;
 				Restart();
@@ -319,7 +313,7 @@ namespace Game.Tests
 			{
 				WaitFor(Ready, 100);
 				End();
-				ended_ = server_;
+				server_.Dispose();
 				Config.NUMB_SERVER = url_;
 			}
 		}
