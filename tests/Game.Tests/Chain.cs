@@ -259,6 +259,42 @@ namespace Game.Tests
 			PlayUntil(done);
 		}
 
+		// as PlayUntil, but no key on the idle pub (a press there talks to whom its cursor is on)
+		internal static void PlayOn(Func<bool> done)
+		{
+			Expect(() =>
+			{
+				PlayUntil(() => done() || Idle());
+				return done();
+			});
+		}
+
+		// the seated guest
+		internal static void TapGuest()
+		{
+			TapObject(o => o.type_ == game.room.RoomObject.TYPE_GUEST);
+		}
+
+		// a new game's opening, then 探検 with no plane hands over a T-1 (the menu stays open)
+		internal static void FirstPlane()
+		{
+			PlayUntil(Idle);
+			Menu();
+			TapLater(40, 44);
+			PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
+		}
+
+		// from a new game: the T-1, 草原1 cleared, then the guild comes to the pub (750)
+		internal static void GuildComes()
+		{
+			FirstPlane();
+			TapLater(40, 44);
+			Expect(() => TopType() == 26);
+			TapLater(126, 102);
+			TapLater(91, 208);
+			PlayOn(() => App().CheckAlreadyEvent(750) && Idle());
+		}
+
 		/// <summary>
 		/// The program as the host starts it: a new save folder (NAME-*), the server stand-in on a
 		/// free port with the game's setting pointed at it, main.Main on a new GameObject. Dispose

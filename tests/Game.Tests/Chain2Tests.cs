@@ -20,10 +20,7 @@ namespace Game.Tests
 			InNewGame("chain2", () =>
 			{
 				// a new game, its opening; 探検 with no plane hands over a T-1; the first clear
-				PlayUntil(Idle);
-				Menu();
-				TapLater(40, 44);
-				PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
+				FirstPlane();
 				Sortie(102, () => App().Check(1L << 6) && Idle());
 
 				// 草原2 (below 砂漠, found by the first clear) with the helper: its estimate and bonus (313), the area cleared, event

@@ -1,9 +1,6 @@
-using System;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Chain;
-using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -16,31 +13,6 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class FloorChainTests
 	{
-		// OK until done (talks, notices, the field's turns: a move to the right)
-		private static void PlayUntil(Func<bool> done)
-		{
-			Expect(() =>
-			{
-				if (!done() && !Idle())
-				{
-					if (Top() == App().frmField_ && App().frmField_.state_ == form.FieldForm.STATE_MOVE_SELECT)
-					{
-						Key(KeyCode.RightArrow);
-						Frames(15);
-					}
-					Key(KeyCode.Return);
-					Thread.Sleep(40);
-				}
-				return done();
-			});
-		}
-
-		// the seated guest
-		private static void TapGuest()
-		{
-			TapObject(o => o.type_ == game.room.RoomObject.TYPE_GUEST);
-		}
-
 		// the floor build: a free room of the floor editor, the 工房's page (RIGHT), 次へ
 		private static void ChooseWorkshop(float x, string cost)
 		{
@@ -57,19 +29,11 @@ namespace Game.Tests
 			InNewGame("floors", () =>
 			{
 				// a new game; 探検 with no plane hands over a T-1; 草原1 cleared
-				PlayUntil(Idle);
-				Menu();
-				TapLater(40, 44);
-				PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
-				TapLater(40, 44);
-				Expect(() => TopType() == 26);
-				TapLater(126, 102);
-				TapLater(91, 208);
-				PlayUntil(() => App().CheckAlreadyEvent(750) && Idle());
+				GuildComes();
 
 				// the guild's welcome (239): the 工房 is found (740) with a medal, the floor editor sits
 				TapGuest();
-				PlayUntil(() => App().CheckAlreadyEvent(740) && Idle());
+				PlayOn(() => App().CheckAlreadyEvent(740) && Idle());
 				Assert.Equal(1, App().floorData_[2].haveNum_);
 				Assert.Equal(15, (int)App().save_.ints[64]);
 				TapGuest();
@@ -95,7 +59,7 @@ namespace Game.Tests
 				// back in the pub, event 702: analysis, the 研究所 and an item to analyse
 				TapLater(180, 265);
 				TapLater(180, 265);
-				PlayUntil(() => App().CheckAlreadyEvent(702) && Idle());
+				PlayOn(() => App().CheckAlreadyEvent(702) && Idle());
 				Assert.True(App().Check(1L << 12));
 				Assert.Equal(1, App().floorData_[3].haveNum_);
 				Assert.True(App().itemData_[21].GetStock() > 0);

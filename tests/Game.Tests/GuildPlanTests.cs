@@ -1,9 +1,6 @@
-using System;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Chain;
-using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -16,66 +13,15 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class GuildPlanTests
 	{
-		// OK until done, none on the idle pub (talks, notices, the field's turns: a move to the right)
-		private static void PlayUntil(Func<bool> done)
-		{
-			Assert.True(WaitFor(() =>
-			{
-				if (!done() && !Idle())
-				{
-					if (Top() == App().frmField_ && App().frmField_.state_ == form.FieldForm.STATE_MOVE_SELECT)
-					{
-						Key(KeyCode.RightArrow);
-						Frames(15);
-					}
-					Key(KeyCode.Return);
-					Thread.Sleep(40);
-				}
-				return done();
-			}, 2500), "the screen shows:\n" + string.Join("\n", Frame.Last) + "\ntop: " + Top());
-		}
-
-		// the seated guest
-		private static void TapGuest()
-		{
-			game.room.RoomObject o = null;
-			for (int i = 0; i < App().pubObjects_.Size() && o == null; i++)
-			{
-				game.room.RoomObject each = (game.room.RoomObject)App().pubObjects_.ElementAt(i);
-				o = each.type_ == game.room.RoomObject.TYPE_GUEST ? each : null;
-			}
-			Assert.NotNull(o);
-			int[] r = o.GetBoundRect();
-			int[] cam = App().frmGame_.cam_[0];
-			TapLater(o.GetX() + r[0] + r[2] / 2 - cam[0], o.GetY() - o.GetH() + r[1] + r[3] / 2 - cam[1] + form.GameForm.VIEW_Y);
-		}
-
-		private static void Menu()
-		{
-			Expect(() =>
-			{
-				Tap(180, 265);
-				return WaitFor(() => TopType() == 2, 20);
-			});
-		}
-
 		[Fact]
 		public void TheGuestBarCallsTheGuildBackForThePlanThatOpensTheLunch()
 		{
 			InNewGame("guild", () =>
 			{
 				// a new game; 探検 with no plane hands over a T-1; 草原1 cleared: the guild (750)
-				PlayUntil(Idle);
-				Menu();
-				TapLater(40, 44);
-				PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
-				TapLater(40, 44);
-				Expect(() => TopType() == 26);
-				TapLater(126, 102);
-				TapLater(91, 208);
-				PlayUntil(() => App().CheckAlreadyEvent(750) && Idle());
+				GuildComes();
 				TapGuest();
-				PlayUntil(() => App().CheckAlreadyEvent(740) && Idle());
+				PlayOn(() => App().CheckAlreadyEvent(740) && Idle());
 				Assert.Equal(15, (int)App().save_.ints[64]);
 
 				// the menu's guest bar: the guild's guest met is called back, his plan for a point
@@ -88,7 +34,7 @@ namespace Game.Tests
 				Expect(() => Shows(" 1pt渡して"));
 				TapLater(88, 175);
 				Expect(() => (int)App().save_.ints[15] == points - 1);
-				PlayUntil(() => App().CheckAlreadyEvent(754) && Idle());
+				PlayOn(() => App().CheckAlreadyEvent(754) && Idle());
 				Assert.True(App().Check(1L << 17));
 				Assert.Equal(4, (int)App().save_.ints[64]);
 
@@ -100,11 +46,7 @@ namespace Game.Tests
 				Expect(() => TopType() == form.SubForm.TYPE_LUNCH_SELECT && Shows(" おにぎり弁当"));
 				TapLater(120, 101);
 				Expect(() => TopType() == form.SubForm.TYPE_ADVENTURE_PLAN && ((form.SubForm)Top()).itemData_ == App().itemData_[360]);
-				Expect(() =>
-				{
-					TapLater(180, 265);
-					return Idle();
-				});
+				TapUntil(180, 265, Idle);
 
 				// the lunch seller sells his first goods for their price
 				TapGuest();
@@ -113,7 +55,7 @@ namespace Game.Tests
 				long price = shop.GetPrice((game.DataPack)shop.aryList_[0].ElementAt(0));
 				long money = (long)App().save_.lngs[1];
 				TapLater(100, 86);
-				Key(KeyCode.Return);
+				KeyLater(KeyCode.Return);
 				Expect(() => (long)App().save_.lngs[1] == money - price);
 			});
 		}
