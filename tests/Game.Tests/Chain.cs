@@ -295,6 +295,53 @@ namespace Game.Tests
 			PlayOn(() => App().CheckAlreadyEvent(750) && Idle());
 		}
 
+		// from a new game: the T-1, 草原1, then 草原2 (event 701) opens team registration: the team
+		// is named 翼の会 and registered, and back in the pub the minstrel comes (780, flag 1<<33)
+		internal static void RegisterTeam()
+		{
+			FirstPlane();
+			Sortie(102, () => App().Check(1L << 6) && Idle());
+			Sortie(128, () => TopType() == form.SubForm.TYPE_TEAM_REGIST);
+			TapUntil(150, 104, bririlin.unity.native.BririlinPlugin.IsFepPanelOpen);
+			bririlin.unity.native.BririlinPlugin.FinishFepPanel("翼の会", true);
+			TapUntil(110, 214, () => Shows("この内容で宜しいですか？"));
+			TapLater(86, 171);
+			Expect(() => Shows("を登録"));
+			PlayUntil(() => App().Check(1L << 33) && Idle());
+		}
+
+		// the minstrel: his play points count up, 登録する (OK) sends them and shows the places;
+		// his talk then tells of the challenge area (event 781), which tops the area select
+		internal static void Minstrel()
+		{
+			Expect(() =>
+			{
+				TapObject(o => o.type_ == game.room.RoomObject.TYPE_MINSTREL);
+				return WaitFor(() => TopType() == 139, 20);
+			});
+			bool drawn = false;
+			PlayUntil(() => (drawn |= TopType() == 139 && Shows("合計")) && Top() is form.RankForm);
+			Assert.True(drawn);
+			Expect(() => Shows("1位/1位"));
+			TapLater(180, 265);
+			Expect(() => TopType() == 139);
+			TapLater(180, 265);
+			Expect(() => Shows("また歌を聞きに来てね"));
+			bool told = false;
+			PlayOn(() => (told |= Shows("腕試しの地の噂")) && App().challengeArea_.IsAppear() && Idle());
+		}
+
+		// the challenge area's stage plan, then its lobby (待合室へ)
+		internal static void Lobby()
+		{
+			Explore(102);
+			Expect(() => TopType() == form.SubForm.TYPE_CHALLENGE_AREA);
+			KeyLater(KeyCode.Return);
+			Expect(() => TopType() == form.SubForm.TYPE_ADVENTURE_PLAN && Shows("待合室へ"));
+			TapLater(98, 233);
+			Expect(() => TopType() == form.SubForm.TYPE_LOBBY);
+		}
+
 		/// <summary>
 		/// The program as the host starts it: a new save folder (NAME-*), the server stand-in on a
 		/// free port with the game's setting pointed at it, main.Main on a new GameObject. Dispose

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Chain;
@@ -19,62 +18,13 @@ namespace Game.Tests
 		{
 			InNewGame("challenge", () =>
 			{
-				// as OnlineTests: a T-1, 草原1 and 草原2 cleared, the team registered
-				PlayUntil(Idle);
-				Expect(() =>
-				{
-					Tap(180, 265);
-					return WaitFor(() => TopType() == 2, 20);
-				});
-				Thread.Sleep(350);
-				Tap(40, 44);
-				PlayUntil(() => App().airplanes_.Size() == 1 && TopType() == 2);
-				Sortie(102, () => App().Check(1L << 6) && Idle());
-				Sortie(128, () => TopType() == form.SubForm.TYPE_TEAM_REGIST);
-				Thread.Sleep(600);
-				Frames(5);
-				Tap(150, 104);
-				Assert.True(WaitFor(() => bririlin.unity.native.BririlinPlugin.IsFepPanelOpen(), 60));
-				bririlin.unity.native.BririlinPlugin.FinishFepPanel("翼の会", true);
-				Frames(5);
-				Tap(110, 214);
-				Expect(() => Shows("この内容で宜しいですか？"));
-				TapLater(86, 171);
-				PlayUntil(() => App().Check(1L << 33) && Idle());
-
-				// the minstrel (his talk ends with the rumour, event 781), wherever he sits
-				Expect(() =>
-				{
-					form.GameForm pub = App().frmGame_;
-					int scene = pub.GetSceneType();
-					global::game.room.RoomObject o = pub.GetRoomObjects().Cast<global::game.room.RoomObject>().First(r => r.type_ == global::game.room.RoomObject.TYPE_MINSTREL);
-					int[] r = o.GetBoundRect();
-					Tap(o.GetX() + r[0] + r[2] / 2 - pub.cam_[scene][0], o.GetY() - o.GetH() + r[1] + r[3] / 2 - pub.cam_[scene][1] + form.GameForm.VIEW_Y);
-					return WaitFor(() => TopType() == 139, 20);
-				});
-				PlayUntil(() => Top() is form.RankForm);
-				Expect(() => Shows("1位/1位"));
-				TapLater(180, 265);
-				Expect(() => TopType() == 139);
-				TapLater(180, 265);
-				Expect(() => Shows("また歌を聞きに来てね"));
-				PlayUntil(Idle);
-				Expect(() => Shows("腕試しの地の噂"));
-				PlayUntil(() => App().challengeArea_.IsAppear() && Idle());
-
-				// its plan, the lobby, our team alone
-				Explore(102);
-				Expect(() => TopType() == form.SubForm.TYPE_CHALLENGE_AREA);
-				Thread.Sleep(350);
-				Key(KeyCode.Return);
-				Expect(() => TopType() == form.SubForm.TYPE_ADVENTURE_PLAN && Shows("待合室へ"));
-				TapLater(98, 233);
-				Expect(() => TopType() == form.SubForm.TYPE_LOBBY && Shows(" 自分たちだけ"));
-				Expect(() =>
-				{
-					TapLater(150, 231);
-					return WaitFor(() => Shows("自分のチームだけで"), 20);
-				});
+				// as OnlineTests: the team registered, the minstrel's ranking and the challenge area he
+				// tells of; its plan, the lobby, our team alone
+				RegisterTeam();
+				Minstrel();
+				Lobby();
+				Expect(() => Shows(" 自分たちだけ"));
+				TapUntil(150, 231, () => Shows("自分のチームだけで"));
 				TapLater(86, 171);
 
 				// the field: a move by the arrow keys until its route is full, a battle fought
