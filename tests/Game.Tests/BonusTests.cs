@@ -1,7 +1,5 @@
-using UnityEngine;
 using Xunit;
 using static Game.Tests.Chain;
-using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -19,11 +17,7 @@ namespace Game.Tests
 			{
 				PlayUntil(Idle);
 				// the medal "+", then the store's <pic=medal>メダルの購入履歴
-				Expect(() =>
-				{
-					Tap(135, 30);
-					return WaitFor(() => Shows("メダルの購入履歴"), 20);
-				});
+				TapUntil(135, 30, () => Shows("メダルの購入履歴"));
 				TapLater(120, 228);
 				Expect(() => TopType() == form.SubForm.TYPE_MARKET_RIREKI && Shows("過去の購入履歴") && Shows("購入履歴はありません"));
 			});
