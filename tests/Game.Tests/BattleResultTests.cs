@@ -29,19 +29,7 @@ namespace Game.Tests
 			using (SortieTests.StartNewGame())
 			{
 				AppData apdat = AppData.GetInstance();
-				game.Airplane plane = new game.Airplane();
-				plane.Init(apdat.airplaneData_[0]);
-				plane.Regist();
-				apdat.AddAirplane(plane);
-				SubForm plan = new SubForm(SubForm.TYPE_ADVENTURE_PLAN);
-				plan.area_ = apdat.areaData_[1];
-				plan.stage_ = apdat.stageData_[2];
-				FormManager.GetInstance().Push(plan);
-				SortieTests.Frames(5);
-				Chain.Expect(() => FormManager.GetInstance().GetTopForm() == plan && Chain.Ready());
-				Enter(0);
-				Chain.Expect(() => apdat.frmField_ != null && apdat.frmField_.state_ == 1);
-				SortieTests.Frames(100);
+				SortieTests.DepartToTheField(1, 2);
 				// いどう two cells to the goal: its creatures meet the leader there
 				((game.Card)apdat.cards_.ElementAt(0)).value_ = 2;
 				Enter(20);

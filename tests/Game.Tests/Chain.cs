@@ -242,13 +242,48 @@ namespace Game.Tests
 			TapUntil(180, 265, () => TopType() == 2);
 		}
 
-		// the menu, 探検, then a row of the area select
-		internal static void Explore(int y)
+		internal static bool InMain()
+		{
+			return Top() == App().frmGame_;
+		}
+
+		// the menu, then its first entry, 探検
+		internal static void Explore()
 		{
 			Menu();
 			TapLater(40, 44);
+		}
+
+		// the menu, 探検, then a row of the area select
+		internal static void Explore(int y)
+		{
+			Explore();
 			Expect(() => TopType() == 26);
 			TapLater(126, y);
+		}
+
+		// 探検: the first area, its first stage (草原1), depart; each turn moves a cell to the right,
+		// then the result, the town and the talks until the 行動 menu (1<<6) is open
+		internal static void FirstStageByKeys()
+		{
+			Explore();
+			Expect(() => Top() is form.SubForm select && select.type_ != 2);
+			TapLater(126, 102);
+			TapLater(91, 208);
+			KeyLater(KeyCode.Return);
+			Expect(() => form.FormManager.GetInstance().GetForm(0) is form.FieldForm && App().frmField_.state_ == 1);
+			Expect(() =>
+			{
+				Key(KeyCode.Return);
+				Frames(20);
+				Key(KeyCode.Return);
+				Frames(20);
+				Key(KeyCode.RightArrow);
+				Frames(15);
+				Key(KeyCode.Return);
+				Thread.Sleep(40);
+				return InMain() && App().Check(1L << 6);
+			});
 		}
 
 		// the area's last stage (草原2): depart, take the helper offered, play it through

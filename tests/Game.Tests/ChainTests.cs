@@ -11,18 +11,6 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class ChainTests
 	{
-		private static bool InMain()
-		{
-			return Top() == App().frmGame_;
-		}
-
-		// the main menu (the right soft key), then its first entry, 探検
-		private static void Explore()
-		{
-			TapUntil(180, 265, () => TopType() == 2);
-			TapLater(40, 44);
-		}
-
 		[Fact]
 		public void NewGameGetsMoneyAPlaneAndTheBoardThenTheFirstClearPutsANewPlaneOnSale()
 		{
@@ -39,26 +27,7 @@ namespace Game.Tests
 				PlayUntil(() => App().airplanes_.Size() == 1);
 				Expect(() => !(Top() is form.RunwayForm));
 
-				// 探検: the first area, its first stage, depart
-				Explore();
-				Expect(() => Top() is form.SubForm select && select.type_ != 2);
-				TapLater(126, 102);
-				TapLater(91, 208);
-				KeyLater(UnityEngine.KeyCode.Return);
-				Expect(() => form.FormManager.GetInstance().GetForm(0) is form.FieldForm && App().frmField_.state_ == 1);
-				// each turn moves a cell to the right; then the result, the town and the talks
-				Expect(() =>
-				{
-					Key(UnityEngine.KeyCode.Return);
-					Frames(20);
-					Key(UnityEngine.KeyCode.Return);
-					Frames(20);
-					Key(UnityEngine.KeyCode.RightArrow);
-					Frames(15);
-					Key(UnityEngine.KeyCode.Return);
-					Thread.Sleep(40);
-					return InMain() && App().Check(1L << 6);
-				});
+				FirstStageByKeys();
 				Assert.Equal(data.StageData.STATE_CLEAR, App().stageData_[0].state_);
 				// the clear put the attack plane on sale and opened recruiting (the guild's talk read first)
 				Expect(() =>

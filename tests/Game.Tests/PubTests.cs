@@ -37,22 +37,27 @@ namespace Game.Tests
 			});
 		}
 
+		// the board, the quest's row, then its page's "引き受ける"
+		private static void TakeQuest(main.AppData appData)
+		{
+			CloseTalk();
+			game.room.RoomObject.Talk(game.room.RoomObject.TYPE_QUEST);
+			Frames(30);
+			Expect(() => TopType() == form.SubForm.TYPE_QUEST_LIST);
+			TapLater(120, 98);
+			Frames(25);
+			Expect(() => TopType() == form.SubForm.TYPE_QUEST_INFO);
+			TapLater(110, 210);
+			Frames(25);
+			Expect(() => appData.GetAcceptQuestNum() == 1 && TopType() == form.SubForm.TYPE_QUEST_LIST);
+		}
+
 		[Fact]
 		public void AQuestOnTheBoardIsTakenAndListed()
 		{
 			InPub(appData =>
 			{
-				CloseTalk();
-				game.room.RoomObject.Talk(game.room.RoomObject.TYPE_QUEST);
-				Frames(30);
-				Expect(() => TopType() == form.SubForm.TYPE_QUEST_LIST);
-				// the quest's row, then its page's "引き受ける"
-				TapLater(120, 98);
-				Frames(25);
-				Expect(() => TopType() == form.SubForm.TYPE_QUEST_INFO);
-				TapLater(110, 210);
-				Frames(25);
-				Expect(() => appData.GetAcceptQuestNum() == 1 && TopType() == form.SubForm.TYPE_QUEST_LIST);
+				TakeQuest(appData);
 			});
 		}
 
@@ -61,16 +66,7 @@ namespace Game.Tests
 		{
 			InPub(appData =>
 			{
-				CloseTalk();
-				game.room.RoomObject.Talk(game.room.RoomObject.TYPE_QUEST);
-				Frames(30);
-				Expect(() => TopType() == form.SubForm.TYPE_QUEST_LIST);
-				TapLater(120, 98);
-				Frames(25);
-				Expect(() => TopType() == form.SubForm.TYPE_QUEST_INFO);
-				TapLater(110, 210);
-				Frames(25);
-				Expect(() => appData.GetAcceptQuestNum() == 1 && TopType() == form.SubForm.TYPE_QUEST_LIST);
+				TakeQuest(appData);
 				TapLater(60, 265);
 				Frames(25);
 				game.Quest quest = null;

@@ -14,11 +14,6 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class QuestChainTests
 	{
-		private static bool InMain()
-		{
-			return Top() == App().frmGame_;
-		}
-
 		// keys until done; fails with what the screen shows
 		private static void PressUntil(UnityEngine.KeyCode key, Func<bool> done)
 		{
@@ -49,13 +44,6 @@ namespace Game.Tests
 			});
 		}
 
-		// the main menu, then 探検
-		private static void Explore()
-		{
-			Menu();
-			TapLater(40, 44);
-		}
-
 		[Fact]
 		public void TheFirstClearBringsIronAndTheQuestsOpenTheCustomShop()
 		{
@@ -65,24 +53,7 @@ namespace Game.Tests
 				Explore();
 				PressUntil(UnityEngine.KeyCode.Return, () => App().airplanes_.Size() == 1);
 				Expect(() => !(Top() is form.RunwayForm));
-				Explore();
-				Expect(() => Top() is form.SubForm select && select.type_ != 2);
-				TapLater(126, 102);
-				TapLater(91, 208);
-				KeyLater(UnityEngine.KeyCode.Return);
-				Expect(() => form.FormManager.GetInstance().GetForm(0) is form.FieldForm && App().frmField_.state_ == 1);
-				Expect(() =>
-				{
-					Key(UnityEngine.KeyCode.Return);
-					Frames(20);
-					Key(UnityEngine.KeyCode.Return);
-					Frames(20);
-					Key(UnityEngine.KeyCode.RightArrow);
-					Frames(15);
-					Key(UnityEngine.KeyCode.Return);
-					Thread.Sleep(40);
-					return InMain() && App().Check(1L << 6);
-				});
+				FirstStageByKeys();
 				// the first clear's bonus: the iron that quest 0 asks for
 				Assert.Equal(1L, App().itemData_[2].GetStock());
 				PressUntil(UnityEngine.KeyCode.Return, () => InMain() && App().CheckAlreadyEvent(750));

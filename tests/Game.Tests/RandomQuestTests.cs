@@ -72,18 +72,8 @@ namespace Game.Tests
 		{
 			InNewGame("random", () =>
 			{
-				Enter(Idle);
 				// 探検 with no plane hands over a trainer; 草原1 cleared brings the iron for quest 0
-				Expect(() =>
-				{
-					Tap(180, 265);
-					return WaitFor(() => TopType() == 2, 20);
-				});
-				TapLater(40, 44);
-				Enter(() => App().airplanes_.Size() == 1);
-				Expect(() => !(Top() is form.RunwayForm));
-				Sortie(102, () => Idle() && App().Check(1L << 6));
-				Enter(() => Idle() && App().CheckAlreadyEvent(750));
+				GuildComes();
 				// 砂漠1, now the first row: the サソリ on its way drops its parts (four of them kept)
 				Sortie(102, () => Idle() && Enumerable.Range(331, 7).Any(i => App().GetStockItem(i) > 0));
 

@@ -38,10 +38,10 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A new game's leader with a plane departs on the first stage; returns when the field
-		/// waits for a command after its opening.
+		/// A new game's leader with a plane departs on a stage (the first unless given); returns
+		/// when the field waits for a command after its opening.
 		/// </summary>
-		internal static void DepartToTheField()
+		internal static void DepartToTheField(int area = 0, int stage = 0)
 		{
 			AppData apdat = AppData.GetInstance();
 			FormManager forms = FormManager.GetInstance();
@@ -50,8 +50,8 @@ namespace Game.Tests
 			plane.Regist();
 			apdat.AddAirplane(plane);
 			SubForm plan = new SubForm(SubForm.TYPE_ADVENTURE_PLAN);
-			plan.area_ = apdat.areaData_[0];
-			plan.stage_ = apdat.stageData_[0];
+			plan.area_ = apdat.areaData_[area];
+			plan.stage_ = apdat.stageData_[stage];
 			forms.Push(plan);
 			Frames(5);
 			Chain.Expect(() => forms.GetTopForm() == plan && Chain.Ready());
