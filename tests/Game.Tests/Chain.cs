@@ -459,11 +459,17 @@ namespace Game.Tests
 		// creation, then part from the opening event (100) on; the game is ended after it
 		internal static void InNewGame(string name, Action part)
 		{
-			using (new Program(name))
+			InNewGame(name, program => part());
+		}
+
+		// as above, part given the program (to start it again on its save)
+		internal static void InNewGame(string name, Action<Program> part)
+		{
+			using (Program program = new Program(name))
 			{
 				CreateLeader("隊長");
 				Expect(() => App().CheckAlreadyEvent(100));
-				part();
+				part(program);
 			}
 		}
 	}
