@@ -140,6 +140,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AKeyItemNotHeldStaysNotHeldAfterContinue()
+		{
+			// the licence (202), bought in the pub for 500円, is not held in a new game
+			game.Item licence = App().GetItem(202, 0);
+			Assert.Equal(0, licence.stock_);
+			App().SaveGame(false, false);
+			App().LoadGame(App().currentSaveSlot_);
+			Assert.Equal(0, App().GetItem(202, 0).stock_);
+		}
+
+		[Fact]
 		public void HiredMercenaryKeepsHisSortiesAfterContinue()
 		{
 			// the free mercenary a new save seats in the pub

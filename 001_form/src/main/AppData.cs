@@ -1554,10 +1554,11 @@ namespace main
             this.save_.bins[34] = MakeBin(os => WriteList(os, this.questList_, o => ((Quest)o).Serialize(os)));
             this.save_.bins[38] = MakeBin(os =>
             {
+                // only the items held: the load keeps a key item's presence (stock 1), not its count
                 Vector stocks = new Vector();
                 for (int j = 0; j < this.items_.Length; j++)
                 {
-                    if (this.items_[j] != null)
+                    if (this.items_[j] != null && this.items_[j].stock_ > 0)
                     {
                         stocks.AddElement(this.items_[j]);
                     }
