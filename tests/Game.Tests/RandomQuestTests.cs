@@ -17,7 +17,7 @@ namespace Game.Tests
 	{
 		// keys until done (talks, results) and a quest board left open closed; none on the main
 		// screen, where a key would open the board
-		private static void Enter(Func<bool> done)
+		internal static void Enter(Func<bool> done)
 		{
 			Expect(() =>
 			{
@@ -35,7 +35,7 @@ namespace Game.Tests
 		}
 
 		// the quest board in the pub
-		private static void OpenBoard()
+		internal static void OpenBoard()
 		{
 			Expect(Ready);
 			Expect(() =>
@@ -54,17 +54,40 @@ namespace Game.Tests
 		}
 
 		// the last text drawn on the line at y (a value after its label)
-		private static string TextAt(int y)
+		internal static string TextAt(int y)
 		{
 			string line = UnityEngine.Frame.Last.LastOrDefault(l => l.StartsWith("text ") && l.Split(' ')[1].EndsWith("," + y));
 			return line == null ? null : line.Substring(line.IndexOf(' ', 5) + 1);
 		}
 
 		// taps the line of the first text that passes (a row of the board)
-		private static void TapText(Func<string, bool> text)
+		internal static void TapText(Func<string, bool> text)
 		{
 			string line = UnityEngine.Frame.Last.First(l => l.StartsWith("text ") && text(l.Substring(l.IndexOf(' ', 5) + 1)));
 			TapLater(120, int.Parse(line.Split(' ')[1].Split(',')[1]) + 6);
+		}
+
+		// from a new game to the random quests: 草原1 and 砂漠1 cleared, quests 0 and 106 handed in
+		internal static void RandomQuestsCome()
+		{
+			// 探検 with no plane hands over a trainer; 草原1 cleared brings the iron for quest 0
+			GuildComes();
+			// 砂漠1, now the first row: the サソリ on its way drops its parts (four of them kept)
+			Sortie(102, () => Idle() && Enumerable.Range(331, 7).Any(i => App().GetStockItem(i) > 0));
+
+			// quest 0 says what it gives (the next quest), then quest 106: 依頼品を渡す
+			OpenBoard();
+			TapText(t => t == "鉄材集め");
+			Expect(() => TextAt(185) == "新しい依頼");
+			TapLater(110, 210);
+			Enter(() => Idle() && App().questData_[106].state_ == data.QuestData.STATE_POST);
+			OpenBoard();
+			TapText(t => t == "研究所の依頼");
+			TapLater(110, 210);
+
+			// the second hand-in turns random quests on: a 収集 of one of the parts arrives (made
+			// for an hour of the last 64, it may be off the board again at once)
+			Enter(() => UnityEngine.Frame.Last.Any(l => l.Contains(" 依頼『サソリの") && l.EndsWith("集め』が届きました")));
 		}
 
 		[Fact]
@@ -72,25 +95,8 @@ namespace Game.Tests
 		{
 			InNewGame("random", () =>
 			{
-				// 探検 with no plane hands over a trainer; 草原1 cleared brings the iron for quest 0
-				GuildComes();
-				// 砂漠1, now the first row: the サソリ on its way drops its parts (four of them kept)
-				Sortie(102, () => Idle() && Enumerable.Range(331, 7).Any(i => App().GetStockItem(i) > 0));
-
-				// quest 0 says what it gives (the next quest), then quest 106: 依頼品を渡す
-				OpenBoard();
-				TapText(t => t == "鉄材集め");
-				Expect(() => TextAt(185) == "新しい依頼");
-				TapLater(110, 210);
-				Enter(() => Idle() && App().questData_[106].state_ == data.QuestData.STATE_POST);
-				OpenBoard();
-				TapText(t => t == "研究所の依頼");
-				TapLater(110, 210);
-
-				// the second hand-in turns random quests on: a 収集 of one of the parts arrives (made
-				// for an hour of the last 64, it may be off the board again at once), and a 討伐 or
-				// 護衛 is on the board
-				Enter(() => UnityEngine.Frame.Last.Any(l => l.Contains(" 依頼『サソリの") && l.EndsWith("集め』が届きました")));
+				RandomQuestsCome();
+				// a 討伐 or 護衛 is on the board
 				Func<string, bool> random = t => t.EndsWith("退治") || t.EndsWith("の護衛");
 				Expect(() =>
 				{
@@ -99,10 +105,11 @@ namespace Game.Tests
 					return WaitFor(() => UnityEngine.Frame.Last.Any(l => l.StartsWith("text ") && random(l)), 20);
 				});
 				TapText(random);
-				Expect(() => TextAt(167) == "草原");
+				// the desert's 砂漠1 (a 護衛 also 草原1, while the desert has one)
+				Expect(() => TextAt(167) == "砂漠" || TextAt(167) == "草原");
 				string prize = TextAt(185);
 				int parts = App().parts_.Size();
-				// 開始する, then 草原1 flown through: the client's reward
+				// 開始する, then its stage flown through (a boss at 砂漠1's goal beaten): the client's reward
 				TapLater(120, 208);
 				Expect(() => TopType() == form.SubForm.TYPE_ADVENTURE_PLAN);
 				PlayUntil(() => TopType() == form.SubForm.TYPE_QUEST_PRIZE && Shows("成功報酬") && Shows(" " + prize));
