@@ -907,6 +907,7 @@ namespace main
                         parts.Init(partsData_[ra]);
                         parts.SetRandomAttribute(-1, 80);
                         parts.SetRandomQuality();
+                        AddShopGoods(new DataPack(parts), 1);
                     }
                     // Zeroing the chosen weight stops the same entry being drawn twice in one
                     // reset.
