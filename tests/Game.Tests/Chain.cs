@@ -310,6 +310,25 @@ namespace Game.Tests
 			TapObject(o => o.type_ == game.room.RoomObject.TYPE_GUEST);
 		}
 
+		// the game's clock moved on by ms (the offset GetTimeMillis adds, save_.lngs[16])
+		internal static void MoveClock(long ms)
+		{
+			App().save_.lngs[16] = (long)App().save_.lngs[16] + ms;
+		}
+
+		// the game's clock to the next day's 8:00 in its calendar, then on until the pub's boot-day
+		// check has taken that day (save_.lngs[18]; the login bonus, SubForm 140, read) and the pub
+		// is idle: hours moved on from there stay in one day, whatever the time of the run. Before
+		// the secretary is hired (flag 4) the check waits; it takes the day when she is.
+		internal static void NextMorning()
+		{
+			long now = main.AppData.GetTimeMillis();
+			int[] today = App().GetCalendar(new int[8], now);
+			long morning = App().GetCalendarTime(today[0], today[1], today[2] + 1, 8);
+			MoveClock(morning - now);
+			PlayOn(() => (!App().Check(4L) || (long)App().save_.lngs[18] >= morning) && Idle());
+		}
+
 		// a new game's opening, then 探検 with no plane hands over a T-1 (the menu stays open)
 		internal static void FirstPlane()
 		{

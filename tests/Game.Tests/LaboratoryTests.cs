@@ -6,24 +6,21 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The 研究所's work by play from a new game through Main (the floors as FloorChainTests builds
-	/// them), its end reached by the clock's offset that GetTimeMillis adds (save_.lngs[16]): a
+	/// them), its end reached by the clock's offset that GetTimeMillis adds (save_.lngs[16]), from
+	/// the next day's morning so that no day change comes in between (the move made first: later,
+	/// a move of more than six hours sweeps the iron that the store, with no room, holds over): a
 	/// technology's research raises its level (event 205, script 26); an analysed item (謎の部品,
 	/// a material) stays used up after a save and 続きから.
 	/// </summary>
 	[Collection("Engine")]
 	public class LaboratoryTests
 	{
-		// the game's clock moved on by ms
-		private static void Later(long ms)
-		{
-			App().save_.lngs[16] = (long)App().save_.lngs[16] + ms;
-		}
-
 		[Fact]
 		public void ATechnologysResearchEndsWithItsLevelRaised()
 		{
 			InNewGame("lab-technology", () =>
 			{
+				NextMorning();
 				FloorChainTests.LaboratoryBuilt();
 
 				// ﾃｸﾉﾛｼﾞｰ, 機体技術 (iron x1, 草原1's first prize): 3HOURS, 作業スタート, はい
@@ -38,7 +35,7 @@ namespace Game.Tests
 				Assert.Equal(0L, App().itemData_[2].GetStock());
 
 				// three hours later the research ends: 研究完了, its level up
-				Later(3 * 3600 * 1000L);
+				MoveClock(3 * 3600 * 1000L);
 				Expect(() => TopType() == form.SubForm.TYPE_TECHNOLOGY_LVUP && Shows("機体技術のレベルが"));
 				Assert.Equal(1, App().technologyData_[0].level_);
 				PlayOn(Idle);
@@ -54,6 +51,7 @@ namespace Game.Tests
 		{
 			InNewGame("lab-analysis", program =>
 			{
+				NextMorning();
 				FloorChainTests.LaboratoryBuilt();
 
 				// ｱｲﾃﾑ解析: 謎の部品 into the first slot, スタート (100円), 15MINUTE, 作業スタート, はい
@@ -74,7 +72,7 @@ namespace Game.Tests
 				Assert.Equal(money - 100, (long)App().save_.lngs[1]);
 
 				// fifteen minutes later the result: iron for it; 謎の部品 is used up
-				Later(15 * 60 * 1000L);
+				MoveClock(15 * 60 * 1000L);
 				Expect(() => TopType() == form.SubForm.TYPE_ANALYZE_FINISH && Shows("get!!"));
 				PlayOn(() => App().itemData_[2].GetStock() == iron + 1 && Idle());
 				Assert.Equal(0L, App().itemData_[21].GetStock());
