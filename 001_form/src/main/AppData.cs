@@ -1554,10 +1554,11 @@ namespace main
             this.save_.bins[34] = MakeBin(os => WriteList(os, this.questList_, o => ((Quest)o).Serialize(os)));
             this.save_.bins[38] = MakeBin(os =>
             {
+                // only the items held: Item.Deserialize loads a non-unique item as one held
                 Vector stocks = new Vector();
                 for (int j = 0; j < this.items_.Length; j++)
                 {
-                    if (this.items_[j] != null)
+                    if (this.items_[j] != null && this.items_[j].GetStock() > 0)
                     {
                         stocks.AddElement(this.items_[j]);
                     }
