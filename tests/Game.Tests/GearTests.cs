@@ -24,15 +24,9 @@ namespace Game.Tests
 			InNewGame("gear", () =>
 			{
 				PlayUntil(Idle);
-				// the tool shop (26): a repair kit for quest 1
-				TapShop(26);
-				Expect(() => TopType() == form.SubForm.TYPE_TOOL_SHOP && Shows(" 修理キット"));
-				TapLater(100, 106);
-				TapLater(100, 106);
-				Expect(() => App().GetStockItem(1) == 1);
-				TapUntil(180, 265, Idle);
-
-				// the board: 修理キット集め says its reward, 依頼品を渡す gives it
+				// the board: 修理キット集め says its reward, 依頼品を渡す gives one of the three
+				// repair kits a new game holds (item 1's first stock)
+				Assert.Equal(3L, App().GetStockItem(1));
 				TapObject(o => o.type_ == game.room.RoomObject.TYPE_QUEST);
 				Expect(() => TopType() == form.SubForm.TYPE_QUEST_LIST);
 				TapLater(120, 125);

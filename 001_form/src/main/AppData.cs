@@ -1744,6 +1744,14 @@ namespace main
             this.save_.lngs[SAVEL_CONSIDER_PLAY_MILLSTIME] = (SecureLong)GetTimeMillis();
             // a stored item's first stock counts into the store once the parts and the hangar are made
             this.updateStoreEnable_ = false;
+            // the stocks start empty before each item's data adds its first stock (ItemData.NewGame)
+            for (int j = 0; this.items_ != null && j < this.items_.Length; j++)
+            {
+                if (this.items_[j] != null)
+                {
+                    this.items_[j].NewGame();
+                }
+            }
             object[][] dataList = this.GetDataList();
             for (int j = 0; j < dataList.Length; j++)
             {
@@ -1816,13 +1824,6 @@ namespace main
             this.challengeLunch_ = -1;
             this.challengeLunchTicket_ = false;
             this.challengeCoop_ = null;
-            for (int j = 0; this.items_ != null && j < this.items_.Length; j++)
-            {
-                if (this.items_[j] != null)
-                {
-                    this.items_[j].NewGame();
-                }
-            }
             // the starting floors are built last: building updates the store from the lists above
             this.updateStoreEnable_ = true;
             this.hangar_ = new Hangar();
