@@ -34,7 +34,7 @@ namespace main
 		public const int SAVEI_LASTUSE_CARD_VALUE3 = 173;
 		public const int SAVEI_POINT = 15;					// mile points, as Item.GetStock reads ints[15]
 		public const int SAVEI_PHOTO_POINT = 124;			// photo point sum, rebuilt on load
-		public const int SAVEI_CHALLENGE_TICKET = 175;
+		public const int SAVEI_CHALLENGE_TICKET = 159;		// the departure and the area list read ints[159]
 		public const int SAVEI_CHALLENGE_MEDAL = 176;
 		public const int SAVEI_ARENA_COUNT = 177;
 		public const int SAVEI_RECOVERY_COUNT = 178;
@@ -101,7 +101,7 @@ namespace main
 		/// <summary>Rates in DrawSeb and script ids are given in 1/1000.</summary>
 		public const int MONEY_MEDAL_RATE = 1000;
 		public const int TIME_HOUR = 3600;
-		public const long CHALLENGE_TIME = 3600000L;
+		public const long CHALLENGE_TIME = 36000000L;		// ten hours, as the area list counts
 		public const int LOW_MONEY = 500;
 		public const int QUALITY_HIGH = 0;
 		public const int TOPOGRAPHY_NORMAL = 0;
