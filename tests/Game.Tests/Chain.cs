@@ -377,6 +377,32 @@ namespace Game.Tests
 			Expect(() => TopType() == form.SubForm.TYPE_LOBBY);
 		}
 
+		// a run of the challenge area: the lobby, our team alone; on the field a move by the arrow
+		// keys until its route is full, a battle fought out, and so on until the stage's turns run
+		// out and the pub comes back
+		internal static void ChallengeAlone()
+		{
+			Lobby();
+			Expect(() => Shows(" 自分たちだけ"));
+			TapUntil(150, 231, () => Shows("自分のチームだけで"));
+			TapLater(86, 171);
+			bool battle = false;
+			PlayUntil(() =>
+			{
+				Assert.False(Shows("エラーが発生しました"));
+				battle |= Top() == App().frmBattle_;
+				KeyCode[] keys = { KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.UpArrow, KeyCode.LeftArrow };
+				for (int i = 0; i < 40 && Top() == App().frmField_ && App().frmField_.state_ == form.FieldForm.STATE_MOVE_SELECT; i++)
+				{
+					Key(keys[System.Random.Shared.Next(4)]);
+					Frames(10);
+					Key(KeyCode.Return);
+					Frames(5);
+				}
+				return battle && Idle();
+			});
+		}
+
 		/// <summary>
 		/// The program as the host starts it: a new save folder (NAME-*), the server stand-in on a
 		/// free port with the game's setting pointed at it, main.Main on a new GameObject. Dispose

@@ -1,8 +1,6 @@
 using System.Linq;
-using UnityEngine;
 using Xunit;
 using static Game.Tests.Chain;
-using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -19,31 +17,10 @@ namespace Game.Tests
 			InNewGame("challenge", () =>
 			{
 				// as OnlineTests: the team registered, the minstrel's ranking and the challenge area he
-				// tells of; its plan, the lobby, our team alone
+				// tells of; its lobby, our team alone, its first stage played out
 				RegisterTeam();
 				Minstrel();
-				Lobby();
-				Expect(() => Shows(" 自分たちだけ"));
-				TapUntil(150, 231, () => Shows("自分のチームだけで"));
-				TapLater(86, 171);
-
-				// the field: a move by the arrow keys until its route is full, a battle fought
-				// out, and so on until the stage's turns run out and the pub comes back
-				bool battle = false;
-				PlayUntil(() =>
-				{
-					Assert.False(Shows("エラーが発生しました"));
-					battle |= Top() == App().frmBattle_;
-					KeyCode[] keys = { KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.UpArrow, KeyCode.LeftArrow };
-					for (int i = 0; i < 40 && Top() == App().frmField_ && App().frmField_.state_ == form.FieldForm.STATE_MOVE_SELECT; i++)
-					{
-						Key(keys[System.Random.Shared.Next(4)]);
-						Frames(10);
-						Key(KeyCode.Return);
-						Frames(5);
-					}
-					return battle && Idle();
-				});
+				ChallengeAlone();
 			});
 		}
 
