@@ -18,8 +18,9 @@ namespace bririlin.unity.ui
 		public const int KEY_RIGHT = (int)Keys.Right;
 		public const int KEY_OK = (int)Keys.Select;
 		public const int KEY_CHECK = (int)Keys.User1;
-		public const int PAD_1 = (int)Keys.Num1;
-		public const int PAD_2 = (int)Keys.Num2;
+		// the battle's camera button (its touch clicks User1) and the photo's close (a screen tap: Select)
+		public const int PAD_1 = (int)Keys.User1;
+		public const int PAD_2 = (int)Keys.Select;
 		/// <summary>The button that turns the screen cursor mode on and off.</summary>
 		public const int KEY_CURSOR = (int)Keys.Asterisk;
 
