@@ -77,7 +77,7 @@ namespace form {
 		/// encounter mosaic (state 0, drawn from battleFrame_) runs 16 frames into the start; an
 		/// answered leave dialog leaves with the active unit (id 8) or the whole team (id 9), an
 		/// answered weapon choice (the action card) or skill choice (the skill card) starts the attack or the
-		/// skill; then the
+		/// skill, an answered camera (its target chosen) the photo mode; then the
 		/// battle steps once, or twice at 10 fps or less while it stays on top, and the soft labels
 		/// are set for the state.
 		/// </summary>
@@ -122,6 +122,14 @@ namespace form {
 					else {
 						AddScriptBattleMode(activeUnit_, dialog.battleTarget_, card_);
 					}
+				}
+				else if (dialog.type_ == SubForm.TYPE_USE_INVENTORY_SELECT && dialog.result_ != -1 && dialog.itemData_ != null && dialog.itemData_.Check(data.ItemData.FLAG_CAMERA)) {
+					// the camera's target is chosen: the photo mode on it; the shot uses up the
+					// camera in inventory slot result_
+					photoItem_ = dialog.itemData_;
+					photoItemIndex_ = dialog.result_;
+					photoUnit_ = dialog.battleTarget_.mainTerget_;
+					SetPhotoMode(game.FaceView.PHOTOMODE_SULF);
 				}
 			}
 			int steps = (formMan_.GetTargetFps() <= 10) ? 2 : 1;
