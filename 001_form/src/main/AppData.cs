@@ -896,24 +896,6 @@ namespace main
                         }
                     }
                 }
-                // The photo point total counts every creature without flag 512. Each bonus gets
-                // its ratio of that total. For example, a total of 2000 with ratio 25 gives 500
-                // points.
-                int photoPointTotal = 0;
-                for (int n = 0; n < this.creatureData_.Length; n++)
-                {
-                    if (this.creatureData_[n] != null && !this.creatureData_[n].Check(512))
-                    {
-                        photoPointTotal += this.creatureData_[n].GetPhotoPointMax();
-                    }
-                }
-                for (int n = 0; n < this.photoBonusData_.Length; n++)
-                {
-                    if (this.photoBonusData_[n] != null)
-                    {
-                        this.photoBonusData_[n].points_ = photoPointTotal * this.photoBonusData_[n].pointRatio_ / 100;
-                    }
-                }
                 // The photo point sum in ints[124] is rebuilt from scratch on every load, counting
                 // only photographed creatures without flag 512. It is not trusted from the save.
                 this.save_.ints[124] = (SecureInt)0;
@@ -1753,6 +1735,24 @@ namespace main
                     {
                         dataArray[m].NewGame();
                     }
+                }
+            }
+            // The photo point total counts every creature without flag 512. Each bonus gets
+            // its ratio of that total. For example, a total of 2000 with ratio 25 gives 500
+            // points. A new game gets them here, and LoadGame, which runs NewData first, too.
+            int photoPointTotal = 0;
+            for (int n = 0; n < this.creatureData_.Length; n++)
+            {
+                if (this.creatureData_[n] != null && !this.creatureData_[n].Check(512))
+                {
+                    photoPointTotal += this.creatureData_[n].GetPhotoPointMax();
+                }
+            }
+            for (int n = 0; n < this.photoBonusData_.Length; n++)
+            {
+                if (this.photoBonusData_[n] != null)
+                {
+                    this.photoBonusData_[n].points_ = photoPointTotal * this.photoBonusData_[n].pointRatio_ / 100;
                 }
             }
             if (this.characterSource_ != null)
