@@ -272,17 +272,25 @@ namespace Game.Tests
 			TapLater(91, 208);
 			KeyLater(KeyCode.Return);
 			Expect(() => form.FormManager.GetInstance().GetForm(0) is form.FieldForm && App().frmField_.state_ == 1);
+			ByKeys(() => InMain() && App().Check(1L << 6));
+		}
+
+		// a sortie by keys until done: each turn moves a cell to the right (いどう, the card, a
+		// cell, OK); a battle's commands, the result, the town and the talks take OK; done is
+		// looked at between the keys
+		internal static void ByKeys(Func<bool> done)
+		{
+			KeyCode[] keys = { KeyCode.Return, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return };
+			int[] frames = { 20, 20, 15, 0 };
 			Expect(() =>
 			{
-				Key(KeyCode.Return);
-				Frames(20);
-				Key(KeyCode.Return);
-				Frames(20);
-				Key(KeyCode.RightArrow);
-				Frames(15);
-				Key(KeyCode.Return);
+				for (int i = 0; i < keys.Length && !done(); i++)
+				{
+					Key(keys[i]);
+					Frames(frames[i]);
+				}
 				Thread.Sleep(40);
-				return InMain() && App().Check(1L << 6);
+				return done();
 			});
 		}
 
@@ -302,6 +310,25 @@ namespace Game.Tests
 				PlayUntil(() => done() || Idle());
 				return done();
 			});
+		}
+
+		// the free mercenary's contract open (契約する): はい, he joins; the hire's talks until
+		// the guild sits in the pub and sells the licence (event 753)
+		internal static void Contract()
+		{
+			int members = App().members_.Size();
+			TapLater(168, 227);
+			TapLater(90, 175);
+			Expect(() => App().members_.Size() == members + 1);
+			Expect(() =>
+			{
+				if (Top() != App().frmGame_)
+				{
+					KeyLater(KeyCode.Return);
+				}
+				return App().Check(8L);
+			});
+			ReadTalks();
 		}
 
 		// the seated guest
@@ -410,6 +437,12 @@ namespace Game.Tests
 			// the program ends and starts again on its save, as the host's second run
 			internal void Restart()
 			{
+				if (main_ != null)
+				{
+					// a new process has no main screen yet, so its title makes the game's data anew
+					// (AllInit) before 続きから; this one keeps the same AppData, which is told to
+					App().reservedAllInit_ = true;
+				}
 				End();
 				main_ = new GameObject("Main");
 				main_.AddComponent<main.Main>();
@@ -459,11 +492,17 @@ namespace Game.Tests
 		// creation, then part from the opening event (100) on; the game is ended after it
 		internal static void InNewGame(string name, Action part)
 		{
-			using (new Program(name))
+			InNewGame(name, program => part());
+		}
+
+		// as above, the part given the program (to end and start it again on its save)
+		internal static void InNewGame(string name, Action<Program> part)
+		{
+			using (Program program = new Program(name))
 			{
 				CreateLeader("隊長");
 				Expect(() => App().CheckAlreadyEvent(100));
-				part();
+				part(program);
 			}
 		}
 	}

@@ -46,20 +46,10 @@ namespace Game.Tests
 				// its left key lists the members (label 34)
 				Frames(5);
 				Expect(() => UnityEngine.Frame.Last.Any(d => d.EndsWith(" メンバー")));
-				TapLater(168, 227);
-				TapLater(90, 175);
-				Expect(() => App().members_.Size() == 2);
+				// 契約する, はい; the hire's talk; the guild then sits in the pub and sells the licence
+				Contract();
+				Assert.Equal(2, App().members_.Size());
 				Assert.True((long)App().save_.lngs[1] < 5000L);
-				// the hire's talk; the guild then sits in the pub and sells the licence (event 753)
-				Expect(() =>
-				{
-					if (Top() != App().frmGame_)
-					{
-						KeyLater(UnityEngine.KeyCode.Return);
-					}
-					return App().Check(8L);
-				});
-				ReadTalks();
 				Assert.True(App().Check(1L << 29));
 				TapObject(game.room.RoomObject.TYPE_GUILD);
 				Expect(() => UnityEngine.Frame.Last.Any(d => d.Contains(" 親方免許は")));
