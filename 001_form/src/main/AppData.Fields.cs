@@ -1570,14 +1570,14 @@ namespace main
 			public const int FORMID_FIELD = 3;		// FieldForm
 			public const int FORMID_BATTLE = 4;		// BattleForm
 			public const int FORMID_STAGE = 7;		// RunwayForm
-			public const int FORMID_ADVERTISE = 32;	// SubForm type of the notice dialog
+			public const int FORMID_ADVERTISE = form.SubForm.TYPE_NEW_FIELD;	// SubForm type that announces its area_ (新しい地域)
 		}
 
 		public static class FieldConst
 		{
 			// the guerrilla areas
-			public const int AREAID_GACHINKO = 61;
-			public const int AREAID_SARLLET = 63;
+			public const int AREAID_GACHINKO = AreaData.ID_MEDAL;
+			public const int AREAID_SARLLET = AreaData.ID_EGG;
 		}
 
 		public static class CommuData
