@@ -201,8 +201,9 @@ namespace Game.Tests
 			});
 		}
 
-		// keys until done: on the field's turn a move to the right (いどう, the cells, OK),
-		// anything else (talks, results, a battle's commands) takes OK
+		// keys until done: on the field's turn a move to the right (いどう, the cells, OK), the
+		// camp and its shop the right soft key (戻る: OK would buy), a dice event's gauge a touch,
+		// anything else (talks, results, a battle's commands, the dice) takes OK
 		internal static void PlayUntil(Func<bool> done)
 		{
 			Expect(() =>
@@ -224,7 +225,11 @@ namespace Game.Tests
 							Frames(15);
 						}
 					}
-					Key(KeyCode.Return);
+					if (Shows("タッチして止めます"))
+					{
+						Tap(120, 120);
+					}
+					Key(TopType() == form.SubForm.TYPE_TOWN || TopType() == form.SubForm.TYPE_TOWN_SHOP ? KeyCode.F2 : KeyCode.Return);
 					Thread.Sleep(40);
 				}
 				return done();

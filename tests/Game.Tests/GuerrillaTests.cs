@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 using Xunit;
 using static Game.Tests.Chain;
 
@@ -7,9 +8,9 @@ namespace Game.Tests
 	/// <summary>
 	/// A guerrilla area by play from a new game through Main: once 砂漠2 is cleared (the areas'
 	/// terms), 霧の谷 (area 11) shows on its day, Saturday, for its two hours: announced (event
-	/// 565), listed in the area select and flown (its stage's goal holds 霧の怪鳥), then hidden
-	/// again after its hours (event 566). The game's clock is moved only by the offset that
-	/// GetTimeMillis adds (save_.lngs[16]).
+	/// 565 and the advertise dialog, SubForm 60 新しい地域), listed in the area select and flown
+	/// (its stage's goal holds 霧の怪鳥), then hidden again after its hours (event 566). The game's
+	/// clock is moved only by the offset that GetTimeMillis adds (save_.lngs[16]).
 	/// </summary>
 	[Collection("Engine")]
 	public class GuerrillaTests
@@ -20,14 +21,15 @@ namespace Game.Tests
 			App().save_.lngs[16] = (long)App().save_.lngs[16] + ms;
 		}
 
-		// what the announcement showed: its talk, and the advertise dialog (SubForm 32) for the area
+		// what the announcement showed: its talk, and the advertise dialog for the area (SubForm 60:
+		// 新しい地域 霧の谷を発見しました!!)
 		private bool told_;
 		private bool advertised_;
 
 		private bool Announced()
 		{
 			told_ |= Shows("霧の谷が現れました!!");
-			advertised_ |= TopType() == 32 && ((form.SubForm)Top()).area_ == App().areaData_[11];
+			advertised_ |= TopType() == form.SubForm.TYPE_NEW_FIELD && Shows("発見しました!!") && ((form.SubForm)Top()).area_ == App().areaData_[11];
 			return told_ && advertised_;
 		}
 
@@ -37,7 +39,17 @@ namespace Game.Tests
 			return (int)App().save_.ints[29] == -1 && Idle();
 		}
 
-		// the area's last stage found (the first row of the area select) flown until cleared
+		// the leader's turn in a battle with its AP down to a サソリ's hit (under 200)
+		private static bool InDanger()
+		{
+			form.BattleForm battle = App().frmBattle_;
+			return battle != null && Top() == battle && battle.state_ == form.BattleForm.STATE_COMMAND && !battle.activeUnit_.IsCompanion() && battle.activeUnit_.fighter_.status_[0] <= 200;
+		}
+
+		// the area's last stage found (the first row of the area select) flown until cleared; on
+		// 砂漠2 (the birds' damage on the way, a サソリ at the goal) a T-1 that another hit would
+		// shoot down (its plane lost) leaves the battle and the sortie (退却, はい) and flies again
+		// once its stamina is back, half an hour on
 		private void Clear(int stage)
 		{
 			while (App().stageData_[stage].state_ != data.StageData.STATE_CLEAR)
@@ -47,8 +59,22 @@ namespace Game.Tests
 				{
 					flown |= form.FormManager.GetInstance().GetForm(0) is form.FieldForm;
 					Announced();
-					return flown && Back();
+					return flown && Back() || stage == 3 && InDanger();
 				});
+				if (stage == 3 && InDanger())
+				{
+					Expect(() =>
+					{
+						if (Top() == App().frmBattle_)
+						{
+							Play.Key(KeyCode.F2);
+							Play.Frames(5);
+						}
+						return Top() != App().frmBattle_;
+					});
+					PlayOn(Back);
+					MoveClock(30L * 60 * 1000);
+				}
 			}
 		}
 
@@ -57,10 +83,10 @@ namespace Game.Tests
 		{
 			InNewGame("guerrilla", () =>
 			{
-				// the clock to the coming Saturday, 8:00 in the game's time zone
+				// the clock to the coming Saturday, 0:00 in the game's time zone
 				long now = main.AppData.GetTimeMillis();
 				int[] today = (int[])App().GetCalendar(now).Clone();
-				long saturday = App().GetCalendarTime(today[0], today[1], today[2] + (6 - today[3] + 7) % 7, 8);
+				long saturday = App().GetCalendarTime(today[0], today[1], today[2] + (6 - today[3] + 7) % 7, 0);
 				MoveClock((saturday > now ? saturday : saturday + 7L * 24 * 60 * 60 * 1000) - now);
 
 				// a T-1, 草原1 (the desert found), then 砂漠1 and 砂漠2, each the first row
