@@ -348,6 +348,17 @@ namespace Game.Tests
 			App().save_.lngs[16] = (long)App().save_.lngs[16] + ms;
 		}
 
+		// the game's clock on to the next Thursday's 8:00 in its calendar, the boot day taken anew
+		// there (save_.lngs[18]): a run at any hour or weekday plays from a plain morning, with no
+		// new day (login bonus, the trial's first day), Monday sale or guerrilla day in its way
+		internal static void ThursdayMorning()
+		{
+			long now = main.AppData.GetTimeMillis();
+			int[] today = App().GetCalendar(new int[8], now);
+			MoveClock(App().GetCalendarTime(today[0], today[1], today[2] + (10 - today[3]) % 7 + 1, 8) - now);
+			App().save_.lngs[18] = -1L;
+		}
+
 		// the game's clock to the next day's 8:00 in its calendar, then on until the pub's boot-day
 		// check has taken that day (save_.lngs[18]; the login bonus, SubForm 140, read) and the pub
 		// is idle: hours moved on from there stay in one day, whatever the time of the run. Before
@@ -552,6 +563,7 @@ namespace Game.Tests
 			{
 				CreateLeader("隊長");
 				Expect(() => App().CheckAlreadyEvent(100));
+				ThursdayMorning();
 				part(program);
 			}
 		}

@@ -51,10 +51,8 @@ namespace Game.Tests
 		[Fact]
 		public void NextDaysBringNewTasks()
 		{
-			using (Program program = new Program("daily-task"))
+			InNewGame("daily-task", program =>
 			{
-				CreateLeader("隊長");
-				Expect(() => App().CheckAlreadyEvent(100));
 				PlayUntil(Idle);
 				// the trial person starts the tasks
 				TapObject(o => o.type_ == game.room.RoomObject.TYPE_TRIAL);
@@ -73,7 +71,7 @@ namespace Game.Tests
 					// a day on: the pub gives the login bonus; saved (メニュー, ｼｽﾃﾑ, セーブ), the
 					// program again on the game's data anew (the title's AllInit) and 続きから: the
 					// login news tells the day's task
-					App().save_.lngs[16] = day * 24 * HOUR;
+					App().save_.lngs[16] += 24 * HOUR;
 					Expect(() => TopType() == form.SubForm.TYPE_LOGIN_BONUS);
 					PlayOn(Idle);
 					Menu();
@@ -92,7 +90,7 @@ namespace Game.Tests
 					// OK to the news, till the pub is open
 					PlayOn(() => Idle() && App().frmGame_.state_ != form.GameForm.STATE_OPEN);
 				}
-			}
+			});
 		}
 	}
 }

@@ -28,6 +28,7 @@ namespace Game.Tests
 				save_ = program_.save_;
 				Creation().Pop(1);
 				Frames(2);
+				ThursdayMorning();
 			}
 
 			// the program ends and starts again on its save, as the host's second run
