@@ -349,8 +349,8 @@ namespace Game.Tests
 		}
 
 		// the game's clock on to the next Thursday's 8:00 in its calendar, the boot day taken anew
-		// there (save_.lngs[18]): a run at any hour or weekday plays from a plain morning, with no
-		// new day (login bonus, the trial's first day), Monday sale or guerrilla day in its way
+		// there (save_.lngs[18]): a run at any hour or weekday plays from the same morning, with no
+		// new day (login bonus, the trial's first day) or guerrilla day in its way
 		internal static void ThursdayMorning()
 		{
 			long now = main.AppData.GetTimeMillis();
