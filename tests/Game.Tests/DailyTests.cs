@@ -41,7 +41,7 @@ namespace Game.Tests
 				TapUntil(180, 265, Idle);
 				// a day on, more than its ten hours: past the new day's login bonus the area is
 				// entered again
-				App().save_.lngs[16] += 24 * HOUR;
+				MoveClock(24 * HOUR);
 				Expect(() => TopType() == form.SubForm.TYPE_LOGIN_BONUS);
 				PlayOn(Idle);
 				Lobby();
@@ -71,7 +71,7 @@ namespace Game.Tests
 					// a day on: the pub gives the login bonus; saved (メニュー, ｼｽﾃﾑ, セーブ), the
 					// program again on the game's data anew (the title's AllInit) and 続きから: the
 					// login news tells the day's task
-					App().save_.lngs[16] += 24 * HOUR;
+					MoveClock(24 * HOUR);
 					Expect(() => TopType() == form.SubForm.TYPE_LOGIN_BONUS);
 					PlayOn(Idle);
 					Menu();

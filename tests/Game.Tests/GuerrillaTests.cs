@@ -15,12 +15,6 @@ namespace Game.Tests
 	[Collection("Engine")]
 	public class GuerrillaTests
 	{
-		// the game's clock moved on by ms
-		private static void MoveClock(long ms)
-		{
-			App().save_.lngs[16] = (long)App().save_.lngs[16] + ms;
-		}
-
 		// what the announcement showed: its talk, and the advertise dialog for the area (SubForm 60:
 		// 新しい地域 霧の谷を発見しました!!)
 		private bool told_;
@@ -83,11 +77,11 @@ namespace Game.Tests
 		{
 			InNewGame("guerrilla", () =>
 			{
-				// the clock to the coming Saturday, 0:00 in the game's time zone
+				// the clock to the coming Saturday, 0:00 in the game's time zone (a new game's
+				// Thursday morning, ThursdayMorning, is before it)
 				long now = main.AppData.GetTimeMillis();
 				int[] today = (int[])App().GetCalendar(now).Clone();
-				long saturday = App().GetCalendarTime(today[0], today[1], today[2] + (6 - today[3] + 7) % 7, 0);
-				MoveClock((saturday > now ? saturday : saturday + 7L * 24 * 60 * 60 * 1000) - now);
+				MoveClock(App().GetCalendarTime(today[0], today[1], today[2] + (6 - today[3] + 7) % 7, 0) - now);
 
 				// a T-1, 草原1 (the desert found), then 砂漠1 and 砂漠2, each the first row
 				GuildComes();

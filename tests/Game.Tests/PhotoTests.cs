@@ -123,7 +123,7 @@ namespace Game.Tests
 				// a day later: the clock's offset, saved from the menu (ｼｽﾃﾑ, セーブ); the program
 				// again and 続きから until a present is picked (half the days pick none)
 				Menu();
-				App().save_.lngs[16] = (bririlin.unity.util.SecureLong)((long)App().save_.lngs[16] + 24L * 3600000L);
+				MoveClock(24L * 3600000L);
 				TapText("ｼｽﾃﾑ");
 				TapText("セーブ");
 				Expect(() => Shows("ゲームセーブ完了"));

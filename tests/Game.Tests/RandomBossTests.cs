@@ -30,7 +30,7 @@ namespace Game.Tests
 					{
 						return true;
 					}
-					App().save_.lngs[16] += 5 * 3600000L;
+					MoveClock(5 * 3600000L);
 					return false;
 				});
 				string name = UnityEngine.Frame.Last.Where(l => l.StartsWith("text ")).Select(l => l.Substring(l.IndexOf(' ', 5) + 1)).First(hunt);
