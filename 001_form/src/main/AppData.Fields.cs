@@ -350,9 +350,9 @@ namespace main
 		public Item[] items_;
 		public Item[][] itemTable_;
 		public int[][] itemIndexTable_;
-		// residents (character ids) who sit in and walk through the pub
+		// residents (character ids) who sit in and walk through the pub; not 34, the trunk keeper
 		public int[] sitResidents_ = { 28, 29 };
-		public int[] walkResidents_ = { 32, 34 };
+		public int[] walkResidents_ = { 32, 18 };
 
 		// texts
 		public string[] eventMsgs_;
@@ -1631,6 +1631,8 @@ namespace main
 			labels[34] = "メンバー";
 			labels[35] = "契約終了";
 			labels[29] = "退却";
+			// the trunk's lists of planes to store or take out (SubForm 194, 195) close with 22
+			labels[22] = "完了";
 			// the field's left key opens 機体の状態一覧 (SubForm 93)
 			labels[37] = "状態";
 			labels[39] = "撮影";
