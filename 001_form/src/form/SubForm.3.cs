@@ -3545,6 +3545,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		}
 		else if(type_ == TYPE_TRUNK_ROOM) {
 			chara_ = apdat_.characters_[34];
+			// its update's three choices (select_ 0-2), drawn as the message window's buttons
+			selectButtons_ = new string[] { LT("預ける"), LT("取り出す"), LT("拡張") };
 			apdat_.ExecEvent(583);
 		}
 		else if(type_ == TYPE_TRIAL_LIST) {
