@@ -498,10 +498,11 @@ namespace Game.Tests
 			// the program ends and starts again on its save, as the host's second run
 			internal void Restart()
 			{
-				if (main_ != null)
+				if (main_ != null || App().frmGame_ != null)
 				{
 					// a new process has no main screen yet, so its title makes the game's data anew
-					// (AllInit) before 続きから; this one keeps the same AppData, which is told to
+					// (AllInit) before 続きから or a new game; this one (and a program after an
+					// earlier test's) keeps the same AppData, which is told to
 					App().reservedAllInit_ = true;
 				}
 				End();
