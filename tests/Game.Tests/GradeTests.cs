@@ -1,0 +1,156 @@
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Chain;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Material grades and the improvement items' reuse by play from a new game through Main: quest
+	/// 106 handed in turns parts improving on (1<<10), and event 752 with it turns on grades
+	/// (1<<15) and the reuse choice (1<<26) and hands over a 鉄材+1, whose grade gives 合成 more
+	/// experience; a 強化鋼材 put in the custom shop's 軽装甲 (one improving slot) and taken off
+	/// again is reused for its points and comes back when the work is done.
+	/// </summary>
+	[Collection("Engine")]
+	public class GradeTests
+	{
+		// from a new game: the T-1, 草原1 cleared (its iron), the guild (750), the quests
+		private static void QuestsHandedIn()
+		{
+			GuildComes();
+			HandInQuests();
+		}
+
+		// quest 0 (the iron) and quest 106 handed in on the board, then event 752's gift
+		private static void HandInQuests()
+		{
+			RandomQuestTests.OpenBoard();
+			RandomQuestTests.TapText(t => t == "鉄材集め");
+			TapLater(110, 210);
+			RandomQuestTests.Enter(() => Idle() && App().questData_[106].state_ == data.QuestData.STATE_POST);
+			RandomQuestTests.OpenBoard();
+			RandomQuestTests.TapText(t => t == "研究所の依頼");
+			TapLater(110, 210);
+			// 752: the custom shop opens, grades and the reuse choice with it, and a 鉄材+1
+			RandomQuestTests.Enter(() => Shows("鉄材+1"));
+		}
+
+		// メニュー, 行動, ﾊﾟｰﾂ改良, the first part (the one in stock): its improving (SubForm 39)
+		private static void ImproveFirstPart()
+		{
+			Menu();
+			TapLater(38, 134);
+			TapLater(100, 156);
+			Expect(() => TopType() == 37);
+			TapLater(100, 89);
+			Expect(() => TopType() == 39);
+		}
+
+		// the improving's last row (スタートする), 作業スタート, はい
+		private static void StartImproving()
+		{
+			KeyLater(KeyCode.UpArrow);
+			KeyLater(KeyCode.Return);
+			Expect(() => TopType() == form.SubForm.TYPE_REINFORCE_CONFIRM);
+			TapLater(110, 204);
+			Expect(() => Shows("作業を開始します"));
+			TapLater(80, 176);
+			Expect(Idle);
+		}
+
+		[Fact]
+		public void AGradedMaterialGivesComposeMoreExperience()
+		{
+			InNewGame("grade", () =>
+			{
+				QuestsHandedIn();
+				Assert.True(App().Check(1L << 15));
+				RandomQuestTests.Enter(Idle);
+				Assert.Equal(1L, App().GetStockItem(2, 1));
+
+				// 飛行機, the T-1, 強化する: the 鉄材+1 gives 20 + (1 + 1)^2 x 3, in fives (鉄材 alone 20)
+				Menu();
+				TapLater(38, 67);
+				TapLater(61, 95);
+				TapLater(145, 226);
+				Expect(() => TopType() == form.SubForm.TYPE_COMPOSE_MATERIAL && Shows(" 鉄材+1"));
+				TapLater(60, 103);
+				Expect(() => Shows(" 1/1") && Shows(" 経験値 +30  Lv1→2"));
+				TapLater(120, 233);
+				Expect(() => Shows("合成を開始します"));
+				TapLater(86, 171);
+				// 30 takes the T-1 to Lv2 (a great success doubles it)
+				Expect(() => TopType() == form.SubForm.TYPE_COMPOSE_EXECUTE && Shows("アップしました!!"));
+				Assert.Equal(0L, App().GetStockItem(2));
+				Assert.True(((game.Airplane)App().airplanes_.ElementAt(0)).level_ >= 2);
+			});
+		}
+
+		[Fact]
+		public void AnImprovementItemTakenOffIsReused()
+		{
+			InNewGame("reuse", () =>
+			{
+				// the T-1, 草原1, 草原2 (two 強化鋼材), the team registered; the guild's welcome (740)
+				RegisterTeam();
+				TapGuest();
+				PlayOn(() => App().CheckAlreadyEvent(740) && Idle());
+
+				// the floor editor: a 工房, built at once with the guild's medal (702 follows)
+				TapGuest();
+				Expect(() => TopType() == form.SubForm.TYPE_FLOOR_EDIT);
+				TapLater(66, 182);
+				Expect(() => TopType() == form.SubForm.TYPE_CREATE_FLOOR_SELECT);
+				KeyLater(KeyCode.RightArrow);
+				Expect(() => Shows(" 工房"));
+				TapLater(109, 208);
+				Expect(() => TopType() == form.SubForm.TYPE_BUILD_CONFIRM);
+				KeyLater(KeyCode.RightArrow);
+				TapLater(109, 185);
+				TapLater(80, 176);
+				Expect(() => App().hangar_.GetFloorNum(2, true) == 1 && TopType() == form.SubForm.TYPE_FLOOR_EDIT && ((form.SubForm)Top()).mode_ == 0);
+				TapUntil(180, 265, Idle);
+				PlayOn(() => App().CheckAlreadyEvent(702) && Idle());
+
+				// quests 0 and 106 handed in: parts improving, then 752 (the reuse choice)
+				HandInQuests();
+				RandomQuestTests.Enter(Idle);
+
+				// the custom shop's 軽装甲 (one improving slot) bought
+				TapObject(o => o.type_ == game.room.RoomObject.TYPE_SHOP && o.GetChara().id_ == 25);
+				Expect(() => Shows("カスタムショップ") && Shows(" 軽装甲"));
+				TapLater(100, 106);
+				KeyLater(KeyCode.Return);
+				Expect(() => App().parts_.Size() == 1);
+				TapUntil(180, 265, Idle);
+
+				// ﾊﾟｰﾂ改良: a 強化鋼材 into its slot, an hour's work
+				ImproveFirstPart();
+				KeyLater(KeyCode.Return);
+				Expect(() => TopType() == 38 && Shows(" 強化鋼材"));
+				KeyLater(KeyCode.Return);
+				Expect(() => TopType() == 39);
+				StartImproving();
+				Assert.Equal(1L, App().GetStockItem(330));
+				MoveClock(3600 * 1000L);
+				Expect(() => Shows("ﾊﾟｰﾂ改良が完了しました"));
+				PlayOn(Idle);
+
+				// again: its slot taken off, 使って再利用 for its points; the work done, it is back
+				ImproveFirstPart();
+				KeyLater(KeyCode.Return);
+				Expect(() => TopType() == 40 && Shows(" 削除する") && Shows(" 使って再利用"));
+				int points = (int)App().save_.ints[15];
+				int cost = ((form.SubForm)Top()).item_.GetRecycleCost();
+				KeyLater(KeyCode.DownArrow);
+				KeyLater(KeyCode.Return);
+				Expect(() => TopType() == 39 && Shows("予定：ｱｲﾃﾑの再利用"));
+				Assert.Equal(points - cost, (int)App().save_.ints[15]);
+				StartImproving();
+				MoveClock(3600 * 1000L);
+				Expect(() => Shows("ｱｲﾃﾑを取り外しました"));
+				Assert.Equal(2L, App().GetStockItem(330));
+			});
+		}
+	}
+}
