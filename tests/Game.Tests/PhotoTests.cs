@@ -121,7 +121,8 @@ namespace Game.Tests
 				PlayOn(() => App().Check(4L) && Idle());
 
 				// a day later: the clock's offset, saved from the menu (ｼｽﾃﾑ, セーブ); the program
-				// again and 続きから until a present is picked (half the days pick none)
+				// again and 続きから until a visitor brings the present picked (a cash item or an
+				// egg good)
 				Menu();
 				MoveClock(24L * 3600000L);
 				TapText("ｼｽﾃﾑ");
@@ -139,7 +140,8 @@ namespace Game.Tests
 					return visitor != null;
 				});
 				Assert.Equal(game.room.RoomObject.TYPE_RESIDENT, visitor.type_);
-				long iron = App().GetStockItem(IRON);
+				int present = App().UnpackElements((int)App().save_.ints[97]).GetItem().GetItemId();
+				long stock = App().GetStockItem(present);
 				TapObject(o => o == visitor);
 				Expect(() => Shows("いつも世話になってるね"));
 				Expect(() =>
@@ -153,7 +155,7 @@ namespace Game.Tests
 				PlayOn(Idle);
 				Assert.False(visitor.present_);
 				Assert.Equal(-1, (int)App().save_.ints[97]);
-				Assert.True(App().GetStockItem(IRON) > iron);
+				Assert.True(App().GetStockItem(present) > stock);
 			});
 		}
 	}
