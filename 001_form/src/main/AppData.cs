@@ -1826,8 +1826,12 @@ namespace main
             this.challengeCoop_ = null;
             // the starting floors are built last: building updates the store from the lists above
             this.updateStoreEnable_ = true;
+            // a loaded save keeps its store's overflow (flag 69, counted from lngs[8]): the
+            // starting floors here count only the new game's first stocks
+            int overflow = (int)this.save_.ints[69];
             this.hangar_ = new Hangar();
             this.hangar_.NewGame();
+            this.save_.ints[69] = (SecureInt)overflow;
             // what is found at start (flag 1) is found, as LoadGame marks it for a save
             for (int j = this.airplaneData_.Length - 1; j >= 0; j--)
             {
