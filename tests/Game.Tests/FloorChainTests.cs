@@ -68,7 +68,9 @@ namespace Game.Tests
 			Expect(() => TopType() == form.SubForm.TYPE_FLOOR_EDIT);
 			TapLater(151, 182);
 			Expect(() => TopType() == form.SubForm.TYPE_CREATE_FLOOR_SELECT);
-			KeyLater(KeyCode.LeftArrow);
+			// its page after the 格納庫's and the 工房's (the trees' come last)
+			KeyLater(KeyCode.RightArrow);
+			KeyLater(KeyCode.RightArrow);
 			Expect(() => Shows(" 研究所"));
 			TapLater(109, 208);
 			Expect(() => TopType() == form.SubForm.TYPE_BUILD_CONFIRM);
