@@ -61,5 +61,67 @@ namespace Game.Tests
 				Assert.Equal(0, (int)App().save_.ints[69]);
 			});
 		}
+
+		// the floor editor's free room at x: the tree's page (LEFT from the first page: the trees
+		// come last), 次へ, 決定, はい: built for 1,000円 in an hour
+		private static void BuildTree(float x, int lefts, int model, string name)
+		{
+			long money = (long)App().save_.lngs[1];
+			TapLater(x, 182);
+			Expect(() => TopType() == form.SubForm.TYPE_CREATE_FLOOR_SELECT);
+			for (int i = 0; i < lefts; i++)
+			{
+				KeyLater(UnityEngine.KeyCode.LeftArrow);
+			}
+			Expect(() => Shows(" " + name) && Shows(" 1,000円"));
+			TapLater(109, 208);
+			Expect(() => TopType() == form.SubForm.TYPE_BUILD_CONFIRM);
+			TapLater(109, 185);
+			TapLater(80, 176);
+			Expect(() => App().hangar_.GetFloorNum(model) == 1 && TopType() == form.SubForm.TYPE_FLOOR_EDIT && ((form.SubForm)Top()).mode_ == 0);
+			Assert.Equal(money - 1000, (long)App().save_.lngs[1]);
+		}
+
+		[Fact]
+		public void TheTreesBuiltInTheFloorEditorBearMoneyAndPointsTenHoursOn()
+		{
+			InNewGame("trees", () =>
+			{
+				// a new game; a T-1; 草原1 cleared; the guild's welcome (740) seats the floor editor
+				GuildComes();
+				TapGuest();
+				PlayOn(() => App().CheckAlreadyEvent(740) && Idle());
+				TapGuest();
+				Expect(() => TopType() == form.SubForm.TYPE_FLOOR_EDIT);
+
+				// the two free rooms: お金の木 and ﾎﾟｲﾝﾄの木
+				BuildTree(66, 2, 6, "お金の木");
+				BuildTree(151, 1, 7, "ﾎﾟｲﾝﾄの木");
+				TapLater(180, 265);
+				PlayOn(Idle);
+
+				// an hour on their builds are done (建築完了): the trees grow from then; ten hours on
+				// the fruit is ripe (event 393)
+				MoveClock(HOUR);
+				Expect(() => Shows("完成しました!!"));
+				PlayOn(Idle);
+				MoveClock(10 * HOUR);
+				bool told = false;
+				PlayOn(() => (told |= Shows("お金の木に実がなりました")) && Idle());
+
+				// the menu's harvest panel, the お金の木's cell: ripe (growth 2), 1000 and 100 a rank
+				// above the first, in fifties
+				int rank = (int)App().save_.ints[24];
+				long money = (long)App().save_.lngs[1];
+				Menu();
+				TapLater(220, 149);
+				Expect(() => (long)App().save_.lngs[1] == money + (1000 + (rank - 1) * 100) / 50 * 50);
+
+				// the ﾎﾟｲﾝﾄの木's cell: ripe, 3 and one a rank above the first (up to rank 4)
+				int points = (int)App().save_.ints[main.AppData.SAVEI_POINT];
+				TapLater(220, 181);
+				Expect(() => (int)App().save_.ints[main.AppData.SAVEI_POINT] == points + 3 + (rank - 1));
+			});
+		}
 	}
 }
