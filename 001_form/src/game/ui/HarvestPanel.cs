@@ -87,6 +87,8 @@ namespace game.ui
 				}
 			}
 			harvests_ = null;
+			// the menu that popped itself (戻る) still runs its update to the end of that frame
+			totalNum_ = 0;
 		}
 
 		public void Update()
