@@ -121,6 +121,11 @@ namespace Game.Tests
 				int points = (int)App().save_.ints[main.AppData.SAVEI_POINT];
 				TapLater(220, 181);
 				Expect(() => (int)App().save_.ints[main.AppData.SAVEI_POINT] == points + 3 + (rank - 1));
+
+				// 戻る closes the menu, its harvest panel with it
+				TapLater(180, 265);
+				Expect(Idle);
+				Assert.False(Shows("エラーが発生しました"));
 			});
 		}
 	}
