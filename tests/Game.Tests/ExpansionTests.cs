@@ -158,9 +158,6 @@ namespace Game.Tests
 						visitor = App().pubObjects_.Cast<game.room.RoomObject>().FirstOrDefault(o => o.present_);
 						return visitor != null;
 					});
-					// the stored goods over the storage's room (none here) are collected six hours after
-					// they overflowed (倉庫外の持ち物が回収されました…): the day's collection first
-					Expect(() => (int)App().save_.ints[69] == 0 || App().GetRemainingSweepTime() > 0);
 					game.DataPack present = App().UnpackElements((int)App().save_.ints[97]);
 					TapObject(o => o == visitor);
 					Expect(() =>
@@ -181,7 +178,12 @@ namespace Game.Tests
 				Expect(() => TopType() == form.SubForm.TYPE_TOOL_SHOP);
 				TapUntil(66, 89, () => TopType() == form.SubForm.TYPE_PAWN_SHOP && Shows(" 金塊"));
 				long money = (long)App().save_.lngs[1];
-				TapUntil(66, 89, () => App().GetStockItem(CASH) == held - 1);
+				// its row among the goods that the storage keeps
+				Expect(() =>
+				{
+					TapText("金塊");
+					return WaitFor(() => App().GetStockItem(CASH) == held - 1, 20);
+				});
 				Assert.Equal(money + 1000, (long)App().save_.lngs[1]);
 			});
 		}

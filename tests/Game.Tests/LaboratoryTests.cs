@@ -7,8 +7,7 @@ namespace Game.Tests
 	/// <summary>
 	/// The 研究所's work by play from a new game through Main (the floors as FloorChainTests builds
 	/// them), its end reached by the clock's offset that GetTimeMillis adds (save_.lngs[16]), from
-	/// the next day's morning so that no day change comes in between (the move made first: later,
-	/// a move of more than six hours sweeps the iron that the store, with no room, holds over): a
+	/// the next day's morning so that no day change comes in between (the move made first): a
 	/// technology's research raises its level (event 205, script 26); an analysed item (謎の部品,
 	/// a material) stays used up after a save and 続きから.
 	/// </summary>
