@@ -74,16 +74,7 @@ namespace Game.Tests
 		{
 			InNewGame("expand-medal", () =>
 			{
-				// the team registered; the guild's welcome gives a medal (740); rank 2 opens the
-				// medal shop (703); the next day's login bonus gives another
-				RegisterTeam();
-				TapGuest();
-				PlayOn(() => App().CheckAlreadyEvent(740) && Idle());
-				Sortie(128, () => App().Check(1L << 48) && Idle());
-				MoveClock(24 * HOUR);
-				Expect(() => TopType() == form.SubForm.TYPE_LOGIN_BONUS);
-				PlayOn(Idle);
-				Assert.Equal(2, App().GetMedal());
+				TwoMedals();
 
 				// the medal "+": メダルを交換 (the fourth row) opens group 2
 				TapUntil(135, 30, () => TopType() == form.SubForm.TYPE_MEDAL_SHOP && Shows("メダルを交換"));
@@ -114,6 +105,50 @@ namespace Game.Tests
 				KeyLater(KeyCode.Return);
 				Expect(() => Shows("青空ﾒﾀﾞﾙが足りません"));
 				Assert.Equal(points + 10, (int)App().save_.ints[15]);
+			});
+		}
+
+		// the team registered; the guild's welcome gives a medal (740); rank 2 opens the medal shop
+		// (703); the next day's login bonus gives another
+		private static void TwoMedals()
+		{
+			RegisterTeam();
+			TapGuest();
+			PlayOn(() => App().CheckAlreadyEvent(740) && Idle());
+			Sortie(128, () => App().Check(1L << 48) && Idle());
+			MoveClock(24 * HOUR);
+			Expect(() => TopType() == form.SubForm.TYPE_LOGIN_BONUS);
+			PlayOn(Idle);
+			Assert.Equal(2, App().GetMedal());
+		}
+
+		[Fact]
+		public void AMoneyTreeIsBoughtWithMedalsInTheMedalShop()
+		{
+			InNewGame("expand-tree", () =>
+			{
+				TwoMedals();
+
+				// the medal "+": 建物と交換 (the fifth row) opens group 3
+				TapUntil(135, 30, () => TopType() == form.SubForm.TYPE_MEDAL_SHOP && Shows("建物と交換"));
+				for (int i = 0; i < 4; i++)
+				{
+					KeyLater(KeyCode.DownArrow);
+				}
+				KeyLater(KeyCode.Return);
+				Expect(() => Shows("お金の木") && Shows("ﾎﾟｲﾝﾄの木"));
+
+				// お金の木: two medals for a room more and the tree built on a free room at once
+				int rooms = App().hangar_.GetFloorNum();
+				int free = App().hangar_.GetFloorNum(0);
+				KeyLater(KeyCode.Return);
+				Expect(() => App().hangar_.GetFloorNum(6, true) == 1);
+				Assert.Equal(0, App().GetMedal());
+				Assert.Equal(rooms + 1, App().hangar_.GetFloorNum());
+				Assert.Equal(free, App().hangar_.GetFloorNum(0));
+				KeyLater(KeyCode.Return);
+				Expect(() => Shows("青空ﾒﾀﾞﾙが足りません"));
+				Assert.Equal(1, App().hangar_.GetFloorNum(6));
 			});
 		}
 
