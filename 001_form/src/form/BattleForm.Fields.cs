@@ -77,9 +77,10 @@ namespace form {
 		/// encounter mosaic (state 0, drawn from battleFrame_) runs 16 frames into the start; an
 		/// answered leave dialog leaves with the active unit (id 8) or the whole team (id 9), an
 		/// answered weapon choice (the action card) or skill choice (the skill card) starts the attack or the
-		/// skill, an answered camera (its target chosen) the photo mode; then the
-		/// battle steps once, or twice at 10 fps or less while it stays on top, and the soft labels
-		/// are set for the state.
+		/// skill, an answered revive brings the unit back, an answered medal photo asks for its
+		/// target, an answered camera (its target chosen) the photo mode; then the
+		/// battle steps once, or twice at 10 fps or less while it stays on top, the status box
+		/// touches are cleared, and the soft labels are set for the state.
 		/// </summary>
 		public override bool Update() {
 			base.Update();
@@ -123,11 +124,44 @@ namespace form {
 						AddScriptBattleMode(activeUnit_, dialog.battleTarget_, card_);
 					}
 				}
-				else if (dialog.type_ == SubForm.TYPE_USE_INVENTORY_SELECT && dialog.result_ != -1 && dialog.itemData_ != null && dialog.itemData_.Check(data.ItemData.FLAG_CAMERA)) {
+				else if (dialog.result_ == 0 && dialog.dialogId_ == SubForm.YESNO_RECOVERY) {
+					// as the field's answer (FieldForm.3.cs): the medals paid, the unit of status
+					// box value2_ back with full HP/FP, durability and ammunition, in state 0
+					main.Counter.CountUp(main.Counter.Type.Recovery, dialog.value1_);
+					apdat_.SubMedal(dialog.value1_, 4);
+					game.StatusBox box = apdat_.statusBox_[dialog.value2_];
+					box.Effect(1, null);
+					apdat_.PlaySe(41);
+					FieldUnit unit = groups_[0].units_[dialog.value2_];
+					unit.token_.status_[0] = unit.fighter_.status_[0] = unit.fighter_.statusMax_[0];
+					unit.token_.status_[1] = unit.fighter_.status_[1] = unit.fighter_.statusMax_[1];
+					unit.fighter_.airplane_.durability_ = unit.fighter_.airplane_.GetDurabilityMax(true);
+					unit.token_.pilotVisible_ = unit.fighter_.pilotVisible_ = true;
+					unit.token_.visible_ = unit.fighter_.visible_ = true;
+					unit.token_.alpha_ = unit.fighter_.alpha_ = 255;
+					foreach (game.Parts part in unit.fighter_.airplane_.parts_[1]) {
+						if (part != null) part.useNum_ = part.GetUseMax();
+					}
+					unit.fighter_.ChangeState(0);
+					unit.token_.ChangeState(0);
+					if (unit.fighter_.airplane_.state_ == 1) unit.fighter_.airplane_.ChangeState(0);
+					box.status_[0] = 0;
+				}
+				else if (dialog.result_ == 0 && dialog.dialogId_ == SubForm.YESNO_PHOTO) {
+					// the medal photo: the target chosen as for the shop's camera, the shot to
+					// pay photoMedal_
+					photoMedal_ = dialog.value1_;
+					dialog_ = new SubForm(SubForm.TYPE_TARGET_SELECT);
+					dialog_.fighter_ = activeUnit_.fighter_;
+					dialog_.itemData_ = shopCamera_;
+					dialog_.skill_ = apdat_.skillData_[shopCamera_.toolSkilId_];
+					Push(dialog_);
+				}
+				else if ((dialog.type_ == SubForm.TYPE_USE_INVENTORY_SELECT || dialog.type_ == SubForm.TYPE_TARGET_SELECT) && dialog.result_ != -1 && dialog.itemData_ != null && dialog.itemData_.Check(data.ItemData.FLAG_CAMERA)) {
 					// the camera's target is chosen: the photo mode on it; the shot uses up the
-					// camera in inventory slot result_
+					// camera in inventory slot result_, or pays the medals (no slot)
 					photoItem_ = dialog.itemData_;
-					photoItemIndex_ = dialog.result_;
+					photoItemIndex_ = dialog.type_ == SubForm.TYPE_TARGET_SELECT ? -1 : dialog.result_;
 					photoUnit_ = dialog.battleTarget_.mainTerget_;
 					SetPhotoMode(game.FaceView.PHOTOMODE_SULF);
 				}
@@ -140,6 +174,9 @@ namespace form {
 				}
 				result = __update(i);
 			}
+			// as the field does: a status box's touch asks once
+			TouchCardReset = false;
+			TouchRecovery = -1;
 			// as the field does each frame: the labels follow the command box (blank while its
 			// script runs, 状態 and 退却 when the command waits)
 			SetStateSoftLabel();
