@@ -77,11 +77,26 @@ namespace Game.Tests
 			// in the pub, where the people are
 			if (App().frmGame_.GetSceneType() == 1)
 			{
-				TapLater(60, 265);
-				Expect(() => App().frmGame_.GetSceneType() == 0);
+				TurnTo(0);
 				// the view moves
 				Frames(30);
 			}
+		}
+
+		// the left soft key till the scene turns (0 the pub, 1 the hangar); a talk or screen that
+		// an event opens in the meantime, whenever it comes (the blueprints' talk, event 870, a
+		// while after the first plane bought), is closed and the key tapped again
+		private static void TurnTo(int scene)
+		{
+			Expect(() =>
+			{
+				CloseAll();
+				if (App().frmGame_.GetSceneType() != scene)
+				{
+					TapLater(60, 265);
+				}
+				return WaitFor(() => App().frmGame_.GetSceneType() == scene, 20);
+			});
 		}
 
 		// the hangar ready for a tap; a talk that comes up (the opening's welcome) is read on
@@ -287,8 +302,7 @@ namespace Game.Tests
 		public void HangarFloorShowsItsRoomInformation()
 		{
 			// the left soft key turns from the pub to the hangar's floors
-			TapLater(60, 265);
-			Expect(() => App().frmGame_.GetSceneType() == 1);
+			TurnTo(1);
 			// the first visit's news about the base: 戻る closes it
 			Expect(() =>
 			{
