@@ -68,6 +68,7 @@ namespace Game.Tests
 			if ((int)App().save_.ints[25] < 5)
 			{
 				MoveClock(HOUR);
+				Expect(() => (int)App().save_.ints[25] >= 5);
 			}
 			Explore(102);
 			Expect(() => Shows("砂漠1") || Shows("砂漠2"));
