@@ -213,10 +213,14 @@ namespace Game.Tests
 				Expect(() => TopType() == form.SubForm.TYPE_TOOL_SHOP);
 				TapUntil(66, 89, () => TopType() == form.SubForm.TYPE_PAWN_SHOP && Shows(" 金塊"));
 				long money = (long)App().save_.lngs[1];
-				// its row among the goods that the storage keeps
+				// its row among the goods that the storage keeps (tapped again only while unsold: the
+				// sale's job may outlast the wait)
 				Expect(() =>
 				{
-					TapText("金塊");
+					if (Ready() && App().GetStockItem(CASH) == held)
+					{
+						TapText("金塊");
+					}
 					return WaitFor(() => App().GetStockItem(CASH) == held - 1, 20);
 				});
 				Assert.Equal(money + 1000, (long)App().save_.lngs[1]);

@@ -67,6 +67,8 @@ namespace Game.Tests
 			}
 			if ((int)App().save_.ints[25] < 5)
 			{
+				// the last sortie's return taken first: it sets the stamina's clock anew
+				Expect(() => (int)App().save_.ints[29] == -1);
 				MoveClock(HOUR);
 				Expect(() => (int)App().save_.ints[25] >= 5);
 			}
