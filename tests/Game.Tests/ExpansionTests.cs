@@ -223,7 +223,8 @@ namespace Game.Tests
 					}
 					return WaitFor(() => App().GetStockItem(CASH) == held - 1, 20);
 				});
-				Assert.Equal(money + 1000, (long)App().save_.lngs[1]);
+				// 1,000円, twice that on the calendar's sale-bonus day (GetRevisePurchaseRatio)
+				Assert.Equal(money + 1000 * App().GetRevisePurchaseRatio() / 100, (long)App().save_.lngs[1]);
 			});
 		}
 	}
