@@ -127,9 +127,10 @@ namespace Game.Tests
 			{
 				TwoMedals();
 				// 砂漠1's サソリ till it shoots the helper down while the leader still flies (a
-				// leader shot down loses the battle: retreat, the plane handed over again)
+				// leader shot down loses the battle: retreat, the plane handed over again); about one
+				// sortie in a dozen ends so, hence the many tries
 				game.field.FieldUnit helper = null;
-				for (int i = 0; i < 30 && helper == null; i++)
+				for (int i = 0; i < 100 && helper == null; i++)
 				{
 					Desert1(true);
 					form.BattleForm b = Battle();
