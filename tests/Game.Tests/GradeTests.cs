@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.Chain;
@@ -8,8 +9,9 @@ namespace Game.Tests
 	/// Material grades and the improvement items' reuse by play from a new game through Main: quest
 	/// 106 handed in turns parts improving on (1<<10), and event 752 with it turns on grades
 	/// (1<<15) and the reuse choice (1<<26) and hands over a 鉄材+1, whose grade gives 合成 more
-	/// experience; a 強化鋼材 put in the custom shop's 軽装甲 (one improving slot) and taken off
-	/// again is reused for its points and comes back when the work is done.
+	/// experience; the custom shop's 軽装甲 (one improving slot) fitted to the T-1 takes a
+	/// 強化鋼材 for the AP its 効果 shows, which the plane gains when the work is done; taken off
+	/// again the item is reused for its points and comes back when that work is done.
 	/// </summary>
 	[Collection("Engine")]
 	public class GradeTests
@@ -35,27 +37,41 @@ namespace Game.Tests
 			RandomQuestTests.Enter(() => Shows("鉄材+1"));
 		}
 
-		// メニュー, 行動, ﾊﾟｰﾂ改良, the first part (the one in stock): its improving (SubForm 39)
-		private static void ImproveFirstPart()
+		// メニュー, 行動, ﾊﾟｰﾂ改良, the row of the 軽装甲 (under the T-1's): its improving (SubForm 39)
+		private static void ImproveTheFittedArmour()
 		{
 			Menu();
 			TapLater(38, 134);
 			TapLater(100, 156);
-			Expect(() => TopType() == 37);
-			TapLater(100, 89);
+			Expect(() => TopType() == 37 && Shows(" 軽装甲"));
+			RandomQuestTests.TapText(t => t == "軽装甲");
 			Expect(() => TopType() == 39);
 		}
 
-		// the improving's last row (スタートする), 作業スタート, はい
+		// the improving's last row (スタートする), then the work started
 		private static void StartImproving()
 		{
 			KeyLater(KeyCode.UpArrow);
 			KeyLater(KeyCode.Return);
 			Expect(() => TopType() == form.SubForm.TYPE_REINFORCE_CONFIRM);
+			StartWork();
+		}
+
+		// the 工房's confirmation: 作業スタート, はい
+		private static void StartWork()
+		{
 			TapLater(110, 204);
 			Expect(() => Shows("作業を開始します"));
 			TapLater(80, 176);
 			Expect(Idle);
+		}
+
+		// the texts drawn on the line of the label 効果 (the label first), null if none
+		private static string[] EffectRow()
+		{
+			string[][] texts = Frame.Last.Where(l => l.StartsWith("text ")).Select(l => l.Split(' ', 3)).ToArray();
+			string[] label = texts.FirstOrDefault(t => t[2] == "効果");
+			return label == null ? null : texts.Where(t => t[1].Split(',')[1] == label[1].Split(',')[1]).Select(t => t[2]).ToArray();
 		}
 
 		[Fact]
@@ -87,7 +103,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnImprovementItemTakenOffIsReused()
+		public void AnImprovementRaisesThePlanesFiguresAndTheItemTakenOffIsReused()
 		{
 			InNewGame("reuse", () =>
 			{
@@ -124,20 +140,49 @@ namespace Game.Tests
 				Expect(() => App().parts_.Size() == 1);
 				TapUntil(180, 265, Idle);
 
-				// ﾊﾟｰﾂ改良: a 強化鋼材 into its slot, an hour's work
-				ImproveFirstPart();
+				// 飛行機, the T-1, its 装備 tab, 機体のｶｽﾀﾑ: the 軽装甲 into its first slot, an hour's work
+				Menu();
+				TapLater(38, 67);
+				TapLater(61, 95);
+				Expect(() => TopType() == form.SubForm.TYPE_AIRPLANE_INFO);
+				KeyLater(KeyCode.DownArrow);
+				Expect(() => Shows("機体のｶｽﾀﾑ"));
 				KeyLater(KeyCode.Return);
-				Expect(() => TopType() == 38 && Shows(" 強化鋼材"));
+				Expect(() => TopType() == form.SubForm.TYPE_IMPROVE_PLANE);
+				KeyLater(KeyCode.Return);
+				Expect(() => TopType() == form.SubForm.TYPE_EQUIP_PARTS && Shows(" 軽装甲"));
+				KeyLater(KeyCode.Return);
+				Expect(() => TopType() == form.SubForm.TYPE_IMPROVE_PLANE);
+				KeyLater(KeyCode.UpArrow);
+				KeyLater(KeyCode.Return);
+				Expect(() => TopType() == form.SubForm.TYPE_IMPROVE_CONFIRM);
+				StartWork();
+				MoveClock(3600 * 1000L);
+				Expect(() => Shows("機体のｶｽﾀﾏｲｽﾞが完了しました"));
+				PlayOn(Idle);
+				game.Airplane t1 = (game.Airplane)App().airplanes_.ElementAt(0);
+				Assert.Equal("軽装甲", t1.parts_[0][0].GetName());
+
+				// ﾊﾟｰﾂ改良: a 強化鋼材 for its slot offers AP +n; an hour's work, the T-1's AP is up by n
+				ImproveTheFittedArmour();
+				KeyLater(KeyCode.Return);
+				string[] effect = null;
+				Expect(() => TopType() == 38 && Shows(" 強化鋼材") && (effect = EffectRow()) != null);
+				Assert.Equal("AP", effect[1]);
+				int n = int.Parse(effect[2]);
+				Assert.True(n > 0, string.Join(" ", effect));
 				KeyLater(KeyCode.Return);
 				Expect(() => TopType() == 39);
+				int ap = t1.GetSpeck(0);
 				StartImproving();
 				Assert.Equal(1L, App().GetStockItem(330));
 				MoveClock(3600 * 1000L);
 				Expect(() => Shows("ﾊﾟｰﾂ改良が完了しました"));
 				PlayOn(Idle);
+				Assert.Equal(ap + n, t1.GetSpeck(0));
 
 				// again: its slot taken off, 使って再利用 for its points; the work done, it is back
-				ImproveFirstPart();
+				ImproveTheFittedArmour();
 				KeyLater(KeyCode.Return);
 				Expect(() => TopType() == 40 && Shows(" 削除する") && Shows(" 使って再利用"));
 				int points = (int)App().save_.ints[15];
