@@ -1057,7 +1057,7 @@ new int[]{1,3,5,7,8,11,12,15,16,19,20,23,24,28,31,32,35,36,45,47,49,51,53,55,57,
 
 		energy_=StreamUtil.ReadInt(stream);
 		
-		int size=StreamUtil.ReadByte(stream);
+		int size=StreamUtil.ReadUnsignedByte(stream);
 		for(int i=0;i<size;i++){
 			int id=StreamUtil.ReadShort(stream);
 			sbyte skillLevel=StreamUtil.ReadByte(stream);
