@@ -98,6 +98,7 @@ namespace data
 		public override void NewGame()
 		{
 			state_	= STATE_UNFINDED;
+			count_	= 0;
 
 			// 初期値.
 			if (id_ == 0)
