@@ -1764,10 +1764,10 @@ public class StageData : BaseData
 			}
 			seed_ = stageNo;
 
-			// These arrays are shared with the template stage, not copied. The landform 8 rewrite
-			// of CHIPPARAM_LINES below changes the template's arrays as well.
-			landChips_ = temp.landChips_;
-			sceneChips_ = temp.sceneChips_;
+			// The chip arrays are shallow copies of the template stage's arrays. The landform 8
+			// rewrite of CHIPPARAM_LINES below copies each entry before changing it.
+			landChips_ = (int[][][])temp.landChips_.Clone();
+			sceneChips_ = (int[][][])temp.sceneChips_.Clone();
 			distribution_ = temp.distribution_;
 
 			goalDist_ = ret[0];
@@ -1781,7 +1781,8 @@ public class StageData : BaseData
 				int[][][][] chips = new int[][][][]{landChips_, sceneChips_};		// 添字は[モード][パターン][TYPE][]
 				for(int m = 0; m < chips.Length; m++) {
 					for(int i = 0; i < chips[m].Length; i++) {
-						int[] lines = chips[m][i][CHIPPARAM_LINES];
+						chips[m][i] = (int[][])chips[m][i].Clone();
+						int[] lines = chips[m][i][CHIPPARAM_LINES] = (int[])chips[m][i][CHIPPARAM_LINES].Clone();
 						if (lines.Length == 2) {
 							// With two lines, the second is moved to match the path. For example,
 							// path 9 and line 14 give 18 + 4 = 22.
