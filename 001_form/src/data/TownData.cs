@@ -215,16 +215,19 @@ public class TownData : BaseData
 	public int GetItemTownGrowth(int index, int num)
 	{
 		int[] a = items_[index];
-		// Stock zero or less returns one below the begin stock, which is a stock count rather than
-		// a growth value.
+		// Stock zero or less returns the growth one step below the begin growth, where the stock
+		// is 0.
 		if (num <= 0) {
-			return (a[ITEMP_NUM_BEGIN]-1);
+			return (a[ITEMP_GROWTH_BEGIN]-1)*100;
 		}
 
 		int d = a[ITEMP_GROWTH_LAST]-a[ITEMP_GROWTH_BEGIN];
 		int f = a[ITEMP_NUM_LAST]-a[ITEMP_NUM_BEGIN];
 		if (num <= a[ITEMP_NUM_BEGIN]) {
-			return (a[ITEMP_GROWTH_BEGIN]);
+			return (a[ITEMP_GROWTH_BEGIN])*100;
+		}
+		if (f == 0) {
+			return a[ITEMP_GROWTH_LAST]*100;
 		}
 		num -= a[ITEMP_NUM_BEGIN];
 		// The rounding-up division inverts GetItemMax and gives the growth, times 100, at which
