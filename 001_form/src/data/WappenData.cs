@@ -76,7 +76,7 @@ public class WappenData : BaseData
 		for (int i = 0; i < explains_.Length; i++) {
 			explains_[i] = BririlinText.LT(
 				explains_[i],
-				medal_+"\t"+compose_+"\t"+exp_);
+				GetMedal()+"\t"+compose_+"\t"+exp_);
 		}
 	}
 
