@@ -295,7 +295,7 @@ namespace form
                                             if (skillData2 != null && skillData2.GetShotNum(fighter_) != -1)
                                             {
                                                 int num15 = skillData2.GetShotNum(fighter_) / 10;
-                                                if (num15 < battleTarget3.parts_.useNum_)
+                                                if (num15 > battleTarget3.parts_.useNum_)
                                                 {
                                                     continue;
                                                 }
