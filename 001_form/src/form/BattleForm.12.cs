@@ -332,9 +332,9 @@ namespace form
 									float num10 = creature_.dropRatios_[l];
 									// After the first success, only entries whose ratio is within
 									// 0.01 of the base ratio of that first hit can still roll. The
-									// value kept is num10 after all bonuses, so later entries with
-									// the same base ratio rarely match. One of the hits is then
-									// picked at random.
+									// value kept is the base ratio before any bonus, so later
+									// entries with the same base ratio match. One of the hits is
+									// then picked at random.
 									if (num10 > 0f && (num8 <= 0f || JMath.Abs(num10 - num8) < 0.01f))
 									{
 										// Each bonus multiplies the running ratio, so the bonuses
@@ -354,7 +354,7 @@ namespace form
 											vector.AddElement(creature_.dropItems_[l]);
 											if (num8 <= 0f)
 											{
-												num8 = num10;
+												num8 = creature_.dropRatios_[l];
 											}
 										}
 									}
