@@ -94,11 +94,10 @@ namespace form
 									if (this.state_ != 5)
 									{
 										effect.param_[10] = effect.param_[10] * (float)renderFighter.scale_ / 100f;
-										// Height takes the already rescaled param_[10] rather than
-										// the original value, so it is scaled by scale_ twice.
+										// Height is scaled from its own base value, like width.
 										// With scale_ 50 and a base of 1.0, width becomes 0.5 and
-										// height 0.25.
-										effect.param_[11] = effect.param_[10] * (float)renderFighter.scale_ / 100f;
+										// height 0.5.
+										effect.param_[11] = effect.param_[11] * (float)renderFighter.scale_ / 100f;
 									}
 								}
 								if (fighter.auraEffect_[i] != null)
