@@ -326,9 +326,9 @@ namespace form
 								//ターンが先頭のユニットを次のキャラにする
 								for (int i = 0; i < ((Vector<object>)this.turnObjects_).Size(); i++)
 								{
-									// Only the turn object at the head of turnObjects_ is read on
-									// each pass.
-									object[] TURN = (object[])((Vector<object>)this.turnObjects_).FirstElement();
+									// The first turn object that has settled (state 0) gets the
+									// turn.
+									object[] TURN = (object[])((Vector<object>)this.turnObjects_).ElementAt(i);
 									int[] TURN_INT = (int[])TURN[0];
 									
 									if (TURN_INT[2] == 0)
