@@ -279,9 +279,8 @@ namespace form
                                     action = -1;
                                 }
                                 // A proposal of -1 can be taken only while the group is still at
-                                // -1, because after that the -1 index would be read from
-                                // ACTIONPRIORITY.
-                                if (passiveActionGroup.action_ == -1 || PassiveActionGroup.ACTIONPRIORITY[passiveActionGroup.action_] < PassiveActionGroup.ACTIONPRIORITY[action])
+                                // -1; after that it is never looked up in ACTIONPRIORITY.
+                                if (passiveActionGroup.action_ == -1 || (action != -1 && PassiveActionGroup.ACTIONPRIORITY[passiveActionGroup.action_] < PassiveActionGroup.ACTIONPRIORITY[action]))
                                 {
                                     passiveActionGroup.action_ = action;
                                 }
