@@ -266,7 +266,7 @@ namespace form
 							this.apdat_.resField_.DrawSeb(g, (float)num8, (float)num9, 33);
 							int num10 = num8 + num6 - 25;
 							int num11 = num9 + num7 - 8;
-							if (this.eventChip_.fieldDropItem_ != null || mapEventData.type_ == 1)
+							if (this.eventChip_.fieldDropItem_ != null || mapEventData == null || mapEventData.type_ == 1)
 							{
 								this.apdat_.resCom_.DrawSeb(g, (float)(num10 - 8), (float)(num11 - 4), 187, 1);
 							}
