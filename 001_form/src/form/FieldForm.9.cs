@@ -465,8 +465,8 @@ namespace form
 				{
 					diceState_ = 3;
 					diceFrame_ = 0;
-					// The forced success sets the face straight to judgeDiceTerms_.
-					diceNumber_ = judgeDiceTerms_;
+					// The forced success shows the face judgeDiceTerms_ (its index is one less).
+					diceNumber_ = judgeDiceTerms_ - 1;
 					succeedEvent_ = true;
 					ChangeEventMode(4);
 				}
@@ -840,7 +840,7 @@ namespace form
 				int dist = distMap_[chip.yi_][chip.xi_];
 				// A chip must also lie within 2 cells of walking distance on distMap_, so the map
 				// must be current for the unit's start.
-				if (dist > 2)
+				if (dist < 0 || dist > 2)
 				{
 					continue;
 				}
