@@ -333,13 +333,14 @@ namespace form
 					rankPageNext_ = JInteger.ParseInt(page_split[1]);
 					// A period nobody has scored in gives an empty line: no entries.
 					string[] sep = StringUtil.Split(lines[1], ",", false, true, false);
-					rankData_ = new string[sep.Length][];
-					for (int i = 0; i < rankData_.Length; i++)
+					string[][] data = new string[sep.Length][];
+					for (int i = 0; i < data.Length; i++)
 					{
-						rankData_[i] = StringUtil.Split(sep[i], "|");
-						rankData_[i][1] = AppData.CommaSeparate(JLong.ParseLong(rankData_[i][1]));
-						rankData_[i][2] = JString.New(Base64.Decode(rankData_[i][2]));
+						data[i] = StringUtil.Split(sep[i], "|");
+						data[i][1] = AppData.CommaSeparate(JLong.ParseLong(data[i][1]));
+						data[i][2] = JString.New(Base64.Decode(data[i][2]));
 					}
+					rankData_ = data;
 					// The focus comes from the button that made the request, and it decides which
 					// soft label SetSoftLabel shows.
 					if (nextRankFocus_ == RANKFOCUS_HIGH)
@@ -704,12 +705,19 @@ namespace form
 			{
 				KairoService service = KairoService.GetInstance();
 				string[] urlSplit = url_.Split(",".ToCharArray());
-				// The value registered is the one read in Update. The net high score is then set
-				// from the current local best.
+				// The value registered is the one read in Update. The sent value for the current
+				// page is then set from its local best.
 				if (urlSplit[0] == "regist")
 				{
-					recv_ = service.ConnectRegistScore(urlSplit[1], urlSplit[2], urlSplit[3], "1");
-					apdat_.SetNetHighScore(apdat_.GetHighScore());
+					recv_ = service.ConnectRegistScore(urlSplit[1], urlSplit[2], urlSplit[3], page_ == 0 ? "1" : "0");
+					if (page_ == 0)
+					{
+						apdat_.SetNetHighScore(apdat_.GetHighScore());
+					}
+					else
+					{
+						apdat_.sysSave_.lngs[5] = apdat_.sysSave_.lngs[4];
+					}
 				}
 				else if (urlSplit[0] == "ranking")
 				{
