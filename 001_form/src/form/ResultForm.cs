@@ -156,14 +156,16 @@ namespace form
 					if (dataPack1000 == null) {
 						dataPack1000 = pack;
 					} else {
-						dataPack1000.opt_[0] += pack.opt_[0];
+						if (dataPack1000.opt_ == null) dataPack1000.SetOption(1);
+						dataPack1000.opt_[0] += pack.opt_ != null ? pack.opt_[0] : 1;
 						items_.RemoveElementAt(i); --i;
 					}
 				} else if (item.GetData().id_ == 10) {
 					if (dataPack1001 == null) {
 						dataPack1001 = pack;
 					} else {
-						dataPack1001.opt_[0] += pack.opt_[0];
+						if (dataPack1001.opt_ == null) dataPack1001.SetOption(1);
+						dataPack1001.opt_[0] += pack.opt_ != null ? pack.opt_[0] : 1;
 						items_.RemoveElementAt(i); --i;
 					}
 				}
