@@ -1659,7 +1659,7 @@ public class RunwayForm : MyFormBase
 			else if (obj[OBJ_TYPE] == OBJTYPE_CREW)
 			{
 				// Crew beyond 260 px right of the camera stay frozen until they come into view.
-				// Crew more than 30 px left of the camera are removed.
+				// In the takeoff scene, crew more than 30 px left of the camera are removed.
 				if (camX_ + 260 < obj[OBJ_X])
 				{
 					continue;
@@ -1683,7 +1683,7 @@ public class RunwayForm : MyFormBase
 					obj[OBJ_FRAME] = (obj[OBJ_COUNT] / 10) % 2;
 				}
 
-				if (obj[OBJ_X] < camX_ - 30)
+				if (type_ == TYPE_TAKEOFF && obj[OBJ_X] < camX_ - 30)
 				{
 					objects_.RemoveElementAt(i);
 				}
