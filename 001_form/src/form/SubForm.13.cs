@@ -141,7 +141,7 @@ namespace form
 				apdat_.DrawTimeDigital(g, right - 5, textY + 7, remainTime, 4, false);
 				g.PopFont();
 			}
-			// The "new" badge is drawn only on the new-field and bell-field screens.
+			// The "new" badge is drawn only on the field-select and bell-field screens.
 			if (type_ == 26 || type_ == 131)
 			{
 				if (field.IsNew())
@@ -658,7 +658,7 @@ namespace form
 				}
 				while (result.Size() < num && 0 < group.Size())
 				{
-					int index2 = main.Util.Random(group.Size());
+					int index2 = 0;
 					result.AddElement(group.ElementAt(index2));
 					group.RemoveElementAt(index2);
 				}
