@@ -282,7 +282,8 @@ namespace form {
 				}
 			}
 			finally {
-				view_.EndWindow();
+				if (beginWindow)
+					view_.EndWindow();
 			}
 		}
 	}
