@@ -1207,13 +1207,13 @@ namespace form
 					}
 					//
 					ty = 0 ;
-					if(mode_==1 && frame_ >= bwid)
+					if(mode_==1 && frame_ >= bwid && (object)parts[0][i]!=(object)parts[1][i])
 					{
 						// Over frames 14-16 the old part slides down 15 pixels and then stops
 						// being drawn.
 						ty = Graph.Easing(0, 15, bfrm, this.frame_-bwid, -80) ;
 					}
-					if(mode_>=2 || (mode_==1 && frame_ >= bwid+bfrm))
+					if((mode_>=2 || (mode_==1 && frame_ >= bwid+bfrm)) && (object)parts[0][i]!=(object)parts[1][i])
 					{ ty = int.MaxValue ; }
 					//
 					if(ty!=int.MaxValue)
