@@ -17,10 +17,12 @@ namespace form {
             int anchor = 1) {
             bool changeFontFlag = false;
             int size1 = 10;
-            // Each pass replaces the top font with a one-step smaller size, starting at 10; no
-            // lower bound is checked, so text that never fits keeps shrinking past zero.
-            while (g.StringWidth(str) > limitWidth) {
-                g.PopFont();
+            // Each pass replaces the font pushed here with a one-step smaller size, starting at 10;
+            // shrinking stops at size 1, so text that never fits is drawn at the smallest size.
+            while (size1 > 0 && g.StringWidth(str) > limitWidth) {
+                if (changeFontFlag) {
+                    g.PopFont();
+                }
                 g.PushFont(size1);
                 size1--;
                 changeFontFlag = true;
