@@ -1078,7 +1078,7 @@ namespace form
 				{
 					// A challenge stage goes to the waiting room rather than departing straight
 					// away.
-					text5 = (stage_.IsChallenge() ? LT("待合室へ") : LT("出発する"));
+					text5 = ((stage_ != null && stage_.IsChallenge()) ? LT("待合室へ") : LT("出発する"));
 				}
 				else
 				{
