@@ -1609,7 +1609,7 @@ namespace form
 						g.SetColor( AppData.COLOR_SELECT_TEXT );
 					}
 					
-					g.DrawString( LABOMENUTEXT[ id ][ 0 ] , config[2] , top2 , 2 );
+					g.DrawString( id != -1 ? LABOMENUTEXT[ id ][ 0 ] : string.Empty , config[2] , top2 , 2 );
 				}
 
 				if( fwx != int.MaxValue )
