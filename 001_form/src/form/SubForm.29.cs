@@ -233,7 +233,7 @@ namespace form
                 // rows still add to the total.
                 for (int i = 0; i < indexs.Length; i++)
                 {
-                    if (apdat_.airplaneData_[indexs[i]].isAcquire_)
+                    if (indexs[i] != -1 && apdat_.airplaneData_[indexs[i]].isAcquire_)
                         acquire_num++;
                 }
                 apdat_.resCom_.DrawSeb(g, win_x, hy2 - 1, TYPE_ADD_FLOOR, ti);
