@@ -337,7 +337,6 @@ namespace form
 				this.apdat_.resGame_.DrawSebAnchor(g, (float)(x + num2 + 5), (float)y_2, 31, num7 - 1, 1, 0);
 				g.PopMatrix();
 			}
-			g.PopClip();
 		}
 		private void DrawIcon(Graphics g, DataPack data, int x, int y, int anchor = 0, bool level = true, bool quality = true)
 		{
