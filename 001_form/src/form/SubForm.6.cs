@@ -1430,7 +1430,7 @@ namespace form
                                 }
                                 else
                                 {
-                                    if (state[0] == 2 && state[1] == 2)
+                                    if (state[0] == 4 && state[1] == 2)
                                     {
                                         if (state[7] == 0)
                                         {
