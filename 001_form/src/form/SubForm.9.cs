@@ -41,7 +41,7 @@ namespace form {
                 // than the cache, or when the scroll position has drifted more than 10 unscaled
                 // units from where the cache was drawn; smaller scrolls reuse the cache by
                 // shifting the source rectangle.
-                if (hangarImage_ == null || hangaWidth_ < width || hangarHeight_ < height || System.Math.Abs(hangarPos_ - c) > 10) {
+                if (hangarImage_ == null || hangaWidth_ < width || hangarHeight_ < height || System.Math.Abs(hangarPos_ - 10 - c) > 10) {
                     // A disposed image must not stay referenced, so the field is cleared before a
                     // new one is created.
                     if (hangarImage_ != null) hangarImage_.Dispose();
