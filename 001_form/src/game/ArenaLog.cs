@@ -130,7 +130,7 @@ namespace game
 		
 		/// <summary>
 		/// Entry 0 of the split is the team header, so the result has one fewer element than the
-		/// parts. An info string with no "|" gives an empty array, and ret[0] then throws.
+		/// parts. An info string with no "|" gives an empty array.
 		/// </summary>
 		public static Character[] MakeMembers(string info, string teamName, int friendId)
 		{
@@ -148,7 +148,7 @@ namespace game
 
 			// The first member is marked type 3; MakeInfo puts the leader first, so this is the
 			// leader's slot.
-			ret[0].type_=3;
+			if(ret.Length>0) ret[0].type_=3;
 			
 			return ret;
 		}
