@@ -693,6 +693,10 @@ namespace game {
 
 			// データ次第で違う処理をする。
 			deserialize_ = StreamUtil.ReadInt(stream);
+			if ( type_ == TYPE_INTEGER ) {// 整数値は値そのものとして扱う
+				data_ = new JInteger(deserialize_);
+				return;
+			}
 			if ( deserialize_ == -99 ) {// 空データはそのまま
 				return;
 			}
