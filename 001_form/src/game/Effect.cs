@@ -638,7 +638,7 @@ namespace game
 
 						// フレームのスクリプトを探す
 						for(int i = 0; i < effectScript_.Length; i++){
-							if(effectScript_[i][0][0] != frame_) continue;
+							if(effectScript_[i].Length <= 0 || effectScript_[i][0][0] != frame_) continue;
 
 							int type = effectScript_[i][0][1];
 							int id   = effectScript_[i][0][2];
