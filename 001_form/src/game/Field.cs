@@ -823,7 +823,9 @@ namespace game
 				int[] cell = GetCellLocation(x , y);
 
 				if (mapchips_ == null || cell == null
-					|| mapchips_[cell[1]] == null) return null;
+					|| cell[1] < 0 || mapchips_.Length <= cell[1]
+					|| mapchips_[cell[1]] == null
+					|| cell[0] < 0 || mapchips_[cell[1]].Length <= cell[0]) return null;
 				
 				return mapchips_[cell[1]][cell[0]];
 			}
@@ -1195,6 +1197,7 @@ namespace game
 						    num--;
 						    distAreaNum++;
 						}
+						rare1Spawn.RemoveAllElements();
 						// 選択できる敵がいなかったらここで中断
 						if (ratioSum <= 0)
 						{
