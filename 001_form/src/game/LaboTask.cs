@@ -222,7 +222,7 @@ namespace game
 					// total to the full total. Example: steps totalling 5h with 2 medals give
 					// 3h/5h, so each step's time is multiplied by 60/100. The division fails if
 					// the full total is zero.
-					long per = (int)(rec * 100 / def);
+					long per = (def > 0) ? (int)(rec * 100 / def) : 100;
 					timeMag = per;
 				}
 				int sy = 0;
@@ -403,7 +403,7 @@ namespace game
 				{
 					workData_.RemoveAllElements();
 				}
-				for (int e = 0; e < workData_.Size(); e++)
+				for (int e = 0; start_ && e < workData_.Size(); e++)
 				{
 					DataPack data = (DataPack)workData_.ElementAt(e);
 					// Entries flagged with opt_[0] == 1 were never taken from stock in Start, so
@@ -451,7 +451,7 @@ namespace game
 					parts.CheckAndResetAttribute();
 					parts.CheckAndResetSe();
 				}
-				if (type_ == TYPE_TECHNOLOGY)
+				if (type_ == TYPE_TECHNOLOGY && start_)
 				{
 					TechnologyData tech = this.target_.GetTechnology();
 					if (tech != null)
