@@ -284,7 +284,7 @@ namespace game.field {
 			FieldUnit leader = group_.GetLeader() ;
 			// Matching creature data also counts as leader, so copies of the leader creature
 			// report true.
-			if ( leader == this || ( leader != null && leader.fighter_.creature_ == fighter_.creature_ ) ) {
+			if ( leader == this || ( leader != null && leader.fighter_.creature_ != null && leader.fighter_.creature_ == fighter_.creature_ ) ) {
 				return true ;
 			}
 			return false ;
