@@ -223,7 +223,7 @@ namespace game.field
             for (int n = 0; n < units_.Size(); n++)
             {
                 FieldUnit unit = (FieldUnit)units_.ElementAt(n);
-                unit.view_ = null;
+                if (unit.view_ == this) unit.view_ = null;
             }
 
             units_.RemoveAllElements();
