@@ -610,6 +610,12 @@ namespace main
 			Character oldPilot = null;
 			Airplane oldPlane = null;
 
+			for (int n = 0; airplane != null && n < members_.Size(); n++)
+			{
+				Character c = (Character)members_.ElementAt(n);
+				if (c != pilot && c.plane_ == airplane) oldPilot = c;
+			}
+
 			if(pilot != null) oldPlane = pilot.plane_;
 
 			if(pilot != null) pilot.plane_ = airplane;
