@@ -93,13 +93,13 @@ namespace main
             }
             // Second pass snaps to the quarter-day start, so 13:30 becomes 12; -6 passes through
             // to the day roll-back below.
-            if (h < 6) {
-                h = 0;
+            if (h < 0) {
+                h = -6;
             }
-            else if (h < 12) {
+            else if (c.Get(JCalendar.HOUR_OF_DAY) < 12) {
                 h = 6;
             }
-            else if (h < 18) {
+            else if (c.Get(JCalendar.HOUR_OF_DAY) < 18) {
                 h = 12;
             }
             else {
