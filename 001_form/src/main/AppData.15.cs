@@ -1209,7 +1209,7 @@ namespace main
 		{
 			if ( randomId == -12 )
 			{
-				int randomValue = Util.Random( 100 );
+				int randomValue = Util.Random( 110 );
 				int offset = 0;
 				//37.2.1で、新ランダム
 				if ( randomValue < ( offset += 60 ) )
