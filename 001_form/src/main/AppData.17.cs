@@ -102,6 +102,9 @@ namespace main
 				name = (string)save_.strs[0];
 			}
 			for (int i = 0; i < wappenData_.Length; i++) {
+				if (wappenData_[i] == null) {
+					continue;
+				}
 				name = name.Replace(wappenData_[i].GetPhotoGraphCode(), string.Empty);
 			}
 			for (int i = wappenData_.Length - 1; i >= 0; i--) {
