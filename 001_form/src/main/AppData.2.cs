@@ -757,6 +757,9 @@ namespace main
 		public void DrawSebU(Graphics g, int x, int y, Seb seb, Image[] imgs, int frame, int ucnt)
 		{
 			foreach(int[] sprite in seb.GetSprites(frame)){
+				if(sprite[1] < 0){
+					continue;
+				}
 				Image img = imgs[sprite[1]];
 				// The source is shifted right by ucnt cells. If that cell would reach the image's
 				// right edge, the base cell is used instead, so an out-of-range ucnt falls back to
@@ -845,6 +848,9 @@ namespace main
 		public void DrawSebV(Graphics g, int x, int y, Seb seb, Image[] imgs, int frame, int vcnt)
 		{
 			foreach(int[] sprite in seb.GetSprites(frame)){
+				if(sprite[1] < 0){
+					continue;
+				}
 				Image img = imgs[sprite[1]];
 				// This is the vertical counterpart: the source moves down vcnt cells, and it falls
 				// back to the base cell when the next cell would pass the image's bottom edge.
