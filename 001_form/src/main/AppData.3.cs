@@ -831,7 +831,7 @@ namespace main
 		public void DrawPopupMessage(Graphics g, int id, string text, int bottom)
 		{
 			int top = bottom - 21;
-			resGame_.seb[75].DrawFrame(g, 0f, (float)top, resCom_.img, id, -1);
+			resGame_.seb[75].DrawFrame(g, 0f, (float)top, resGame_.img, id, -1);
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
 			g.DrawString2(text, 6f, (float)(top + 6));
 		}
