@@ -735,11 +735,11 @@ namespace main {
             // The preview of value plus add is drawn first, pulsing in alpha over a 14-frame
             // cycle. The current value is then drawn over it.
             if (add > 0L) {
-                w = ClampMax((int)((value + add) * w / max), w);
-                if (w > 0) {
+                int aw = ClampMax((int)((value + add) * w / max), w);
+                if (aw > 0) {
                     int alpha = Util.Easing2(255, 55, 14, (int)(FormManager.GetInstance().loopCounter_ % 14), 0);
                     g.SetRenderMode(1, alpha, 255 - alpha);
-                    DrawSeb(g, x + 2, y + 1, resCom_.seb[8], resCom_.img, 5, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, w, -1);
+                    DrawSeb(g, x + 2, y + 1, resCom_.seb[8], resCom_.img, 5, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, aw, -1);
                     g.SetRenderMode();
                 }
 
