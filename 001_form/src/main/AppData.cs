@@ -807,7 +807,7 @@ namespace main
                     for (int n = 0; n < this.areaData_.Length; n++)
                     {
                         AreaData areaData = this.areaData_[n];
-                        if (areaData != null && areaData.state_ == 0)
+                        if (areaData != null)
                         {
                             if (areaData.state_ != 0)
                             {
