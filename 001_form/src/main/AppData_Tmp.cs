@@ -601,7 +601,8 @@ namespace main
                         int img = sprites[j][1];
                         if (0 <= img && img < creatureImageFiles_.Length
                                 && creatureImageFiles_[img] != null
-                                && creatureImages_[img] == null)
+                                && creatureImages_[img] == null
+                                && !unloadImgs.Contains(img))
                         {
                             unloadImgs.Add(img);
                         }
@@ -665,7 +666,8 @@ namespace main
                         int img = sprites[k][1];
                         if (0 <= img && img < stageImageFiles_.Length
                                 && stageImageFiles_[img] != null
-                                && resStage_.img[img] == null)
+                                && resStage_.img[img] == null
+                                && !unloadStageImgs.Contains(img))
                         {
                             unloadStageImgs.Add(img);
                         }
@@ -984,6 +986,7 @@ namespace main
             if (g.CheckLocalMatrix())
             {
                 g.PushMatrix(bririlin.unity.ui.Matrix.Translate(imgX, imgY));
+                imgX = imgY = 0;
             }
             else
             {
