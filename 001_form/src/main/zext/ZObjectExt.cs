@@ -69,7 +69,7 @@ namespace main.zext
 			ZObjectExt.init_tmp1[1] = y1;
 			ZObjectExt.init_tmp1[2] = x2;
 			ZObjectExt.init_tmp1[3] = y2;
-			this.Init(x, y, ZObjectExt.init_tmp1, objectId, 4);
+			this.Init(x, y, ZObjectExt.init_tmp1, 4, objectId);
 		}
 		public void Init(int x, int y, int ax1, int ay1, int ax2, int ay2, int bx1, int by1, int bx2, int by2, int objectId)
 		{
@@ -81,7 +81,7 @@ namespace main.zext
 			ZObjectExt.init_tmp2[5] = by1;
 			ZObjectExt.init_tmp2[6] = bx2;
 			ZObjectExt.init_tmp2[7] = by2;
-			this.Init(x, y, ZObjectExt.init_tmp2, objectId, 8);
+			this.Init(x, y, ZObjectExt.init_tmp2, 8, objectId);
 		}
 		public void Init(int x, int y, int[] lines, int objectId)
 		{
