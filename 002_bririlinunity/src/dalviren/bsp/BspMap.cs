@@ -243,18 +243,18 @@ namespace dalviren.bsp
 
 		BspRange GetBspPoints(Rect rect) {
 
-			int x1 = (int)rect.x;
-			int y1 = (int)rect.y;
+			int x1 = Mathf.FloorToInt(rect.x);
+			int y1 = Mathf.FloorToInt(rect.y);
 			// The minus 1 makes the right edge inclusive; a rect at x 0 with width 32 and cell
 			// width 32 covers only cell 0.
-			int x2 = (int)(rect.x + rect.width - 1);
-			int y2 = (int)(rect.y + rect.height - 1);
+			int x2 = Mathf.FloorToInt(rect.x + rect.width - 1);
+			int y2 = Mathf.FloorToInt(rect.y + rect.height - 1);
 
 			// Rounds negatives downward; with a cell width of 32, x = -5 gives cell -1, not 0.
-			x1 = x1 >= 0 ? x1 / bspWidth_ : -(-x1 / bspWidth_) - 1;
-			y1 = y1 >= 0 ? y1 / bspHeight_ : -(-y1 / bspHeight_) - 1;
-			x2 = x2 >= 0 ? x2 / bspWidth_ : -(-x2 / bspWidth_) - 1;
-			y2 = y2 >= 0 ? y2 / bspHeight_ : -(-y2 / bspHeight_) - 1;
+			x1 = x1 >= 0 ? x1 / bspWidth_ : -((-x1 - 1) / bspWidth_) - 1;
+			y1 = y1 >= 0 ? y1 / bspHeight_ : -((-y1 - 1) / bspHeight_) - 1;
+			x2 = x2 >= 0 ? x2 / bspWidth_ : -((-x2 - 1) / bspWidth_) - 1;
+			y2 = y2 >= 0 ? y2 / bspHeight_ : -((-y2 - 1) / bspHeight_) - 1;
 			return new BspRange(x1, y1, x2, y2);
 		}
 
