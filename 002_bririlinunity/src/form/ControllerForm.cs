@@ -152,6 +152,7 @@ namespace bririlin.unity.form
 		public override bool Finish()
 		{
 			base.Finish();
+			disp = false;
 			return true;
 		}
 
