@@ -38,10 +38,13 @@ namespace bririlin.unity.form {
 			ui.IApplication.GetCurrentApp().GetFormManager().Push(new DialogForm(type, title, message, cmds));
 		}
 		public static bool IsEnd() {
-			// Reports finished as soon as the top form is no longer a dialog (id 203), which also
-			// holds if another form was pushed over it.
-			if (ui.IApplication.GetCurrentApp().GetFormManager().GetTopForm().id_ != 203) return true;
-			return false;
+			// Reports finished once no dialog (id 203) is left on the stack, so a form pushed over
+			// an open dialog does not count as finished.
+			var manager = ui.IApplication.GetCurrentApp().GetFormManager();
+			for(var i = 0; i < manager.GetFormsNum(); i++) {
+				if (manager.GetForm(i).id_ == 203) return false;
+			}
+			return true;
 		}
 		public static int GetResult() {
 			return dialogResult_;
@@ -62,9 +65,10 @@ namespace bririlin.unity.form {
 				} else {
 					buttonTexts_ = StringUtil.Split(cmds, ",");
 				}
-				// Types 0 to 2 always map only index 0 to a result; a custom cmds list with more
-				// than one label would index past this array on confirm.
-				buttonResults_ = new int[]{1};
+				// Types 0 to 2 have a single result, 1, which every label returns.
+				buttonResults_ = new int[buttonTexts_.Length];
+				for(var i = 0; i < buttonResults_.Length; i++)
+					buttonResults_[i] = 1;
 				break;
 			case 3:
 				if(cmds == null) {
