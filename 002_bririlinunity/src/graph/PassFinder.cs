@@ -19,8 +19,8 @@ namespace bririlin.unity.graph
         const int ONE_STEP_COST = 10;
 
         /// <summary>
-        /// Fixed ring of 256 slots; the search never grows it, so more than 256 queued nodes at
-        /// once overwrite entries.
+        /// Ring of at least 256 slots; each search grows it to hold every cell of the map, so
+        /// queued nodes never overwrite entries.
         /// </summary>
         PassNode[] routeQueue_ = new PassNode[256];
         int routeQueueIndex_;
@@ -113,6 +113,10 @@ namespace bririlin.unity.graph
 
             route_[start.Yi][start.Xi].Cost = 0;
             route_[start.Yi][start.Xi].Hcost = 0;
+            if (routeQueue_.Length < width * height + 1)
+            {
+                routeQueue_ = new PassNode[width * height + 1];
+            }
             routeQueueIndex_ = 0;
             routeQueue_[routeQueueIndex_] = route_[start.Yi][start.Xi];
             routeQueueSize_ = 1;
