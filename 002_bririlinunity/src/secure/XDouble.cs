@@ -120,7 +120,7 @@ namespace bririlin.unity.secure {
 					// A mismatch means value_ or original_ changed outside the setter. original_
 					// is then resynchronised, so one edit raises the counter only once rather than
 					// on every read.
-					if(tmp.Value != original_.Value){
+					if(tmp.Bits != original_.Bits){
 						XConfig.hacking_ ++;
 						original_.Value = tmp.Value;
 					}
