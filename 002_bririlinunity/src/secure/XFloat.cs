@@ -100,9 +100,9 @@ namespace bririlin.unity.secure {
 					tmp.Bits = ~(value_.Bits | ~bitmask_) | value_.Bits & ~bitmask_;
 					// A difference from the plain copy counts as one tampering event. original_ is
 					// then realigned so the same edit is not counted again.
-					if(tmp.Value != original_.Value){
+					if(tmp.Bits != original_.Bits){
 						XConfig.hacking_ ++;
-						original_.Value = tmp.Value;
+						original_.Bits = tmp.Bits;
 					}
 					return tmp.Value;
 				}
