@@ -547,15 +547,15 @@ namespace bririlin.unity.surface
 			
 			// 重なりの順番に依らないように開始時にグラフィック情報を走査しリストから削除する
 			for (int j = 0; j < 2; ++j) {
-				// Each point in startTouchList_ and lastTouchList_ is kept only while some
-				// registered component's key is found in that same list. Otherwise a CANCEL event
+				// Each point in startTouchList_ and lastTouchList_ is kept only while its key
+				// matches some registered component's key. Otherwise a CANCEL event
 				// is queued for its component and the point is dropped. This happens before
 				// sorting, so the result does not depend on overlap order.
 				Vector<TouchPoint> touchList = (j == 0 ? startTouchList_ : lastTouchList_);
 				for (int i = touchList.Size() - 1; i >= 0; i--) {
 					bool isContinue = true;
 					for (int k = 0; k < components_.Size(); k++) {
-						if (CheckTouchKey(touchList, components_.ElementAt(k).GetKey())) {
+						if (touchList.ElementAt(i).key == components_.ElementAt(k).GetKey()) {
 							isContinue = false;
 							break;
 						}
