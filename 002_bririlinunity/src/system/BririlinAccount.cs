@@ -111,7 +111,7 @@ namespace bririlin.unity.system {
       };
       yield return app.StartCoroutine(app.DoProcOnSrv(Config.NUMB_SERVER + "getEncKeyOpenSSL.php", args));
       var pkbase = IApplication.GetRetOfSrvProc();
-      if (pkbase == "") {
+      if (string.IsNullOrEmpty(pkbase)) {
         error_ = new System.Exception(Language.LT("サーバーエラーが発生しました。", "En") + StringUtil.Replace("\n(<0>)", ENC_PID_ERR_01));
         IsOpendLoginPage = false;
         yield break;
