@@ -73,12 +73,19 @@ namespace bririlin.unity.task {
         // TaskListに何かデータがあるなら
         while (first_ != null) {
           // タスクに更新処理を行わせる
-          if (!Update(first_)) {
+          var current = first_;
+          if (!Update(current)) {
             // 戻り値がfalseならループブレーク
             break;
           }
           // 更新後のポインタに差し替え
-          first_ = first_.Next;
+          if (first_ == current) {
+            first_ = current.Next;
+          } else {
+            var prev = first_;
+            while (prev != null && prev.Next != current) { prev = prev.Next; }
+            if (prev != null) { prev.Next = current.Next; }
+          }
         }
         // タスク実行終了処理
         OnEndTask();
