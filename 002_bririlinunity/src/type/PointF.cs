@@ -16,7 +16,7 @@ namespace bririlin.unity.type {
 			get {return FastMath.Sqrt(X*X+Y*Y);}
 			// Rescales X and Y to the given length, keeping H; a zero-length point stays at zero,
 			// since Normalize returns it as it is.
-			set {this=Normalize()*value;}
+			set {float h=H; this=Normalize()*value; H=h;}
 		}
 		public float Length2 { get {return X*X+Y*Y;} }
 		private bool empty_;
