@@ -26,7 +26,7 @@ namespace bririlin.unity.ui
         #endregion
 
         // RegistIdで最後に採番した値
-        static int makeId_ = 0;
+        static int makeId_;
 
         /// <summary>
         /// Subclasses call this from their own static fields; numbering is shared across the class
