@@ -97,7 +97,7 @@ namespace bririlin.unity.ui
 				}
 			}
 
-			var result = new WebBox(callback);
+			var result = new WebBox(callback, flag);
 
 			// Old and Gree backends are never fullscreen; only the current plugin keeps the
 			// default of true.
@@ -106,7 +106,7 @@ namespace bririlin.unity.ui
 				result.Fullscreen = false;
 			}
 
-			if (!Config.UNITY_EDITOR && IsGree(flag))
+			if (!Config.UNITY_EDITOR && IsGree(flag) && result.greeGameObject_ == null)
 			{
 				var gameObject = new GameObject(GREE_NAME);
 				var type = Assembly.Load("Assembly-CSharp-firstpass").GetType(GREE_NAME);
