@@ -190,8 +190,10 @@ namespace bririlin.unity.util {
 			for (int i = 0; i < settings_.Count; i++) {
 				Settings s = settings_[i];
 				// Earlier entries get a larger tie-break. With three entries, the bonuses are +3,
-				// +2 and +1.
-				s.priority_ += (settings_.Count - i);
+				// +2 and +1. An unset priority (-1) is kept so defaults can apply.
+				if (s.priority_ != -1) {
+					s.priority_ += (settings_.Count - i);
+				}
 			}
 
 		}
