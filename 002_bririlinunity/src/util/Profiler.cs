@@ -194,6 +194,9 @@ namespace bririlin.unity.util {
 			var record = stacks_.Last();
 			record.timer_.Stop();
 			stacks_.RemoveAt(stacks_.Count-1);
+			if (UnityEngine.Debug.isDebugBuild) {
+				UnityEngine.Profiling.Profiler.EndSample();
+			}
 
 			if (Mode == Modes.Unit || Mode == Modes.Flat) {
 				if (stacks_.Count > 0) {
@@ -211,11 +214,6 @@ namespace bririlin.unity.util {
 		{
 			if (!Enabled) {
 				return;
-			}
-			if (UnityEngine.Debug.isDebugBuild) {
-				// This closes one engine sample per second, not one per BeginSample, so engine
-				// samples are not balanced with the ones opened above.
-				UnityEngine.Profiling.Profiler.EndSample();
 			}
 			var rs = new List<Record>();
 			foreach (var v in records_.Values) {
