@@ -243,6 +243,7 @@ namespace data
             for (int i = 0; i < data.effectScript_.Length; ++i)
             {
                 int[][] script = data.effectScript_[i];
+                if (script.Length <= 0) {continue;}
 
                 // エフェクト再利用の場合は、そのエフェクトの制御数を追加。
                 if (script[SCRELEM_KEYFRAME][SCRELEM_TYPE] == 0) {CalcEventNum(apdat_.effectData_[script[SCRELEM_KEYFRAME][SCRELEM_ID]]);}
