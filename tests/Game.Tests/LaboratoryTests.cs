@@ -9,7 +9,8 @@ namespace Game.Tests
 	/// them), its end reached by the clock's offset that GetTimeMillis adds (save_.lngs[16]), from
 	/// the next day's morning so that no day change comes in between (the move made first): a
 	/// technology's research raises its level (event 205, script 26); an analysed item (謎の部品,
-	/// a material) stays used up after a save and 続きから.
+	/// a material) stays used up after a save and 続きから. A task cancelled or stopped before its
+	/// Start gives back nothing, as nothing was taken.
 	/// </summary>
 	[Collection("Engine")]
 	public class LaboratoryTests
@@ -94,6 +95,29 @@ namespace Game.Tests
 				FloorChainTests.Action(156);
 				Expect(() => Shows("解析可能なｱｲﾃﾑがありません"));
 			});
+		}
+
+		[Fact]
+		public void ATaskEndedBeforeItStartsGivesBackNothing()
+		{
+			main.AppData appData = main.AppData.GetInstance();
+			appData.LoadMasterData();
+			appData.save_ = new bririlin.unity.util.SecureProperty(null, new int[main.AppData.SAVEI_NUM],
+				new long[main.AppData.SAVEL_NUM], new string[main.AppData.SAVES_NUM], new byte[main.AppData.SAVEB_NUM][]);
+			appData.updateStoreEnable_ = false;
+			long iron = appData.GetStockItem(2);
+			game.room.LaboTask task = new game.room.LaboTask();
+
+			// a technology's research (its cost, iron x1, is taken at Start), cancelled first
+			task.Init(game.room.LaboTask.TYPE_TECHNOLOGY, new game.DataPack(appData.technologyData_[0]));
+			task.Cancel();
+			Assert.Equal(iron, appData.GetStockItem(2));
+
+			// a reinforcement with iron as its material (taken from stock at Start), stopped first
+			task.Init(game.room.LaboTask.TYPE_PARTS_REINFORCE, new game.DataPack(new game.Parts(appData.partsData_[1])));
+			task.AddWorkTask(new game.DataPack(appData.GetItem(2, 0)), 0, 0);
+			task.Stop();
+			Assert.Equal(iron, appData.GetStockItem(2));
 		}
 	}
 }
