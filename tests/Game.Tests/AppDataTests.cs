@@ -121,6 +121,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void IntegersInADataPackReadBackAsWritten()
+		{
+			java.io.ByteArrayOutputStream os = new java.io.ByteArrayOutputStream();
+			int[] values = { -1, -10, -99, 23 };
+			foreach (int value in values) {
+				new game.DataPack(value).Serialize(os);
+			}
+			java.io.ByteArrayInputStream stream = new java.io.ByteArrayInputStream(os.ToByteArray());
+			game.DataPack.BeginDeserialize();
+			game.DataPack[] packs = new game.DataPack[values.Length];
+			for (int i = 0; i < packs.Length; i++) {
+				packs[i] = new game.DataPack();
+				packs[i].Deserialize(stream);
+			}
+			game.DataPack.EndDeserialize();
+			for (int i = 0; i < packs.Length; i++) {
+				Assert.Equal(values[i], packs[i].GetInteger()?.IntValue());
+			}
+		}
+
+		[Fact]
 		public void NewGameIsSavedAndLoadedBack()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "appdata-tests-" + Guid.NewGuid().ToString("N"));
