@@ -215,5 +215,44 @@ namespace Game.Tests
 				Assert.NotEqual(0, App().shopGoods_.Size());
 			}
 		}
+
+		// the guest's period starts at 6:00, 12:00 and 18:00, the night from 18:00 to 6:00 is one
+		// period: its start is the 18:00 of the day before when the clock is before 6:00
+		[Fact]
+		public void TheGuestPeriodStartsAtSixNoonAndSixInTheEvening()
+		{
+			long offset = (long)App().save_.lngs[16];
+			try
+			{
+				int[] today = App().GetCalendar(new int[8], main.AppData.GetTimeMillis());
+				long day = App().GetCalendarTime(today[0], today[1], today[2]);
+				long hour = 3600000L;
+				int[][] starts = { new[] { 3, -6 }, new[] { 8, 6 }, new[] { 13, 12 }, new[] { 20, 18 }, new[] { 27, 18 } };
+				foreach (int[] start in starts)
+				{
+					MoveClock(day + start[0] * hour + hour / 2 - main.AppData.GetTimeMillis());
+					Assert.Equal(day + start[1] * hour, App().GetLastGuestCharaTime());
+				}
+			}
+			finally
+			{
+				App().save_.lngs[16] = offset;
+			}
+		}
+
+		// draw -12 (a random item) also hands out points (item 10): the roll covers all 110 of its
+		// weights
+		[Fact]
+		public void TheRandomDrawTwelveHandsOutPoints()
+		{
+			main.Util.Randomize(12);
+			bool points = false;
+			for (int n = 0; n < 200 && !points; n++)
+			{
+				game.DataPack item = App().MakeRandomItem(-12, 1, -1, false, null);
+				points = item != null && item.GetItemData(true) == App().itemData_[10];
+			}
+			Assert.True(points);
+		}
 	}
 }
