@@ -223,11 +223,9 @@ namespace form
 			if (turnObjects_.Size () == 0) {
 				return;
 			}
-			// FirstElement is read on every pass, so at most the head entry is marked as leaving.
-			// If the head is not settled nothing is marked, and the loop only repeats the same
-			// check.
+			// The first settled entry (the one SCR_FOCUS gave the turn) is marked as leaving.
 			for (int i = 0; i < turnObjects_.Size (); i ++) {
-				object[] objArray = (object[]) turnObjects_.FirstElement ();
+				object[] objArray = (object[]) turnObjects_.ElementAt(i);
 				int[] pos = (int[]) objArray [0];
 				if (pos [2] == 0) {
 					pos [2] = 1;
