@@ -564,11 +564,14 @@ namespace bririlin.unity.ui
 			clip_ = MapRect(x, y, w, h);
 		}
 
-		/// <summary>Sets the clip, intersected with the current one when intersect is true.</summary>
-		public void ClipRect(float x, float y, float w, float h, bool intersect)
+		/// <summary>Narrows the clip to the rectangle; with push, the current clip is pushed first, for PopClip.</summary>
+		public void ClipRect(float x, float y, float w, float h, bool push)
 		{
+			if (push) {
+				clipStack_.Push(clip_);
+			}
 			float[] r = MapRect(x, y, w, h);
-			clip_ = (intersect && clip_ != null) ? Intersect(clip_, r) : r;
+			clip_ = clip_ != null ? Intersect(clip_, r) : r;
 		}
 
 		public void ClearClip()
@@ -584,7 +587,6 @@ namespace bririlin.unity.ui
 		/// <summary>Pushes the clip and narrows it to the rectangle.</summary>
 		public void PushClip(float x, float y, float w, float h)
 		{
-			clipStack_.Push(clip_);
 			ClipRect(x, y, w, h, true);
 		}
 
