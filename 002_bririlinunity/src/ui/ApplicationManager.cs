@@ -135,7 +135,7 @@ namespace bririlin.unity.ui
 			Type[] types = asm.GetTypes();
 			foreach (Type type in types)
 			{
-				if (!assemblyData.Types.TryGetValue(type.Name, out var value))
+				if (!assemblyData.Types.TryGetValue(type.Name, out var typeData))
 				{
 					continue;
 				}
@@ -148,13 +148,13 @@ namespace bririlin.unity.ui
 					{
 						continue;
 					}
-					if (value.Fields.TryGetValue(fieldInfo.Name, out var value2))
+					if (typeData.Fields.TryGetValue(fieldInfo.Name, out var fieldValue))
 					{
 						try
 						{
 							// The value is copied again on restore so the snapshot survives
 							// repeated restores.
-							fieldInfo.SetValue(null, CopyValue(value2));
+							fieldInfo.SetValue(null, CopyValue(fieldValue));
 						}
 						catch (Exception t)
 						{
@@ -179,13 +179,13 @@ namespace bririlin.unity.ui
 			if (type.IsArray)
 			{
 				Type elementType = type.GetElementType();
-				Array array = o as Array;
-				Array array2 = Array.CreateInstance(elementType, array.Length);
-				for (int i = 0; i < array.Length; i++)
+				Array source = o as Array;
+				Array copy = Array.CreateInstance(elementType, source.Length);
+				for (int i = 0; i < source.Length; i++)
 				{
-					array2.SetValue(CopyValue(array.GetValue(i)), i);
+					copy.SetValue(CopyValue(source.GetValue(i)), i);
 				}
-				return array2;
+				return copy;
 			}
 			return o;
 		}
@@ -271,16 +271,16 @@ namespace bririlin.unity.ui
 				bootFlag_ = bootFlags;
 				// Offscreen objects are disposed before the switch, so no render target outlives
 				// the module that made it.
-				Offscreen[] array = UnityEngine.Object.FindObjectsOfType<Offscreen>();
-				foreach (Offscreen offscreen in array)
+				Offscreen[] offscreens = UnityEngine.Object.FindObjectsOfType<Offscreen>();
+				foreach (Offscreen offscreen in offscreens)
 				{
 					offscreen.Dispose();
 					UnityEngine.Object.Destroy(offscreen);
 				}
-				GameObject gameObject2 = GameObject.Find("Offscreen(Clone)");
-				if (gameObject2 != null)
+				GameObject offscreenObject = GameObject.Find("Offscreen(Clone)");
+				if (offscreenObject != null)
 				{
-					UnityEngine.Object.Destroy(gameObject2);
+					UnityEngine.Object.Destroy(offscreenObject);
 				}
 				if (assemblyName == null || assemblyName.Length <= 0)
 				{
@@ -343,7 +343,7 @@ namespace bririlin.unity.ui
 				IContainerPlugin containerPlugin = BeginContainerPlugin(assemblyName);
 				if (containerPlugin == null)
 				{
-					return (Dictionary<string, object>)null;
+					return null;
 				}
 				try
 				{
@@ -362,9 +362,9 @@ namespace bririlin.unity.ui
 			{
 				if (BeginContainerPlugin(assemblyName) == null)
 				{
-					return (byte[])null;
+					return null;
 				}
-				RecordStore recordStore2 = null;
+				RecordStore recordStore = null;
 				try
 				{
 					using ByteArrayOutputStream byteArrayOutputStream = new ByteArrayOutputStream();
@@ -373,18 +373,18 @@ namespace bririlin.unity.ui
 					{
 						authmode = (byte[])encryptionKeyTable_[assemblyName];
 					}
-					recordStore2 = RecordStore.OpenRecordStore(0, assemblyName, authmode);
-					int numRecords = recordStore2.GetNumRecords();
+					recordStore = RecordStore.OpenRecordStore(0, assemblyName, authmode);
+					int numRecords = recordStore.GetNumRecords();
 					// Output layout is a record count followed by each record written through
 					// StreamUtil.Write; WriteSystemRecord reads back the same layout, so the two
 					// must change together.
 					StreamUtil.WriteInt(byteArrayOutputStream, numRecords);
 					for (int i = 0; i < numRecords; i++)
 					{
-						byte[] array = null;
+						byte[] record = null;
 						try
 						{
-							array = recordStore2.ReadRecord(i);
+							record = recordStore.ReadRecord(i);
 						}
 						catch (IllegalFileException)
 						{
@@ -397,7 +397,7 @@ namespace bririlin.unity.ui
 								Encrypter.SetEncryptionKey((byte[])item.Value);
 								try
 								{
-									array = recordStore2.ReadRecord(i);
+									record = recordStore.ReadRecord(i);
 								}
 								catch
 								{
@@ -409,20 +409,20 @@ namespace bririlin.unity.ui
 						}
 						// Covers both a failed retry and a read that returned null. One unreadable
 						// record aborts the whole export rather than writing a gap.
-						if (array == null)
+						if (record == null)
 						{
 							throw new IllegalFileException();
 						}
-						StreamUtil.Write(byteArrayOutputStream, array, true);
+						StreamUtil.Write(byteArrayOutputStream, record, true);
 					}
 					return byteArrayOutputStream.ToByteArray();
 				}
 				finally
 				{
-					if (recordStore2 != null)
+					if (recordStore != null)
 					{
-						recordStore2.CloseRecordStore();
-						recordStore2 = null;
+						recordStore.CloseRecordStore();
+						recordStore = null;
 					}
 					EndAssemblyCall();
 				}
@@ -448,8 +448,8 @@ namespace bririlin.unity.ui
 						{
 							// Record i of the input overwrites slot i. Slots past the count in the
 							// data are not touched.
-							int num = StreamUtil.ReadInt(byteArrayInputStream);
-							for (int i = 0; i < num; i++)
+							int numRecords = StreamUtil.ReadInt(byteArrayInputStream);
+							for (int i = 0; i < numRecords; i++)
 							{
 								recordStore.WriteRecord(i, StreamUtil.Read(byteArrayInputStream, true));
 							}
@@ -532,7 +532,7 @@ namespace bririlin.unity.ui
 			{
 				// The previous root folder and key are saved before func runs and restored in
 				// finally, even if func throws. func runs with the host root folder "".
-				string rOOT_FOLDER = Config.ROOT_FOLDER;
+				string rootFolder = Config.ROOT_FOLDER;
 				Encrypter.BackupKey();
 				try
 				{
@@ -546,7 +546,7 @@ namespace bririlin.unity.ui
 				}
 				finally
 				{
-					Config.ROOT_FOLDER = rOOT_FOLDER;
+					Config.ROOT_FOLDER = rootFolder;
 					RecordStore.Setup();
 					Encrypter.RestoreKey();
 				}
@@ -559,15 +559,15 @@ namespace bririlin.unity.ui
 			// on each call.
 			if (rootPlugin_ == null)
 			{
-				string text = "Assembly-CSharp";
+				string assemblyName = "Assembly-CSharp";
 				Assembly assembly = null;
 				try
 				{
-					assembly = Assembly.Load(text);
+					assembly = Assembly.Load(assemblyName);
 				}
 				catch (Exception e)
 				{
-					Log.Error($"[ApplicationManager.GetRootPlugin] アセンブリ {text} の読み込みに失敗しました。", e);
+					Log.Error($"[ApplicationManager.GetRootPlugin] アセンブリ {assemblyName} の読み込みに失敗しました。", e);
 					return null;
 				}
 				Type type = (from exportedType in assembly.GetExportedTypes()
@@ -575,13 +575,13 @@ namespace bririlin.unity.ui
 							 select exportedType)?.FirstOrDefault();
 				if (type == null)
 				{
-					Log.Info($"[ApplicationManager.GetRootPlugin] {text} に IRootPlugin を実装したクラスが見つかりません。");
+					Log.Info($"[ApplicationManager.GetRootPlugin] {assemblyName} に IRootPlugin を実装したクラスが見つかりません。");
 					return null;
 				}
 				rootPlugin_ = (Activator.CreateInstance(type) as IRootPlugin);
 				if (rootPlugin_ == null)
 				{
-					Log.Info($"[ApplicationManager.GetRootPlugin] {text} のルートプラグインメソッドの呼び出しに失敗しました。\r\n{text} のルートプラグインクラスの生成に失敗しました。");
+					Log.Info($"[ApplicationManager.GetRootPlugin] {assemblyName} のルートプラグインメソッドの呼び出しに失敗しました。\r\n{assemblyName} のルートプラグインクラスの生成に失敗しました。");
 					return null;
 				}
 			}
@@ -592,18 +592,18 @@ namespace bririlin.unity.ui
 		{
 			SoundPlayer.GetInstance().StopAll();
 			// Walked backwards, since Dispose may remove the entry from the All list.
-			for (int num = ResourceManager.All.Count - 1; num >= 0; num--)
+			for (int i = ResourceManager.All.Count - 1; i >= 0; i--)
 			{
-				if (ResourceManager.All[num] != null)
+				if (ResourceManager.All[i] != null)
 				{
-					ResourceManager.All[num].Dispose();
+					ResourceManager.All[i].Dispose();
 				}
 			}
-			for (int num2 = Image.All.Count - 1; num2 >= 0; num2--)
+			for (int i = Image.All.Count - 1; i >= 0; i--)
 			{
-				if (Image.All[num2] != null)
+				if (Image.All[i] != null)
 				{
-					Image.All[num2].Dispose();
+					Image.All[i].Dispose();
 				}
 			}
 		}
