@@ -41,16 +41,16 @@ namespace R.Library
 		public const int SCREEN_CURSOR_FINGER     = 1;
 		public const int SCREEN_CURSOR_KAIROKUN   = 2;
 
-		public static Seb    ButtonLanguage       { get {return resource.seb [0];} }
-		public static Seb    ConnectingBg         { get {return resource.seb [1];} }
-		public static Seb    ConnectingAnim       { get {return resource.seb [2];} }
-		public static Seb    Balloon              { get {return resource.seb [3];} }
-		public static Seb    ButtonCancel         { get {return resource.seb [4];} }
-		public static Seb    Ranking              { get {return resource.seb [5];} }
-		public static Seb    Linked               { get {return resource.seb [6];} }
-		public static Seb    Unlinked             { get {return resource.seb [7];} }
-		public static Seb    SafeareaBg           { get {return resource.seb [8];} }
-		public static Seb    IPhoneX              { get {return resource.seb [9];} }
+		public static Seb    ButtonLanguage       { get {return resource.seb [BUTTON_LANGUAGE];} }
+		public static Seb    ConnectingBg         { get {return resource.seb [CONNECTING_BG];} }
+		public static Seb    ConnectingAnim       { get {return resource.seb [CONNECTING_ANIM];} }
+		public static Seb    Balloon              { get {return resource.seb [BALLOON];} }
+		public static Seb    ButtonCancel         { get {return resource.seb [BUTTON_CANCEL];} }
+		public static Seb    Ranking              { get {return resource.seb [RANKING];} }
+		public static Seb    Linked               { get {return resource.seb [LINKED];} }
+		public static Seb    Unlinked             { get {return resource.seb [UNLINKED];} }
+		public static Seb    SafeareaBg           { get {return resource.seb [SAFEAREA_BG];} }
+		public static Seb    IPhoneX              { get {return resource.seb [IPHONEX];} }
 		public static Seb    ScreenCursor         { get {return resource.seb [SCREEN_CURSOR];} }
 		public static Seb    ButtonMigration      { get {return resource.seb [BUTTON_MIGRATION];} }
 		public static Seb    DataTransfer         { get {return resource.seb [DATA_TRANSFER];} }
@@ -166,15 +166,15 @@ namespace R.Library
             // Touch areas are in screen space, so the graphics origin is added. Starting 10 px up
             // and left and being 20 px larger leaves a 10 px margin on every side.
             bririlin.unity.surface.SurfaceManagerBase.CurrentSurface.AddTouchComponent(touchId
-				, g.GetOriginX() + x - SCREEN_CURSOR
-				, g.GetOriginY() + y - SCREEN_CURSOR
+				, g.GetOriginX() + x - 10
+				, g.GetOriginY() + y - 10
 				, bRect.Width + 20
 				, bRect.Height + 20
 				, 310
-				, bririlin.unity.surface.TouchOption.Create(1024).OnTouchEvent(delegate(bririlin.unity.surface.TouchEvent e) {
+				, bririlin.unity.surface.TouchOption.Create(bririlin.unity.surface.TouchOption.FLAG_SAME_ID).OnTouchEvent(delegate(bririlin.unity.surface.TouchEvent e) {
 					// Only event type 1 opens the browser; other event types are ignored.
 					switch (e.type) {
-						case 1:
+						case bririlin.unity.surface.TouchEvent.TYPE_UP:
 							{
 								Canvas.OpenBrowser("https://policy.example/priv.html?pid=" + Config.PID);
 
@@ -235,14 +235,14 @@ namespace R.Library
 				}
 
                 bririlin.unity.surface.SurfaceManagerBase.CurrentSurface.AddTouchComponent(touchId
-					, g.GetOriginX() + x - SCREEN_CURSOR
-					, g.GetOriginY() + y - SCREEN_CURSOR
+					, g.GetOriginX() + x - 10
+					, g.GetOriginY() + y - 10
 					, bRect.Width + 20
 					, bRect.Height + 20
 					, 561
-					, bririlin.unity.surface.TouchOption.Create(1024).OnTouchEvent(delegate(bririlin.unity.surface.TouchEvent e) {
+					, bririlin.unity.surface.TouchOption.Create(bririlin.unity.surface.TouchOption.FLAG_SAME_ID).OnTouchEvent(delegate(bririlin.unity.surface.TouchEvent e) {
 					switch (e.type) {
-						case 1: {
+						case bririlin.unity.surface.TouchEvent.TYPE_UP: {
                             string url = "http://settlement.example/iphone/settlement/app_gm" + Config.PID + "_settlement.html";
 							Canvas.OpenBrowser(url);
 							break;
@@ -275,7 +275,7 @@ namespace R.Library
 			g.PushMatrix(Matrix.ScaleTemporary(scale, scale, 0, 0));
 			// This advances one step per call, not by time, and wraps at 12. At 30 degrees per
 			// step, that is exactly one turn.
-			autosaveFrame_ = (autosaveFrame_ + 1) % Kairolib.DATA_TRANSFER;
+			autosaveFrame_ = (autosaveFrame_ + 1) % 12;
 			if (bg) {
 				g.SetColor(0, 0, 0, 128);
 				g.FillRect((autosaveX_ - 30) * scale, autosaveY_ * scale, 61, 61);
@@ -284,7 +284,7 @@ namespace R.Library
 			// drawn. The outer scale is popped last.
 			g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f, 0, 0));
 			g.PushMatrix(Matrix.RotateTemporary(autosaveFrame_ * 30 % 360, 0, 0));
-			ConnectingAnim.Draw(g, autosaveX_ * scale, (autosaveY_ + 24 + BUTTONS_SWITCH) * scale);
+			ConnectingAnim.Draw(g, autosaveX_ * scale, (autosaveY_ + 24 + 13) * scale);
 			g.PopMatrix();
 			g.PopMatrix();
 			AutoSave.Draw(g, autosaveX_ * scale, autosaveY_ * scale);
