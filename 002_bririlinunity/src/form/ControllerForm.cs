@@ -106,7 +106,7 @@ namespace bririlin.unity.form
 			float height = 80;
 
 			// 画像
-			Library.Kairolib.ScreenCursor.Draw( g, x, y, 0, 0 );
+			Library.Kairolib.ScreenCursor.Draw( g, x, y, 0, Library.Kairolib.SCREEN_CURSOR_WINDOW );
 
 			// テキスト
 			string t = LT("<btn=10>" +
@@ -119,15 +119,15 @@ namespace bririlin.unity.form
 			);
 
 			int color = Graphics.GetColorOfRGB( 30, 30, 30 );
-			TextLayout.Draw( g, t, x+24, y+16, (float)263, height, color, 6,0 );
+			TextLayout.Draw( g, t, x+24, y+16, 263, height, color, 6,0 );
 
 			// 画像
 			g.PushMatrix( Matrix.ScaleTemporary( 0.5f, 0.5f, 0, 0 ) );
-			Library.Kairolib.ScreenCursor.Draw( g, x+100, y+120, frame_/12, 1 );
+			Library.Kairolib.ScreenCursor.Draw( g, x+100, y+120, frame_/12, Library.Kairolib.SCREEN_CURSOR_FINGER );
 			g.PopMatrix();
 
 			// 画像
-			Library.Kairolib.ScreenCursor.Draw( g, x+151+20, y+102, frame_/12, 2 );
+			Library.Kairolib.ScreenCursor.Draw( g, x+151+20, y+102, frame_/12, Library.Kairolib.SCREEN_CURSOR_KAIROKUN );
 
 
 			// The soft-key touch area is registered again on every draw.
