@@ -42,7 +42,7 @@ namespace bririlin.unity.form {
 			// an open dialog does not count as finished.
 			var manager = ui.IApplication.GetCurrentApp().GetFormManager();
 			for(var i = 0; i < manager.GetFormsNum(); i++) {
-				if (manager.GetForm(i).id_ == 203) return false;
+				if (manager.GetForm(i).id_ == FORMID_DIALOG) return false;
 			}
 			return true;
 		}
@@ -50,14 +50,14 @@ namespace bririlin.unity.form {
 			return dialogResult_;
 		}
 		public DialogForm(int type, string title, string message, string cmds)
-				:base(203){
+				:base(FORMID_DIALOG){
 			// Constructing resets the shared static result to -99, so a value left by an earlier
 			// dialog is not read back as this one's answer.
 			dialogResult_ = result_;
 			title_ = title;
 			message_ = message;
 			switch (type) {
-			case 0:
+			case STYLE_OK:
 			case 1:
 			case 2:
 				if(cmds == null) {
@@ -68,15 +68,15 @@ namespace bririlin.unity.form {
 				// Types 0 to 2 have a single result, 1, which every label returns.
 				buttonResults_ = new int[buttonTexts_.Length];
 				for(var i = 0; i < buttonResults_.Length; i++)
-					buttonResults_[i] = 1;
+					buttonResults_[i] = ui.Dialog.BUTTON_OK;
 				break;
-			case 3:
+			case STYLE_YESNO:
 				if(cmds == null) {
 					buttonTexts_ = new string[]{Language.LT("はい", ""), Language.LT("いいえ", "")};
 				} else {
 					buttonTexts_ = StringUtil.Split(cmds, ",");
 				}
-				buttonResults_ = new int[]{4, 8};
+				buttonResults_ = new int[]{ui.Dialog.BUTTON_YES, ui.Dialog.BUTTON_NO};
 				break;
 			case 4:
 				if(cmds == null) {
@@ -84,12 +84,12 @@ namespace bririlin.unity.form {
 				} else {
 					buttonTexts_ = StringUtil.Split(cmds, ",");
 				}
-				buttonResults_ = new int[]{4, 8, 2};
+				buttonResults_ = new int[]{ui.Dialog.BUTTON_YES, ui.Dialog.BUTTON_NO, ui.Dialog.BUTTON_CANCEL};
 				break;
 			default:
 				if(cmds == null) {
 					buttonTexts_ = new string[]{Language.LT("了解", "")};
-					buttonResults_ = new int[]{1};
+					buttonResults_ = new int[]{ui.Dialog.BUTTON_OK};
 				} else {
 					buttonTexts_ = StringUtil.Split(cmds, ",");
 					// Custom labels on an unknown type return their own zero-based index, e.g.
@@ -134,10 +134,10 @@ namespace bririlin.unity.form {
 			if(1 < n) {
 				// Left/right keys wrap around; adding n before the modulo keeps the index
 				// non-negative when stepping left from 0.
-				if(canvas_.CheckKeyRepeat(65536)) select_ = ((select_ - 1 + n) %n);
-				if(canvas_.CheckKeyRepeat(262144)) select_ = ((select_ + 1 + n) %n);
+				if(canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) select_ = ((select_ - 1 + n) %n);
+				if(canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) select_ = ((select_ + 1 + n) %n);
 			}
-			if(canvas_.CheckKeyPulse(1048576) == true) {
+			if(canvas_.CheckKeyPulse(Canvas.KEY_OK) == true) {
 				result_ = buttonResults_[select_];
 				// 静的の結果にセットする
 				dialogResult_ = result_;
