@@ -11,7 +11,7 @@ namespace bririlin.unity.form {
 		private int frame_;
 
 		public GameoverForm()
-			:base(202){
+			:base(FORMID_GAMEOVER){
 		}
 
 		// Formstatus.AppInit

@@ -17,10 +17,10 @@ namespace bririlin.unity.form {
 		private string[] results_;
 
 		private LanguageSelectForm()
-			:base(201){
+			:base(FORMID_LANGUAGESELECT){
 		}
 		public LanguageSelectForm(string[] languages, int index, string customPackLocation)
-			:base(201){
+			:base(FORMID_LANGUAGESELECT){
 			langs_ = languages;
 			index_ = index;
 			location_ = customPackLocation;
@@ -41,14 +41,14 @@ namespace bririlin.unity.form {
 			base.Update();
 			frame_ = (frame_ + 1) % FRAME_MAX;
 			// ボタンのアップデート
-			if(canvas_.CheckKeyRepeat(131072)) {
+			if(canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
 				// Up/down wrap around the list; an empty languages array makes this modulo throw.
 				select_ = ((select_ - 1 + langs_.Length) %langs_.Length);
 			}
-			if(canvas_.CheckKeyRepeat(524288)) {
+			if(canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
 				select_ = ((select_ + 1 + langs_.Length) %langs_.Length);
 			}
-			if(canvas_.CheckKeyPulse(1048576) == true) {
+			if(canvas_.CheckKeyPulse(Canvas.KEY_OK) == true) {
 				results_[0] = select_+"";
 				return Pop();
 			}
