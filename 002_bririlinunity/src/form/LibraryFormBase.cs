@@ -76,10 +76,10 @@ namespace bririlin.unity.form {
 			var r = canvas_.GetSoftLabelR();
 			// && binds tighter than ||, so a pulse of the extra key returns true regardless of
 			// which label is shown.
-			if(l != null &&  l.Equals(softlabel) && canvas_.CheckKeyPulse(2097152) || canvas_.CheckKeyPulse(key)) {
+			if(l != null &&  l.Equals(softlabel) && canvas_.CheckKeyPulse((int)Keys.Soft1) || canvas_.CheckKeyPulse(key)) {
 				return true;
 			}
-			if(r != null &&  r.Equals(softlabel) && canvas_.CheckKeyPulse(4194304) || canvas_.CheckKeyPulse(key)) {
+			if(r != null &&  r.Equals(softlabel) && canvas_.CheckKeyPulse((int)Keys.Soft2) || canvas_.CheckKeyPulse(key)) {
 				return true;
 			}
 			return false;
@@ -207,11 +207,11 @@ namespace bririlin.unity.form {
 			switch(type) {
 			// Types 1 and 2 both store the touched value; only type 1 also simulates a key click,
 			// by default key 1048576, the confirm key the dialogs check.
-			case 1:
-			case 2:
+			case TouchEvent.TYPE_UP:
+			case TouchEvent.TYPE_ENTER:
 				Set(v, e.component);
-				if(type == 1)
-					canvas_.KeyClick(GetKey(e.component, 1048576));
+				if(type == TouchEvent.TYPE_UP)
+					canvas_.KeyClick(GetKey(e.component, Canvas.KEY_OK));
 				break;
 			}
 		}
