@@ -349,9 +349,9 @@ public class FormBase : TouchValueAccessor, IComponentContainer
 	{
 		// Only modes 1, 2 and 3 count as alive. The field starts at 0, so a new form is not alive
 		// until its mode is set.
-		return (this.formProcMode_ == 3)
-				|| (this.formProcMode_ == 1)
-				|| (this.formProcMode_ == 2);
+		return (this.formProcMode_ == SUSPEND)
+				|| (this.formProcMode_ == INIT)
+				|| (this.formProcMode_ == RUN);
 	}
 
 	/// <summary>
