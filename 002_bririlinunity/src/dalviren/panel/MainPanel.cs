@@ -136,7 +136,7 @@ namespace dalviren.panel
 
 		public override void ComponentAction(bririlin.unity.panel.Component c, int type, int param) {
 			int err = 0;
-			if (type == 1) {
+			if (type == BUTTON_PRESSED) {
 				if (c == btn) {
 					// 値取得
 					// 改行を消す
@@ -147,10 +147,10 @@ namespace dalviren.panel
 					}
 
 					err = 0;
-					// jaflg is true when the language is not Japanese. In that case the limit is
-					// pixel width; otherwise it is character count.
-					bool jaflg = !Language.Japanese();
-					if (jaflg) {
+					// When the language is not Japanese the limit is pixel width; otherwise it is
+					// character count.
+					bool notJapanese = !Language.Japanese();
+					if (notJapanese) {
 						if (GetStringWidth(str) > maxWidth_) {
 							// 幅を超えていたら
 							err = 1;
@@ -205,23 +205,23 @@ namespace dalviren.panel
 						end_ = true;
 					} else if (err == 1) {
 						// 文字数が多すぎ
-						int count2 = maxLength_;
+						int limit = maxLength_;
 						if (Language.Japanese()) {
 							// 全角なので
-							count2 /= 2;
+							limit /= 2;
 						}
 						string res = "全角<0>文字以内にして下さい";
 						if (inputMode_ != 2) {
 							// 数値と日本語では全角では無い上に名前では無いのでこっち
 							res = "<0>文字以内にして下さい";
-							count2 = maxLength_;
+							limit = maxLength_;
 						}
 						// 英語なら上書き
-						if (jaflg) {
+						if (notJapanese) {
 							res = "内容を短くして下さい";
 						}
-						Dialog dialog = new Dialog(1, "ﾒｯｾｰｼﾞ");
-						dialog.SetText(StringUtil.Replace(Language.TranslateText(res, true), JString.ValueOf(count2)));
+						Dialog dialog = new Dialog(Dialog.TYPE_WARNING, "ﾒｯｾｰｼﾞ");
+						dialog.SetText(StringUtil.Replace(Language.TranslateText(res, true), JString.ValueOf(limit)));
 						// With GUI dialogs, the panel restarts from the dialog callback and
 						// returns early. Otherwise it falls through to the ReStart at the end.
 						if (Config.GUI_DIALOG) {
@@ -234,15 +234,15 @@ namespace dalviren.panel
 						}
 					} else if (err == 2) {
 						// 使っちゃいけない文字
-						Dialog dialog = new Dialog(1, "ﾒｯｾｰｼﾞ");
-						string sss = "";
+						Dialog dialog = new Dialog(Dialog.TYPE_WARNING, "ﾒｯｾｰｼﾞ");
+						string prohibited = "";
 						for (int i = 0; i < prohibition_.Length; i++) {
-							if (StringEx.Length(sss) > 0) {
-								sss += " ";
+							if (StringEx.Length(prohibited) > 0) {
+								prohibited += " ";
 							}
-							sss += prohibition_[i];
+							prohibited += prohibition_[i];
 						}
-						dialog.SetText(StringUtil.Replace(Language.TranslateText("システムの都合上 <0> は使えません", true), sss));
+						dialog.SetText(StringUtil.Replace(Language.TranslateText("システムの都合上 <0> は使えません", true), prohibited));
 						if (Config.GUI_DIALOG) {
 							dialog.Show(delegate(int result) {
 								ReStart();
@@ -253,7 +253,7 @@ namespace dalviren.panel
 						}
 					} else if (err == 3) {
 						// 空だよ
-						Dialog dialog = new Dialog(1, "ﾒｯｾｰｼﾞ");
+						Dialog dialog = new Dialog(Dialog.TYPE_WARNING, "ﾒｯｾｰｼﾞ");
 						dialog.SetText(StringUtil.Replace(Language.TranslateText("<0>を入力して下さい", true), itemName_));
 						if (Config.GUI_DIALOG) {
 							dialog.Show(delegate(int result) {
@@ -265,7 +265,7 @@ namespace dalviren.panel
 						}
 					} else if (err == 4) {
 						// 使っちゃいけない文字
-						Dialog dialog = new Dialog(1, "ﾒｯｾｰｼﾞ");
+						Dialog dialog = new Dialog(Dialog.TYPE_WARNING, "ﾒｯｾｰｼﾞ");
 						dialog.SetText(StringUtil.Replace(Language.TranslateText("システムの都合上 <0> は使えません", true), "';"));
 						if (Config.GUI_DIALOG) {
 							dialog.Show(delegate(int result) {
@@ -307,7 +307,7 @@ namespace dalviren.panel
 				prohibition_ = new char[] { };
 			} else {
 				prohibition_ = new char[words.Length];
-				JSystem.Arraycopy((object)words, 0, (object)prohibition_, 0, words.Length);
+				JSystem.Arraycopy(words, 0, prohibition_, 0, words.Length);
 			}
 		}
 
