@@ -81,10 +81,10 @@ public abstract class FepPanel {
 		}
 	}
 	
-	[System.Obsolete("dalviren.paenl.MainPanel.Show()を使用してください")]
+	[System.Obsolete("dalviren.panel.MainPanel.Show()を使用してください")]
 	public void Show () {
 		if (Config.PRINT) {
-			Log.Info("入力パネルはiPhone対応に向けて処理をブロックさせず、dalviren.paenl.MainPanel.Show() の第二引数にイベントハンドラを指定する方式に書き換えてください。", null);
+			Log.Info("入力パネルはiPhone対応に向けて処理をブロックさせず、dalviren.panel.MainPanel.Show() の第二引数にイベントハンドラを指定する方式に書き換えてください。", null);
 		}
 		// This call blocks until the panel closes. Start and Update give the same result without
 		// blocking.
@@ -101,9 +101,9 @@ public abstract class FepPanel {
 		// A non-null first entry means the first button ended the panel; otherwise the second
 		// button is reported. The second entry is the entered text.
 		if (ret[0] != null) {
-			ComponentAction(this.btn1_, 1, 0);
+			ComponentAction(this.btn1_, BUTTON_PRESSED, 0);
 		} else {
-			ComponentAction(this.btn2_, 1, 0);
+			ComponentAction(this.btn2_, BUTTON_PRESSED, 0);
 		}
 	}
 
@@ -150,9 +150,9 @@ public abstract class FepPanel {
 		string[] ret = BririlinPlugin.GetFepPanelResult();
 		this.text_.text_ = ret[1];
 		if (ret[0] != null) {
-			ComponentAction(this.btn1_, 1, 0);
+			ComponentAction(this.btn1_, BUTTON_PRESSED, 0);
 		} else {
-			ComponentAction(this.btn2_, 1, 0);
+			ComponentAction(this.btn2_, BUTTON_PRESSED, 0);
 		}
 		return true;
 	}
