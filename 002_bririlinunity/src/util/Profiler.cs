@@ -368,8 +368,8 @@ namespace bririlin.unity.util {
 		/// <param name="height">描画可能領域の縦幅。</param>
 		internal static void Draw(bririlin.unity.ui.Graphics g, int x, int y, int width, int height)
 		{
-			var c = Enabled ? (int)bririlin.unity.ui.Graphics.GetColorOfRGB(255, 255, 255) :
-				(int)bririlin.unity.ui.Graphics.GetColorOfRGB(230, 230, 230);
+			var c = Enabled ? bririlin.unity.ui.Graphics.GetColorOfRGB(255, 255, 255) :
+				bririlin.unity.ui.Graphics.GetColorOfRGB(230, 230, 230);
 			var enabled = enabled_;
 			// Measurement is turned off while drawing, so the overlay's own drawing is not
 			// profiled. It is restored at the end.
@@ -392,8 +392,8 @@ namespace bririlin.unity.util {
 			g.FillRect(x, y, width, height);
 			g.PushFont(fontSize);
 			int s = 0;
-			foreach(string[] idtl in Logs) {
-				int ww = g.StringWidth(idtl[1]);
+			foreach(string[] row in Logs) {
+				int ww = g.StringWidth(row[1]);
 				if(ww > s) {
 					s = ww;
 				}
