@@ -125,7 +125,6 @@ namespace bririlin.unity.system {
     }
 
     internal static void Resume() {
-      var app = IApplication.GetCurrentApp();
       UpdateUserObjectId();
     }
   }
