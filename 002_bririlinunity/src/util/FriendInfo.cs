@@ -11,7 +11,7 @@ namespace bririlin.unity.util {
 		public int FriendId;
 		// -1 until the server has told it
 		public int Rank = -1;
-		public long Playoint;
+		public long PlayPoint;
 		public int Stage = -1;
 		public long Timestamp;
 		public Character Leader;

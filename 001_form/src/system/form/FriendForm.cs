@@ -1660,7 +1660,7 @@ namespace system.form
 							if (friendInfo != null)
 							{
 								g.SetColor(30, 30, 30);
-								g.DrawString(Comma(friendInfo.Playoint) + "pt", xx3, mid + 2, 4);
+								g.DrawString(Comma(friendInfo.PlayPoint) + "pt", xx3, mid + 2, 4);
 							}
 						}
 						else
@@ -2981,7 +2981,7 @@ namespace system.form
 						friendInfoList_.Add(friendInfo);
 					}
 					friendInfo.Rank = record.GetInteger("rank");
-					friendInfo.Playoint = record.GetValue("playpoint");
+					friendInfo.PlayPoint = record.GetValue("playpoint");
 					friendInfo.Stage = record.GetInteger("advstg");
 					friendInfo.Timestamp = time;
 					string[] ary = info.Split(new char[] {'|'});
@@ -3102,7 +3102,7 @@ namespace system.form
 				friendInfoList_.Add(friendInfo);
 			}
 			friendInfo.Rank = record.GetInteger("rank");
-			friendInfo.Playoint = record.GetValue("playpoint");
+			friendInfo.PlayPoint = record.GetValue("playpoint");
 			friendInfo.Stage = record.GetInteger("advstg");
 			friendInfo.Timestamp = time;
 			string[] ary = info.Split(new char[] {'|'});
