@@ -6,7 +6,7 @@ using static Game.Tests.Play;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Faults met walking issue 18's jobs from a new game through the host.
+	/// Faults met walking the game's jobs from a new game through the host.
 	/// </summary>
 	[Collection("Engine")]
 	public class WalkTests : IClassFixture<LoadTests.Game>

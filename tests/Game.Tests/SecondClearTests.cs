@@ -12,7 +12,7 @@ namespace Game.Tests
 	/// (event 703): the medal shop and its offers, the arena and its ranking.
 	/// </summary>
 	[Collection("Engine")]
-	public class Chain2Tests
+	public class SecondClearTests
 	{
 		[Fact]
 		public void SecondClearRegistersTheTeamAndRankTwoOpensTheMedalShopAndTheArena()

@@ -11,7 +11,7 @@ namespace Game.Tests
 	/// licence it opens, the leader's skills.
 	/// </summary>
 	[Collection("Engine")]
-	public class Chain4Tests
+	public class HiringTests
 	{
 		private static bool TopIs(int type)
 		{
