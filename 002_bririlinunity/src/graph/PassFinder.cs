@@ -127,8 +127,8 @@ namespace bririlin.unity.graph
             {
                 // Only the nodes queued at the start of this pass are popped here; nodes added
                 // meanwhile wait for the next pass.
-                int Goals = routeQueueSize_;
-                for (int goali = 0; goali < Goals; goali++)
+                int queued = routeQueueSize_;
+                for (int popped = 0; popped < queued; popped++)
                 {
                     PassNode node = routeQueue_[routeQueueIndex_];
                     routeQueueIndex_ = (routeQueueIndex_ + 1) % routeQueue_.Length;
