@@ -36,8 +36,8 @@ namespace bririlin.unity.graph
             {
                 result = new float[2];
             }
-            float x = ((float)x1 * (4096 - t) * (4096 - t) + 2 * x2 * t * (4096 - t) + (float)x3 * t * t);
-            float y = ((float)y1 * (4096 - t) * (4096 - t) + 2 * y2 * t * (4096 - t) + (float)y3 * t * t);
+            float x = (x1 * (4096 - t) * (4096 - t) + 2 * x2 * t * (4096 - t) + x3 * t * t);
+            float y = (y1 * (4096 - t) * (4096 - t) + 2 * y2 * t * (4096 - t) + y3 * t * t);
             result[0] = x / (4096 * 4096);
             result[1] = y / (4096 * 4096);
             return result;
