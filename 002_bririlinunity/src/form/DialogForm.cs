@@ -184,7 +184,7 @@ namespace bririlin.unity.form {
 			R.Library.Kairolib.Window.DrawHorizontalLayer(g, x1,    y1, WINDOW_W,0,   0x9);
 			//背景色指定(黄色)
 			g.SetColor(250,250,225);
-			g.DrawString(title_, scrw/2, y1+5, 2);
+			g.DrawString(title_, scrw/2, y1+5, Graphics.HCENTER);
 			textLay_.Draw(g, x1, y1+TITLE_H+4);
 			// フッターの描画
 			for(var i = 0; i < buttonTexts_.Length; ++i) {

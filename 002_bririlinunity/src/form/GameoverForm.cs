@@ -48,7 +48,7 @@ namespace bririlin.unity.form {
 			R.Library.Kairolib.Window.DrawRectLayer(g, x1-8, y1-8, w+16, 21+h+16, 0, 0);
 			R.Library.Kairolib.Window.DrawHorizontalLayer(g, x1,    y1, w,0,   0x9);
 			g.SetColor(250,250,225);
-			g.DrawString(LT("メッセージ"), scrw/2, y1+5, 2);
+			g.DrawString(LT("メッセージ"), scrw/2, y1+5, Graphics.HCENTER);
 			TextLayout.Draw(
 				g, LT("ゲームを再起動して下さい。"), x1, y1+21, 200, 89, Graphics.GetColorOfRGB(0x2c, 0x15, 0x0a), 6, 34);
 			g.SetOrigin(x, y);

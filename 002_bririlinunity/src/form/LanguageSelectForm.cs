@@ -96,7 +96,7 @@ namespace bririlin.unity.form {
 			R.Library.Kairolib.Window.DrawHorizontalLayer(g, scrw/2-76, scrh/2-h/2,    152, 0,   0x9);
 			//背景色指定(黄色)
 			g.SetColor(250, 250, 225);
-			g.DrawString("Select Language", scrw/2, scrh/2-h/2+5, 2);
+			g.DrawString("Select Language", scrw/2, scrh/2-h/2+5, Graphics.HCENTER);
 			var dy = scrh/2-h/2+32;
 
 			// リスト枠

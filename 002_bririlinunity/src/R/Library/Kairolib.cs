@@ -229,8 +229,8 @@ namespace R.Library
 					g.PopFont();
 				} else {
 					g.PushFont(5);
-					g.DrawString("資金決済法に", x + 4, y + bRect.Height / 2 - 4 + 1, 32);
-					g.DrawString("基づく表示", x + 4, y + bRect.Height / 2 + 4 + 1, 32);
+					g.DrawString("資金決済法に", x + 4, y + bRect.Height / 2 - 4 + 1, Graphics.VCENTER);
+					g.DrawString("基づく表示", x + 4, y + bRect.Height / 2 + 4 + 1, Graphics.VCENTER);
 					g.PopFont();
 				}
 
