@@ -95,16 +95,16 @@ namespace bririlin.unity.io
 					string path = fullPath;
 					int s = path.LastIndexOf("data/") + 5;
 					int e = path.LastIndexOf("/files") - s;
-					string pkage = path.Substring(s, e);
+					string packageName = path.Substring(s, e);
 					if(Config.MULTI_USER_ENABLE) {
 						if(BririlinPlugin.IsOwner()) {
-							fullPath = "data/data/" + pkage;
+							fullPath = "data/data/" + packageName;
 						}else{
 							int serialNo = BririlinPlugin.GetSerialNumberForUser();
-							fullPath = "data/user/" + serialNo + "/" + pkage;
+							fullPath = "data/user/" + serialNo + "/" + packageName;
 						}
 					}else{
-						fullPath = "data/data/" + pkage;
+						fullPath = "data/data/" + packageName;
 					}
 				}
 				if (!fullPath.EndsWith("/")) {
