@@ -967,30 +967,30 @@ namespace main
 				//	アイコン抹消
 				else if (obj[0] == 5)
 				{
-					// Ids below MONEY_MEDAL_RATE are items. Ids from there up to 2000 are parts,
-					// indexed by id % MONEY_MEDAL_RATE. Other ids draw no icon.
-					if (obj[14] < MONEY_MEDAL_RATE)
+					// Ids below 1000 are items. Ids from there up to 2000 are parts,
+					// indexed by id % 1000. Other ids draw no icon.
+					if (obj[14] < 1000)
 					{
 						ItemData itemData = itemData_[obj[14]];
 						InsertGameObject(0, 4, -1, depth, 9, itemData.icon_, x - 7 + ofsX, y - h - 14 + ofsY, 0, -1, 100, 100, 0, 0, 0, obj[13], 0);
 					}
 					else if (obj[14] < 2000)
 					{
-						PartsData partsData = partsData_[obj[14] % MONEY_MEDAL_RATE];
+						PartsData partsData = partsData_[obj[14] % 1000];
 						InsertGameObject(0, 4, -1, depth, 71, partsData.GetIcon(), x - 8 + ofsX, y - h - 16 + ofsY, 0, -1, 100, 100, 0, 0, 0, obj[13], 0);
 					}
 				}
 				//	アイコン挿入
 				else if (obj[0] == 6)
 				{
-					if (obj[14] < MONEY_MEDAL_RATE)
+					if (obj[14] < 1000)
 					{
 						ItemData itemData = itemData_[obj[14]];
 						InsertGameObject(0, 4, -1, depth, 9, itemData.icon_, x - 7 + ofsX, y - h - 14 + ofsY, 0, -1, 100, 100, 0, 0, 0, obj[13], 0);
 					}
 					else if (obj[14] < 2000)
 					{
-						PartsData partsData = partsData_[obj[14] % MONEY_MEDAL_RATE];
+						PartsData partsData = partsData_[obj[14] % 1000];
 						InsertGameObject(0, 4, -1, depth, 71, partsData.GetIcon(), x - 8 + ofsX, y - h - 16 + ofsY, 0, -1, 100, 100, 0, 0, 0, obj[13], 0);
 					}
 					
@@ -1107,15 +1107,15 @@ namespace main
 				{
 					ItemData itemData = null;
 					SkillData skillData = null;
-					// Here the split is reversed: ids below MONEY_MEDAL_RATE are skills, and
-					// others are items indexed by id % MONEY_MEDAL_RATE.
-					if (obj[14] < MONEY_MEDAL_RATE)
+					// Here the split is reversed: ids below 1000 are skills, and
+					// others are items indexed by id % 1000.
+					if (obj[14] < 1000)
 					{
 						skillData = skillData_[obj[14]];
 					}
 					else
 					{
-						itemData = itemData_[obj[14] % MONEY_MEDAL_RATE];
+						itemData = itemData_[obj[14] % 1000];
 					}
 					
 					int toumei = Graph.Easing(255, 0, 10, obj[12] - 20, 0);

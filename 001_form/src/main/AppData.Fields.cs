@@ -98,8 +98,6 @@ namespace main
 		//================================
 		// Other constants
 
-		/// <summary>Rates in DrawSeb and script ids are given in 1/1000.</summary>
-		public const int MONEY_MEDAL_RATE = 1000;
 		public const int TIME_HOUR = 3600;
 		public const long CHALLENGE_TIME = 36000000L;		// ten hours, as the area list counts
 		public const int LOW_MONEY = 500;

@@ -281,11 +281,11 @@ namespace main {
             resCom_.DrawSeb(g, x, y, 8, 0);
             resCom_.DrawSeb(g, x + w - 2, y, 8, 1);
             if (w - 4 > 0) {
-                DrawSeb(g, x + 2, y, resCom_.seb[8], resCom_.img, 2, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, w - 4, -1);
+                DrawSeb(g, x + 2, y, resCom_.seb[8], resCom_.img, 2, 1000, 1000, w - 4, -1);
             }
 
             if (g1 > 0) {
-                DrawSeb(g, x + 2, y + 1, resCom_.seb[8], resCom_.img, 3 + color, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, g1, -1);
+                DrawSeb(g, x + 2, y + 1, resCom_.seb[8], resCom_.img, 3 + color, 1000, 1000, g1, -1);
             }
 
         }
@@ -309,11 +309,11 @@ namespace main {
             resCom_.DrawSeb(g, x, y, 8, 0);
             resCom_.DrawSeb(g, x + w - 2, y, 8, 1);
             if (w - 4 > 0) {
-                DrawSeb(g, x + 2, y, resCom_.seb[8], resCom_.img, 2, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, w - 4, -1);
+                DrawSeb(g, x + 2, y, resCom_.seb[8], resCom_.img, 2, 1000, 1000, w - 4, -1);
             }
 
             if (g1 > 0) {
-                DrawSeb(g, x + 2, y + 1, resCom_.seb[8], resCom_.img, 3 + color, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, g1, -1);
+                DrawSeb(g, x + 2, y + 1, resCom_.seb[8], resCom_.img, 3 + color, 1000, 1000, g1, -1);
             }
 
         }
@@ -337,11 +337,11 @@ namespace main {
             resCom_.DrawSeb(g, x, y, 57, 0);
             resCom_.DrawSeb(g, x + w - 1, y, 57, 1);
             if (w - 2 > 0) {
-                DrawSeb(g, x + 1, y, resCom_.seb[57], resCom_.img, 2, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, w - 2, -1);
+                DrawSeb(g, x + 1, y, resCom_.seb[57], resCom_.img, 2, 1000, 1000, w - 2, -1);
             }
 
             if (g1 > 0) {
-                DrawSeb(g, x + 1, y + 1, resCom_.seb[57], resCom_.img, 3, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, g1, -1);
+                DrawSeb(g, x + 1, y + 1, resCom_.seb[57], resCom_.img, 3, 1000, 1000, g1, -1);
             }
 
             g.EndLocalCoordination();
@@ -372,11 +372,11 @@ namespace main {
             resCom_.DrawSeb(g, x, y, 8, 0);
             resCom_.DrawSeb(g, x + w - 2, y, 8, 1);
             if (w - 4 > 0) {
-                DrawSeb(g, x + 2, y, resCom_.seb[8], resCom_.img, 2, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, w - 4, -1);
+                DrawSeb(g, x + 2, y, resCom_.seb[8], resCom_.img, 2, 1000, 1000, w - 4, -1);
             }
 
             if (g1 > 0) {
-                DrawSeb(g, x + 2, y + 1, resCom_.seb[8], resCom_.img, 3, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, g1, -1);
+                DrawSeb(g, x + 2, y + 1, resCom_.seb[8], resCom_.img, 3, 1000, 1000, g1, -1);
             }
 
         }
@@ -724,7 +724,7 @@ namespace main {
             resCom_.DrawSeb(g, x, y, 8, 0);
             resCom_.DrawSeb(g, x + w - 2, y, 8, 1);
             if (w - 4 > 0) {
-                DrawSeb(g, x + 2, y, resCom_.seb[8], resCom_.img, 2, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, w - 4, -1);
+                DrawSeb(g, x + 2, y, resCom_.seb[8], resCom_.img, 2, 1000, 1000, w - 4, -1);
             }
 
             w -= 4;
@@ -739,7 +739,7 @@ namespace main {
                 if (aw > 0) {
                     int alpha = Util.Easing2(255, 55, 14, (int)(FormManager.GetInstance().loopCounter_ % 14), 0);
                     g.SetRenderMode(1, alpha, 255 - alpha);
-                    DrawSeb(g, x + 2, y + 1, resCom_.seb[8], resCom_.img, 5, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, aw, -1);
+                    DrawSeb(g, x + 2, y + 1, resCom_.seb[8], resCom_.img, 5, 1000, 1000, aw, -1);
                     g.SetRenderMode();
                 }
 
@@ -747,7 +747,7 @@ namespace main {
 
             w = (int)(value * w / max);
             if (w > 0) {
-                DrawSeb(g, x + 2, y + 1, resCom_.seb[8], resCom_.img, 4, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, w, -1);
+                DrawSeb(g, x + 2, y + 1, resCom_.seb[8], resCom_.img, 4, 1000, 1000, w, -1);
             }
 
         }

@@ -214,7 +214,7 @@ namespace main
 		//=================================================================
 		public int GetLoginGoldMax()
 		{
-			return MONEY_MEDAL_RATE + (save_.ints[24] - 1) * 100;
+			return 1000 + (save_.ints[24] - 1) * 100;
 		}
 		public int GetLoginMedalMax()
 		{
@@ -376,13 +376,13 @@ namespace main
 								// Candidates are consecutive matching days in an even block that
 								// have not yet ended; the first non-matching day after a candidate
 								// ends the scan, so only the first run is kept.
-								if (index % 2 == 0 && utcNow < time + 24L * 60 * 60 * MONEY_MEDAL_RATE && Util.Search(area.guerrillaDay_, item[3]) != -1) {
+								if (index % 2 == 0 && utcNow < time + 24L * 60 * 60 * 1000 && Util.Search(area.guerrillaDay_, item[3]) != -1) {
 									canditate.Add(time);
 								} else if (canditate.Count > 0) {
 									break;
 								}
 								div++;
-								time += 24L * 60 * 60 * MONEY_MEDAL_RATE;
+								time += 24L * 60 * 60 * 1000;
 							}
 							if (canditate.Count > 0) {
 								break;
@@ -451,8 +451,8 @@ namespace main
 				area.guerrillaBeginTime_ = GetTimeMillis();
 				if (area.id_ == FieldConst.AREAID_SARLLET) {
 					// Next allowed appearance: begin time plus guerrillaTime_ hours plus 1,800,000
-					// ms, with the hours scaled by MONEY_MEDAL_RATE.
-					save_.lngs[31] = area.guerrillaBeginTime_ + area.guerrillaTime_ * 60 * 60 * MONEY_MEDAL_RATE + 1000L * 60 * 60 / 2;
+					// ms, the hours counted in ms.
+					save_.lngs[31] = area.guerrillaBeginTime_ + area.guerrillaTime_ * 60 * 60 * 1000 + 1000L * 60 * 60 / 2;
 					if (rare) {
 						save_.lngs[32] = area.guerrillaBeginTime_;
 					}
@@ -618,7 +618,7 @@ namespace main
 			}
 			// Using the same item again extends the running effect instead of restarting it; the
 			// start time stays as first set.
-			values[2] += item.toolUseTime_ * 60 * MONEY_MEDAL_RATE;
+			values[2] += item.toolUseTime_ * 60 * 1000;
 		}
 
 		/// <summary>

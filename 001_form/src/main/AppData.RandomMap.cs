@@ -8,8 +8,8 @@ namespace main
 		{
 			game.DataPack res = null;
 			// The loop always exits after one pass because of the unconditional break at the end
-			// of the body, so MONEY_MEDAL_RATE does not act as a retry count here.
-			for(int retryMax = MONEY_MEDAL_RATE;0 < retryMax;--retryMax){
+			// of the body, so its 1000 does not act as a retry count here.
+			for(int retryMax = 1000;0 < retryMax;--retryMax){
 			// Each row is {type, weight, category, min quality, max quality, percent}. Only type
 			// and weight are required; a missing category reads as 0, missing min and max read as
 			// 0, and a missing percent reads as 100.
@@ -188,10 +188,10 @@ namespace main
 						rate[i] = 0;
 					}
 					if(topography == TOPOGRAPHY_STRAIGHT){
-						if(1 <= skip && skip <= 7)rate[i] = MONEY_MEDAL_RATE;
+						if(1 <= skip && skip <= 7)rate[i] = 1000;
 						// For a skip of 8 to 10, the straight weight drops by 250 for each column
 						// past 7.
-						if(7 < skip)rate[i] = MONEY_MEDAL_RATE - (skip - 7) * 250;
+						if(7 < skip)rate[i] = 1000 - (skip - 7) * 250;
 					}
 				}
                 java.util.Vector sels = new java.util.Vector();

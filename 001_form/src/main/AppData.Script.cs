@@ -449,8 +449,8 @@ namespace main
 				{
 					// [スクリプト]限定品ショップ追加. スクリプトコード/ID
 					// *1000+0:アイテム、*1000+1:パーツ、*1000+2:機体
-					int medalFlag = scr[1] / MONEY_MEDAL_RATE;
-					int scrId = scr[1] % MONEY_MEDAL_RATE;
+					int medalFlag = scr[1] / 1000;
+					int scrId = scr[1] % 1000;
 					int stockNum = 1;
 					if (2 < scr.Length)
 					{
@@ -484,8 +484,8 @@ namespace main
 				case 21:
 				{
 					// [スクリプト]通常商品追加
-					int medalFlag2 = scr[1] / MONEY_MEDAL_RATE;
-					int scrId2 = scr[1] % MONEY_MEDAL_RATE;
+					int medalFlag2 = scr[1] / 1000;
+					int scrId2 = scr[1] % 1000;
 					if (medalFlag2 == 0 && itemData_[scrId2].state_ == 0)
 					{
 						itemData_[scrId2].Find(popup);
@@ -826,7 +826,7 @@ namespace main
 				{
 					// [スクリプト]特別会話表示. スクリプトコード/ID
 					int scpId = GetDelayId(script);
-					int msgId = scpId % MONEY_MEDAL_RATE;
+					int msgId = scpId % 1000;
 					int specialId = scpId / 10000 * 10000;
 					int firstArg = 1;
 					string text = null;
@@ -977,7 +977,7 @@ namespace main
 			int scpId = GetDelayId(script);
 			if (scpId != -1)
 			{
-				int msgId = scpId % MONEY_MEDAL_RATE;
+				int msgId = scpId % 1000;
 				int specialId = scpId / 10000 * 10000;
 				if (specialId == 0)
 				{

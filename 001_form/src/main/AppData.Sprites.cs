@@ -619,10 +619,10 @@ namespace main
 			drawSeb_tmp[2] = 0;
 			drawSeb_tmp[3] = 0;
 
-			// The rates are clamped to 0..MONEY_MEDAL_RATE, so this overload can shrink but never
+			// The rates are clamped to 0..1000, so this overload can shrink but never
 			// enlarge beyond the maxWidth or maxHeight base size.
-			w1000 = Clamp(w1000, 0, MONEY_MEDAL_RATE);
-			h1000 = Clamp(h1000, 0, MONEY_MEDAL_RATE);
+			w1000 = Clamp(w1000, 0, 1000);
+			h1000 = Clamp(h1000, 0, 1000);
 
 			// At a zero rate nothing is drawn, and the returned area is {x, y, 0, 0}.
 			if(w1000 <= 0 || h1000 <= 0){
@@ -653,8 +653,8 @@ namespace main
 				Image img = imgs[sprt[1]];
 
 				// 1000が1倍のレート.　
-				int width = (mw -  1) * w1000 / MONEY_MEDAL_RATE;
-				int height = (mh - 1) * h1000 / MONEY_MEDAL_RATE;
+				int width = (mw -  1) * w1000 / 1000;
+				int height = (mh - 1) * h1000 / 1000;
 
 				if (w1000 > 0) {
 					width += 1;

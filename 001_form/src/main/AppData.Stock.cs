@@ -474,11 +474,11 @@ namespace main
             // two.
             if (width - 2 > 0)
             {
-                DrawSeb(g, x + 1, y, resCom_.seb[56], resCom_.img, 1, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, width - 2, -1);
+                DrawSeb(g, x + 1, y, resCom_.seb[56], resCom_.img, 1, 1000, 1000, width - 2, -1);
             }
             if (col > 0)
             {
-                DrawSeb(g, x + 1, y + 1, resCom_.seb[56], resCom_.img, 3, MONEY_MEDAL_RATE, MONEY_MEDAL_RATE, col, -1);
+                DrawSeb(g, x + 1, y + 1, resCom_.seb[56], resCom_.img, 3, 1000, 1000, col, -1);
             }
         }
 

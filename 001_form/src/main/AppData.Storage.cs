@@ -264,7 +264,7 @@ namespace main
                 int r = labo.laboTask_.GetProgressRatio();
                 resGame_.DrawSeb(g, x - 40, y - 46, 73, 0);
                 DrawSeb(g, x - 40 + 1, y - 46 + 1, resGame_.seb[73]
-                    , resGame_.img, 1, r * MONEY_MEDAL_RATE / 100, MONEY_MEDAL_RATE);
+                    , resGame_.img, 1, r * 1000 / 100, 1000);
 
                 // 残り時間
                 DrawNumTime(g, x + 5 + 4 + 10, y - 46
@@ -299,7 +299,7 @@ namespace main
                 int r = (int)ratioL;
                 resGame_.DrawSeb(g, x - 40, y - 46, 73, 0);
                 DrawSeb(g, x - 40 + 1, y - 46 + 1, resGame_.seb[73], resGame_.img
-                    , 1, r * MONEY_MEDAL_RATE / 100, MONEY_MEDAL_RATE);
+                    , 1, r * 1000 / 100, 1000);
 
                 // 残り時間
                 DrawNumTime(g, x + 5 + 4 + 10, y - 46, remaining, 4);
@@ -413,9 +413,9 @@ namespace main
                         }
                     }
 
-                    // Parts ids are offset by MONEY_MEDAL_RATE so they can share the list with
+                    // Parts ids are offset by 1000 so they can share the list with
                     // item ids; this assumes item ids stay below that value.
-                    il.AddElement(new int[] { MONEY_MEDAL_RATE + i, index });
+                    il.AddElement(new int[] { 1000 + i, index });
                 }
 
                 // バブルソート
@@ -436,11 +436,11 @@ namespace main
                     int[] v = (int[])il.ElementAt(i);
                     Item item = null;
                     Parts parts = null;
-                    if (v[0] < MONEY_MEDAL_RATE) {
+                    if (v[0] < 1000) {
                         item = items_[v[0]];
                     }
                     else {
-                        parts = (Parts)parts_.ElementAt(v[0] - MONEY_MEDAL_RATE);
+                        parts = (Parts)parts_.ElementAt(v[0] - 1000);
                     }
 
                     int e = 0;
@@ -596,14 +596,14 @@ namespace main
         {
             // hours[0] is the minimum in hours; with {2, 4} the result is 2 hours plus a random
             // number of minutes under 120, given in millis.
-            long ret = hours[0] * 60 * 60 * MONEY_MEDAL_RATE;
+            long ret = hours[0] * 60 * 60 * 1000;
 
             int r = 0;
             if (1 < hours.Length) {
                 r = (hours[1] - hours[0]) * 60;
             }
             if (r > 0) {
-                ret += Util.Random(r) * 60 * MONEY_MEDAL_RATE;
+                ret += Util.Random(r) * 60 * 1000;
             }
 
             return ret;
@@ -661,7 +661,7 @@ namespace main
         {
             // The sweep fires six hours after overflow began; the time is clamped at zero once it
             // has passed.
-            long remain = 6 * 60 * 60 * MONEY_MEDAL_RATE -
+            long remain = 6 * 60 * 60 * 1000 -
                 (GetTimeMillis() - (long)save_.lngs[8]);
             return ClampMin(remain, 0);
         }
@@ -833,9 +833,9 @@ namespace main
                 id = enchant.skillId_;
             }
             else if (enchant.itemId_ != -1) {
-                // Item-based enchants are offset by MONEY_MEDAL_RATE so their ids do not collide
+                // Item-based enchants are offset by 1000 so their ids do not collide
                 // with skill ids.
-                id = MONEY_MEDAL_RATE + enchant.itemId_;
+                id = 1000 + enchant.itemId_;
             }
             AddEffectEnchantLost(view, fighter2, x, y, th, sorting, id,
                 fukidashiMargin, 0, 0, 0);

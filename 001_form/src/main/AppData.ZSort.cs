@@ -58,11 +58,11 @@ namespace main
 					g.PushRenderMode(0, 96, 0);
 				}
 				else if (obj[14] != 255) {
-					// obj[14] packs a render mode and an alpha as mode * MONEY_MEDAL_RATE + alpha;
+					// obj[14] packs a render mode and an alpha as mode * 1000 + alpha;
 					// 255 means no override. Any mode other than 0, 1 or 2 pushes nothing, yet the
 					// finally block still pops, so only those three modes may be encoded.
-					int renderMode = obj[14] / MONEY_MEDAL_RATE;
-					int alpha = obj[14] % MONEY_MEDAL_RATE;
+					int renderMode = obj[14] / 1000;
+					int alpha = obj[14] % 1000;
 					if (renderMode == 0)
 						g.PushRenderMode(1, alpha, 255 - alpha);
 					else if (renderMode == 1)
@@ -350,7 +350,7 @@ namespace main
 							// 外枠
 							resGame_.DrawSeb(g, obj[5] - 40, obj[6] - 8, 73, 0);
 							// 内側
-							DrawSeb(g, obj[5] - 40 + 1, obj[6] - 8 + 1, resGame_.seb[73], resGame_.img, 1, laboRatio * MONEY_MEDAL_RATE / 100, MONEY_MEDAL_RATE);
+							DrawSeb(g, obj[5] - 40 + 1, obj[6] - 8 + 1, resGame_.seb[73], resGame_.img, 1, laboRatio * 1000 / 100, 1000);
 							// タイマー
 							DrawNumTime(g, obj[5] + 5 + 4 + 10, obj[6] - 8, hangar_.floors_[laboY][laboX].laboTask_.GetRemainingTime(), 4);
 							break;
