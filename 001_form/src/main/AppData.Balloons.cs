@@ -75,7 +75,7 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
             int curType = 1;
             // When the right-side caret would fall left of this limit, it flips to the left side
             // using sprite type 2.
-            if (curX < SAVEI_CHALLENGE_STAGE) {
+            if (curX < 120) {
                 curX = x - 7;
                 curType = 2;
             }
@@ -293,12 +293,12 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
     }
     public void DrawFukidashiWindow2(bririlin.unity.ui.Graphics g, int x, int y, int width, bool tail, int fukiX, string str, bool warn) {
         DrawFukidashiWindow2(g, x, y, width, tail, fukiX);
-        g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(208, RESCOM_MARK_ATTRIBUTE, RESCOM_NUM_WEIGHT1));
+        g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(208, 64, 65));
         // The text is drawn twice, first one pixel lower in a shadow color and then in the main
         // color, which makes a drop shadow.
         g.DrawString(str, x + (width / 2), y - 15 + 1,  - 1 + 3);
         if (warn) {
-            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(RESCOM_LEVEL_CN, 55, 75));
+            g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255, 55, 75));
         } else {
             g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(55, 164, 75));
         }
@@ -362,7 +362,7 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
             string talk = bririlin.unity.util.Language.LT(text).Trim();
             bririlin.unity.ui.Balloon balloon = new bririlin.unity.ui.Balloon(talk, -15972869);
             if (FUKIDASHIPARAM[fukidashiId][FUKIDASHIPARAM_WARN] == 1) {
-                balloon.TextColor = bririlin.unity.ui.Graphics.GetColorOfRGB(RESCOM_LEVEL_CN, 55, 75);
+                balloon.TextColor = bririlin.unity.ui.Graphics.GetColorOfRGB(255, 55, 75);
             } else if (FUKIDASHIPARAM[fukidashiId][FUKIDASHIPARAM_WARN] == 2) {
                 balloon.TextColor = bririlin.unity.ui.Graphics.GetColorOfRGB(55, 75, 255);
             }
@@ -421,7 +421,7 @@ public partial class AppData : bririlin.unity.ui.SaveRecorder
         }
         resCom_.DrawSeb(g, x, y, 3, 3);
         // text
-        g.SetColor(208, RESCOM_MARK_ATTRIBUTE, RESCOM_NUM_WEIGHT1);
+        g.SetColor(208, 64, 65);
         g.DrawString(msg, left + ((right - left) / 2), y - 15 + 1,  - 1 + 3);
         g.SetColor(34, 78, 87);
         g.DrawString(msg, left + ((right - left) / 2), y - 15,  - 1 + 3);

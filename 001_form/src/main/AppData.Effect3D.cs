@@ -278,7 +278,7 @@ namespace main
 				
 				if(vx > 0)
 				{
-					vx = (vx * Graph.Easing(100, 0, 60, (x + 10) - AppData.RESCOM_ESTIMATE_STAR, 0)) / 100f;
+					vx = (vx * Graph.Easing(100, 0, 60, (x + 10) - 180, 0)) / 100f;
 				}
 			}
 			

@@ -43,12 +43,6 @@ namespace main
 		/// <summary>Number of int slots in a game save.</summary>
 		public const int SAVEI_NUM = 200;
 
-		// These three are written in the code as plain values: 120 is the centre x of the
-		// 240-wide screen, 118 and 119 are the SubForm types of a new floor and a new lunch.
-		public const int SAVEI_CHALLENGE_STAGE = 120;
-		public const int SAVEI_GET_USETOOL = 118;
-		public const int SAVEI_CHALLENGE_CLOSE = 119;
-
 		public const int SAVEL_TOTAL_PLAY_MILLSTIME = 37;		// play time up to the consider time
 		public const int SAVEL_CONSIDER_PLAY_MILLSTIME = 14;	// from when play time counts (set at load and at each start)
 		public const int SAVEL_NET_HIGHSCORE = 39;			// last play-point score sent to the ranking
@@ -262,12 +256,8 @@ namespace main
 		};
 
 		//================================
-		// Sprite ids of resCom_ / resField_. Some are also used by the code as plain values:
-		// RESCOM_LEVEL_CN (255) as an event id and a red component, RESCOM_MEDAL_BG as an event
-		// id, RESCOM_COMMENT, RESCOM_FUKISIDE, RESCOM_MARK_ATTRIBUTE, RESCOM_NUM_WEIGHT1 and
-		// RESCOM_ARENA_SCORE as colour components, RESCOM_ESTIMATE_STAR (180) as an x limit.
+		// Sprite ids of resCom_ / resField_.
 
-		public const int RESCOM_MARK_ATTRIBUTE = 64;
 		public const int RESCOM_NUM_WEIGHT1 = 65;
 		public const int RESCOM_NUM_WEIGHT2 = 69;
 		public const int RESCOM_CASKET00 = 106;		// 107 is the next casket
@@ -282,8 +272,6 @@ namespace main
 		public const int RESCOM_MEDAL_BG = 118;
 		public const int RESCOM_MEDAL_PLUS = 120;
 		public const int RESCOM_NUM33B = 121;
-		public const int RESCOM_COMMENT = 126;
-		public const int RESCOM_FUKISIDE = 127;
 		public const int RESCOM_NUM_DURA_MINI1 = 128;
 		public const int RESCOM_NUM_DURA_MINI2 = 129;
 		public const int RESCOM_NUM_ICON_LEVEL = 130;
@@ -295,9 +283,6 @@ namespace main
 		public const int RESCOM_POWERUP_GAUGE = 136;
 		public const int RESCOM_SAVE = 137;
 		public const int RESCOM_WAPPEN_AURA = 138;
-		public const int RESCOM_ESTIMATE_STAR = 180;
-		public const int RESCOM_ARENA_SCORE = 200;
-		public const int RESCOM_LEVEL_CN = 255;
 		public const int RESFIELD_ICON_COLOR_N2 = 62;
 
 		//================================

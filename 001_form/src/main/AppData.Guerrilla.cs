@@ -176,12 +176,12 @@ namespace main
 		//=================================================================
 		public void DrawAbfaraBanner(Graphics g)
 		{
-			if (!(CheckAlreadyEvent(RESCOM_MEDAL_BG))) {
+			if (!(CheckAlreadyEvent(118))) {
 				return;
 			}
 			GameView view = GameView.GetInstance();
 			g.PushOrigin(0, 0, false);
-			int px = SAVEI_CHALLENGE_STAGE;
+			int px = 120;
 			int py = view.GetGameHeight() - 25;
 			float ratio = 0.5f;
 			Matrix m = Matrix.Scale(ratio, ratio, 0, 0);
@@ -537,15 +537,15 @@ namespace main
 						if (item == null) {
 							break;
 						}
-						// A placed event is stored as GameConst.MAX100 plus its id, which is why
+						// A placed event is stored as 100 plus its id, which is why
 						// codes of 100 and above are treated as placed events.
-						stage.mapchips_[item[1]][item[0]][2] = GameConst.MAX100 + stage.mapEvents_[x].id_;
+						stage.mapchips_[item[1]][item[0]][2] = 100 + stage.mapEvents_[x].id_;
 						for (int k = 0; k < empties.Count; k++) {
 							int dx = empties[k][0] - item[0];
 							// Vertical distance is doubled, so rows count twice as much as columns
 							// when pushing later events away from this one.
 							int dy = (empties[k][1] - item[1]) * 2;
-							int value = Graph.Easing(0, GameConst.MAX100, GameConst.MAX100, dx * dx + dy * dy, -80);
+							int value = Graph.Easing(0, GameConst.MAX100, 100, dx * dx + dy * dy, -80);
 							if (value < empties[k][2]) {
 								empties[k][2] = value;
 							}

@@ -202,7 +202,7 @@ namespace main
 				// Coating darkens only the top and bottom rows: row 0 and the last row by 140/255,
 				// row 1 and the second-last by the next alpha. With a height of 1 or 2, the top
 				// and bottom passes hit the same pixels twice.
-				int[] alphas = new int[]{140, RESCOM_ESTIMATE_STAR};
+				int[] alphas = new int[]{140, 180};
 				for (int x = 0; x < scaleWidth; x++)
 				{
 					for (int i = 0; i < alphas.Length; i++)
@@ -605,7 +605,7 @@ namespace main
 				{
 					int q = item.GetQuality();
 					g.PushClip(x, y, 14, 14);
-					int a = RESCOM_ESTIMATE_STAR;
+					int a = 180;
 					g.PushRenderMode(1, a, 255 - a);
 					if (q == 1)
 						g.PushBlendMode(1, 100, 255, 255, 255);

@@ -776,7 +776,7 @@ namespace main
             g.DrawRect(x, y, w2, h2);
             w2 = ClampMin(w - 1 - 2, 0);
             h2 = ClampMin(h - 1 - 2, 0);
-            g.SetColor(RESCOM_ARENA_SCORE, 245, 255);
+            g.SetColor(200, 245, 255);
             g.DrawRect(x + 1, y + 1, w2, h2);
         }
         public static void DrawGradationBox2(bririlin.unity.ui.Graphics g, int x, int y, int w, int h, int borderColor, int [][] colors)
@@ -976,16 +976,16 @@ namespace main
 			// Ids below 100 have no default file name.
 			if (id < 100)
 				return null;
-			if (id < SAVEI_CHALLENGE_STAGE)
+			if (id < 120)
 				return "j" + bririlin.unity.util.StringUtil.FormatString(java.lang.JString.ValueOf(id - 100 + 1), 2, '0');
 			if (id < 140)
-				return "f" + bririlin.unity.util.StringUtil.FormatString(java.lang.JString.ValueOf(id - SAVEI_CHALLENGE_STAGE + 1), 2, '0');
+				return "f" + bririlin.unity.util.StringUtil.FormatString(java.lang.JString.ValueOf(id - 120 + 1), 2, '0');
 			if (id < 160)
 				return "a" + bririlin.unity.util.StringUtil.FormatString(java.lang.JString.ValueOf(id - 140 + 1), 2, '0');
-			if (id < RESCOM_ESTIMATE_STAR)
+			if (id < 180)
 				return "b" + bririlin.unity.util.StringUtil.FormatString(java.lang.JString.ValueOf(id - 160 + 1), 2, '0');
 			else
-				return "x" + bririlin.unity.util.StringUtil.FormatString(java.lang.JString.ValueOf(id - RESCOM_ESTIMATE_STAR + 1), 2, '0');
+				return "x" + bririlin.unity.util.StringUtil.FormatString(java.lang.JString.ValueOf(id - 180 + 1), 2, '0');
 		}
 		public string GetDefaultCreatureShapeFile(int id)
 		{

@@ -222,7 +222,7 @@ namespace main
 					item.AddStock(1);
 					if (item.category_ == 8)
 					{
-						SubForm frm = new SubForm(SAVEI_CHALLENGE_CLOSE);
+						SubForm frm = new SubForm(SubForm.TYPE_NEW_LUNCH);
 						frm.itemData_ = item;
 						newForm = frm;
 						Push(newForm);
@@ -524,7 +524,7 @@ namespace main
 						SubForm frm2;
 						if (floor.state_ == 0)
 						{
-							frm2 = new SubForm(SAVEI_GET_USETOOL);
+							frm2 = new SubForm(SubForm.TYPE_NEW_FLOOR);
 						}
 						else
 						{

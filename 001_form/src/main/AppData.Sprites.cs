@@ -84,7 +84,7 @@ namespace main
 		/// </param>
 		public void DrawWindow(Graphics g, int GWidth, int GHeight, int GTop, string T_S)
 		{
-			DrawWindow(g, GWidth, GHeight, GTop, T_S, SAVEI_CHALLENGE_STAGE);
+			DrawWindow(g, GWidth, GHeight, GTop, T_S, 120);
 		}
 		/// <summary>
 		/// ウィンドウを表示する(xを自由指定できるバージョン)
@@ -155,7 +155,7 @@ namespace main
 			int dh2 = jyy + GHeight - y;
 			g.SetColor(52, 41, 35);
 			g.DrawRect2(x - 1, y - 1 + 1, dw + 2, dh2 + 2 - 1);
-			g.SetColor(RESCOM_COMMENT, RESCOM_FUKISIDE, 113);
+			g.SetColor(126, 127, 113);
 			g.FillRect(x, y, dw, dh2);
 		}
 		

@@ -531,13 +531,13 @@ namespace main
                 pd.haveCount_ = ClampMax(pd.haveCount_ + 1, 999);
 
                 //強化機体取得時イベント
-                if (parts.attribute_ == 1 && Check(4L) && !CheckAlreadyEvent(RESCOM_LEVEL_CN))
+                if (parts.attribute_ == 1 && Check(4L) && !CheckAlreadyEvent(255))
                 {
                     // A failure in the event is swallowed so that adding the parts and updating
                     // the store still complete.
                     try
                     {
-                        ExecEvent(RESCOM_LEVEL_CN, parts.GetName());
+                        ExecEvent(255, parts.GetName());
                     }
                     catch (System.Exception)
                     {
