@@ -1042,7 +1042,7 @@ namespace main
 					{
 						((SubForm)result).delayEvent_ = delayEvent_;
 					}
-					else if (result.GetId() == 7)
+					else if (result.GetId() == FormConst.FORMID_STAGE)
 					{
 						((RunwayForm)result).delayEvent_ = delayEvent_;
 					}

@@ -293,7 +293,7 @@ namespace main
 					chara.Find();
 					Employ(chara);
 					chara.mercenarySortieMax_ = 12;
-					newForm = new SubForm(57);
+					newForm = new SubForm(SubForm.TYPE_EMPLOY);
 					((SubForm)newForm).chara_ = characters_[scr[1]];
 					if (newForm != null)
 					{
@@ -398,7 +398,7 @@ namespace main
 					{
 						i7 = scr[1];
 					}
-					newForm = new SubForm(59);
+					newForm = new SubForm(SubForm.TYPE_RANKUP);
 					((SubForm)newForm).value1_ = (int)save_.ints[24];
 					((SubForm)newForm).value2_ = (int)save_.ints[24] + i7;
 					Push(newForm);
@@ -424,7 +424,7 @@ namespace main
 					if (areaData_[scr[1]].state_ == 0)
 					{
 						areaData_[scr[1]].Find(popup);
-						newForm = new SubForm(60);
+						newForm = new SubForm(SubForm.TYPE_NEW_FIELD);
 						((SubForm)newForm).area_ = areaData_[scr[1]];
 						Push(newForm);
 					}
@@ -581,7 +581,7 @@ namespace main
 					dialog2.dialogId_ = dialogId;
 					// 対象フォームの末尾にダイアログを入れる.
 					FormBase borrowForm = FormManager.GetInstance().GetForm(0);
-					if (borrowForm.GetId() == 4 || borrowForm.GetId() == 3 || borrowForm.GetId() == 2)
+					if (borrowForm.GetId() == FormConst.FORMID_BATTLE || borrowForm.GetId() == FormConst.FORMID_FIELD || borrowForm.GetId() == FormConst.FORMID_MAIN)
 					{
 						((MyFormBase)borrowForm).dialog_ = dialog2;
 					}
@@ -594,11 +594,11 @@ namespace main
 				{
 					// [スクリプト]TRPGフォームを戦闘敗北に差し替え
 					FormBase form = FormManager.GetInstance().GetForm(0);
-					if (form.GetId() == 4)
+					if (form.GetId() == FormConst.FORMID_BATTLE)
 					{
 						((BattleForm)form).ChangeResult(2);
 					}
-					else if (form.GetId() == 3)
+					else if (form.GetId() == FormConst.FORMID_FIELD)
 					{
 						((FieldForm)form).ChangeResult(2);
 					}
@@ -610,7 +610,7 @@ namespace main
 					// [スクリプト]施設研究. スクリプトコード/技術予定ID
 					TechnologyData technology = technologyData_[scr[1]];
 					technology.level_++;
-					newForm = new SubForm(188);
+					newForm = new SubForm(SubForm.TYPE_TECHNOLOGY_LVUP);
 					((SubForm)newForm).technology_ = technology;
 					Push(newForm);
 					// ギルド情報更新.
@@ -673,7 +673,7 @@ namespace main
 					// [スクリプト]カレッジ依頼を入手. スクリプトコード/ID
 					TrainingData training = trainingData_[scr[1]];
 					training.Find();
-					newForm = new SubForm(124);
+					newForm = new SubForm(SubForm.TYPE_NEW_TRAINING);
 					((SubForm)newForm).training_ = training;
 					Push(newForm);
 					break;
@@ -699,7 +699,7 @@ namespace main
 						airplane2.GetData().SetAcquire();
 						airplane2.Regist();
 						AddAirplane(airplane2);
-						newForm = new SubForm(22);
+						newForm = new SubForm(SubForm.TYPE_GET_AIRPLANE);
 						((SubForm)newForm).airplane_ = airplane2;
 						Push(newForm);
 					}
@@ -708,19 +708,19 @@ namespace main
 						SubForm frm3 = null;
 						if (scd == 34)
 						{
-							frm3 = new SubForm(126);
+							frm3 = new SubForm(SubForm.TYPE_GIFT);
 						}
 						else if (scd == 43)
 						{
-							frm3 = new SubForm(170);
+							frm3 = new SubForm(SubForm.TYPE_PHOTO_BONUS);
 						}
 						else if (scd == 38)
 						{
-							frm3 = new SubForm(176);
+							frm3 = new SubForm(SubForm.TYPE_WAIRO_GIFT);
 						}
 						else if (scd == 47)
 						{
-							frm3 = new SubForm(126);
+							frm3 = new SubForm(SubForm.TYPE_GIFT);
 						}
 						frm3.data_ = UnpackElements(elementsId);
 						if (scd == 47)
@@ -763,7 +763,7 @@ namespace main
 					else
 					{
 						decoration.acquireOk_ = true;
-						newForm = new SubForm(130);
+						newForm = new SubForm(SubForm.TYPE_ACQUIRE_DECORATION);
 						((SubForm)newForm).decoration_ = decoration;
 						Push(newForm);
 					}
@@ -773,7 +773,7 @@ namespace main
 				case 36:
 				{
 					// [スクリプト]キャップを入手. スクリプトコード
-					SubForm frm4 = new SubForm(129);
+					SubForm frm4 = new SubForm(SubForm.TYPE_RATING_UP);
 					newForm = frm4;
 					Push(newForm);
 					break;
@@ -785,7 +785,7 @@ namespace main
 					SetGuestChara(scr[1], true);
 					if (2 < scr.Length && scr[2] == 1)
 					{
-						newForm = new SubForm(177);
+						newForm = new SubForm(SubForm.TYPE_GUEST);
 						((SubForm)newForm).chara_ = characters_[scr[1]];
 						Push(newForm);
 					}
@@ -934,7 +934,7 @@ namespace main
 						{
 							if (scr[1] == 3)
 							{
-								newForm = new SubForm(84);
+								newForm = new SubForm(SubForm.TYPE_TEAM_REGIST);
 								Push(newForm);
 							}
 							else if (scr[1] == 4)
@@ -956,12 +956,12 @@ namespace main
 							}
 							else if (scr[1] == 5)
 							{
-								newForm = new SubForm(210);
+								newForm = new SubForm(SubForm.TYPE_ARENA_EXPLAIN);
 								Push(newForm);
 							}
 							else if (scr[1] == 6)
 							{
-								Push(new SubForm(203));
+								Push(new SubForm(SubForm.TYPE_ARENA));
 							}
 						}
 					}

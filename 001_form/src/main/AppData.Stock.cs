@@ -338,9 +338,9 @@ namespace main
         {
             FormManager formManager = FormManager.GetInstance();
             FormBase form = formManager.GetForm(0);
-            // Only the form with id 4 receives effect events; otherwise the event is reported as
+            // Only the battle form receives effect events; otherwise the event is reported as
             // unhandled.
-            if(form.GetId() == 4)
+            if(form.GetId() == FormConst.FORMID_BATTLE)
             {
                 BattleForm bForm = (BattleForm)form;
                 return bForm.OnEffectEvent(evt);
@@ -425,9 +425,9 @@ namespace main
 		{
 			FormManager manager = FormManager.GetInstance();
             FormBase formBase = manager.GetForm(0);
-            // Field fighters exist only while form 3 or 4 is showing; fighters are matched to the
+            // Field fighters exist only while the field or battle form is showing; fighters are matched to the
             // pilot by reference.
-            if (formBase.GetId() != 3 && formBase.GetId() != 4)
+            if (formBase.GetId() != FormConst.FORMID_FIELD && formBase.GetId() != FormConst.FORMID_BATTLE)
 			{
 				return null;
 			}
