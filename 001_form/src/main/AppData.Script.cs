@@ -94,8 +94,8 @@ namespace main
 							{
 								param += "\t";
 							}
-							string buf2 = EventData.stringTable_[scr[i]];
-							param += StringUtil.Replace(buf2, args);
+							string argText = EventData.stringTable_[scr[i]];
+							param += StringUtil.Replace(argText, args);
 						}
 						args = param;
 					}
@@ -109,17 +109,17 @@ namespace main
 					// [スクリプト]ダイアログを表示. スクリプトコード/メッセージID/[メッセージ引数]
 					if (2 < scr.Length)
 					{
-						string param2 = string.Empty;
-						for (int i2 = 2; i2 < scr.Length; i2++)
+						string param = string.Empty;
+						for (int i = 2; i < scr.Length; i++)
 						{
-							if (i2 != 2)
+							if (i != 2)
 							{
-								param2 += "\t";
+								param += "\t";
 							}
-							string buf3 = EventData.stringTable_[scr[i2]];
-							param2 += StringUtil.Replace(buf3, args);
+							string argText = EventData.stringTable_[scr[i]];
+							param += StringUtil.Replace(argText, args);
 						}
-						args = param2;
+						args = param;
 					}
 					string[] txts = StringUtil.Split(StringUtil.Replace(talks_[scr[1]], args), "\t");
 					string[] dialogTexts = new string[txts.Length - 4];
@@ -154,17 +154,17 @@ namespace main
 					// [スクリプト]イベントの終了を表示. スクリプトコード/メッセージID/[メッセージ引数]
 					if (2 < scr.Length)
 					{
-						string param3 = string.Empty;
-						for (int i3 = 2; i3 < scr.Length; i3++)
+						string param = string.Empty;
+						for (int i = 2; i < scr.Length; i++)
 						{
-							if (i3 != 2)
+							if (i != 2)
 							{
-								param3 += "\t";
+								param += "\t";
 							}
-							string buf4 = EventData.stringTable_[scr[i3]];
-							param3 += StringUtil.Replace(buf4, args);
+							string argText = EventData.stringTable_[scr[i]];
+							param += StringUtil.Replace(argText, args);
 						}
-						args = param3;
+						args = param;
 					}
 					newForm = SubForm.MakeEvent(eventMsgs_[scr[1]], args);
 					Push(newForm);
@@ -245,9 +245,9 @@ namespace main
 					}
 					if (items.type_ == 10)
 					{
-						Item item2 = items.GetItem();
-						item2.AddStock(num);
-						ItemData item = item2.GetData();
+						Item packItem = items.GetItem();
+						packItem.AddStock(num);
+						ItemData item = packItem.GetData();
 						if (num > 0 && item.state_ == 0)
 						{
 							item.Find(true);
@@ -256,9 +256,9 @@ namespace main
 					else if (items.type_ == 0)
 					{
 						Parts parts = items.GetParts();
-						for (int i4 = 0; i4 < num; i4++)
+						for (int i = 0; i < num; i++)
 						{
-							if (i4 == 0)
+							if (i == 0)
 							{
 								parts = new Parts(parts.GetData());
 							}
@@ -301,9 +301,9 @@ namespace main
 					}
 					if (FormManager.GetInstance().GetForm(0) == frmField_)
 					{
-						for (int i5 = 0; i5 < battleTeam_.Length; i5++)
+						for (int i = 0; i < battleTeam_.Length; i++)
 						{
-							if (battleTeam_[i5] == null)
+							if (battleTeam_[i] == null)
 							{
 								Airplane airplane = chara.MakeDefaultAirplane(false);
 								if (airplane == null)
@@ -312,23 +312,23 @@ namespace main
 								}
 								AddAirplane(airplane);
 								chara.plane_ = airplane;
-								battleTeam_[i5] = chara;
+								battleTeam_[i] = chara;
 								Fighter fighter = new Fighter();
 								fighter.Init(2, airplane, 1, chara, 0, 100, 100, false, 0);
 								fighter.SetShapeParts();
 								fighter.SetPosition(0f, 0f, 3000f);
-								for (int j2 = 0; j2 < airplane.parts_[1].Length; j2++)
+								for (int j = 0; j < airplane.parts_[1].Length; j++)
 								{
-									if (airplane.parts_[1][j2] != null)
+									if (airplane.parts_[1][j] != null)
 									{
-										airplane.parts_[1][j2].useNum_ = airplane.parts_[1][j2].GetUseMax();
+										airplane.parts_[1][j].useNum_ = airplane.parts_[1][j].GetUseMax();
 									}
 								}
 								FieldUnit unit = new FieldUnit();
 								unit.Init(0, fighter);
-								frmField_.myGroup_.SetFrontUnit(unit, i5);
+								frmField_.myGroup_.SetFrontUnit(unit, i);
 								unit.Ready();
-								statusBox_[i5].SetUnit(unit);
+								statusBox_[i].SetUnit(unit);
 								break;
 							}
 						}
@@ -351,9 +351,9 @@ namespace main
 					if (2 < scr.Length)
 					{
 						int cid = scr[2];
-						for (int i6 = 0; i6 < objs.Length && repObject == null; i6++)
+						for (int i = 0; i < objs.Length && repObject == null; i++)
 						{
-							RoomObject ro = objs[i6];
+							RoomObject ro = objs[i];
 							if (ro.GetChara() != null && ro.GetChara().id_ == cid)
 							{
 								repObject = ro;
@@ -393,16 +393,16 @@ namespace main
 				case 16:
 				{
 					// [スクリプト]階級が上がる. スクリプトコード/[位階]
-					int i7 = 1;
+					int ranks = 1;
 					if (1 < scr.Length)
 					{
-						i7 = scr[1];
+						ranks = scr[1];
 					}
 					newForm = new SubForm(SubForm.TYPE_RANKUP);
 					((SubForm)newForm).value1_ = (int)save_.ints[24];
-					((SubForm)newForm).value2_ = (int)save_.ints[24] + i7;
+					((SubForm)newForm).value2_ = (int)save_.ints[24] + ranks;
 					Push(newForm);
-					RankUp(i7);
+					RankUp(ranks);
 					break;
 				}
 
@@ -449,34 +449,34 @@ namespace main
 				{
 					// [スクリプト]限定品ショップ追加. スクリプトコード/ID
 					// *1000+0:アイテム、*1000+1:パーツ、*1000+2:機体
-					int medalFlag = scr[1] / 1000;
-					int scrId = scr[1] % 1000;
+					int goodsType = scr[1] / 1000;
+					int goodsId = scr[1] % 1000;
 					int stockNum = 1;
 					if (2 < scr.Length)
 					{
 						stockNum = scr[2];
 					}
-					if (medalFlag == 0)
+					if (goodsType == 0)
 					{
-						Item item3 = new Item(itemData_[scrId]);
-						item3.SetRandomQuality(0);
-						AddShopGoods(new DataPack(item3), stockNum);
+						Item item = new Item(itemData_[goodsId]);
+						item.SetRandomQuality(0);
+						AddShopGoods(new DataPack(item), stockNum);
 					}
-					else if (medalFlag == 1)
+					else if (goodsType == 1)
 					{
-						Parts parts2 = new Parts();
-						parts2.Init(partsData_[scrId]);
-						parts2.SetRandomAttribute();
+						Parts parts = new Parts();
+						parts.Init(partsData_[goodsId]);
+						parts.SetRandomAttribute();
 						if (3 < scr.Length)
 						{
-							parts2.attribute_ = scr[3];
+							parts.attribute_ = scr[3];
 						}
-						parts2.SetRandomQuality();
-						AddShopGoods(new DataPack(parts2), stockNum);
+						parts.SetRandomQuality();
+						AddShopGoods(new DataPack(parts), stockNum);
 					}
-					else if (medalFlag == 2)
+					else if (goodsType == 2)
 					{
-						AddShopGoods(new DataPack(airplaneData_[scrId]), stockNum);
+						AddShopGoods(new DataPack(airplaneData_[goodsId]), stockNum);
 					}
 					break;
 				}
@@ -484,22 +484,22 @@ namespace main
 				case 21:
 				{
 					// [スクリプト]通常商品追加
-					int medalFlag2 = scr[1] / 1000;
-					int scrId2 = scr[1] % 1000;
-					if (medalFlag2 == 0 && itemData_[scrId2].state_ == 0)
+					int goodsType = scr[1] / 1000;
+					int goodsId = scr[1] % 1000;
+					if (goodsType == 0 && itemData_[goodsId].state_ == 0)
 					{
-						itemData_[scrId2].Find(popup);
-						itemData_[scrId2].StartShopSale(popup);
+						itemData_[goodsId].Find(popup);
+						itemData_[goodsId].StartShopSale(popup);
 					}
-					else if (medalFlag2 == 1 && partsData_[scrId2].state_ == 0)
+					else if (goodsType == 1 && partsData_[goodsId].state_ == 0)
 					{
-						partsData_[scrId2].Find(popup);
-						partsData_[scrId2].StartShopSale(popup);
+						partsData_[goodsId].Find(popup);
+						partsData_[goodsId].StartShopSale(popup);
 					}
-					else if (medalFlag2 == 2 && airplaneData_[scrId2].state_ == 0)
+					else if (goodsType == 2 && airplaneData_[goodsId].state_ == 0)
 					{
-						airplaneData_[scrId2].Find(popup);
-						airplaneData_[scrId2].StartShopSale(popup);
+						airplaneData_[goodsId].Find(popup);
+						airplaneData_[goodsId].StartShopSale(popup);
 					}
 					break;
 				}
@@ -508,30 +508,30 @@ namespace main
 				{
 					// [スクリプト]床研究. スクリプトコード/設計図ID[/個数][/拡張]
 					FloorData floor = floorData_[scr[1]];
-					int num2 = 1;
+					int count = 1;
 					if (2 < scr.Length)
 					{
-						num2 = scr[2];
+						count = scr[2];
 					}
 					if ((floor.Check(8) && floor.state_ == 0) || (3 < scr.Length && scr[3] == 1))
 					{
 						hangar_.ExpandFloor();
 						hangar_.BuildFloor(scr[1], null, true, 0);
-						num2--;
+						count--;
 					}
 					else
 					{
-						SubForm frm2;
+						SubForm frm;
 						if (floor.state_ == 0)
 						{
-							frm2 = new SubForm(SubForm.TYPE_NEW_FLOOR);
+							frm = new SubForm(SubForm.TYPE_NEW_FLOOR);
 						}
 						else
 						{
-							frm2 = new SubForm(117);
+							frm = new SubForm(117);
 						}
-						frm2.floorData_ = floor;
-						newForm = frm2;
+						frm.floorData_ = floor;
+						newForm = frm;
 					}
 					if (floor.state_ == 0)
 					{
@@ -539,7 +539,7 @@ namespace main
 					}
 					if (floor.IsUnique())
 					{
-						floor.haveNum_ += num2;
+						floor.haveNum_ += count;
 					}
 					if (newForm != null)
 					{
@@ -562,30 +562,30 @@ namespace main
 					}
 					if (scr.Length > 3)
 					{
-						string param4 = string.Empty;
-						for (int i8 = 3; i8 < scr.Length; i8++)
+						string param = string.Empty;
+						for (int i = 3; i < scr.Length; i++)
 						{
-							if (i8 != 3)
+							if (i != 3)
 							{
-								param4 += "\t";
+								param += "\t";
 							}
-							string buf5 = EventData.stringTable_[scr[i8]];
-							param4 += StringUtil.Replace(buf5, args);
+							string argText = EventData.stringTable_[scr[i]];
+							param += StringUtil.Replace(argText, args);
 						}
-						args = param4;
+						args = param;
 					}
-					string[] txts2 = StringUtil.Split(StringUtil.Replace(talks_[scr[1]], args), "\t");
-					string[] dialogTexts2 = new string[txts2.Length - 4];
-					JSystem.Arraycopy(txts2, 4, dialogTexts2, 0, txts2.Length - 4);
-					SubForm dialog2 = SubForm.MakeDialog(dialogTexts2[0], Language.LT("はい\tいいえ", string.Empty));
-					dialog2.dialogId_ = dialogId;
+					string[] txts = StringUtil.Split(StringUtil.Replace(talks_[scr[1]], args), "\t");
+					string[] dialogTexts = new string[txts.Length - 4];
+					JSystem.Arraycopy(txts, 4, dialogTexts, 0, txts.Length - 4);
+					SubForm dialog = SubForm.MakeDialog(dialogTexts[0], Language.LT("はい\tいいえ", string.Empty));
+					dialog.dialogId_ = dialogId;
 					// 対象フォームの末尾にダイアログを入れる.
 					FormBase borrowForm = FormManager.GetInstance().GetForm(0);
 					if (borrowForm.GetId() == FormConst.FORMID_BATTLE || borrowForm.GetId() == FormConst.FORMID_FIELD || borrowForm.GetId() == FormConst.FORMID_MAIN)
 					{
-						((MyFormBase)borrowForm).dialog_ = dialog2;
+						((MyFormBase)borrowForm).dialog_ = dialog;
 					}
-					newForm = dialog2;
+					newForm = dialog;
 					Push(newForm);
 					break;
 				}
@@ -628,12 +628,12 @@ namespace main
 				case 29:
 				{
 					// [スクリプト]全カレッジメンバーのやる気回復. スクリプトコード
-					for (int i9 = 0; i9 < characters_.Length; i9++)
+					for (int i = 0; i < characters_.Length; i++)
 					{
-						Character chara2 = characters_[i9];
-						if (chara2 != null)
+						Character chara = characters_[i];
+						if (chara != null)
 						{
-							chara2.energy_ = chara2.GetEnergyMax();
+							chara.energy_ = chara.GetEnergyMax();
 						}
 					}
 					break;
@@ -691,58 +691,58 @@ namespace main
 					{
 						elementsId = scr[1 + Util.Random(scr.Length - 1)];
 					}
-					DataPack pack2 = UnpackElements(elementsId);
-					if (pack2.type_ == 2 || pack2.type_ == 5)
+					DataPack pack = UnpackElements(elementsId);
+					if (pack.type_ == 2 || pack.type_ == 5)
 					{
 						// 機体 or 飛行訓練
-						Airplane airplane2 = pack2.GetPlane();
-						airplane2.GetData().SetAcquire();
-						airplane2.Regist();
-						AddAirplane(airplane2);
+						Airplane airplane = pack.GetPlane();
+						airplane.GetData().SetAcquire();
+						airplane.Regist();
+						AddAirplane(airplane);
 						newForm = new SubForm(SubForm.TYPE_GET_AIRPLANE);
-						((SubForm)newForm).airplane_ = airplane2;
+						((SubForm)newForm).airplane_ = airplane;
 						Push(newForm);
 					}
 					else
 					{
-						SubForm frm3 = null;
+						SubForm frm = null;
 						if (scd == 34)
 						{
-							frm3 = new SubForm(SubForm.TYPE_GIFT);
+							frm = new SubForm(SubForm.TYPE_GIFT);
 						}
 						else if (scd == 43)
 						{
-							frm3 = new SubForm(SubForm.TYPE_PHOTO_BONUS);
+							frm = new SubForm(SubForm.TYPE_PHOTO_BONUS);
 						}
 						else if (scd == 38)
 						{
-							frm3 = new SubForm(SubForm.TYPE_WAIRO_GIFT);
+							frm = new SubForm(SubForm.TYPE_WAIRO_GIFT);
 						}
 						else if (scd == 47)
 						{
-							frm3 = new SubForm(SubForm.TYPE_GIFT);
+							frm = new SubForm(SubForm.TYPE_GIFT);
 						}
-						frm3.data_ = UnpackElements(elementsId);
+						frm.data_ = UnpackElements(elementsId);
 						if (scd == 47)
 						{
-							frm3.chara_ = GetScriptChara(scr, script);
+							frm.chara_ = GetScriptChara(scr, script);
 						}
 						else
 						{
 							if (2 < scr.Length)
 							{
-								frm3.data_.SetOption(scr[2]);
+								frm.data_.SetOption(scr[2]);
 							}
 							if (3 < scr.Length)
 							{
-								frm3.chara_ = characters_[scr[3]];
+								frm.chara_ = characters_[scr[3]];
 							}
 							else
 							{
-								frm3.chara_ = GetScriptChara(scr, script);
+								frm.chara_ = GetScriptChara(scr, script);
 							}
 						}
-						newForm = frm3;
+						newForm = frm;
 						Push(newForm);
 					}
 					break;
@@ -773,8 +773,8 @@ namespace main
 				case 36:
 				{
 					// [スクリプト]キャップを入手. スクリプトコード
-					SubForm frm4 = new SubForm(SubForm.TYPE_RATING_UP);
-					newForm = frm4;
+					SubForm frm = new SubForm(SubForm.TYPE_RATING_UP);
+					newForm = frm;
 					Push(newForm);
 					break;
 				}
@@ -843,17 +843,17 @@ namespace main
 					}
 					if (scr.Length > firstArg)
 					{
-						string param5 = string.Empty;
-						for (int i10 = firstArg; i10 < scr.Length; i10++)
+						string param = string.Empty;
+						for (int i = firstArg; i < scr.Length; i++)
 						{
-							if (i10 != firstArg)
+							if (i != firstArg)
 							{
-								param5 += "\t";
+								param += "\t";
 							}
-							string buf6 = EventData.stringTable_[scr[i10]];
-							param5 += StringUtil.Replace(buf6, args);
+							string argText = EventData.stringTable_[scr[i]];
+							param += StringUtil.Replace(argText, args);
 						}
-						args = param5;
+						args = param;
 					}
 					if (text != null)
 					{
@@ -877,8 +877,8 @@ namespace main
 				case 41:
 				{
 					// [スクリプト]キャラ直会話. スクリプトコード/キャラクターID/メッセージID/[メッセージ引数]
-					string text2 = StringUtil.Replace(EventData.stringTable_[scr[2]], args);
-					newForm = SubForm.MakeTalkForm(scr[1], text2, (string)null);
+					string text = StringUtil.Replace(EventData.stringTable_[scr[2]], args);
+					newForm = SubForm.MakeTalkForm(scr[1], text, (string)null);
 					if (newForm != null)
 					{
 						Push(newForm);
@@ -901,33 +901,33 @@ namespace main
 					// [スクリプト]機体のメンテナンス進行.スクリプトコード
 					if (scr[1] == 0)
 					{
-						Airplane airplane4 = new Airplane();
-						for (int i11 = 0; i11 < airplaneData_.Length; i11++)
+						Airplane airplane = new Airplane();
+						for (int i = 0; i < airplaneData_.Length; i++)
 						{
-							AirplaneData ad = airplaneData_[i11];
+							AirplaneData ad = airplaneData_[i];
 							if (ad != null && ad.rare_ == 1)
 							{
-								airplane4.Init(airplaneData_[i11]);
+								airplane.Init(airplaneData_[i]);
 								break;
 							}
 						}
-						airplane4.Regist();
-						AddAirplane(airplane4);
+						airplane.Regist();
+						AddAirplane(airplane);
 						newForm = new RunwayForm(0);
-						((RunwayForm)newForm).airplane_ = airplane4;
+						((RunwayForm)newForm).airplane_ = airplane;
 						Push(newForm);
 					}
 					else
 					{
 						if (scr[1] == 2)
 						{
-							Airplane airplane5 = new Airplane();
-							airplane5.Init(airplaneData_[(int)save_.ints[31]]);
-							airplane5.Regist();
-							AddAirplane(airplane5);
-							airplane5.GetData().SetAcquire();
+							Airplane airplane = new Airplane();
+							airplane.Init(airplaneData_[(int)save_.ints[31]]);
+							airplane.Regist();
+							AddAirplane(airplane);
+							airplane.GetData().SetAcquire();
 							newForm = new RunwayForm(0);
-							((RunwayForm)newForm).airplane_ = airplane5;
+							((RunwayForm)newForm).airplane_ = airplane;
 							Push(newForm);
 						}
 						else
@@ -940,18 +940,18 @@ namespace main
 							else if (scr[1] == 4)
 							{
 								int[] lastpoints = new int[airplanes_.Size()];
-								for (int n2 = 0; n2 < airplanes_.Size(); n2++)
+								for (int i = 0; i < airplanes_.Size(); i++)
 								{
-									Airplane airplane6 = (Airplane)airplanes_.ElementAt(n2);
-									lastpoints[n2] = airplane6.durability_ * 100 / airplane6.GetDurabilityMax(true);
+									Airplane airplane = (Airplane)airplanes_.ElementAt(i);
+									lastpoints[i] = airplane.durability_ * 100 / airplane.GetDurabilityMax(true);
 								}
 								On(FLAG_DURABILITY_UP);
-								for (int n3 = 0; n3 < airplanes_.Size(); n3++)
+								for (int i = 0; i < airplanes_.Size(); i++)
 								{
-									Airplane airplane7 = (Airplane)airplanes_.ElementAt(n3);
-									airplane7.durabilityMax_ = ClampMin(airplane7.durabilityMax_, airplane7.GetDurabilityMax(false) * 30 / 100);
-									airplane7.durability_ = ClampMin(lastpoints[n3] * airplane7.GetDurabilityMax(true) / 100, airplane7.durability_);
-									airplane7.durability_ = ClampMax(airplane7.durability_, airplane7.GetDurabilityMax(true));
+									Airplane airplane = (Airplane)airplanes_.ElementAt(i);
+									airplane.durabilityMax_ = ClampMin(airplane.durabilityMax_, airplane.GetDurabilityMax(false) * 30 / 100);
+									airplane.durability_ = ClampMin(lastpoints[i] * airplane.GetDurabilityMax(true) / 100, airplane.durability_);
+									airplane.durability_ = ClampMax(airplane.durability_, airplane.GetDurabilityMax(true));
 								}
 							}
 							else if (scr[1] == 5)
@@ -1015,45 +1015,45 @@ namespace main
 				}
 				if (specialId == 50000 || specialId == 60000)
 				{
-					for (int i2 = 0; i2 < script.Length; i2++)
+					for (int i = 0; i < script.Length; i++)
 					{
-						if (script[i2][0] == 2)
+						if (script[i][0] == 2)
 						{
-							string[] mess2 = StringUtil.Split(talks_[script[i2][1]], "\t");
-							int charaId2 = JInteger.ParseInt(mess2[0]);
-							if (charaId2 == -1)
+							string[] mess = StringUtil.Split(talks_[script[i][1]], "\t");
+							int charaId = JInteger.ParseInt(mess[0]);
+							if (charaId == -1)
 							{
-								charaId2 = (int)save_.ints[6];
+								charaId = (int)save_.ints[6];
 							}
-							if (charaId2 != -1)
+							if (charaId != -1)
 							{
-								chara = characters_[charaId2];
+								chara = characters_[charaId];
 							}
 						}
-						if (script[i2][0] == 41)
+						if (script[i][0] == 41)
 						{
-							int charaId3 = script[i2][1];
-							if (charaId3 == -1)
+							int charaId = script[i][1];
+							if (charaId == -1)
 							{
-								charaId3 = (int)save_.ints[6];
+								charaId = (int)save_.ints[6];
 							}
-							if (charaId3 != -1)
+							if (charaId != -1)
 							{
-								chara = characters_[charaId3];
+								chara = characters_[charaId];
 							}
 						}
-						bool find2 = script[i2].Length == scr.Length;
-						if (find2)
+						bool find = script[i].Length == scr.Length;
+						if (find)
 						{
-							for (int j2 = 0; j2 < scr.Length; j2++)
+							for (int k = 0; k < scr.Length; k++)
 							{
-								if (script[i2][j2] != scr[j2])
+								if (script[i][k] != scr[k])
 								{
-									find2 = false;
+									find = false;
 								}
 							}
 						}
-						if (find2)
+						if (find)
 						{
 							break;
 						}
