@@ -1325,14 +1325,14 @@ namespace main
 							}
 						}
 					}
-					for (int i2 = 0; i2 < pupilList_.Size(); ++i2)
+					for (int i = 0; i < pupilList_.Size(); ++i)
 					{
-						Character chara2 = (Character)pupilList_.ElementAt(i2);
-						if (chara2.type_ == 3 || chara2.type_ == 4)
+						Character chara = (Character)pupilList_.ElementAt(i);
+						if (chara.type_ == 3 || chara.type_ == 4)
 						{
-							if (chara2.level_ > cmpNum)
+							if (chara.level_ > cmpNum)
 							{
-								cmpNum = chara2.level_;
+								cmpNum = chara.level_;
 							}
 						}
 					}
