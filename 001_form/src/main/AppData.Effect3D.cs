@@ -84,7 +84,7 @@ namespace main
 			if (args != null)
 				text = StringUtil.Replace(text, args);
 			if (save_ != null && save_.strs != null && 0 < save_.strs.Length)
-				text = StringUtil.Replace(text, "<name>", (string) save_.strs[0]);
+				text = StringUtil.Replace(text, "<name>", save_.strs[0]);
 			
 			if (save_ != null && save_.strs != null && characters_ != null)
 			{
@@ -92,7 +92,7 @@ namespace main
 				if (leader != null)
 				{
 					text = StringUtil.Replace(text, "<lname>", leader.name_);
-					text = StringUtil.Replace(text, "<lomit>", (string) leader.omit_);
+					text = StringUtil.Replace(text, "<lomit>", leader.omit_);
 				}
 			}
 			
@@ -100,8 +100,8 @@ namespace main
 			// out-of-range saved value still picks a name.
 			if (save_ != null && save_.ints != null && 84 < save_.ints.Length && teamRatingData_ != null)
 			{
-				int classRank = (int) save_.ints[84];
-				text = StringUtil.Replace(text, "<class>", (string) teamRatingData_[Clamp(classRank, 0, teamRatingData_.Length - 1)].name_);
+				int classRank = save_.ints[84];
+				text = StringUtil.Replace(text, "<class>", teamRatingData_[Clamp(classRank, 0, teamRatingData_.Length - 1)].name_);
 			}
 			return text;
 		}
@@ -563,9 +563,9 @@ namespace main
 							obj[9] -= 1;
 					}
 					
-					obj[3] = (int) (obj[3] + (obj[6] / 100));
-					obj[4] = (int) (obj[4] + (obj[7] / 100));
-					obj[5] = (int) (obj[5] + (obj[8] / 100));
+					obj[3] = obj[3] + (obj[6] / 100);
+					obj[4] = obj[4] + (obj[7] / 100);
+					obj[5] = obj[5] + (obj[8] / 100);
 					// Removed after 200 ticks or once it reaches the ground (h <= 0).
 					if (0xc8 < obj[12] || obj[5] <= 0)
 						objects_.RemoveElementAt(i);
@@ -585,9 +585,9 @@ namespace main
 				else if (obj[0] == 4)
 				{
 					obj[12]++;
-					obj[3] = (int) (obj[3] + (obj[6] / 100));
-					obj[4] = (int) (obj[4] + (obj[7] / 100));
-					obj[5] = (int) (obj[5] + (obj[8] / 100));
+					obj[3] = obj[3] + (obj[6] / 100);
+					obj[4] = obj[4] + (obj[7] / 100);
+					obj[5] = obj[5] + (obj[8] / 100);
 					// Gravity of 2 units per tick squared, in the x100 scale.
 					obj[8] = (obj[8] - 200);
 					
@@ -611,8 +611,8 @@ namespace main
 					{
 						obj[6] = 400;
 						obj[8] = 400;
-						obj[3] = (int) (obj[3] + (obj[6] / 100));
-						obj[5] = (int) (obj[5] + (obj[8] / 100));
+						obj[3] = obj[3] + (obj[6] / 100);
+						obj[5] = obj[5] + (obj[8] / 100);
 					}
 					
 					int ztop = 0;
@@ -657,9 +657,9 @@ namespace main
 					
 					if (!finish)
 					{
-						obj[3] = (int) (obj[3] + (obj[6] / 100));
-						obj[4] = (int) (obj[4] + (obj[7] / 100));
-						obj[5] = (int) (obj[5] + (obj[8] / 100));
+						obj[3] = obj[3] + (obj[6] / 100);
+						obj[4] = obj[4] + (obj[7] / 100);
+						obj[5] = obj[5] + (obj[8] / 100);
 					}
 					
 					if (60 <= obj[12])
@@ -676,9 +676,9 @@ namespace main
 						obj[8] = ClampMin(obj[8] - 30, 0);
 					
 					obj[12]++;
-					obj[3] = (int) (obj[3] + (obj[6] / 100));
-					obj[4] = (int) (obj[4] + (obj[7] / 100));
-					obj[5] = (int) (obj[5] + (obj[8] / 100));
+					obj[3] = obj[3] + (obj[6] / 100);
+					obj[4] = obj[4] + (obj[7] / 100);
+					obj[5] = obj[5] + (obj[8] / 100);
 					// After tick 24 it fades over 5 ticks, and it is removed at tick 60.
 					if (0x18 < obj[12])
 						obj[13] = Graph.Easing(255, 0, 5, obj[12] - 0x18, 0);
@@ -707,9 +707,9 @@ namespace main
 						obj[8] -= 100;
 					
 					obj[12]++;
-					obj[3] = (int) (obj[3] + (obj[6] / 100));
-					obj[4] = (int) (obj[4] + (obj[7] / 100));
-					obj[5] = (int) (obj[5] + (obj[8] / 100));
+					obj[3] = obj[3] + (obj[6] / 100);
+					obj[4] = obj[4] + (obj[7] / 100);
+					obj[5] = obj[5] + (obj[8] / 100);
 					
 					int xdiff = java.lang.JMath.Abs(obj[3] - floor.GetRenderPosition()[0]);
 					// Removed when it drops within 10 of the floor top, after 20 ticks, or when it
@@ -778,9 +778,9 @@ namespace main
 					
 					if (!finish)
 					{
-						obj[3] = (int) (obj[3] + (obj[6] / 100));
-						obj[4] = (int) (obj[4] + (obj[7] / 100));
-						obj[5] = (int) (obj[5] + (obj[8] / 100));
+						obj[3] = obj[3] + (obj[6] / 100);
+						obj[4] = obj[4] + (obj[7] / 100);
+						obj[5] = obj[5] + (obj[8] / 100);
 					}
 					
 					if (60 <= obj[12])
@@ -804,9 +804,9 @@ namespace main
 				//	エンチャント文字発生
 				else if (obj[0] == 14)
 				{
-					obj[3] = (int) (obj[3] + (obj[6] / 100));
-					obj[4] = (int) (obj[4] + (obj[7] / 100));
-					obj[5] = (int) (obj[5] + (obj[8] / 100));
+					obj[3] = obj[3] + (obj[6] / 100);
+					obj[4] = obj[4] + (obj[7] / 100);
+					obj[5] = obj[5] + (obj[8] / 100);
 					obj[8] -= 100;
 					
 					// When below floor plus 7 and falling, the h speed is reversed and halved for
@@ -924,13 +924,13 @@ namespace main
 				if (obj[0] == 0)
 				{
 					if (0 <= obj[12])
-						InsertGameObject(0, 7, 0, depth, 42, obj[12] / 2, x + ofsX, y - h + ofsY, 0, -1, scaleX, scaleY, (float) obj[9]);
+						InsertGameObject(0, 7, 0, depth, 42, obj[12] / 2, x + ofsX, y - h + ofsY, 0, -1, scaleX, scaleY, obj[9]);
 				}
 				//	爆発L
 				else if (obj[0] == 1)
 				{
 					if (0 <= obj[12])
-						InsertGameObject(0, 7, 0, depth, 43, obj[12] / 2, x + ofsX, y - h + ofsY, 0, -1, scaleX, scaleY, (float) obj[9]);
+						InsertGameObject(0, 7, 0, depth, 43, obj[12] / 2, x + ofsX, y - h + ofsY, 0, -1, scaleX, scaleY, obj[9]);
 				}
 				//	脱出
 				else if (obj[0] == 2)
@@ -939,7 +939,7 @@ namespace main
 					if (0 < obj[15])
 						flash = 1;
 					
-					InsertGameObject(0, 2, obj[14], depth, 4, flash, x + ofsX, y - h + ofsY, 0, -1, scaleX, scaleY, (float) obj[9]);
+					InsertGameObject(0, 2, obj[14], depth, 4, flash, x + ofsX, y - h + ofsY, 0, -1, scaleX, scaleY, obj[9]);
 				}
 				//	ダメージ表示
 				else if (obj[0] == 4)
@@ -962,7 +962,7 @@ namespace main
 							continue;
 					}
 					
-					InsertGameObject(0, 16, 0, depth, obj[14] >> 8, obj[12] / (obj[14] & 0xff), x + ofsX, y - h + ofsY, 0, -1, scaleX, scaleY, (float) obj[9]);
+					InsertGameObject(0, 16, 0, depth, obj[14] >> 8, obj[12] / (obj[14] & 0xff), x + ofsX, y - h + ofsY, 0, -1, scaleX, scaleY, obj[9]);
 				}
 				//	アイコン抹消
 				else if (obj[0] == 5)
