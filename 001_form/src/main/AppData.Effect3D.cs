@@ -301,14 +301,14 @@ namespace main
 		{
 			// An id of -1 means "none". The draw step treats a view id of -1 as the null view and
 			// skips lookup when the fighter id is -1.
-			int view_ = view == null ? -1 : view.id_;
-			int fighter_ = fighter == null ? -1 : fighter.id_;
+			int viewId = view == null ? -1 : view.id_;
+			int fighterId = fighter == null ? -1 : fighter.id_;
 			// Layout: 0 type, 1 view, 2 fighter, 3-5 x/y/h, 6-8 velocity x100, 9 rotation, 10
 			// depth, 11 flip, 12 tick, 13 alpha, 14 arg, 15-16 per type.
 			int[] obj = new int[17];
 			obj[0] = id;
-			obj[1] = view_;
-			obj[2] = fighter_;
+			obj[1] = viewId;
+			obj[2] = fighterId;
 			obj[3] = x;
 			obj[4] = y;
 			obj[5] = h;
@@ -847,13 +847,13 @@ namespace main
 				//	ファイターの座標を得る
 				if (obj[2] != -1)
 				{
-					Fighter fighter_ = null;
+					Fighter owner = null;
 					for (int j = 0; j < fighters_.Size(); j++)
 					{
 						Fighter f = (Fighter) fighters_.ElementAt(j);
 						if (f.id_ == obj[2])
 						{
-							fighter_ = f;
+							owner = f;
 							break;
 						}
 					}
@@ -872,22 +872,22 @@ namespace main
 								Fighter f = frmBattle_.groups_[j].units_[k].fighter_;
 								if (f.id_ == obj[2])
 								{
-									fighter_ = f;
+									owner = f;
 									break;
 								}
 							}
 						}
 					}
 					
-					if (fighter_ == null)
+					if (owner == null)
 					{
 						continue;
 					}
 					
-					x += (int) fighter_.x_;
-					y += (int) fighter_.y_;
-					h += (int) fighter_.h_;
-					depth += (int) (fighter_.y_ * 200);
+					x += (int) owner.x_;
+					y += (int) owner.y_;
+					h += (int) owner.h_;
+					depth += (int) (owner.y_ * 200);
 				}
 				
 				//	ビュー用判定
