@@ -1005,14 +1005,14 @@ namespace main
 				//	ラボ投げ出し
 				else if (obj[0] == 7)
 				{
-					int seb_ = obj[14];
-					int frame = ((obj[12] / 2) % resHangar_.seb[seb_].GetMaxFrame());
+					int sebId = obj[14];
+					int frame = ((obj[12] / 2) % resHangar_.seb[sebId].GetMaxFrame());
 					// A leftward throw plays the animation in reverse.
 					if (obj[6] < 0)
 					{
-						frame = resHangar_.seb[seb_].GetMaxFrame() - frame - 1;
+						frame = resHangar_.seb[sebId].GetMaxFrame() - frame - 1;
 					}
-					InsertGameObject(0, 25, 0, depth, seb_, frame, x + ofsX, y - h + ofsY);
+					InsertGameObject(0, 25, 0, depth, sebId, frame, x + ofsX, y - h + ofsY);
 				}
 				//	ステータス表示
 				else if (obj[0] == 8)

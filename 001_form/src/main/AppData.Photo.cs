@@ -537,10 +537,10 @@ namespace main
                 exp += exp * 3;
             }
 
-            AppData data_ = AppData.GetInstance();
-            for (int i = 0; i < data_.wappenData_.Length; i++)
+            AppData app = AppData.GetInstance();
+            for (int i = 0; i < app.wappenData_.Length; i++)
             {
-                data.WappenData wap = data_.wappenData_[i];
+                data.WappenData wap = app.wappenData_[i];
                 if (wap != null)
                 {
                     if (wap.HasGet())

@@ -1037,14 +1037,14 @@ namespace main
 				// the rest of the script is dropped.
 				if (result != null && i + 1 < script.Length)
 				{
-					DelayEvent delayEvent_ = new DelayEvent(script, i + 1, 0, -1, (int)save_.ints[6], scriptArgStrings_, scriptArgInts_);
+					DelayEvent delayEvent = new DelayEvent(script, i + 1, 0, -1, (int)save_.ints[6], scriptArgStrings_, scriptArgInts_);
 					if (result.GetId() == 6)
 					{
-						((SubForm)result).delayEvent_ = delayEvent_;
+						((SubForm)result).delayEvent_ = delayEvent;
 					}
 					else if (result.GetId() == FormConst.FORMID_STAGE)
 					{
-						((RunwayForm)result).delayEvent_ = delayEvent_;
+						((RunwayForm)result).delayEvent_ = delayEvent;
 					}
 					break;
 				}
