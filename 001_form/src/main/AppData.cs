@@ -86,9 +86,9 @@ namespace main
                     // above.
                     if (mapEventData.id_ >= this.mapEventData_.Length)
                     {
-                        MapEventData[] destinationArray2 = new MapEventData[mapEventData.id_ + 1];
-                        System.Array.Copy(this.mapEventData_, 0, destinationArray2, 0, this.mapEventData_.Length);
-                        this.mapEventData_ = destinationArray2;
+                        MapEventData[] destinationArray = new MapEventData[mapEventData.id_ + 1];
+                        System.Array.Copy(this.mapEventData_, 0, destinationArray, 0, this.mapEventData_.Length);
+                        this.mapEventData_ = destinationArray;
                     }
                     this.mapEventData_[mapEventData.id_] = mapEventData;
                 }
@@ -230,9 +230,9 @@ namespace main
                 count = StreamUtil.ReadInt(byteArrayInputStream);
                 for (int j = 0; j < count; j++)
                 {
-                    Airplane airplane2 = new Airplane();
-                    airplane2.Deserialize(byteArrayInputStream);
-                    this.salvageAirplanes_.AddElement(airplane2);
+                    Airplane airplane = new Airplane();
+                    airplane.Deserialize(byteArrayInputStream);
+                    this.salvageAirplanes_.AddElement(airplane);
                 }
                 this.trunkAirplanes_ = new Vector();
                 // Save format 13 and later append trunk airplanes to bin 8. Older saves end after
@@ -242,9 +242,9 @@ namespace main
                     count = StreamUtil.ReadInt(byteArrayInputStream);
                     for (int j = 0; j < count; j++)
                     {
-                        Airplane airplane3 = new Airplane();
-                        airplane3.Deserialize(byteArrayInputStream);
-                        this.trunkAirplanes_.AddElement(airplane3);
+                        Airplane airplane = new Airplane();
+                        airplane.Deserialize(byteArrayInputStream);
+                        this.trunkAirplanes_.AddElement(airplane);
                     }
                 }
                 byteArrayInputStream.Close();
@@ -445,17 +445,17 @@ namespace main
                     // then marks whether a DataPack follows.
                     int objectId = (int)StreamUtil.ReadByte(byteArrayInputStream);
                     int emphasisType = (int)StreamUtil.ReadByte(byteArrayInputStream);
-                    DataPack dataPack2 = null;
+                    DataPack dataPack = null;
                     if (StreamUtil.ReadBoolean(byteArrayInputStream))
                     {
-                        dataPack2 = new DataPack();
-                        dataPack2.Deserialize(byteArrayInputStream);
+                        dataPack = new DataPack();
+                        dataPack.Deserialize(byteArrayInputStream);
                     }
                     this.roomObjectEmphasis_.AddElement(new object[]
 					{
 						new JInteger(objectId),
 						new JInteger(emphasisType),
-						dataPack2
+						dataPack
 					});
                 }
                 byteArrayInputStream.Close();
@@ -581,9 +581,9 @@ namespace main
                 count = StreamUtil.ReadInt(byteArrayInputStream);
                 for (int j = 0; j < count; j++)
                 {
-                    DataPack dataPack3 = new DataPack();
-                    dataPack3.Deserialize(byteArrayInputStream);
-                    this.overflowGoods_.AddElement(dataPack3);
+                    DataPack dataPack = new DataPack();
+                    dataPack.Deserialize(byteArrayInputStream);
+                    this.overflowGoods_.AddElement(dataPack);
                 }
                 byteArrayInputStream.Close();
                 byteArrayInputStream = new ByteArrayInputStream(this.save_.bins[41]);
@@ -663,9 +663,9 @@ namespace main
                     count = StreamUtil.ReadInt(byteArrayInputStream);
                     for (int j = 0; j < count; j++)
                     {
-                        DataPack dataPack4 = new DataPack();
-                        dataPack4.Deserialize(byteArrayInputStream);
-                        this.lotteryGiftBuffer_.Add(dataPack4);
+                        DataPack dataPack = new DataPack();
+                        dataPack.Deserialize(byteArrayInputStream);
+                        this.lotteryGiftBuffer_.Add(dataPack);
                     }
                     byteArrayInputStream.Close();
                 }
@@ -813,8 +813,8 @@ namespace main
                             {
                                 for (int s = 0; s < areaData.stages_.Length; s++)
                                 {
-                                    StageData stageData2 = this.stageData_[areaData.stages_[s]];
-                                    if (stageData2.state_ == 2)
+                                    StageData stageData = this.stageData_[areaData.stages_[s]];
+                                    if (stageData.state_ == 2)
                                     {
                                         int progress = 0;
                                         if (areaData.stages_.Length - 1 > 0)
@@ -823,9 +823,9 @@ namespace main
                                             // the area. For example, stage 3 of 7 stages gives 3 *
                                             // 100 / 6 = 50. Single-stage areas keep 0 to avoid
                                             // dividing by zero.
-                                            progress = stageData2.stageNo_ * 100 / (areaData.stages_.Length - 1);
+                                            progress = stageData.stageNo_ * 100 / (areaData.stages_.Length - 1);
                                         }
-                                        foreach (int[] creatureEntry in stageData2.GetCreatures())
+                                        foreach (int[] creatureEntry in stageData.GetCreatures())
                                         {
                                             if (creatureEntry[0] != -1)
                                             {
@@ -836,7 +836,7 @@ namespace main
                                                     // The per-stage appear rate starts at column 4. The
                                                     // index is capped at the last column, so later
                                                     // stages reuse the final rate.
-                                                    int appearRate = creatureEntry[ClampMax(4 + stageData2.stageNo_, creatureEntry.Length - 1)];
+                                                    int appearRate = creatureEntry[ClampMax(4 + stageData.stageNo_, creatureEntry.Length - 1)];
                                                     if (creatureEntry[3] != 1 && appearRate > 0)
                                                     {
                                                         creatureData.ChangeState(1);
@@ -844,9 +844,9 @@ namespace main
                                                 }
                                             }
                                         }
-                                        for (int b = 0; b < stageData2.boss_.Length; b++)
+                                        for (int b = 0; b < stageData.boss_.Length; b++)
                                         {
-                                            int bossId = stageData2.boss_[b][0];
+                                            int bossId = stageData.boss_[b][0];
                                             if (bossId != -1)
                                             {
                                                 this.creatureData_[bossId].ChangeState(1);
@@ -859,12 +859,12 @@ namespace main
                     }
                     for (int n = 0; n < this.mapEventData_.Length; n++)
                     {
-                        MapEventData mapEventData2 = this.mapEventData_[n];
-                        if (mapEventData2 != null && mapEventData2.state_ != 0 && mapEventData2.enemy_ != null)
+                        MapEventData mapEventData = this.mapEventData_[n];
+                        if (mapEventData != null && mapEventData.state_ != 0 && mapEventData.enemy_ != null)
                         {
-                            for (int k = 0; k < mapEventData2.enemy_.Length; k++)
+                            for (int k = 0; k < mapEventData.enemy_.Length; k++)
                             {
-                                int enemyId = mapEventData2.enemy_[k][0];
+                                int enemyId = mapEventData.enemy_[k][0];
                                 if (enemyId != -1)
                                 {
                                     this.creatureData_[enemyId].ChangeState(1);
@@ -889,10 +889,10 @@ namespace main
                     }
                     for (int n = 0; n < this.creatureData_.Length; n++)
                     {
-                        CreatureData creatureData2 = this.creatureData_[n];
-                        if (creatureData2 != null && creatureData2.photoBestRank_ != -1)
+                        CreatureData creatureData = this.creatureData_[n];
+                        if (creatureData != null && creatureData.photoBestRank_ != -1)
                         {
-                            creatureData2.ChangeState(1);
+                            creatureData.ChangeState(1);
                         }
                     }
                 }
@@ -901,10 +901,10 @@ namespace main
                 this.save_.ints[124] = (SecureInt)0;
                 for (int i = 0; i < this.creatureData_.Length; i++)
                 {
-                    CreatureData creatureData3 = this.creatureData_[i];
-                    if (creatureData3 != null && !creatureData3.Check(512) && creatureData3.photoBestRank_ != -1)
+                    CreatureData creatureData = this.creatureData_[i];
+                    if (creatureData != null && !creatureData.Check(512) && creatureData.photoBestRank_ != -1)
                     {
-                        this.save_.ints[124] = (SecureInt)((int)this.save_.ints[124] + creatureData3.photoPoint_);
+                        this.save_.ints[124] = (SecureInt)((int)this.save_.ints[124] + creatureData.photoPoint_);
                     }
                 }
                 this.UpdatePhotoBonus();
@@ -963,17 +963,17 @@ namespace main
             this.save_.lngs[14] = (SecureLong)GetTimeMillis();
             for (int i = 0; i < this.questList_.Size(); i++)
             {
-                Quest quest2 = (Quest)this.questList_.ElementAt(i);
+                Quest quest = (Quest)this.questList_.ElementAt(i);
                 // Quests whose money prize (item id 0) is 0 or less get a random amount scaled by
                 // the quest level against ints[24].
-                if (quest2.prizeItems_.Length >= 2)
+                if (quest.prizeItems_.Length >= 2)
                 {
-                    DataPack dataPack5 = this.UnpackElements(quest2.prizeItems_[0]);
-                    ItemData itemData = dataPack5.GetItemData(true);
-                    if (itemData != null && itemData.id_ == 0 && quest2.prizeItems_[1] <= 0)
+                    DataPack dataPack = this.UnpackElements(quest.prizeItems_[0]);
+                    ItemData itemData = dataPack.GetItemData(true);
+                    if (itemData != null && itemData.id_ == 0 && quest.prizeItems_[1] <= 0)
                     {
                         long money = this.RandomChoiceMoney();
-                        int levelDiff = quest2.level_ - (int)this.save_.ints[24];
+                        int levelDiff = quest.level_ - (int)this.save_.ints[24];
                         // Each level of difference moves the ratio by 10%. Beyond 50 and 200 the
                         // excess is halved, and the floor is 20. For example, -6 levels gives 40,
                         // then 45; +15 levels gives 250, then 225; -20 levels gives -100, then 20.
@@ -994,16 +994,16 @@ namespace main
                         // The amount is capped to fit an int, then rounded down to a multiple of
                         // 50. For example, 12345 * 45 / 100 = 5555 becomes 5550.
                         money = ClampMax(money, 1073741823L) / 50L * 50L;
-                        quest2.prizeItems_[1] = (int)money;
+                        quest.prizeItems_[1] = (int)money;
                     }
                 }
             }
             for (int i = 0; i < this.creatureData_.Length; i++)
             {
-                CreatureData creatureData4 = this.creatureData_[i];
-                if (creatureData4 != null && creatureData4.state_ == 0 && creatureData4.photoBestRank_ != -1)
+                CreatureData creatureData = this.creatureData_[i];
+                if (creatureData != null && creatureData.state_ == 0 && creatureData.photoBestRank_ != -1)
                 {
-                    creatureData4.ChangeState(1);
+                    creatureData.ChangeState(1);
                 }
             }
             // Negative experience is reset to 0.
@@ -1034,21 +1034,21 @@ namespace main
             }
             for (int i = 0; i < this.questData_.Length; i++)
             {
-                QuestData questData2 = this.questData_[i];
-                if (questData2 != null && questData2.prizeItems_.Length > 0)
+                QuestData questData = this.questData_[i];
+                if (questData != null && questData.prizeItems_.Length > 0)
                 {
-                    DataPack dataPack6 = this.UnpackElements(questData2.prizeItems_[0]);
-                    if (dataPack6 != null)
+                    DataPack dataPack = this.UnpackElements(questData.prizeItems_[0]);
+                    if (dataPack != null)
                     {
-                        ItemData itemData2 = dataPack6.GetItemData(true);
-                        if (itemData2 != null && itemData2.category_ == 6)
+                        ItemData itemData = dataPack.GetItemData(true);
+                        if (itemData != null && itemData.category_ == 6)
                         {
-                            stockTable[itemData2.id_][2] += questData2.prizeItems_[1];
+                            stockTable[itemData.id_][2] += questData.prizeItems_[1];
                             // A quest prize counts as still obtainable unless the quest is in
                             // state 3.
-                            if (questData2.state_ != 3)
+                            if (questData.state_ != 3)
                             {
-                                stockTable[itemData2.id_][1] += questData2.prizeItems_[1];
+                                stockTable[itemData.id_][1] += questData.prizeItems_[1];
                             }
                         }
                     }
@@ -1056,38 +1056,38 @@ namespace main
             }
             for (int n = 0; n < this.stageData_.Length; n++)
             {
-                StageData stageData3 = this.stageData_[n];
-                if (stageData3 != null)
+                StageData stageData = this.stageData_[n];
+                if (stageData != null)
                 {
-                    if (stageData3.firstPrizeItem_ != -1)
+                    if (stageData.firstPrizeItem_ != -1)
                     {
-                        DataPack dataPack7 = this.UnpackElements(stageData3.firstPrizeItem_);
-                        if (dataPack7 == null)
+                        DataPack dataPack = this.UnpackElements(stageData.firstPrizeItem_);
+                        if (dataPack == null)
                         {
                             continue;
                         }
-                        ItemData itemData3 = dataPack7.GetItemData(true);
-                        if (itemData3 != null && itemData3.category_ == 6)
+                        ItemData itemData = dataPack.GetItemData(true);
+                        if (itemData != null && itemData.category_ == 6)
                         {
-                            stockTable[itemData3.id_][2] += stageData3.firstPrizeItemNum_;
-                            if (!stageData3.acquireFirstPrize_)
+                            stockTable[itemData.id_][2] += stageData.firstPrizeItemNum_;
+                            if (!stageData.acquireFirstPrize_)
                             {
-                                stockTable[itemData3.id_][1] += stageData3.firstPrizeItemNum_;
+                                stockTable[itemData.id_][1] += stageData.firstPrizeItemNum_;
                             }
                         }
                     }
-                    if (stageData3.achievePrizeItem_ != -1)
+                    if (stageData.achievePrizeItem_ != -1)
                     {
-                        DataPack dataPack8 = this.UnpackElements(stageData3.achievePrizeItem_);
-                        if (dataPack8 != null)
+                        DataPack dataPack = this.UnpackElements(stageData.achievePrizeItem_);
+                        if (dataPack != null)
                         {
-                            ItemData itemData4 = dataPack8.GetItemData(true);
-                            if (itemData4 != null && itemData4.category_ == 6)
+                            ItemData itemData = dataPack.GetItemData(true);
+                            if (itemData != null && itemData.category_ == 6)
                             {
-                                stockTable[itemData4.id_][2] += stageData3.achievePrizeItemNum_;
-                                if (!stageData3.acquireAchievePrize_)
+                                stockTable[itemData.id_][2] += stageData.achievePrizeItemNum_;
+                                if (!stageData.acquireAchievePrize_)
                                 {
-                                    stockTable[itemData4.id_][1] += stageData3.achievePrizeItemNum_;
+                                    stockTable[itemData.id_][1] += stageData.achievePrizeItemNum_;
                                 }
                             }
                         }
@@ -1101,17 +1101,17 @@ namespace main
                 {
                     for (int r = 0; r < decorationData.GetRankMax(); r++)
                     {
-                        DataPack dataPack9 = this.UnpackElements(decorationData.prizeItems_[r][0]);
-                        if (dataPack9 != null)
+                        DataPack dataPack = this.UnpackElements(decorationData.prizeItems_[r][0]);
+                        if (dataPack != null)
                         {
-                            ItemData itemData5 = dataPack9.GetItemData(true);
-                            if (itemData5 != null && itemData5.category_ == 6)
+                            ItemData itemData = dataPack.GetItemData(true);
+                            if (itemData != null && itemData.category_ == 6)
                             {
-                                stockTable[itemData5.id_][2] += decorationData.prizeItems_[r][1];
+                                stockTable[itemData.id_][2] += decorationData.prizeItems_[r][1];
                                 // Decoration ranks at or above acquireRank_ are not yet claimed.
                                 if (decorationData.acquireRank_ <= r)
                                 {
-                                    stockTable[itemData5.id_][1] += decorationData.prizeItems_[r][1];
+                                    stockTable[itemData.id_][1] += decorationData.prizeItems_[r][1];
                                 }
                             }
                         }
@@ -1125,17 +1125,17 @@ namespace main
                 {
                     for (int k = 0; k < townData.items_.Length; k++)
                     {
-                        DataPack dataPack10 = this.UnpackElements(townData.items_[k][0]);
-                        if (dataPack10 != null)
+                        DataPack dataPack = this.UnpackElements(townData.items_[k][0]);
+                        if (dataPack != null)
                         {
-                            ItemData itemData6 = dataPack10.GetItemData(true);
-                            if (itemData6 != null && itemData6.category_ == 6)
+                            ItemData itemData = dataPack.GetItemData(true);
+                            if (itemData != null && itemData.category_ == 6)
                             {
                                 // The remaining town supply is the stock minus what was already
                                 // bought. count is reused here as scratch.
                                 count = townData.items_[k][5] - townData.buyItemNum_[k];
-                                stockTable[itemData6.id_][2] += townData.items_[k][5];
-                                stockTable[itemData6.id_][1] += count;
+                                stockTable[itemData.id_][2] += townData.items_[k][5];
+                                stockTable[itemData.id_][1] += count;
                             }
                         }
                     }
@@ -1166,19 +1166,19 @@ namespace main
                 // amount. If key 1 does not unpack, it is treated as a plain item index.
                 if (0 < entryKeys.Length && entryKeys[0] == 27)
                 {
-                    ItemData itemData7 = null;
-                    DataPack dataPack11 = this.UnpackElements(entryKeys[1]);
-                    if (dataPack11 != null)
+                    ItemData itemData = null;
+                    DataPack dataPack = this.UnpackElements(entryKeys[1]);
+                    if (dataPack != null)
                     {
-                        itemData7 = dataPack11.GetItemData(true);
+                        itemData = dataPack.GetItemData(true);
                     }
                     else
                     {
-                        itemData7 = this.itemData_[entryKeys[1]];
+                        itemData = this.itemData_[entryKeys[1]];
                     }
-                    if (itemData7 != null && itemData7.category_ == 6)
+                    if (itemData != null && itemData.category_ == 6)
                     {
-                        stockTable[itemData7.id_][0] += entryKeys[2];
+                        stockTable[itemData.id_][0] += entryKeys[2];
                     }
                 }
             }
@@ -1193,13 +1193,13 @@ namespace main
                     count = stockTable[n][3] - stockTable[n][1] - stockTable[n][0];
                     if (count > 0)
                     {
-                        ItemData itemData8 = this.itemData_[n];
+                        ItemData itemData = this.itemData_[n];
                         this.AddPopupScriptBuffer(-1, new int[]
 						{
 							27,
-							itemData8.id_,
+							itemData.id_,
 							count
-						}, 0, Language.LT("『<co=60,100,200><0></co> <1>個』を取得", itemData8.name_ + "\t" + count), -1, 1);
+						}, 0, Language.LT("『<co=60,100,200><0></co> <1>個』を取得", itemData.name_ + "\t" + count), -1, 1);
                     }
                 }
             }
@@ -1221,13 +1221,13 @@ namespace main
             }
             for (int i = 0; i < this.questList_.Size(); i++)
             {
-                Quest quest3 = (Quest)this.questList_.ElementAt(i);
+                Quest quest = (Quest)this.questList_.ElementAt(i);
                 // Quest clients whose character has no name are given a random character with
                 // group bit 1.
-                if (0 <= quest3.client_ && quest3.client_ < this.characters_.Length)
+                if (0 <= quest.client_ && quest.client_ < this.characters_.Length)
                 {
-                    Character character2 = this.characters_[quest3.client_];
-                    if (character2.name_ == null || character2.name_.Length <= 0)
+                    Character character = this.characters_[quest.client_];
+                    if (character.name_ == null || character.name_.Length <= 0)
                     {
                         List<Character> list = new List<Character>();
                         for (int k = 0; k < this.characters_.Length; k++)
@@ -1237,7 +1237,7 @@ namespace main
                                 list.Add(this.characters_[k]);
                             }
                         }
-                        quest3.client_ = list[Util.Random(list.Count)].id_;
+                        quest.client_ = list[Util.Random(list.Count)].id_;
                     }
                 }
             }
@@ -1247,26 +1247,26 @@ namespace main
             // new delay event's wait is then capped at 5, so the fix takes effect soon.
             if (MyConfig.PATCH)
             {
-                QuestData questData3 = this.questData_[106];
-                if (!this.Check(AppData.FLAG_LABORATORY) && questData3.state_ == 3)
+                QuestData questData = this.questData_[106];
+                if (!this.Check(AppData.FLAG_LABORATORY) && questData.state_ == 3)
                 {
-                    bool flag = false;
+                    bool pending = false;
                     for (int j = 0; j < this.delayEvents_.Size(); j++)
                     {
-                        DelayEvent delayEvent2 = (DelayEvent)this.delayEvents_.ElementAt(j);
-                        if (delayEvent2.delayId_ != -1 && delayEvent2.delayId_ == this.GetDelayId(questData3.successScript_))
+                        DelayEvent delayEvent = (DelayEvent)this.delayEvents_.ElementAt(j);
+                        if (delayEvent.delayId_ != -1 && delayEvent.delayId_ == this.GetDelayId(questData.successScript_))
                         {
-                            flag = true;
+                            pending = true;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!pending)
                     {
-                        this.ExecuteScript(questData3.successScript_, true, null, null, 0);
+                        this.ExecuteScript(questData.successScript_, true, null, null, 0);
                         if (this.delayEvents_.Size() > 0)
                         {
-                            DelayEvent delayEvent3 = (DelayEvent)this.delayEvents_.LastElement();
-                            delayEvent3.wait_ = ClampMax(delayEvent3.wait_, 5);
+                            DelayEvent delayEvent = (DelayEvent)this.delayEvents_.LastElement();
+                            delayEvent.wait_ = ClampMax(delayEvent.wait_, 5);
                         }
                     }
                 }
