@@ -563,8 +563,8 @@ namespace main
             int j;
             for (j = 0; j < airplaneImproveInfo[1].Size(); j++)
             {
-                Parts parts2 = (Parts)airplaneImproveInfo[1].ElementAt(j);
-                total += LaboTask.GetWorkTime(airplane, parts2, false);
+                Parts parts = (Parts)airplaneImproveInfo[1].ElementAt(j);
+                total += LaboTask.GetWorkTime(airplane, parts, false);
             }
             return total;
         }
@@ -590,10 +590,10 @@ namespace main
                     int k = 0;
                     while (k < oldEquipParts.Size())
                     {
-                        Parts parts2 = (Parts)oldEquipParts.ElementAt(k);
+                        Parts oldParts = (Parts)oldEquipParts.ElementAt(k);
                         if (!matched[k])
                         {
-                            if (parts == parts2)
+                            if (parts == oldParts)
                             {
                                 matched[k] = true;
                                 found = true;
@@ -613,28 +613,28 @@ namespace main
             int l = 0;
             while (l < oldEquipParts.Size())
             {
-                Parts parts3 = (Parts)oldEquipParts.ElementAt(l);
-                if (parts3 != null)
+                Parts oldParts = (Parts)oldEquipParts.ElementAt(l);
+                if (oldParts != null)
                 {
-                    bool found2 = false;
+                    bool found = false;
                     int m = 0;
                     while (m < airplane.parts_[0].Length)
                     {
-                        Parts parts4 = airplane.parts_[0][m];
+                        Parts parts = airplane.parts_[0][m];
                         if (!matched[m])
                         {
-                            if (parts3 == parts4)
+                            if (oldParts == parts)
                             {
                                 matched[m] = true;
-                                found2 = true;
+                                found = true;
                                 break;
                             }
                         }
                         m++;
                     }
-                    if (!found2)
+                    if (!found)
                     {
-                        result[1].AddElement(parts3);
+                        result[1].AddElement(oldParts);
                     }
                 }
                 l++;

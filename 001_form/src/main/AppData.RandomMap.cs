@@ -553,17 +553,17 @@ namespace main
 				// height steps of the overall maximum, or sits in the last two columns.
 				if(MaxDist - height <= tmpMaxDist || columns - 2 <= tmpMaxDistIndex){
 					// 四方どこにも行かないマス以外から候補を選出
-					int count2 = 0;
+					int neighbours = 0;
                     for(int i = 0;i < DIRECT1.Length;++i){
                         int x = tmpMaxDistIndex + DIRECT1[i][0];
 						int y = j + DIRECT1[i][1];
                         if(0 <= x && x < columns && 0 <= y && y < height && cells[y][x] != CELL_NON){
-                            ++ count2;
+                            ++ neighbours;
                         }
                     }
 					// Only dead ends, meaning cells with exactly one filled neighbour, can become
 					// the goal.
-					if(count2 == 1){
+					if(neighbours == 1){
 						vGoal.AddElement(new int []{ tmpMaxDistIndex, j });
                     }
                 }

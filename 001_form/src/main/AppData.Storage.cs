@@ -780,7 +780,7 @@ namespace main
             int sorting = 0;
             int fukidashiMargin = 0;
             FieldUnit u = fighter.unit_;
-            Fighter fighter2 = fighter;
+            Fighter renderFighter = fighter;
             Viewport view = null;
 
             if (fm.GetCurrentForm() == frmField_) {
@@ -792,11 +792,11 @@ namespace main
                 sorting = 200000;
                 fukidashiMargin = th - 27;
                 view = frm.viewScreen_;
-                fighter2 = null;
+                renderFighter = null;
             }
             else {
                 BattleForm frm = frmBattle_;
-                fighter2 = frm.GetRenderFighter(u);
+                renderFighter = frm.GetRenderFighter(u);
                 int[] pt = frm.GetEffectPosition(u);
                 // With no effect position there is nothing to draw, but the enchant was still
                 // removed, so this reports success.
@@ -837,7 +837,7 @@ namespace main
                 // with skill ids.
                 id = 1000 + enchant.itemId_;
             }
-            AddEffectEnchantLost(view, fighter2, x, y, th, sorting, id,
+            AddEffectEnchantLost(view, renderFighter, x, y, th, sorting, id,
                 fukidashiMargin, 0, 0, 0);
             return true;
         }
