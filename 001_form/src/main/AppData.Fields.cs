@@ -532,9 +532,9 @@ namespace main
 		public int[] getDurabilityGauge_result = new int[5];
 		public int[] getHighValueFromPlanes_result = new int[8];
 		public int[] getLayerRange_result = new int[2];
-		public int[] getCardComboLevel_reuslt = new int[2];
+		public int[] getCardComboLevel_result = new int[2];
 		public int[][] getCardLog_result = { new int[2], new int[2], new int[2] };
-		public int[] DrawPhotoFrame_reuslt = new int[4];
+		public int[] drawPhotoFrame_result = new int[4];
 		public int[] GetArenaScores_Result = new int[4];
 		public int[] _unpackElements_result = new int[4];
 		public int[] compositeRect_ = new int[4];

@@ -512,7 +512,7 @@ namespace main
 			return pt3_;
 		}
 
-		public float[] GetPerspectivePoint(float x, float h, float y, float cx, float cy, float ch, float[] var_out)
+		public float[] GetPerspectivePoint(float x, float h, float y, float cx, float cy, float ch, float[] output)
 		{
 			float[] last = getPerspectivePoints_last;
 			// The LookAt transform is rebuilt only when the camera changes. GetPerspectiveRender
@@ -537,10 +537,10 @@ namespace main
 			float vx = mat[0] * x + mat[1] * h + mat[2] * y + mat[3];
 			float vy = mat[4] * x + mat[5] * h + mat[6] * y + mat[7];
 			float z = mat[8] * x + mat[9] * h + mat[10] * y + mat[11];
-			var_out[0] = cx + vx * SCALE / z;
-			var_out[1] = cy + vy * SCALE / z;
-			var_out[2] = z;
-			return var_out;
+			output[0] = cx + vx * SCALE / z;
+			output[1] = cy + vy * SCALE / z;
+			output[2] = z;
+			return output;
 		}
 
 		public float[] GetPerspectiveRender(float x, float y, float h, float centerX, float centerY, float centerH)

@@ -48,7 +48,7 @@ namespace main
         /// </summary>
         public int[] GetCardComboLevel(int type, int value)
         {
-            int[] result = getCardComboLevel_reuslt;
+            int[] result = getCardComboLevel_result;
 
             result[0] = result[1] = 0;
 
@@ -978,10 +978,10 @@ namespace main
             int imgX = (width - 77) / 2; // x で中心.
             int imgY = imgX;
 
-            DrawPhotoFrame_reuslt[0] = imgX;
-            DrawPhotoFrame_reuslt[1] = imgY;
-            DrawPhotoFrame_reuslt[2] = IMG_W;
-            DrawPhotoFrame_reuslt[3] = IMG_H;
+            drawPhotoFrame_result[0] = imgX;
+            drawPhotoFrame_result[1] = imgY;
+            drawPhotoFrame_result[2] = IMG_W;
+            drawPhotoFrame_result[3] = IMG_H;
 
             if (g.CheckLocalMatrix())
             {
@@ -1022,7 +1022,7 @@ namespace main
                 g.PopMatrix();
             }
 
-            return DrawPhotoFrame_reuslt;
+            return drawPhotoFrame_result;
         }
 
         /// <summary>
