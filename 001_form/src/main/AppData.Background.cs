@@ -374,7 +374,7 @@ namespace main{
 			if ( x > 0 ) x -= step;
 			for ( ; x < viewport[ 2 ] ; x += step ){
 				int left = viewport[ 0 ] + x;
-				if ( !BririlinMath.CheckHitRect( left + r[ 0 ], y + r[ 1 ], (int)r[ 2 ], (int)r[ 3 ], viewport[ 0 ], viewport[ 1 ], viewport[ 2 ], viewport[ 3 ] ) ){
+				if ( !BririlinMath.CheckHitRect( left + r[ 0 ], y + r[ 1 ], r[ 2 ], r[ 3 ], viewport[ 0 ], viewport[ 1 ], viewport[ 2 ], viewport[ 3 ] ) ){
 					continue;
 				}
 				InsertGameObject(
@@ -641,7 +641,7 @@ namespace main{
 		                                // the board fills up. The count of quests minus 3 is
 		                                // passed as the easing input, so the chance goes from 100
 		                                // toward 50.
-		                                percent=(int)Graph.Easing( 100, 50, 3, npcNum + randNum - 3, 0 );
+		                                percent=Graph.Easing( 100, 50, 3, npcNum + randNum - 3, 0 );
 		                            }
 		                            if( Util.Random( 100 ) < percent  )
 		                            {
@@ -667,7 +667,7 @@ namespace main{
 		                            }
 		                        }
 		                    }
-		                    ctm += (long)( ( 24 * 60 * 60) * 1000 );
+		                    ctm += ( ( 24 * 60 * 60) * 1000 );
 		                    if ( time < ctm ) break;
 		                }while(true);
 		            }

@@ -816,7 +816,7 @@ namespace main
 		public void AddMoney(long money, int type)
 		{
 			save_.lngs[1] = (SecureLong)Clamp((long)save_.lngs[1] + money, 0L, MONEY_MAX);
-			AddReport(0, type, (int)ClampMax(money, (long)int.MaxValue));
+			AddReport(0, type, (int)ClampMax(money, int.MaxValue));
 		}
 
 		public void SubMoney(long money)
@@ -827,7 +827,7 @@ namespace main
 		public void SubMoney(long money, int type)
 		{
 			save_.lngs[1] = (SecureLong)ClampMin((long)save_.lngs[1] - money, 0L);
-			AddReport(1, type, (int)ClampMax(money, (long)int.MaxValue));
+			AddReport(1, type, (int)ClampMax(money, int.MaxValue));
 		}
 
 		public int GetMedal()
@@ -1301,7 +1301,7 @@ namespace main
 		/// </summary>
 		public void AddAuraGauge(Character chara, int add, bool silent, Card card)
 		{
-			AddAuraGauge(chara, (float)add);
+			AddAuraGauge(chara, add);
 			if (!silent) {
 				auraGaugeUpCardInfo_ = card;
 			}

@@ -737,7 +737,7 @@ namespace main {
             if (add > 0L) {
                 int aw = ClampMax((int)((value + add) * w / max), w);
                 if (aw > 0) {
-                    int alpha = Util.Easing2(255, 55, 14, (int)(FormManager.GetInstance().loopCounter_ % 14), 0);
+                    int alpha = Util.Easing2(255, 55, 14, FormManager.GetInstance().loopCounter_ % 14, 0);
                     g.SetRenderMode(1, alpha, 255 - alpha);
                     DrawSeb(g, x + 2, y + 1, resCom_.seb[8], resCom_.img, 5, 1000, 1000, aw, -1);
                     g.SetRenderMode();
@@ -998,7 +998,7 @@ namespace main {
                 }
 
                 Fighter fighter = new Fighter();
-                fighter.Init(2, planes.ElementAt(i), 1, (Character)null, 0, 3, 100, false, 0);
+                fighter.Init(2, planes.ElementAt(i), 1, null, 0, 3, 100, false, 0);
                 fighters.Add(fighter);
             }
 

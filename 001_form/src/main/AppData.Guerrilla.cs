@@ -282,7 +282,7 @@ namespace main
         public void UpdateGuerrillaField(out List<AreaData> hide, out List<AreaData> show, bool notice = true)
 		{
 			long utcNow = GetTimeMillis();
-			int[] now  = Util.ArrayCopy((int[])GetCalendar(utcNow));
+			int[] now  = Util.ArrayCopy(GetCalendar(utcNow));
 			int today = now[3];
 			hide = new List<AreaData>();
 			show = new List<AreaData>();
@@ -396,7 +396,7 @@ namespace main
 						// right after so later random draws are not repeatable.
 						Util.Randomize(canditate[0]);
 						save_.lngs[30] = canditate[Util.Random(canditate.Count)];
-						Util.Randomize((long)JSystem.CurrentTimeMillis());
+						Util.Randomize(JSystem.CurrentTimeMillis());
 					}
 					 
 					// The area is visible for the 24 hours starting at the stored day, both ends
@@ -951,7 +951,7 @@ namespace main
 				if (save_.ints[24] < 10) {
 					return;
 				}
-				int[] begin = Util.ArrayCopy((int[])GetCalendar(null));
+				int[] begin = Util.ArrayCopy(GetCalendar(null));
 				int[] good = GetCalendar((long)save_.lngs[33]);
 				if (begin[0] != good[0] || begin[1] != good[1]) {
 					save_.lngs[34] = 0;
@@ -974,7 +974,7 @@ namespace main
 					}
 				}
 			}
-			int[] today = Util.ArrayCopy((int[])GetCalendar(null));
+			int[] today = Util.ArrayCopy(GetCalendar(null));
 			bool nuita = false;
 			foreach (ItemData item in itemData_) {
 				if (item != null && item.Check(ItemData.FLAG_SALE) && item.shopSale_) {
@@ -1120,12 +1120,12 @@ namespace main
 					elapsed = 0;
 				}
 				save_.lngs[36] += elapsed * CHALLENGE_TIME;
-				save_.ints[SAVEI_CHALLENGE_TICKET] = (int)ClampMax(save_.ints[SAVEI_CHALLENGE_TICKET] + elapsed, (long)GetChallengeTicketMax());
+				save_.ints[SAVEI_CHALLENGE_TICKET] = (int)ClampMax(save_.ints[SAVEI_CHALLENGE_TICKET] + elapsed, GetChallengeTicketMax());
 			}
 			// At full stock the refill timer is moved to now, so the next ticket takes a full
 			// period after one is used.
 			if (save_.ints[SAVEI_CHALLENGE_TICKET] >= GetChallengeTicketMax()) {
-				save_.lngs[36] = (long)now;
+				save_.lngs[36] = now;
 			}
 		}
 

@@ -69,14 +69,14 @@ namespace main
 							// stack; otherwise it is added to the position directly.
 							if (g.CheckLocalMatrix())
 							{
-								Matrix m = Matrix.TranslateTemporary((float)offsetX, (float)offsetY);
+								Matrix m = Matrix.TranslateTemporary(offsetX, offsetY);
 								g.PushMatrix(m);
-								g.DrawImage(image, (float)x, (float)y, srcX, srcY, width, height);
+								g.DrawImage(image, x, y, srcX, srcY, width, height);
 								g.PopMatrix();
 							}
 							else
 							{
-								g.DrawImage(image, (float)(x + offsetX), (float)(y + offsetY), srcX, srcY, width, height);
+								g.DrawImage(image, x + offsetX, y + offsetY, srcX, srcY, width, height);
 							}
 							if (flip != 0)
 							{
@@ -248,23 +248,23 @@ namespace main
 									// The aura is centred on the part horizontally and placed 20
 									// pixels below its top, and it is drawn before the head so the
 									// head sits on top of it.
-									Matrix auraMatrix = Matrix.TranslateTemporary((float)(offsetX + width / 2 + auraSprite[6]), (float)(offsetY + 20 + auraSprite[7]));
+									Matrix auraMatrix = Matrix.TranslateTemporary(offsetX + width / 2 + auraSprite[6], offsetY + 20 + auraSprite[7]);
 									g.PushMatrix(auraMatrix);
-									g.DrawImage(resCom_.img[auraSprite[1]], (float)x, (float)y, auraSprite[2], auraSprite[3], auraSprite[4], auraSprite[5]);
+									g.DrawImage(resCom_.img[auraSprite[1]], x, y, auraSprite[2], auraSprite[3], auraSprite[4], auraSprite[5]);
 									g.PopMatrix();
 								}
-								Matrix matrix = Matrix.TranslateTemporary((float)offsetX, (float)offsetY);
+								Matrix matrix = Matrix.TranslateTemporary(offsetX, offsetY);
 								g.PushMatrix(matrix);
-								g.DrawImage(image, (float)x, (float)y, srcX, srcY, width, height);
+								g.DrawImage(image, x, y, srcX, srcY, width, height);
 								g.PopMatrix();
 							}
 							else
 							{
 								if (aura != -1)
 								{
-									resCom_.DrawSeb(g, (float)(x + offsetX + width / 2), (float)(y + offsetY + 20), 156, aura);
+									resCom_.DrawSeb(g, x + offsetX + width / 2, y + offsetY + 20, 156, aura);
 								}
-								g.DrawImage(image, (float)(x + offsetX), (float)(y + offsetY), srcX, srcY, width, height);
+								g.DrawImage(image, x + offsetX, y + offsetY, srcX, srcY, width, height);
 							}
 							if (flip != 0)
 							{
@@ -367,19 +367,19 @@ namespace main
 							int drawY = y;
 							if (seb == 15)
 							{
-								resPub_.DrawSeb(g, (float)(drawX + 1), (float)(drawY + 1), 22 + chara.drink_ * 2, 2);
+								resPub_.DrawSeb(g, drawX + 1, drawY + 1, 22 + chara.drink_ * 2, 2);
 							}
 							if (seb == 16)
 							{
-								resPub_.DrawSeb(g, (float)(drawX + 2), (float)(drawY + 1), 22 + chara.drink_ * 2, 3);
+								resPub_.DrawSeb(g, drawX + 2, drawY + 1, 22 + chara.drink_ * 2, 3);
 							}
 							if (seb == 14)
 							{
-								resPub_.DrawSeb(g, (float)(drawX - 2), (float)(drawY + 1), 23 + chara.drink_ * 2, 2);
+								resPub_.DrawSeb(g, drawX - 2, drawY + 1, 23 + chara.drink_ * 2, 2);
 							}
 							if (seb == 13)
 							{
-								resPub_.DrawSeb(g, (float)(drawX - 2), (float)drawY, 23 + chara.drink_ * 2, 3);
+								resPub_.DrawSeb(g, drawX - 2, drawY, 23 + chara.drink_ * 2, 3);
 							}
 						}
 					}
@@ -397,17 +397,17 @@ namespace main
 						if (g.CheckLocalMatrix())
 						{
 							Matrix matrix = new Matrix();
-							matrix.SetTranslate((float)sprite[6], (float)sprite[7]);
+							matrix.SetTranslate(sprite[6], sprite[7]);
 							g.PushMatrix(matrix);
 							if (0 <= imageId && imageId < resResident_.img.Length)
 							{
-								g.DrawImage(resResident_.img[imageId], (float)x, (float)y, sprite[2], sprite[3], sprite[4], sprite[5]);
+								g.DrawImage(resResident_.img[imageId], x, y, sprite[2], sprite[3], sprite[4], sprite[5]);
 							}
 							g.PopMatrix();
 						}
 						else if (0 <= imageId && imageId < resResident_.img.Length)
 						{
-							g.DrawImage(resResident_.img[imageId], (float)(x + sprite[6]), (float)(y + sprite[7]), sprite[2], sprite[3], sprite[4], sprite[5]);
+							g.DrawImage(resResident_.img[imageId], x + sprite[6], y + sprite[7], sprite[2], sprite[3], sprite[4], sprite[5]);
 						}
 						if (flip != 0)
 						{
@@ -468,10 +468,10 @@ namespace main
 			short[] boundingRect = seb.GetBoundingRect(frame);
 			// The same shared array is returned on every call, so callers must copy it before
 			// calling again.
-			this.getBRectSeb_tmp[0] = x + (int)boundingRect[0];
-			this.getBRectSeb_tmp[1] = y + (int)boundingRect[1];
-			this.getBRectSeb_tmp[2] = (int)boundingRect[2];
-			this.getBRectSeb_tmp[3] = (int)boundingRect[3];
+			this.getBRectSeb_tmp[0] = x + boundingRect[0];
+			this.getBRectSeb_tmp[1] = y + boundingRect[1];
+			this.getBRectSeb_tmp[2] = boundingRect[2];
+			this.getBRectSeb_tmp[3] = boundingRect[3];
 			return this.getBRectSeb_tmp;
 		}
 
@@ -496,8 +496,8 @@ namespace main
 				maximum = largeChange - 1;
 			}
 			int baseFrame = type * 6;
-			resCom_.DrawSeb(g, (float)x, (float)y, seb, baseFrame);
-			resCom_.DrawSeb(g, (float)x, (float)(y + h), seb, baseFrame + 2);
+			resCom_.DrawSeb(g, x, y, seb, baseFrame);
+			resCom_.DrawSeb(g, x, y + h, seb, baseFrame + 2);
 			int[] sprite = resCom_.seb[seb].GetSprite(baseFrame + 1, 0);
 			// The middle piece is tiled down the track, and the last tile is cut so it does not
 			// run past h.
@@ -506,7 +506,7 @@ namespace main
 				int partHeight = ClampMax(h - i, sprite[5]);
 				if (partHeight > 0)
 				{
-					g.DrawImage(resCom_.img[sprite[1]], (float)(x + sprite[6]), (float)(y + i + sprite[7]), sprite[2], sprite[3], sprite[4], partHeight);
+					g.DrawImage(resCom_.img[sprite[1]], x + sprite[6], y + i + sprite[7], sprite[2], sprite[3], sprite[4], partHeight);
 				}
 			}
 			if (maximum < 0)
@@ -528,15 +528,15 @@ namespace main
 			{
 				return;
 			}
-			resCom_.DrawSeb(g, (float)x, (float)thumbY, seb, baseFrame + 3);
-			resCom_.DrawSeb(g, (float)x, (float)(thumbY + thumbHeight), seb, baseFrame + 5);
+			resCom_.DrawSeb(g, x, thumbY, seb, baseFrame + 3);
+			resCom_.DrawSeb(g, x, thumbY + thumbHeight, seb, baseFrame + 5);
 			sprite = resCom_.seb[seb].GetSprite(baseFrame + 4, 0);
 			for (int j = 0; j < thumbHeight; j += sprite[5])
 			{
 				int partHeight = ClampMax(thumbHeight - j, sprite[5]);
 				if (partHeight > 0)
 				{
-					g.DrawImage(resCom_.img[sprite[1]], (float)(x + sprite[6]), (float)(thumbY + j + sprite[7]), sprite[2], sprite[3], sprite[4], partHeight);
+					g.DrawImage(resCom_.img[sprite[1]], x + sprite[6], thumbY + j + sprite[7], sprite[2], sprite[3], sprite[4], partHeight);
 				}
 			}
 		}
@@ -548,9 +548,9 @@ namespace main
 				maximum = largeChange - 1;
 			}
 			g.SetColor(Graphics.GetColorOfRGB(196, 27, 123));
-			g.FillRect((float)x, (float)(y + 1), (float)(w - 2), 1f);
-			g.FillRect((float)x, (float)y, 1f, (float)h);
-			g.FillRect((float)(x - 1 + w - 2), (float)y, 1f, (float)h);
+			g.FillRect(x, y + 1, w - 2, 1f);
+			g.FillRect(x, y, 1f, h);
+			g.FillRect(x - 1 + w - 2, y, 1f, h);
 			if (maximum < 0)
 			{
 				maximum = 0;
@@ -566,12 +566,12 @@ namespace main
 				return;
 			}
 			g.SetColor(Graphics.GetColorOfRGB(242, 30, 129));
-			g.FillRect((float)thumbX, (float)y, (float)thumbWidth, (float)h);
+			g.FillRect(thumbX, y, thumbWidth, h);
 			g.SetColor(Graphics.GetColorOfRGB(196, 27, 123));
-			g.FillRect((float)thumbX, (float)y, 1f, 1f);
-			g.FillRect((float)thumbX, (float)(y + h - 1), 1f, 1f);
-			g.FillRect((float)(thumbX + thumbWidth - 1), (float)y, 1f, 1f);
-			g.FillRect((float)(thumbX + thumbWidth - 1), (float)(y + h - 1), 1f, 1f);
+			g.FillRect(thumbX, y, 1f, 1f);
+			g.FillRect(thumbX, y + h - 1, 1f, 1f);
+			g.FillRect(thumbX + thumbWidth - 1, y, 1f, 1f);
+			g.FillRect(thumbX + thumbWidth - 1, y + h - 1, 1f, 1f);
 		}
 
 		public void ClearPopupMessages()
@@ -750,14 +750,14 @@ namespace main
 						TextLayout textLayout = (TextLayout)entry[0];
 						if (heights[j] > 0)
 						{
-							resGame_.seb[75].DrawFrame(g, 0f, (float)top, resGame_.img, frameId, -1);
+							resGame_.seb[75].DrawFrame(g, 0f, top, resGame_.img, frameId, -1);
 							if (frameId == 9)
 							{
-								textLayout.Draw(g, 33f, (float)(top + 6));
+								textLayout.Draw(g, 33f, top + 6);
 							}
 							else
 							{
-								textLayout.Draw(g, 8f, (float)(top + 6));
+								textLayout.Draw(g, 8f, top + 6);
 							}
 							// Frame 7 also draws the speaking resident's portrait, but only when
 							// that character has a talk image.
@@ -831,9 +831,9 @@ namespace main
 		public void DrawPopupMessage(Graphics g, int id, string text, int bottom)
 		{
 			int top = bottom - 21;
-			resGame_.seb[75].DrawFrame(g, 0f, (float)top, resGame_.img, id, -1);
+			resGame_.seb[75].DrawFrame(g, 0f, top, resGame_.img, id, -1);
 			g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-			g.DrawString2(text, 6f, (float)(top + 6));
+			g.DrawString2(text, 6f, top + 6);
 		}
 
 		public void UpdatePopupMessage()

@@ -211,8 +211,8 @@ namespace main
                 {
                     ItemData targetData = this.itemData_[questId];
                     long money = this.RandomChoiceMoney();
-                    long rate = (long)Graph.Easing(80, 130, 10, targetData.GetValue(false), 0);
-                    rate += (long)((count - 1) * 10);
+                    long rate = Graph.Easing(80, 130, 10, targetData.GetValue(false), 0);
+                    rate += (count - 1) * 10;
                     money = money * rate / 100L / 50L * 50L;
                     quest.prizeItems_ = new int[] { this.PackElements(new DataPack(this.itemTable_[0][0])), (int)money };
                 }
@@ -220,7 +220,7 @@ namespace main
                 {
                     ItemData targetData = this.itemData_[questId];
                     long point = this.RandomChoicePoint();
-                    long pointLimit = 1L + (long)(targetData.GetValue(false) * (100 + (count - 1) * 25) / 100);
+                    long pointLimit = 1L + targetData.GetValue(false) * (100 + (count - 1) * 25) / 100;
                     if (pointLimit < point)
                     {
                         point = pointLimit + (point - pointLimit) / 2L;
@@ -431,7 +431,7 @@ namespace main
                     {
                         rate = 20;
                     }
-                    money = (money * (long)rate / 100L);
+                    money = (money * rate / 100L);
                     money = ClampMax(money, 0x3FFFFFFFL) / 50L * 50L;
                     quest.prizeItems_ = new int[] { this.PackElements(new DataPack(this.itemTable_[0][0])), (int)money };
                 }
@@ -441,7 +441,7 @@ namespace main
                     ItemData rewardData = rewardItem.GetData();
                     int count = 1;
                     long point = this.RandomChoicePoint();
-                    long pointLimit = 1L + (long)(rewardItem.GetValue() * (100 + (count - 1) * 25) / 100);
+                    long pointLimit = 1L + rewardItem.GetValue() * (100 + (count - 1) * 25) / 100;
                     if (pointLimit < point)
                     {
                         point = pointLimit + (point - pointLimit) / 2L;
@@ -672,11 +672,11 @@ namespace main
 
         public void DrawSideFukidashi(Graphics g, int x, int y, int width)
         {
-            this.resCom_.DrawSeb(g, (float)x, (float)y, 91, 0);
+            this.resCom_.DrawSeb(g, x, y, 91, 0);
             x += 8;
             width -= 12;
             this.DrawSebRepeat(g, this.resCom_, x, y, 91, 1, width);
-            this.resCom_.DrawSeb(g, (float)(x + width), (float)y, 91, 2);
+            this.resCom_.DrawSeb(g, x + width, y, 91, 2);
         }
 
         public static long GetTimeMillis()
@@ -893,7 +893,7 @@ namespace main
             y = anchorPosition[1];
             if (hours > 0)
             {
-                this.DrawNumImage(g, 84, String.Empty, hours, ":", (float)x, (float)y, 0f, 0);
+                this.DrawNumImage(g, 84, String.Empty, hours, ":", x, y, 0f, 0);
                 x += Util.GetNumFigures(hours) * 5 + 5;
             }
             String minutePrefix = String.Empty;
@@ -901,14 +901,14 @@ namespace main
             {
                 minutePrefix = "0";
             }
-            this.DrawNumImage(g, 84, minutePrefix, minutes, ":", (float)x, (float)y, 0f, 0);
+            this.DrawNumImage(g, 84, minutePrefix, minutes, ":", x, y, 0f, 0);
             x += (minutePrefix.Length + Util.GetNumFigures(minutes)) * 5 + 5;
             String secondPrefix = String.Empty;
             if (seconds < 10)
             {
                 secondPrefix = "0";
             }
-            this.DrawNumImage(g, 84, secondPrefix, seconds, String.Empty, (float)x, (float)y, 0f, 0);
+            this.DrawNumImage(g, 84, secondPrefix, seconds, String.Empty, x, y, 0f, 0);
         }
 
         public String[][] GetAirplaneResourceFiles(AirplaneData airplane)
@@ -1028,7 +1028,7 @@ namespace main
             {
                 scale = JMath.Abs(bottom * 100 / (renderRect[1] + renderRect[3]));
             }
-            g.ClipRect((float)(x + left), (float)(y + top), (float)(right - left), (float)(bottom - top), true);
+            g.ClipRect(x + left, y + top, right - left, bottom - top, true);
             this.DrawAirplane(g, x, y, 0, 2, airplane, shapePattern, null, 3, scale, shadow, dir, false);
             g.PopClip();
         }
@@ -1037,7 +1037,7 @@ namespace main
         {
             if (level != 0)
             {
-                this.DrawNumImage(g, 88, (long)level, x, y, 0, anchor);
+                this.DrawNumImage(g, 88, level, x, y, 0, anchor);
             }
         }
 

@@ -865,7 +865,7 @@ namespace main
 					}
 					else if (kairo.common.cfg.Config.PRINT)
 					{
-						Log.Info("特殊会話の実行に失敗:" + scpId + " が見つからない", (System.Exception)null);
+						Log.Info("特殊会話の実行に失敗:" + scpId + " が見つからない", null);
 					}
 					if (newForm != null)
 					{
@@ -878,7 +878,7 @@ namespace main
 				{
 					// [スクリプト]キャラ直会話. スクリプトコード/キャラクターID/メッセージID/[メッセージ引数]
 					string text = StringUtil.Replace(EventData.stringTable_[scr[2]], args);
-					newForm = SubForm.MakeTalkForm(scr[1], text, (string)null);
+					newForm = SubForm.MakeTalkForm(scr[1], text, null);
 					if (newForm != null)
 					{
 						Push(newForm);

@@ -185,7 +185,7 @@ namespace main
                         tmp.AddElement(t.units_.ElementAt(index));
                     }
                     t.units_ = tmp;
-                    t.name_ = Language.LT("ランダムで <0>体",(long)t.units_.Size());
+                    t.name_ = Language.LT("ランダムで <0>体",t.units_.Size());
                 }
                 targets = new BattleTarget[][] { new BattleTarget[] { t } };
             }

@@ -894,7 +894,7 @@ namespace main
             // Item codes carry kind 1 in the top byte and quality+1 in bits 16-19; with quality 2
             // and item id 7 the code is 0x01030007.
             if (data.type_ == 10) {
-                Item i = (Item)data.GetItem();
+                Item i = data.GetItem();
                 // The sbyte cast keeps the offset value small, but a quality above 14 would spill
                 // past the four-bit field into the kind bits.
                 return 1 << 24 |
@@ -902,7 +902,7 @@ namespace main
                     i.GetItemId();
             }
             if (data.type_ == 0) {
-                Parts i = (Parts)data.GetParts();
+                Parts i = data.GetParts();
                 // Parts codes also carry attribute+1 in bits 20-23, which is the only kind whose
                 // attribute survives a round trip.
                 return 2 << 24 |
@@ -911,7 +911,7 @@ namespace main
                     i.modelId_;
             }
             if (data.type_ == 2) {
-                Airplane i = (Airplane)data.GetPlane();
+                Airplane i = data.GetPlane();
                 return 3 << 24 |
                     (sbyte)(i.quality_ + 1) << 16 |
                     i.modelId_;
@@ -987,12 +987,12 @@ namespace main
             // Bits 24-27 hold the kind plus one, so 0 = item, 1 = parts, 2 = airplane; a zero
             // nibble comes out as -1 and is returned as is, so callers must check the kind
             // themselves.
-            r[0] = (int)((value >> 24) & 15) - 1;
+            r[0] = ((value >> 24) & 15) - 1;
             // Bits 20-23 hold the attribute plus one; zero decodes to -1, meaning no fixed
             // attribute.
-            r[1] = (int)((value >> 20) & 15) - 1;
+            r[1] = ((value >> 20) & 15) - 1;
             // Bits 16-19 hold the quality plus one; zero decodes to -1, meaning no fixed quality.
-            r[2] = (int)((value >> 16) & 15) - 1;
+            r[2] = ((value >> 16) & 15) - 1;
             // The low 16 bits hold the data id, for example 0x0203002A decodes to kind 1,
             // attribute -1, quality 2, id 42.
             r[3] = value & 65535;

@@ -418,7 +418,7 @@ namespace main
 						case 30: {
 							/* 2つ数値をオフセットしながら描画する */
 							short[] st = BitUtil.Split(obj[1]);
-							DrawNumImage(g, obj[3], java.lang.JString.ValueOf((char)st[0]), obj[4], java.lang.JString.ValueOf((char)st[1]), (float)obj[5], (float)obj[6], 0, obj[8]);
+							DrawNumImage(g, obj[3], java.lang.JString.ValueOf((char)st[0]), obj[4], java.lang.JString.ValueOf((char)st[1]), obj[5], obj[6], 0, obj[8]);
 							break;
 						}
 						case 31: {

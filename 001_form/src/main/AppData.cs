@@ -119,7 +119,7 @@ namespace main
                     // Each popup entry is stored as: a byte-counted key list, a name int, a script
                     // string, then a byte-counted argument list. The reads must keep this order or
                     // every later entry is misread.
-                    int[] popupKeys = new int[(int)StreamUtil.ReadByte(byteArrayInputStream)];
+                    int[] popupKeys = new int[StreamUtil.ReadByte(byteArrayInputStream)];
                     for (int k = 0; k < popupKeys.Length; k++)
                     {
                         popupKeys[k] = StreamUtil.ReadInt(byteArrayInputStream);
@@ -153,7 +153,7 @@ namespace main
                 // Characters are first built from the source table and adjusted. Saved state is
                 // then laid over them, so characters added to the source after the save still
                 // exist.
-                this.characters_ = (Character[])this.AdjustDataList(this.characters_, 0);
+                this.characters_ = this.AdjustDataList(this.characters_, 0);
                 byteArrayInputStream = new ByteArrayInputStream(this.save_.bins[2]);
                 count = StreamUtil.ReadInt(byteArrayInputStream);
                 int characterCount = ClampMin(this.characters_.Length, count);
@@ -314,7 +314,7 @@ namespace main
                                     }
                                     else
                                     {
-                                        byteArrayInputStream.Skip((long)dataSize);
+                                        byteArrayInputStream.Skip(dataSize);
                                     }
                                 }
                                 byteArrayInputStream.Close();
@@ -425,12 +425,12 @@ namespace main
                 this.researchAirplaneBonus_ = new int[7];
                 this.researchPartsBonus_ = new int[this.partsCategoryData_.Length];
                 byteArrayInputStream = new ByteArrayInputStream(this.save_.bins[27]);
-                count = (int)StreamUtil.ReadByte(byteArrayInputStream);
+                count = StreamUtil.ReadByte(byteArrayInputStream);
                 for (int j = 0; j < count; j++)
                 {
                     this.researchAirplaneBonus_[j] = StreamUtil.ReadInt(byteArrayInputStream);
                 }
-                count = (int)StreamUtil.ReadByte(byteArrayInputStream);
+                count = StreamUtil.ReadByte(byteArrayInputStream);
                 for (int j = 0; j < count; j++)
                 {
                     this.researchPartsBonus_[j] = StreamUtil.ReadInt(byteArrayInputStream);
@@ -438,13 +438,13 @@ namespace main
                 byteArrayInputStream.Close();
                 this.roomObjectEmphasis_ = new Vector();
                 byteArrayInputStream = new ByteArrayInputStream(this.save_.bins[28]);
-                count = (int)StreamUtil.ReadByte(byteArrayInputStream);
+                count = StreamUtil.ReadByte(byteArrayInputStream);
                 for (int j = 0; j < count; j++)
                 {
                     // Room emphasis entries store the object id and type as single bytes. A flag
                     // then marks whether a DataPack follows.
-                    int objectId = (int)StreamUtil.ReadByte(byteArrayInputStream);
-                    int emphasisType = (int)StreamUtil.ReadByte(byteArrayInputStream);
+                    int objectId = StreamUtil.ReadByte(byteArrayInputStream);
+                    int emphasisType = StreamUtil.ReadByte(byteArrayInputStream);
                     DataPack dataPack = null;
                     if (StreamUtil.ReadBoolean(byteArrayInputStream))
                     {
@@ -530,7 +530,7 @@ namespace main
                 this.pupilList_ = new Vector();
                 // The pupil count is a single byte, unlike most counts in this save, which are
                 // ints.
-                count = (int)StreamUtil.ReadByte(byteArrayInputStream);
+                count = StreamUtil.ReadByte(byteArrayInputStream);
                 for (int j = 0; j < count; j++)
                 {
                     int pupilIndex = StreamUtil.ReadInt(byteArrayInputStream);
@@ -793,7 +793,7 @@ namespace main
                         {
                             // Equipped skills whose type is no longer 1 are unequipped, because
                             // master data may have changed since the save.
-                            if (character.equipSkill_[k] != -1 && this.skillData_[(int)character.equipSkill_[k]].GetSkillType() != 1)
+                            if (character.equipSkill_[k] != -1 && this.skillData_[character.equipSkill_[k]].GetSkillType() != 1)
                             {
                                 character.equipSkill_[k] = -1;
                             }
@@ -990,7 +990,7 @@ namespace main
                         {
                             ratio = 20;
                         }
-                        money = money * (long)ratio / 100L;
+                        money = money * ratio / 100L;
                         // The amount is capped to fit an int, then rounded down to a multiple of
                         // 50. For example, 12345 * 45 / 100 = 5555 becomes 5550.
                         money = ClampMax(money, 1073741823L) / 50L * 50L;
