@@ -467,8 +467,7 @@ namespace main
                 {
                     this.save_.ints[81]++;
                 }
-                bool flag = quest.questType_ == 1 || quest.questType_ == 2 || quest.questType_ == 4;
-                if (flag)
+                if (quest.questType_ == 1 || quest.questType_ == 2 || quest.questType_ == 4)
                 {
                     this.ExecEvent(113, quest.GetName());
                     if (quest.data_.successScript_.Length > 0)

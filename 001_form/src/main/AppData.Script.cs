@@ -649,12 +649,12 @@ namespace main
 				case 31:
 				{
 					// [スクリプト]メダル増減. スクリプトコード/増減数[/支出項目]
-					int n = 4;
+					int reason = 4;
 					if (2 < scr.Length)
 					{
-						n = scr[2];
+						reason = scr[2];
 					}
-					AddMedal(scr[1], n, new int[0]);
+					AddMedal(scr[1], reason, new int[0]);
 					break;
 				}
 
