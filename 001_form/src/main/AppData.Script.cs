@@ -45,9 +45,9 @@ namespace main
 						}
 						else if (argi.Length <= argiIndex)
 						{
-							Dialog dialog2 = new Dialog(0, Language.LT("ｴﾗｰ", string.Empty));
-							dialog2.SetText(Language.LT("スクリプトの実行に失敗しました。整数引数への参照番号が範囲外です。<0>/<1> (scrId=<2>)", argiIndex + "\t" + argi.Length + "\t" + scd));
-							dialog2.Show();
+							Dialog dialog = new Dialog(0, Language.LT("ｴﾗｰ", string.Empty));
+							dialog.SetText(Language.LT("スクリプトの実行に失敗しました。整数引数への参照番号が範囲外です。<0>/<1> (scrId=<2>)", argiIndex + "\t" + argi.Length + "\t" + scd));
+							dialog.Show();
 						}
 					}
 					buff[i] = argi[argiIndex];

@@ -129,18 +129,18 @@ namespace main
 						case 23:
 						case 25:
 						{
-							ResourceManager rm1;
+							ResourceManager res;
 
-							rm1 = GetResource(objType);
-							Seb seb = rm1.seb[obj[3]];
+							res = GetResource(objType);
+							Seb seb = res.seb[obj[3]];
 							// obj[8] == -1 draws the whole frame; any other value selects a layer
 							// range, drawn inclusively from range[0] to range[1].
 							if (obj[8] == -1)
-								seb.DrawFrame(g, obj[5], obj[6], rm1.img, obj[4]);
+								seb.DrawFrame(g, obj[5], obj[6], res.img, obj[4]);
 							else {
 								int[] range = GetLayerRange(obj[8]);
 								for (int l = range[0]; l <= range[1]; l++)
-									seb.DrawFrame(g, obj[5], obj[6], rm1.img, obj[4], l);
+									seb.DrawFrame(g, obj[5], obj[6], res.img, obj[4], l);
 							}
 							break;
 						}
@@ -223,8 +223,8 @@ namespace main
 							/**
 							 * パーツ、ビーム、エフェクトを描画
 							 */
-							ResourceManager rm1 = GetResource(objType);
-							rm1.DrawSeb(g, obj[5], obj[6], obj[3], obj[4]);
+							ResourceManager res = GetResource(objType);
+							res.DrawSeb(g, obj[5], obj[6], obj[3], obj[4]);
 							break;
 						}
 						case 15: {
