@@ -896,15 +896,15 @@ namespace main
                         }
                     }
                 }
-                // The photo point sum in ints[124] is rebuilt from scratch on every load, counting
+                // The photo point sum in ints[SAVEI_PHOTO_POINT] is rebuilt from scratch on every load, counting
                 // only photographed creatures without flag 512. It is not trusted from the save.
-                this.save_.ints[124] = (SecureInt)0;
+                this.save_.ints[SAVEI_PHOTO_POINT] = (SecureInt)0;
                 for (int i = 0; i < this.creatureData_.Length; i++)
                 {
                     CreatureData creatureData = this.creatureData_[i];
                     if (creatureData != null && !creatureData.Check(512) && creatureData.photoBestRank_ != -1)
                     {
-                        this.save_.ints[124] = (SecureInt)((int)this.save_.ints[124] + creatureData.photoPoint_);
+                        this.save_.ints[SAVEI_PHOTO_POINT] = (SecureInt)((int)this.save_.ints[SAVEI_PHOTO_POINT] + creatureData.photoPoint_);
                     }
                 }
                 this.UpdatePhotoBonus();
@@ -959,8 +959,8 @@ namespace main
             {
                 this.save_.ints[72] = (SecureInt)(-1);
             }
-            // The load time is stored in lngs[14].
-            this.save_.lngs[14] = (SecureLong)GetTimeMillis();
+            // The load time is stored in lngs[SAVEL_CONSIDER_PLAY_MILLSTIME].
+            this.save_.lngs[SAVEL_CONSIDER_PLAY_MILLSTIME] = (SecureLong)GetTimeMillis();
             for (int i = 0; i < this.questList_.Size(); i++)
             {
                 Quest quest = (Quest)this.questList_.ElementAt(i);
