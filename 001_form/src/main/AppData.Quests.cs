@@ -514,7 +514,7 @@ namespace main
             quest.ChangeState(3);
             this.questList_.RemoveElement(quest);
             this.save_.ints[57]++;
-            if (!this.Check(65536L))
+            if (!this.Check(FLAG_QUEST_RANDOM))
             {
                 if ((int)this.save_.ints[57] >= 2)
                 {
