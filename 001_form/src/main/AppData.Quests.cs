@@ -469,16 +469,16 @@ namespace main
                 }
                 if (quest.questType_ == 1 || quest.questType_ == 2 || quest.questType_ == 4)
                 {
-                    this.ExecEvent(113, quest.GetName());
+                    this.ExecEvent(EVENT_QUEST_CLEAR, quest.GetName());
                     if (quest.data_.successScript_.Length > 0)
                     {
                         this.ExecuteScript(quest.data_.successScript_, true, scriptArgument, null, 0);
                     }
                     else
                     {
-                        this.ExecEvent(121, quest.GetName());
+                        this.ExecEvent(EVENT_ADV_QUEST_COMPLETE, quest.GetName());
                     }
-                    this.ExecEvent(119, scriptArgument, new int[] { quest.id_ });
+                    this.ExecEvent(EVENT_QUEST_PRIZE, scriptArgument, new int[] { quest.id_ });
                     if (quest.questType_ == 4)
                     {
                         Character character = this.characters_[quest.GetChara()];
@@ -493,18 +493,18 @@ namespace main
                     }
                     if (quest.data_.Check(2))
                     {
-                        this.ExecEvent(113, quest.GetName());
+                        this.ExecEvent(EVENT_QUEST_CLEAR, quest.GetName());
                     }
-                    this.ExecEvent(119, quest.GetName(), new int[] { quest.id_ });
+                    this.ExecEvent(EVENT_QUEST_PRIZE, quest.GetName(), new int[] { quest.id_ });
                 }
                 else
                 {
                     this.ExecuteScript(quest.data_.successScript_, true, quest.GetName(), null, 0);
                     if (quest.data_.Check(2))
                     {
-                        this.ExecEvent(113, quest.GetName());
+                        this.ExecEvent(EVENT_QUEST_CLEAR, quest.GetName());
                     }
-                    this.ExecEvent(119, scriptArgument, new int[] { quest.id_ });
+                    this.ExecEvent(EVENT_QUEST_PRIZE, scriptArgument, new int[] { quest.id_ });
                 }
             }
             catch (System.Exception)
@@ -533,14 +533,14 @@ namespace main
                 {
                     this.Push(SubForm.MakeWait(5, 1));
                 }
-                this.ExecEvent(114, quest.GetName());
+                this.ExecEvent(EVENT_QUEST_FAILURE, quest.GetName());
                 if (quest.data_.failureScript_.Length > 0)
                 {
                     this.ExecuteScript(quest.data_.failureScript_, true, scriptArgument, null, 0);
                 }
                 else if (quest.questType_ == 1 || quest.questType_ == 2)
                 {
-                    this.ExecEvent(122, quest.GetName());
+                    this.ExecEvent(EVENT_ADV_QUEST_FAILURE, quest.GetName());
                 }
             }
             catch (System.Exception)

@@ -413,7 +413,7 @@ namespace main
 					save_.lngs[3] = (SecureLong)GetTimeMillis();
 					if (scr.Length == 1 || scr[1] == 1)
 					{
-						ExecEvent(166);
+						ExecEvent(EVENT_STAMINA_HEAL);
 					}
 					break;
 				}
@@ -661,7 +661,7 @@ namespace main
 				case 32:
 				{
 					ItemData item = itemData_[scr[1]];
-					ExecEvent(315, item.name_, new int[]
+					ExecEvent(EVENT_RECIPE_LUNCH, item.name_, new int[]
 					{
 						item.id_
 					});
