@@ -239,7 +239,7 @@ g.SetColor(0, 0, 0);
 g.FillRect(x, y, w, h);
 g.SetRenderMode();
 int label_y = y + (h - 44) / 2 + 1;
-if ((type_ == 19 || type_ == TYPE_LOST_PLANE) && tabs_[scrollValue_] == 1) {
+if ((type_ == TYPE_AIRPLANE_INFO || type_ == TYPE_LOST_PLANE) && tabs_[scrollValue_] == 1) {
 label_y = (y + h) - 46;
 }
 g.SetColor(255, 60, 100);
@@ -344,7 +344,7 @@ g.SetColor(0x0C, 0x45, 0xFB);
 g.DrawString(text, (int)(s[0] + s[2] / 2), (int)s[1], 2);
 }
 data.Character chara = null;
-if (type_ == 23) {
+if (type_ == TYPE_BOARD_AIRPLANE) {
 for (int i = 0; i < qlist2_.Length; ++i) {
 if (qlist2_[i][0] != -1 && qlist2_[i][1] != -1 && (object)airplane == apdat_.airplanes_.ElementAt(qlist2_[i][1])) {
 chara = apdat_.characters_[qlist2_[i][0]];

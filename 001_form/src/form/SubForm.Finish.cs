@@ -134,7 +134,7 @@ namespace form
             
             // Quests lose their "new" mark only once they have been read; the read flag itself is
             // left as is.
-            if (type_ == 30)
+            if (type_ == TYPE_QUEST_LIST)
             {
                 for (int i = 0; i < apdat_.questList_.Size(); i++)
                 {

@@ -23,7 +23,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			apdat_.frmGame_.ReserveAutoSave = true;
 		}
 
-		if(type_ == 2) {
+		if(type_ == TYPE_MAIN_MENU) {
 			menus_ = null;
 			AddMenu(11, 1);
 			AddMenu(14, 1);
@@ -61,7 +61,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 
 			harvestPanel_ = game.ui.HarvestPanel.Create();
 		}
-		else if(type_ == 4) {
+		else if(type_ == TYPE_SYSTEM_MENU) {
 			AddMenu(1, 1);
 			AddMenu(2, 1);
 			AddMenu(3, 1);
@@ -70,7 +70,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				AddMenu(36, 1);
 			}
 		}
-		else if(type_ == 3) {
+		else if(type_ == TYPE_ACTION_MENU) {
 			qlist1_ = java.util.JTool.MakeArray<int[][]>(new int[]{ 6, 2 });
 			for(int i = 0; i < qlist1_.Length; i++) {
 				qlist1_[i][0] = i;
@@ -94,7 +94,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				AddMenu(23, !labo2Idle ? 0 : qlist1_[3][1] == 0 ? -1 : 1);
 			}
 		}
-		else if(type_ == 6) {
+		else if(type_ == TYPE_TEAM_MENU) {
 			AddMenu(19, 1);
 			AddMenu(20, 1);
 			AddMenu(24, 1);
@@ -116,12 +116,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			AddMenu(41, apdat_.airplanes_.Size() > 0 ? 1 : 0);
 			AddMenu(42, parts ? 1 : 0);
 		}
-		else if(type_ == 5) {
+		else if(type_ == TYPE_SAVE_MENU) {
 			AddMenu(6, 1);
 			AddMenu(8, 1);
 			InitTitle();
 		}
-		else if(type_ == 0) {
+		else if(type_ == TYPE_TALK) {
 			if(humanCharaIndex_ == 3) {
 				if(apdat_.Check(4L)) {
 					humanCharaIndex_ = 0;
@@ -149,7 +149,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				fighter_ = apdat_.GetFieldFighter(apdat_.characters_[humanCharaIndex_]);
 			}
 		}
-		else if(type_ == 9) {
+		else if(type_ == TYPE_MANUAL) {
 			textLay_ = new TextLayout(true, false);
 			if(MyFormBase.Jp()) {
 				textLay_.SetSize(146f, 124f);
@@ -164,15 +164,15 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			textLay_.SetText(apdat_.manualTexts_[page_]);
 			textLay_.Flush();
 		}
-		else if(type_ == 8) {
+		else if(type_ == TYPE_CONFIG) {
 			value1_ = (int)apdat_.save_.ints[8];
 		}
-		else if(type_ == 10) {
+		else if(type_ == TYPE_SAVE) {
 			InitDialog(MyFormBase.LT("ゲームセーブ中"), string.Empty);
 		}
-		else if(type_ == TYPE_AUTO_SAVE || type_ == 11) {
+		else if(type_ == TYPE_AUTO_SAVE || type_ == TYPE_NEWS) {
 		}
-		else if(type_ == 7) {
+		else if(type_ == TYPE_EVENT) {
 			resEvents_ = new ResourceManager[7];
 			SetEvent(0);
 		}
@@ -202,8 +202,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			selects_ = new int[2];
 		}
-		else if(type_ == 15 || type_ == 44 || type_ == TYPE_CHARA_JOB || type_ == 16 || type_ == 17 || type_ == TYPE_MERCENARY_EXPIRED || type_ == TYPE_PUPIL_SELECT || type_ == TYPE_PUPIL_DELETE || type_ == TYPE_USE_TOOL_CHARA || type_ == TYPE_ARENA_CHARA_INFO) {
-			if(type_ == 16) {
+		else if(type_ == TYPE_CHARA_INFO || type_ == TYPE_PILOT_SELECT || type_ == TYPE_CHARA_JOB || type_ == TYPE_CHARA_RECRUIT || type_ == TYPE_CHARA_LAYOFF || type_ == TYPE_MERCENARY_EXPIRED || type_ == TYPE_PUPIL_SELECT || type_ == TYPE_PUPIL_DELETE || type_ == TYPE_USE_TOOL_CHARA || type_ == TYPE_ARENA_CHARA_INFO) {
+			if(type_ == TYPE_CHARA_RECRUIT) {
 				list1_ = new int[ary1_.Size()];
 				for(int i = 0; i < list1_.Length; i++) {
 					list1_[i] = i;
@@ -219,7 +219,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				value1_ += value1_ * count / TYPE_PAWN_SHOP;
 				value1_ = (value1_ / 50) * 50;
 			}
-			if(type_ == 17) {
+			if(type_ == TYPE_CHARA_LAYOFF) {
 				data.Character[] mercenaries = apdat_.GetMercenaries();
 				list1_ = new int[mercenaries.Length];
 				for(int i = 0; i < mercenaries.Length; i++) {
@@ -263,11 +263,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					}
 				}
 			}
-			if(type_ == 15 || type_ == 44) {
+			if(type_ == TYPE_CHARA_INFO || type_ == TYPE_PILOT_SELECT) {
 				select2_ = 1;
 			}
 			if(!apdat_.CheckAlreadyEvent(529)) {
-				if(type_ == 15 || type_ == 44) {
+				if(type_ == TYPE_CHARA_INFO || type_ == TYPE_PILOT_SELECT) {
 					for(int i = 0; i < apdat_.itemData_.Length; i++) {
 						data.ItemData item = apdat_.itemData_[i];
 						if(item != null && item.IsEquip() && item.GetStock() > 0L) {
@@ -279,8 +279,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			tabs_ = new int[]{ 0, 1, 2 };
 		}
-		else if(type_ == 18 || type_ == TYPE_PUPIL_SELECT_LIST || type_ == TYPE_PUPIL_DELETE_LIST) {
-			if(type_ == 18) {
+		else if(type_ == TYPE_CHARALIST || type_ == TYPE_PUPIL_SELECT_LIST || type_ == TYPE_PUPIL_DELETE_LIST) {
+			if(type_ == TYPE_CHARALIST) {
 				if(list1_ == null) {
 					list1_ = new int[apdat_.members_.Size()];
 					for(int i = 0; i < apdat_.members_.Size(); i++) {
@@ -374,7 +374,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				tabs_ = main.Util.IntegerVectorToIntAry(qlist);
 			}
 		}
-		else if(type_ == 19 || type_ == 23 || type_ == 34 || type_ == TYPE_SALE_PLANE_SELECT || type_ == TYPE_SALE_PLANE_SELECT2 || type_ == TYPE_BUY_PLANE_SELECT || type_ == TYPE_PAINT_PLANE || type_ == TYPE_COMPOSE_PLANE_SELECT || type_ == TYPE_LOST_PLANE || type_ == TYPE_TRUNK_PUSH_SELECT || type_ == TYPE_TRUNK_POP_SELECT || type_ == TYPE_ARENA_AIRPLANE_INFO) {
+		else if(type_ == TYPE_AIRPLANE_INFO || type_ == TYPE_BOARD_AIRPLANE || type_ == TYPE_IMPROVE_PLANE_SELECT || type_ == TYPE_SALE_PLANE_SELECT || type_ == TYPE_SALE_PLANE_SELECT2 || type_ == TYPE_BUY_PLANE_SELECT || type_ == TYPE_PAINT_PLANE || type_ == TYPE_COMPOSE_PLANE_SELECT || type_ == TYPE_LOST_PLANE || type_ == TYPE_TRUNK_PUSH_SELECT || type_ == TYPE_TRUNK_POP_SELECT || type_ == TYPE_ARENA_AIRPLANE_INFO) {
 			if(type_ == TYPE_BUY_PLANE_SELECT) {
 				list1_ = new int[ary1_.Size()];
 				for(int i = 0; i < list1_.Length; i++) {
@@ -398,7 +398,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			else {
 				if(list1_ == null) {
-					if(type_ == 23) {
+					if(type_ == TYPE_BOARD_AIRPLANE) {
 						qlist = new java.util.Vector();
 						for(int i = 0; i < apdat_.airplanes_.Size(); i++) {
 							qlist.AddElement(new java.lang.JInteger(i));
@@ -408,7 +408,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 							airplane_ = chara_.plane_;
 						}
 					}
-					else if(type_ == TYPE_COMPOSE_PLANE_SELECT || type_ == TYPE_SALE_PLANE_SELECT || type_ == TYPE_SALE_PLANE_SELECT2 || type_ == 34 || type_ == TYPE_PAINT_PLANE) {
+					else if(type_ == TYPE_COMPOSE_PLANE_SELECT || type_ == TYPE_SALE_PLANE_SELECT || type_ == TYPE_SALE_PLANE_SELECT2 || type_ == TYPE_IMPROVE_PLANE_SELECT || type_ == TYPE_PAINT_PLANE) {
 						qlist = new java.util.Vector();
 						for(int i = 0; i < apdat_.airplanes_.Size(); i++) {
 							qlist.AddElement(new java.lang.JInteger(i));
@@ -441,14 +441,14 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				tabs_ = new int[]{ 0, 1, 2 };
 			}
 			qlist1_ = java.util.JTool.MakeArray<int[][]>(new int[]{ 3, 3 });
-			if(type_ == 19) {
+			if(type_ == TYPE_AIRPLANE_INFO) {
 				select2_ = 1;
 			}
 			else {
 				focus_ = 1;
 			}
 			if(type_ != TYPE_ARENA_AIRPLANE_INFO) {
-				if(type_ == 34 && !apdat_.CheckAlreadyEvent(TYPE_KIYAKU)) {
+				if(type_ == TYPE_IMPROVE_PLANE_SELECT && !apdat_.CheckAlreadyEvent(TYPE_KIYAKU)) {
 					apdat_.ExecEvent(TYPE_KIYAKU);
 				}
 				if(type_ == TYPE_SALE_PLANE_SELECT || type_ == TYPE_SALE_PLANE_SELECT2) {
@@ -461,8 +461,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				}
 			}
 		}
-		else if(type_ == 21 || type_ == TYPE_TOWN_SHOP || type_ == TYPE_PLANE_SHOP || type_ == TYPE_WEAPON_SHOP || type_ == 99 || type_ == TYPE_PAWN_SHOP || type_ == TYPE_TOOL_SHOP) {
-			if(type_ == 21) {
+		else if(type_ == TYPE_PUMPKIN_SHOP || type_ == TYPE_TOWN_SHOP || type_ == TYPE_PLANE_SHOP || type_ == TYPE_WEAPON_SHOP || type_ == TYPE_CUSTOM_SHOP || type_ == TYPE_PAWN_SHOP || type_ == TYPE_TOOL_SHOP) {
+			if(type_ == TYPE_PUMPKIN_SHOP) {
 				chara_ = apdat_.characters_[4];
 				list5_ = SHOPEVENTTABLE[4];
 			}
@@ -478,7 +478,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				chara_ = apdat_.characters_[13];
 				list5_ = SHOPEVENTTABLE[1];
 			}
-			if(type_ == 99) {
+			if(type_ == TYPE_CUSTOM_SHOP) {
 				chara_ = apdat_.characters_[25];
 				list5_ = SHOPEVENTTABLE[2];
 			}
@@ -502,7 +502,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				list5_ = SHOPEVENTTABLE[8];
 			}
 			qlist = new java.util.Vector();
-			if(type_ == 21) {
+			if(type_ == TYPE_PUMPKIN_SHOP) {
 				for(int i = 0; i < apdat_.shopGoods_.Size(); i++) {
 					game.DataPack goods = (game.DataPack)apdat_.shopGoods_.ElementAt(i);
 					if(goods.type_ == 10) {
@@ -561,7 +561,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					qlist.InsertElementAt(new game.DataPack(1), 1);
 				}
 			}
-			else if(type_ == 99) {
+			else if(type_ == TYPE_CUSTOM_SHOP) {
 				for(int i = 0; i < apdat_.partsData_.Length; i++) {
 					data.PartsData partsData = apdat_.partsData_[i];
 					if(partsData != null && partsData.isEnable_ && partsData.shopSale_ && partsData.CheckAcquirePossible() && !partsData.IsArms()) {
@@ -743,7 +743,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				apdat_.ExecEvent(list5_[1]);
 			}
 		}
-		else if(type_ == 22 || type_ == TYPE_NEW_AIRPLANE) {
+		else if(type_ == TYPE_GET_AIRPLANE || type_ == TYPE_NEW_AIRPLANE) {
 			resEvents_ = new ResourceManager[7];
 			eventIds_ = new int[]{ 3 };
 			SetEvent(0);
@@ -759,7 +759,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			SetEvent(0);
 			value1_ = airplane_.durability_;
 		}
-		else if(type_ == 24 || type_ == 25) {
+		else if(type_ == TYPE_EQUIP_PARTS || type_ == TYPE_EQUIP_ARMS) {
 			equipPartsCategories_ = java.util.JTool.MakeArray<int[][]>(new int[]{ apdat_.partsCategoryData_.Length, 2 });
 			for(int i = 0; i < equipPartsCategories_.Length; i++) {
 				equipPartsCategories_[i][0] = airplane_.GetPartsNum(i);
@@ -780,8 +780,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			for(int i = 0; i < apdat_.parts_.Size(); i++) {
 				game.Parts parts = (game.Parts)apdat_.parts_.ElementAt(i);
-				if(type_ == 24 && parts.IsArms()) continue;
-				if(type_ == 25 && !parts.IsArms()) continue;
+				if(type_ == TYPE_EQUIP_PARTS && parts.IsArms()) continue;
+				if(type_ == TYPE_EQUIP_ARMS && !parts.IsArms()) continue;
 				qlist.AddElement(parts);
 			}
 			for(int i = 0; i < qlist.Size(); i++) {
@@ -799,7 +799,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			tab_ = 0;
 			page_ = 0;
 			if(parts_ != null) {
-				if(type_ == 24) {
+				if(type_ == TYPE_EQUIP_PARTS) {
 					int categoryId = parts_.GetCategoryId();
 					for(int i = 0; i < ary1_.Size(); i++) {
 						object[] row = (object[])ary1_.ElementAt(i);
@@ -820,7 +820,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				}
 			}
 		}
-		else if(type_ == 26 || type_ == TYPE_BELL_FIELD) {
+		else if(type_ == TYPE_FIELD_SELECT || type_ == TYPE_BELL_FIELD) {
 			int[][] areaTable = new int[3][];
 			for(int areaType = 0; areaType < 3; areaType++) {
 				qlist = new java.util.Vector();
@@ -850,7 +850,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					areaList.AddElement(new java.lang.JInteger(areaIds[j]));
 				}
 			}
-			if(type_ == 26 && apdat_.Check(1L << 48)) {
+			if(type_ == TYPE_FIELD_SELECT && apdat_.Check(1L << 48)) {
 				areaList.InsertElementAt(new java.lang.JInteger(-1), 0);
 			}
 			qlist1_ = new int[1][];
@@ -863,7 +863,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					apdat_.ExecEvent(328);
 				}
 			}
-			if(!apdat_.CheckAlreadyEvent(560) && type_ == 26 && (int)apdat_.save_.ints[24] >= 10) {
+			if(!apdat_.CheckAlreadyEvent(560) && type_ == TYPE_FIELD_SELECT && (int)apdat_.save_.ints[24] >= 10) {
 				bool allCleared = true;
 				int unopened = 0;
 				for(int i = 0; i < apdat_.areaData_.Length; i++) {
@@ -907,7 +907,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				}
 			}
 		}
-		else if(type_ == 27 || type_ == TYPE_BELL_STAGE || type_ == TYPE_CHALLENGE_AREA) {
+		else if(type_ == TYPE_STAGE_SELECT || type_ == TYPE_BELL_STAGE || type_ == TYPE_CHALLENGE_AREA) {
 			qlist = new java.util.Vector();
 			List<int> stageIndexes = new List<int>();
 			if(type_ == TYPE_CHALLENGE_AREA) {
@@ -957,7 +957,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			if(type_ == TYPE_BELL_STAGE && page_ > 0 && apdat_.stageData_[list1_[page_]].state_ != 2) {
 				page_--;
 			}
-			if(type_ == 27 || type_ == TYPE_CHALLENGE_AREA) {
+			if(type_ == TYPE_STAGE_SELECT || type_ == TYPE_CHALLENGE_AREA) {
 				if((int)apdat_.save_.ints[TYPE_RATING_UP] == area_.id_) {
 					for(int i = 0; i < list1_.Length; i++) {
 						if(list1_[i] == (int)apdat_.save_.ints[TYPE_ACQUIRE_DECORATION]) {
@@ -1026,10 +1026,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			offscreen_ = Offscreen.CreateOffscreen(new Offscreen.RenderMethod(DynamicRender), new Offscreen.RenderMethod(StaticRender), new Offscreen.GetLayoutMethod(GetLayoutMethod), 0, 1);
 		}
-		else if(type_ == 28 || type_ == 29 || type_ == TYPE_SALEPLANE_LIST || type_ == TYPE_TRUNK_PUSH_LIST || type_ == TYPE_TRUNK_POP_LIST) {
+		else if(type_ == TYPE_AIRPLANE_LIST || type_ == TYPE_BOARD_AIRPLANELIST || type_ == TYPE_SALEPLANE_LIST || type_ == TYPE_TRUNK_PUSH_LIST || type_ == TYPE_TRUNK_POP_LIST) {
 			if(list1_ == null) {
 				List<game.Airplane> planes = new List<game.Airplane>();
-				if(type_ == 28) {
+				if(type_ == TYPE_AIRPLANE_LIST) {
 					for(int i = 0; i < apdat_.salvageAirplanes_.Size(); i++) {
 						planes.Add((game.Airplane)apdat_.salvageAirplanes_.ElementAt(i));
 					}
@@ -1085,7 +1085,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					int listId = GetPlaneListId(planes[i]);
 					qlist.Add(new java.lang.JInteger(listId));
 				}
-				if(type_ == 29 && airplane_ != null) {
+				if(type_ == TYPE_BOARD_AIRPLANELIST && airplane_ != null) {
 					qlist.InsertElementAt(new java.lang.JInteger(-1), 0);
 				}
 				list1_ = main.Util.IntegerVectorToIntAry(qlist);
@@ -1123,7 +1123,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			apdat_.UpdateAirplaneImages(visiblePlanes, true);
 			oldScrollValue_ = scrollValue_;
 		}
-		else if(type_ == 30) {
+		else if(type_ == TYPE_QUEST_LIST) {
 			MakeQuestList();
 			if(!apdat_.CheckAlreadyEvent(TYPE_ADV_SPECIAL_BONUS)) {
 				apdat_.ExecEvent(TYPE_ADV_SPECIAL_BONUS);
@@ -1149,9 +1149,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				}
 			}
 		}
-		else if(type_ == 31 || type_ == 36) {
+		else if(type_ == TYPE_QUEST_INFO || type_ == TYPE_WORKSHOP_START) {
 		}
-		else if(type_ == 35) {
+		else if(type_ == TYPE_IMPROVE_PLANE) {
 			if(!apdat_.CheckAlreadyEvent(479)) {
 				apdat_.ExecEvent(479, airplane_.GetName());
 			}
@@ -1167,7 +1167,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}));
 			value1_ = 1;
 		}
-		else if(type_ == 37 || type_ == TYPE_COMPOSE_PARTS_SELECT) {
+		else if(type_ == TYPE_REINFORCE_PARTS_SELECT || type_ == TYPE_COMPOSE_PARTS_SELECT) {
 			ary1_ = new java.util.Vector();
 			qlist = new java.util.Vector();
 			for(int i = 0; i < apdat_.parts_.Size(); i++) {
@@ -1187,7 +1187,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				}
 			}
 			ary1_ = GetPartsTable(qlist, false);
-			if(type_ == 37) {
+			if(type_ == TYPE_REINFORCE_PARTS_SELECT) {
 				tabs_ = new int[]{ 2, 1, 0 };
 			}
 			else {
@@ -1228,11 +1228,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				ary2_ = planeRows;
 				value4_ = 0;
 			}
-			if(type_ == 37 && !apdat_.CheckAlreadyEvent(TYPE_MEDAL_SHOP2)) {
+			if(type_ == TYPE_REINFORCE_PARTS_SELECT && !apdat_.CheckAlreadyEvent(TYPE_MEDAL_SHOP2)) {
 				apdat_.ExecEvent(TYPE_MEDAL_SHOP2);
 			}
 		}
-		else if(type_ == 38) {
+		else if(type_ == TYPE_REINFORCE_PARTS_ITEM) {
 			int rows = main.AppData.ClampMin((list1_.Length + 5 - 1) / 5, 1);
 			qlist1_ = java.util.JTool.MakeArray<int[][]>(new int[]{ rows, 5 });
 			main.Util.ArrayInit(qlist1_, -1);
@@ -1244,7 +1244,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				}
 			}
 		}
-		else if(type_ == 39) {
+		else if(type_ == TYPE_REINFORCE_PARTS) {
 			value1_ = (int)apdat_.save_.ints[15];
 			value2_ = apdat_.GetMedal();
 			int slotNum = parts_.GetSpeck(11);
@@ -1270,12 +1270,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				apdat_.ExecEvent(TYPE_DECORATION_LIST, parts_.GetName());
 			}
 		}
-		else if(type_ == 40) {
+		else if(type_ == TYPE_REINFORCE_REMOVE) {
 			if(!apdat_.CheckAlreadyEvent(TYPE_DECORATION_INFO)) {
 				apdat_.ExecEvent(TYPE_DECORATION_INFO, item_.GetName());
 			}
 		}
-		else if(type_ == 41) {
+		else if(type_ == TYPE_REINFORCE_FINISH) {
 			game.room.LaboTask task = floor_.laboTask_;
 			parts_ = task.target_.GetParts();
 			game.Parts.ReinforceSlot[] slots = parts_.reinforceSlot_;
@@ -1348,7 +1348,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			task_.AddElement(new int[]{ 2, 0 });
 		}
-		else if(type_ == 45) {
+		else if(type_ == TYPE_CONSORT_SELECT) {
 			apdat_.consortList_ = consortList_;
 			if(!apdat_.CheckAlreadyEvent(237)) {
 				apdat_.ExecEvent(237, area_.name_);
@@ -1362,7 +1362,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			apdat_.UpdateAirplaneImages(consortPlanes, true);
 		}
-		else if(type_ == 46) {
+		else if(type_ == TYPE_EQUIP_SKILL) {
 			qlist = new java.util.Vector();
 			for(int i = 0; i < apdat_.sortedSkillData_.Length; i++) {
 				data.SkillData skill = apdat_.sortedSkillData_[i];
@@ -1403,7 +1403,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				}
 			}
 		}
-		else if(type_ == 47) {
+		else if(type_ == TYPE_ACQUIRE_SKILL) {
 			int[][] skillTable = chara_.GetSkillTable();
 			java.util.Vector[] skillLists = new java.util.Vector[2];
 			for(int i = 0; i < skillLists.Length; i++) {
@@ -1429,7 +1429,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			value3_ = main.AppData.ClampMax(0, (int)apdat_.save_.ints[15]);
 			list5_ = new int[10];
 		}
-		else if(type_ == 50) {
+		else if(type_ == TYPE_JOB_SELECT) {
 			list1_ = chara_.GetNextJobs();
 		}
 		else if(type_ == TYPE_SKILL_SELECT) {
@@ -1543,7 +1543,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			commandBox.SetMode(5);
 			commandBox.SetTargetTable(targets);
 		}
-		else if(type_ == 120) {
+		else if(type_ == TYPE_CARD_SELECT) {
 			game.CommandBox commandBox = game.CommandBox.GetInstance();
 			value1_ = commandBox.mode_;
 			commandBox.skillUnit_ = fighter_.unit_;
@@ -2198,7 +2198,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			apdat_.PlaySe(43);
 			value1_ = gold * 40 / goldUnit + point * 40 / pointUnit + medal * 40 / 50 + itemCount * 10;
 		}
-		else if(type_ == 43) {
+		else if(type_ == TYPE_QUEST_PRIZE) {
 			resEvents_ = new ResourceManager[7];
 			eventIds_ = new int[]{ 2 };
 			SetEvent(0);

@@ -478,7 +478,7 @@ namespace form
 
                 int idY = iy + 3;
 
-                if (type_ == 2)
+                if (type_ == TYPE_MAIN_MENU)
                 {
                     int imgIdMode = 0;
 
@@ -514,7 +514,7 @@ namespace form
                 }
                 else
                 {
-                    if (type_ == 5)
+                    if (type_ == TYPE_SAVE_MENU)
                     {
                         textX = x - 4;
                     }
@@ -554,7 +554,7 @@ namespace form
                     g.SetColor(Graphics.GetColorOfRGB(0x00, 0x14, 0x25));
                 }
 
-                if (type_ == 2)
+                if (type_ == TYPE_MAIN_MENU)
                 {
                     g.DrawString(MENU_STR[menu[0]], (float)textX, (float)idY, 2);
                 }
@@ -710,7 +710,7 @@ namespace form
             // form directly below is a SubForm (id 6) of type 2.
             bool b2 = false;
 
-            if (type_ == 2)
+            if (type_ == TYPE_MAIN_MENU)
             {
                 b2 = true;
             }
@@ -898,7 +898,7 @@ namespace form
 
                 // A type 7 window sets the jingle only for events 0 and 1; other events leave
                 // jingle_ unchanged.
-                if (type_ == 7)
+                if (type_ == TYPE_EVENT)
                 {
                     if (eventId == 0)
                     {
@@ -950,8 +950,8 @@ namespace form
 
             // On these plane screens the tab at tabs_[scrollValue_] chooses the labels. pl stays
             // null when page_ is past the end of list1_, which skips the plane-state rules.
-            if (type_ == 19 || type_ == 23 ||
-                type_ == 34 || type_ == TYPE_SALE_PLANE_SELECT ||
+            if (type_ == TYPE_AIRPLANE_INFO || type_ == TYPE_BOARD_AIRPLANE ||
+                type_ == TYPE_IMPROVE_PLANE_SELECT || type_ == TYPE_SALE_PLANE_SELECT ||
                 type_ == TYPE_SALE_PLANE_SELECT2 || type_ == TYPE_PAINT_PLANE || type_ == TYPE_COMPOSE_PLANE_SELECT)
             {
                 Airplane pl = null;
@@ -994,7 +994,7 @@ namespace form
                             softLabelLeft = 44;
                         }
                     }
-                    else if (type != 0 && type_ == 19)
+                    else if (type != 0 && type_ == TYPE_AIRPLANE_INFO)
                     {
                         softLabelLeft = 41;
                     }
@@ -1011,28 +1011,28 @@ namespace form
                     }
                 }
             }
-            else if (type_ == 35)
+            else if (type_ == TYPE_IMPROVE_PLANE)
             {
                 if (select_ < airplane_.parts_[0].Length && airplane_.parts_[0][select_] != null)
                 {
                     softLabelLeft = 15;
                 }
             }
-            else if (type_ == 39)
+            else if (type_ == TYPE_REINFORCE_PARTS)
             {
                 if (select_ < qlist1_.Length && qlist1_[select_][0] != -1)
                 {
                     softLabelLeft = 15;
                 }
             }
-            else if (type_ == 50)
+            else if (type_ == TYPE_JOB_SELECT)
             {
                 if (mode_ != 0)
                 {
                     softLabelRight = 0;
                 }
             }
-            else if (type_ == 21)
+            else if (type_ == TYPE_PUMPKIN_SHOP)
             {
                 if (arg1_ == 1)
                 {
@@ -1087,7 +1087,7 @@ namespace form
                     keyShortCutLeft = keyShortCutRight = -1;
                 }
             }
-            else if (type_ == 15)
+            else if (type_ == TYPE_CHARA_INFO)
             {
                 if (softLabelLeft == 42)
                 {
@@ -1097,7 +1097,7 @@ namespace form
                     }
                 }
             }
-            else if (type_ == 46)
+            else if (type_ == TYPE_EQUIP_SKILL)
             {
                 if (skill_ != null)
                 {
@@ -1189,7 +1189,7 @@ namespace form
                     }
                 }
             }
-            else if (type_ == 26)
+            else if (type_ == TYPE_FIELD_SELECT)
             {
                 if (mode_ != 0)
                 {
@@ -1210,7 +1210,7 @@ namespace form
                     softLabelLeft = 0;
                 }
             }
-            else if (type_ == 37 || type_ == TYPE_COMPOSE_PARTS_SELECT)
+            else if (type_ == TYPE_REINFORCE_PARTS_SELECT || type_ == TYPE_COMPOSE_PARTS_SELECT)
             {
                 if (value4_ == 0)
                 {

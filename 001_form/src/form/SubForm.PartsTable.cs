@@ -50,11 +50,11 @@ namespace form
 			g.SetColor(60, 100, 200);
 			if (pageId == 0)
 			{
-				if (this.type_ == 25)
+				if (this.type_ == TYPE_EQUIP_ARMS)
 				{
 					g.DrawString(PartsData.SPECKNAMES[12], (float)(wnd[7] - 40), (float)num3, 4);
 				}
-				if (this.type_ == 24)
+				if (this.type_ == TYPE_EQUIP_PARTS)
 				{
 					g.DrawString(PartsData.SPECKNAMES[0], (float)(wnd[7] - 65 + 3), (float)num3, 4);
 					g.DrawString(MyFormBase.LT("費用"), (float)(wnd[7] - 10), (float)num3, 4);
@@ -162,7 +162,7 @@ namespace form
 						// left.
 						num10 = num10 - 14 - (num8 - 1) * 15;
 					}
-					if (armsUseNum && this.type_ == 25)
+					if (armsUseNum && this.type_ == TYPE_EQUIP_ARMS)
 					{
 						num9 += 5;
 					}
@@ -181,7 +181,7 @@ namespace form
 					}
 					// In the weight and arms modes the part already fitted is marked with a pale
 					// band; the selection band is drawn over it when both apply.
-					if ((this.type_ == 25 || this.type_ == 24) && this.parts_ != null && this.parts_ == parts2)
+					if ((this.type_ == TYPE_EQUIP_ARMS || this.type_ == TYPE_EQUIP_PARTS) && this.parts_ != null && this.parts_ == parts2)
 					{
 						g.SetColor(255, 240, 160);
 						g.FillRect((float)(num11 - 1), (float)(num3 - 1), (float)(num12 - num11 + 2), 14f);
@@ -205,7 +205,7 @@ namespace form
 					}
 					// parts2 is dereferenced here without a null check, so in mode 162 the list is
 					// expected to hold no remove entry.
-					if (this.type_ == 162 && !parts2.HasLevel())
+					if (this.type_ == TYPE_COMPOSE_PARTS_SELECT && !parts2.HasLevel())
 					{
 						flag = true;
 						num13 = Graphics.GetColorOfRGB(128, 128, 128);
@@ -215,7 +215,7 @@ namespace form
 					if (parts2 == null)
 					{
 						g.SetColor(num13);
-						if (this.type_ == 25)
+						if (this.type_ == TYPE_EQUIP_ARMS)
 						{
 							g.DrawString(MyFormBase.LT("[兵器を外す]"), 120f, (float)num3, 2);
 						}
@@ -230,7 +230,7 @@ namespace form
 						{
 							apdat_.resCom_.DrawSeb(g, (float)(wnd[7] - 8), (float)num3, 208, 0);
 						}
-						if (armsUseNum && this.type_ == 25)
+						if (armsUseNum && this.type_ == TYPE_EQUIP_ARMS)
 						{
 							apdat_.DrawIconMagazine(g, num, num3 - 2, parts2, true, true, true, this.airplane_);
 						}
@@ -242,11 +242,11 @@ namespace form
 						// Predicts the weight after the swap: the fitted part's values at speck 0
 						// and 1 are taken off and the candidate's added; if speck 9 then exceeds
 						// speck 8, the weight is drawn in red. Greyed rows keep their grey colour.
-						if (this.airplane_ != null && this.type_ == 24)
+						if (this.airplane_ != null && this.type_ == TYPE_EQUIP_PARTS)
 						{
 							int num14 = this.airplane_.GetSpeck(9, false);
 							int num15 = this.airplane_.GetSpeck(8);
-							if (this.type_ == 24)
+							if (this.type_ == TYPE_EQUIP_PARTS)
 							{
 								if (this.parts_ != null)
 								{
@@ -273,7 +273,7 @@ namespace form
 								apdat_.DrawNumImage(g, 89, (long)parts2.GetSpeck(12), (float)(wnd[7] - 54), (float)(num3 + 1), 0, 4);
 								apdat_.DrawArmsShotNum(g, wnd[7] - 54 + 1, num3 + 1, parts2.GetSpeck(13));
 							}
-							if (this.type_ == 24)
+							if (this.type_ == TYPE_EQUIP_PARTS)
 							{
 								if (!flag && flag2)
 								{

@@ -142,7 +142,7 @@ namespace form
 				g.PopFont();
 			}
 			// The "new" badge is drawn only on the field-select and bell-field screens.
-			if (type_ == 26 || type_ == 131)
+			if (type_ == TYPE_FIELD_SELECT || type_ == TYPE_BELL_FIELD)
 			{
 				if (field.IsNew())
 				{

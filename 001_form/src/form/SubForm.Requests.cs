@@ -1199,7 +1199,7 @@ namespace form
                     // 傭兵料金を相手に送信する（スレッド終了後処理）
                     data.Character mercenary = null;
                     int medal = 0;
-                    if (type_ == 16) {
+                    if (type_ == TYPE_CHARA_RECRUIT) {
                         game.DataPack pack = (game.DataPack)ary1_.ElementAt(page_);
                         mercenary = pack.GetChara();
                         medal = pack.opt_[0];

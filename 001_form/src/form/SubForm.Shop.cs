@@ -225,7 +225,7 @@ namespace form
                             ScrollUpdate(this.aryList_[page_].Size(), 5);
                         }
                     }
-                    if (type_ == 21)
+                    if (type_ == TYPE_PUMPKIN_SHOP)
                     {
                         apdat_.DelShopGoods(goods);
                     }
@@ -960,7 +960,7 @@ namespace form
             // Target-select screens pass touches to whichever field or battle form is on the
             // bottom of the stack.
             if (type_ == TYPE_TARGET_SELECT ||
-                type_ == 120)
+                type_ == TYPE_CARD_SELECT)
             {
                 var form = formMan_.GetForm(0);
                 if (form == apdat_.frmField_)
@@ -983,7 +983,7 @@ namespace form
         }
         public override int GetTouchValue(int type, int index)
         {
-            if (this.type_ == TYPE_TARGET_SELECT || this.type_ == 120)
+            if (this.type_ == TYPE_TARGET_SELECT || this.type_ == TYPE_CARD_SELECT)
             {
                 var form = this.formMan_.GetForm(0);
                 return form.GetTouchValue(type, index);
@@ -1021,7 +1021,7 @@ namespace form
         }
         public override void SetTouchValue(int type, int value)
         {
-            if (this.type_ == TYPE_TARGET_SELECT || this.type_ == 120)
+            if (this.type_ == TYPE_TARGET_SELECT || this.type_ == TYPE_CARD_SELECT)
             {
                 var form = this.formMan_.GetForm(0);
                 form.SetTouchValue(type, value);

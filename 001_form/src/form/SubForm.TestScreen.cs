@@ -17,7 +17,7 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 		game.DataPack dataPack = (game.DataPack)this.aryList_[this.page_].ElementAt(this.select_);
 		bririlin.unity.form.FormBase formBase = null;
 		this.switch1_ = true;
-		if (this.type_ == 100)
+		if (this.type_ == TYPE_PAWN_SHOP)
 		{
 			long num = 0L;
 			if (dataPack.type_ == 10)
@@ -51,7 +51,7 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 		// an empty list ClampMax gives -1, and ClampMin then brings it back to 0.
 		this.select_ = AppData.ClampMax(this.select_, this.aryList_[this.page_].Size() - 1);
 		this.select_ = AppData.ClampMin(this.select_, 0);
-		if (this.type_ == 176)
+		if (this.type_ == TYPE_WAIRO_GIFT)
 		{
 			this.ScrollUpdate(this.aryList_[this.page_].Size(), this.SHOW_MEDALSHOP_H);
 		}
@@ -183,7 +183,7 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 			{
 				if (num == 0)
 				{
-					string label = (this.type_ == 56) ? MyFormBase.LT("リーダーの名前(全角６文字)") : MyFormBase.LT("弟子の名前(全角６文字)");
+					string label = (this.type_ == TYPE_CREATE_PC) ? MyFormBase.LT("リーダーの名前(全角６文字)") : MyFormBase.LT("弟子の名前(全角６文字)");
 					MainPanel mainPanel = new MainPanel(label, this.chara_.name_, 12);
 					mainPanel.Show(this.canvas_, delegate(string name)
 					{
@@ -227,7 +227,7 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 				}
 				if (num == 6)
 				{
-					string label2 = (this.type_ == 56) ? MyFormBase.LT("リーダーの略称(全角2.5文字)") : MyFormBase.LT("弟子の略称(全角2.5文字)");
+					string label2 = (this.type_ == TYPE_CREATE_PC) ? MyFormBase.LT("リーダーの略称(全角2.5文字)") : MyFormBase.LT("弟子の略称(全角2.5文字)");
 					MainPanel mainPanel2 = new MainPanel(label2, this.chara_.omit_, 5);
 					mainPanel2.Show(this.canvas_, delegate(string name)
 					{
@@ -366,7 +366,7 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 			num2 += 44;
 		}
 		string s = MyFormBase.LT("リーダーの作成");
-		if (this.type_ == 82)
+		if (this.type_ == TYPE_CREATE_PUPIL)
 		{
 			s = MyFormBase.LT("弟子の作成");
 		}
@@ -596,7 +596,7 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 			return;
 		}
 		int[] array10;
-		if (this.type_ == 56 && this.arg1_ == 0)
+		if (this.type_ == TYPE_CREATE_PC && this.arg1_ == 0)
 		{
 			array10 = this.DrawCommand(g, MyFormBase.LT("ゲームを開始する"), 120, num4, 2, num5 == 5, 10, num5 == 5);
 		}

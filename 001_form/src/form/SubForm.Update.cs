@@ -304,7 +304,7 @@ namespace form {
                         else if (this.thMode_ == 5) {
                             // Mode 5 with type 16 signs the mercenary shown on the current page at
                             // the fee stored in its data pack.
-                            if (this.type_ == 16) {
+                            if (this.type_ == TYPE_CHARA_RECRUIT) {
                                 game.DataPack dataPack = (game.DataPack)this.ary1_.ElementAt(this.page_);
                                 data.Character chara = dataPack.GetChara();
                                 int contractCost = dataPack.opt_[0];
@@ -636,7 +636,7 @@ namespace form {
             }
             this.jingle_ = -1;
             // Generic yes/no dialogs. A child dialog returning 0 means the player confirmed.
-            if (this.type_ == 1 || this.type_ == SubForm.TYPE_DIALOG_STAMINA || this.type_ == SubForm.TYPE_DIALOG_MONEY || this.type_ == 14 || this.type_ == SubForm.TYPE_DIALOG_INSTALL) {
+            if (this.type_ == TYPE_DIALOG || this.type_ == SubForm.TYPE_DIALOG_STAMINA || this.type_ == SubForm.TYPE_DIALOG_MONEY || this.type_ == TYPE_NO_MYMENU || this.type_ == SubForm.TYPE_DIALOG_INSTALL) {
                 if (this.dialog_ != null) {
                     if (this.dialog_.result_ == 0) {
                         // Confirmed stamina refill: spends the medals of item 450 and runs its
@@ -713,7 +713,7 @@ namespace form {
                             Canvas.OpenBrowser((string)this.object_);
                             return this.Pop(this.select_);
                         }
-                        if (this.type_ == 14 && this.select_ == 0) {
+                        if (this.type_ == TYPE_NO_MYMENU && this.select_ == 0) {
                             Canvas.OpenBrowser(bririlin.common.cfg.Config.URL_SITE);
                         }
                         return this.Pop(this.select_);
@@ -723,7 +723,7 @@ namespace form {
                     return base.Pop();
                 }
             }
-            else if (this.type_ == 2) {
+            else if (this.type_ == TYPE_MAIN_MENU) {
                 if (this.dialog_ != null) {
                     int dialogResult = this.dialog_.result_;
                     this.dialog_ = null;
@@ -801,7 +801,7 @@ namespace form {
                 }
                 this.harvestPanel_.Update();
             }
-            else if (this.type_ == 4) {
+            else if (this.type_ == TYPE_SYSTEM_MENU) {
                 if (this.dialog_ != null) {
                     if (this.dialog_.result_ == 0) {
                         return this.formMan_.RemoveAllForms();
@@ -865,7 +865,7 @@ namespace form {
                     Canvas.OpenBrowser(bririlin.common.cfg.Config.URL_SITE);
                 }
             }
-            else if (this.type_ == 6) {
+            else if (this.type_ == TYPE_TEAM_MENU) {
                 int[] menu = this.FrameMenu();
                 if (menu != null) {
                     int command = menu[0];
@@ -914,7 +914,7 @@ namespace form {
                     return this.apdat_.RemoveAllMenuForms();
                 }
             }
-            else if (this.type_ == 3) {
+            else if (this.type_ == TYPE_ACTION_MENU) {
                 // Facilities menu. Option 0 means the player has no such facility; the floors of
                 // kind 3 or kind 2 are listed or explained by events.
                 int[] menu = this.FrameMenu();
@@ -996,7 +996,7 @@ namespace form {
                     return this.apdat_.RemoveAllMenuForms();
                 }
             }
-            else if (this.type_ == 5) {
+            else if (this.type_ == TYPE_SAVE_MENU) {
                 if (this.dialog_ != null) {
                     if (this.dialog_.result_ == 0 || this.dialog_.type_ == SubForm.TYPE_CREATE_PC) {
                         return this.PopTitle();
@@ -1026,7 +1026,7 @@ namespace form {
                     }
                 }
             }
-            else if (this.type_ == 0) {
+            else if (this.type_ == TYPE_TALK) {
                 // Talk window: a tap shows the whole text first, the next one moves on.
                 this.textLay_.Frame();
                 this.apdat_.resCom_.seb[42].Frame();
@@ -1090,7 +1090,7 @@ namespace form {
                     }
                 }
             }
-            else if (this.type_ == 7) {
+            else if (this.type_ == TYPE_EVENT) {
                 // Debug key jumps the opening animation to its last frame.
                 if (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(SubForm.TYPE_ADVENTURE_RESULT)) {
                     this.frame_ = 17;
@@ -1117,7 +1117,7 @@ namespace form {
                     }
                 }
             }
-            else if (this.type_ == 8) {
+            else if (this.type_ == TYPE_CONFIG) {
                 // Config screen. CONFIG_VALUE_REVERSE entries store the opposite of what is shown,
                 // so the value is flipped on read and flipped back on write.
                 this.frame_ = (this.frame_ + 1) % 20;
@@ -1186,7 +1186,7 @@ namespace form {
                     return base.Pop();
                 }
             }
-            else if (this.type_ == 9) {
+            else if (this.type_ == TYPE_MANUAL) {
                 this.frame_ = (this.frame_ + 1) % 20;
                 this.frame2_ = (this.frame2_ + 1) % int.MaxValue;
                 // Manual page 0 has a two-item selector; item 1 opens the attribute chart.
@@ -1218,7 +1218,7 @@ namespace form {
                     return base.Pop();
                 }
             }
-            else if (this.type_ == 10) {
+            else if (this.type_ == TYPE_SAVE) {
                 // Save screen. Saving waits one frame in state 1 so the "saving" screen is drawn
                 // first, and the text shows success or the failure reason.
                 if (this.saveState_ == 0) {
@@ -1249,7 +1249,7 @@ namespace form {
                     return base.Pop();
                 }
                 // Tutorial pages: finishing or skipping counts one more view in the save.
-                if (this.type_ == 11) {
+                if (this.type_ == TYPE_NEWS) {
                     this.frame_ = (this.frame_ + 1) % 20;
                     if (this.canvas_.CheckKeyRepeat(65536)) {
                         this.page_ = (this.page_ - 1 + this.pagesNum_) % this.pagesNum_;
@@ -1269,14 +1269,14 @@ namespace form {
                         return base.Pop();
                     }
                 }
-                else if (this.type_ == 12) {
+                else if (this.type_ == TYPE_WAIT) {
                     // Timed form: closes when value1_ counts down to 0.
                     this.value1_--;
                     if (this.value1_ <= 0) {
                         return base.Pop();
                     }
                 }
-                else if (this.type_ == 15 || this.type_ == 44 || this.type_ == SubForm.TYPE_CHARA_JOB || this.type_ == 16 || this.type_ == 17 || this.type_ == SubForm.TYPE_MERCENARY_EXPIRED || this.type_ == SubForm.TYPE_PUPIL_SELECT || this.type_ == SubForm.TYPE_PUPIL_DELETE || this.type_ == SubForm.TYPE_USE_TOOL_CHARA || this.type_ == SubForm.TYPE_ARENA_CHARA_INFO) {
+                else if (this.type_ == TYPE_CHARA_INFO || this.type_ == TYPE_PILOT_SELECT || this.type_ == SubForm.TYPE_CHARA_JOB || this.type_ == TYPE_CHARA_RECRUIT || this.type_ == TYPE_CHARA_LAYOFF || this.type_ == SubForm.TYPE_MERCENARY_EXPIRED || this.type_ == SubForm.TYPE_PUPIL_SELECT || this.type_ == SubForm.TYPE_PUPIL_DELETE || this.type_ == SubForm.TYPE_USE_TOOL_CHARA || this.type_ == SubForm.TYPE_ARENA_CHARA_INFO) {
                     if (this.dialog_ != null) {
                         // Confirmed layoff: removes the character and runs its farewell. Type 4
                         // uses event 304; otherwise the own script, or one of ten events by id mod
@@ -1360,7 +1360,7 @@ namespace form {
                                 return true;
                             }
                         }
-                        else if (this.type_ == 16) {
+                        else if (this.type_ == TYPE_CHARA_RECRUIT) {
                             // Signing goes ahead after a confirm (0) or a pick from a layoff list
                             // (not -1). Cancelling a layoff and closing a pilot list both replay
                             // event 216.
@@ -1385,7 +1385,7 @@ namespace form {
                                 return true;
                             }
                         }
-                        else if (this.type_ == 17) {
+                        else if (this.type_ == TYPE_CHARA_LAYOFF) {
                             if (this.dialog_.result_ == 0) {
                                 data.Character character = this.apdat_.characters_[this.list1_[this.page_]];
                                 this.apdat_.Layoff(character);
@@ -1408,7 +1408,7 @@ namespace form {
                                 this.page_ = global::main.AppData.ClampMax(this.page_, this.list1_.Length - 1);
                             }
                         }
-                        else if (this.type_ != 50) {
+                        else if (this.type_ != TYPE_JOB_SELECT) {
                             if (this.dialog_.type_ == SubForm.TYPE_CHARA_JOB && this.dialog_.result_ != -1) {
                                 data.Character character = this.apdat_.characters_[this.list1_[this.page_]];
                                 // After a job change, a character that can no longer change jobs
@@ -1518,7 +1518,7 @@ namespace form {
                         int contractCost = 0;
                         // Type 16 takes the character and fee from the recruit data pack; other
                         // types use list1_.
-                        if (this.type_ == 16) {
+                        if (this.type_ == TYPE_CHARA_RECRUIT) {
                             game.DataPack dataPack = (game.DataPack)this.ary1_.ElementAt(this.page_);
                             character = dataPack.GetChara();
                             contractCost = dataPack.opt_[0];
@@ -1527,7 +1527,7 @@ namespace form {
                             character = this.apdat_.characters_[this.list1_[this.page_]];
                         }
                         // The first time a pilot can change jobs, a one-off event explains it.
-                        if (this.type_ == 15 && character != null && character.CheckJobChange() && !this.apdat_.CheckAlreadyEvent(463)) {
+                        if (this.type_ == TYPE_CHARA_INFO && character != null && character.CheckJobChange() && !this.apdat_.CheckAlreadyEvent(463)) {
                             this.apdat_.ExecEvent(463, character.name_);
                             return true;
                         }
@@ -1545,7 +1545,7 @@ namespace form {
                         if (this.canvas_.CheckKeyPulse(1048576)) {
                             if (this.type_ == SubForm.TYPE_ARENA_CHARA_INFO) {
                             }
-                            else if (this.type_ == 16) {
+                            else if (this.type_ == TYPE_CHARA_RECRUIT) {
                                 if (!this.apdat_.CheckMoney((long)contractCost)) {
                                     return this.Push(LT("契約金が不足しています"));
                                 }
@@ -1566,10 +1566,10 @@ namespace form {
                                 this.dialog_ = MakeDialog(LT("傭兵契約を更新します"), LT(SubForm.BUTTONSTR_HAI_IIE));
                                 return base.Push(this.dialog_);
                             }
-                            else if (this.type_ == 17) {
+                            else if (this.type_ == TYPE_CHARA_LAYOFF) {
                                 return this.Push(LT("<0>さんを\n解約します", character.name_), LT(SubForm.BUTTONSTR_HAI_IIE), 1);
                             }
-                            else if (this.type_ == 15 && this.arg1_ == 1) {
+                            else if (this.type_ == TYPE_CHARA_INFO && this.arg1_ == 1) {
                             }
                             else if (this.type_ == SubForm.TYPE_PUPIL_SELECT) {
                                 if (this.apdat_.GetPupil() == null) {
@@ -1647,7 +1647,7 @@ namespace form {
                                 }
                             }
                             else if (tab == 0 || tab == 1) {
-                                if (this.type_ == 15) {
+                                if (this.type_ == TYPE_CHARA_INFO) {
                                     if (this.select2_ == 0) {
                                         SubForm skillForm = new SubForm(47);
                                         skillForm.chara_ = character;
@@ -1657,7 +1657,7 @@ namespace form {
                                     this.dialog_.chara_ = character;
                                     return base.Push(this.dialog_);
                                 }
-                                else if (this.type_ == 44) {
+                                else if (this.type_ == TYPE_PILOT_SELECT) {
                                     // A mercenary with no sorties left cannot be picked.
                                     if (character.IsMercenary() && character.GetSortieRemain() <= 0) {
                                         return this.Push(LT("出撃可能回数が\n残っていません"));
@@ -1728,7 +1728,7 @@ namespace form {
                         }
                     }
                 }
-                else if (this.type_ == 18) {
+                else if (this.type_ == TYPE_CHARALIST) {
                     if (this.dialog_ != null) {
                         if (this.dialog_.type_ == 15 && this.dialog_.result_ == 0) {
                             return base.Pop();
@@ -1965,7 +1965,7 @@ namespace form {
                         return base.Pop();
                     }
                 }
-                else if (this.type_ == 19 || this.type_ == 23 || this.type_ == 34 || this.type_ == SubForm.TYPE_SALE_PLANE_SELECT || this.type_ == SubForm.TYPE_SALE_PLANE_SELECT2 || this.type_ == SubForm.TYPE_PAINT_PLANE || this.type_ == SubForm.TYPE_COMPOSE_PLANE_SELECT || this.type_ == SubForm.TYPE_LOST_PLANE || this.type_ == SubForm.TYPE_TRUNK_PUSH_SELECT || this.type_ == SubForm.TYPE_TRUNK_POP_SELECT) {
+                else if (this.type_ == TYPE_AIRPLANE_INFO || this.type_ == TYPE_BOARD_AIRPLANE || this.type_ == TYPE_IMPROVE_PLANE_SELECT || this.type_ == SubForm.TYPE_SALE_PLANE_SELECT || this.type_ == SubForm.TYPE_SALE_PLANE_SELECT2 || this.type_ == SubForm.TYPE_PAINT_PLANE || this.type_ == SubForm.TYPE_COMPOSE_PLANE_SELECT || this.type_ == SubForm.TYPE_LOST_PLANE || this.type_ == SubForm.TYPE_TRUNK_PUSH_SELECT || this.type_ == SubForm.TYPE_TRUNK_POP_SELECT) {
                     if (this.dialog_ != null) {
                         // Returning from the sale list rebuilds list1_ from ary3_ without sold
                         // planes (state 2), keeping the page on the same plane.
@@ -2138,13 +2138,13 @@ namespace form {
                                         }
                                     }
                                 }
-                                else if (this.type_ == 19 || this.type_ == SubForm.TYPE_LOST_PLANE) {
+                                else if (this.type_ == TYPE_AIRPLANE_INFO || this.type_ == SubForm.TYPE_LOST_PLANE) {
                                     game.Airplane salvagePlane = this.GetPlane(this.list1_[this.page_]);
                                     // Only crashed planes (state 1) can be salvaged. The medal
                                     // route is taken when select2_ is not 0 on the lost-plane
                                     // screen.
                                     if (salvagePlane.state_ == 1) {
-                                        if (this.type_ == 19) {
+                                        if (this.type_ == TYPE_AIRPLANE_INFO) {
                                             this.apdat_.SubMoney(salvagePlane.GetSalvageCost());
                                         }
                                         else if (this.select2_ == 0) {
@@ -2171,7 +2171,7 @@ namespace form {
                                         salvageForm.ary1_ = new java.util.Vector();
                                         salvageForm.ary1_.AddElement(salvagePlane);
                                         base.Push(salvageForm);
-                                        if (this.type_ == 19) {
+                                        if (this.type_ == TYPE_AIRPLANE_INFO) {
                                             for (int index = 0; index < this.list1_.Length; index++) {
                                                 this.list1_[index] = this.GetPlaneListId(listedPlanes[index]);
                                             }
@@ -2297,11 +2297,11 @@ namespace form {
                                         }
                                     }
                                 }
-                                else if (this.type_ == 23) {
+                                else if (this.type_ == TYPE_BOARD_AIRPLANE) {
                                     return this.Pop(this.list1_[this.page_]);
                                 }
                             }
-                            if (this.type_ == 34) {
+                            if (this.type_ == TYPE_IMPROVE_PLANE_SELECT) {
                                 if (plane.state_ == 1) {
                                     this.apdat_.ExecEvent(389, plane.GetName());
                                     return true;
@@ -2316,7 +2316,7 @@ namespace form {
                                     this.dialog_.airplane_ = plane;
                                     return base.Push(this.dialog_);
                                 }
-                                if (plane.state_ == 1 && this.type_ == 19) {
+                                if (plane.state_ == 1 && this.type_ == TYPE_AIRPLANE_INFO) {
                                     if (tab == 0 || tab == 1) {
                                         // Salvage needs hangar space. The trunk hint shows only
                                         // after its unlock event.
@@ -2356,7 +2356,7 @@ namespace form {
                                     }
                                 }
                                 if (tab == 0) {
-                                    if (this.type_ == 19) {
+                                    if (this.type_ == TYPE_AIRPLANE_INFO) {
                                         if (this.select2_ == 0) {
                                             int repairCost = plane.GetRepairCost();
                                             // Repairs cost mile points from ints[15].
@@ -2601,7 +2601,7 @@ namespace form {
                         }
                     }
                 }
-                else if (this.type_ == 21 || this.type_ == SubForm.TYPE_TOWN_SHOP || this.type_ == SubForm.TYPE_PLANE_SHOP || this.type_ == SubForm.TYPE_WEAPON_SHOP || this.type_ == 99 || this.type_ == SubForm.TYPE_PAWN_SHOP || this.type_ == SubForm.TYPE_TOOL_SHOP) {
+                else if (this.type_ == TYPE_PUMPKIN_SHOP || this.type_ == SubForm.TYPE_TOWN_SHOP || this.type_ == SubForm.TYPE_PLANE_SHOP || this.type_ == SubForm.TYPE_WEAPON_SHOP || this.type_ == TYPE_CUSTOM_SHOP || this.type_ == SubForm.TYPE_PAWN_SHOP || this.type_ == SubForm.TYPE_TOOL_SHOP) {
                     // Every shop records its clerk as the current speaker for events.
                     this.apdat_.save_.ints[6] = this.chara_.id_;
                     if (this.dialog_ != null) {
@@ -2669,7 +2669,7 @@ namespace form {
                             // A shop whose first page is empty runs its closing event and shuts.
                             if (this.list5_[5] != -1 && this.aryList_[0].Size() == 0) {
                                 this.apdat_.ExecEvent(this.list5_[5]);
-                                if (this.type_ == 21) {
+                                if (this.type_ == TYPE_PUMPKIN_SHOP) {
                                     this.apdat_.SetGuestChara(-1, true);
                                     game.room.RoomObject roomObject = this.apdat_.frmGame_.GetRoomObject(8, 0);
                                     if (roomObject != null) {
@@ -3103,7 +3103,7 @@ namespace form {
                         }
                     }
                 }
-                else if (this.type_ == 22 || this.type_ == SubForm.TYPE_NEW_FLOOR || this.type_ == SubForm.TYPE_ADD_FLOOR || this.type_ == SubForm.TYPE_NEW_LUNCH || this.type_ == SubForm.TYPE_NEW_TRAINING || this.type_ == SubForm.TYPE_GIFT || this.type_ == SubForm.TYPE_PHOTO_BONUS || this.type_ == SubForm.TYPE_WAIRO_GIFT || this.type_ == SubForm.TYPE_NEW_AIRPLANE || this.type_ == SubForm.TYPE_NEW_PARTS || this.type_ == SubForm.TYPE_GUEST) {
+                else if (this.type_ == TYPE_GET_AIRPLANE || this.type_ == SubForm.TYPE_NEW_FLOOR || this.type_ == SubForm.TYPE_ADD_FLOOR || this.type_ == SubForm.TYPE_NEW_LUNCH || this.type_ == SubForm.TYPE_NEW_TRAINING || this.type_ == SubForm.TYPE_GIFT || this.type_ == SubForm.TYPE_PHOTO_BONUS || this.type_ == SubForm.TYPE_WAIRO_GIFT || this.type_ == SubForm.TYPE_NEW_AIRPLANE || this.type_ == SubForm.TYPE_NEW_PARTS || this.type_ == SubForm.TYPE_GUEST) {
                     if (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(SubForm.TYPE_ADVENTURE_RESULT)) {
                         this.frame_ = 17;
                     }
@@ -3122,12 +3122,12 @@ namespace form {
                     if (this.frame_ >= 17) {
                         this.apdat_.resCom_.seb[42].Frame();
                         if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(SubForm.TYPE_ADVENTURE_RESULT))) {
-                            if (this.type_ == 22 && this.arg1_ == 1) {
+                            if (this.type_ == TYPE_GET_AIRPLANE && this.arg1_ == 1) {
                                 this.airplane_.GetData().new_ = false;
                             }
                             // A new plane that goes over the hangar limit opens the sale list next
                             // frame (value1_ 1).
-                            if (this.arg1_ != 2 && this.type_ == 22 && this.apdat_.airplanes_.Size() > this.apdat_.GetAirplaneMax()) {
+                            if (this.arg1_ != 2 && this.type_ == TYPE_GET_AIRPLANE && this.apdat_.airplanes_.Size() > this.apdat_.GetAirplaneMax()) {
                                 this.apdat_.ExecEvent(322);
                                 this.value1_ = 1;
                                 return true;
@@ -3201,7 +3201,7 @@ namespace form {
                         }
                     }
                 }
-                else if (this.type_ == 24 || this.type_ == 25) {
+                else if (this.type_ == TYPE_EQUIP_PARTS || this.type_ == TYPE_EQUIP_ARMS) {
                     game.Parts parts = this.ControlPartsTable();
                     if (this.canvas_.CheckKeyPulse(1048576)) {
                         object[] category = (object[])this.ary1_.ElementAt(this.page_);
@@ -3241,7 +3241,7 @@ namespace form {
                         return base.Pop();
                     }
                 }
-                else if (this.type_ == 26 || this.type_ == SubForm.TYPE_BELL_FIELD) {
+                else if (this.type_ == TYPE_FIELD_SELECT || this.type_ == SubForm.TYPE_BELL_FIELD) {
                     if (this.dialog_ != null) {
                         if (this.dialog_.type_ == SubForm.TYPE_BELL_STAGE) {
                             if (this.dialog_.result_ != -1) {
@@ -3301,7 +3301,7 @@ namespace form {
                         if (previousPage != this.page_) {
                             this.scrollValue_ = (this.select_ = 0);
                         }
-                        if (this.type_ == 26) {
+                        if (this.type_ == TYPE_FIELD_SELECT) {
                             this.apdat_.UpdateChallengeTicket();
                             // Refilled tickets clear the waiting flag.
                             if ((int)this.apdat_.save_.ints[SubForm.TYPE_NEW_LUNCH] == 1 && (int)this.apdat_.save_.ints[SubForm.TYPE_PARTS_LIST] > 0) {
@@ -3326,7 +3326,7 @@ namespace form {
                                     return true;
                                 }
                                 data.AreaData areaData = this.apdat_.areaData_[areas[this.select_]];
-                                if (this.type_ == 26) {
+                                if (this.type_ == TYPE_FIELD_SELECT) {
                                     if (areaData.IsChallenge()) {
                                         // A challenge while waiting offers a paid restart.
                                         if ((int)this.apdat_.save_.ints[SubForm.TYPE_NEW_LUNCH] == 1) {
@@ -3380,7 +3380,7 @@ namespace form {
                         }
                     }
                 }
-                else if (this.type_ == 27 || this.type_ == SubForm.TYPE_BELL_STAGE || this.type_ == SubForm.TYPE_CHALLENGE_AREA) {
+                else if (this.type_ == TYPE_STAGE_SELECT || this.type_ == SubForm.TYPE_BELL_STAGE || this.type_ == SubForm.TYPE_CHALLENGE_AREA) {
                     if (this.dialog_ != null) {
                         if (this.dialog_.type_ == SubForm.TYPE_ADVENTURE_PLAN) {
                             if (this.dialog_.result_ != -1) {
@@ -3449,7 +3449,7 @@ namespace form {
                         if (this.canvas_.CheckKeyPulse(1048576)) {
                             if (this.page_ < this.list1_.Length) {
                                 this.stage_ = this.apdat_.stageData_[this.list1_[this.page_]];
-                                if (this.type_ == 27) {
+                                if (this.type_ == TYPE_STAGE_SELECT) {
                                     // Stamina shortfall shows a one-off event, then the refill
                                     // dialog afterwards.
                                     if ((int)this.apdat_.save_.ints[25] < this.stage_.GetStaminaCost()) {
@@ -3498,7 +3498,7 @@ namespace form {
                         }
                     }
                 }
-                else if (this.type_ == 28 || this.type_ == 29 || this.type_ == SubForm.TYPE_SALEPLANE_LIST || this.type_ == SubForm.TYPE_TRUNK_PUSH_LIST || this.type_ == SubForm.TYPE_TRUNK_POP_LIST) {
+                else if (this.type_ == TYPE_AIRPLANE_LIST || this.type_ == TYPE_BOARD_AIRPLANELIST || this.type_ == SubForm.TYPE_SALEPLANE_LIST || this.type_ == SubForm.TYPE_TRUNK_PUSH_LIST || this.type_ == SubForm.TYPE_TRUNK_POP_LIST) {
                     if (this.dialog_ != null) {
                         if (this.dialog_.type_ == SubForm.TYPE_TRUNK_PUSH_SELECT || this.dialog_.type_ == SubForm.TYPE_TRUNK_POP_SELECT) {
                             this.select_ = this.dialog_.page_;
@@ -3510,7 +3510,7 @@ namespace form {
                             if (this.dialog_.result_ != -1 && this.type_ != SubForm.TYPE_SALEPLANE_LIST) {
                                 return this.Pop(this.dialog_.result_);
                             }
-                            if (this.type_ == 29) {
+                            if (this.type_ == TYPE_BOARD_AIRPLANELIST) {
                                 int planeId = this.dialog_.list1_[this.dialog_.page_];
                                 for (int index = 0; index < this.list1_.Length; index++) {
                                     if (this.list1_[index] == planeId) {
@@ -3552,7 +3552,7 @@ namespace form {
                     if (this.canvas_.CheckKeyPulse(1048576)) {
                         if (this.list1_.Length > 0 && this.select_ < this.list1_.Length) {
                             int tab = this.tabs_[this.page_];
-                            if (this.type_ == 29) {
+                            if (this.type_ == TYPE_BOARD_AIRPLANELIST) {
                                 // Entry -1 is "remove plane" and closes with -99.
                                 if (this.list1_[this.select_] == -1) {
                                     return this.Pop(-99);
@@ -3632,7 +3632,7 @@ namespace form {
                         }
                     }
                 }
-                else if (this.type_ == 30) {
+                else if (this.type_ == TYPE_QUEST_LIST) {
                     if (this.dialog_ != null) {
                         if (this.dialog_.result_ != -1) {
                             return this.Pop(this.dialog_.result_);
@@ -3689,7 +3689,7 @@ namespace form {
                         }
                     }
                 }
-                else if (this.type_ == 31) {
+                else if (this.type_ == TYPE_QUEST_INFO) {
                     if (this.dialog_ != null) {
                         SubForm closedDialog = this.dialog_;
                         this.dialog_ = null;
@@ -3815,7 +3815,7 @@ namespace form {
                         return base.Pop();
                     }
                 }
-                else if (this.type_ == 32) {
+                else if (this.type_ == TYPE_NOTICE) {
                     if (this.dialog_ != null) {
                         if (this.dialog_.dialogId_ == SubForm.DLGID_CONTINUE) {
                             if (this.dialog_.result_ == 0) {
@@ -3868,7 +3868,7 @@ namespace form {
                         }
                     }
                 }
-                else if (this.type_ == 35) {
+                else if (this.type_ == TYPE_IMPROVE_PLANE) {
                     // Parts editing. ary1_ and ary2_ hold the starting parts and stock so edits
                     // can be undone.
                     bool improve = false;
@@ -4013,12 +4013,12 @@ namespace form {
                         }
                     }
                 }
-                else if (this.type_ == 36) {
+                else if (this.type_ == TYPE_WORKSHOP_START) {
                     if (this.canvas_.CheckKeyPulse(1048576)) {
                         return base.Pop();
                     }
                 }
-                else if (this.type_ == 38) {
+                else if (this.type_ == TYPE_REINFORCE_PARTS_ITEM) {
                     if (this.canvas_.CheckKeyRepeat(65536)) {
                         this.page_ = (this.page_ - 1 + this.qlist1_.Length) % this.qlist1_.Length;
                     }
@@ -4048,7 +4048,7 @@ namespace form {
                         this.mode_ = (this.mode_ + 1) % 2;
                     }
                 }
-                else if (this.type_ == 37) {
+                else if (this.type_ == TYPE_REINFORCE_PARTS_SELECT) {
                     if (this.dialog_ != null) {
                         if (this.dialog_.result_ != -1) {
                             return this.Pop(this.dialog_.result_);
@@ -4090,7 +4090,7 @@ namespace form {
                         return base.Pop();
                     }
                 }
-                else if (this.type_ == 39) {
+                else if (this.type_ == TYPE_REINFORCE_PARTS) {
                     // Reinforce screen. slotCount is the part's slot count; the last row is
                     // "start".
                     int slotCount = this.parts_.GetSpeck(11);
@@ -4244,7 +4244,7 @@ namespace form {
                         slot[0] = -1;
                     }
                 }
-                else if (this.type_ == 41) {
+                else if (this.type_ == TYPE_REINFORCE_FINISH) {
                     this.frame_++;
                     bool skip = false;
                     if (this.mode_ == 0 || this.mode_ == 1) {
@@ -4677,7 +4677,7 @@ namespace form {
                     }
                     formManager.DrawAllForms();
                 }
-                else if (this.type_ == 40) {
+                else if (this.type_ == TYPE_REINFORCE_REMOVE) {
                     if (this.dialog_ != null) {
                         if (this.dialog_.result_ == 0) {
                             if (this.select_ == 0) {
@@ -4714,7 +4714,7 @@ namespace form {
                         return base.Pop();
                     }
                 }
-                else if (this.type_ == 45) {
+                else if (this.type_ == TYPE_CONSORT_SELECT) {
                     // Consort pick: value1_ 1 starts the departure job next frame.
                     if (this.value1_ == 1) {
                         this.ThreadStart(1, null);
@@ -4750,7 +4750,7 @@ namespace form {
                         }
                     }
                 }
-                else if (this.type_ == 46) {
+                else if (this.type_ == TYPE_EQUIP_SKILL) {
                     this.ScrollControl(this.list1_.Length, 6);
                     if (this.canvas_.CheckKeyPulse(1048576) && this.select_ < this.list1_.Length) {
                         int skillId = this.list1_[this.select_];
@@ -4766,7 +4766,7 @@ namespace form {
                         return this.Pop(-99);
                     }
                 }
-                else if (this.type_ == 47) {
+                else if (this.type_ == TYPE_ACQUIRE_SKILL) {
                     int previousPage = this.page_;
                     if (this.canvas_.CheckKeyRepeat(65536)) {
                         this.page_ = (this.page_ - 1 + this.qlist1_.Length) % this.qlist1_.Length;
@@ -4924,7 +4924,7 @@ namespace form {
                         }
                     }
                 }
-                else if (this.type_ == 50) {
+                else if (this.type_ == TYPE_JOB_SELECT) {
                     if (this.dialog_ != null) {
                         if (this.dialog_.result_ == 0) {
                             // Job change confirmed: pays the cost and snapshots 8 statuses for the

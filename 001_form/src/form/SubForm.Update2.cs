@@ -2029,7 +2029,7 @@ namespace form
                 }
             }
             // 無
-            else if (type_ == 43)
+            else if (type_ == TYPE_QUEST_PRIZE)
             {
                 if (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT))
                 {

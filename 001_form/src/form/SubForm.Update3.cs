@@ -2038,7 +2038,7 @@ namespace form
                     return base.Pop();
                 }
             }
-            else if (this.type_ == 120)
+            else if (this.type_ == TYPE_CARD_SELECT)
             {
                 CommandBox cardBox = CommandBox.GetInstance();
                 if (this.dialog_ != null)
