@@ -21,8 +21,8 @@ namespace form
 		/// </summary>
 		private Parts DrawPartsTable(Graphics g, int[] wnd, int cateId, java.util.Vector list, int pageId, Airplane equipAirplane, bool armsUseNum)
 		{
-			int num = wnd[9] + 10;
-			int num2 = 40;
+			int iconX = wnd[9] + 10;
+			int columnStep = 40;
 
 			PartsCategoryData partsCategoryData = null;
 			// The scrollbar is drawn 2 pixels further right than the box edge; wnd[7] is restored
@@ -30,21 +30,21 @@ namespace form
 			wnd[7] += 2;
 			this.DrawScroll(g, wnd, list.Size(), 6, 0, 131072);
 			wnd[7] -= 2;
-			int num3 = MyFormBase.GetBoxHeaderY(wnd[6]);
+			int y = MyFormBase.GetBoxHeaderY(wnd[6]);
 			g.SetColor(60, 100, 200);
 			if (cateId == -1)
 			{
-				g.DrawString(MyFormBase.LT("全て"), (float)wnd[9], (float)num3);
+				g.DrawString(MyFormBase.LT("全て"), (float)wnd[9], (float)y);
 			}
 			else
 			{
-				apdat_.DrawIcon(g, wnd[9], num3 - 2, apdat_.partsCategoryData_[cateId], null);
+				apdat_.DrawIcon(g, wnd[9], y - 2, apdat_.partsCategoryData_[cateId], null);
 				// On page 1 the category name is left out so the spec column headers have room;
 				// only the icon is drawn.
 				if (pageId != 1)
 				{
 					g.SetColor(60, 100, 200);
-					g.DrawString(apdat_.partsCategoryData_[cateId].name_, (float)(wnd[9] + 20), (float)num3);
+					g.DrawString(apdat_.partsCategoryData_[cateId].name_, (float)(wnd[9] + 20), (float)y);
 				}
 			}
 			g.SetColor(60, 100, 200);
@@ -52,33 +52,33 @@ namespace form
 			{
 				if (this.type_ == TYPE_EQUIP_ARMS)
 				{
-					g.DrawString(PartsData.SPECKNAMES[12], (float)(wnd[7] - 40), (float)num3, 4);
+					g.DrawString(PartsData.SPECKNAMES[12], (float)(wnd[7] - 40), (float)y, 4);
 				}
 				if (this.type_ == TYPE_EQUIP_PARTS)
 				{
-					g.DrawString(PartsData.SPECKNAMES[0], (float)(wnd[7] - 65 + 3), (float)num3, 4);
-					g.DrawString(MyFormBase.LT("費用"), (float)(wnd[7] - 10), (float)num3, 4);
+					g.DrawString(PartsData.SPECKNAMES[0], (float)(wnd[7] - 65 + 3), (float)y, 4);
+					g.DrawString(MyFormBase.LT("費用"), (float)(wnd[7] - 10), (float)y, 4);
 				}
 				else
 				{
-					g.DrawString(PartsData.SPECKNAMES[0], (float)(wnd[7] - 10 + 3), (float)num3, 4);
+					g.DrawString(PartsData.SPECKNAMES[0], (float)(wnd[7] - 10 + 3), (float)y, 4);
 				}
 			}
 			else if (pageId == 2)
 			{
-				g.DrawString(MyFormBase.LT("改良ｱｲﾃﾑ"), (float)(wnd[7] - 10 + 3), (float)num3, 4);
+				g.DrawString(MyFormBase.LT("改良ｱｲﾃﾑ"), (float)(wnd[7] - 10 + 3), (float)y, 4);
 			}
 			else if (pageId == 1)
 			{
-				int num4 = wnd[7] - 52;
-				g.DrawString(MyFormBase.LT("特性"), (float)(wnd[7] - 13), (float)num3, 4);
-				g.DrawString(PartsData.SPECKNAMES[0], (float)num4, (float)num3, 4);
-				num4 -= num2;
+				int columnX = wnd[7] - 52;
+				g.DrawString(MyFormBase.LT("特性"), (float)(wnd[7] - 13), (float)y, 4);
+				g.DrawString(PartsData.SPECKNAMES[0], (float)columnX, (float)y, 4);
+				columnX -= columnStep;
 				// partsCategoryData is always null here, so the spec headers come from the
 				// category of the selected row, or of the next row when the selected row has no
 				// parts (a plane header or the remove entry).
-				PartsCategoryData partsCategoryData2 = partsCategoryData;
-				if (partsCategoryData2 == null && this.select_ < list.Size())
+				PartsCategoryData headerCategory = partsCategoryData;
+				if (headerCategory == null && this.select_ < list.Size())
 				{
 					DataPack dataPack = (DataPack)list.ElementAt(this.select_);
 					Parts parts = dataPack.GetParts();
@@ -88,39 +88,39 @@ namespace form
 					}
 					if (parts != null)
 					{
-						partsCategoryData2 = parts.GetCategory();
+						headerCategory = parts.GetCategory();
 					}
 				}
-				if (partsCategoryData2 != null)
+				if (headerCategory != null)
 				{
-					if (partsCategoryData2.Check(1))
+					if (headerCategory.Check(1))
 					{
-						// Columns are laid out right to left, each num2 (40) pixels apart,
+						// Columns are laid out right to left, each columnStep (40) pixels apart,
 						// starting 52 pixels inside the right edge.
-						g.DrawString(PartsData.SPECKNAMES[12], (float)(num4 + 3 + 2), (float)num3, 4);
-						num4 -= num2;
-						g.DrawString(MyFormBase.LT("対象"), (float)num4, (float)num3, 4);
+						g.DrawString(PartsData.SPECKNAMES[12], (float)(columnX + 3 + 2), (float)y, 4);
+						columnX -= columnStep;
+						g.DrawString(MyFormBase.LT("対象"), (float)columnX, (float)y, 4);
 					}
 					else
 					{
-						for (int i = 0; i < partsCategoryData2.specks_.Length; i++)
+						for (int i = 0; i < headerCategory.specks_.Length; i++)
 						{
 							// specks_ is walked from its last entry so that, drawing right to
 							// left, the columns end up in the category's own order.
-							int num5 = partsCategoryData2.specks_[partsCategoryData2.specks_.Length - i - 1];
-							string text = PartsData.SPECKNAMES[num5];
-							g.DrawString(text, (float)(num4 + 3), (float)num3, 4);
-							num4 -= num2;
+							int speck = headerCategory.specks_[headerCategory.specks_.Length - i - 1];
+							string specName = PartsData.SPECKNAMES[speck];
+							g.DrawString(specName, (float)(columnX + 3), (float)y, 4);
+							columnX -= columnStep;
 						}
 					}
 				}
 			}
 			// Rows start 7 pixels below the box top and are 20 pixels apart.
-			num3 = wnd[6] + 7;
+			y = wnd[6] + 7;
 			if (equipAirplane != null && list.Size() == 0)
 			{
 				g.SetColor(60, 100, 200);
-				g.DrawString(MyFormBase.LT("装着可能なパーツがありません"), 120f, (float)num3, 2);
+				g.DrawString(MyFormBase.LT("装着可能なパーツがありません"), 120f, (float)y, 2);
 				GameView.AddTouch(2, 22);
 			}
 			for (int j = this.scrollValue_; j < this.scrollValue_ + 6; j++)
@@ -129,257 +129,257 @@ namespace form
 				{
 					break;
 				}
-				DataPack dataPack2 = (DataPack)list.ElementAt(j);
-				Parts parts2 = dataPack2.GetParts();
-				Airplane plane = dataPack2.GetPlane();
+				DataPack pack = (DataPack)list.ElementAt(j);
+				Parts parts = pack.GetParts();
+				Airplane plane = pack.GetPlane();
 				// A row holding an airplane is a group header: a highlighted bar with the plane's
 				// thumbnail and name, not selectable.
 				if (plane != null)
 				{
-					int num6 = wnd[9] + 5;
-					int num7 = wnd[7] - 5;
+					int barLeft = wnd[9] + 5;
+					int barRight = wnd[7] - 5;
 					g.SetColor(Graphics.GetColorOfRGB(255, 200, 100));
-					g.FillRect((float)num6, (float)(num3 - 3), (float)(num7 - num6), 16f);
-					apdat_.DrawScaledAirplane(g, wnd[9] + 15, num3 + 6, plane, 1, num6 + 1, num3 - 2, wnd[9] + 28, num3 + 12);
+					g.FillRect((float)barLeft, (float)(y - 3), (float)(barRight - barLeft), 16f);
+					apdat_.DrawScaledAirplane(g, wnd[9] + 15, y + 6, plane, 1, barLeft + 1, y - 2, wnd[9] + 28, y + 12);
 					g.SetColor(60, 100, 200);
-					g.DrawString(MyFormBase.LT("<0> のﾊﾟｰﾂ", plane.GetName()), (float)(wnd[9] + 30), (float)(num3 - 1));
+					g.DrawString(MyFormBase.LT("<0> のﾊﾟｰﾂ", plane.GetName()), (float)(wnd[9] + 30), (float)(y - 1));
 					g.SetColor(153, 153, 153);
-					g.DrawLine((float)num6, (float)(num3 + 13), (float)(num7 - 1), (float)(num3 + 13), 1f);
+					g.DrawLine((float)barLeft, (float)(y + 13), (float)(barRight - 1), (float)(y + 13), 1f);
 				}
 				else
 				{
-					int num8 = 0;
-					if (parts2 != null)
+					int slotCount = 0;
+					if (parts != null)
 					{
-						num8 = parts2.GetSpeck(11);
+						slotCount = parts.GetSpeck(11);
 					}
-					int num9 = num + 20;
-					int num10 = wnd[7] - 10;
-					if (num8 > 0)
+					int nameX = iconX + 20;
+					int slotsLeft = wnd[7] - 10;
+					if (slotCount > 0)
 					{
 						// Room is made for reinforce slots: 14 pixels for the first and 15 for
 						// each further one, so 3 slots move the column edge 14 + 2*15 = 44 pixels
 						// left.
-						num10 = num10 - 14 - (num8 - 1) * 15;
+						slotsLeft = slotsLeft - 14 - (slotCount - 1) * 15;
 					}
 					if (armsUseNum && this.type_ == TYPE_EQUIP_ARMS)
 					{
-						num9 += 5;
+						nameX += 5;
 					}
-					int num11 = num9;
-					int num12 = wnd[7] - 10;
-					if (parts2 != null)
+					int bandLeft = nameX;
+					int bandRight = wnd[7] - 10;
+					if (parts != null)
 					{
 						if (pageId == 2)
 						{
-							num12 = num10 - 2;
+							bandRight = slotsLeft - 2;
 						}
 						if (pageId == 1)
 						{
-							num12 = wnd[7] - 52 + 4;
+							bandRight = wnd[7] - 52 + 4;
 						}
 					}
 					// In the weight and arms modes the part already fitted is marked with a pale
 					// band; the selection band is drawn over it when both apply.
-					if ((this.type_ == TYPE_EQUIP_ARMS || this.type_ == TYPE_EQUIP_PARTS) && this.parts_ != null && this.parts_ == parts2)
+					if ((this.type_ == TYPE_EQUIP_ARMS || this.type_ == TYPE_EQUIP_PARTS) && this.parts_ != null && this.parts_ == parts)
 					{
 						g.SetColor(255, 240, 160);
-						g.FillRect((float)(num11 - 1), (float)(num3 - 1), (float)(num12 - num11 + 2), 14f);
+						g.FillRect((float)(bandLeft - 1), (float)(y - 1), (float)(bandRight - bandLeft + 2), 14f);
 					}
 					if (this.select_ == j)
 					{
 						g.SetColor(AppData.COLOR_SELECT_BG);
-						g.FillRect((float)(num11 - 1), (float)(num3 - 1), (float)(num12 - num11 + 2), 14f);
+						g.FillRect((float)(bandLeft - 1), (float)(y - 1), (float)(bandRight - bandLeft + 2), 14f);
 					}
 					// Touch ids are 131072 plus the list index, the same base passed to
 					// DrawScroll.
-					GameView.AddTouch(g, 13, num11 - 1, num3 - 1, num12 - num11 + 2, 14, 131072 + j);
-					bool flag = false;
-					int num13 = (this.select_ == j) ? AppData.COLOR_SELECT_TEXT : Graphics.GetColorOfRGB(30, 30, 30);
+					GameView.AddTouch(g, 13, bandLeft - 1, y - 1, bandRight - bandLeft + 2, 14, 131072 + j);
+					bool greyed = false;
+					int textColor = (this.select_ == j) ? AppData.COLOR_SELECT_TEXT : Graphics.GetColorOfRGB(30, 30, 30);
 					// A row is greyed when the plane can't take the part or when that category's
 					// count (index 0) has reached its limit (index 1).
-					if ((this.airplane_ != null && !this.airplane_.CheckEquipPossible(parts2)) || (parts2 != null && this.equipPartsCategories_ != null && this.equipPartsCategories_[parts2.GetCategoryId()][0] >= this.equipPartsCategories_[parts2.GetCategoryId()][1]))
+					if ((this.airplane_ != null && !this.airplane_.CheckEquipPossible(parts)) || (parts != null && this.equipPartsCategories_ != null && this.equipPartsCategories_[parts.GetCategoryId()][0] >= this.equipPartsCategories_[parts.GetCategoryId()][1]))
 					{
-						flag = true;
-						num13 = Graphics.GetColorOfRGB(128, 128, 128);
+						greyed = true;
+						textColor = Graphics.GetColorOfRGB(128, 128, 128);
 					}
-					// parts2 is dereferenced here without a null check, so in mode 162 the list is
+					// parts is dereferenced here without a null check, so in mode 162 the list is
 					// expected to hold no remove entry.
-					if (this.type_ == TYPE_COMPOSE_PARTS_SELECT && !parts2.HasLevel())
+					if (this.type_ == TYPE_COMPOSE_PARTS_SELECT && !parts.HasLevel())
 					{
-						flag = true;
-						num13 = Graphics.GetColorOfRGB(128, 128, 128);
+						greyed = true;
+						textColor = Graphics.GetColorOfRGB(128, 128, 128);
 					}
 					// A null part is the remove-part entry that GetPartsTable puts first in each
 					// group.
-					if (parts2 == null)
+					if (parts == null)
 					{
-						g.SetColor(num13);
+						g.SetColor(textColor);
 						if (this.type_ == TYPE_EQUIP_ARMS)
 						{
-							g.DrawString(MyFormBase.LT("[兵器を外す]"), 120f, (float)num3, 2);
+							g.DrawString(MyFormBase.LT("[兵器を外す]"), 120f, (float)y, 2);
 						}
 						else
 						{
-							g.DrawString(MyFormBase.LT("[パーツを外す]"), 120f, (float)num3, 2);
+							g.DrawString(MyFormBase.LT("[パーツを外す]"), 120f, (float)y, 2);
 						}
 					}
 					else
 					{
-						if (this.airplane_ != null && this.airplane_.IsArmsBonus(parts2))
+						if (this.airplane_ != null && this.airplane_.IsArmsBonus(parts))
 						{
-							apdat_.resCom_.DrawSeb(g, (float)(wnd[7] - 8), (float)num3, 208, 0);
+							apdat_.resCom_.DrawSeb(g, (float)(wnd[7] - 8), (float)y, 208, 0);
 						}
 						if (armsUseNum && this.type_ == TYPE_EQUIP_ARMS)
 						{
-							apdat_.DrawIconMagazine(g, num, num3 - 2, parts2, true, true, true, this.airplane_);
+							apdat_.DrawIconMagazine(g, iconX, y - 2, parts, true, true, true, this.airplane_);
 						}
 						else
 						{
-							apdat_.DrawIcon(g, num, num3 - 2, parts2, true, true, true, true, this.airplane_);
+							apdat_.DrawIcon(g, iconX, y - 2, parts, true, true, true, true, this.airplane_);
 						}
-						bool flag2 = false;
+						bool overweight = false;
 						// Predicts the weight after the swap: the fitted part's values at speck 0
 						// and 1 are taken off and the candidate's added; if speck 9 then exceeds
 						// speck 8, the weight is drawn in red. Greyed rows keep their grey colour.
 						if (this.airplane_ != null && this.type_ == TYPE_EQUIP_PARTS)
 						{
-							int num14 = this.airplane_.GetSpeck(9, false);
-							int num15 = this.airplane_.GetSpeck(8);
+							int weight = this.airplane_.GetSpeck(9, false);
+							int capacity = this.airplane_.GetSpeck(8);
 							if (this.type_ == TYPE_EQUIP_PARTS)
 							{
 								if (this.parts_ != null)
 								{
-									num14 -= this.parts_.GetSpeck(0);
-									num15 -= this.parts_.GetSpeck(1);
+									weight -= this.parts_.GetSpeck(0);
+									capacity -= this.parts_.GetSpeck(1);
 								}
-								if (parts2 != null)
+								if (parts != null)
 								{
-									num14 += parts2.GetSpeck(0);
-									num15 += parts2.GetSpeck(1);
+									weight += parts.GetSpeck(0);
+									capacity += parts.GetSpeck(1);
 								}
 							}
-							if (num14 > num15)
+							if (weight > capacity)
 							{
-								flag2 = true;
+								overweight = true;
 							}
 						}
-						g.SetColor(num13);
+						g.SetColor(textColor);
 						if (pageId == 0)
 						{
-							g.DrawString(parts2.GetName(), (float)num9, (float)num3);
-							if (parts2.IsArms())
+							g.DrawString(parts.GetName(), (float)nameX, (float)y);
+							if (parts.IsArms())
 							{
-								apdat_.DrawNumImage(g, 89, (long)parts2.GetSpeck(12), (float)(wnd[7] - 54), (float)(num3 + 1), 0, 4);
-								apdat_.DrawArmsShotNum(g, wnd[7] - 54 + 1, num3 + 1, parts2.GetSpeck(13));
+								apdat_.DrawNumImage(g, 89, (long)parts.GetSpeck(12), (float)(wnd[7] - 54), (float)(y + 1), 0, 4);
+								apdat_.DrawArmsShotNum(g, wnd[7] - 54 + 1, y + 1, parts.GetSpeck(13));
 							}
 							if (this.type_ == TYPE_EQUIP_PARTS)
 							{
-								if (!flag && flag2)
+								if (!greyed && overweight)
 								{
 									g.SetColor(255, 0, 0);
 								}
-								g.DrawString(apdat_.GetWeight(parts2.GetSpeck(0)), (float)(wnd[7] - 65), (float)num3, 4);
+								g.DrawString(apdat_.GetWeight(parts.GetSpeck(0)), (float)(wnd[7] - 65), (float)y, 4);
 								// Parts in ary3_ show a marker instead of their improve cost.
-								if (!this.ary3_.Contains(parts2))
+								if (!this.ary3_.Contains(parts))
 								{
-									int improveCost = parts2.GetImproveCost();
-									g.SetColor(num13);
-									g.DrawString(MyFormBase.YEN((long)improveCost), (float)(wnd[7] - 10), (float)num3, 4);
+									int improveCost = parts.GetImproveCost();
+									g.SetColor(textColor);
+									g.DrawString(MyFormBase.YEN((long)improveCost), (float)(wnd[7] - 10), (float)y, 4);
 								}
 							}
 							else
 							{
-								if (!flag && flag2)
+								if (!greyed && overweight)
 								{
 									g.SetColor(255, 0, 0);
 								}
-								g.DrawString(apdat_.GetWeight(parts2.GetSpeck(0)), (float)(wnd[7] - 10), (float)num3, 4);
+								g.DrawString(apdat_.GetWeight(parts.GetSpeck(0)), (float)(wnd[7] - 10), (float)y, 4);
 							}
 						}
 						else if (pageId == 1)
 						{
-							if (parts2.GetCategoryId() == 11)
+							if (parts.GetCategoryId() == 11)
 							{
-								g.DrawString(parts2.GetName(), (float)(num + 20), (float)num3);
+								g.DrawString(parts.GetName(), (float)(iconX + 20), (float)y);
 							}
-							DrawSpecialEffect(g, wnd[7] - 10, num3 - 1, parts2, 4, parts2.GetSpecialEffectSlot(), -1);
-							// num9 is reused here as the right-to-left column cursor, matching the
+							DrawSpecialEffect(g, wnd[7] - 10, y - 1, parts, 4, parts.GetSpecialEffectSlot(), -1);
+							// nameX is reused here as the right-to-left column cursor, matching the
 							// header layout above.
-							num9 = wnd[7] - 52;
-							if (!flag && flag2)
+							nameX = wnd[7] - 52;
+							if (!greyed && overweight)
 							{
 								g.SetColor(255, 0, 0);
 							}
-							g.DrawString(parts2.GetSpeckText(0), (float)num9, (float)num3, 4);
-							num9 -= num2;
-							PartsCategoryData category = parts2.GetCategory();
+							g.DrawString(parts.GetSpeckText(0), (float)nameX, (float)y, 4);
+							nameX -= columnStep;
+							PartsCategoryData category = parts.GetCategory();
 							if (category.Check(1))
 							{
-								apdat_.DrawNumImage(g, 89, (long)parts2.GetSpeck(12), (float)(num9 + 3), (float)(num3 + 1), 0, 4);
-								num9 -= num2;
-								apdat_.resCom_.DrawSebAnchor(g, (float)(num9 - 12), (float)(num3 - 1), 78, parts2.GetToAreaIcon(), 2);
+								apdat_.DrawNumImage(g, 89, (long)parts.GetSpeck(12), (float)(nameX + 3), (float)(y + 1), 0, 4);
+								nameX -= columnStep;
+								apdat_.resCom_.DrawSebAnchor(g, (float)(nameX - 12), (float)(y - 1), 78, parts.GetToAreaIcon(), 2);
 							}
 							else
 							{
 								for (int k = 0; k < category.specks_.Length; k++)
 								{
-									int num16 = category.specks_[category.specks_.Length - k - 1];
-									g.SetColor(num13);
-									if (PartsData.IsBadSpeck(num16, parts2.GetSpeck(num16)))
+									int speck = category.specks_[category.specks_.Length - k - 1];
+									g.SetColor(textColor);
+									if (PartsData.IsBadSpeck(speck, parts.GetSpeck(speck)))
 									{
 										g.SetColor(255, 0, 0);
 									}
-									g.DrawString(parts2.GetSpeckText(num16), (float)num9, (float)num3, 4);
-									num9 -= num2;
+									g.DrawString(parts.GetSpeckText(speck), (float)nameX, (float)y, 4);
+									nameX -= columnStep;
 								}
 							}
 						}
 						else if (pageId == 2)
 						{
-							g.DrawString(parts2.GetName(), (float)num9, (float)num3);
-							for (int l = 0; l < num8; l++)
+							g.DrawString(parts.GetName(), (float)nameX, (float)y);
+							for (int l = 0; l < slotCount; l++)
 							{
-								// Slots are drawn left to right from num10, with reinforceSlot_
+								// Slots are drawn left to right from slotsLeft, with reinforceSlot_
 								// read in reverse order.
-								num9 = num10 + l * 15;
-								apdat_.DrawReinforceSlot(g, num9, num3 - 1, parts2.reinforceSlot_[num8 - 1 - l]);
+								nameX = slotsLeft + l * 15;
+								apdat_.DrawReinforceSlot(g, nameX, y - 1, parts.reinforceSlot_[slotCount - 1 - l]);
 							}
 						}
-						if (parts2 != null && parts2.IsWorking())
+						if (parts != null && parts.IsWorking())
 						{
-							apdat_.resGame_.DrawSeb(g, (float)(wnd[7] - 15), (float)(num3 - 2), 55, 5);
+							apdat_.resGame_.DrawSeb(g, (float)(wnd[7] - 15), (float)(y - 2), 55, 5);
 						}
-						if (this.ary3_ != null && this.ary3_.Contains(parts2))
+						if (this.ary3_ != null && this.ary3_.Contains(parts))
 						{
-							apdat_.resCom_.DrawSeb(g, (float)(wnd[7] - 8), (float)num3, 90);
+							apdat_.resCom_.DrawSeb(g, (float)(wnd[7] - 8), (float)y, 90);
 						}
 					}
 					if (this.select_ == j)
 					{
-						apdat_.resCom_.seb[2].Draw(g, (float)(num - 10), (float)(num3 + 6), apdat_.resCom_.img, -1);
+						apdat_.resCom_.seb[2].Draw(g, (float)(iconX - 10), (float)(y + 6), apdat_.resCom_.img, -1);
 					}
 				}
-				num3 += 20;
+				y += 20;
 			}
-			num3 = wnd[8] - 41;
+			y = wnd[8] - 41;
 			g.SetColor(AppData.COLOR_RULED_LINE);
-			g.DrawLine((float)(wnd[9] + 2), (float)num3, (float)(wnd[7] - 3), (float)num3, 1f);
-			num3 += 6;
-			Parts parts3 = null;
+			g.DrawLine((float)(wnd[9] + 2), (float)y, (float)(wnd[7] - 3), (float)y, 1f);
+			y += 6;
+			Parts selectedParts = null;
 			// The info box follows the selection even when it is scrolled off the visible rows.
 			if (0 <= this.select_ && this.select_ < list.Size())
 			{
-				DataPack dataPack3 = (DataPack)list.ElementAt(this.select_);
-				parts3 = dataPack3.GetParts();
-				this.DrawPartsInfo(g, wnd[9] + 5, num3, wnd[10] - 10, parts3);
+				DataPack selectedPack = (DataPack)list.ElementAt(this.select_);
+				selectedParts = selectedPack.GetParts();
+				this.DrawPartsInfo(g, wnd[9] + 5, y, wnd[10] - 10, selectedParts);
 				g.SetColor(60, 100, 200);
-				if (parts3 != null)
+				if (selectedParts != null)
 				{
-					g.DrawString2(parts3.GetExplain(), 120f, (float)(num3 + 17), 2);
+					g.DrawString2(selectedParts.GetExplain(), 120f, (float)(y + 17), 2);
 				}
 			}
-			return parts3;
+			return selectedParts;
 		}
 
 		/// <summary>
@@ -389,7 +389,7 @@ namespace form
 		/// </summary>
 		private Parts ControlPartsTable()
 		{
-			int num = this.page_;
+			int oldPage = this.page_;
 			if (this.canvas_.CheckKeyRepeat(65536))
 			{
 				// Adding Size() before the modulo keeps the index non-negative when stepping back
@@ -400,7 +400,7 @@ namespace form
 			{
 				this.page_ = (this.page_ + 1 + this.ary1_.Size()) % this.ary1_.Size();
 			}
-			if (num != this.page_)
+			if (oldPage != this.page_)
 			{
 				this.scrollValue_ = 0;
 				this.select_ = 0;
@@ -411,25 +411,25 @@ namespace form
 					this.select_ = 1;
 				}
 			}
-			object[] array = (object[])this.ary1_.ElementAt(this.page_);
-			java.util.Vector list = (java.util.Vector)array[1];
+			object[] pageEntry = (object[])this.ary1_.ElementAt(this.page_);
+			java.util.Vector list = (java.util.Vector)pageEntry[1];
 			Parts parts = null;
-			int num2 = 0;
+			int step = 0;
 			if (this.canvas_.CheckKeyRepeat(131072))
 			{
-				num2 = -1;
+				step = -1;
 			}
 			else if (this.canvas_.CheckKeyRepeat(524288))
 			{
-				num2 = 1;
+				step = 1;
 			}
-			if (num2 != 0)
+			if (step != 0)
 			{
 				// Steps at most Size() times, skipping rows whose type_ is not 0, so a list
 				// without any type-0 row just wraps all the way round.
 				for (int i = 0; i < list.Size(); i++)
 				{
-					this.select_ = (this.select_ + num2 + list.Size()) % list.Size();
+					this.select_ = (this.select_ + step + list.Size()) % list.Size();
 					DataPack dataPack = (DataPack)list.ElementAt(this.select_);
 					if (dataPack.type_ == 0)
 					{
@@ -440,8 +440,8 @@ namespace form
 			}
 			if (this.select_ < list.Size())
 			{
-				DataPack dataPack2 = (DataPack)list.ElementAt(this.select_);
-				parts = dataPack2.GetParts();
+				DataPack selected = (DataPack)list.ElementAt(this.select_);
+				parts = selected.GetParts();
 			}
 			if (this.apdat_.IsPushSoftLabel(19))
 			{
@@ -453,9 +453,9 @@ namespace form
 				// ary2_ swap and value4_ toggles between 0 and 1.
 				if (this.value4_ != -1)
 				{
-					java.util.Vector list2 = this.ary1_;
+					java.util.Vector swap = this.ary1_;
 					this.ary1_ = this.ary2_;
-					this.ary2_ = list2;
+					this.ary2_ = swap;
 					this.value4_ = (this.value4_ + 1) % 2;
 					this.page_ = 0;
 					this.scrollValue_ = 0;
@@ -468,8 +468,8 @@ namespace form
 
 		private void ScrollUpdatePartstable()
 		{
-			object[] array = (object[])this.ary1_.ElementAt(this.page_);
-			java.util.Vector list = (java.util.Vector)array[1];
+			object[] pageEntry = (object[])this.ary1_.ElementAt(this.page_);
+			java.util.Vector list = (java.util.Vector)pageEntry[1];
 			this.ScrollUpdate(list.Size(), 6);
 			// Keeps the leading type-2 header row in view when the selection sits right under it.
 			if (this.scrollValue_ == 1 && this.select_ == 1 && ((DataPack)list.FirstElement()).type_ == 2)
@@ -485,103 +485,102 @@ namespace form
 		/// </summary>
 		private java.util.Vector GetPartsTable(java.util.Vector partsList, bool remove)
 		{
-			int[] array = new int[this.apdat_.partsCategoryData_.Length];
-			int[] array2 = new int[this.apdat_.partsCategoryData_.Length];
+			int[] partsMax = new int[this.apdat_.partsCategoryData_.Length];
+			int[] partsNum = new int[this.apdat_.partsCategoryData_.Length];
 			if (this.airplane_ != null)
 			{
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < partsMax.Length; i++)
 				{
-					array[i] = this.airplane_.GetPartsMax(i);
-					array2[i] = this.airplane_.GetPartsNum(i);
+					partsMax[i] = this.airplane_.GetPartsMax(i);
+					partsNum[i] = this.airplane_.GetPartsNum(i);
 				}
 				if (this.parts_ != null)
 				{
-					int[] array3 = array2;
 					int categoryId = this.parts_.GetCategoryId();
-					// The part being replaced is not counted against its category. array and
-					// array2 are filled but not used further here.
-					array3[categoryId]--;
+					// The part being replaced is not counted against its category. partsMax and
+					// partsNum are filled but not used further here.
+					partsNum[categoryId]--;
 				}
 			}
-			int[] array4 = new int[this.apdat_.partsCategoryData_.Length];
-			for (int j = 0; j < array4.Length; j++)
+			int[] categoryOrder = new int[this.apdat_.partsCategoryData_.Length];
+			for (int j = 0; j < categoryOrder.Length; j++)
 			{
-				array4[j] = j;
+				categoryOrder[j] = j;
 			}
 			// Bubble sort moves categories that still have free room ahead of full ones; within
 			// each group the index order is kept.
 			if (this.equipPartsCategories_ != null)
 			{
-				for (int k = 0; k < array4.Length - 1; k++)
+				for (int k = 0; k < categoryOrder.Length - 1; k++)
 				{
-					for (int l = array4.Length - 1; l > k; l--)
+					for (int l = categoryOrder.Length - 1; l > k; l--)
 					{
-						int num = array4[l - 1];
-						int num2 = array4[l];
-						if (this.equipPartsCategories_[num][0] >= this.equipPartsCategories_[num][1] && this.equipPartsCategories_[num2][0] < this.equipPartsCategories_[num2][1])
+						int earlier = categoryOrder[l - 1];
+						int later = categoryOrder[l];
+						if (this.equipPartsCategories_[earlier][0] >= this.equipPartsCategories_[earlier][1] && this.equipPartsCategories_[later][0] < this.equipPartsCategories_[later][1])
 						{
-							main.Util.ArrayChange(array4, l - 1, l);
+							main.Util.ArrayChange(categoryOrder, l - 1, l);
 						}
 					}
 				}
 			}
-			// array5 maps a category id to its sorted position, for use in the row sort key.
-			int[] array5 = new int[this.apdat_.partsCategoryData_.Length];
-			for (int m = 0; m < array4.Length; m++)
+			// categoryRank maps a category id to its sorted position, for use in the row sort key.
+			int[] categoryRank = new int[this.apdat_.partsCategoryData_.Length];
+			for (int m = 0; m < categoryOrder.Length; m++)
 			{
-				array5[array4[m]] = m;
+				categoryRank[categoryOrder[m]] = m;
 			}
-			java.util.Vector vector = new java.util.Vector();
-			for (int n = -1; n < array4.Length; n++)
+			java.util.Vector pages = new java.util.Vector();
+			for (int n = -1; n < categoryOrder.Length; n++)
 			{
-				java.util.Vector vector2 = new java.util.Vector();
-				for (int num3 = 0; num3 < partsList.Size(); num3++)
+				java.util.Vector pageParts = new java.util.Vector();
+				for (int i = 0; i < partsList.Size(); i++)
 				{
-					object[] array6 = (object[])partsList.ElementAt(num3);
-					if (n == -1 || ((Parts)array6[0]).GetCategoryId() == array4[n])
+					object[] entry = (object[])partsList.ElementAt(i);
+					if (n == -1 || ((Parts)entry[0]).GetCategoryId() == categoryOrder[n])
 					{
-						vector2.AddElement(array6);
+						pageParts.AddElement(entry);
 					}
 				}
-				if (n == -1 || vector2.Size() > 0)
+				if (n == -1 || pageParts.Size() > 0)
 				{
-					java.util.Vector vector3 = new java.util.Vector();
-					java.util.Vector vector4 = new java.util.Vector();
+					java.util.Vector planes = new java.util.Vector();
+					java.util.Vector planeParts = new java.util.Vector();
 					// Group 0 is the null airplane, so parts with no owner always come first.
-					vector3.AddElement(null);
-					vector4.AddElement(new java.util.Vector());
-					for (int num4 = 0; num4 < vector2.Size(); num4++)
+					planes.AddElement(null);
+					planeParts.AddElement(new java.util.Vector());
+					for (int i = 0; i < pageParts.Size(); i++)
 					{
-						object[] array7 = (object[])vector2.ElementAt(num4);
-						Parts parts = (Parts)array7[0];
-						Airplane airplane = (Airplane)((1 < array7.Length) ? array7[1] : null);
-						int num5 = vector3.IndexOf(airplane);
-						if (num5 == -1)
+						object[] entry = (object[])pageParts.ElementAt(i);
+						Parts parts = (Parts)entry[0];
+						Airplane airplane = (Airplane)((1 < entry.Length) ? entry[1] : null);
+						int groupIndex = planes.IndexOf(airplane);
+						if (groupIndex == -1)
 						{
-							vector3.AddElement(airplane);
-							vector4.AddElement(new java.util.Vector());
-							num5 = vector3.Size() - 1;
+							planes.AddElement(airplane);
+							planeParts.AddElement(new java.util.Vector());
+							groupIndex = planes.Size() - 1;
 						}
-						java.util.Vector vector5 = (java.util.Vector)vector4.ElementAt(num5);
-						vector5.AddElement(parts);
+						java.util.Vector group = (java.util.Vector)planeParts.ElementAt(groupIndex);
+						group.AddElement(parts);
 					}
-					for (int num6 = 0; num6 < vector3.Size(); num6++)
+					for (int i = 0; i < planes.Size(); i++)
 					{
-						java.util.Vector vector6 = (java.util.Vector)vector4.ElementAt(num6);
-						for (int num7 = 0; num7 < vector6.Size() - 1; num7++)
+						java.util.Vector group = (java.util.Vector)planeParts.ElementAt(i);
+						for (int j = 0; j < group.Size() - 1; j++)
 						{
-							for (int num8 = vector6.Size() - 1; num8 > num7; num8--)
+							for (int k = group.Size() - 1; k > j; k--)
 							{
-								Parts parts2 = (Parts)vector6.ElementAt(num8 - 1);
-								Parts parts3 = (Parts)vector6.ElementAt(num8);
+								Parts prevParts = (Parts)group.ElementAt(k - 1);
+								Parts nextParts = (Parts)group.ElementAt(k);
 								// Sort key = category rank * 10,000,000 + sort_; for example rank
 								// 2 with sort_ 15 gives 20000015. This assumes sort_ stays below
 								// 10,000,000.
-								int num9 = array5[parts2.GetCategoryId()] * 10000000 + parts2.GetData().sort_;
-								int num10 = array5[parts3.GetCategoryId()] * 10000000 + parts3.GetData().sort_;
-								if (num9 > num10)
+								int prevKey = categoryRank[prevParts.GetCategoryId()] * 10000000 + prevParts.GetData().sort_;
+								int nextKey = categoryRank[nextParts.GetCategoryId()] * 10000000 + nextParts.GetData().sort_;
+								if (prevKey > nextKey)
 								{
-									main.Util.ArrayChange(vector6, num8 - 1, num8);
+									main.Util.ArrayChange(group, k - 1, k);
 								}
 							}
 						}
@@ -590,41 +589,41 @@ namespace form
 							// Each group gets a leading null that becomes the remove-part row;
 							// this happens before the size check, so empty groups are still
 							// listed.
-							vector6.InsertElementAt(null, 0);
+							group.InsertElementAt(null, 0);
 						}
 					}
-					java.util.Vector vector7 = new java.util.Vector();
-					for (int num11 = 0; num11 < vector3.Size(); num11++)
+					java.util.Vector rows = new java.util.Vector();
+					for (int i = 0; i < planes.Size(); i++)
 					{
-						Airplane airplane2 = (Airplane)vector3.ElementAt(num11);
-						java.util.Vector vector8 = (java.util.Vector)vector4.ElementAt(num11);
-						if (vector8.Size() != 0)
+						Airplane plane = (Airplane)planes.ElementAt(i);
+						java.util.Vector group = (java.util.Vector)planeParts.ElementAt(i);
+						if (group.Size() != 0)
 						{
-							if (airplane2 != null)
+							if (plane != null)
 							{
-								vector7.AddElement(new DataPack(airplane2));
+								rows.AddElement(new DataPack(plane));
 							}
-							for (int num12 = 0; num12 < vector8.Size(); num12++)
+							for (int j = 0; j < group.Size(); j++)
 							{
-								Parts parts4 = (Parts)vector8.ElementAt(num12);
-								vector7.AddElement(new DataPack(parts4));
+								Parts parts = (Parts)group.ElementAt(j);
+								rows.AddElement(new DataPack(parts));
 							}
 						}
 					}
-					vector.AddElement(new object[]
+					pages.AddElement(new object[]
 					{
-						new JInteger((n == -1) ? -1 : array4[n]),
-						vector7
+						new JInteger((n == -1) ? -1 : categoryOrder[n]),
+						rows
 					});
 				}
 			}
 			// With exactly one category the category page would repeat the "all" page, so it is
 			// dropped.
-			if (vector.Size() == 2)
+			if (pages.Size() == 2)
 			{
-				vector.RemoveElementAt(1);
+				pages.RemoveElementAt(1);
 			}
-			return vector;
+			return pages;
 		}
 
 		/// <summary>
@@ -649,8 +648,8 @@ namespace form
 			g.SetColor(0, 0, 0);
 			g.DrawRect2((float)(x - 1), (float)(y - 1), (float)(width + 2), (float)(height + 2));
 			g.ClipRect((float)x, (float)y, (float)width, (float)height, true);
-			int num = x + width / 2;
-			int num2 = y + height;
+			int centerX = x + width / 2;
+			int bottom = y + height;
 			if (data != null && data.type_ == 2)
 			{
 				Airplane plane = data.GetPlane();
@@ -658,95 +657,95 @@ namespace form
 				// A wide plane shifts the center left so its right edge stays inside the view.
 				if (width / 2 < renderRect[0] + renderRect[2])
 				{
-					num -= renderRect[0] + renderRect[2] - width / 2;
+					centerX -= renderRect[0] + renderRect[2] - width / 2;
 				}
 			}
 			int[] floorPosition = this.apdat_.hangar_.GetFloorPosition(floor.xi_, 0);
-			this.apdat_.resHangar_.DrawSeb(g, (float)(num - floorPosition[0]), (float)(num2 - 80 + 10), 1);
+			this.apdat_.resHangar_.DrawSeb(g, (float)(centerX - floorPosition[0]), (float)(bottom - 80 + 10), 1);
 			if (floor.state_ == 1)
 			{
-				this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 46, 0);
+				this.apdat_.resHangar_.DrawSeb(g, (float)centerX, (float)bottom, 46, 0);
 			}
 			else
 			{
-				int num3 = 0;
+				int frame = 0;
 				if (floor.modelId_ == 5)
 				{
 					// Model 5 cycles 4 frames, one per 2 ticks.
-					num3 = this.loopCounter_ / 2 % 4;
+					frame = this.loopCounter_ / 2 % 4;
 				}
-				this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, floor.GetData().seb_, num3);
+				this.apdat_.resHangar_.DrawSeb(g, (float)centerX, (float)bottom, floor.GetData().seb_, frame);
 				if (floor.modelId_ == 3)
 				{
-					int num4 = 4;
+					int ticksPerFrame = 4;
 					// A running task makes the animation twice as fast (a frame every 2 ticks
 					// instead of 4).
 					if (floor.laboTask_.type_ != -1 && floor.laboTask_.start_)
 					{
-						num4 = 2;
+						ticksPerFrame = 2;
 					}
-					this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 17, this.loopCounter_ / num4 % 4);
-					this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 18, this.loopCounter_ / num4 % 4);
+					this.apdat_.resHangar_.DrawSeb(g, (float)centerX, (float)bottom, 17, this.loopCounter_ / ticksPerFrame % 4);
+					this.apdat_.resHangar_.DrawSeb(g, (float)centerX, (float)bottom, 18, this.loopCounter_ / ticksPerFrame % 4);
 					if (floor.laboTask_.type_ != -1 && floor.laboTask_.start_)
 					{
-						this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 19, this.loopCounter_ / num4 % 4);
-						this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 20, this.loopCounter_ / num4 % 4);
+						this.apdat_.resHangar_.DrawSeb(g, (float)centerX, (float)bottom, 19, this.loopCounter_ / ticksPerFrame % 4);
+						this.apdat_.resHangar_.DrawSeb(g, (float)centerX, (float)bottom, 20, this.loopCounter_ / ticksPerFrame % 4);
 					}
-					this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 21, this.loopCounter_ / num4 % 4);
+					this.apdat_.resHangar_.DrawSeb(g, (float)centerX, (float)bottom, 21, this.loopCounter_ / ticksPerFrame % 4);
 					if (floor.laboTask_.type_ == 3 && !floor.laboTask_.start_)
 					{
-						int num5 = 15;
+						int iconStep = 15;
 						for (int i = 0; i < floor.laboTask_.workData_.Size(); i++)
 						{
 							// Icons are centred on the view 15 pixels apart; for example 3 icons
 							// sit at -15, 0 and +15 from the center.
-							int num6 = x + width / 2 - (floor.laboTask_.workData_.Size() - 1) * num5 / 2 + i * num5;
-							int num7 = num2 - 12;
-							DataPack dataPack = (DataPack)floor.laboTask_.workData_.ElementAt(i);
-							this.apdat_.resCom_.DrawSeb(g, (float)(num6 - 7), (float)(num7 - 14), 104, 1);
-							this.apdat_.resCom_.DrawSeb(g, (float)(num6 - 7), (float)(num7 - 14), 9, dataPack.GetItemData(true).icon_);
+							int iconX = x + width / 2 - (floor.laboTask_.workData_.Size() - 1) * iconStep / 2 + i * iconStep;
+							int iconY = bottom - 12;
+							DataPack work = (DataPack)floor.laboTask_.workData_.ElementAt(i);
+							this.apdat_.resCom_.DrawSeb(g, (float)(iconX - 7), (float)(iconY - 14), 104, 1);
+							this.apdat_.resCom_.DrawSeb(g, (float)(iconX - 7), (float)(iconY - 14), 9, work.GetItemData(true).icon_);
 						}
 					}
 					if (floor.laboTask_.type_ == 4 && !floor.laboTask_.start_)
 					{
 						TechnologyData technology = floor.laboTask_.target_.GetTechnology();
-						int num8 = x + width / 2;
-						int num9 = num2 - 12;
-						this.apdat_.DrawIcon(g, num8 - 13, num9 - 18, technology.icon_, false);
+						int iconX = x + width / 2;
+						int iconY = bottom - 12;
+						this.apdat_.DrawIcon(g, iconX - 13, iconY - 18, technology.icon_, false);
 					}
 					if (floor.laboTask_.type_ != -1 && floor.laboTask_.start_ && !floor.laboTask_.end_)
 					{
 						// An 8-frame cycle with frames 1 to 4 shown, so the effect is visible half
 						// the time.
-						num3 = this.loopCounter_ / num4 % 8;
-						if (1 <= num3 && num3 <= 4)
+						frame = this.loopCounter_ / ticksPerFrame % 8;
+						if (1 <= frame && frame <= 4)
 						{
-							this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 28, num3 - 1);
+							this.apdat_.resHangar_.DrawSeb(g, (float)centerX, (float)bottom, 28, frame - 1);
 						}
-						this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)num2, 29, 0);
-						this.apdat_.DrawLaboMessage(g, num, num2, this.floor_);
+						this.apdat_.resHangar_.DrawSeb(g, (float)centerX, (float)bottom, 29, 0);
+						this.apdat_.DrawLaboMessage(g, centerX, bottom, this.floor_);
 					}
 				}
 				if (floor.modelId_ == 7 || floor.modelId_ == 6)
 				{
-					int num10 = (floor.modelId_ == 6) ? 42 : 45;
+					int sebId = (floor.modelId_ == 6) ? 42 : 45;
 					if (floor.param_[0] != -1)
 					{
 						// Bobs 2 pixels, switching every 8 ticks. A param_[0] of -1 means nothing
 						// is drawn.
-						this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)(num2 + 2 - 45 - this.loopCounter_ / 8 % 2 * 2), num10, floor.param_[0]);
+						this.apdat_.resHangar_.DrawSeb(g, (float)centerX, (float)(bottom + 2 - 45 - this.loopCounter_ / 8 % 2 * 2), sebId, floor.param_[0]);
 					}
 				}
 				if (data != null)
 				{
 					if (data.type_ == 2)
 					{
-						Airplane plane2 = data.GetPlane();
-						this.apdat_.DrawAirplane(g, num, num2 - 15, 0, 2, plane2, 0, null, 3, 100, true, 0, false);
+						Airplane plane = data.GetPlane();
+						this.apdat_.DrawAirplane(g, centerX, bottom - 15, 0, 2, plane, 0, null, 3, 100, true, 0, false);
 					}
 					else if (data.type_ == 0 || data.type_ == 4)
 					{
-						this.apdat_.resHangar_.DrawSeb(g, (float)num, (float)(num2 - 10), 32);
+						this.apdat_.resHangar_.DrawSeb(g, (float)centerX, (float)(bottom - 10), 32);
 						Parts parts = data.GetParts();
 						PartsData partsData = data.GetPartsData();
 						if (parts != null)
@@ -758,37 +757,37 @@ namespace form
 							// The first pass draws a half-transparent copy one pixel lower,
 							// clipped to below the cart top; then the part is drawn normally over
 							// it.
-							g.SetClip(0f, (float)(num2 - 24 - 2), 240f, 240f);
+							g.SetClip(0f, (float)(bottom - 24 - 2), 240f, 240f);
 							g.SetRenderMode(1, 0, 128);
 							if (parts != null)
 							{
-								this.apdat_.DrawParts(g, num, num2 - 24 + partsData.cartOffset_[1] + 1, parts, 66);
+								this.apdat_.DrawParts(g, centerX, bottom - 24 + partsData.cartOffset_[1] + 1, parts, 66);
 							}
 							else
 							{
-								this.apdat_.DrawParts(g, num, num2 - 24 + partsData.cartOffset_[1] + 1, partsData, 66);
+								this.apdat_.DrawParts(g, centerX, bottom - 24 + partsData.cartOffset_[1] + 1, partsData, 66);
 							}
 							g.SetRenderMode();
 							g.ClearClip();
 							if (parts != null)
 							{
-								this.apdat_.DrawParts(g, num, num2 - 24 + partsData.cartOffset_[1], parts, 66);
+								this.apdat_.DrawParts(g, centerX, bottom - 24 + partsData.cartOffset_[1], parts, 66);
 							}
 							else
 							{
-								this.apdat_.DrawParts(g, num, num2 - 24 + partsData.cartOffset_[1], partsData, 66);
+								this.apdat_.DrawParts(g, centerX, bottom - 24 + partsData.cartOffset_[1], partsData, 66);
 							}
 						}
 						else
 						{
-							this.apdat_.resHangar_.DrawSeb(g, (float)(num - 8), (float)(num2 - 24 - 16), 34);
+							this.apdat_.resHangar_.DrawSeb(g, (float)(centerX - 8), (float)(bottom - 24 - 16), 34);
 							if (parts != null)
 							{
-								this.apdat_.DrawIcon(g, num - 8, num2 - 24 - 16, parts, true, true, true, true, null);
+								this.apdat_.DrawIcon(g, centerX - 8, bottom - 24 - 16, parts, true, true, true, true, null);
 							}
 							else
 							{
-								this.apdat_.DrawIcon(g, num - 8, num2 - 24 - 16, partsData, true, null);
+								this.apdat_.DrawIcon(g, centerX - 8, bottom - 24 - 16, partsData, true, null);
 							}
 						}
 					}
@@ -796,8 +795,8 @@ namespace form
 			}
 			// Ends the clip set by ClipRect at the top; every path must reach here.
 			g.PopClip();
-			drawFloorView_reult[0] = num;
-			drawFloorView_reult[1] = num2;
+			drawFloorView_reult[0] = centerX;
+			drawFloorView_reult[1] = bottom;
 			return drawFloorView_reult;
 		}
 
