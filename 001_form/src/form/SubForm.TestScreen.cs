@@ -63,16 +63,16 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 
 	public void UpdateTest()
 	{
-		bool flag = false;
+		bool confirmed = false;
 		if (this.dialog_ != null)
 		{
 			if (this.dialog_.result_ == 0)
 			{
-				flag = true;
+				confirmed = true;
 			}
 			this.dialog_ = null;
 		}
-		if (!flag)
+		if (!confirmed)
 		{
 			if (this.canvas_.CheckKeyRepeat(131072))
 			{
@@ -84,9 +84,9 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 			{
 				this.select_ = (this.select_ + 1 + this.clist1_[this.page_].Length) % this.clist1_[this.page_].Length;
 			}
-			int[] array = this.clist1_[this.page_][this.select_];
-			int num = array[0];
-			if (this.page_ == 1 && num == 5)
+			int[] row = this.clist1_[this.page_][this.select_];
+			int rowKind = row[0];
+			if (this.page_ == 1 && rowKind == 5)
 			{
 				this.frame2_++;
 			}
@@ -95,93 +95,93 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 				this.frame2_ = 0;
 			}
 			this.formMan_.DrawAllForms();
-			if (num == 1)
+			if (rowKind == 1)
 			{
-				int[] array2 = this.qlist1_[0];
-				int num2 = array[1];
+				int[] genders = this.qlist1_[0];
+				int oldGender = row[1];
 				if (this.canvas_.CheckKeyRepeat(65536))
 				{
-					array[1] = (array[1] - 1 + array2.Length) % array2.Length;
+					row[1] = (row[1] - 1 + genders.Length) % genders.Length;
 				}
 				else if (this.canvas_.CheckKeyRepeat(262144))
 				{
-					array[1] = (array[1] + 1 + array2.Length) % array2.Length;
+					row[1] = (row[1] + 1 + genders.Length) % genders.Length;
 				}
 				// Runs only when the gender really changed: the face list is rebuilt for the new
 				// gender and the face row takes that gender's remembered face index from list5_.
-				if (num2 != array[1])
+				if (oldGender != row[1])
 				{
-					this.chara_.gender_ = array[1];
-					Vector vector = new Vector();
+					this.chara_.gender_ = row[1];
+					Vector heads = new Vector();
 					for (int i = 0; i < data.Character.PC_HEADS[this.chara_.gender_].Length; i++)
 					{
-						vector.AddElement(new JInteger(data.Character.PC_HEADS[this.chara_.gender_][i]));
+						heads.AddElement(new JInteger(data.Character.PC_HEADS[this.chara_.gender_][i]));
 					}
-					this.qlist1_[1] = main.Util.IntegerVectorToIntAry(vector);
+					this.qlist1_[1] = main.Util.IntegerVectorToIntAry(heads);
 					// This relies on the face row sitting right after the gender row on the page.
 					this.clist1_[this.page_][this.select_ + 1][1] = this.list5_[this.chara_.gender_];
 					// The name is replaced only if it still equals the default name of the
 					// previous gender, so a name the player typed is kept.
-					if (StringEx.Length(this.chara_.name_) > 0 && SubForm.CREATEPC_DEFAULT_NAMES[num2][0].Equals(this.chara_.name_))
+					if (StringEx.Length(this.chara_.name_) > 0 && SubForm.CREATEPC_DEFAULT_NAMES[oldGender][0].Equals(this.chara_.name_))
 					{
 						this.chara_.name_ = SubForm.CREATEPC_DEFAULT_NAMES[this.chara_.gender_][0];
 						this.chara_.omit_ = SubForm.CREATEPC_DEFAULT_NAMES[this.chara_.gender_][1];
 					}
 				}
 			}
-			else if (num == 2)
+			else if (rowKind == 2)
 			{
-				int[] array3 = this.qlist1_[1];
+				int[] faces = this.qlist1_[1];
 				if (this.canvas_.CheckKeyRepeat(65536))
 				{
-					array[1] = (array[1] - 1 + array3.Length) % array3.Length;
+					row[1] = (row[1] - 1 + faces.Length) % faces.Length;
 				}
 				else if (this.canvas_.CheckKeyRepeat(262144))
 				{
-					array[1] = (array[1] + 1 + array3.Length) % array3.Length;
+					row[1] = (row[1] + 1 + faces.Length) % faces.Length;
 				}
 				// The chosen face index is remembered per gender in list5_, so switching gender
 				// and back restores it.
-				this.list5_[this.chara_.gender_] = array[1];
+				this.list5_[this.chara_.gender_] = row[1];
 			}
-			else if (num == 3)
+			else if (rowKind == 3)
 			{
-				int[] array4 = this.qlist1_[2];
+				int[] jobs = this.qlist1_[2];
 				if (this.canvas_.CheckKeyRepeat(65536))
 				{
-					array[1] = (array[1] - 1 + array4.Length) % array4.Length;
+					row[1] = (row[1] - 1 + jobs.Length) % jobs.Length;
 				}
 				else if (this.canvas_.CheckKeyRepeat(262144))
 				{
-					array[1] = (array[1] + 1 + array4.Length) % array4.Length;
+					row[1] = (row[1] + 1 + jobs.Length) % jobs.Length;
 				}
 			}
-			else if (num == 4)
+			else if (rowKind == 4)
 			{
 				// Points move one per key repeat. Left returns points from this stat to the pool
 				// in value1_; right spends pool points, never taking a stat's base plus added
 				// points past 50.
-				int num3 = 1;
-				int num4 = array[1];
-				if (this.canvas_.CheckKeyRepeat(65536) && array[2] > 0)
+				int step = 1;
+				int stat = row[1];
+				if (this.canvas_.CheckKeyRepeat(65536) && row[2] > 0)
 				{
-					num3 = AppData.ClampMax(num3, array[2]);
-					array[2] -= num3;
-					this.value1_ += num3;
+					step = AppData.ClampMax(step, row[2]);
+					row[2] -= step;
+					this.value1_ += step;
 				}
-				else if (this.canvas_.CheckKeyRepeat(262144) && this.value1_ > 0 && (int)this.chara_.status_[num4] + array[2] < 50)
+				else if (this.canvas_.CheckKeyRepeat(262144) && this.value1_ > 0 && (int)this.chara_.status_[stat] + row[2] < 50)
 				{
-					int num5 = AppData.ClampMax(num3, this.value1_);
+					int added = AppData.ClampMax(step, this.value1_);
 					// Example: base 47 with 2 added gives 50 - 49 = 1, so at most one more point
 					// can be added.
-					num5 = AppData.ClampMax(num5, 50 - ((int)this.chara_.status_[num4] + array[2]));
-					array[2] += num5;
-					this.value1_ -= num5;
+					added = AppData.ClampMax(added, 50 - ((int)this.chara_.status_[stat] + row[2]));
+					row[2] += added;
+					this.value1_ -= added;
 				}
 			}
 			if (this.canvas_.CheckKeyPulse(1048576))
 			{
-				if (num == 0)
+				if (rowKind == 0)
 				{
 					string label = (this.type_ == TYPE_CREATE_PC) ? MyFormBase.LT("リーダーの名前(全角６文字)") : MyFormBase.LT("弟子の名前(全角６文字)");
 					MainPanel mainPanel = new MainPanel(label, this.chara_.name_, 12);
@@ -190,9 +190,9 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 						if (name != null && !this.chara_.name_.Equals(name))
 						{
 							this.chara_.name_ = name;
-							string text = string.Empty;
-							int num11 = 0;
-							int num12 = 0;
+							string shortName = string.Empty;
+							int width = 0;
+							int widthLimit = 0;
 							// The short name is cut from the start of the full name. The width
 							// limit is set by the first character: 5 when it measures 1 (as
 							// returned by GetStringLength), otherwise 4; stop at the first
@@ -206,26 +206,26 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 								{
 									if (stringLength == 1)
 									{
-										num12 = 5;
+										widthLimit = 5;
 									}
 									else
 									{
-										num12 = 4;
+										widthLimit = 4;
 									}
 								}
-								num11 += stringLength;
-								if (num11 > num12)
+								width += stringLength;
+								if (width > widthLimit)
 								{
 									break;
 								}
-								text += JString.ValueOf(c);
+								shortName += JString.ValueOf(c);
 							}
-							this.chara_.omit_ = text;
+							this.chara_.omit_ = shortName;
 						}
 					});
 					return;
 				}
-				if (num == 6)
+				if (rowKind == 6)
 				{
 					string label2 = (this.type_ == TYPE_CREATE_PC) ? MyFormBase.LT("リーダーの略称(全角2.5文字)") : MyFormBase.LT("弟子の略称(全角2.5文字)");
 					MainPanel mainPanel2 = new MainPanel(label2, this.chara_.omit_, 5);
@@ -238,11 +238,11 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 					});
 					return;
 				}
-				if (num == 7)
+				if (rowKind == 7)
 				{
 					this.ResetPcStatus();
 				}
-				else if (num == 5)
+				else if (rowKind == 5)
 				{
 					// Page 0 moves on only when the name and short name are both non-blank after
 					// trimming. Page 1 finishes only when the pool value1_ has been fully spent.
@@ -265,7 +265,7 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 						{
 							return;
 						}
-						flag = true;
+						confirmed = true;
 					}
 				}
 			}
@@ -284,19 +284,19 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 				if (this.page_ == 0)
 				{
 					this.ResetRandomChara(this.chara_, false);
-					Vector vector2 = new Vector();
+					Vector heads = new Vector();
 					for (int j = 0; j < data.Character.PC_HEADS[this.chara_.gender_].Length; j++)
 					{
-						vector2.AddElement(new JInteger(data.Character.PC_HEADS[this.chara_.gender_][j]));
+						heads.AddElement(new JInteger(data.Character.PC_HEADS[this.chara_.gender_][j]));
 					}
-					this.qlist1_[1] = main.Util.IntegerVectorToIntAry(vector2);
+					this.qlist1_[1] = main.Util.IntegerVectorToIntAry(heads);
 					this.clist1_[0][2][1] = this.chara_.gender_;
 					// Search returns -1 when the random head is not in the new face list; in that
 					// case the face row keeps its old index.
-					int num6 = main.Util.Search(this.qlist1_[1], (int)this.chara_.head_, 0, -1);
-					if (num6 != -1)
+					int face = main.Util.Search(this.qlist1_[1], (int)this.chara_.head_, 0, -1);
+					if (face != -1)
 					{
-						this.clist1_[0][3][1] = num6;
+						this.clist1_[0][3][1] = face;
 					}
 					this.clist1_[0][4][1] = main.Util.Search(this.qlist1_[2], (int)this.chara_.job_, 0, -1);
 				}
@@ -306,7 +306,7 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 				}
 			}
 		}
-		if (flag)
+		if (confirmed)
 		{
 			// A confirmed character starts with no job ranks or skill levels and an empty skill
 			// slot in every position (-1).
@@ -314,17 +314,17 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 			{
 				this.chara_.jobRank_[k] = 0;
 			}
-			for (int l2 = 0; l2 < this.chara_.skillLevel_.Length; l2++)
+			for (int k = 0; k < this.chara_.skillLevel_.Length; k++)
 			{
-				this.chara_.skillLevel_[l2] = 0;
+				this.chara_.skillLevel_[k] = 0;
 			}
-			for (int l3 = 0; l3 < this.chara_.skillLevelMax_.Length; l3++)
+			for (int k = 0; k < this.chara_.skillLevelMax_.Length; k++)
 			{
-				this.chara_.skillLevelMax_[l3] = 0;
+				this.chara_.skillLevelMax_[k] = 0;
 			}
-			for (int num7 = 0; num7 < this.chara_.equipSkill_.Length; num7++)
+			for (int k = 0; k < this.chara_.equipSkill_.Length; k++)
 			{
-				this.chara_.equipSkill_[num7] = -1;
+				this.chara_.equipSkill_[k] = -1;
 			}
 			// Gender, face and job are stored as row indexes on page 0 (rows 2, 3 and 4), so they
 			// are mapped back through qlist1_ to the real values before ChangeJob runs.
@@ -333,13 +333,13 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 			this.chara_.job_ = this.qlist1_[2][this.clist1_[0][4][1]];
 			// Status rows (kind 4) hold the stat index in slot 1 and the points added in slot 2;
 			// the added points are only folded into status_ here, once creation is confirmed.
-			for (int num8 = 0; num8 < this.clist1_.Length; num8++)
+			for (int pageIndex = 0; pageIndex < this.clist1_.Length; pageIndex++)
 			{
-				for (int num9 = 0; num9 < this.clist1_[num8].Length; num9++)
+				for (int rowIndex = 0; rowIndex < this.clist1_[pageIndex].Length; rowIndex++)
 				{
-					if (this.clist1_[num8][num9][0] == 4)
+					if (this.clist1_[pageIndex][rowIndex][0] == 4)
 					{
-						this.chara_.status_[this.clist1_[num8][num9][1]] += (short)this.clist1_[num8][num9][2];
+						this.chara_.status_[this.clist1_[pageIndex][rowIndex][1]] += (short)this.clist1_[pageIndex][rowIndex][2];
 					}
 				}
 			}
@@ -350,34 +350,34 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 
 	public void DrawTest(Graphics g)
 	{
-		int num = 218;
-		int num2 = 170;
+		int windowWidth = 218;
+		int windowHeight = 170;
 		if (this.page_ == 1)
 		{
-			num -= 40;
-			num2 += 36;
+			windowWidth -= 40;
+			windowHeight += 36;
 		}
 		if (this.page_ == 0)
 		{
-			num2 += 32;
+			windowHeight += 32;
 		}
 		else if (this.page_ == 1)
 		{
-			num2 += 44;
+			windowHeight += 44;
 		}
-		string s = MyFormBase.LT("リーダーの作成");
+		string title = MyFormBase.LT("リーダーの作成");
 		if (this.type_ == TYPE_CREATE_PUPIL)
 		{
-			s = MyFormBase.LT("弟子の作成");
+			title = MyFormBase.LT("弟子の作成");
 		}
-		int[] array = this.DrawWindow(g, num, num2, s, 8, 24, 21, 4);
-		int num3 = array[9] + 10;
-		int num4 = MyFormBase.GetBoxHeaderY(array[6]);
-		int[] array2 = this.clist1_[this.page_][this.select_];
-		int num5 = array2[0];
-		int num6 = 0;
-		int num7 = 0;
-		int num8 = 0;
+		int[] wnd = this.DrawWindow(g, windowWidth, windowHeight, title, 8, 24, 21, 4);
+		int labelX = wnd[9] + 10;
+		int textY = MyFormBase.GetBoxHeaderY(wnd[6]);
+		int[] row = this.clist1_[this.page_][this.select_];
+		int rowKind = row[0];
+		int gender = 0;
+		int face = 0;
+		int jobIndex = 0;
 		// Scans every page for the gender, face and job rows, so the preview is right whichever
 		// page is showing.
 		for (int i = 0; i < this.clist1_.Length; i++)
@@ -386,240 +386,239 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 			{
 				if (this.clist1_[i][j][0] == 1)
 				{
-					num6 = this.clist1_[i][j][1];
+					gender = this.clist1_[i][j][1];
 				}
 				if (this.clist1_[i][j][0] == 2)
 				{
-					num7 = this.clist1_[i][j][1];
+					face = this.clist1_[i][j][1];
 				}
 				if (this.clist1_[i][j][0] == 3)
 				{
-					num8 = this.clist1_[i][j][1];
+					jobIndex = this.clist1_[i][j][1];
 				}
 			}
 		}
-		data.JobData jobData = this.apdat_.jobData_[(int)this.qlist1_[2][num8]];
+		data.JobData jobData = this.apdat_.jobData_[(int)this.qlist1_[2][jobIndex]];
 		g.SetColor(60, 100, 200);
-		string text = MyFormBase.LT("↑↓で移動 ");
-		if (num5 == 0 || num5 == 6)
+		string guide = MyFormBase.LT("↑↓で移動 ");
+		if (rowKind == 0 || rowKind == 6)
 		{
-			text += MyFormBase.LT("決定ｷｰで変更");
+			guide += MyFormBase.LT("決定ｷｰで変更");
 		}
-		else if (num5 == 1 || num5 == 2 || num5 == 3)
+		else if (rowKind == 1 || rowKind == 2 || rowKind == 3)
 		{
-			text += MyFormBase.LT("左右ｷｰで変更");
+			guide += MyFormBase.LT("左右ｷｰで変更");
 		}
-		else if (num5 == 5)
+		else if (rowKind == 5)
 		{
 			if (this.page_ == 0)
 			{
-				text += MyFormBase.LT("決定ｷｰで次へ");
+				guide += MyFormBase.LT("決定ｷｰで次へ");
 			}
 			else if (this.arg1_ == 0)
 			{
-				text += MyFormBase.LT("決定ｷｰでｽﾀｰﾄ");
+				guide += MyFormBase.LT("決定ｷｰでｽﾀｰﾄ");
 			}
 			else
 			{
-				text += MyFormBase.LT("決定ｷｰで完了");
+				guide += MyFormBase.LT("決定ｷｰで完了");
 			}
 		}
-		else if (num5 == 4)
+		else if (rowKind == 4)
 		{
-			text += MyFormBase.LT("左右ｷｰで増減");
+			guide += MyFormBase.LT("左右ｷｰで増減");
 		}
-		else if (num5 == 7)
+		else if (rowKind == 7)
 		{
-			text = MyFormBase.LT("↑↓←→で移動 決定ｷｰでﾘｾｯﾄ");
+			guide = MyFormBase.LT("↑↓←→で移動 決定ｷｰでﾘｾｯﾄ");
 		}
-		if (num5 == 3)
+		if (rowKind == 3)
 		{
-			g.DrawString2(jobData.explain_, 120f, (float)num4, 2);
+			g.DrawString2(jobData.explain_, 120f, (float)textY, 2);
 		}
-		else if (num5 == 4)
+		else if (rowKind == 4)
 		{
-			g.DrawString2(data.Character.STATUSEXPLAIN[array2[1]], 120f, (float)num4, 2);
+			g.DrawString2(data.Character.STATUSEXPLAIN[row[1]], 120f, (float)textY, 2);
 		}
 		else
 		{
-			g.DrawString(text, 120f, (float)num4, 2);
+			g.DrawString(guide, 120f, (float)textY, 2);
 		}
-		int num9 = 24;
-		num4 = array[6] + 13;
-		int num10 = num4;
-		num3 = array[9] + SubForm.TYPE_LOTTERY_SELECT;
-		int num11 = array[7] - 10;
-		int num12 = num3 + 24 + 5;
-		num10 = num4;
+		int rowStep = 24;
+		textY = wnd[6] + 13;
+		int rowY = textY;
+		labelX = wnd[9] + 70;
+		int valueRight = wnd[7] - 10;
+		int valueLeft = labelX + 24 + 5;
+		rowY = textY;
 		if (this.page_ == 0)
 		{
 			// On page 0 the character is updated every frame from the current choices so the
 			// preview figure follows them live.
 			this.chara_.job_ = jobData.id_;
-			this.chara_.gender_ = num6;
-			this.chara_.head_ = this.qlist1_[1][num7];
-			int x = array[9] + 36;
-			int y = num10 + 48 + 16;
+			this.chara_.gender_ = gender;
+			this.chara_.head_ = this.qlist1_[1][face];
+			int x = wnd[9] + 36;
+			int y = rowY + 48 + 16;
 			this.apdat_.DrawHuman(g, x, y, 3, this.apdat_.GetBodyFrame(3, this.loopCounter_), this.chara_, 0, 0, -1);
 			for (int k = 0; k < 5; k++)
 			{
 				if (k == 0)
 				{
 					g.SetColor(60, 100, 200);
-					g.DrawString(MyFormBase.LT("名前"), (float)num3, (float)num10);
-					string text2 = this.chara_.name_;
+					g.DrawString(MyFormBase.LT("名前"), (float)labelX, (float)rowY);
+					string name = this.chara_.name_;
 					g.SetColor(0, 0, 0);
-					if (StringEx.Length(text2) == 0)
+					if (StringEx.Length(name) == 0)
 					{
-						text2 = MyFormBase.LT("(未設定)");
+						name = MyFormBase.LT("(未設定)");
 						g.SetColor(128, 128, 128);
 					}
-					int[] array3 = this.DrawSelect(g, text2, num12, num10, num11 - num12, 2, num5 == 0, num5 == 0);
-					surface.GameView.AddTouch(g, 3, array3[0], array3[1], array3[2], array3[3], 131072 | k, TouchOption.Create(256));
+					int[] rect = this.DrawSelect(g, name, valueLeft, rowY, valueRight - valueLeft, 2, rowKind == 0, rowKind == 0);
+					surface.GameView.AddTouch(g, 3, rect[0], rect[1], rect[2], rect[3], 131072 | k, TouchOption.Create(256));
 				}
 				if (k == 1)
 				{
 					g.SetColor(60, 100, 200);
-					g.DrawString(MyFormBase.LT("略称"), (float)num3, (float)num10);
-					string text3 = this.chara_.omit_;
+					g.DrawString(MyFormBase.LT("略称"), (float)labelX, (float)rowY);
+					string shortName = this.chara_.omit_;
 					g.SetColor(0, 0, 0);
-					if (StringEx.Length(text3) == 0)
+					if (StringEx.Length(shortName) == 0)
 					{
-						text3 = MyFormBase.LT("(未設定)");
+						shortName = MyFormBase.LT("(未設定)");
 						g.SetColor(128, 128, 128);
 					}
-					int[] array4 = this.DrawSelect(g, text3, num12, num10, num11 - num12, 2, num5 == 6, num5 == 6);
-					surface.GameView.AddTouch(g, 3, array4[0], array4[1], array4[2], array4[3], 131072 | k, TouchOption.Create(256));
+					int[] rect = this.DrawSelect(g, shortName, valueLeft, rowY, valueRight - valueLeft, 2, rowKind == 6, rowKind == 6);
+					surface.GameView.AddTouch(g, 3, rect[0], rect[1], rect[2], rect[3], 131072 | k, TouchOption.Create(256));
 				}
 				if (k == 2)
 				{
 					g.SetColor(60, 100, 200);
-					g.DrawString(MyFormBase.LT("性別"), (float)num3, (float)num10);
+					g.DrawString(MyFormBase.LT("性別"), (float)labelX, (float)rowY);
 					g.SetColor(0, 0, 0);
-					int[] array5 = this.DrawSelect(g, data.Character.GENDERNAMES[num6], num12, num10, num11 - num12, 2, false, false);
-					surface.GameView.AddTouch(g, 27, num12 + 10 - this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 0, 131072 | k, TouchOption.Create(4));
-					surface.GameView.AddTouch(g, 28, num11 - 10 + this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 1, 131072 | k, TouchOption.Create(4));
+					int[] rect = this.DrawSelect(g, data.Character.GENDERNAMES[gender], valueLeft, rowY, valueRight - valueLeft, 2, false, false);
+					surface.GameView.AddTouch(g, 27, valueLeft + 10 - this.loopCounter_ / 5 % 2, rowY + 5, this.apdat_.resCom_.seb[44], 0, 131072 | k, TouchOption.Create(4));
+					surface.GameView.AddTouch(g, 28, valueRight - 10 + this.loopCounter_ / 5 % 2, rowY + 5, this.apdat_.resCom_.seb[44], 1, 131072 | k, TouchOption.Create(4));
 				}
 				if (k == 3)
 				{
 					g.SetColor(60, 100, 200);
-					g.DrawString(MyFormBase.LT("顔"), (float)(num3 + 6), (float)num10);
+					g.DrawString(MyFormBase.LT("顔"), (float)(labelX + 6), (float)rowY);
 					g.SetColor(0, 0, 0);
-					int[] array6 = this.DrawSelect(g, JString.ValueOf(num7 + 1), num12, num10, num11 - num12, 2, false, false);
-					surface.GameView.AddTouch(g, 27, num12 + 10 - this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 0, 131072 | k, TouchOption.Create(4));
-					surface.GameView.AddTouch(g, 28, num11 - 10 + this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 1, 131072 | k, TouchOption.Create(4));
+					int[] rect = this.DrawSelect(g, JString.ValueOf(face + 1), valueLeft, rowY, valueRight - valueLeft, 2, false, false);
+					surface.GameView.AddTouch(g, 27, valueLeft + 10 - this.loopCounter_ / 5 % 2, rowY + 5, this.apdat_.resCom_.seb[44], 0, 131072 | k, TouchOption.Create(4));
+					surface.GameView.AddTouch(g, 28, valueRight - 10 + this.loopCounter_ / 5 % 2, rowY + 5, this.apdat_.resCom_.seb[44], 1, 131072 | k, TouchOption.Create(4));
 				}
 				if (k == 4)
 				{
 					g.SetColor(60, 100, 200);
-					g.DrawString(MyFormBase.LT("職業"), (float)num3, (float)num10);
+					g.DrawString(MyFormBase.LT("職業"), (float)labelX, (float)rowY);
 					g.SetColor(30, 30, 30);
-					int num13 = g.GetFont((Font)null).StringWidth(jobData.name_) + 20;
-					this.apdat_.resCom_.DrawSeb(g, (float)(num12 + (num11 - num12) / 2 - num13 / 2), (float)(num10 - 3), 79, jobData.icon_);
-					g.DrawString(jobData.name_, (float)(num12 + (num11 - num12) / 2 - num13 / 2 + 20), (float)num10);
-					surface.GameView.AddTouch(g, 27, num12 + 10 - this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 0, 131072 | k, TouchOption.Create(4));
-					surface.GameView.AddTouch(g, 28, num11 - 10 + this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 1, 131072 | k, TouchOption.Create(4));
+					int jobWidth = g.GetFont((Font)null).StringWidth(jobData.name_) + 20;
+					this.apdat_.resCom_.DrawSeb(g, (float)(valueLeft + (valueRight - valueLeft) / 2 - jobWidth / 2), (float)(rowY - 3), 79, jobData.icon_);
+					g.DrawString(jobData.name_, (float)(valueLeft + (valueRight - valueLeft) / 2 - jobWidth / 2 + 20), (float)rowY);
+					surface.GameView.AddTouch(g, 27, valueLeft + 10 - this.loopCounter_ / 5 % 2, rowY + 5, this.apdat_.resCom_.seb[44], 0, 131072 | k, TouchOption.Create(4));
+					surface.GameView.AddTouch(g, 28, valueRight - 10 + this.loopCounter_ / 5 % 2, rowY + 5, this.apdat_.resCom_.seb[44], 1, 131072 | k, TouchOption.Create(4));
 				}
-				num10 += num9;
+				rowY += rowStep;
 			}
 		}
 		else
 		{
-			num3 = array[9] + 20;
-			num11 = array[7] - 20;
-			num12 = num11 - 50;
+			labelX = wnd[9] + 20;
+			valueRight = wnd[7] - 20;
+			valueLeft = valueRight - 50;
 			g.SetColor(60, 100, 200);
-			g.DrawString(MyFormBase.LT("残り"), (float)num3, (float)num10);
+			g.DrawString(MyFormBase.LT("残り"), (float)labelX, (float)rowY);
 			g.SetColor(30, 30, 30);
-			g.DrawString((long)this.value1_, (float)(num3 + 24 + 20), (float)num10, 4);
+			g.DrawString((long)this.value1_, (float)(labelX + 24 + 20), (float)rowY, 4);
 			g.SetColor(60, 100, 200);
-			g.DrawString("P", (float)(num3 + 24 + 20 + 2), (float)num10);
-			int num14 = 34;
+			g.DrawString("P", (float)(labelX + 24 + 20 + 2), (float)rowY);
+			int buttonWidth = 34;
 			g.SetColor(0, 0, 0);
-			int[] array7 = this.DrawSelect(g, MyFormBase.LT("ﾗﾝﾀﾞﾑ"), num12 + (num11 - num12) / 2 - num14 / 2, num10, num14, 2, num5 == 7, num5 == 7);
-			surface.GameView.AddTouch(g, 3, array7[0], array7[1], array7[2], array7[3], 131072, TouchOption.Create(256));
-			num10 += num9 + 2;
-			for (int l = 0; l < 8; l++)
+			int[] rect = this.DrawSelect(g, MyFormBase.LT("ﾗﾝﾀﾞﾑ"), valueLeft + (valueRight - valueLeft) / 2 - buttonWidth / 2, rowY, buttonWidth, 2, rowKind == 7, rowKind == 7);
+			surface.GameView.AddTouch(g, 3, rect[0], rect[1], rect[2], rect[3], 131072, TouchOption.Create(256));
+			rowY += rowStep + 2;
+			for (int stat = 0; stat < 8; stat++)
 			{
-				int num15 = l;
-				this.apdat_.resCom_.DrawSeb(g, (float)num3, (float)(num10 - 1), 86, data.Character.STATUSICONS[num15]);
+				this.apdat_.resCom_.DrawSeb(g, (float)labelX, (float)(rowY - 1), 86, data.Character.STATUSICONS[stat]);
 				g.SetColor(60, 100, 200);
-				g.DrawString(data.Character.STATUSNAME[num15], (float)(num3 + 20), (float)num10);
+				g.DrawString(data.Character.STATUSNAME[stat], (float)(labelX + 20), (float)rowY);
 				g.SetColor(30, 30, 30);
-				int num16 = 0;
+				int added = 0;
 				// The value shown is base plus the points added on the matching status row, which
 				// are not applied to status_ until confirmation.
 				for (int m = 0; m < this.clist1_.Length; m++)
 				{
 					for (int n = 0; n < this.clist1_[m].Length; n++)
 					{
-						if (this.clist1_[m][n][0] == 4 && this.clist1_[m][n][1] == num15)
+						if (this.clist1_[m][n][0] == 4 && this.clist1_[m][n][1] == stat)
 						{
-							num16 = this.clist1_[m][n][2];
+							added = this.clist1_[m][n][2];
 						}
 					}
 				}
-				g.DrawString((long)((int)this.chara_.status_[num15] + num16), (float)(num12 + (num11 - num12) / 2), (float)num10, 2);
-				int num17 = -1;
-				int[] array8 = null;
-				for (int num18 = 0; num18 < this.clist1_[this.page_].Length; num18++)
+				g.DrawString((long)((int)this.chara_.status_[stat] + added), (float)(valueLeft + (valueRight - valueLeft) / 2), (float)rowY, 2);
+				int rowIndex = -1;
+				int[] statRow = null;
+				for (int i = 0; i < this.clist1_[this.page_].Length; i++)
 				{
-					if (this.clist1_[this.page_][num18][0] == 4 && this.clist1_[this.page_][num18][1] == num15)
+					if (this.clist1_[this.page_][i][0] == 4 && this.clist1_[this.page_][i][1] == stat)
 					{
-						array8 = this.clist1_[this.page_][num18];
-						num17 = num18;
+						statRow = this.clist1_[this.page_][i];
+						rowIndex = i;
 						break;
 					}
 				}
-				// array8 is taken from the current page's status rows. The left arrow appears only
+				// statRow is taken from the current page's status rows. The left arrow appears only
 				// when points can be given back, and the right arrow only under the same rule as
 				// the key input (pool above 0 and total under 50).
-				if (array8[2] > 0)
+				if (statRow[2] > 0)
 				{
-					surface.GameView.AddTouch(g, 27, num12 + 10 - this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 0, 131072 | num17, TouchOption.Create(4));
+					surface.GameView.AddTouch(g, 27, valueLeft + 10 - this.loopCounter_ / 5 % 2, rowY + 5, this.apdat_.resCom_.seb[44], 0, 131072 | rowIndex, TouchOption.Create(4));
 				}
-				if (this.value1_ > 0 && (int)this.chara_.status_[num15] + num16 < 50)
+				if (this.value1_ > 0 && (int)this.chara_.status_[stat] + added < 50)
 				{
-					surface.GameView.AddTouch(g, 28, num11 - 10 + this.loopCounter_ / 5 % 2, num10 + 5, this.apdat_.resCom_.seb[44], 1, 131072 | num17, TouchOption.Create(4));
+					surface.GameView.AddTouch(g, 28, valueRight - 10 + this.loopCounter_ / 5 % 2, rowY + 5, this.apdat_.resCom_.seb[44], 1, 131072 | rowIndex, TouchOption.Create(4));
 				}
-				num10 += num9;
+				rowY += rowStep;
 			}
 		}
-		num4 = MyFormBase.GetBoxFooterY(array[8]);
+		textY = MyFormBase.GetBoxFooterY(wnd[8]);
 		g.SetColor(0, 0, 0);
 		if (this.page_ == 0)
 		{
-			int[] array9 = this.DrawCommand(g, MyFormBase.LT("次へ"), 120, num4, 2, num5 == 5, 10, num5 == 5);
+			int[] nextButton = this.DrawCommand(g, MyFormBase.LT("次へ"), 120, textY, 2, rowKind == 5, 10, rowKind == 5);
 			// The touch code for the command button is the last row of the page, which the code
 			// expects to be the row of kind 5.
-			surface.GameView.AddTouch(g, 2, array9[0], array9[1], array9[2], array9[3], 131072 | this.clist1_[this.page_].Length - 1, TouchOption.Create(2));
+			surface.GameView.AddTouch(g, 2, nextButton[0], nextButton[1], nextButton[2], nextButton[3], 131072 | this.clist1_[this.page_].Length - 1, TouchOption.Create(2));
 			return;
 		}
-		int[] array10;
+		int[] button;
 		if (this.type_ == TYPE_CREATE_PC && this.arg1_ == 0)
 		{
-			array10 = this.DrawCommand(g, MyFormBase.LT("ゲームを開始する"), 120, num4, 2, num5 == 5, 10, num5 == 5);
+			button = this.DrawCommand(g, MyFormBase.LT("ゲームを開始する"), 120, textY, 2, rowKind == 5, 10, rowKind == 5);
 		}
 		else
 		{
-			array10 = this.DrawCommand(g, MyFormBase.LT("作成完了"), 120, num4, 2, num5 == 5, 10, num5 == 5);
+			button = this.DrawCommand(g, MyFormBase.LT("作成完了"), 120, textY, 2, rowKind == 5, 10, rowKind == 5);
 		}
-		surface.GameView.AddTouch(g, 2, array10[0], array10[1], array10[2], array10[3], 131072 | this.clist1_[this.page_].Length - 1, TouchOption.Create(2));
-		int num19 = 2;
-		int num20;
-		if (num5 == 5)
+		surface.GameView.AddTouch(g, 2, button[0], button[1], button[2], button[3], 131072 | this.clist1_[this.page_].Length - 1, TouchOption.Create(2));
+		int pose = 2;
+		int bodyFrame;
+		if (rowKind == 5)
 		{
-			num19 = 5;
+			pose = 5;
 			// On the confirm row the figure uses body pose 5, driven by frame2_; frame2_ only
 			// counts up while page 1's confirm row is selected, so the animation restarts from
 			// frame 0 each time it is selected.
-			num20 = (1 + this.apdat_.GetBodyFrame(num19, this.frame2_)) % 2;
+			bodyFrame = (1 + this.apdat_.GetBodyFrame(pose, this.frame2_)) % 2;
 		}
 		else
 		{
-			num20 = this.apdat_.GetBodyFrame(num19, this.loopCounter_);
+			bodyFrame = this.apdat_.GetBodyFrame(pose, this.loopCounter_);
 		}
-		this.apdat_.DrawHuman(g, array[9] + 6, num4 + 14, num19, num20, this.chara_, 0, 0, -1);
+		this.apdat_.DrawHuman(g, wnd[9] + 6, textY + 14, pose, bodyFrame, this.chara_, 0, 0, -1);
 	}
 
 	/// <summary>
