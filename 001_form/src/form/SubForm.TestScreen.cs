@@ -705,11 +705,11 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 		{
 			itemData = item.GetData();
 		}
-        int num5 = wnd[8] - 21;
+        int y = wnd[8] - 21;
         g.SetColor(AppData.COLOR_RULED_LINE);
-		g.DrawLine((float)(wnd[9] + 2), (float)num5, (float)(wnd[7] - 3), (float)num5, 1f);
-		g.DrawLine((float)(wnd[9] + 10 + 24 + 6), (float)num5, (float)(wnd[9] + 10 + 24 + 6), (float)(wnd[8] - 3), 1f);
-		num5 += 4;
+		g.DrawLine((float)(wnd[9] + 2), (float)y, (float)(wnd[7] - 3), (float)y, 1f);
+		g.DrawLine((float)(wnd[9] + 10 + 24 + 6), (float)y, (float)(wnd[9] + 10 + 24 + 6), (float)(wnd[8] - 3), 1f);
+		y += 4;
 		if (itemData != null)
 		{
 			// When an item is given, its own equip slot replaces the equipIndex passed in; -1 then
@@ -720,41 +720,41 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 		{
 			return;
 		}
-		int num6 = data.Character.EQUIP_TO_CATEGORY[equipIndex];
+		int category = data.Character.EQUIP_TO_CATEGORY[equipIndex];
 		if (item == null)
 		{
 			return;
 		}
-		string s = data.ItemData.CATEGORYNAMES[num6];
-		int num7 = wnd[9] + 10;
+		string categoryName = data.ItemData.CATEGORYNAMES[category];
+		int x = wnd[9] + 10;
 		g.SetColor(60, 100, 200);
-		TextLayout.Draw(g, s, (float)(num7 - 5), (float)num5, 34f, 12f, Graphics.GetColorOfRGB(60, 100, 200), 0, 34);
-		num7 += 44;
+		TextLayout.Draw(g, categoryName, (float)(x - 5), (float)y, 34f, 12f, Graphics.GetColorOfRGB(60, 100, 200), 0, 34);
+		x += 44;
 		if (item != null)
 		{
-			int num8 = itemData.equipStatus_.Length;
+			int columnCount = itemData.equipStatus_.Length;
 			if (itemData.equipPotentText_.Length > 0)
 			{
-				num8++;
+				columnCount++;
 			}
 			// Column count: the stat entries, plus one for the potential text when there is any.
 			// With a single stat and no text it still splits into two columns, so that stat only
 			// takes half the width.
-			int num9 = num8;
-			if (num9 <= 1 && itemData.equipPotentText_.Length == 0)
+			int divisions = columnCount;
+			if (divisions <= 1 && itemData.equipPotentText_.Length == 0)
 			{
-				num9 = 2;
+				divisions = 2;
 			}
-			for (int i = 0; i < num8; i++)
+			for (int i = 0; i < columnCount; i++)
 			{
-				int[] evenlyDivisionArea = this.apdat_.GetEvenlyDivisionArea(num7, wnd[7] - 15, 0, i, num9);
+				int[] evenlyDivisionArea = this.apdat_.GetEvenlyDivisionArea(x, wnd[7] - 15, 0, i, divisions);
 				if (i < itemData.equipStatus_.Length)
 				{
-					int num10 = (int)itemData.equipStatus_[i][0];
+					int stat = (int)itemData.equipStatus_[i][0];
 					g.SetColor(60, 100, 200);
-					g.DrawString(data.Character.STATUSNAME[num10], (float)evenlyDivisionArea[0], (float)num5);
-					int num11 = (int)itemData.equipStatus_[i][2];
-					if (num11 < 0)
+					g.DrawString(data.Character.STATUSNAME[stat], (float)evenlyDivisionArea[0], (float)y);
+					int value = (int)itemData.equipStatus_[i][2];
+					if (value < 0)
 					{
 						g.SetColor(200, 0, 0);
 					}
@@ -767,12 +767,12 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 						// When a character is given, the colour compares the item with the one
 						// equipped in slot arg1_: 1 is drawn blue, -1 red, anything else dark
 						// grey.
-						int num12 = data.ItemData.EquipTest(chara.equips_[(int)this.arg1_], item, num10, (int)itemData.equipStatus_[i][1] == 1);
-						if (num12 == 1)
+						int compare = data.ItemData.EquipTest(chara.equips_[(int)this.arg1_], item, stat, (int)itemData.equipStatus_[i][1] == 1);
+						if (compare == 1)
 						{
 							g.SetColor(0, 0, 200);
 						}
-						else if (num12 == -1)
+						else if (compare == -1)
 						{
 							g.SetColor(200, 0, 0);
 						}
@@ -782,9 +782,9 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 						}
 					}
 				    g.DrawString(
-				        (num11 > 0 ? "+" : string.Empty) + num11 +
+				        (value > 0 ? "+" : string.Empty) + value +
 				        (itemData.equipStatus_[i][1] == 0 ? string.Empty : "%"),
-				        (float) (evenlyDivisionArea[0] + g.StringWidth(data.Character.STATUSNAME[num10]) + 1), (float) num5);
+				        (float) (evenlyDivisionArea[0] + g.StringWidth(data.Character.STATUSNAME[stat]) + 1), (float) y);
 				}
 				else
 				{
@@ -793,7 +793,7 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 					{
 						evenlyDivisionArea[1] = wnd[7] - 15;
 					}
-					TextLayout.Draw(g, itemData.equipPotentText_, (float)evenlyDivisionArea[0], (float)num5, (float)(evenlyDivisionArea[1] - evenlyDivisionArea[0]), 12f, Graphics.GetColorOfRGB(30, 30, 30), 0, 33);
+					TextLayout.Draw(g, itemData.equipPotentText_, (float)evenlyDivisionArea[0], (float)y, (float)(evenlyDivisionArea[1] - evenlyDivisionArea[0]), 12f, Graphics.GetColorOfRGB(30, 30, 30), 0, 33);
 				}
 			}
 		}
@@ -805,92 +805,92 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
     /// </summary>
     private int[][] MakeMiniMap(data.StageData stage)
     {
-        int num = -1;
-        int num2 = -1;
-        bool flag = true;
-        int num3 = AppData.ClampMin(stage.mapchips_.Length + 2, 7);
-        int num4 = AppData.ClampMin(stage.mapchips_[0].Length + 1, 30);
-        int[][] array = JTool.MakeArray<int[][]>(new int[]
+        int goalX = -1;
+        int goalY = -1;
+        bool allSeen = true;
+        int rows = AppData.ClampMin(stage.mapchips_.Length + 2, 7);
+        int cols = AppData.ClampMin(stage.mapchips_[0].Length + 1, 30);
+        int[][] map = JTool.MakeArray<int[][]>(new int[]
         {
-            num3,
-            num4
+            rows,
+            cols
         });
-        main.Util.ArrayInit(array, -1);
+        main.Util.ArrayInit(map, -1);
         for (int i = 0; i < stage.mapchips_.Length; i++)
         {
             for (int j = 0; j < stage.mapchips_[i].Length; j++)
             {
-                int[] array2 = stage.mapchips_[i][j];
-                int num5 = array2[2];
-                int num6 = j + 1;
-                int num7 = i + 1;
-                // flag remains true only when every chip with array2[1] != -1 has already been
+                int[] chip = stage.mapchips_[i][j];
+                int kind = chip[2];
+                int x = j + 1;
+                int y = i + 1;
+                // allSeen remains true only when every chip with chip[1] != -1 has already been
                 // seen, which is what lets the 304 marker be drawn at the end.
-                if (array2[1] != -1 && stage.visibleMapChips_[i][j] == 0)
+                if (chip[1] != -1 && stage.visibleMapChips_[i][j] == 0)
                 {
-                    flag = false;
+                    allSeen = false;
                 }
-                if (num5 == 2 || num5 == 1)
+                if (kind == 2 || kind == 1)
                 {
-                    num = j + 1;
-                    num2 = i + 1;
+                    goalX = j + 1;
+                    goalY = i + 1;
                 }
                 // A kind-3 chip takes a code from 200 to 203, depending on which neighbour it is
                 // joined to. The right neighbour is tried first, then left, then below, then
                 // above.
-                if (num5 == 3)
+                if (kind == 3)
                 {
                     if (j + 1 < stage.mapchips_[i].Length && stage.mapchips_[i][j + 1][1] != -1)
                     {
-                        array[num7][num6] = 201;
+                        map[y][x] = 201;
                     }
                     else if (0 <= j - 1 && stage.mapchips_[i][j - 1][1] != -1)
                     {
-                        array[num7][num6] = 203;
+                        map[y][x] = 203;
                     }
                     else if (i + 1 < stage.mapchips_.Length && stage.mapchips_[i + 1][j][1] != -1)
                     {
-                        array[num7][num6] = 202;
+                        map[y][x] = 202;
                     }
                     else if (0 <= i - 1 && stage.mapchips_[i - 1][j][1] != -1)
                     {
-                        array[num7][num6] = 200;
+                        map[y][x] = 200;
                     }
                 }
                 else
                 {
-                    if (array2[1] != -1)
+                    if (chip[1] != -1)
                     {
-                        array[num7][num6] = 100;
+                        map[y][x] = 100;
                     }
                     if (stage.visibleMapChips_[i][j] > 0)
                     {
-                        if (num5 == 2 || num5 == 1)
+                        if (kind == 2 || kind == 1)
                         {
-                            array[num7][num6] = 204;
+                            map[y][x] = 204;
                         }
-                        else if (num5 == 7)
+                        else if (kind == 7)
                         {
-                            array[num7][num6] = 205;
+                            map[y][x] = 205;
                         }
-                        else if (num5 >= 100)
+                        else if (kind >= 100)
                         {
                             // Chip kinds of 100 and above name a map event, numbered from kind -
                             // 100.
-                            data.MapEventData mapEventData = this.apdat_.mapEventData_[num5 - 100];
+                            data.MapEventData mapEventData = this.apdat_.mapEventData_[kind - 100];
                             if (mapEventData.type_ == 1 && mapEventData.state_ != 2)
                             {
-                                array[num7][num6] = 206;
+                                map[y][x] = 206;
                             }
                             else if (mapEventData.type_ == 4)
                             {
                                 if (mapEventData.state_ != 2)
                                 {
-                                    array[num7][num6] = 400;
+                                    map[y][x] = 400;
                                 }
                                 else
                                 {
-                                    array[num7][num6] = 401;
+                                    map[y][x] = 401;
                                 }
                             }
                         }
@@ -898,20 +898,20 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
                 }
             }
         }
-        // When num2 and num are still -1, which happens when no chip of kind 1 or 2 exists, this
+        // When goalY and goalX are still -1, which happens when no chip of kind 1 or 2 exists, this
         // index is out of range.
-        if (flag && stage.achieveRatio_ < 10000)
+        if (allSeen && stage.achieveRatio_ < 10000)
         {
-            array[num2][num] = 304;
+            map[goalY][goalX] = 304;
         }
         for (int k = 0; k < stage.fieldDropItems_.Size(); k++)
         {
-            game.DataPack dataPack = (game.DataPack)stage.fieldDropItems_.ElementAt(k);
-            int num8 = dataPack.opt_[1];
-            int num9 = dataPack.opt_[2];
-            if (stage.visibleMapChips_[num9][num8] > 0)
+            game.DataPack drop = (game.DataPack)stage.fieldDropItems_.ElementAt(k);
+            int dropX = drop.opt_[1];
+            int dropY = drop.opt_[2];
+            if (stage.visibleMapChips_[dropY][dropX] > 0)
             {
-                array[num9 + 1][num8 + 1] = 206;
+                map[dropY + 1][dropX + 1] = 206;
             }
         }
         for (int l = 0; l < this.apdat_.questList_.Size(); l++)
@@ -929,7 +929,7 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
                             {
                                 if (stage.visibleMapChips_[quest.rescueY_][quest.rescueX_] > 0)
                                 {
-                                    array[quest.rescueY_ + 1][quest.rescueX_ + 1] = 207;
+                                    map[quest.rescueY_ + 1][quest.rescueX_ + 1] = 207;
                                 }
                             }
                         }
@@ -937,7 +937,7 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
                 }
             }
         }
-        return array;
+        return map;
     }
 
 	private void MakeViewport(game.field.FieldUnit unit)
