@@ -14,38 +14,38 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 {
 	private void ShopProcess(bool free = false)
 	{
-		game.DataPack dataPack = (game.DataPack)this.aryList_[this.page_].ElementAt(this.select_);
+		game.DataPack goods = (game.DataPack)this.aryList_[this.page_].ElementAt(this.select_);
 		bririlin.unity.form.FormBase formBase = null;
 		this.switch1_ = true;
 		if (this.type_ == TYPE_PAWN_SHOP)
 		{
-			long num = 0L;
-			if (dataPack.type_ == 10)
+			long price = 0L;
+			if (goods.type_ == 10)
 			{
-				num = dataPack.GetItem().GetPurchasePrice();
+				price = goods.GetItem().GetPurchasePrice();
 			}
-			else if (dataPack.type_ == 0)
+			else if (goods.type_ == 0)
 			{
-				num = dataPack.GetParts().GetPurchasePrice();
+				price = goods.GetParts().GetPurchasePrice();
 			}
-			else if (dataPack.type_ == 2)
+			else if (goods.type_ == 2)
 			{
-				num = dataPack.GetPlane().GetPurchasePrice();
+				price = goods.GetPlane().GetPurchasePrice();
 			}
 			// Slot 3 of list5_ holds the event to fire on purchase; -1 means no event.
 			if (this.list5_[3] != -1)
 			{
-				this.apdat_.ExecEvent(this.list5_[3], dataPack.GetName() + "\t" + MyFormBase.YEN(num));
+				this.apdat_.ExecEvent(this.list5_[3], goods.GetName() + "\t" + MyFormBase.YEN(price));
 			}
-			this.ShopPurchaseGoods(dataPack);
+			this.ShopPurchaseGoods(goods);
 		}
 		else
 		{
 			if (this.list5_[3] != -1)
 			{
-				this.apdat_.ExecEvent(this.list5_[3], dataPack.GetName());
+				this.apdat_.ExecEvent(this.list5_[3], goods.GetName());
 			}
-			game.DataPack dataPack2 = this.ShopBuyGoods(dataPack, free);
+			this.ShopBuyGoods(goods, free);
 		}
 		// Buying can remove the entry from the list, so the cursor is clamped back into range. On
 		// an empty list ClampMax gives -1, and ClampMin then brings it back to 0.
