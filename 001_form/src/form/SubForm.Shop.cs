@@ -393,7 +393,7 @@ namespace form
         }
         public long GetPrice(DataPack goods)
         {
-            var num = 0L;
+            var price = 0L;
             // Type 10 or 1 is an item and type 2 or 5 an airplane. Type 0 or 4 is parts. The first
             // code of each pair carries an owned instance and the second only the master data. Any
             // other type prices at 0.
@@ -405,11 +405,11 @@ namespace form
                 // expects the instance-carrying type (10, 2 or 0).
                 if (type_ == TYPE_PAWN_SHOP)
                 {
-                    num = item.GetPurchasePrice();
+                    price = item.GetPurchasePrice();
                 }
                 else
                 {
-                    num = (item != null) ? item.GetPrice() : itemData.GetPrice();
+                    price = (item != null) ? item.GetPrice() : itemData.GetPrice();
                 }
             }
             else if (goods.type_ == 2 || goods.type_ == 5)
@@ -418,11 +418,11 @@ namespace form
                 AirplaneData planeData = goods.GetPlaneData(true);
                 if (type_ == TYPE_PAWN_SHOP)
                 {
-                    num = plane.GetPurchasePrice();
+                    price = plane.GetPurchasePrice();
                 }
                 else
                 {
-                    num = (plane != null) ? plane.GetPrice() : planeData.GetPrice();
+                    price = (plane != null) ? plane.GetPrice() : planeData.GetPrice();
                 }
             }
             else if (goods.type_ == 0 || goods.type_ == 4)
@@ -431,11 +431,11 @@ namespace form
                 PartsData partsData = goods.GetPartsData(true);
                 if (type_ == TYPE_PAWN_SHOP)
                 {
-                    num = parts.GetPurchasePrice();
+                    price = parts.GetPurchasePrice();
                 }
                 else
                 {
-                    num = ((parts != null) ? parts.GetPrice() : partsData.GetPrice());
+                    price = ((parts != null) ? parts.GetPrice() : partsData.GetPrice());
                 }
             }
             if (type_ == TYPE_TOWN_SHOP)
@@ -443,16 +443,16 @@ namespace form
                 // In the town shop, the town's rate for this sale slot (column 6, read as a
                 // percentage) scales the price. For example, 1000 at a rate of 80 becomes 800,
                 // before the rounding below.
-                num = num * this.town_.items_[goods.opt_[1]][6] / 100L;
+                price = price * this.town_.items_[goods.opt_[1]][6] / 100L;
             }
             // Prices are floored to a multiple of 50 after any town adjustment, for example 1234
             // becomes 1200 and anything under 50 becomes 0.
-            num = num / 50L * 50L;
-            return num;
+            price = price / 50L * 50L;
+            return price;
         }
         public void DataSort(Vector ary)
         {
-            var array = new long[ary.Size()];
+            var keys = new long[ary.Size()];
             for (var i = 0; i < ary.Size(); i++)
             {
                 var dataPack = (DataPack)ary.ElementAt(i);
@@ -460,74 +460,74 @@ namespace form
                 {
                     // Null, type -1 and type 7 entries get the lowest key, so they always float to
                     // the front.
-                    array[i] = -2147483648L;
+                    keys[i] = -2147483648L;
                 }
                 else
                 {
                     if (dataPack.type_ == 10 || dataPack.type_ == 1)
                     {
                         var itemData = dataPack.GetItemData(true);
-                        var num = itemData.GetValue(false);
-                        if (num == -1)
+                        var value = itemData.GetValue(false);
+                        if (value == -1)
                         {
-                            num = 20;
+                            value = 20;
                         }
                         // The sort key is ascending: airplanes sit at a base of 1e8, parts at 2e8
                         // and items at 3e8, so groups come out planes, parts, items. Within items,
                         // higher sort_ and value come first. For example, category 2, sort 3,
                         // value 5 gives 300000000 + 2000000 - 30000 - 50 = 301969950.
-                        array[i] = 300000000L + (long)(itemData.category_ * 1000000) - (long)(itemData.sort_ * 10000) - (long)(num * 10);
+                        keys[i] = 300000000L + (long)(itemData.category_ * 1000000) - (long)(itemData.sort_ * 10000) - (long)(value * 10);
                         if (itemData.new_)
                         {
                             // Subtracting 1e9 puts every entry flagged new ahead of every entry
                             // that isn't, whatever its group.
-                            array[i] -= 1000000000L;
+                            keys[i] -= 1000000000L;
                         }
                         if (dataPack.type_ == 10)
                         {
                             // Quality is added last, so it only breaks ties within the same
                             // category, sort and value.
-                            array[i] += (long)dataPack.GetItem().GetQuality();
+                            keys[i] += (long)dataPack.GetItem().GetQuality();
                         }
                     }
                     else if (dataPack.type_ == 0 || dataPack.type_ == 4)
                     {
                         var partsData = dataPack.GetPartsData(true);
-                        array[i] = 200000000L + (long)(partsData.category_ * 1000000) - partsData.GetPrice() / 100L;
+                        keys[i] = 200000000L + (long)(partsData.category_ * 1000000) - partsData.GetPrice() / 100L;
                         if (partsData.new_)
                         {
-                            array[i] -= 1000000000L;
+                            keys[i] -= 1000000000L;
                         }
                         if (dataPack.type_ == 0)
                         {
-                            array[i] += (long)dataPack.GetParts().quality_;
+                            keys[i] += (long)dataPack.GetParts().quality_;
                         }
                     }
                     else if (dataPack.type_ == 2 || dataPack.type_ == 5)
                     {
                         var planeData = dataPack.GetPlaneData(true);
-                        array[i] = 100000000L + (long)(planeData.type_ * 1000000) - planeData.GetPrice() / 100L;
+                        keys[i] = 100000000L + (long)(planeData.type_ * 1000000) - planeData.GetPrice() / 100L;
                         if (planeData.new_)
                         {
-                            array[i] -= 1000000000L;
+                            keys[i] -= 1000000000L;
                         }
                         if (dataPack.type_ == 2)
                         {
-                            array[i] += (long)dataPack.GetPlane().quality_;
+                            keys[i] += (long)dataPack.GetPlane().quality_;
                         }
                     }
                 }
             }
             // This is a bubble sort that swaps only on a strict greater-than, so equal keys keep
-            // their input order. The key array and the vector are swapped in step, which keeps
+            // their input order. The keys and the vector are swapped in step, which keeps
             // each key paired with its entry.
-            for (var j = 0; j < array.Length - 1; j++)
+            for (var j = 0; j < keys.Length - 1; j++)
             {
-                for (var k = array.Length - 1; k > j; k--)
+                for (var k = keys.Length - 1; k > j; k--)
                 {
-                    if (array[k - 1] > array[k])
+                    if (keys[k - 1] > keys[k])
                     {
-                        Util.ArrayChange(array, k - 1, k);
+                        Util.ArrayChange(keys, k - 1, k);
                         Util.ArrayChange(ary, k - 1, k);
                     }
                 }
@@ -545,29 +545,29 @@ namespace form
             {
                 this.ary1_ = new Vector();
             }
-            var num = 0;
+            var rowOffset = 0;
             // Piece positions get ±3 px of jitter.
-            var num2 = 4;
-            var num3 = -6;
+            var spacing = 4;
+            var rowStep = -6;
             var i = -14;
             while (i >= -150)
             {
-                var num4 = 10;
-                while (num4 < this.view_.GetGameWidth())
+                var x = 10;
+                while (x < this.view_.GetGameWidth())
                 {
-                    var value = num4 + num + Util.Random(6) - 3;
-                    var value2 = i + Util.Random(6) - 3;
+                    var pieceX = x + rowOffset + Util.Random(6) - 3;
+                    var pieceY = i + Util.Random(6) - 3;
                     this.ary1_.AddElement(new int[]{
-                        value,
-                        value2,
+                        pieceX,
+                        pieceY,
                         Util.Random(9),
                         Util.Random(20)
                     });
-                    num4 += num2;
+                    x += spacing;
                 }
-                num = (num + 8) % 20;
-                num2 += 3;
-                i += num3;
+                rowOffset = (rowOffset + 8) % 20;
+                spacing += 3;
+                i += rowStep;
             }
         }
         /// <summary>
@@ -583,30 +583,30 @@ namespace form
             {
                 for (var i = this.ary1_.Size() - 1; i >= 0; i--)
                 {
-                    var array = (int[])this.ary1_.ElementAt(i);
-                    array[1] += 1 + Util.Random(2);
-                    if (array[3] % 30 < 4 || 26 < array[3] % 30)
+                    var piece = (int[])this.ary1_.ElementAt(i);
+                    piece[1] += 1 + Util.Random(2);
+                    if (piece[3] % 30 < 4 || 26 < piece[3] % 30)
                     {
-                        array[1]--;
+                        piece[1]--;
                     }
-                    array[3] = (array[3] + (1 + Util.Random(5))) % 60;
-                    if (array[3] < 30)
+                    piece[3] = (piece[3] + (1 + Util.Random(5))) % 60;
+                    if (piece[3] < 30)
                     {
-                        array[2] = array[2] / 2 * 2;
+                        piece[2] = piece[2] / 2 * 2;
                     }
-                    if (array[3] >= 30)
+                    if (piece[3] >= 30)
                     {
-                        array[2] = array[2] / 2 * 2 + 1;
+                        piece[2] = piece[2] / 2 * 2 + 1;
                     }
-                    if (10 < array[3] && array[3] < 20)
+                    if (10 < piece[3] && piece[3] < 20)
                     {
-                        array[0]++;
+                        piece[0]++;
                     }
-                    if (30 < array[3] && array[3] < 50)
+                    if (30 < piece[3] && piece[3] < 50)
                     {
-                        array[0]--;
+                        piece[0]--;
                     }
-                    if (array[1] > TYPE_DYMMY)
+                    if (piece[1] > TYPE_DYMMY)
                     {
                         this.ary1_.RemoveElementAt(i);
                     }
@@ -632,30 +632,30 @@ namespace form
         private int DrawMiniMap(Graphics g, int x, int y, int width, int height, int ofsX, int ofsY, StageData stage, int[][] map)
         {
             // Each map cell is 7 px wide and 6 px tall at 100% scale.
-            var num = 7;
-            var num2 = 6;
-            var num3 = stage.GetLandform();
-            var x2 = x;
-            var y2 = y;
+            var cellWidth = 7;
+            var cellHeight = 6;
+            var landform = stage.GetLandform();
+            var boxX = x;
+            var boxY = y;
             var hasLarge = false;
             Matrix matrix = null;
-            var num4 = 100;
+            var scale = 100;
             if (stage.IsChallenge())
             {
                 // Challenge stages shrink the map to fit the box as a percentage. For example, 20
                 // columns is 140 px, and in a 100 px width that gives 71%. Scales of 95 or more
                 // snap to 100 to avoid a barely scaled map.
-                var num5 = map.Length * num2 + ofsY;
-                var num6 = map[0].Length * num + ofsX;
-                num4 = AppData.ClampMax(height * 100 / num5, num4);
-                num4 = AppData.ClampMax(width * 100 / num6, num4);
-                if (num4 >= 95)
+                var mapHeight = map.Length * cellHeight + ofsY;
+                var mapWidth = map[0].Length * cellWidth + ofsX;
+                scale = AppData.ClampMax(height * 100 / mapHeight, scale);
+                scale = AppData.ClampMax(width * 100 / mapWidth, scale);
+                if (scale >= 95)
                 {
-                    num4 = 100;
+                    scale = 100;
                 }
-                hasLarge = (num4 < 100);
-                ofsX = width / 2 - map[0].Length * num * num4 / 100 / 2 + ofsX * num4 / 100;
-                ofsY = height / 2 - map.Length * num2 * num4 / 100 / 2 + ofsY * num4 / 100;
+                hasLarge = (scale < 100);
+                ofsX = width / 2 - map[0].Length * cellWidth * scale / 100 / 2 + ofsX * scale / 100;
+                ofsY = height / 2 - map.Length * cellHeight * scale / 100 / 2 + ofsY * scale / 100;
                 // When scaled, the offset moves into a translation matrix and x, y and the offsets
                 // become 0, so all later positions are relative to that matrix.
                 if (hasLarge)
@@ -666,19 +666,19 @@ namespace form
                 }
             }
             // These are the visible column and row counts, clamped to the map size.
-            var visibleRight = AppData.ClampMax(((width - ofsX) * 100 / num4 + num - 1) / num, map[0].Length);
-            var visibleBottom = AppData.ClampMax(((height - ofsY) * 100 / num4 + num2 - 1) / num2, map.Length);
-            var startX = AppData.ClampMin(((width - ofsX) * 100 / num4 + num - 1) / num, visibleRight);
-            var startY = AppData.ClampMin(((height - ofsY) * 100 / num4 + num2 - 1) / num2, visibleBottom);
-            var num7 = x + ofsX - (startX - visibleRight) / 2 * num;
-            var num8 = y + ofsY - (startY - visibleBottom) / 2 * num2;
-            if (num7 < 0)
+            var visibleRight = AppData.ClampMax(((width - ofsX) * 100 / scale + cellWidth - 1) / cellWidth, map[0].Length);
+            var visibleBottom = AppData.ClampMax(((height - ofsY) * 100 / scale + cellHeight - 1) / cellHeight, map.Length);
+            var startX = AppData.ClampMin(((width - ofsX) * 100 / scale + cellWidth - 1) / cellWidth, visibleRight);
+            var startY = AppData.ClampMin(((height - ofsY) * 100 / scale + cellHeight - 1) / cellHeight, visibleBottom);
+            var tileLeft = x + ofsX - (startX - visibleRight) / 2 * cellWidth;
+            var tileTop = y + ofsY - (startY - visibleBottom) / 2 * cellHeight;
+            if (tileLeft < 0)
             {
-                startX += (-num7 + num - 1) / num * num;
+                startX += (-tileLeft + cellWidth - 1) / cellWidth * cellWidth;
             }
-            if (num8 < 0)
+            if (tileTop < 0)
             {
-                startY += (-num8 + num2 - 1) / num2 * num2;
+                startY += (-tileTop + cellHeight - 1) / cellHeight * cellHeight;
             }
             var visibleLeft = (startX - visibleRight) / 2;
             var visibleTop = (startY - visibleBottom) / 2;
@@ -702,7 +702,7 @@ namespace form
             if (stage.IsChallenge())
             {
                 g.SetColor(0, 0, 0);
-                g.FillRect(x2, y2, width, height);
+                g.FillRect(boxX, boxY, width, height);
             }
             if (hasLarge)
             {
@@ -714,33 +714,33 @@ namespace form
             {
                 for (var l = 0; l < startX; l++)
                 {
-                    var x3 = num7 + l * num;
-                    var y3 = num8 + k * num2;
-                    var num9 = 100;
+                    var tileX = tileLeft + l * cellWidth;
+                    var tileY = tileTop + k * cellHeight;
+                    var reveal = 100;
                     if (stage.IsChallenge() && mode_ == 1)
                     {
-                        num9 = this.qlist1_[k][l];
+                        reveal = this.qlist1_[k][l];
                     }
-                    if (num9 >= 0)
+                    if (reveal >= 0)
                     {
                         if (hasLarge)
                         {
-                            g.PushMatrix(Matrix.Translate(x3, y3));
-                            x3 = (y3 = 0);
+                            g.PushMatrix(Matrix.Translate(tileX, tileY));
+                            tileX = (tileY = 0);
                         }
-                        if (num9 < 100)
+                        if (reveal < 100)
                         {
-                            var num10 = Graph.Easing(0f, 1f, 100f, num9, 80f);
-                            var num11 = Graph.Easing(180f, 360f, 100f, num9, 80f);
-                            var matrix2 = Matrix.Scale(num10, num10, 3.5f, 3f);
-                            matrix2.PostRotate(num11, 3.5f, 3f);
-                            g.PushMatrix(matrix2);
-                            apdat_.resGame_.DrawSeb(g, x3, y3, 65, num3);
+                            var zoom = Graph.Easing(0f, 1f, 100f, reveal, 80f);
+                            var angle = Graph.Easing(180f, 360f, 100f, reveal, 80f);
+                            var tileMatrix = Matrix.Scale(zoom, zoom, 3.5f, 3f);
+                            tileMatrix.PostRotate(angle, 3.5f, 3f);
+                            g.PushMatrix(tileMatrix);
+                            apdat_.resGame_.DrawSeb(g, tileX, tileY, 65, landform);
                             g.PopMatrix();
                         }
                         else
                         {
-                            apdat_.resGame_.DrawSeb(g, x3, y3, 65, num3);
+                            apdat_.resGame_.DrawSeb(g, tileX, tileY, 65, landform);
                         }
                         if (hasLarge)
                         {
@@ -761,46 +761,46 @@ namespace form
                 {
                     g.PushMatrix(matrix);
                 }
-                for (var num12 = 0; num12 < visibleRight; num12++)
+                for (var col = 0; col < visibleRight; col++)
                 {
-                    for (var num13 = 0; num13 < visibleBottom; num13++)
+                    for (var row = 0; row < visibleBottom; row++)
                     {
-                        var num14 = x + ofsX + num12 * num;
-                        var num15 = y + ofsY + num13 * num2;
-                        var num16 = 100;
+                        var cellX = x + ofsX + col * cellWidth;
+                        var cellY = y + ofsY + row * cellHeight;
+                        var reveal = 100;
                         if (stage.IsChallenge() && mode_ == 1)
                         {
-                            num16 = this.qlist1_[visibleTop + num13][visibleLeft + num12];
+                            reveal = this.qlist1_[visibleTop + row][visibleLeft + col];
                         }
-                        if (num16 >= 0)
+                        if (reveal >= 0)
                         {
                             if (hasLarge)
                             {
-                                g.PushMatrix(Matrix.Translate(num14, num15));
-                                num14 = (num15 = 0);
+                                g.PushMatrix(Matrix.Translate(cellX, cellY));
+                                cellX = (cellY = 0);
                             }
-                            Matrix matrix3 = null;
-                            if (num16 < 100)
+                            Matrix cellMatrix = null;
+                            if (reveal < 100)
                             {
-                                var num17 = Graph.Easing(0f, 1f, 100f, num16, 80f);
-                                var num18 = Graph.Easing(180f, 360f, 100f, num16, 80f);
-                                matrix3 = Matrix.Scale(num17, num17, 3.5f, 3f);
-                                matrix3.PostRotate(num18, 3.5f, 3f);
+                                var zoom = Graph.Easing(0f, 1f, 100f, reveal, 80f);
+                                var angle = Graph.Easing(180f, 360f, 100f, reveal, 80f);
+                                cellMatrix = Matrix.Scale(zoom, zoom, 3.5f, 3f);
+                                cellMatrix.PostRotate(angle, 3.5f, 3f);
                             }
-                            var value = map[num13][num12];
+                            var value = map[row][col];
                             // A cell with a value of 100 to 299 is shown as reached when the stage
                             // has progress and its chip is visible. Unreached markers are drawn 1
                             // px lower.
-                            var flag = 100 <= value && value < 300 && stage.achieveRatio_ > 0 && stage.visibleMapChips_[num13 - 1][num12 - 1] != 0;
-                            if (matrix3 != null)
+                            var reached = 100 <= value && value < 300 && stage.achieveRatio_ > 0 && stage.visibleMapChips_[row - 1][col - 1] != 0;
+                            if (cellMatrix != null)
                             {
-                                g.PushMatrix(matrix3);
+                                g.PushMatrix(cellMatrix);
                             }
                             if (n == 0 && value >= 100)
                             {
                                 if (value < 300)
                                 {
-                                    apdat_.resGame_.DrawSeb(g, num14, num15, 64, flag ? 0 : 1);
+                                    apdat_.resGame_.DrawSeb(g, cellX, cellY, 64, reached ? 0 : 1);
                                 }
                                 else
                                 {
@@ -808,27 +808,27 @@ namespace form
                                     // Values 300 to 399 draw nothing.
                                     if (value >= 400)
                                     {
-                                        apdat_.resGame_.DrawSeb(g, num14, num15, 83, value - 400);
+                                        apdat_.resGame_.DrawSeb(g, cellX, cellY, 83, value - 400);
                                     }
                                 }
                             }
                             if (n == 1 && TYPE_TRIAL_LIST <= value && value < 300)
                             {
-                                if (!flag)
+                                if (!reached)
                                 {
-                                    num15++;
+                                    cellY++;
                                 }
-                                var num19 = value % 100;
-                                if (num19 == 7)
+                                var marker = value % 100;
+                                if (marker == 7)
                                 {
-                                    apdat_.resGame_.DrawSeb(g, num14, num15 + 1, 79, loopCounter_ / 5 % 3);
+                                    apdat_.resGame_.DrawSeb(g, cellX, cellY + 1, 79, loopCounter_ / 5 % 3);
                                 }
                                 else
                                 {
-                                    apdat_.resGame_.DrawSeb(g, num14, num15, 68, value % 100);
+                                    apdat_.resGame_.DrawSeb(g, cellX, cellY, 68, value % 100);
                                 }
                             }
-                            if (matrix3 != null)
+                            if (cellMatrix != null)
                             {
                                 g.PopMatrix();
                             }
@@ -850,18 +850,18 @@ namespace form
             {
                 var idx = this.list3_[page_];
                 var c = this.clist2_[page_][idx];
-                var x4 = x + ofsX + c[1] * num;
-                var y4 = y + ofsY + c[2] * num2;
+                var ringX = x + ofsX + c[1] * cellWidth;
+                var ringY = y + ofsY + c[2] * cellHeight;
                 if (hasLarge)
                 {
                     g.PushMatrix(matrix);
-                    g.PushMatrix(Matrix.Translate((float)x4, (float)y4));
-                    x4 = (y4 = 0);
+                    g.PushMatrix(Matrix.Translate((float)ringX, (float)ringY));
+                    ringX = (ringY = 0);
                 }
-                var a = Graph.Easing(6, -2, 10, this.frame3_ % 15, 0);
-                var num20 = Graph.Easing(255, 0, 10, this.frame3_ % 15, -80);
-                g.SetColor(255, 255, 0, num20);
-                g.DrawArc((float)x4 + 6f - a, (float)y4 + 3f - a, 8f + a * 2f, 8f + a * 2f, 0f, 360f, 2f);
+                var growth = Graph.Easing(6, -2, 10, this.frame3_ % 15, 0);
+                var alpha = Graph.Easing(255, 0, 10, this.frame3_ % 15, -80);
+                g.SetColor(255, 255, 0, alpha);
+                g.DrawArc((float)ringX + 6f - growth, (float)ringY + 3f - growth, 8f + growth * 2f, 8f + growth * 2f, 0f, 360f, 2f);
                 if (hasLarge)
                 {
                     g.PopMatrix();
@@ -869,7 +869,7 @@ namespace form
                 }
             }
             // Returns the scale percentage that was used, which is 100 when nothing was shrunk.
-            return num4;
+            return scale;
         }
         private int[] MakePrizeObject(int type, int id, int x, int y, int h, int dir)
         {
@@ -1086,8 +1086,8 @@ namespace form
             }
             if (type == 0)
             {
-                sbyte[] array = BitUtil.Split(BitUtil.Split(v)[1]);
-                var battleTarget = this.battleTargets_[(int)array[1]][(int)array[0]];
+                sbyte[] cell = BitUtil.Split(BitUtil.Split(v)[1]);
+                var battleTarget = this.battleTargets_[(int)cell[1]][(int)cell[0]];
                 var effect = gameView.AddEffect(5, 0, 0, -1, null);
                 effect.arg_ = new object[]
                 {
