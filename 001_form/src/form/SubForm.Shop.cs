@@ -606,7 +606,7 @@ namespace form
                     {
                         piece[0]--;
                     }
-                    if (piece[1] > TYPE_DYMMY)
+                    if (piece[1] > 152)
                     {
                         this.ary1_.RemoveElementAt(i);
                     }
@@ -812,7 +812,7 @@ namespace form
                                     }
                                 }
                             }
-                            if (n == 1 && TYPE_TRIAL_LIST <= value && value < 300)
+                            if (n == 1 && 200 <= value && value < 300)
                             {
                                 if (!reached)
                                 {
@@ -911,8 +911,8 @@ namespace form
                 // Each weight eases down as that bonus has been granted more often, so repeats
                 // become rarer. The point weight is 0 while the save value at slot 19 is 0 or
                 // less.
-                rewardWeights[0] = Graph.Easing(50, 1, 2, (int)apdat_.save_.ints[TYPE_SWEEP_ITEM], 0);
-                rewardWeights[1] = Graph.Easing(100, 0, 4, (int)apdat_.save_.ints[TYPE_CHOOSE_PARTS_SE], 0);
+                rewardWeights[0] = Graph.Easing(50, 1, 2, (int)apdat_.save_.ints[105], 0);
+                rewardWeights[1] = Graph.Easing(100, 0, 4, (int)apdat_.save_.ints[106], 0);
                 if ((long)apdat_.save_.lngs[19] <= 0L)
                 {
                     rewardWeights[1] = 0;
@@ -929,7 +929,7 @@ namespace form
                     // floored to a multiple of 50, with a minimum of 100.
                     var price = AppData.ClampMin(AppData.ClampMin(apdat_.RandomChoiceMoney() / div / 50L * 50L, 50L), 100L);
                     bonusPack = new DataPack(apdat_.itemData_[0]).SetOption((int)price);
-                    apdat_.save_.ints[TYPE_SWEEP_ITEM]++;
+                    apdat_.save_.ints[105]++;
                 }
                 else if (rewardType == 1)
                 {
@@ -941,7 +941,7 @@ namespace form
                     // Points are divided by 4, or by 2 for a friend's team, with a minimum of 1.
                     var price = AppData.ClampMin(apdat_.RandomChoicePoint() / div, 1);
                     bonusPack = new DataPack(apdat_.itemData_[10]).SetOption(price);
-                    apdat_.save_.ints[TYPE_CHOOSE_PARTS_SE]++;
+                    apdat_.save_.ints[106]++;
                 }
             }
             var subForm = new SubForm(TYPE_ESTIMATE_BONUS);
