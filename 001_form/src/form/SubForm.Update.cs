@@ -75,7 +75,7 @@ namespace form {
             }
             // While a request is running, this soft label cancels it. An exception from Interrupt
             // is ignored because the request may already have ended.
-            if (this.thState_ == 1 && this.apdat_.IsPushSoftLabel(SubForm.TYPE_DYMMY2)) {
+            if (this.thState_ == 1 && this.apdat_.IsPushSoftLabel(48)) {
                 try {
                     Http.Interrupt();
                 }
@@ -136,16 +136,16 @@ namespace form {
                                 this.apdat_.SubStamina(staminaCost);
                             }
                             // Resets the per-sortie save counters before the new sortie starts.
-                            this.apdat_.save_.ints[SubForm.TYPE_BELL_EXEC] = 0;
-                            this.apdat_.save_.ints[SubForm.TYPE_NEW_AIRPLANE] = 0;
-                            this.apdat_.save_.ints[SubForm.TYPE_CHARA_COMMAND_MENU] = 0;
+                            this.apdat_.save_.ints[133] = 0;
+                            this.apdat_.save_.ints[134] = 0;
+                            this.apdat_.save_.ints[143] = 0;
                             long departCost = 0L;
                             // Money and lunch costs apply only when the inventory screen was used
                             // for this sortie.
                             if (this.enableInventory_) {
                                 // Records the chosen lunch, or -1 for none, so the sortie knows
                                 // it.
-                                this.apdat_.save_.ints[SubForm.TYPE_REINFORCE_CONFIRM] = this.itemData_ == null ? -1 : this.itemData_.id_;
+                                this.apdat_.save_.ints[63] = this.itemData_ == null ? -1 : this.itemData_.id_;
                                 departCost = this.stage_ == null ? 0L : this.stage_.GetDepartCost();
                                 if (this.itemData_ != null) {
                                     // value3_ 0 means the lunch is paid for with money. Any other
@@ -200,30 +200,30 @@ namespace form {
                             // Challenge departures use up a ticket, clamped at 0. At 0 the waiting
                             // flag is set and the time is stamped so the ticket can refill.
                             if (this.area_ != null && this.area_.IsChallenge()) {
-                                this.apdat_.save_.ints[SubForm.TYPE_CARD_REPAINT] = 0;
-                                this.apdat_.save_.ints[SubForm.TYPE_PARTS_LIST] = global::main.AppData.ClampMin((int)this.apdat_.save_.ints[SubForm.TYPE_PARTS_LIST] - 1, 0);
-                                if ((int)this.apdat_.save_.ints[SubForm.TYPE_PARTS_LIST] <= 0) {
-                                    this.apdat_.save_.ints[SubForm.TYPE_NEW_LUNCH] = 1;
+                                this.apdat_.save_.ints[121] = 0;
+                                this.apdat_.save_.ints[global::main.AppData.SAVEI_CHALLENGE_TICKET] = global::main.AppData.ClampMin((int)this.apdat_.save_.ints[global::main.AppData.SAVEI_CHALLENGE_TICKET] - 1, 0);
+                                if ((int)this.apdat_.save_.ints[global::main.AppData.SAVEI_CHALLENGE_TICKET] <= 0) {
+                                    this.apdat_.save_.ints[global::main.AppData.SAVEI_CHALLENGE_CLOSE] = 1;
                                     this.apdat_.save_.lngs[36] = global::main.AppData.GetTimeMillis();
                                 }
                             }
                             // Only plain stage departures (no quest) record the area and stage ids
                             // for the sortie.
                             if (this.quest_ == null && this.stage_ != null) {
-                                this.apdat_.save_.ints[SubForm.TYPE_RATING_UP] = this.stage_.GetArea().id_;
-                                this.apdat_.save_.ints[SubForm.TYPE_ACQUIRE_DECORATION] = this.stage_.id_;
+                                this.apdat_.save_.ints[129] = this.stage_.GetArea().id_;
+                                this.apdat_.save_.ints[130] = this.stage_.id_;
                                 if (this.area_.IsChallenge()) {
-                                    this.apdat_.save_.ints[SubForm.TYPE_BELL_FIELD] = this.apdat_.save_.ints[SubForm.TYPE_ADV_SPECIAL_BONUS];
+                                    this.apdat_.save_.ints[131] = this.apdat_.save_.ints[123];
                                 }
                             }
-                            this.apdat_.save_.ints[SubForm.TYPE_PUPIL_DELETE_LIST] = 0;
+                            this.apdat_.save_.ints[137] = 0;
                             if (this.area_ != null && this.area_.IsGuellira()) {
                                 global::main.Counter.CountUp(global::main.Counter.Type.Guerrilla, 1, this.area_);
                             }
                             // Saves this sortie's stamina and money costs, then auto-saves.
                             // Departure spending is on disk before the runway form takes over.
-                            this.apdat_.save_.ints[SubForm.TYPE_PLANE_SORT_MENU] = staminaCost;
-                            this.apdat_.save_.ints[SubForm.TYPE_SALEPLANE_LIST] = (int) departCost;
+                            this.apdat_.save_.ints[144] = staminaCost;
+                            this.apdat_.save_.ints[145] = (int) departCost;
                             this.apdat_.AutoSave();
                             this.apdat_.UpdateAirplaneResource();
                             // Only team members that exist are passed to the image update; missing
@@ -285,9 +285,9 @@ namespace form {
                             // Mode 3 writes the entered text and two list values into the save,
                             // runs the event, saves, then closes.
                             this.apdat_.save_.strs[0] = this.text_;
-                            this.apdat_.save_.ints[SubForm.TYPE_SKILL_SELECT] = this.list1_[0];
-                            this.apdat_.save_.ints[SubForm.TYPE_SKILL_CHARA] = this.list1_[1];
-                            this.apdat_.ExecEvent(SubForm.TYPE_JOB_TEST);
+                            this.apdat_.save_.ints[51] = this.list1_[0];
+                            this.apdat_.save_.ints[52] = this.list1_[1];
+                            this.apdat_.ExecEvent(212);
                             this.apdat_.AutoSave();
                             return base.Pop();
                         }
@@ -295,7 +295,7 @@ namespace form {
                             // Mode 4 marks a recruit run as started and charges the mercenary fee
                             // before saving and closing.
                             this.apdat_.recruitRun_ = true;
-                            this.apdat_.ExecEvent(SubForm.TYPE_METHODLOAD);
+                            this.apdat_.ExecEvent(213);
                             int mercenaryRequireCost = this.GetMercenaryRequireCost();
                             this.apdat_.SubMoney(mercenaryRequireCost);
                             this.apdat_.AutoSave();
@@ -321,8 +321,8 @@ namespace form {
                                 base.Push(employForm);
                                 // The first signing also runs a one-off event with the character's
                                 // name.
-                                if (!this.apdat_.CheckAlreadyEvent(SubForm.TYPE_BILLING_ERR)) {
-                                    this.apdat_.ExecEvent(SubForm.TYPE_BILLING_ERR, chara.name_);
+                                if (!this.apdat_.CheckAlreadyEvent(172)) {
+                                    this.apdat_.ExecEvent(172, chara.name_);
                                 }
                                 if (chara.belongTeamId_ != -1L) {
                                     this.apdat_.AddMercenaryLog((int)chara.belongTeamId_, chara.belongNumber_, chara.belongCharaId_);
@@ -395,7 +395,7 @@ namespace form {
                         }
                         else if (this.thMode_ == 14) {
                             this.apdat_.challengeStage_ = this.stage_.id_;
-                            this.apdat_.challengeStart_ = (int)this.apdat_.save_.ints[SubForm.TYPE_ADV_SPECIAL_BONUS];
+                            this.apdat_.challengeStart_ = (int)this.apdat_.save_.ints[123];
                             this.apdat_.challengeLunch_ = ((this.itemData_ == null) ? -1 : this.itemData_.id_);
                             this.apdat_.challengeLunchTicket_ = (this.value3_ == 1);
                             this.apdat_.challengeItems_ = new int[this.adventureInventory_.Length];
@@ -437,8 +437,8 @@ namespace form {
                             this.ScrollUpdate(this.lobbyList_.Length, 7);
                         }
                         else if (this.thMode_ == 16) {
-                            this.apdat_.save_.ints[SubForm.TYPE_CARD_REPAINT] = 1;
-                            this.apdat_.save_.ints[SubForm.TYPE_TOWN_GROWTH] = -1;
+                            this.apdat_.save_.ints[121] = 1;
+                            this.apdat_.save_.ints[122] = -1;
                             this.lobbyCoop_ = null;
                             this.lobbyCoopFrame_ = 0;
                             this.focus_ = 0;
@@ -447,8 +447,8 @@ namespace form {
                             this.lobbyCoopUpdateTime_ = global::main.AppData.GetTimeMillis();
                         }
                         else if (this.thMode_ == 17) {
-                            this.apdat_.save_.ints[SubForm.TYPE_CARD_REPAINT] = 0;
-                            this.apdat_.save_.ints[SubForm.TYPE_TOWN_GROWTH] = -1;
+                            this.apdat_.save_.ints[121] = 0;
+                            this.apdat_.save_.ints[122] = -1;
                             this.lobbyCoop_ = null;
                             this.lobbyCoopFrame_ = 0;
                             this.apdat_.AutoSave();
@@ -456,14 +456,14 @@ namespace form {
                         }
                         else if (this.thMode_ == 18 || this.thMode_ == 19) {
                             if (this.thResult_ == null) {
-                                this.apdat_.save_.ints[SubForm.TYPE_TOWN_GROWTH] = -1;
+                                this.apdat_.save_.ints[122] = -1;
                                 this.lobbyCoop_ = null;
                                 this.lobbyCoopFrame_ = 0;
                             }
                             else {
                                 game.LobbyPlayer previousCoop = this.lobbyCoop_;
                                 this.lobbyCoop_ = new game.LobbyPlayer((bririlin.unity.system.GameDataRecord)this.thResult_);
-                                this.apdat_.save_.ints[SubForm.TYPE_TOWN_GROWTH] = this.lobbyCoop_.friendId_;
+                                this.apdat_.save_.ints[122] = this.lobbyCoop_.friendId_;
                                 if (previousCoop == null && this.lobbyCoop_ != null) {
                                     this.lobbyCoopFrame_ = 0;
                                 }
@@ -577,8 +577,8 @@ namespace form {
                             }
                             return true;
                         }
-                        // Error code TYPE_ARENA_EXPLAIN for mode 22 shows the server's own text.
-                        if (this.thMode_ == 22 && Http.PopErrorCode() == SubForm.TYPE_ARENA_EXPLAIN) {
+                        // Error code 210 for mode 22 shows the server's own text.
+                        if (this.thMode_ == 22 && Http.PopErrorCode() == 210) {
                             return base.Push(MakeDialog(Http.PopErrorText()));
                         }
                         if (this.thMode_ == 20 && this.type_ != SubForm.TYPE_MEDAL_SHOP && this.type_ != SubForm.TYPE_MEDAL_SHOP2) {
@@ -659,10 +659,10 @@ namespace form {
                             // Others multiply the current cost, again at least 1.
                             if (staminaItem.category_ == 9 && staminaItem.medalshopRaiseBuyNum_ != -1 && staminaItem.medalshopRaiseBuyNum_ <= staminaItem.buyContinues_) {
                                 if (staminaItem.medalshopRaisePermanence_) {
-                                    staminaItem.medalCost_ += global::main.AppData.ClampMin(staminaItem.medalshopBaseCost_ * 50 * staminaItem.medalshopRaiseRevise_ / SubForm.TYPE_PAWN_SHOP / SubForm.TYPE_PAWN_SHOP, 1);
+                                    staminaItem.medalCost_ += global::main.AppData.ClampMin(staminaItem.medalshopBaseCost_ * 50 * staminaItem.medalshopRaiseRevise_ / 100 / 100, 1);
                                 }
                                 else {
-                                    staminaItem.medalCost_ = global::main.AppData.ClampMin(staminaItem.medalCost_ * SubForm.TYPE_TRIAL_LIST * staminaItem.medalshopRaiseRevise_ / SubForm.TYPE_PAWN_SHOP / SubForm.TYPE_PAWN_SHOP, 1);
+                                    staminaItem.medalCost_ = global::main.AppData.ClampMin(staminaItem.medalCost_ * 200 * staminaItem.medalshopRaiseRevise_ / 100 / 100, 1);
                                 }
                             }
                             staminaItem.RaisePrice();
@@ -685,7 +685,7 @@ namespace form {
                 else if (this.canvas_.CheckKeyRepeat(65536)) {
                     this.select_ = (this.select_ - 1 + this.selectButtons_.Length) % this.selectButtons_.Length;
                 }
-                else if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(SubForm.TYPE_ADVENTURE_RESULT))) {
+                else if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
                     // Stamina option 1 checks fullness and medal balance before asking. Short
                     // conditions close this dialog and open a message in its place.
                     if (this.type_ == SubForm.TYPE_DIALOG_STAMINA && this.select_ == 1) {
@@ -731,11 +731,11 @@ namespace form {
                         return this.apdat_.RemoveAllMenuForms();
                     }
                 }
-                int menuOffsetX = SubForm.TYPE_BELONGINGS;
-                // Flag TYPE_PUPIL_SELECT_LIST expires 115200000 ms (32 hours) after the time saved
+                int menuOffsetX = 81;
+                // Flag 136 expires 115200000 ms (32 hours) after the time saved
                 // in lngs[27].
-                if ((int)this.apdat_.save_.ints[SubForm.TYPE_PUPIL_SELECT_LIST] == 1 && global::main.AppData.GetTimeMillis() - (long)this.apdat_.save_.lngs[27] >= 115200000L) {
-                    this.apdat_.save_.ints[SubForm.TYPE_PUPIL_SELECT_LIST] = 0;
+                if ((int)this.apdat_.save_.ints[136] == 1 && global::main.AppData.GetTimeMillis() - (long)this.apdat_.save_.lngs[27] >= 115200000L) {
+                    this.apdat_.save_.ints[136] = 0;
                 }
                 // FrameMenu returns {command, option} once an entry is chosen, otherwise null.
                 int[] menu = this.FrameMenu();
@@ -750,7 +750,7 @@ namespace form {
                     else if (command == 14) {
                         // The hangar list needs at least one plane, unless the floor-edit flag is
                         // set; otherwise an explanation event runs.
-                        if (this.apdat_.airplanes_.Size() == 0 && (int)this.apdat_.save_.ints[SubForm.TYPE_FLOOR_EDIT] == 0) {
+                        if (this.apdat_.airplanes_.Size() == 0 && (int)this.apdat_.save_.ints[101] == 0) {
                             this.apdat_.ExecEvent(391);
                             return true;
                         }
@@ -762,7 +762,7 @@ namespace form {
                     else if (command == 11) {
                         // Returns false, not true, when there are no planes.
                         if (this.apdat_.airplanes_.Size() == 0) {
-                            this.apdat_.ExecEvent(SubForm.TYPE_DEBUG_TIMEADVANCE);
+                            this.apdat_.ExecEvent(138);
                             return false;
                         }
                         SubForm planeForm = new SubForm(26);
@@ -783,7 +783,7 @@ namespace form {
                 }
                 // Talking to the guest is blocked for guest 19 while the pupil-select flag is on.
                 if (this.canvas_.CheckKeyPulse(33554432)) {
-                    if (this.select2_ == 19 && (int)this.apdat_.save_.ints[SubForm.TYPE_PUPIL_SELECT_LIST] == 1) {
+                    if (this.select2_ == 19 && (int)this.apdat_.save_.ints[136] == 1) {
                         this.apdat_.ExecEvent(550, this.apdat_.characters_[this.select2_].name_);
                         return true;
                     }
@@ -1039,7 +1039,7 @@ namespace form {
                     }
                     return true;
                 }
-                else if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(SubForm.TYPE_ADVENTURE_RESULT))) {
+                else if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
                     if (this.textLay_.IsEnd()) {
                         this.textIdx_++;
                         if (this.textIdx_ < this.textAry_.Length) {
@@ -1092,13 +1092,13 @@ namespace form {
             }
             else if (this.type_ == TYPE_EVENT) {
                 // Debug key jumps the opening animation to its last frame.
-                if (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(SubForm.TYPE_ADVENTURE_RESULT)) {
+                if (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)) {
                     this.frame_ = 17;
                 }
                 // Input is taken only after frame 17, once the opening animation has played.
                 if (this.frame_ >= 17) {
                     this.apdat_.resCom_.seb[42].Frame();
-                    if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(SubForm.TYPE_ADVENTURE_RESULT))) {
+                    if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
                         this.page_++;
                         if (this.page_ < this.eventIds_.Length) {
                             try {
@@ -1257,15 +1257,15 @@ namespace form {
                     if (this.canvas_.CheckKeyRepeat(262144)) {
                         this.page_ = (this.page_ + 1 + this.pagesNum_) % this.pagesNum_;
                     }
-                    if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(SubForm.TYPE_ADVENTURE_RESULT))) {
+                    if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
                         this.page_++;
                         if (this.page_ >= this.pagesNum_) {
-                            this.apdat_.save_.ints[SubForm.TYPE_PAINT_COLOR]++;
+                            this.apdat_.save_.ints[108]++;
                             return base.Pop();
                         }
                     }
                     if (this.apdat_.IsPushSoftLabel(3)) {
-                        this.apdat_.save_.ints[SubForm.TYPE_PAINT_COLOR]++;
+                        this.apdat_.save_.ints[108]++;
                         return base.Pop();
                     }
                 }
@@ -1599,17 +1599,17 @@ namespace form {
                                     int status = toolUseEffect[0];
                                     if (2 < toolUseEffect.Length) {
                                         // For statuses 0-5 a roll below 10 gives the minimum, a
-                                        // roll at or above TYPE_POWERUP_CHARA_PLAN the maximum,
+                                        // roll at or above 90 the maximum,
                                         // and in between a linear share.
-                                        int roll = global::main.Util.Random(SubForm.TYPE_PAWN_SHOP);
+                                        int roll = global::main.Util.Random(100);
                                         if (roll < 10) {
                                             amount = toolUseEffect[1];
                                         }
-                                        else if (roll >= SubForm.TYPE_POWERUP_CHARA_PLAN) {
+                                        else if (roll >= 90) {
                                             amount = toolUseEffect[2];
                                         }
                                         else {
-                                            amount = toolUseEffect[1] + (roll - 10) * (toolUseEffect[2] - toolUseEffect[1]) / SubForm.TYPE_LVUP_TECHNOLOGY_CONFIRM;
+                                            amount = toolUseEffect[1] + (roll - 10) * (toolUseEffect[2] - toolUseEffect[1]) / 80;
                                         }
                                     }
                                     effects.Add(new int[] { status, amount, amount });
@@ -1875,7 +1875,7 @@ namespace form {
                             // Energy starts at 0 when employed.
                             newPupil.energy_ = 0;
                             this.apdat_.Employ(newPupil);
-                            this.apdat_.save_.ints[SubForm.TYPE_TOWN] = newPupil.id_;
+                            this.apdat_.save_.ints[72] = newPupil.id_;
                             if (created) {
                                 SubForm employForm = new SubForm(SubForm.TYPE_EMPLOY);
                                 employForm.arg1_ = 1;
@@ -2016,9 +2016,9 @@ namespace form {
                         else if (this.dialog_.type_ == SubForm.TYPE_COMPOSE_MATERIAL) {
                             java.util.Vector planeIds = new java.util.Vector();
                             for (int index = 0; index < this.apdat_.salvageAirplanes_.Size(); index++) {
-                                // Salvage planes are keyed as TYPE_PAWN_SHOP + index, so they
+                                // Salvage planes are keyed as 100 + index, so they
                                 // never clash with hangar indices.
-                                planeIds.AddElement(new java.lang.JInteger(SubForm.TYPE_PAWN_SHOP + index));
+                                planeIds.AddElement(new java.lang.JInteger(100 + index));
                             }
                             for (int index = 0; index < this.apdat_.airplanes_.Size(); index++) {
                                 planeIds.AddElement(new java.lang.JInteger(index));
@@ -2051,14 +2051,14 @@ namespace form {
                                     for (int index = 0; index < this.list1_.Length; index++) {
                                         // Lost planes are collected first and removed afterwards,
                                         // so removal does not shift indices still being read.
-                                        lostPlanes.Add((game.Airplane)this.apdat_.salvageAirplanes_.ElementAt(this.list1_[index] - SubForm.TYPE_PAWN_SHOP));
+                                        lostPlanes.Add((game.Airplane)this.apdat_.salvageAirplanes_.ElementAt(this.list1_[index] - 100));
                                     }
                                     for (int index = 0; index < lostPlanes.Count; index++) {
                                         game.Airplane lostPlane = lostPlanes[index];
                                         lostPlane.ChangeState(2);
                                         this.apdat_.salvageAirplanes_.RemoveElement(lostPlane);
                                     }
-                                    this.apdat_.ExecEvent(SubForm.TYPE_MARKET_RIREKI, lostPlanes.Count.ToString());
+                                    this.apdat_.ExecEvent(183, lostPlanes.Count.ToString());
                                     this.dialog_ = null;
                                     return base.Pop();
                                 }
@@ -2076,11 +2076,11 @@ namespace form {
                                                 }
                                             }
                                         }
-                                        // Ids in the same group (same quotient by TYPE_PAWN_SHOP)
+                                        // Ids in the same group (same quotient by 100)
                                         // above the sold one shift down by one, matching the list
                                         // after removal.
                                         for (int index = 0; index < this.list1_.Length; index++) {
-                                            if (this.list1_[this.page_] / SubForm.TYPE_PAWN_SHOP == this.list1_[index] / SubForm.TYPE_PAWN_SHOP && this.list1_[this.page_] < this.list1_[index]) {
+                                            if (this.list1_[this.page_] / 100 == this.list1_[index] / 100 && this.list1_[this.page_] < this.list1_[index]) {
                                                 this.list1_[index]--;
                                             }
                                         }
@@ -2096,7 +2096,7 @@ namespace form {
                                             this.apdat_.RemoveAirplane(salePlane);
                                         }
                                         this.apdat_.frmGame_.ResetOffscreen();
-                                        this.apdat_.ExecEvent(SubForm.TYPE_DIALOG_STAMINA, salePlane.GetName() + "\t" + MyFormBase.YEN(purchasePrice));
+                                        this.apdat_.ExecEvent(190, salePlane.GetName() + "\t" + MyFormBase.YEN(purchasePrice));
                                         this.list1_ = global::main.Util.ArrayRemove<int>(this.list1_, this.page_);
                                         // arg1_ 0 or 2 keep the screen open when empty; others
                                         // close. arg1_ 1 closes once the hangar is back within its
@@ -2129,7 +2129,7 @@ namespace form {
                                         // Trunk expansion bought with medals, then the plane is
                                         // stored.
                                         this.apdat_.SubMedal(this.apdat_.GetTrunkExpandCost(), 4, new int[0]);
-                                        this.apdat_.save_.ints[SubForm.TYPE_EQUIP_ITEM]++;
+                                        this.apdat_.save_.ints[151]++;
                                         this.apdat_.ExecEvent(591);
                                         global::main.Counter.CountUp(global::main.Counter.Type.Trunk, 1, null);
                                         bool stored = this.TrunkSalePale(salePlane);
@@ -2181,7 +2181,7 @@ namespace form {
                                             for (int index = 0; index < listedPlanes.Length; index++) {
                                                 int salvageIndex = this.apdat_.salvageAirplanes_.IndexOf(listedPlanes[index]);
                                                 if (salvageIndex != -1) {
-                                                    planeIds.Add(SubForm.TYPE_PAWN_SHOP + salvageIndex);
+                                                    planeIds.Add(100 + salvageIndex);
                                                 }
                                             }
                                             this.list1_ = planeIds.ToArray();
@@ -2288,7 +2288,7 @@ namespace form {
                                             }
                                         }
                                         else {
-                                            if ((int)this.apdat_.save_.ints[SubForm.TYPE_EQUIP_ITEM] < this.apdat_.GetTrunkExpandMax()) {
+                                            if ((int)this.apdat_.save_.ints[151] < this.apdat_.GetTrunkExpandMax()) {
                                                 int trunkExpandCost = this.apdat_.GetTrunkExpandCost();
                                                 this.dialog_ = MakeMedalDialogYesNo(LT("これ以上預かれません。\n<0><co=60,100,200><1>枚</co>で、\n契約台数を<co=60,100,200><2>台</co>増やしますか？", "青空ﾒﾀﾞﾙ\t" + trunkExpandCost + "\t" + this.apdat_.GetTrankExpandAdd()), trunkExpandCost, SubForm.DLGID_TRUNK_EXPAND);
                                                 return base.Push(this.dialog_);
@@ -2396,7 +2396,7 @@ namespace form {
                                             this.apdat_.ExecEvent(321);
                                         }
                                         else {
-                                            this.apdat_.ExecEvent(SubForm.TYPE_AUTO_SAVE);
+                                            this.apdat_.ExecEvent(125);
                                         }
                                     }
                                     else {
@@ -2430,12 +2430,12 @@ namespace form {
                                 this.airplane_ = plane;
                                 return base.Push(this.dialog_);
                             }
-                            // Trunk planes are keyed as TYPE_TRIAL_LIST + index.
-                            if (this.apdat_.IsPushSoftLabel(SubForm.TYPE_ARMS_SELECT)) {
+                            // Trunk planes are keyed as 200 + index.
+                            if (this.apdat_.IsPushSoftLabel(53)) {
                                 SubForm trunkForm = new SubForm(SubForm.TYPE_SALE_PLANE_SELECT2);
                                 trunkForm.list1_ = new int[this.apdat_.trunkAirplanes_.Size()];
                                 for (int index = 0; index < trunkForm.list1_.Length; index++) {
-                                    trunkForm.list1_[index] = SubForm.TYPE_TRIAL_LIST + index;
+                                    trunkForm.list1_[index] = 200 + index;
                                 }
                                 return base.Push(trunkForm);
                             }
@@ -3104,7 +3104,7 @@ namespace form {
                     }
                 }
                 else if (this.type_ == TYPE_GET_AIRPLANE || this.type_ == SubForm.TYPE_NEW_FLOOR || this.type_ == SubForm.TYPE_ADD_FLOOR || this.type_ == SubForm.TYPE_NEW_LUNCH || this.type_ == SubForm.TYPE_NEW_TRAINING || this.type_ == SubForm.TYPE_GIFT || this.type_ == SubForm.TYPE_PHOTO_BONUS || this.type_ == SubForm.TYPE_WAIRO_GIFT || this.type_ == SubForm.TYPE_NEW_AIRPLANE || this.type_ == SubForm.TYPE_NEW_PARTS || this.type_ == SubForm.TYPE_GUEST) {
-                    if (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(SubForm.TYPE_ADVENTURE_RESULT)) {
+                    if (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)) {
                         this.frame_ = 17;
                     }
                     if (this.type_ == SubForm.TYPE_GIFT && this.arg1_ == 1) {
@@ -3121,7 +3121,7 @@ namespace form {
                     // Input opens at frame 17.
                     if (this.frame_ >= 17) {
                         this.apdat_.resCom_.seb[42].Frame();
-                        if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(SubForm.TYPE_ADVENTURE_RESULT))) {
+                        if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
                             if (this.type_ == TYPE_GET_AIRPLANE && this.arg1_ == 1) {
                                 this.airplane_.GetData().new_ = false;
                             }
@@ -3161,12 +3161,12 @@ namespace form {
                     }
                 }
                 else if (this.type_ == SubForm.TYPE_ARENA_RESULT) {
-                    if (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(SubForm.TYPE_ADVENTURE_RESULT)) {
+                    if (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)) {
                         this.frame_ = 17;
                     }
                     if (this.frame_ >= 17) {
                         this.apdat_.resCom_.seb[42].Frame();
-                        if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(SubForm.TYPE_ADVENTURE_RESULT))) {
+                        if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
                             return base.Pop();
                         }
                     }
@@ -3270,10 +3270,10 @@ namespace form {
                                 int challengeMedal = this.apdat_.GetChallengeMedal();
                                 global::main.Counter.CountUp(global::main.Counter.Type.Challenge, challengeMedal, null);
                                 this.apdat_.SubMedal(challengeMedal, 4, new int[0]);
-                                this.apdat_.save_.ints[SubForm.TYPE_NEW_LUNCH] = 0;
-                                this.apdat_.save_.ints[SubForm.TYPE_AUTO_SAVE]++;
-                                this.apdat_.save_.ints[SubForm.TYPE_PARTS_LIST]++;
-                                if ((int)this.apdat_.save_.ints[SubForm.TYPE_PARTS_LIST] >= this.apdat_.GetChallengeTicketMax()) {
+                                this.apdat_.save_.ints[global::main.AppData.SAVEI_CHALLENGE_CLOSE] = 0;
+                                this.apdat_.save_.ints[125]++;
+                                this.apdat_.save_.ints[global::main.AppData.SAVEI_CHALLENGE_TICKET]++;
+                                if ((int)this.apdat_.save_.ints[global::main.AppData.SAVEI_CHALLENGE_TICKET] >= this.apdat_.GetChallengeTicketMax()) {
                                     this.apdat_.save_.lngs[36] = global::main.AppData.GetTimeMillis();
                                 }
                                 this.mode_ = 1;
@@ -3304,9 +3304,9 @@ namespace form {
                         if (this.type_ == TYPE_FIELD_SELECT) {
                             this.apdat_.UpdateChallengeTicket();
                             // Refilled tickets clear the waiting flag.
-                            if ((int)this.apdat_.save_.ints[SubForm.TYPE_NEW_LUNCH] == 1 && (int)this.apdat_.save_.ints[SubForm.TYPE_PARTS_LIST] > 0) {
-                                this.apdat_.save_.ints[SubForm.TYPE_NEW_LUNCH] = 0;
-                                this.apdat_.save_.ints[SubForm.TYPE_AUTO_SAVE] = 0;
+                            if ((int)this.apdat_.save_.ints[global::main.AppData.SAVEI_CHALLENGE_CLOSE] == 1 && (int)this.apdat_.save_.ints[global::main.AppData.SAVEI_CHALLENGE_TICKET] > 0) {
+                                this.apdat_.save_.ints[global::main.AppData.SAVEI_CHALLENGE_CLOSE] = 0;
+                                this.apdat_.save_.ints[125] = 0;
                             }
                         }
                         int[] areas = this.qlist1_[this.page_];
@@ -3329,7 +3329,7 @@ namespace form {
                                 if (this.type_ == TYPE_FIELD_SELECT) {
                                     if (areaData.IsChallenge()) {
                                         // A challenge while waiting offers a paid restart.
-                                        if ((int)this.apdat_.save_.ints[SubForm.TYPE_NEW_LUNCH] == 1) {
+                                        if ((int)this.apdat_.save_.ints[global::main.AppData.SAVEI_CHALLENGE_CLOSE] == 1) {
                                             int challengeMedal = this.apdat_.GetChallengeMedal();
                                             this.dialog_ = MakeMedalDialogYesNo(LT("<0>を <co=60,100,200><1>枚</co>使って、\nすぐに再開しますか？", "青空ﾒﾀﾞﾙ\t" + challengeMedal), challengeMedal, -1);
                                             return base.Push(this.dialog_);
@@ -3356,11 +3356,11 @@ namespace form {
                                 }
                                 return base.Pop();
                             }
-                            if (this.apdat_.IsPushSoftLabel(SubForm.TYPE_SKILL_CHARA)) {
+                            if (this.apdat_.IsPushSoftLabel(52)) {
                                 this.apdat_.ExecEvent(559);
                             }
                             else {
-                                if (this.apdat_.IsPushSoftLabel(SubForm.TYPE_TARGET_SELECT)) {
+                                if (this.apdat_.IsPushSoftLabel(54)) {
                                     RankForm rankForm = new RankForm();
                                     rankForm.arg_ = new object[] { new java.lang.JInteger(2) };
                                     return base.Push(rankForm);
@@ -3403,13 +3403,13 @@ namespace form {
                     if (this.mode_ == 1) {
                         this.frame_++;
                         // Fill animation starts at frame 40; each cell rises by 15 until all reach
-                        // TYPE_PAWN_SHOP.
+                        // 100.
                         if (this.qlist1_ != null && this.frame_ >= 40) {
                             bool finished = true;
                             for (int row = 0; row < this.qlist1_.Length; row++) {
                                 for (int column = 0; column < this.qlist1_[row].Length; column++) {
                                     this.qlist1_[row][column] += 15;
-                                    if (this.qlist1_[row][column] < SubForm.TYPE_PAWN_SHOP) {
+                                    if (this.qlist1_[row][column] < 100) {
                                         finished = false;
                                     }
                                 }
@@ -3485,7 +3485,7 @@ namespace form {
                                 else if (this.type_ == SubForm.TYPE_CHALLENGE_AREA) {
                                     // The chosen challenge bonus is saved before planning, so
                                     // departure can read it.
-                                    this.apdat_.save_.ints[SubForm.TYPE_ADV_SPECIAL_BONUS] = this.clist2_[this.page_][this.list3_[this.page_]][0];
+                                    this.apdat_.save_.ints[123] = this.clist2_[this.page_][this.list3_[this.page_]][0];
                                     this.dialog_ = new SubForm(SubForm.TYPE_ADVENTURE_PLAN);
                                     this.dialog_.area_ = this.area_;
                                     this.dialog_.stage_ = this.stage_;
@@ -3708,7 +3708,7 @@ namespace form {
                                     this.apdat_.ExecuteScript(quest.data_.failureScript_, true, quest.GetScriptArgument(), null, 0);
                                 }
                                 else {
-                                    this.apdat_.ExecEvent(SubForm.TYPE_AIRPLANE_BOOKLIST, quest.GetScriptArgument());
+                                    this.apdat_.ExecEvent(116, quest.GetScriptArgument());
                                 }
                                 quest.ChangeState(0);
                                 this.ary1_.RemoveElement(quest);
@@ -3737,7 +3737,7 @@ namespace form {
                                     this.apdat_.ExecuteScript(quest.data_.execsScript_, true, quest.GetScriptArgument(), null, 0);
                                 }
                                 else {
-                                    this.apdat_.ExecEvent(SubForm.TYPE_NEW_FLOOR, quest.GetScriptArgument());
+                                    this.apdat_.ExecEvent(118, quest.GetScriptArgument());
                                 }
                                 quest.ChangeState(2);
                                 if (this.ary1_ != this.aryList_[0]) {
@@ -3756,7 +3756,7 @@ namespace form {
                             if (!quest.IsRandomQuest()) {
                                 this.aryList_[2].AddElement(quest.data_);
                             }
-                            else if ((int)this.apdat_.save_.ints[SubForm.TYPE_CREATE_PC] == 1) {
+                            else if ((int)this.apdat_.save_.ints[56] == 1) {
                                 this.aryList_[2].AddElement(null);
                             }
                             this.page_ = global::main.AppData.ClampMax(this.page_, this.ary1_.Size() - 1);
@@ -3799,7 +3799,7 @@ namespace form {
                                 if (quest.data_.execsScript_.Length > 0 && quest.data_.questType_ != 3) {
                                     this.apdat_.ExecuteScript(quest.data_.execsScript_, true, quest.GetScriptArgument(), null, 0);
                                 }
-                                this.apdat_.ExecEvent(SubForm.TYPE_WAIRO_GIFT, quest.GetScriptArgument());
+                                this.apdat_.ExecEvent(176, quest.GetScriptArgument());
                                 quest.ChangeState(1);
                                 this.ary1_.RemoveElement(quest);
                                 this.aryList_[0].AddElement(quest);
@@ -4298,7 +4298,7 @@ namespace form {
                                 this.frame_ = 0;
                                 finished = true;
                             }
-                            else if (taskType == SubForm.TYPE_PAWN_SHOP) {
+                            else if (taskType == 100) {
                                 // A tap skips ahead in the task but still passes through frame 9,
                                 // so its changes apply.
                                 if (taskFrame < 9 && skip) {
@@ -4328,7 +4328,7 @@ namespace form {
                                     finished = true;
                                 }
                             }
-                            else if (taskType == SubForm.TYPE_FLOOR_EDIT) {
+                            else if (taskType == 101) {
                                 int slot = task[2];
                                 if (taskFrame < 14 && skip) {
                                     taskFrame = 14;
@@ -4733,7 +4733,7 @@ namespace form {
                         this.apdat_.battleTeam_[3] = consort;
                         if (consort.type_ == 2) {
                             this.apdat_.AddNewCharacter(consort);
-                            this.apdat_.save_.ints[SubForm.TYPE_PAINT_PLANE] = consort.id_;
+                            this.apdat_.save_.ints[109] = consort.id_;
                         }
                         this.apdat_.save_.ints[6] = consort.id_;
                         // Plays one of three random greetings.
@@ -4811,13 +4811,13 @@ namespace form {
                             medalMove = -1;
                         }
                         // Holding the key speeds up the medal count: ×2 after 10 frames, ×5 after
-                        // TYPE_NEW_FIELD.
+                        // 60.
                         if (medalMove == 0) {
                             this.pressFrame_ = 0;
                         }
                         else {
                             this.pressFrame_++;
-                            if (this.pressFrame_ > SubForm.TYPE_NEW_FIELD) {
+                            if (this.pressFrame_ > 60) {
                                 medalMove *= 5;
                             }
                             else if (this.pressFrame_ > 10) {
@@ -4841,7 +4841,7 @@ namespace form {
                             // The roll decides success now. The level is raised at frame 120 only
                             // to save, then lowered until the tap, so the screen shows the old
                             // level until then.
-                            if (global::main.Util.Random(SubForm.TYPE_PAWN_SHOP) < ratio[1]) {
+                            if (global::main.Util.Random(100) < ratio[1]) {
                                 this.value1_ = 1;
                             }
                             if (this.value3_ > 0) {
@@ -4851,7 +4851,7 @@ namespace form {
                             this.acquireSKillMedal_ = this.value3_;
                             this.value3_ = 0;
                             // A guaranteed chance skips to the result.
-                            if (ratio[0] >= SubForm.TYPE_PAWN_SHOP) {
+                            if (ratio[0] >= 100) {
                                 this.frame_ = 120;
                             }
                         }
@@ -4886,8 +4886,8 @@ namespace form {
                                 // The consolation bonus chance rises with past failures and medals
                                 // spent.
                                 int bonusRatio = bririlin.unity.graph.Graph.Easing(50, 5, 10, (int)this.chara_.failedAcquireBonus_, 0);
-                                bonusRatio = bonusRatio * bririlin.unity.graph.Graph.Easing(SubForm.TYPE_TRIAL_LIST, 400, 10, this.acquireSKillMedal_, 0) / SubForm.TYPE_PAWN_SHOP;
-                                if (global::main.Util.Random(SubForm.TYPE_PAWN_SHOP) < bonusRatio) {
+                                bonusRatio = bonusRatio * bririlin.unity.graph.Graph.Easing(200, 400, 10, this.acquireSKillMedal_, 0) / 100;
+                                if (global::main.Util.Random(100) < bonusRatio) {
                                     int status = data.Character.MAIN_STATUS[global::main.Util.Random(data.Character.MAIN_STATUS.Length)];
                                     int amount = 3 + global::main.Util.Random(4);
                                     this.chara_.status_[status] += (short)amount;
@@ -4962,7 +4962,7 @@ namespace form {
                         }
                     }
                     else {
-                        if (this.mode_ == 1 && this.frame_ >= SubForm.TYPE_TEAM_INFO) {
+                        if (this.mode_ == 1 && this.frame_ >= 78) {
                             this.mode_ = 2;
                             this.frame_ = 0;
                         }
@@ -4975,7 +4975,7 @@ namespace form {
                                 this.qlist1_[status][2] = this.qlist1_[status][1] - this.qlist1_[status][0];
                             }
                         }
-                        if (this.mode_ == 2 && SubForm.TYPE_SALE_PLANE_SELECT < this.frame_ && this.canvas_.CheckKeyPulse(1048576)) {
+                        if (this.mode_ == 2 && 69 < this.frame_ && this.canvas_.CheckKeyPulse(1048576)) {
                             return this.Pop(1);
                         }
                     }
@@ -5004,7 +5004,7 @@ namespace form {
                             this.skill_ = this.dialog_.skill_;
                             // The card repaint skill queues its script steps; the order depends on
                             // the scene.
-                            if (this.skill_.id_ == SubForm.TYPE_CARD_REPAINT) {
+                            if (this.skill_.id_ == 121) {
                                 commandBox.AddScriptActive(false);
                                 if (commandBox.scene_ == 0) {
                                     commandBox.AddScriptMode(2);
