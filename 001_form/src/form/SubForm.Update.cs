@@ -732,7 +732,7 @@ namespace form {
                     }
                 }
                 int menuOffsetX = 81;
-                // Flag 136 expires 115200000 ms (32 hours) after the time saved
+                // Flag ints[136] expires 115200000 ms (32 hours) after the time saved
                 // in lngs[27].
                 if ((int)this.apdat_.save_.ints[136] == 1 && global::main.AppData.GetTimeMillis() - (long)this.apdat_.save_.lngs[27] >= 115200000L) {
                     this.apdat_.save_.ints[136] = 0;
