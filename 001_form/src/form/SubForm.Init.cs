@@ -36,8 +36,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			AddMenu(17, 1);
 			AddMenu(0, 1);
-			if((int)apdat_.save_.ints[TYPE_ADD_FLOOR] != -1 && apdat_.itemData_[(int)apdat_.save_.ints[TYPE_ADD_FLOOR]].GetStock() <= 0L) {
-				apdat_.save_.ints[TYPE_ADD_FLOOR] = (bririlin.unity.util.SecureInt)(-1);
+			if((int)apdat_.save_.ints[117] != -1 && apdat_.itemData_[(int)apdat_.save_.ints[117]].GetStock() <= 0L) {
+				apdat_.save_.ints[117] = (bririlin.unity.util.SecureInt)(-1);
 			}
 			value1_ = 0;
 			valueL1_ = main.AppData.GetTimeMillis();
@@ -50,7 +50,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			List<int[]> guestCharaList = new List<int[]>();
 			for(int i = 0; i < guestCharaIndexTable.Length; i++) {
 				int j = guestCharaIndexTable[i];
-				if(BitUtil.Check((int)apdat_.save_.ints[TYPE_NEW_PARTS], 1 << j)) {
+				if(BitUtil.Check((int)apdat_.save_.ints[135], 1 << j)) {
 					data.Character guest = apdat_.characters_[main.AppData.GUESTCHARAS[j][0]];
 					guestCharaList.Add(new int[]{ guest.id_ });
 				}
@@ -99,7 +99,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			AddMenu(20, 1);
 			AddMenu(24, 1);
 			AddMenu(37, 1);
-			if((int)apdat_.save_.ints[TYPE_GIFT] > 0 || cfg.MyConfig.LTCHECK) {
+			if((int)apdat_.save_.ints[126] > 0 || cfg.MyConfig.LTCHECK) {
 				AddMenu(43, 1);
 			}
 		}
@@ -216,7 +216,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					value1_ /= 2;
 				}
 				int count = chara_.contractContinue_ * 10;
-				value1_ += value1_ * count / TYPE_PAWN_SHOP;
+				value1_ += value1_ * count / 100;
 				value1_ = (value1_ / 50) * 50;
 			}
 			if(type_ == TYPE_CHARA_LAYOFF) {
@@ -360,10 +360,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				if(apdat_.CheckFriend(chara.belongTeamId_)) {
 					cost = cost / 2 / 50 * 50;
 				}
-				cost = main.AppData.ClampMin(cost, TYPE_PAWN_SHOP);
+				cost = main.AppData.ClampMin(cost, 100);
 				pack.SetOption(cost);
 			}
-			apdat_.ExecEvent(TYPE_CREATURE_BOOK, java.lang.JString.ValueOf(ary1_.Size()));
+			apdat_.ExecEvent(169, java.lang.JString.ValueOf(ary1_.Size()));
 			apdat_.recruitRun_ = false;
 			if(tabs_ == null) {
 				qlist = new java.util.Vector();
@@ -385,7 +385,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				list1_ = new int[ary1_.Size()];
 				for(int i = 0; i < ary1_.Size(); i++) {
 					game.Airplane plane = (game.Airplane)ary1_.ElementAt(i);
-					list1_[i] = TYPE_PAWN_SHOP + apdat_.salvageAirplanes_.IndexOf(plane);
+					list1_[i] = 100 + apdat_.salvageAirplanes_.IndexOf(plane);
 				}
 			}
 			else if(type_ == TYPE_ARENA_AIRPLANE_INFO) {
@@ -418,7 +418,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					else {
 						qlist = new java.util.Vector();
 						for(int i = 0; i < apdat_.salvageAirplanes_.Size(); i++) {
-							qlist.AddElement(new java.lang.JInteger(TYPE_PAWN_SHOP + i));
+							qlist.AddElement(new java.lang.JInteger(100 + i));
 						}
 						for(int i = 0; i < apdat_.airplanes_.Size(); i++) {
 							qlist.AddElement(new java.lang.JInteger(i));
@@ -448,12 +448,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				focus_ = 1;
 			}
 			if(type_ != TYPE_ARENA_AIRPLANE_INFO) {
-				if(type_ == TYPE_IMPROVE_PLANE_SELECT && !apdat_.CheckAlreadyEvent(TYPE_KIYAKU)) {
-					apdat_.ExecEvent(TYPE_KIYAKU);
+				if(type_ == TYPE_IMPROVE_PLANE_SELECT && !apdat_.CheckAlreadyEvent(178)) {
+					apdat_.ExecEvent(178);
 				}
 				if(type_ == TYPE_SALE_PLANE_SELECT || type_ == TYPE_SALE_PLANE_SELECT2) {
 					if(arg1_ != 9 && arg1_ != 1) {
-						apdat_.ExecEvent(TYPE_DIALOG_MEDAL);
+						apdat_.ExecEvent(189);
 					}
 				}
 				if(type_ == TYPE_LOST_PLANE) {
@@ -545,7 +545,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					}
 				}
 				qlist.InsertElementAt(new game.DataPack(), 0);
-				if(apdat_.CheckAlreadyEvent(TYPE_COMPENSATION)) {
+				if(apdat_.CheckAlreadyEvent(202)) {
 					qlist.InsertElementAt(new game.DataPack(1), 1);
 				}
 			}
@@ -557,7 +557,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					}
 				}
 				qlist.InsertElementAt(new game.DataPack(), 0);
-				if(apdat_.CheckAlreadyEvent(TYPE_COMPENSATION)) {
+				if(apdat_.CheckAlreadyEvent(202)) {
 					qlist.InsertElementAt(new game.DataPack(1), 1);
 				}
 			}
@@ -569,7 +569,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					}
 				}
 				qlist.InsertElementAt(new game.DataPack(), 0);
-				if(apdat_.CheckAlreadyEvent(TYPE_COMPENSATION)) {
+				if(apdat_.CheckAlreadyEvent(202)) {
 					qlist.InsertElementAt(new game.DataPack(1), 1);
 				}
 			}
@@ -958,16 +958,16 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				page_--;
 			}
 			if(type_ == TYPE_STAGE_SELECT || type_ == TYPE_CHALLENGE_AREA) {
-				if((int)apdat_.save_.ints[TYPE_RATING_UP] == area_.id_) {
+				if((int)apdat_.save_.ints[129] == area_.id_) {
 					for(int i = 0; i < list1_.Length; i++) {
-						if(list1_[i] == (int)apdat_.save_.ints[TYPE_ACQUIRE_DECORATION]) {
+						if(list1_[i] == (int)apdat_.save_.ints[130]) {
 							page_ = i;
 							break;
 						}
 					}
 				}
 			}
-			if(type_ == TYPE_CHALLENGE_AREA && (int)apdat_.save_.ints[TYPE_CARD_REPAINT] == 1) {
+			if(type_ == TYPE_CHALLENGE_AREA && (int)apdat_.save_.ints[121] == 1) {
 				for(int i = 0; i < list1_.Length; i++) {
 					if(list1_[i] == apdat_.challengeStage_) {
 						page_ = i;
@@ -985,8 +985,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 						for(int x = 0; x < stage.mapchips_.Length; x++) {
 							int[] chip = stage.mapchips_[x][y];
 							data.MapEventData mapEvent = null;
-							if(chip[2] >= TYPE_PAWN_SHOP) {
-								mapEvent = apdat_.mapEventData_[chip[2] - TYPE_PAWN_SHOP];
+							if(chip[2] >= 100) {
+								mapEvent = apdat_.mapEventData_[chip[2] - 100];
 							}
 							if(chip[2] == 3) {
 								starts.Add(new int[]{ -1, y, x });
@@ -999,7 +999,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					clist2_[i] = starts.ToArray();
 					list3_[i] = clist2_[i].Length - 1;
 				}
-				if((int)apdat_.save_.ints[TYPE_CARD_REPAINT] == 1) {
+				if((int)apdat_.save_.ints[121] == 1) {
 					for(int i = 0; i < clist2_[page_].Length; i++) {
 						if(clist2_[page_][i][0] == apdat_.challengeStart_) {
 							list3_[page_] = i;
@@ -1007,12 +1007,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 						}
 					}
 				}
-				else if((int)apdat_.save_.ints[TYPE_RATING_UP] == area_.id_) {
+				else if((int)apdat_.save_.ints[129] == area_.id_) {
 					for(int i = 0; i < list1_.Length; i++) {
-						if(list1_[i] == (int)apdat_.save_.ints[TYPE_ACQUIRE_DECORATION]) {
+						if(list1_[i] == (int)apdat_.save_.ints[130]) {
 							int startIndex = -1;
 							for(int j = 0; j < clist2_[i].Length; j++) {
-								if(clist2_[i][j][0] == (int)apdat_.save_.ints[TYPE_BELL_FIELD]) {
+								if(clist2_[i][j][0] == (int)apdat_.save_.ints[131]) {
 									startIndex = j;
 								}
 							}
@@ -1108,7 +1108,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			if(type_ == TYPE_SALEPLANE_LIST) {
 				tabs_ = new int[]{ 6, 0, 1, 3, 4, 2, 5 };
-				apdat_.ExecEvent(TYPE_DIALOG_MEDAL);
+				apdat_.ExecEvent(189);
 			}
 			else {
 				tabs_ = new int[]{ 0, 1, 3, 4, 2, 5 };
@@ -1125,10 +1125,10 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		}
 		else if(type_ == TYPE_QUEST_LIST) {
 			MakeQuestList();
-			if(!apdat_.CheckAlreadyEvent(TYPE_ADV_SPECIAL_BONUS)) {
-				apdat_.ExecEvent(TYPE_ADV_SPECIAL_BONUS);
+			if(!apdat_.CheckAlreadyEvent(123)) {
+				apdat_.ExecEvent(123);
 			}
-			else if(!apdat_.CheckAlreadyEvent(TYPE_NEW_TRAINING)) {
+			else if(!apdat_.CheckAlreadyEvent(124)) {
 				int clearCount = 0;
 				for(int i = 0; i < apdat_.questList_.Size(); i++) {
 					game.Quest quest = (game.Quest)apdat_.questList_.ElementAt(i);
@@ -1137,7 +1137,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					}
 				}
 				if(clearCount > 0) {
-					apdat_.ExecEvent(TYPE_NEW_TRAINING, java.lang.JString.ValueOf(clearCount));
+					apdat_.ExecEvent(124, java.lang.JString.ValueOf(clearCount));
 				}
 			}
 			page_ = 1;
@@ -1156,12 +1156,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				apdat_.ExecEvent(479, airplane_.GetName());
 			}
 			else {
-				apdat_.ExecEvent(TYPE_GIFT, airplane_.GetName());
+				apdat_.ExecEvent(126, airplane_.GetName());
 			}
 			imgTmp_ = bririlin.unity.ui.Image.CreateImage(view_.GetGameWidth(), view_.GetGameHeight(), bririlin.unity.ui.Image.Format.RGBA32, bririlin.unity.ui.Image.Filter.None);
 			bririlin.unity.ui.IApplication.GetCurrentApp().RunOnUpdate(new System.Threading.ThreadStart(() => {
 				Offscreen.Render(imgTmp_, new Offscreen.RenderMethod((bririlin.unity.ui.Graphics g, Offscreen off) => {
-					DrawAirplaneView(g, 0, 0, imgTmp_.GetWidth(), imgTmp_.GetHeight(), imgTmp_.GetHeight() - 25, airplane_, TYPE_PAWN_SHOP);
+					DrawAirplaneView(g, 0, 0, imgTmp_.GetWidth(), imgTmp_.GetHeight(), imgTmp_.GetHeight() - 25, airplane_, 100);
 					return true;
 				}));
 			}));
@@ -1228,8 +1228,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				ary2_ = planeRows;
 				value4_ = 0;
 			}
-			if(type_ == TYPE_REINFORCE_PARTS_SELECT && !apdat_.CheckAlreadyEvent(TYPE_MEDAL_SHOP2)) {
-				apdat_.ExecEvent(TYPE_MEDAL_SHOP2);
+			if(type_ == TYPE_REINFORCE_PARTS_SELECT && !apdat_.CheckAlreadyEvent(180)) {
+				apdat_.ExecEvent(180);
 			}
 		}
 		else if(type_ == TYPE_REINFORCE_PARTS_ITEM) {
@@ -1267,12 +1267,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				apdat_.ExecEvent(316, parts_.GetName() + "\t" + slotNum);
 			}
 			else {
-				apdat_.ExecEvent(TYPE_DECORATION_LIST, parts_.GetName());
+				apdat_.ExecEvent(127, parts_.GetName());
 			}
 		}
 		else if(type_ == TYPE_REINFORCE_REMOVE) {
-			if(!apdat_.CheckAlreadyEvent(TYPE_DECORATION_INFO)) {
-				apdat_.ExecEvent(TYPE_DECORATION_INFO, item_.GetName());
+			if(!apdat_.CheckAlreadyEvent(128)) {
+				apdat_.ExecEvent(128, item_.GetName());
 			}
 		}
 		else if(type_ == TYPE_REINFORCE_FINISH) {
@@ -1330,7 +1330,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			if(emptySlots.Size() > 0) {
 				task_.AddElement(new int[]{ 0, 0, ((java.lang.JInteger)emptySlots.LastElement()).IntValue() });
 				int[] emptyTask = new int[2 + emptySlots.Size()];
-				emptyTask[0] = TYPE_PAWN_SHOP;
+				emptyTask[0] = 100;
 				emptyTask[1] = 0;
 				for(int i = 0; i < emptySlots.Size(); i++) {
 					emptyTask[2 + i] = ((java.lang.JInteger)emptySlots.ElementAt(i)).IntValue();
@@ -1342,7 +1342,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				for(int i = 0; i < changedSlots.Size(); i++) {
 					int slotIndex = ((java.lang.JInteger)changedSlots.ElementAt(i)).IntValue();
 					task_.AddElement(new int[]{ 0, 0, slotIndex });
-					task_.AddElement(new int[]{ TYPE_FLOOR_EDIT, 0, slotIndex });
+					task_.AddElement(new int[]{ 101, 0, slotIndex });
 					task_.AddElement(new int[]{ 1, 0 });
 				}
 			}
@@ -1634,8 +1634,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			list1_ = new int[10];
 			ary1_ = new java.util.Vector();
 			list1_[0] = 0;
-			list1_[1] = TYPE_PAWN_SHOP;
-			list1_[2] = list1_[1] + TYPE_NEW_FIELD;
+			list1_[1] = 100;
+			list1_[2] = list1_[1] + 60;
 			list1_[3] = 0;
 			list1_[4] = 0;
 			list1_[5] = -1;
@@ -1677,8 +1677,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			list1_ = main.Util.IntegerVectorToIntAry(qlist);
 			valueL1_ = main.AppData.GetTimeMillis();
-			apdat_.EndEvent(TYPE_USE_INVENTORY_SELECT);
-			apdat_.eventNum_[TYPE_USE_INVENTORY_SELECT] = 1;
+			apdat_.EndEvent(155);
+			apdat_.eventNum_[155] = 1;
 		}
 		else if(type_ == TYPE_NEW_FIELD) {
 			resEvents_ = new ResourceManager[7];
@@ -1699,7 +1699,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			if(airplane_ != null) {
 				fighter_ = new game.Fighter();
-				fighter_.Init(2, airplane_, 1, leader, 0, TYPE_PAWN_SHOP, TYPE_PAWN_SHOP, false, 0);
+				fighter_.Init(2, airplane_, 1, leader, 0, 100, 100, false, 0);
 				fighter_.SetShapeParts();
 				unit_ = new game.@field.FieldUnit();
 				unit_.Init(0, fighter_);
@@ -1890,7 +1890,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				if(quest_ != null) {
 					ai[1] = quest_.GetAcquireRankPoint();
 				}
-				ai[1] += ai[1] * apdat_.field_.myGroup_.GetRankPointBonus() / TYPE_PAWN_SHOP;
+				ai[1] += ai[1] * apdat_.field_.myGroup_.GetRankPointBonus() / 100;
 				int nextRank = apdat_.GetNextRankPoint();
 				if(nextRank != -1) {
 					ai[3] = main.AppData.ClampMax(main.AppData.ClampMin(ai[1] / 2, 1), apdat_.GetNextRankPoint() / 30);
@@ -1902,7 +1902,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				ai = qlist2_[2];
 				ai[0] = stage_.achieveRatio_;
 				ai[1] = stage_.CalcAchieveRatio() - stage_.achieveRatio_;
-				ai[3] = main.AppData.ClampMax(main.AppData.ClampMin(ai[1] / 2, 1), TYPE_TRIAL_LIST);
+				ai[3] = main.AppData.ClampMax(main.AppData.ClampMin(ai[1] / 2, 1), 200);
 
 				ai = qlist2_[3];
 				int clearBonusRatio = stage_.GetClearBonusRatio(apdat_.field_.GetTurn());
@@ -1911,11 +1911,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				for(int i = 0; i < apdat_.field_.myGroup_.units_.Length; i++) {
 					game.@field.FieldUnit unit = apdat_.field_.myGroup_.units_[i];
 					if(unit == null) continue;
-					enchantGold += prizeGold * unit.fighter_.enchantPotence_[39].GetNumber() / TYPE_PAWN_SHOP;
+					enchantGold += prizeGold * unit.fighter_.enchantPotence_[39].GetNumber() / 100;
 				}
 				enchantGold = enchantGold / 50 * 50;
 				ai[0] = prizeGold;
-				ai[1] = prizeGold * clearBonusRatio / TYPE_PAWN_SHOP / 50 * 50 + enchantGold;
+				ai[1] = prizeGold * clearBonusRatio / 100 / 50 * 50 + enchantGold;
 				ai[3] = main.AppData.ClampMax(main.AppData.ClampMin(ai[1] / 2, 1), prizeGold / 30);
 
 				for(int i = 0; i < qlist2_.Length; i++) {
@@ -1943,14 +1943,14 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			apdat_.resLottery_ = new ResourceManager("img2.inf", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null).SetRecordNameBits(0);
 			apdat_.resLottery_.Load(RecordStore.ReadRecord(1, 24), 3);
-			if(!apdat_.CheckAlreadyEvent(TYPE_ARENA)) {
-				apdat_.ExecEvent(TYPE_ARENA);
+			if(!apdat_.CheckAlreadyEvent(203)) {
+				apdat_.ExecEvent(203);
 			}
 			imgTmp_ = bririlin.unity.ui.Image.CreateImage(240, 240, bririlin.unity.ui.Image.Format.RGBA32, bririlin.unity.ui.Image.Filter.None);
 			Offscreen.Render(imgTmp_, new Offscreen.RenderMethod((bririlin.unity.ui.Graphics g, Offscreen off) => {
 				apdat_.resLottery_.DrawSebAnchor(g, 120f, 120f, 0, 1, 2);
-				apdat_.resLottery_.DrawSebAnchor(g, 120f, 123f, 0, 0, TYPE_SALVAGE);
-				apdat_.resLottery_.DrawSebAnchor(g, 120f, (float)(120 + apdat_.resLottery_.seb[0].GetBoundingRect(1)[3]), 0, 2, TYPE_SALVAGE);
+				apdat_.resLottery_.DrawSebAnchor(g, 120f, 123f, 0, 0, 66);
+				apdat_.resLottery_.DrawSebAnchor(g, 120f, (float)(120 + apdat_.resLottery_.seb[0].GetBoundingRect(1)[3]), 0, 2, 66);
 				return true;
 			}));
 			if(arg1_ == 1) {
@@ -2127,7 +2127,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 						}
 					}
 					if(partsList.Size() > 0) {
-						table.AddElement(new object[]{ new java.lang.JInteger(TYPE_PAWN_SHOP + category), partsList });
+						table.AddElement(new object[]{ new java.lang.JInteger(100 + category), partsList });
 					}
 				}
 			}
@@ -2139,7 +2139,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			list1_[1] = 2;
 			text_ = string.Empty;
 			value1_ = 500 + ((int)apdat_.save_.ints[24] - 1) * 50;
-			apdat_.ExecEvent(TYPE_ITEM_TEST);
+			apdat_.ExecEvent(211);
 		}
 		else if(type_ == TYPE_TEAM_REGIST) {
 			text_ = string.Empty;
@@ -2150,9 +2150,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				list1_[i] = apdat_.emblemData_[emblem].images_[image];
 			}
 			airplane_ = new game.Airplane();
-			airplane_.Init(apdat_.airplaneData_[TYPE_LOGIN]);
+			airplane_.Init(apdat_.airplaneData_[89]);
 			fighter_ = new game.Fighter();
-			fighter_.Init(1, airplane_, 1, apdat_.GetLeader(), 0, TYPE_PAWN_SHOP, TYPE_PAWN_SHOP, false, 0);
+			fighter_.Init(1, airplane_, 1, apdat_.GetLeader(), 0, 100, 100, false, 0);
 		}
 		else if(type_ == TYPE_EMBLEM_SELECT) {
 			int current = list1_[value1_];
@@ -2172,7 +2172,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 		}
 		else if(type_ == TYPE_LOGIN) {
-			int goldUnit = 1000 + ((int)apdat_.save_.ints[24] - 1) * TYPE_PAWN_SHOP;
+			int goldUnit = 1000 + ((int)apdat_.save_.ints[24] - 1) * 100;
 			int pointUnit = 10 + ((int)apdat_.save_.ints[24] - 1) / 3;
 			int gold = apdat_.pupilLoginInfo_[2];
 			int point = apdat_.pupilLoginInfo_[3];
@@ -2261,7 +2261,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		}
 		else if(type_ == TYPE_FIGHTER_STATUS) {
 			viewport_ = new game.@field.Viewport();
-			viewport_.Init((game.@field.FieldUnit[])null, 0, 0, TYPE_PAWN_SHOP, TYPE_PAWN_SHOP, true, 0f, 0f, 3000f, 0, false, game.@field.Viewport.ViewTypes.Command);
+			viewport_.Init((game.@field.FieldUnit[])null, 0, 0, 100, 100, true, 0f, 0f, 3000f, 0, false, game.@field.Viewport.ViewTypes.Command);
 		}
 		else if(type_ == TYPE_ADVENTURE_PLAN || type_ == TYPE_ARENA_PLAN) {
 			int sortieNum = apdat_.sortiePilots_.Length;
@@ -2291,7 +2291,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				apdat_.ExecEvent(399, java.lang.JString.ValueOf(adjusted));
 			}
 			if(area_ != null && area_.IsChallenge()) {
-				if((int)apdat_.save_.ints[TYPE_CARD_REPAINT] == 1) {
+				if((int)apdat_.save_.ints[121] == 1) {
 					for(int i = 0; i < apdat_.challengePilots_.Length; i++) {
 						int pilotId = apdat_.challengePilots_[i];
 						int planeId = apdat_.challengePlanes_[i];
@@ -2377,7 +2377,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			itemData_ = null;
 			value3_ = -1;
-			if((int)apdat_.save_.ints[TYPE_CARD_REPAINT] == 1 && apdat_.challengeLunch_ != -1 && apdat_.itemData_[apdat_.challengeLunch_].state_ == 1) {
+			if((int)apdat_.save_.ints[121] == 1 && apdat_.challengeLunch_ != -1 && apdat_.itemData_[apdat_.challengeLunch_].state_ == 1) {
 				itemData_ = apdat_.itemData_[apdat_.challengeLunch_];
 				if(apdat_.challengeLunchTicket_ && apdat_.GetStockItem(5) > 0L) {
 					value3_ = 1;
@@ -2394,7 +2394,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				adventureInventory_[i][1] = 0;
 				int itemId = -1;
 				if(!enableInventory_) continue;
-				if((int)apdat_.save_.ints[TYPE_CARD_REPAINT] == 1) {
+				if((int)apdat_.save_.ints[121] == 1) {
 					if(i < apdat_.challengeItems_.Length && apdat_.challengeItems_[i] != -1) {
 						itemId = apdat_.challengeItems_[i];
 					}
@@ -2689,7 +2689,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			growth += growth * apdat_.field_.myGroup_.GetIndustry() / 100f;
 
 			ai[1] = (int)(growth * 100);
-			ai[3] = main.AppData.ClampMax(main.AppData.ClampMin(ai[1] / 2, 1), TYPE_PAWN_SHOP);
+			ai[3] = main.AppData.ClampMax(main.AppData.ClampMin(ai[1] / 2, 1), 100);
 		}
 		else if(type_ == TYPE_ADV_SPECIAL_BONUS) {
 			int[] item = null;
@@ -2737,9 +2737,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				}
 				qlist1_ = java.util.JTool.MakeArray<int[][]>(new int[]{ 7, 11 });
 				qlist1_[0] = MakePrizeObject(0, 0, -60, -2, 0, 1, main.Util.Random(10));
-				qlist1_[3] = MakePrizeObject(0, -1, TYPE_TEAM_REGIST, -4, 0, 3, main.Util.Random(10));
-				qlist1_[6] = MakePrizeObject(0, 20, TYPE_LOTTERY_SELECT, 4, 0, 3, 0);
-				qlist1_[5] = MakePrizeObject(0, 21, TYPE_CREATE_PC, 2, 0, 3, main.Util.Random(10));
+				qlist1_[3] = MakePrizeObject(0, -1, 84, -4, 0, 3, main.Util.Random(10));
+				qlist1_[6] = MakePrizeObject(0, 20, 70, 4, 0, 3, 0);
+				qlist1_[5] = MakePrizeObject(0, 21, 56, 2, 0, 3, main.Util.Random(10));
 				qlist1_[4] = MakePrizeObject(0, apdat_.GetLeader().id_, -10, 2, 0, 1, main.Util.Random(10));
 				qlist1_[1] = MakePrizeObject(0, -1, -67, 3, 0, 1, main.Util.Random(10));
 				qlist1_[2] = MakePrizeObject(0, -1, -80, 4, 0, 1, main.Util.Random(10));
@@ -2812,21 +2812,21 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				}
 				prizeObject = MakePrizeObject(1, 20, 50 + offsetX, -2, 0, 3, main.Util.Random(10));
 				objects.AddElement(prizeObject);
-				prizeObject = MakePrizeObject(1, 21, TYPE_SALVAGE + offsetX, 1, 0, 3, main.Util.Random(10));
+				prizeObject = MakePrizeObject(1, 21, 66 + offsetX, 1, 0, 3, main.Util.Random(10));
 				objects.AddElement(prizeObject);
-				prizeObject = MakePrizeObject(2, -1, TYPE_MERCENARY_EXPIRED, -7, 0, 3, main.Util.Random(10));
+				prizeObject = MakePrizeObject(2, -1, 87, -7, 0, 3, main.Util.Random(10));
 				objects.AddElement(prizeObject);
 				if(type_ == TYPE_ENDING) {
 					prizeObject = MakePrizeObject(1, 27, 38, -4, 0, 3, main.Util.Random(10));
 					prizeObject[5] = 1;
 					objects.AddElement(prizeObject);
-					prizeObject = MakePrizeObject(1, 28, TYPE_TARGET_SELECT, -1, 0, 3, main.Util.Random(10));
+					prizeObject = MakePrizeObject(1, 28, 54, -1, 0, 3, main.Util.Random(10));
 					prizeObject[5] = 1;
 					objects.AddElement(prizeObject);
-					prizeObject = MakePrizeObject(1, 7, TYPE_LOTTERY_SELECT, 2, 0, 3, main.Util.Random(10));
+					prizeObject = MakePrizeObject(1, 7, 70, 2, 0, 3, main.Util.Random(10));
 					prizeObject[5] = 1;
 					objects.AddElement(prizeObject);
-					apdat_.UseSebImages(apdat_.resField_.seb[TYPE_CHARA_JOB]);
+					apdat_.UseSebImages(apdat_.resField_.seb[49]);
 					apdat_.UseSebImages(apdat_.resField_.seb[6]);
 				}
 				for(int i = 0; i < objects.Size() - 1; i++) {
@@ -2842,9 +2842,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				for(int i = 0; i < objects.Size(); i++) {
 					qlist1_[i] = (int[])objects.ElementAt(i);
 				}
-				apdat_.UseSebImages(apdat_.resEffect_.seb[TYPE_ARENA_CHARA_INFO]);
-				apdat_.UseSebImages(apdat_.resEffect_.seb[TYPE_ARENA_AIRPLANE_INFO]);
-				apdat_.UseSebImages(apdat_.resEffect_.seb[TYPE_ARENA_EXPLAIN]);
+				apdat_.UseSebImages(apdat_.resEffect_.seb[208]);
+				apdat_.UseSebImages(apdat_.resEffect_.seb[209]);
+				apdat_.UseSebImages(apdat_.resEffect_.seb[210]);
 			}
 			java.util.Vector[] frameLists = new java.util.Vector[]{ new java.util.Vector(), new java.util.Vector() };
 			for(int i = 0; i < resEvents_[4].seb[1].GetMaxFrame(); i++) {
@@ -2855,19 +2855,19 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			int[] effectNums = new int[2];
 			if(type_ == TYPE_ACQUIRE_DECORATION) {
-				effectNums[0] = bririlin.unity.graph.Graph.Easing(frameLists[0].Size() * 50 / TYPE_PAWN_SHOP, frameLists[0].Size(), decoration_.GetRankMax() - 1, decoration_.acquireRank_, 0);
+				effectNums[0] = bririlin.unity.graph.Graph.Easing(frameLists[0].Size() * 50 / 100, frameLists[0].Size(), decoration_.GetRankMax() - 1, decoration_.acquireRank_, 0);
 				effectNums[1] = bririlin.unity.graph.Graph.Easing(frameLists[1].Size() / 4, frameLists[1].Size(), decoration_.GetRankMax() - 1, decoration_.acquireRank_, 0);
 			}
 			else {
-				effectNums[0] = bririlin.unity.graph.Graph.Easing(frameLists[0].Size() * 50 / TYPE_PAWN_SHOP, frameLists[0].Size(), apdat_.teamRatingData_.Length - 1, (int)apdat_.save_.ints[TYPE_TEAM_REGIST], 0);
-				effectNums[1] = bririlin.unity.graph.Graph.Easing(frameLists[1].Size() / 4, frameLists[1].Size(), apdat_.teamRatingData_.Length - 1, (int)apdat_.save_.ints[TYPE_TEAM_REGIST], 0);
+				effectNums[0] = bririlin.unity.graph.Graph.Easing(frameLists[0].Size() * 50 / 100, frameLists[0].Size(), apdat_.teamRatingData_.Length - 1, (int)apdat_.save_.ints[84], 0);
+				effectNums[1] = bririlin.unity.graph.Graph.Easing(frameLists[1].Size() / 4, frameLists[1].Size(), apdat_.teamRatingData_.Length - 1, (int)apdat_.save_.ints[84], 0);
 			}
 			java.util.Vector effects = new java.util.Vector();
 			for(int i = 0; i < effectNums.Length; i++) {
 				int[] weights = new int[frameLists[i].Size()];
 				for(int j = 0; j < weights.Length; j++) {
 					if(j % 3 == i) {
-						weights[j] = TYPE_PAWN_SHOP;
+						weights[j] = 100;
 					}
 					else {
 						weights[j] = 10;
@@ -2876,7 +2876,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				for(int j = 0; j < effectNums[i]; j++) {
 					int choice = main.Util.RandomChoice(weights);
 					int frame = ((java.lang.JInteger)frameLists[i].ElementAt(choice)).IntValue();
-					effects.AddElement(new int[]{ i, frame, main.Util.Random(TYPE_PAWN_SHOP) });
+					effects.AddElement(new int[]{ i, frame, main.Util.Random(100) });
 					weights[choice] = 0;
 				}
 			}
@@ -2973,9 +2973,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			ary2_ = new java.util.Vector();
 			int medal = 0;
 			int point = 0;
-			if((int)apdat_.save_.ints[TYPE_PAWN_SHOP] >= 2) {
+			if((int)apdat_.save_.ints[100] >= 2) {
 				medal = 1;
-				point = main.AppData.ClampMax(1 + ((int)apdat_.save_.ints[TYPE_PAWN_SHOP] - 1), 10);
+				point = main.AppData.ClampMax(1 + ((int)apdat_.save_.ints[100] - 1), 10);
 			}
 			for(int i = 0; i < apdat_.wappenData_.Length; i++) {
 				if(apdat_.wappenData_[i] != null && apdat_.wappenData_[i].HasGet()) {
@@ -2997,7 +2997,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			value2_ = 0;
 			value3_ = 0;
 			value4_ = 0;
-			if((int)apdat_.save_.ints[TYPE_PAWN_SHOP] >= 2 && !apdat_.CheckAlreadyEvent(388)) {
+			if((int)apdat_.save_.ints[100] >= 2 && !apdat_.CheckAlreadyEvent(388)) {
 				apdat_.ExecEvent(388);
 			}
 			return true;
@@ -3239,7 +3239,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				qlist1_[i][0] = ((java.lang.JInteger)qlist.ElementAt(i)).IntValue();
 				qlist1_[i][1] = -1;
 				qlist1_[i][2] = -1;
-				if((int)apdat_.save_.ints[TYPE_ADD_FLOOR] == qlist1_[i][0] && !inUse) {
+				if((int)apdat_.save_.ints[117] == qlist1_[i][0] && !inUse) {
 					qlist1_[i][1] = (int)(((long)apdat_.save_.lngs[23] - (main.AppData.GetTimeMillis() - (long)apdat_.save_.lngs[22])) / 1000L);
 					if(qlist1_[i][1] <= 0) {
 						qlist1_[i][1] = 1;
@@ -3248,8 +3248,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					inUse = true;
 				}
 			}
-			if((int)apdat_.save_.ints[TYPE_ADD_FLOOR] != -1 && !inUse) {
-				apdat_.save_.ints[TYPE_ADD_FLOOR] = (bririlin.unity.util.SecureInt)(-1);
+			if((int)apdat_.save_.ints[117] != -1 && !inUse) {
+				apdat_.save_.ints[117] = (bririlin.unity.util.SecureInt)(-1);
 			}
 			apdat_.EndEvent(514);
 		}
