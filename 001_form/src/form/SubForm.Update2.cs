@@ -252,9 +252,9 @@ namespace form
             // 廃棄アイテム
             else if (type_ == TYPE_SALVAGE)
             {
-                // Debug-only shortcut: holding the key whose code reuses the TYPE_ADVENTURE_RESULT
-                // value skips the 17-frame intro and then advances every frame.
-                if (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT))
+                // Debug-only shortcut: holding the key whose code is
+                // 64 skips the 17-frame intro and then advances every frame.
+                if (Config.DEBUG_CMD && canvas_.CheckKeyState(64))
                 {
                     frame_ = 17;
                 }
@@ -264,17 +264,17 @@ namespace form
                 if (frame_ >= 17)
                 {
                     apdat_.resCom_.seb[42].Frame();
-                    if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT)))
+                    if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
                     {
                         select_++;
                         // After the last salvaged plane, one tutorial event is played, and only if
                         // neither event 462 nor event 593 has run before. Which one plays depends
-                        // on whether the TYPE_WORK_SPEEDUP event has already happened.
+                        // on whether event 187 has already happened.
                         if (select_ >= ary1_.Size())
                         {
                             if (!apdat_.CheckAlreadyEvent(462) && !apdat_.CheckAlreadyEvent(593))
                             {
-                                if (apdat_.CheckAlreadyEvent(TYPE_WORK_SPEEDUP))
+                                if (apdat_.CheckAlreadyEvent(187))
                                 {
                                     apdat_.ExecEvent(462, ((Airplane)ary1_.FirstElement()).GetName());
                                 }
@@ -285,10 +285,10 @@ namespace form
                     {
                         airplane.GetRepairCost()
                     });
-                                    // Event 593 carries the repair cost. The TYPE_WORK_SPEEDUP
+                                    // Event 593 carries the repair cost. The 187
                                     // event is then marked as ended, so this branch is taken only
                                     // once.
-                                    apdat_.EndEvent(TYPE_WORK_SPEEDUP);
+                                    apdat_.EndEvent(187);
                                 }
                             }
                             return base.Pop();
@@ -386,7 +386,7 @@ namespace form
                     // resumed on leaving. The lottery resources are released in both cases.
                     if (arg1_ == 0)
                     {
-                        apdat_.ExecEvent(TYPE_TRUNK_ROOM);
+                        apdat_.ExecEvent(193);
                     }
                     apdat_.resLottery_.Dispose();
                     return base.Pop();
@@ -473,10 +473,10 @@ namespace form
                     }
 
                     // The sample strip advances one frame every 50 ms. Once it goes past
-                    // TYPE_AIRPLANE_BOOK, it shifts three slots left, empties the last three slots
+                    // 150, it shifts three slots left, empties the last three slots
                     // and refills them.
                     lotSampleFrame_ = (int)((JSystem.CurrentTimeMillis() - lotSampleBegin_) / 50L);
-                    if (lotSampleFrame_ > TYPE_AIRPLANE_BOOK)
+                    if (lotSampleFrame_ > 150)
                     {
                         lotSampleBegin_ = JSystem.CurrentTimeMillis() + 250L;
                         lotSampleFrame_ = -5;
@@ -580,7 +580,7 @@ namespace form
                             mode_ = 99;
                             frame_ = 0;
                             apdat_.frmGame_.ResetOffscreen();
-                            apdat_.ExecEvent(TYPE_TRUNK_ROOM);
+                            apdat_.ExecEvent(193);
                         }
                     }
 
@@ -615,7 +615,7 @@ namespace form
                             mode_ = 99;
                             frame_ = 0;
                             apdat_.frmGame_.ResetOffscreen();
-                            apdat_.ExecEvent(TYPE_TRUNK_ROOM);
+                            apdat_.ExecEvent(193);
                         }
                     }
                 }
@@ -641,7 +641,7 @@ namespace form
                             mode_ = 99;
                             frame_ = 0;
                             apdat_.frmGame_.ResetOffscreen();
-                            apdat_.ExecEvent(TYPE_TRUNK_ROOM);
+                            apdat_.ExecEvent(193);
                         }
                     }
                     else
@@ -713,7 +713,7 @@ namespace form
                                     state[2] = 0;
                                     // The start height is corrected by how much the screen is
                                     // taller than 240.
-                                    state[3] = TYPE_TRIAL_LIST + (int)(view_.GetGameHeight() - 240);
+                                    state[3] = 200 + (int)(view_.GetGameHeight() - 240);
                                     state[6] = 0;
 
                                     if (pack.type_ == 10)
@@ -892,7 +892,7 @@ namespace form
                                     {
                                         if (state[0] == 4)
                                         {
-                                            int restFrames = TYPE_ESCAPE_SELECT;
+                                            int restFrames = 55;
                                             // 機体レアリティ演出を一定時間休ませる
                                             if (state[7] >= restFrames)
                                             {
@@ -904,7 +904,7 @@ namespace form
                                         {
                                             if (state[0] == 5)
                                             {
-                                                int fadeFrames = TYPE_PAWN_SHOP;
+                                                int fadeFrames = 100;
                                                 // 機体フェード演出を一定時間休ませる
                                                 if (state[7] >= fadeFrames)
                                                 {
@@ -1013,11 +1013,11 @@ namespace form
                         int[] particle = (int[])ary2_.ElementAt(l);
                         if (particle[0] == 0)
                         {
-                            particle[2] += particle[5] / TYPE_PAWN_SHOP;
-                            particle[3] += particle[6] / TYPE_PAWN_SHOP;
-                            particle[4] += particle[7] / TYPE_PAWN_SHOP;
-                            particle[5] = particle[5] * 99 / TYPE_PAWN_SHOP;
-                            particle[6] = particle[6] * 99 / TYPE_PAWN_SHOP;
+                            particle[2] += particle[5] / 100;
+                            particle[3] += particle[6] / 100;
+                            particle[4] += particle[7] / 100;
+                            particle[5] = particle[5] * 99 / 100;
+                            particle[6] = particle[6] * 99 / 100;
                             particle[7] = particle[7];
                             if ((particle[1] += 1) >= 10)
                             {
@@ -1412,7 +1412,7 @@ namespace form
                                     state[2] = -1;
                                     state[3] = 1;
                                     // The slide offset eases from 0 to 30 over 12 frames.
-                                    state[6] = Util.Easing2(0, 30, 12, elapsed + 1, TYPE_LVUP_TECHNOLOGY_CONFIRM);
+                                    state[6] = Util.Easing2(0, 30, 12, elapsed + 1, 80);
                                 }
                                 if (state[1] >= 20)
                                 {
@@ -1450,7 +1450,7 @@ namespace form
                     effect[2]++;
                     // Effects are removed once their animation has reached its last frame. The
                     // sprite set depends on whether it marks a success (0) or a failure (1).
-                    if (effect[1] == 0 && effect[2] >= apdat_.resCom_.seb[TYPE_INVENTORY_SELECT].GetMaxFrame())
+                    if (effect[1] == 0 && effect[2] >= apdat_.resCom_.seb[154].GetMaxFrame())
                     {
                         ary1_.RemoveElementAt(i);
                     }
@@ -1654,11 +1654,11 @@ namespace form
                                 else
                                 {
                                     // A timed item cannot be used while another one is active
-                                    // (save_.ints[TYPE_ADD_FLOOR] is not -1). The event names the
+                                    // (save_.ints[117] is not -1). The event names the
                                     // active item instead.
-                                    if (useItemTime > 0L && (int)apdat_.save_.ints[TYPE_ADD_FLOOR] != -1)
+                                    if (useItemTime > 0L && (int)apdat_.save_.ints[117] != -1)
                                     {
-                                        apdat_.ExecEvent(516, apdat_.itemData_[(int)apdat_.save_.ints[TYPE_ADD_FLOOR]].GetName());
+                                        apdat_.ExecEvent(516, apdat_.itemData_[(int)apdat_.save_.ints[117]].GetName());
                                         return true;
                                     }
                                     else
@@ -1999,7 +1999,7 @@ namespace form
                         DataPack item = (DataPack)ary1_.ElementAt(i);
                         ItemData itemData = item.GetItemData(true);
                         // Item id 0 is money, 10 is points and 20 is medals (also added to
-                        // save_.ints[TYPE_BELL_STAGE]). Anything else goes into stock.
+                        // save_.ints[132]). Anything else goes into stock.
                         if (itemData.id_ == 0)
                         {
                             apdat_.AddMoney(item.opt_[0]);
@@ -2015,7 +2015,7 @@ namespace form
                                 if (itemData.id_ == 20)
                                 {
                                     apdat_.AddMedal(item.opt_[0], 2, new int[0]);
-                                    apdat_.save_.ints[TYPE_BELL_STAGE] = (SecureInt)((int)apdat_.save_.ints[TYPE_BELL_STAGE] + item.opt_[0]);
+                                    apdat_.save_.ints[132] = (SecureInt)((int)apdat_.save_.ints[132] + item.opt_[0]);
                                 }
                                 else
                                 {
@@ -2031,7 +2031,7 @@ namespace form
             // 無
             else if (type_ == TYPE_QUEST_PRIZE)
             {
-                if (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT))
+                if (Config.DEBUG_CMD && canvas_.CheckKeyState(64))
                 {
                     frame_ = 17;
                 }
@@ -2039,7 +2039,7 @@ namespace form
                 if (frame_ >= 17)
                 {
                     apdat_.resCom_.seb[42].Frame();
-                    if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT)))
+                    if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
                     {
                         // The first prize is granted here only when the quest has no prize text.
                         if (StringEx.Length(quest_.data_.prizeText_) == 0 && quest_.GetPrizeList().Length > 0)
