@@ -75,7 +75,7 @@ namespace form
                     {
                         add = 5;
                     }
-                    if (this.value2_ > TYPE_LVUP_TECHNOLOGY_CONFIRM)
+                    if (this.value2_ > 80)
                     {
                         add = 10;
                     }
@@ -139,7 +139,7 @@ namespace form
                     if (this.qlist1_[ptr][1] != 0)
                     {
                         this.qlist1_[ptr][1]++;
-                        int cost = this.chara_.GetPowerupCost(ptr) * TYPE_PAWN_SHOP;
+                        int cost = this.chara_.GetPowerupCost(ptr) * 100;
                         int clamp = main.AppData.ClampMax(this.qlist1_[ptr][2] / 5, cost / 5);
                         clamp = main.AppData.ClampMin(clamp, main.AppData.ClampMax(10, this.qlist1_[ptr][2]));
                         clamp = main.AppData.ClampMax(clamp, cost - (int)this.chara_.powerupGauge_[ptr]);
@@ -152,7 +152,7 @@ namespace form
                             this.apdat_.PlaySe(6);
                             this.list1_[8]++;
                             this.qlist1_[ptr][3] = 1;
-                            cost = this.chara_.GetPowerupCost(ptr) * TYPE_PAWN_SHOP;
+                            cost = this.chara_.GetPowerupCost(ptr) * 100;
                         }
                     }
                 }
@@ -166,7 +166,7 @@ namespace form
                     if (block[7] >= block[8])
                     {
                         this.qlist1_[index][1] = 1;
-                        this.qlist1_[index][2] = this.qlist1_[index][0] * TYPE_PAWN_SHOP;
+                        this.qlist1_[index][2] = this.qlist1_[index][0] * 100;
                         this.ary1_.RemoveElementAt(k2);
                     }
                 }
@@ -213,7 +213,7 @@ namespace form
                         {
                             if (this.qlist1_[l][0] != 0)
                             {
-                                this.qlist1_[l][0] += main.AppData.ClampMin(this.qlist1_[l][0] * percent / TYPE_PAWN_SHOP, 1);
+                                this.qlist1_[l][0] += main.AppData.ClampMin(this.qlist1_[l][0] * percent / 100, 1);
                                 this.list1_[4] += this.qlist1_[l][0];
                             }
                         }
@@ -400,7 +400,7 @@ namespace form
                     {
                         if (itemData.state_ == 4)
                         {
-                            long leftms = itemData.lunchReadyHour_ * TYPE_NEW_FIELD * TYPE_NEW_FIELD * 1000 - (main.AppData.GetTimeMillis() - itemData.lunchReadyBegin_);
+                            long leftms = itemData.lunchReadyHour_ * 60 * 60 * 1000 - (main.AppData.GetTimeMillis() - itemData.lunchReadyBegin_);
                             if (leftms < 0L)
                             {
                                 leftms = 0L;
@@ -492,14 +492,14 @@ namespace form
                 {
                     FieldUnit pulse = this.fighters_[this.page_].unit_;
                     this.fighter_ = new Fighter();
-                    this.fighter_.Init(4, pulse.fighter_.airplane_, 1, pulse.fighter_.pilot_, 0, TYPE_PAWN_SHOP, TYPE_PAWN_SHOP, false, 0);
+                    this.fighter_.Init(4, pulse.fighter_.airplane_, 1, pulse.fighter_.pilot_, 0, 100, 100, false, 0);
                     this.fighter_.SetShapeParts();
                     this.fighter_.SetPosition(0f, 0f, 3000f);
                     this.unit_ = new FieldUnit();
                     this.unit_.Init(pulse.type_, this.fighter_);
                     this.fighter_.speed_ = this.fighter_.ReviseMoveSpeed(16f, (float)this.fighter_.GetBattleMoveSpeedRevise());
                     this.fighter_.SetVapour(this.fighter_.airplane_.GetData().Check(4));
-                    this.viewport_.Init(new FieldUnit[] { this.unit_ }, 0, 0, TYPE_PAWN_SHOP, TYPE_PAWN_SHOP, true, 0f, 0f, 3010f, 0, false, game.@field.Viewport.ViewTypes.Command);
+                    this.viewport_.Init(new FieldUnit[] { this.unit_ }, 0, 0, 100, 100, true, 0f, 0f, 3010f, 0, false, game.@field.Viewport.ViewTypes.Command);
                     this.viewport_.SetCameraFollow(this.fighter_, 0f, 0f, 10f, 1);
                     this.apdat_.ClearVapour(this.viewport_);
                     this.fighter_.MakeInitialVapour();
@@ -929,11 +929,11 @@ namespace form
                             this.dialog_.airplane_ = a3;
                             return base.Push(this.dialog_);
                         }
-                        if (this.apdat_.IsPushSoftLabel(TYPE_EMPLOY))
+                        if (this.apdat_.IsPushSoftLabel(57))
                         {
                             base.Push(new SubForm(TYPE_ARENA_EXPLAIN));
                         }
-                        else if (this.apdat_.IsPushSoftLabel(TYPE_TRAINING))
+                        else if (this.apdat_.IsPushSoftLabel(58))
                         {
                             int repair = 0;
                             for (int k9 = 0; k9 < this.qlist1_.Length; k9++)
@@ -1064,9 +1064,9 @@ namespace form
                     {
                         if (this.dialog_.result_ == 0)
                         {
-                            if (this.apdat_.itemData_[TYPE_GIFT].GetStock() > 0L)
+                            if (this.apdat_.itemData_[126].GetStock() > 0L)
                             {
-                                this.apdat_.itemData_[TYPE_GIFT].AddStock(-1L);
+                                this.apdat_.itemData_[126].AddStock(-1L);
                             }
                             else
                             {
@@ -1078,9 +1078,9 @@ namespace form
                             this.frame_ = 0;
                             this.list5_ = new int[5];
                             this.list5_[2] = -60;
-                            if (this.apdat_.itemData_[TYPE_GIFT].state_ == 0)
+                            if (this.apdat_.itemData_[126].state_ == 0)
                             {
-                                this.apdat_.itemData_[TYPE_GIFT].Find();
+                                this.apdat_.itemData_[126].Find();
                             }
                         }
                     }
@@ -1173,9 +1173,9 @@ namespace form
                         {
                             if (selectedFloor.modelId_ == -1)
                             {
-                                if (this.apdat_.itemData_[TYPE_GIFT].GetStock() > 0L)
+                                if (this.apdat_.itemData_[126].GetStock() > 0L)
                                 {
-                                    return this.Push(MyFormBase.LT("<0>を使い、\n部屋を増やします", this.apdat_.itemData_[TYPE_GIFT].GetName()), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
+                                    return this.Push(MyFormBase.LT("<0>を使い、\n部屋を増やします", this.apdat_.itemData_[126].GetName()), MyFormBase.LT(MyFormBase.BUTTONSTR_HAI_IIE));
                                 }
                                 long need3 = this.apdat_.hangar_.GetExpandCost();
                                 if (!this.apdat_.CheckMoney(need3))
@@ -1250,7 +1250,7 @@ namespace form
                             floor2.yi_ = yi2;
                             int[] list6 = this.apdat_.hangar_.GetFloorPosition(xi, yi2);
                             floor2.x_ = list6[0];
-                            floor2.h_ = list6[1] + TYPE_TOWN;
+                            floor2.h_ = list6[1] + 72;
                             this.apdat_.hangar_.floors_[yi2][xi] = floor2;
                         }
                         this.floorTable_ = this.GetFloorEditTable();
@@ -1290,11 +1290,11 @@ namespace form
                             this.floorEditImage_[ry3][this.floor_.xi_] = null;
                         }
                     }
-                    if (this.frame_ >= TYPE_SE_BOOK)
+                    if (this.frame_ >= 65)
                     {
                         this.mode_ = 0;
                         this.frame_ = 0;
-                        this.apdat_.save_.ints[TYPE_FIGHTER_STATUS_LIST]++;
+                        this.apdat_.save_.ints[93]++;
                     }
                 }
                 else if (this.mode_ == 4)
@@ -1313,7 +1313,7 @@ namespace form
                         }
                         this.mode_ = 0;
                         this.frame_ = 0;
-                        this.apdat_.save_.ints[TYPE_FIGHTER_STATUS_LIST]++;
+                        this.apdat_.save_.ints[93]++;
                     }
                 }
                 else if (this.mode_ == 2)
@@ -1413,9 +1413,9 @@ namespace form
                         {
                             continue;
                         }
-                        int FLOOR_HEIGHT = TYPE_TARGET_SELECT;
-                        int FLOOR_WIDTH = TYPE_TECHNOLOGY_LVUP;
-                        int scale = TYPE_PAWN_SHOP;
+                        int FLOOR_HEIGHT = 54;
+                        int FLOOR_WIDTH = 188;
+                        int scale = 100;
                         this.floorEditImage_[yy][xx] = Image.CreateImage(FLOOR_WIDTH, FLOOR_HEIGHT, Image.Format.ARGB888, unchecked((Image.Filter)(-1)));
                         Offscreen.Render(this.floorEditImage_[yy][xx], delegate(Graphics g, Offscreen off)
                         {
@@ -2074,7 +2074,7 @@ namespace form
                         {
                             this.apdat_.frmField_.MoveSelectMode(card, this.skill_);
                         }
-                        else if (this.skill_.id_ == TYPE_CARD_REPAINT)
+                        else if (this.skill_.id_ == 121)
                         {
                             this.dialog_ = new SubForm(TYPE_CARD_REPAINT);
                             this.dialog_.card_ = card;
@@ -2483,14 +2483,14 @@ namespace form
             }
             else if (this.type_ == TYPE_EMPLOY || this.type_ == TYPE_CONTRACT_CONTINUE)
             {
-                if (Config.DEBUG_CMD && this.canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT))
+                if (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))
                 {
                     this.frame_ = 17;
                 }
                 if (this.frame_ >= 17)
                 {
                     this.apdat_.resCom_.seb[42].Frame();
-                    if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT)))
+                    if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)))
                     {
                         return base.Pop();
                     }
@@ -2498,14 +2498,14 @@ namespace form
             }
             else if (this.type_ == TYPE_RANKUP)
             {
-                if (Config.DEBUG_CMD && this.canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT))
+                if (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))
                 {
                     this.frame_ = 17;
                 }
                 if (this.frame_ >= 17)
                 {
                     this.apdat_.resCom_.seb[42].Frame();
-                    if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT)))
+                    if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)))
                     {
                         if (this.mode_ == 0)
                         {
@@ -2626,7 +2626,7 @@ namespace form
                             {
                                 bigRate = 20;
                             }
-                            if (main.Util.Random(TYPE_PAWN_SHOP) < bigRate)
+                            if (main.Util.Random(100) < bigRate)
                             {
                                 bigChance = true;
                             }
@@ -2650,7 +2650,7 @@ namespace form
                             int current = this.chara_.trainingStatus_[status];
                             if (this.chara_.useAuraType_ == 0)
                             {
-                                limit = limit * data.Character.AURAPARAM[this.chara_.useAuraLevel_][1] / TYPE_PAWN_SHOP;
+                                limit = limit * data.Character.AURAPARAM[this.chara_.useAuraLevel_][1] / 100;
                             }
                             int up = effect[0];
                             if (up <= 3)
@@ -2667,15 +2667,15 @@ namespace form
                             }
                             if (this.chara_.useAuraType_ == 0 && up > 0)
                             {
-                                up = up * data.Character.AURAPARAM[this.chara_.useAuraLevel_][0] / TYPE_PAWN_SHOP + main.Util.Random(2);
+                                up = up * data.Character.AURAPARAM[this.chara_.useAuraLevel_][0] / 100 + main.Util.Random(2);
                             }
                             int baseUp = up;
-                            int rate = current * TYPE_PAWN_SHOP / limit;
-                            if (rate >= TYPE_PAWN_SHOP)
+                            int rate = current * 100 / limit;
+                            if (rate >= 100)
                             {
                                 up = 0;
                             }
-                            if (rate >= TYPE_ANALYZE_ITEM)
+                            if (rate >= 75)
                             {
                                 up /= 2;
                             }
@@ -2715,7 +2715,7 @@ namespace form
                             this.value3_ = -this.training_.cost_;
                             if (this.chara_.useAuraType_ == 0)
                             {
-                                this.value3_ = this.value3_ * data.Character.AURAPARAM[this.chara_.useAuraLevel_][2] / TYPE_PAWN_SHOP;
+                                this.value3_ = this.value3_ * data.Character.AURAPARAM[this.chara_.useAuraLevel_][2] / 100;
                             }
                         }
                         this.list3_ = new int[8];
@@ -2750,7 +2750,7 @@ namespace form
                 else
                 {
                     this.frame_++;
-                    int endFrame = TYPE_TRAINING;
+                    int endFrame = 58;
                     if (this.training_.animation_ == 2)
                     {
                         endFrame += 40;
@@ -2761,11 +2761,11 @@ namespace form
                         this.frame_ = 5;
                         if (this.training_.cost_ < 0)
                         {
-                            this.frame_ = TYPE_SKILL_CHARA;
+                            this.frame_ = 52;
                         }
                         else if (this.value2_ == 0)
                         {
-                            this.frame_ = TYPE_SKILL_CHARA;
+                            this.frame_ = 52;
                         }
                         if (this.chara_.useAuraType_ == 0)
                         {
@@ -2808,7 +2808,7 @@ namespace form
                             this.apdat_.PlaySe(6);
                         }
                     }
-                    if (this.mode_ == 2 && TYPE_SALE_PLANE_SELECT < this.frame_)
+                    if (this.mode_ == 2 && 69 < this.frame_)
                     {
                         this.switch1_ = true;
                     }
@@ -2831,7 +2831,7 @@ namespace form
                 this.frame2_++;
                 if (this.mode_ == 0)
                 {
-                    if (Config.DEBUG_CMD && this.canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT))
+                    if (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))
                     {
                         if (this.frame_ < 17)
                         {
@@ -2851,7 +2851,7 @@ namespace form
                     if (this.switch1_)
                     {
                         this.apdat_.resCom_.seb[42].Frame();
-                        if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT)))
+                        if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)))
                         {
                             close = true;
                         }
@@ -2988,7 +2988,7 @@ namespace form
                 else
                 {
                     this.pressFrame_++;
-                    if (this.pressFrame_ > TYPE_NEW_FIELD)
+                    if (this.pressFrame_ > 60)
                     {
                         speed5 *= 5;
                     }
@@ -3161,9 +3161,9 @@ namespace form
                 {
                     bool full = this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK);
                     int[] menulist = this.qlist1_[this.select_];
-                    if (menulist[5] < TYPE_PAWN_SHOP && full)
+                    if (menulist[5] < 100 && full)
                     {
-                        menulist[5] = TYPE_PAWN_SHOP;
+                        menulist[5] = 100;
                     }
                     int draw = 0;
                     if (this.select_ != 0)
@@ -3258,9 +3258,9 @@ namespace form
             {
                 this.frame_++;
                 this.formMan_.DrawAllForms();
-                if (!this.switch1_ && this.frame_ < TYPE_PAWN_SHOP && this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
+                if (!this.switch1_ && this.frame_ < 100 && this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
-                    this.frame_ = TYPE_PAWN_SHOP;
+                    this.frame_ = 100;
                 }
                 if (this.frame_ >= 46)
                 {
@@ -3311,7 +3311,7 @@ namespace form
                     if (this.frame_ >= 20)
                     {
                         this.ary2_.AddElement(new int[4] { 0, -65, 20, -2 });
-                        this.ary2_.AddElement(new int[4] { 1, TYPE_REINFORCE_CONFIRM, 10, -4 });
+                        this.ary2_.AddElement(new int[4] { 1, 63, 10, -4 });
                         this.ary2_.AddElement(new int[4] { 2, -33, 44, -6 });
                         this.mode_ = 1;
                         this.frame_ = 0;
@@ -3342,11 +3342,11 @@ namespace form
                             }
                         }
                     }
-                    if ((this.switch1_ && this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK)) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT)))
+                    if ((this.switch1_ && this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK)) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)))
                     {
                         if (this.type_ == TYPE_RATING_UP)
                         {
-                            data.TeamRatingData ratingClear = this.apdat_.teamRatingData_[main.AppData.ClampMax((int)this.apdat_.save_.ints[TYPE_TEAM_REGIST] + 1, this.apdat_.teamRatingData_.Length - 1)];
+                            data.TeamRatingData ratingClear = this.apdat_.teamRatingData_[main.AppData.ClampMax((int)this.apdat_.save_.ints[84] + 1, this.apdat_.teamRatingData_.Length - 1)];
                             this.apdat_.ExecuteScript(ratingClear.clearScript_, true, ratingClear.name_, (int[])null, 0);
                             for (int i2 = 0; i2 < ratingClear.prizeItems_.Length; i2++)
                             {
@@ -3377,7 +3377,7 @@ namespace form
                                 }
                                 this.apdat_.AddPopupScriptBuffer(-1, new int[3] { 27, prizev[0], prizev[1] }, 9, MyFormBase.LT("", name), -1, 1);
                             }
-                            this.apdat_.save_.ints[TYPE_TEAM_REGIST]++;
+                            this.apdat_.save_.ints[84]++;
                         }
                         else if (this.type_ == TYPE_ENDING)
                         {
@@ -3395,7 +3395,7 @@ namespace form
                     {
                         this.apdat_.PlaySe(9);
                     }
-                    if (effect[3] / 2 >= this.apdat_.resEffect_.seb[TYPE_ARENA_CHARA_INFO].GetMaxFrame())
+                    if (effect[3] / 2 >= this.apdat_.resEffect_.seb[208].GetMaxFrame())
                     {
                         this.ary2_.RemoveElementAt(k13);
                     }
@@ -3529,7 +3529,7 @@ namespace form
                         {
                             this.switch1_ = true;
                         }
-                        if ((this.switch1_ && this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK)) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT)))
+                        if ((this.switch1_ && this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK)) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)))
                         {
                             this.decoration_.acquireDate_[this.decoration_.acquireRank_] = main.AppData.GetTimeMillis();
                             this.decoration_.acquireRank_++;
@@ -3611,27 +3611,27 @@ namespace form
                     this.apdat_.resCom_.seb[42].Frame();
                     if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                     {
-                        this.apdat_.save_.ints[TYPE_EMBLEM_SELECT]++;
-                        this.apdat_.save_.ints[TYPE_RECRUIT_LIST]++;
+                        this.apdat_.save_.ints[85]++;
+                        this.apdat_.save_.ints[86]++;
                         int hit2 = ((int)this.apdat_.save_.ints[24] - 1) * 5;
                         if (hit2 > 40)
                         {
                             hit2 = 40 + (hit2 - 40) / 2;
                         }
-                        if (hit2 > TYPE_PAWN_SHOP)
+                        if (hit2 > 100)
                         {
-                            hit2 = TYPE_PAWN_SHOP + (hit2 - TYPE_PAWN_SHOP) / 2;
+                            hit2 = 100 + (hit2 - 100) / 2;
                         }
-                        if (hit2 > TYPE_AIRPLANE_BOOK)
+                        if (hit2 > 150)
                         {
-                            hit2 = TYPE_AIRPLANE_BOOK + (hit2 - TYPE_AIRPLANE_BOOK) / 2;
+                            hit2 = 150 + (hit2 - 150) / 2;
                         }
-                        int ratio = (int)this.apdat_.save_.ints[TYPE_EMBLEM_SELECT] * 45 - (40 + hit2);
-                        if (main.Util.Random(TYPE_PAWN_SHOP) < ratio)
+                        int ratio = (int)this.apdat_.save_.ints[85] * 45 - (40 + hit2);
+                        if (main.Util.Random(100) < ratio)
                         {
                             this.apdat_.ExecEvent(332);
                             this.apdat_.SetGuestChara(-1, true);
-                            this.apdat_.save_.ints[TYPE_PUPIL_SELECT_LIST] = (SecureInt)1;
+                            this.apdat_.save_.ints[136] = (SecureInt)1;
                             this.apdat_.save_.lngs[27] = (SecureLong)main.AppData.GetTimeMillis();
                             return this.Pop(1);
                         }
@@ -3640,7 +3640,7 @@ namespace form
                 }
                 else if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
-                    this.frame_ = TYPE_TRIAL_LIST;
+                    this.frame_ = 200;
                     this.switch1_ = true;
                 }
             }
@@ -3772,7 +3772,7 @@ namespace form
                     {
                         int[] logins = (int[])this.ary1_.ElementAt(j4);
                         logins[2]++;
-                        if (logins[2] >= this.apdat_.resCom_.seb[TYPE_INVENTORY_SELECT].GetMaxFrame())
+                        if (logins[2] >= this.apdat_.resCom_.seb[154].GetMaxFrame())
                         {
                             this.ary1_.RemoveElementAt(j4);
                         }
@@ -3784,8 +3784,8 @@ namespace form
                     {
                         this.frame2_ = 21;
                     }
-                    this.value2_ = Graph.Easing(0, 255, 20, this.frame2_, TYPE_LVUP_TECHNOLOGY_CONFIRM);
-                    this.value3_ = Graph.Easing(0, TYPE_PAWN_SHOP, 20, this.frame2_, TYPE_LVUP_TECHNOLOGY_CONFIRM);
+                    this.value2_ = Graph.Easing(0, 255, 20, this.frame2_, 80);
+                    this.value3_ = Graph.Easing(0, 100, 20, this.frame2_, 80);
                     if (this.frame2_ > 20)
                     {
                         this.frame2_ = 0;
@@ -3809,7 +3809,7 @@ namespace form
                             for (int k15 = 0; k15 < this.ary2_.Size(); k15++)
                             {
                                 game.DataPack bonus = (game.DataPack)this.ary2_.ElementAt(k15);
-                                bonus.opt_[0] = Graph.Easing(0, bonus.opt_[1], count3, this.frame3_, TYPE_LVUP_TECHNOLOGY_CONFIRM);
+                                bonus.opt_[0] = Graph.Easing(0, bonus.opt_[1], count3, this.frame3_, 80);
                             }
                         }
                         else
@@ -3823,7 +3823,7 @@ namespace form
                             {
                                 int height = 0;
                                 this.ary1_ = new java.util.Vector();
-                                this.ary1_.AddElement(new int[3] { TYPE_LUNCH_SELECT, height + TYPE_DYMMY2, 0 });
+                                this.ary1_.AddElement(new int[3] { 92, height + 48, 0 });
                                 this.mode_ = 2;
                                 this.apdat_.PlaySe(6);
                             }
@@ -3872,7 +3872,7 @@ namespace form
                 {
                     this.apdat_.PlaySe(6);
                 }
-                if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT)))
+                if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)))
                 {
                     if (this.textLay_.IsEnd())
                     {
@@ -4299,9 +4299,9 @@ namespace form
                                 this.dialog_.itemData_ = itemData;
                                 return base.Push(this.dialog_);
                             }
-                            if (min > 0L && (int)this.apdat_.save_.ints[TYPE_ADD_FLOOR] != -1)
+                            if (min > 0L && (int)this.apdat_.save_.ints[117] != -1)
                             {
-                                this.apdat_.ExecEvent(516, this.apdat_.itemData_[(int)this.apdat_.save_.ints[TYPE_ADD_FLOOR]].GetName());
+                                this.apdat_.ExecEvent(516, this.apdat_.itemData_[(int)this.apdat_.save_.ints[117]].GetName());
                                 return true;
                             }
                             this.dialog_ = new SubForm(TYPE_USE_TOOL);
@@ -4335,7 +4335,7 @@ namespace form
                             }
                             else
                             {
-                                this.apdat_.save_.ints[TYPE_ADD_FLOOR] = (SecureInt)this.itemData_.id_;
+                                this.apdat_.save_.ints[117] = (SecureInt)this.itemData_.id_;
                                 this.apdat_.save_.lngs[22] = (SecureLong)main.AppData.GetTimeMillis();
                                 this.apdat_.save_.lngs[23] = (SecureLong)this.itemData_.GetUseItemTime(this.value1_);
                                 this.apdat_.AddPopupMessage(0, MyFormBase.LT("『<co=0,0,200><0></co>』の解除開始", this.itemData_.GetName()));
@@ -4365,7 +4365,7 @@ namespace form
                         else
                         {
                             this.pressFrame_++;
-                            if (this.pressFrame_ > TYPE_NEW_FIELD)
+                            if (this.pressFrame_ > 60)
                             {
                                 speed2 *= 5;
                             }
@@ -4401,7 +4401,7 @@ namespace form
                         if (this.frame_ == 0)
                         {
                             this.itemData_.AddStock(-1L);
-                            this.apdat_.save_.ints[TYPE_ADD_FLOOR] = (SecureInt)(-1);
+                            this.apdat_.save_.ints[117] = (SecureInt)(-1);
                             this.data_ = this.apdat_.MakeCashBoxItem(this.itemData_.toolUseEffect_[1]);
                             this.ary1_ = new java.util.Vector();
                             this.ary1_.Add(this.data_);
@@ -4479,8 +4479,8 @@ namespace form
                                 {
                                 0,
                                 1500,
-                                vx3 * TYPE_PAWN_SHOP,
-                                vy3 * TYPE_PAWN_SHOP,
+                                vx3 * 100,
+                                vy3 * 100,
                                 -main.Util.Random(4),
                                 0
                                 });
@@ -4517,8 +4517,8 @@ namespace form
                                 }
                                 if (motion[1] > 0)
                                 {
-                                    motion[2] = motion[2] * TYPE_LVUP_TECHNOLOGY_CONFIRM / TYPE_PAWN_SHOP;
-                                    motion[3] -= TYPE_TRIAL_LIST;
+                                    motion[2] = motion[2] * 80 / 100;
+                                    motion[3] -= 200;
                                 }
                             }
                         }
@@ -4711,13 +4711,13 @@ namespace form
                             if (this.dialog_ != null)
                             {
                                 this.dialog_.dialogId_ = 1;
-                                this.object_ = new int[4] { TYPE_PAWN_SHOP, emptyIndex2, this.select_, pressed ? 1 : 0 };
+                                this.object_ = new int[4] { 100, emptyIndex2, this.select_, pressed ? 1 : 0 };
                                 return base.Push(this.dialog_);
                             }
                             this.ary1_.SetElementAt((object)material, emptyIndex2);
                             material.opt_[0]++;
                             this.apdat_.PlaySe(40);
-                            this.ary3_.Add(new int[4] { TYPE_PAWN_SHOP, emptyIndex2, this.select_, pressed ? 1 : 0 });
+                            this.ary3_.Add(new int[4] { 100, emptyIndex2, this.select_, pressed ? 1 : 0 });
                         }
                     }
                     else if (direction < 0 && 0 < material.opt_[0])
@@ -4891,12 +4891,12 @@ namespace form
                         MyObject target2 = this.objMan_.Search(0);
                         if (this.value1_ == 0)
                         {
-                            this.objMan_.Add(-2, 0, target2.x, target2.y, target2.h + 16f, 30, 0, this.apdat_.resCom_.seb[TYPE_INVENTORY_SELECT], 0, 0);
+                            this.objMan_.Add(-2, 0, target2.x, target2.y, target2.h + 16f, 30, 0, this.apdat_.resCom_.seb[154], 0, 0);
                             this.apdat_.PlaySe(6);
                         }
                         else
                         {
-                            this.objMan_.Add(-2, 0, target2.x, target2.y, target2.h + 16f, 30, 0, this.apdat_.resEffect_.seb[TYPE_ARENA_CHARA_INFO], 0, 1);
+                            this.objMan_.Add(-2, 0, target2.x, target2.y, target2.h + 16f, 30, 0, this.apdat_.resEffect_.seb[208], 0, 1);
                             this.apdat_.PlayJingle(21, 5);
                         }
                         MyObject resultObject = this.objMan_.Add(2, 0, target2.x, target2.y, target2.h + 16f, 40, 0, (Seb)null, 0, -1);
@@ -5103,7 +5103,7 @@ namespace form
                     }
                     return true;
                 }
-                if ((int)this.apdat_.save_.ints[TYPE_CARD_REPAINT] == 0)
+                if ((int)this.apdat_.save_.ints[121] == 0)
                 {
                     if (this.dialog_ != null)
                     {
@@ -5157,7 +5157,7 @@ namespace form
                         this.mode_ = 2;
                         this.frame_ = 0;
                     }
-                    else if (this.apdat_.IsPushSoftLabel(TYPE_CHARA_JOB))
+                    else if (this.apdat_.IsPushSoftLabel(49))
                     {
                         this.ThreadStart(15, (object[])null);
                     }
@@ -5227,7 +5227,7 @@ namespace form
                         this.mode_ = 2;
                         this.frame_ = 0;
                     }
-                    else if (this.apdat_.IsPushSoftLabel(TYPE_CHARA_JOB))
+                    else if (this.apdat_.IsPushSoftLabel(49))
                     {
                         this.ThreadStart(18, (object[])null);
                     }
@@ -5497,7 +5497,7 @@ namespace form
                 this.frame_ = (this.frame_ + 1) % int.MaxValue;
                 if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
-                    if (this.select_ == TYPE_PAWN_SHOP)
+                    if (this.select_ == 100)
                     {
                         string url;
                         if (main.AppData.GetPlatform() == 3)
@@ -5524,7 +5524,7 @@ namespace form
                             this.Push(MyFormBase.LT("通信に失敗しました"));
                         }
                     }
-                    else if (this.select_ == TYPE_FLOOR_EDIT)
+                    else if (this.select_ == 101)
                     {
                         this.apdat_.sysSave_.ints[24] = (SecureInt)1;
                         this.apdat_.SaveSystem();
@@ -5607,7 +5607,7 @@ namespace form
                 else
                 {
                     this.pressFrame_++;
-                    if (this.pressFrame_ > TYPE_NEW_FIELD)
+                    if (this.pressFrame_ > 60)
                     {
                         speed3 *= 5;
                     }
@@ -5632,14 +5632,14 @@ namespace form
             }
             else if (this.type_ == TYPE_BUILD_FINISH)
             {
-                if (Config.DEBUG_CMD && this.canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT))
+                if (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))
                 {
                     this.frame_ = 17;
                 }
                 if (this.frame_ >= 17)
                 {
                     this.apdat_.resCom_.seb[42].Frame();
-                    if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT)))
+                    if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)))
                     {
                         this.ary1_.RemoveElementAt(0);
                         if (this.ary1_.Size() == 0)
@@ -5756,7 +5756,7 @@ namespace form
                 else
                 {
                     this.pressFrame_++;
-                    if (this.pressFrame_ > TYPE_NEW_FIELD)
+                    if (this.pressFrame_ > 60)
                     {
                         speed4 *= 5;
                     }
@@ -5798,7 +5798,7 @@ namespace form
                 if (this.switch1_)
                 {
                     this.apdat_.resCom_.seb[42].Frame();
-                    if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(TYPE_ADVENTURE_RESULT)))
+                    if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && this.canvas_.CheckKeyState(64)))
                     {
                         if (this.technology_.level_ >= this.technology_.levelups_.Length)
                         {
@@ -5857,7 +5857,7 @@ namespace form
                         if (this.dialog_.result_ == 0)
                         {
                             this.apdat_.SubMedal(this.apdat_.GetTrunkExpandCost(), 4, new int[0]);
-                            this.apdat_.save_.ints[TYPE_EQUIP_ITEM]++;
+                            this.apdat_.save_.ints[151]++;
                             this.apdat_.ExecEvent(591);
                             main.Counter.CountUp(main.Counter.Type.Trunk, 1, null);
                         }
@@ -5943,7 +5943,7 @@ namespace form
                     }
                     if (this.select_ == 2)
                     {
-                        if (this.apdat_.GetTrunkExpandMax() <= (int)this.apdat_.save_.ints[TYPE_EQUIP_ITEM])
+                        if (this.apdat_.GetTrunkExpandMax() <= (int)this.apdat_.save_.ints[151])
                         {
                             return this.Push(MyFormBase.LT("これ以上拡張出来ません"));
                         }
@@ -5975,7 +5975,7 @@ namespace form
                         subform7.list1_ = new int[this.apdat_.trunkAirplanes_.Size()];
                         for (int j4 = 0; j4 < subform7.list1_.Length; j4++)
                         {
-                            subform7.list1_[j4] = TYPE_TRIAL_LIST + j4;
+                            subform7.list1_[j4] = 200 + j4;
                         }
                         return base.Push(subform7);
                     }
@@ -5987,7 +5987,7 @@ namespace form
                 {
                     if (this.dialog_.type_ == TYPE_GIFT)
                     {
-                        this.apdat_.save_.ints[TYPE_USE_TOOL_SELECT] = (SecureInt)1;
+                        this.apdat_.save_.ints[156] = (SecureInt)1;
                         this.apdat_.AutoSave();
                     }
                     this.dialog_ = (SubForm)null;
@@ -6001,7 +6001,7 @@ namespace form
                     native.AppPlugin.LaunchMailer(title, email);
                     this.apdat_.save_.ints[6] = (SecureInt)this.chara_.id_;
                     this.apdat_.ExecEvent(598);
-                    if ((int)this.apdat_.save_.ints[TYPE_USE_TOOL_SELECT] == 0)
+                    if ((int)this.apdat_.save_.ints[156] == 0)
                     {
                         this.dialog_ = new SubForm(TYPE_GIFT);
                         this.dialog_.data_ = new game.DataPack(this.apdat_.GetItem(20, 0)).SetOption(this.apdat_.GetFriendInviteBonus());
@@ -6283,7 +6283,7 @@ namespace form
                     {
                         return base.Pop();
                     }
-                    if (this.apdat_.IsPushSoftLabel(TYPE_TARGET_SELECT))
+                    if (this.apdat_.IsPushSoftLabel(54))
                     {
                         SubForm subform9 = new SubForm(TYPE_ARENA_LOG);
                         subform9.page_ = 1;
@@ -6334,7 +6334,7 @@ namespace form
                 }
                 else if (this.page_ == 1)
                 {
-                    if (this.apdat_.IsPushSoftLabel(TYPE_CHARA_JOB))
+                    if (this.apdat_.IsPushSoftLabel(49))
                     {
                         this.requestArenaRanking_ = true;
                     }
