@@ -136,25 +136,25 @@ namespace form
             y = GetBoxHeaderY(wnd[6]);
             apdat_.resCom_.DrawSebAnchor(g, x + 35, (float)(y + 4), 10, 4);
 
-            g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+            g.SetColor(60, 100, 200);
 
             if (pageId == 0)
             {
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
 
                 if (type_ != TYPE_RECRUIT_LIST)
                 {
-                    g.DrawString(LT("種類"), (float)(x + TYPE_ANALYZE_CONFIRM), (float)y);
+                    g.DrawString(LT("種類"), (float)(x + 76), (float)y);
                 }
 
-                g.DrawString(LT("職業"), (float)(wnd[7] - TYPE_NEW_FIELD), (float)y, 4);
+                g.DrawString(LT("職業"), (float)(wnd[7] - 60), (float)y, 4);
                 g.DrawString(LT("スキル"), (float)(wnd[7] - 10), (float)y, 4);
             }
             else if (pageId == 1)
             {
                 g.PushFont(10);
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
-                g.DrawString(LT("装備アイテム"), (float)(x + TYPE_CREATE_PC), (float)(y + 1));
+                g.SetColor(60, 100, 200);
+                g.DrawString(LT("装備アイテム"), (float)(x + 56), (float)(y + 1));
 
                 // Status columns are laid out from the right edge leftwards in reverse order, so
                 // the last entry of SUB_STATUS lands on the far right and the header lines up with
@@ -163,7 +163,7 @@ namespace form
                 {
                     int j = data.Character.SUB_STATUS[data.Character.SUB_STATUS.Length - 1 - i];
                     int subX = wnd[7] - 10 - i * 35;
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString(data.Character.STATUSNAME[j], (float)subX + 5, (float)y + 1, 4);
                 }
 
@@ -177,7 +177,7 @@ namespace form
                 {
                     int j = data.Character.MAIN_STATUS[data.Character.MAIN_STATUS.Length - 1 - i];
                     int subX = wnd[7] - 10 - i * 24;
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString(data.Character.STATUSNAME[j], (float)subX, (float)y + 1, 4);
                 }
 
@@ -185,8 +185,8 @@ namespace form
             }
             else if (pageId == 3)
             {
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
-                g.DrawString(LT("所属元"), (float)(x + TYPE_ANALYZE_CONFIRM), (float)(y));
+                g.SetColor(60, 100, 200);
+                g.DrawString(LT("所属元"), (float)(x + 76), (float)(y));
                 g.DrawString(LT("契約金"), (float)(wnd[7] - 10 + 6), (float)(y), 4);
             }
 
@@ -239,7 +239,7 @@ namespace form
                     if (chara != null && chara == apdat_.GetPupil())
                     {
                         int subX = x + 20;
-                        g.SetColor(TYPE_PAWN_SHOP, 255, TYPE_TRIAL_LIST);
+                        g.SetColor(100, 255, 200);
                         g.FillRect(subX - 2, y - 2, wnd[7] - 10 - subX + 4, 16);
                     }
                 }
@@ -270,7 +270,7 @@ namespace form
                 }
                 else
                 {
-                    apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE, chara.level_, x + 35, y, 0, 4);
+                    apdat_.DrawNumImage(g, 88, chara.level_, x + 35, y, 0, 4);
 
                     if (apdat_.CheckFriend(chara.belongTeamId_))
                     {
@@ -288,14 +288,14 @@ namespace form
                             g.DrawText(chara.omit_, (float)(x + 40), (float)y, 40, 0);
                             if (select_ != i)
                             {
-                                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                                g.SetColor(60, 100, 200);
                             }
-                            g.DrawString(chara.GetTypeName(), (float)(x + TYPE_ANALYZE_CONFIRM), (float)(y));
+                            g.DrawString(chara.GetTypeName(), (float)(x + 76), (float)(y));
                         }
 
                         g.SetColor(color);
                         data.JobData job = chara.GetJob();
-                        apdat_.resCom_.DrawSeb(g, x + TYPE_NEW_FLOOR, (float)(y - 3), TYPE_LVUP_TECHNOLOGY_LIST, job.icon_);
+                        apdat_.resCom_.DrawSeb(g, x + 118, (float)(y - 3), 79, job.icon_);
                         int num2 = chara.GetEquipSkillMax();
 
                         for (int j = 0; j < num2; j++)
@@ -320,7 +320,7 @@ namespace form
                     {
                         for (int j = 0; j < 4; j++)
                         {
-                            apdat_.DrawIcon(g, x + TYPE_CREATE_PC + j * 16, y - 1, chara.equips_[j], true, true);
+                            apdat_.DrawIcon(g, x + 56 + j * 16, y - 1, chara.equips_[j], true, true);
                         }
 
                         g.PushFont(10);
@@ -355,14 +355,14 @@ namespace form
                         // character's in blue. Otherwise the colour set for the row is kept.
                         if (chara.type_ == 1)
                         {
-                            g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                            g.SetColor(128, 128, 128);
                         }
                         else if (chara.state_ == 2)
                         {
                             g.SetColor(0, 0, 0xFF);
                         }
 
-                        g.DrawText(chara.GetBelongTeamName(), (float)(x + TYPE_ANALYZE_CONFIRM), (float)(y), 65, 0);
+                        g.DrawText(chara.GetBelongTeamName(), (float)(x + 76), (float)(y), 65, 0);
                         g.SetColor(color);
 
                         // The fee is drawn in red when CheckMoney reports that it cannot be paid.
@@ -422,7 +422,7 @@ namespace form
             // high.
             int h2 = h * menus_.Length + 3;
 
-            int[] w = new int[] { TYPE_CREATE_PUPIL, TYPE_ANALYZE_ITEM, 42 };
+            int[] w = new int[] { 82, 75, 42 };
             int w2 = w[type];
 
             int fx = 0;
@@ -443,7 +443,7 @@ namespace form
             g.SetColor(24, 24, 24);
             g.DrawRect(fx, fy, (w2) * frame_ / div, (h2) * frame_ / div);
 
-            g.SetColor(TYPE_FIGHTER_STATUS_LIST, TYPE_REINFORCE_CONFIRM, 34);
+            g.SetColor(93, 63, 34);
             g.DrawRect(fx, fy, (w2 - 1) * frame_ / div, (h2 - 1) * frame_ / div);
 
             g.SetColor(24, 24, 24);
@@ -543,7 +543,7 @@ namespace form
                 // one colour when unselected and another when selected.
                 if (menu[1] <= 0)
                 {
-                    g.SetColor(Graphics.GetColorOfRGB(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO));
+                    g.SetColor(Graphics.GetColorOfRGB(128, 128, 128));
                 }
                 else if (i != select_)
                 {
@@ -648,7 +648,7 @@ namespace form
                 // only while this form is on top and the cursor is enabled.
                 if (CheckConnectMenuGuide(menuId) && cursor && apdat_.IsTopForm(this))
                 {
-                    apdat_.resCom_.DrawSeb(g, fx + w2 - 5 - loopCounter_ / 10 % 2, iy + 7, TYPE_ARENA_RESULT, 0);
+                    apdat_.resCom_.DrawSeb(g, fx + w2 - 5 - loopCounter_ / 10 % 2, iy + 7, 205, 0);
                 }
 
                 if (i == select_ && cursor && apdat_.IsTopForm(this))
@@ -974,7 +974,7 @@ namespace form
                     {
                         if (apdat_.trunkAirplanes_.Size() > 0)
                         {
-                            softLabelLeft = TYPE_ARMS_SELECT;
+                            softLabelLeft = 53;
                         }
 
                         softLabelRight = 0;
@@ -1214,11 +1214,11 @@ namespace form
             {
                 if (value4_ == 0)
                 {
-                    keyShortCutLeft = TYPE_ESCAPE_SELECT;
+                    keyShortCutLeft = 55;
                 }
                 else if (value4_ == 1)
                 {
-                    keyShortCutLeft = TYPE_CREATE_PC;
+                    keyShortCutLeft = 56;
                 }
             }
             else if (type_ == TYPE_ARENA)
@@ -1241,7 +1241,7 @@ namespace form
 
                 if (page_ == 1)
                 {
-                    softLabelLeft = TYPE_CHARA_JOB;
+                    softLabelLeft = 49;
                 }
             }
             else if (type_ == TYPE_ADVENTURE_PLAN || type_ == TYPE_ARENA_PLAN)
@@ -1262,7 +1262,7 @@ namespace form
 
                 if (repCheck)
                 {
-                    keyShortCutLeft = TYPE_TRAINING;
+                    keyShortCutLeft = 58;
                 }
             }
 
