@@ -41,10 +41,10 @@ namespace form
                     // Search windows are derived from the leader's helper rank and level. Both
                     // lower bounds are clamped to at least 1, and the upper bounds get +5
                     // headroom.
-                    int vmin = main.AppData.ClampMin((rank * TYPE_POWERUP_CHARA_PLAN / 100) - 5, 1);
-                    int vmax = (rank * TYPE_PAINT_EXEC / 100) + 5;
-                    int fmin = main.AppData.ClampMin((leader.level_ * TYPE_POWERUP_CHARA_PLAN / 100) - 5, 1);
-                    int fmax = (leader.level_ * TYPE_PAINT_EXEC / 100) + 5;
+                    int vmin = main.AppData.ClampMin((rank * 90 / 100) - 5, 1);
+                    int vmax = (rank * 110 / 100) + 5;
+                    int fmin = main.AppData.ClampMin((leader.level_ * 90 / 100) - 5, 1);
+                    int fmax = (leader.level_ * 110 / 100) + 5;
 
                     system.KairoService service = system.KairoService.GetInstance();
 
@@ -404,10 +404,10 @@ namespace form
 
                     // Automatic arena entry applies only when flag bit 48 is clear, the auto-entry
                     // flag is still 0, and rank slot 24 is at least 15.
-                    bool autoEntry = !apdat_.Check(1L << 48) && (int)apdat_.save_.ints[TYPE_CHALLENGE_AREA] == 0 && (int)apdat_.save_.ints[24] >= 15;
-                    if (type_ == TYPE_ARENA_PLAN || (apdat_.Check(1L << 48) && (int)apdat_.save_.ints[TYPE_COMPOSE_PARTS_SELECT] == 0) || autoEntry) {
+                    bool autoEntry = !apdat_.Check(1L << 48) && (int)apdat_.save_.ints[165] == 0 && (int)apdat_.save_.ints[24] >= 15;
+                    if (type_ == TYPE_ARENA_PLAN || (apdat_.Check(1L << 48) && (int)apdat_.save_.ints[162] == 0) || autoEntry) {
                         // 古いログはクリアする
-                        if (!autoEntry && (int)apdat_.save_.ints[TYPE_COMPOSE_PARTS_SELECT] == 0) {
+                        if (!autoEntry && (int)apdat_.save_.ints[162] == 0) {
                             service.ConnectArenaLogClear();
                         }
 
@@ -440,7 +440,7 @@ namespace form
                             // On automatic entry the starting arena score is derived from the rank
                             // instead of the player's current score.
                             gd.Add("v0", apdat_.GetArenaScoreFromRank((int)apdat_.save_.ints[24]));
-                        } else if ((int)apdat_.save_.ints[TYPE_COMPOSE_PARTS_SELECT] == 0) {
+                        } else if ((int)apdat_.save_.ints[162] == 0) {
                             gd.Add("v0", apdat_.GetArenaScore());
                         }
                         {
@@ -459,13 +459,13 @@ namespace form
                         // These save flags mark the entry as done so the next preparation does not
                         // upload it again.
                         if (autoEntry) {
-                            apdat_.save_.ints[TYPE_CHALLENGE_AREA] = 1;
+                            apdat_.save_.ints[165] = 1;
                         } else {
-                            apdat_.save_.ints[TYPE_COMPOSE_PARTS_SELECT] = 1;
+                            apdat_.save_.ints[162] = 1;
                         }
                     }
 
-                    if (quest_ == null && stage_ != null && stage_.area_ == TYPE_IMPROVE_CONFIRM) {
+                    if (quest_ == null && stage_ != null && stage_.area_ == 61) {
                         // 救出クエスト
                         int target = 0;
                         for (int i = 0; i < stage_.mapEvents_.Length; i++) {
@@ -927,13 +927,13 @@ namespace form
                             if (system.friend.MyFriend.GetInstance().CheckRegistFriend()) {
                                 // Challenge data is re-uploaded only when it was never sent or the
                                 // score, rank or stage has changed since the last upload.
-                                if ((int)apdat_.save_.ints[TYPE_ATTRIBUTE_CHART] == 0 || (long)apdat_.save_.lngs[28] != score ||
-                                    (int)apdat_.save_.ints[TYPE_ESTIMATE_BONUS] != rankNumber || (int)apdat_.save_.ints[TYPE_TOWN_INFO] != stage) {
+                                if ((int)apdat_.save_.ints[147] == 0 || (long)apdat_.save_.lngs[28] != score ||
+                                    (int)apdat_.save_.ints[146] != rankNumber || (int)apdat_.save_.ints[148] != stage) {
                                     try {
                                         data.Character leader = apdat_.GetLeader();
                                         bririlin.unity.system.GameDataRecord gd = new bririlin.unity.system.GameDataRecord(service.GetFriendIdInt(), 0, true);
-                                        if ((int)apdat_.save_.ints[TYPE_ATTRIBUTE_CHART] == 0) {
-                                            String info = apdat_.save_.ints[TYPE_SKILL_SELECT] + "|" + leader.ToChallengeInfo();
+                                        if ((int)apdat_.save_.ints[147] == 0) {
+                                            String info = apdat_.save_.ints[51] + "|" + leader.ToChallengeInfo();
                                             gd.Add("s_info", info);
                                         }
                                         gd.Add("rank", rankNumber);
@@ -941,10 +941,10 @@ namespace form
                                         gd.Add("advstg", stage);
                                         if (service.IsCheater()) gd.Add("ban", 1);
                                         service.ConnectGameData("t_gamedata_chal", gd);
-                                        apdat_.save_.ints[TYPE_ATTRIBUTE_CHART] = 1;
+                                        apdat_.save_.ints[147] = 1;
                                         apdat_.save_.lngs[28] = score;
-                                        apdat_.save_.ints[TYPE_ESTIMATE_BONUS] = rankNumber;
-                                        apdat_.save_.ints[TYPE_TOWN_INFO] = stage;
+                                        apdat_.save_.ints[146] = rankNumber;
+                                        apdat_.save_.ints[148] = stage;
                                     }
                                     catch (Exception) {
                                     }
@@ -975,11 +975,11 @@ namespace form
                         } else {
                             // A revenge match scores against the stored opponent and adds that
                             // score to the running total.
-                            int sc = apdat_.GetArenaResultScore(apdat_.GetArenaScore(), (int)apdat_.save_.ints[TYPE_COMPOSE_PLANE_SELECT], arenaTeam_.score_, arenaTeam_.pilots_.Length, false);
+                            int sc = apdat_.GetArenaResultScore(apdat_.GetArenaScore(), (int)apdat_.save_.ints[161], arenaTeam_.score_, arenaTeam_.pilots_.Length, false);
                             arenaLog_.revengeScore_ = sc;
                             arenaLog_.isRevenge_ = true;
                             arenaLog_.decision_ = true;
-                            apdat_.save_.ints[TYPE_COMPOSE_MENU] += arenaLog_.revengeScore_;
+                            apdat_.save_.ints[160] += arenaLog_.revengeScore_;
                         }
                         // ローカルデータの保存
                         IApplication.GetCurrentApp().RunOnUiThread(() => {
@@ -1294,7 +1294,7 @@ namespace form
                                 pilots.Add(ch);
                             }
                         }
-                        String s = "" + apdat_.save_.ints[TYPE_SKILL_SELECT];
+                        String s = "" + apdat_.save_.ints[51];
                         for (int i = 0; i < pilots.Count; i++) {
                             s = s + "|" + pilots[i].ToChallengeInfo();
                         }
@@ -1317,14 +1317,14 @@ namespace form
                             gd.Add("d0", output.ToByteArray());
                         }
                         service.ConnectGameData("t_gamedata_chal", gd);
-                        apdat_.save_.ints[TYPE_ATTRIBUTE_CHART] = 1;
+                        apdat_.save_.ints[147] = 1;
                         apdat_.save_.lngs[28] = apdat_.GetHighScore();
-                        apdat_.save_.ints[TYPE_ESTIMATE_BONUS] = apdat_.save_.ints[24];
-                        apdat_.save_.ints[TYPE_TOWN_INFO] = stage_.id_;
+                        apdat_.save_.ints[146] = apdat_.save_.ints[24];
+                        apdat_.save_.ints[148] = stage_.id_;
                     }
                     bririlin.unity.system.GameDataRecord[] tmp1 = GetLobbyList();
                     bririlin.unity.system.GameDataRecord tmp2 = null;
-                    if ((int)apdat_.save_.ints[TYPE_CARD_REPAINT] == 1) {
+                    if ((int)apdat_.save_.ints[121] == 1) {
                         tmp2 = GetMyCoop();
                     }
                     thResult_ = new object[] { tmp1, tmp2 };
@@ -1446,8 +1446,8 @@ namespace form
                         int score = apdat_.GetArenaScore();
                         int scale = 100;
                         if (score < 500) scale = 100;
-                        else if (score < 1000) scale = TYPE_AIRPLANE_BOOK;
-                        else if (score < 1500) scale = TYPE_TRIAL_LIST;
+                        else if (score < 1000) scale = 150;
+                        else if (score < 1500) scale = 200;
                         else if (score < 2000) scale = 250;
                         else scale = 300;
                         // Opponents are searched above the player's score, from half a scale to a
