@@ -211,7 +211,7 @@ main.Util.ArrayChange(v, j - 1, j);
 }
 }
 }
-if (apdat_.save_.ints[TYPE_CREATE_PC] > 0) {
+if (apdat_.save_.ints[56] > 0) {
 v.AddElement(null);
 }
 }

@@ -279,7 +279,7 @@ namespace form {
 								subForm.textAry_ [j] = (string)vector.ElementAt (j);
 						}
 						subForm.textIdx_ = 0;
-						subForm.textLay_ = CreateTextLayout (TYPE_BILLING_ERR, TYPE_NEW_FIELD, 3000, Graphics.GetColorOfRGB (7, 7, 7), 4, subForm.textAry_ [subForm.textIdx_]);
+						subForm.textLay_ = CreateTextLayout (172, 60, 3000, Graphics.GetColorOfRGB (7, 7, 7), 4, subForm.textAry_ [subForm.textIdx_]);
 						subForm.textLay_.SetLocalizeFontEnable (false);
 						return subForm;
 				}
@@ -318,8 +318,8 @@ namespace form {
 						if (appData.newsTypes_ [id] == 1) {
 								num = 1;
 						}
-						subForm.textLay_.SetSize (146f, (float)(TYPE_CHOOSE_PARTS_SE + num * 18));
-						subForm.textLay_.SetColor (Graphics.GetColorOfRGB (37, 35, TYPE_TARGET_SELECT));
+						subForm.textLay_.SetSize (146f, (float)(106 + num * 18));
+						subForm.textLay_.SetColor (Graphics.GetColorOfRGB (37, 35, 54));
 						subForm.textLay_.SetLineSpace (6);
 						subForm.textLay_.SetText (text);
 						subForm.textLay_.Flush ();

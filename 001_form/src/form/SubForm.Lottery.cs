@@ -70,7 +70,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 	private void  DrawLobbyPlayer(Graphics g, int x, int y, LobbyPlayer player, bool focus)
 	{
 		int sx = x + 5;
-		int lvx = x + TYPE_LVUP_TECHNOLOGY_CONFIRM;
+		int lvx = x + 80;
 		// Card width and height come from the frame sprite, so the layout follows the art rather
 		// than fixed numbers.
 		int w = apdat_.resLobby_.seb[10].GetBoundingRect()[2];
@@ -97,7 +97,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		// would scale all later drawing.
 		g.PushMatrix(bririlin.unity.ui.Matrix.Scale(0.67f,0.67f,0,0));
 		apdat_.resGame_.DrawSeb(g, sx + 21, y + 4, 10, 1);
-		apdat_.DrawNumImage(g, TYPE_MERCENARY_REQUIRE, player.rank_, sx + 21 + 15 + 1, y + 4, 0, 0);
+		apdat_.DrawNumImage(g, 83, player.rank_, sx + 21 + 15 + 1, y + 4, 0, 0);
 		g.PopMatrix();
 		g.PushFont(10);
 		g.SetColor(30, 30, 30);
@@ -120,11 +120,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			int my = y + h - 3;
 			g.PushMatrix(bririlin.unity.ui.Matrix.Scale(0.67f,0.67f,0,0));
 			apdat_.DrawHuman(g, rt[0] + 5, my, 2, apdat_.GetBodyFrame(2, loopCounter_), m, 0, 0, -1);
-			apdat_.resCom_.DrawSebAnchor(g, rt[0] + 15, my, 10, 0, TYPE_ADVENTURE_RESULT);
-			apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE, m.level_, rt[0] + 15 + 10, my, 0, TYPE_ADVENTURE_RESULT);
+			apdat_.resCom_.DrawSebAnchor(g, rt[0] + 15, my, 10, 0, 64);
+			apdat_.DrawNumImage(g, 88, m.level_, rt[0] + 15 + 10, my, 0, 64);
 			g.PopMatrix();
 			g.PushFont(6);
-			TextLayout.Draw(g, apdat_.jobData_[m.job_].name_, rt[0] + 15, my - 9 - 6, 44, 6, focus ? nc : Graphics.GetColorOfRGB(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST), 32, 0);
+			TextLayout.Draw(g, apdat_.jobData_[m.job_].name_, rt[0] + 15, my - 9 - 6, 44, 6, focus ? nc : Graphics.GetColorOfRGB(60, 100, 200), 32, 0);
 			g.PopFont();
 
 			int sn = m.GetEquipSkillMax();
@@ -818,17 +818,17 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 	{
 		int dx = x;
 		int dy = y;
-		g.SetColor(0, 0, 0, TYPE_DECORATION_INFO);
+		g.SetColor(0, 0, 0, 128);
 		g.FillRect(0, y - 25, view_.GetGameWidth(), 50);
 		// Touch feedback only for the live button; a positive useFrame plays the spend animation
 		// instead.
 		bool tc = useFrame == -1 &&	view_.CheckTouch(3, 1507328);
 		if (tc)
 		{
-			g.PushBlendMode(1, 255, 255, 255, TYPE_DECORATION_INFO);
+			g.PushBlendMode(1, 255, 255, 255, 128);
 		}
 		g.PushMatrix(bririlin.unity.ui.Matrix.Scale(0.5f,0.5f,0,0));
-		apdat_.resField_.DrawSeb(g, dx, dy - 1, TYPE_TRAINING, tc ? 0 : loopCounter_ / 3 % 6);
+		apdat_.resField_.DrawSeb(g, dx, dy - 1, 58, tc ? 0 : loopCounter_ / 3 % 6);
 		g.PopMatrix();
 		
 		System.Collections.Generic.List<Character> pilots = new System.Collections.Generic.List<Character>();
@@ -852,7 +852,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		int rc = apdat_.GetRetryCost();
 		if (useFrame == -1)
 		{
-			apdat_.resCom_.DrawSeb(g, dx - 12, dy - 1, TYPE_SALEPLANE_LIST, 0);
+			apdat_.resCom_.DrawSeb(g, dx - 12, dy - 1, 145, 0);
 			
 			apdat_.DrawNumImage(g, apdat_.GetMedal() >= rc ? 38 : 41, rc, dx + 1, dy - 1 + 3, 0);
 		}
@@ -871,7 +871,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					{
 						g.PushRenderMode(1, transp, 255 - transp);
 					}
-					apdat_.resCom_.DrawSeb(g, dx - 12, dy - 1 - Util.Easing2(0, 50, fn, j, TYPE_LVUP_TECHNOLOGY_CONFIRM), TYPE_SALEPLANE_LIST, 0);
+					apdat_.resCom_.DrawSeb(g, dx - 12, dy - 1 - Util.Easing2(0, 50, fn, j, 80), 145, 0);
 					if (transp != 255)
 					{
 						g.PopRenderMode();
@@ -895,7 +895,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			surface.GameView.AddTouch(g, 3, dx - tx, dy - tx, tx * 2, tx * 2, 1507328, TouchOption.Create(4).Keys(33554432));
 		}
 		
-		int coorder = TYPE_TARGET_SELECT;
+		int coorder = 54;
 		if (apdat_.frmBattle_.state_ == 5)
 		{
 			coorder = 0;
@@ -908,7 +908,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 	/** @brief リストから指定番号の飛行機を取得 */
 	public Airplane GetPlane(int listId)
 	{
-		// List ids encode the location: below TYPE_PAWN_SHOP is the hangar, below TYPE_TRIAL_LIST
+		// List ids encode the location: below 100 is the hangar, below 200
 		// is salvage, and higher ids are storage, offset by each range's start.
 		if (type_ == TYPE_ARENA_AIRPLANE_INFO)
 		{
@@ -917,17 +917,17 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		Airplane plane = null;
 		if (listId != -1)
 		{
-			if (listId < TYPE_PAWN_SHOP)
+			if (listId < 100)
 			{
 				plane = (Airplane)apdat_.airplanes_.ElementAt(listId);
 			}
-			else if (listId < TYPE_TRIAL_LIST)
+			else if (listId < 200)
 			{
-				plane = (Airplane)apdat_.salvageAirplanes_.ElementAt(listId - TYPE_PAWN_SHOP);
+				plane = (Airplane)apdat_.salvageAirplanes_.ElementAt(listId - 100);
 			}
 			else
 			{
-				plane = (Airplane)apdat_.trunkAirplanes_.ElementAt(listId - TYPE_TRIAL_LIST);
+				plane = (Airplane)apdat_.trunkAirplanes_.ElementAt(listId - 200);
 			}
 		}
 		return plane;
@@ -944,12 +944,12 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		sn = apdat_.salvageAirplanes_.IndexOf(plane);
 		if (sn != -1)
 		{
-			return TYPE_PAWN_SHOP + sn;
+			return 100 + sn;
 		}
 		sn = apdat_.trunkAirplanes_.IndexOf(plane);
 		if (sn != -1)
 		{
-			return TYPE_TRIAL_LIST+ sn;
+			return 200+ sn;
 		}
 		return -1;
 	}
@@ -1065,9 +1065,9 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		lotSampleList_.Clear();
 		for (int i = 0; i < 1000; i ++)
 		{
-			// With a stop request the loop ends once it holds 8 samples, or 3 after TYPE_PAWN_SHOP
+			// With a stop request the loop ends once it holds 8 samples, or 3 after 100
 			// tries; otherwise it runs all 1000 tries.
-			if ((lotSampleList_.Count >= 8 || (i >= TYPE_PAWN_SHOP && lotSampleList_.Count >= 3)) && thInterrupt_)
+			if ((lotSampleList_.Count >= 8 || (i >= 100 && lotSampleList_.Count >= 3)) && thInterrupt_)
 			{
 				break;
 			}
