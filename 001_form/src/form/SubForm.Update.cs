@@ -1317,7 +1317,7 @@ namespace form {
                                 return base.Push(this.dialog_);
                             }
                         }
-                        else if (this.dialog_.type_ == 46) {
+                        else if (this.dialog_.type_ == TYPE_EQUIP_SKILL) {
                             data.Character character = this.apdat_.characters_[this.list1_[this.page_]];
                             // Skill slot result -99 clears the slot; -1 is a cancel and leaves it
                             // unchanged.
@@ -1365,7 +1365,7 @@ namespace form {
                             // (not -1). Cancelling a layoff and closing a pilot list both replay
                             // event 216.
                             bool contract = false;
-                            if (this.dialog_.type_ == 17) {
+                            if (this.dialog_.type_ == TYPE_CHARA_LAYOFF) {
                                 if (this.dialog_.result_ != -1) {
                                     contract = true;
                                 }
@@ -1373,7 +1373,7 @@ namespace form {
                                     this.apdat_.ExecEvent(216);
                                 }
                             }
-                            else if (this.dialog_.type_ == 15) {
+                            else if (this.dialog_.type_ == TYPE_CHARA_INFO) {
                                 this.apdat_.ExecEvent(216);
                             }
                             else if (this.dialog_.result_ == 0) {
@@ -1730,7 +1730,7 @@ namespace form {
                 }
                 else if (this.type_ == TYPE_CHARALIST) {
                     if (this.dialog_ != null) {
-                        if (this.dialog_.type_ == 15 && this.dialog_.result_ == 0) {
+                        if (this.dialog_.type_ == TYPE_CHARA_INFO && this.dialog_.result_ == 0) {
                             return base.Pop();
                         }
                         // Reopens the list at the row the detail view was last on.
@@ -1759,10 +1759,10 @@ namespace form {
                 }
                 else if (this.type_ == SubForm.TYPE_RECRUIT_LIST) {
                     if (this.dialog_ != null) {
-                        if (this.dialog_.type_ == 15) {
+                        if (this.dialog_.type_ == TYPE_CHARA_INFO) {
                             this.apdat_.ExecEvent(216);
                         }
-                        else if (this.dialog_.type_ == 16) {
+                        else if (this.dialog_.type_ == TYPE_CHARA_RECRUIT) {
                             if (this.ary1_.Size() == 0) {
                                 return base.Pop();
                             }
@@ -1989,12 +1989,12 @@ namespace form {
                                 return this.Pop(1);
                             }
                         }
-                        else if (this.dialog_.type_ == 35) {
+                        else if (this.dialog_.type_ == TYPE_IMPROVE_PLANE) {
                             if (this.dialog_.result_ != -1) {
                                 return this.Pop(this.dialog_.result_);
                             }
                         }
-                        else if (this.dialog_.type_ == 25) {
+                        else if (this.dialog_.type_ == TYPE_EQUIP_ARMS) {
                             if (this.dialog_.result_ != -1) {
                                 game.Airplane airplane = this.GetPlane(this.list1_[this.page_]);
                                 airplane.Equip(this.dialog_.parts_, 1, this.scrollSelect_);
@@ -2028,7 +2028,7 @@ namespace form {
                             }
                             this.list1_ = global::main.Util.IntegerVectorToIntAry(planeIds);
                         }
-                        else if (this.dialog_.type_ == 1 || this.dialog_.type_ == SubForm.TYPE_DIALOG_MEDAL) {
+                        else if (this.dialog_.type_ == TYPE_DIALOG || this.dialog_.type_ == SubForm.TYPE_DIALOG_MEDAL) {
                             if (this.dialog_.result_ == 0) {
                                 if (this.dialog_.dialogId_ == SubForm.DLGID_WEIGHTOVER) {
                                     return base.Pop();
@@ -2064,7 +2064,7 @@ namespace form {
                                 }
                                 else if (this.type_ == SubForm.TYPE_SALE_PLANE_SELECT || this.type_ == SubForm.TYPE_SALE_PLANE_SELECT2) {
                                     game.Airplane salePlane = this.GetPlane(this.list1_[this.page_]);
-                                    if (this.dialog_.type_ == 1) {
+                                    if (this.dialog_.type_ == TYPE_DIALOG) {
                                         // Parts are taken off before sale unless this is the
                                         // single-plane sale opened for that plane.
                                         if (this.arg1_ != 1 || this.airplane_ != salePlane) {
@@ -2513,7 +2513,7 @@ namespace form {
                     if (this.dialog_ != null) {
                         // Purchase confirmed either by a plain yes (0) or through the medal top-up
                         // dialog (1).
-                        if ((this.dialog_.type_ == 1 && this.dialog_.result_ == 0) || (this.dialog_.type_ == SubForm.TYPE_DIALOG_MONEY && this.dialog_.result_ == 1)) {
+                        if ((this.dialog_.type_ == TYPE_DIALOG && this.dialog_.result_ == 0) || (this.dialog_.type_ == SubForm.TYPE_DIALOG_MONEY && this.dialog_.result_ == 1)) {
                             game.Airplane boughtPlane = (game.Airplane)this.ary1_.ElementAt(this.page_);
                             game.DataPack dataPack = new game.DataPack(boughtPlane).SetOption(-1);
                             this.ShopBuyGoods(dataPack, this.dialog_.type_ == SubForm.TYPE_DIALOG_MONEY);
@@ -2623,7 +2623,7 @@ namespace form {
                                 this.apdat_.ExecEvent(this.list5_[4]);
                             }
                         }
-                        else if (this.dialog_.type_ == 1) {
+                        else if (this.dialog_.type_ == TYPE_DIALOG) {
                             if (this.dialog_.result_ == 0) {
                                 this.ShopProcess(false);
                                 this.dialog_ = null;
@@ -3263,7 +3263,7 @@ namespace form {
                                 return this.Pop(this.dialog_.result_);
                             }
                         }
-                        else if (this.dialog_.type_ == 1 || this.dialog_.type_ == SubForm.TYPE_DIALOG_MEDAL) {
+                        else if (this.dialog_.type_ == TYPE_DIALOG || this.dialog_.type_ == SubForm.TYPE_DIALOG_MEDAL) {
                             // Medal restart of a challenge refills one ticket and, at max,
                             // restarts the refill timer.
                             if (this.dialog_.result_ == 0) {
@@ -3387,7 +3387,7 @@ namespace form {
                                 return base.Pop();
                             }
                         }
-                        else if (this.dialog_.type_ == 1) {
+                        else if (this.dialog_.type_ == TYPE_DIALOG) {
                             if (this.dialog_.result_ == 0) {
                                 this.apdat_.SubMoney(this.stage_.GetBellCost());
                                 this.dialog_ = new SubForm(SubForm.TYPE_BELL_EXEC);
@@ -3873,7 +3873,7 @@ namespace form {
                     // can be undone.
                     bool improve = false;
                     if (this.dialog_ != null) {
-                        if (this.dialog_.type_ == 24) {
+                        if (this.dialog_.type_ == TYPE_EQUIP_PARTS) {
                             if (this.dialog_.result_ != -1) {
                                 this.airplane_.Equip(this.dialog_.parts_, 0, this.select_);
                             }
@@ -3883,7 +3883,7 @@ namespace form {
                                 return this.Pop(this.dialog_.result_);
                             }
                         }
-                        else if (this.dialog_.type_ == 1 && this.dialog_.result_ == 0) {
+                        else if (this.dialog_.type_ == TYPE_DIALOG && this.dialog_.result_ == 0) {
                             if (this.dialog_.dialogId_ == SubForm.DLGID_WEIGHTOVER) {
                                 improve = true;
                             }
@@ -4096,7 +4096,7 @@ namespace form {
                     int slotCount = this.parts_.GetSpeck(11);
                     if (this.dialog_ != null) {
                         if (this.dialog_.result_ != -1) {
-                            if (this.dialog_.type_ == 40) {
+                            if (this.dialog_.type_ == TYPE_REINFORCE_REMOVE) {
                                 game.Item item = this.dialog_.item_;
                                 if (this.dialog_.result_ == 1) {
                                     int recycleCost = item.GetRecycleCost();
@@ -4116,7 +4116,7 @@ namespace form {
                                 this.qlist1_[this.select_][0] = -1;
                                 this.qlist1_[this.select_][1] = 0;
                             }
-                            else if (this.dialog_.type_ == 38) {
+                            else if (this.dialog_.type_ == TYPE_REINFORCE_PARTS_ITEM) {
                                 game.Item item = this.dialog_.item_;
                                 this.qlist1_[this.select_][0] = item == null ? -1 : item.id_;
                             }
@@ -4125,7 +4125,7 @@ namespace form {
                                     return this.Pop(this.dialog_.result_);
                                 }
                             }
-                            else if (this.dialog_.type_ == 1 && this.dialog_.result_ == 0) {
+                            else if (this.dialog_.type_ == TYPE_DIALOG && this.dialog_.result_ == 0) {
                                 // Undo confirmed: restores mile points to the starting value.
                                 if (this.value1_ != (int)this.apdat_.save_.ints[15]) {
                                     this.apdat_.AddPoint(this.value1_ - (int)this.apdat_.save_.ints[15]);
@@ -4999,7 +4999,7 @@ namespace form {
                                 return this.Pop(this.dialog_.result_);
                             }
                         }
-                        if (this.dialog_.type_ == 120 && this.dialog_.result_ != -1) {
+                        if (this.dialog_.type_ == TYPE_CARD_SELECT && this.dialog_.result_ != -1) {
                             game.CommandBox commandBox = game.CommandBox.GetInstance();
                             this.skill_ = this.dialog_.skill_;
                             // The card repaint skill queues its script steps; the order depends on
@@ -5020,7 +5020,7 @@ namespace form {
                             }
                             return this.Pop(1);
                         }
-                        if (this.dialog_.type_ == 1 && this.dialog_.result_ == 0) {
+                        if (this.dialog_.type_ == TYPE_DIALOG && this.dialog_.result_ == 0) {
                             data.SkillData skillData = this.apdat_.skillData_[this.list1_[this.select_]];
                             game.CommandBox commandBox = game.CommandBox.GetInstance();
                             if (skillData.id_ == 120) {

@@ -569,14 +569,14 @@ namespace form
                             }
                         }
                     }
-                    else if (this.dialog_.type_ == 45)
+                    else if (this.dialog_.type_ == TYPE_CONSORT_SELECT)
                     {
                         if (this.dialog_.result_ != -1)
                         {
                             return this.Pop(this.dialog_.result_);
                         }
                     }
-                    else if (this.dialog_.type_ == 29)
+                    else if (this.dialog_.type_ == TYPE_BOARD_AIRPLANELIST)
                     {
                         if (this.dialog_.result_ != -1)
                         {
@@ -600,7 +600,7 @@ namespace form
                             }
                         }
                     }
-                    else if (this.dialog_.type_ == 44)
+                    else if (this.dialog_.type_ == TYPE_PILOT_SELECT)
                     {
                         if (this.dialog_.result_ != -1)
                         {
@@ -608,7 +608,7 @@ namespace form
                             this.qlist1_[menuSelect2][0] = ((this.dialog_.result_ != -99) ? this.dialog_.result_ : -1);
                         }
                     }
-                    else if (this.dialog_.type_ == 1)
+                    else if (this.dialog_.type_ == TYPE_DIALOG)
                     {
                         if (this.dialog_.dialogId_ == DLGID_DEPATURE)
                         {
@@ -1060,7 +1060,7 @@ namespace form
             {
                 if (this.dialog_ != null)
                 {
-                    if (this.dialog_.type_ == 1)
+                    if (this.dialog_.type_ == TYPE_DIALOG)
                     {
                         if (this.dialog_.result_ == 0)
                         {
@@ -1457,7 +1457,7 @@ namespace form
             {
                 if (this.dialog_ != null)
                 {
-                    if (this.dialog_.type_ == 1)
+                    if (this.dialog_.type_ == TYPE_DIALOG)
                     {
                         if (this.dialog_.result_ == 0)
                         {
@@ -4319,7 +4319,7 @@ namespace form
             {
                 if (this.dialog_ != null)
                 {
-                    if (this.dialog_.type_ == 1 || this.dialog_.type_ == TYPE_DIALOG_MEDAL)
+                    if (this.dialog_.type_ == TYPE_DIALOG || this.dialog_.type_ == TYPE_DIALOG_MEDAL)
                     {
                         if (this.dialog_.result_ == 0)
                         {
