@@ -118,20 +118,20 @@ namespace form
             int x = wnd[9] + 10;
             int y = GetBoxHeaderY(wnd[6]);
             int right = wnd[7] - 10;
-            int num = 0;
+            int rowCount = 0;
 
             // The recruit list reads its rows from ary1_ and ignores list. Every other type counts
             // the entries of list.
             if (type_ == TYPE_RECRUIT_LIST)
             {
-                num = ary1_.Size();
+                rowCount = ary1_.Size();
             }
             else
             {
-                num = list.Length;
+                rowCount = list.Length;
             }
 
-            DrawScroll(g, wnd, num, showMax, 0, 1 << 17);
+            DrawScroll(g, wnd, rowCount, showMax, 0, 1 << 17);
 
             y = GetBoxHeaderY(wnd[6]);
             apdat_.resCom_.DrawSebAnchor(g, x + 35, (float)(y + 4), 10, 4);
@@ -196,7 +196,7 @@ namespace form
             // early at the end of the data. Rows are 19 pixels apart.
             for (int i = scrollValue_; i < scrollValue_ + showMax; i++)
             {
-                if (i >= num)
+                if (i >= rowCount)
                 {
                     break;
                 }
@@ -296,13 +296,13 @@ namespace form
                         g.SetColor(color);
                         data.JobData job = chara.GetJob();
                         apdat_.resCom_.DrawSeb(g, x + 118, (float)(y - 3), 79, job.icon_);
-                        int num2 = chara.GetEquipSkillMax();
+                        int skillSlots = chara.GetEquipSkillMax();
 
-                        for (int j = 0; j < num2; j++)
+                        for (int j = 0; j < skillSlots; j++)
                         {
-                            // Skill icons are right-aligned, 15 pixels apart. With num2 = 3, slot
+                            // Skill icons are right-aligned, 15 pixels apart. With skillSlots = 3, slot
                             // 0 sits 30 pixels left of the last one.
-                            int subX = wnd[7] - 10 - 14 - 15 * (num2 - j - 1);
+                            int subX = wnd[7] - 10 - 14 - 15 * (skillSlots - j - 1);
                             int equipSkill = chara.equipSkill_[j];
 
                             if (equipSkill == -1)
