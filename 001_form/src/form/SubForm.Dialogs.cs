@@ -142,13 +142,13 @@ namespace form {
 				}
 
 				public static SubForm MakeWait(int wait) {
-						return new SubForm (12) {
+						return new SubForm (TYPE_WAIT) {
 								wait_ = wait
 						};
 				}
 
 				public static SubForm MakeWait(int wait, int waitArg) {
-						return new SubForm (12) {
+						return new SubForm (TYPE_WAIT) {
 								wait_ = wait,
 								waitArg_ = waitArg
 						};

@@ -508,7 +508,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			}
 			task.workTask_.RemoveAllElements();
 			task.workData_.RemoveAllElements();
-			SubForm sub = new SubForm(41);
+			SubForm sub = new SubForm(TYPE_REINFORCE_FINISH);
 			sub.floor_ = floor_;
 			Push(sub);
 		}

@@ -631,7 +631,7 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 	{
 		if (prg == 0)
 		{
-			SubForm.methodLoad_ = new SubForm(213);
+			SubForm.methodLoad_ = new SubForm(TYPE_METHODLOAD);
 			IApplication.GetCurrentApp().RunOnUiThread(delegate()
 			{
 				try

@@ -99,7 +99,7 @@ namespace form {
                         // and passes on the full departure setup, so launching from there keeps
                         // the chosen stage, lunch and inventory.
                         if (this.thMode_ == 0) {
-                            this.dialog_ = new SubForm(45);
+                            this.dialog_ = new SubForm(TYPE_CONSORT_SELECT);
                             this.dialog_.area_ = this.area_;
                             this.dialog_.stage_ = this.stage_;
                             this.dialog_.quest_ = this.quest_;
@@ -742,10 +742,10 @@ namespace form {
                 if (menu != null) {
                     int command = menu[0];
                     if (command == 10) {
-                        base.Push(new SubForm(15));
+                        base.Push(new SubForm(TYPE_CHARA_INFO));
                     }
                     else if (command == 17) {
-                        return base.Push(new SubForm(6, this.x_ + menuOffsetX, this.y_ + 25 * this.select_));
+                        return base.Push(new SubForm(TYPE_TEAM_MENU, this.x_ + menuOffsetX, this.y_ + 25 * this.select_));
                     }
                     else if (command == 14) {
                         // The hangar list needs at least one plane, unless the floor-edit flag is
@@ -754,7 +754,7 @@ namespace form {
                             this.apdat_.ExecEvent(391);
                             return true;
                         }
-                        base.Push(new SubForm(28));
+                        base.Push(new SubForm(TYPE_AIRPLANE_LIST));
                     }
                     else if (command == 40) {
                         return base.Push(new SubForm(SubForm.TYPE_COMPOSE_MENU, this.x_ + menuOffsetX, this.y_ + 25 * this.select_));
@@ -765,20 +765,20 @@ namespace form {
                             this.apdat_.ExecEvent(138);
                             return false;
                         }
-                        SubForm planeForm = new SubForm(26);
+                        SubForm planeForm = new SubForm(TYPE_FIELD_SELECT);
                         this.apdat_.Push(planeForm);
                     }
                     else if (command == 16) {
-                        return base.Push(new SubForm(3, this.x_ + menuOffsetX, this.y_ + 25 * this.select_));
+                        return base.Push(new SubForm(TYPE_ACTION_MENU, this.x_ + menuOffsetX, this.y_ + 25 * this.select_));
                     }
                     else if (command == 0) {
-                        return base.Push(new SubForm(4, this.x_ + menuOffsetX, this.y_ + 25 * this.select_));
+                        return base.Push(new SubForm(TYPE_SYSTEM_MENU, this.x_ + menuOffsetX, this.y_ + 25 * this.select_));
                     }
                     // Every other command closes the whole menu stack after pushing its form.
                     return this.apdat_.RemoveAllMenuForms();
                 }
                 if (this.apdat_.IsPushSoftLabel(7)) {
-                    base.Push(new SubForm(10));
+                    base.Push(new SubForm(TYPE_SAVE));
                     return this.apdat_.RemoveAllMenuForms();
                 }
                 // Talking to the guest is blocked for guest 19 while the pupil-select flag is on.
@@ -813,13 +813,13 @@ namespace form {
                     int command = menu[0];
                     int option = menu[1];
                     if (command == 1) {
-                        base.Push(new SubForm(10));
+                        base.Push(new SubForm(TYPE_SAVE));
                     }
                     else if (command == 2) {
-                        base.Push(new SubForm(8));
+                        base.Push(new SubForm(TYPE_CONFIG));
                     }
                     else if (command == 3) {
-                        base.Push(new SubForm(9));
+                        base.Push(new SubForm(TYPE_MANUAL));
                     }
                     else if (command == 4) {
                         // The trial build stops before opening net rankings.
@@ -880,7 +880,7 @@ namespace form {
                         if (option == 0) {
                             return this.Push(LT("飛行機を所有していません"));
                         }
-                        base.Push(new SubForm(28));
+                        base.Push(new SubForm(TYPE_AIRPLANE_LIST));
                     }
                     else if (command == 24) {
                         base.Push(new SubForm(SubForm.TYPE_AIRPLANE_BOOKLIST));
@@ -973,7 +973,7 @@ namespace form {
                         if (option == -1) {
                             return this.Push(LT("改良可能なパーツがありません"));
                         }
-                        base.Push(new SubForm(37));
+                        base.Push(new SubForm(TYPE_REINFORCE_PARTS_SELECT));
                     }
                     else if (command == 22) {
                         if (option == -1) {
@@ -1307,7 +1307,7 @@ namespace form {
                         else if (this.dialog_.type_ == SubForm.TYPE_CHARA_COMMAND_MENU) {
                             data.Character character = this.apdat_.characters_[this.list1_[this.page_]];
                             if (this.dialog_.result_ == 44) {
-                                this.dialog_ = new SubForm(50);
+                                this.dialog_ = new SubForm(TYPE_JOB_SELECT);
                                 this.dialog_.chara_ = character;
                                 return base.Push(this.dialog_);
                             }
@@ -1553,7 +1553,7 @@ namespace form {
                                 // mode (arg1_ 1).
                                 if (this.apdat_.GetMercenaryNum() >= this.apdat_.GetMercenaryMax()) {
                                     this.apdat_.ExecEvent(215, character.name_);
-                                    this.dialog_ = new SubForm(17);
+                                    this.dialog_ = new SubForm(TYPE_CHARA_LAYOFF);
                                     this.dialog_.arg1_ = 1;
                                     return base.Push(this.dialog_);
                                 }
@@ -1641,7 +1641,7 @@ namespace form {
                             else if (this.type_ == SubForm.TYPE_CHARA_JOB) {
                                 int nextJobLevel = character.GetNextJobLevel();
                                 if (nextJobLevel != -1 && character.level_ >= nextJobLevel) {
-                                    this.dialog_ = new SubForm(50);
+                                    this.dialog_ = new SubForm(TYPE_JOB_SELECT);
                                     this.dialog_.chara_ = character;
                                     return base.Push(this.dialog_);
                                 }
@@ -1649,7 +1649,7 @@ namespace form {
                             else if (tab == 0 || tab == 1) {
                                 if (this.type_ == TYPE_CHARA_INFO) {
                                     if (this.select2_ == 0) {
-                                        SubForm skillForm = new SubForm(47);
+                                        SubForm skillForm = new SubForm(TYPE_ACQUIRE_SKILL);
                                         skillForm.chara_ = character;
                                         return base.Push(skillForm);
                                     }
@@ -1670,7 +1670,7 @@ namespace form {
                                 if (character.IsMercenary()) {
                                     return this.Push(LT("傭兵のスキルは変更出来ません"));
                                 }
-                                SubForm skillForm = new SubForm(47);
+                                SubForm skillForm = new SubForm(TYPE_ACQUIRE_SKILL);
                                 skillForm.chara_ = character;
                                 return base.Push(skillForm);
                             }
@@ -1693,7 +1693,7 @@ namespace form {
                             }
                             if (this.apdat_.IsPushSoftLabel(34)) {
                                 this.apdat_.ExecEvent(217);
-                                this.dialog_ = new SubForm(15);
+                                this.dialog_ = new SubForm(TYPE_CHARA_INFO);
                                 this.dialog_.arg1_ = 1;
                                 return base.Push(this.dialog_);
                             }
@@ -1705,7 +1705,7 @@ namespace form {
                             if (this.canvas_.CheckKeyPulse(33554432)) {
                                 if (!character.IsMercenary()) {
                                     if (tab == 0) {
-                                        this.dialog_ = new SubForm(46);
+                                        this.dialog_ = new SubForm(TYPE_EQUIP_SKILL);
                                         this.dialog_.chara_ = character;
                                         if (character.equipSkill_[this.scrollSelect_] != -1) {
                                             this.dialog_.skill_ = this.apdat_.skillData_[(int)character.equipSkill_[this.scrollSelect_]];
@@ -1746,7 +1746,7 @@ namespace form {
                         this.page_ = (this.page_ + 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
                     if (this.canvas_.CheckKeyPulse(1048576)) {
-                        this.dialog_ = new SubForm(15);
+                        this.dialog_ = new SubForm(TYPE_CHARA_INFO);
                         this.dialog_.list1_ = this.list1_;
                         this.dialog_.page_ = this.select_;
                         this.dialog_.arg1_ = this.arg1_;
@@ -1782,7 +1782,7 @@ namespace form {
                         this.page_ = (this.page_ + 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
                     if (this.canvas_.CheckKeyPulse(1048576)) {
-                        this.dialog_ = new SubForm(16);
+                        this.dialog_ = new SubForm(TYPE_CHARA_RECRUIT);
                         this.dialog_.ary1_ = this.ary1_;
                         this.dialog_.page_ = this.select_;
                         return base.Push(this.dialog_);
@@ -1792,7 +1792,7 @@ namespace form {
                     }
                     if (this.apdat_.IsPushSoftLabel(34)) {
                         this.apdat_.ExecEvent(217);
-                        this.dialog_ = new SubForm(15);
+                        this.dialog_ = new SubForm(TYPE_CHARA_INFO);
                         this.dialog_.arg1_ = 1;
                         return base.Push(this.dialog_);
                     }
@@ -2236,7 +2236,7 @@ namespace form {
                         if (tab == 0 && this.mode_ == 1) {
                             game.Parts arms = plane.parts_[1][this.scrollSelect_];
                             if (this.canvas_.CheckKeyPulse(1048576)) {
-                                this.dialog_ = new SubForm(25);
+                                this.dialog_ = new SubForm(TYPE_EQUIP_ARMS);
                                 this.dialog_.airplane_ = plane;
                                 this.dialog_.parts_ = arms;
                                 return base.Push(this.dialog_);
@@ -2306,7 +2306,7 @@ namespace form {
                                     this.apdat_.ExecEvent(389, plane.GetName());
                                     return true;
                                 }
-                                this.dialog_ = new SubForm(35);
+                                this.dialog_ = new SubForm(TYPE_IMPROVE_PLANE);
                                 this.dialog_.airplane_ = plane;
                                 return base.Push(this.dialog_);
                             }
@@ -2400,7 +2400,7 @@ namespace form {
                                         }
                                     }
                                     else {
-                                        this.dialog_ = new SubForm(35);
+                                        this.dialog_ = new SubForm(TYPE_IMPROVE_PLANE);
                                         this.dialog_.airplane_ = plane;
                                         return base.Push(this.dialog_);
                                     }
@@ -2442,7 +2442,7 @@ namespace form {
                             if (this.canvas_.CheckKeyPulse(33554432)) {
                                 if (plane != null) {
                                     game.Parts arms = plane.parts_[1][this.scrollSelect_];
-                                    this.dialog_ = new SubForm(25);
+                                    this.dialog_ = new SubForm(TYPE_EQUIP_ARMS);
                                     this.dialog_.airplane_ = plane;
                                     this.dialog_.parts_ = arms;
                                     return base.Push(this.dialog_);
@@ -2537,7 +2537,7 @@ namespace form {
                                 airplaneData.SetAcquire();
                             }
                             else {
-                                formBase = new SubForm(22);
+                                formBase = new SubForm(TYPE_GET_AIRPLANE);
                                 ((SubForm)formBase).airplane_ = boughtPlane;
                             }
                             // value4_ makes the next frame close this list after the child
@@ -3337,7 +3337,7 @@ namespace form {
                                         this.dialog_ = new SubForm(SubForm.TYPE_CHALLENGE_AREA);
                                     }
                                     else {
-                                        this.dialog_ = new SubForm(27);
+                                        this.dialog_ = new SubForm(TYPE_STAGE_SELECT);
                                     }
                                 }
                                 else if (this.type_ == SubForm.TYPE_BELL_FIELD) {
@@ -3557,7 +3557,7 @@ namespace form {
                                 if (this.list1_[this.select_] == -1) {
                                     return this.Pop(-99);
                                 }
-                                this.dialog_ = new SubForm(23);
+                                this.dialog_ = new SubForm(TYPE_BOARD_AIRPLANE);
                                 this.dialog_.qlist2_ = this.qlist1_;
                                 this.dialog_.chara_ = this.chara_;
                                 List<int> planeIds = new List<int>();
@@ -3578,7 +3578,7 @@ namespace form {
                                 this.SwitchTrunkSelect(this.select_);
                             }
                             else {
-                                this.dialog_ = new SubForm(19);
+                                this.dialog_ = new SubForm(TYPE_AIRPLANE_INFO);
                             }
                             if (this.dialog_ != null) {
                                 if (this.dialog_.list1_ == null) {
@@ -3672,7 +3672,7 @@ namespace form {
                     this.ScrollControl(this.aryList_[this.page_].Size(), rows);
                     if (this.canvas_.CheckKeyPulse(1048576)) {
                         if (this.page_ < 2 && this.aryList_[this.page_].Size() > 0) {
-                            this.dialog_ = new SubForm(31);
+                            this.dialog_ = new SubForm(TYPE_QUEST_INFO);
                             this.dialog_.arg1_ = this.page_;
                             this.dialog_.ary1_ = this.aryList_[this.page_];
                             this.dialog_.page_ = this.select_;
@@ -3945,7 +3945,7 @@ namespace form {
                                         return true;
                                     }
                                 }
-                                this.dialog_ = new SubForm(24);
+                                this.dialog_ = new SubForm(TYPE_EQUIP_PARTS);
                                 this.dialog_.airplane_ = this.airplane_;
                                 this.dialog_.parts_ = this.airplane_.parts_[0][this.select_];
                                 this.dialog_.ary3_ = this.ary1_;
@@ -4061,7 +4061,7 @@ namespace form {
                             if (parts.IsWorking()) {
                                 return this.Push(LT("そのパーツは改良中です"));
                             }
-                            this.dialog_ = new SubForm(39);
+                            this.dialog_ = new SubForm(TYPE_REINFORCE_PARTS);
                             this.dialog_.parts_ = parts;
                             this.dialog_.floor_ = this.apdat_.hangar_.GetIdleFloor(2);
                             return base.Push(this.dialog_);
@@ -4178,7 +4178,7 @@ namespace form {
                                         usableItems.AddElement(new java.lang.JInteger(index));
                                     }
                                 }
-                                this.dialog_ = new SubForm(38);
+                                this.dialog_ = new SubForm(TYPE_REINFORCE_PARTS_ITEM);
                                 this.dialog_.airplane_ = this.airplane_;
                                 this.dialog_.parts_ = this.parts_;
                                 if (slot[0] != -1) {
@@ -4235,7 +4235,7 @@ namespace form {
                         // Placed items (state 1) need the recycle dialog; new ones are cleared
                         // directly.
                         if (slot[1] == 1) {
-                            this.dialog_ = new SubForm(40);
+                            this.dialog_ = new SubForm(TYPE_REINFORCE_REMOVE);
                             this.dialog_.parts_ = this.parts_;
                             this.dialog_.item_ = this.apdat_.items_[slot[0]];
                             this.dialog_.reinSlot_ = this.parts_.reinforceSlot_[this.select_];
@@ -5056,7 +5056,7 @@ namespace form {
                             data.SkillData skillData = this.apdat_.skillData_[this.list1_[this.select_]];
                             if (this.fighter_.CheckUsableSkill(skillData, onField, this.card_, inventoryItem)) {
                                 if (skillData.cardSelect_) {
-                                    this.dialog_ = new SubForm(120);
+                                    this.dialog_ = new SubForm(TYPE_CARD_SELECT);
                                 }
                                 else if (skillData.armsSelect_) {
                                     this.dialog_ = new SubForm(SubForm.TYPE_ARMS_SELECT);

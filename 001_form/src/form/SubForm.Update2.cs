@@ -1079,7 +1079,7 @@ namespace form
                                     this.apdat_.AddAirplane(plane);
 
                                     // 獲得フォーム
-                                    SubForm getForm = new SubForm(22);
+                                    SubForm getForm = new SubForm(TYPE_GET_AIRPLANE);
                                     getForm.airplane_ = plane;
                                     getForm.arg1_ = 1;
                                     base.Push(getForm);

@@ -719,7 +719,7 @@ namespace form
                         {
                             return this.Push(MyFormBase.LT("搭乗可能な飛行機が\n残っていません"));
                         }
-                        this.dialog_ = new SubForm(29);
+                        this.dialog_ = new SubForm(TYPE_BOARD_AIRPLANELIST);
                         this.dialog_.airplane_ = a;
                         this.dialog_.chara_ = c;
                         this.dialog_.qlist1_ = this.qlist1_;
@@ -756,7 +756,7 @@ namespace form
                         {
                             return this.Push(MyFormBase.LT("搭乗可能な乗員が\n残っていません"));
                         }
-                        this.dialog_ = new SubForm(44);
+                        this.dialog_ = new SubForm(TYPE_PILOT_SELECT);
                         this.dialog_.list1_ = main.Util.IntegerVectorToIntAry(charalist);
                         this.dialog_.chara_ = c2;
                         return base.Push(this.dialog_);
@@ -925,7 +925,7 @@ namespace form
                         {
                             int menu3 = this.selects_[0];
                             Airplane a3 = (this.qlist1_[menu3][1] != -1) ? ((Airplane)this.apdat_.airplanes_.ElementAt(this.qlist1_[menu3][1])) : ((Airplane)null);
-                            this.dialog_ = new SubForm(19);
+                            this.dialog_ = new SubForm(TYPE_AIRPLANE_INFO);
                             this.dialog_.airplane_ = a3;
                             return base.Push(this.dialog_);
                         }
@@ -1536,7 +1536,7 @@ namespace form
                                 {
                                     return this.Push(MyFormBase.LT("ｶｽﾀｸｲｽﾞ可能な機体がありません"));
                                 }
-                                this.dialog_ = new SubForm(34);
+                                this.dialog_ = new SubForm(TYPE_IMPROVE_PLANE_SELECT);
                                 this.dialog_.floor_ = this.floor_;
                                 return base.Push(this.dialog_);
                             }
@@ -1546,7 +1546,7 @@ namespace form
                                 {
                                     return this.Push(MyFormBase.LT("改良可能なパーツがありません"));
                                 }
-                                this.dialog_ = new SubForm(37);
+                                this.dialog_ = new SubForm(TYPE_REINFORCE_PARTS_SELECT);
                                 this.dialog_.floor_ = this.floor_;
                                 return base.Push(this.dialog_);
                             }
@@ -1586,7 +1586,7 @@ namespace form
                     {
                         if (this.floor_.planes_[0] != null)
                         {
-                            SubForm subform3 = new SubForm(19);
+                            SubForm subform3 = new SubForm(TYPE_AIRPLANE_INFO);
                             subform3.list1_ = new int[1] { this.apdat_.airplanes_.IndexOf(this.floor_.planes_[0]) };
                             subform3.airplane_ = this.floor_.planes_[0];
                             return base.Push(subform3);
@@ -2557,7 +2557,7 @@ namespace form
                         {
                             if (this.list1_[index] == -1)
                             {
-                                SubForm auraForm = new SubForm(47);
+                                SubForm auraForm = new SubForm(TYPE_ACQUIRE_SKILL);
                                 auraForm.chara_ = this.chara_;
                                 return base.Push(auraForm);
                             }
@@ -4191,7 +4191,7 @@ namespace form
                 if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
                     data.TownData townData = this.apdat_.townData_[this.list1_[this.page_]];
-                    this.dialog_ = new SubForm(27);
+                    this.dialog_ = new SubForm(TYPE_STAGE_SELECT);
                     this.dialog_.area_ = townData.GetField();
                     this.dialog_.page_ = main.Util.Search(this.dialog_.area_.stages_, townData.GetStage().id_, 0, -1);
                     this.dialog_.arg1_ = 1;
