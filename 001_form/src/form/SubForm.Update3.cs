@@ -37,14 +37,14 @@ namespace form
                         int usedPoint = this.value1_ - (int)this.apdat_.save_.ints[15];
                         this.apdat_.save_.ints[15] = (SecureInt)this.value1_;
                         this.apdat_.SubPoint(usedPoint);
-                        SubForm subform2 = new SubForm(TYPE_POWERUP_CHARA_EXEC);
-                        subform2.chara_ = this.chara_;
-                        subform2.qlist1_ = java.util.JTool.MakeArray<int[][]>(new int[2] { this.list1_.Length, 10 });
+                        SubForm execForm = new SubForm(TYPE_POWERUP_CHARA_EXEC);
+                        execForm.chara_ = this.chara_;
+                        execForm.qlist1_ = java.util.JTool.MakeArray<int[][]>(new int[2] { this.list1_.Length, 10 });
                         for (int j = 0; j < this.list1_.Length; j++)
                         {
-                            subform2.qlist1_[j][0] = this.list1_[j];
+                            execForm.qlist1_[j][0] = this.list1_[j];
                         }
-                        base.Push(subform2);
+                        base.Push(execForm);
                         this.dialog_ = (SubForm)null;
                         return base.Pop();
                     }
@@ -429,10 +429,10 @@ namespace form
             {
                 if (this.dialog_ != null)
                 {
-                    Fighter pulse2 = this.dialog_.fighters_[this.dialog_.page_];
+                    Fighter selectedFighter = this.dialog_.fighters_[this.dialog_.page_];
                     for (int k2 = 0; k2 < this.fighters_.Length; k2++)
                     {
-                        if (this.fighters_[k2] == pulse2)
+                        if (this.fighters_[k2] == selectedFighter)
                         {
                             this.select_ = k2;
                         }
@@ -727,7 +727,7 @@ namespace form
                     }
                     if (menuSelect3 == 1)
                     {
-                        data.Character c2 = (this.qlist1_[menu][0] != -1) ? this.apdat_.characters_[this.qlist1_[menu][0]] : ((data.Character)null);
+                        data.Character pilot = (this.qlist1_[menu][0] != -1) ? this.apdat_.characters_[this.qlist1_[menu][0]] : ((data.Character)null);
                         Airplane a2 = (this.qlist1_[menu][1] != -1) ? ((Airplane)this.apdat_.airplanes_.ElementAt(this.qlist1_[menu][1])) : ((Airplane)null);
                         this.apdat_.ClearTouchGuide(28);
                         int j4 = 0;
@@ -746,7 +746,7 @@ namespace form
                             if (exist)
                             {
                                 charalist.AddElement(new JInteger(chara.id_));
-                                if (c2 == chara)
+                                if (pilot == chara)
                                 {
                                     j4 = charalist.Size() - 1;
                                 }
@@ -758,7 +758,7 @@ namespace form
                         }
                         this.dialog_ = new SubForm(TYPE_PILOT_SELECT);
                         this.dialog_.list1_ = main.Util.IntegerVectorToIntAry(charalist);
-                        this.dialog_.chara_ = c2;
+                        this.dialog_.chara_ = pilot;
                         return base.Push(this.dialog_);
                     }
                     if (menuSelect3 == 2 && this.enableInventory_)
@@ -799,17 +799,17 @@ namespace form
                         {
                             this.value3_ = 0;
                         }
-                        long medal2 = (this.stage_ == null) ? 0L : this.stage_.GetDepartCost();
+                        long departCost = (this.stage_ == null) ? 0L : this.stage_.GetDepartCost();
                         for (int k6 = 0; k6 < this.adventureInventory_.Length; k6++)
                         {
                             if (this.adventureInventory_[k6][0] != -1 && this.adventureInventory_[k6][1] == 1)
                             {
-                                medal2 += this.apdat_.itemData_[this.adventureInventory_[k6][0]].GetPrice();
+                                departCost += this.apdat_.itemData_[this.adventureInventory_[k6][0]].GetPrice();
                             }
                         }
                         this.dialog_ = new SubForm(TYPE_LUNCH_SELECT);
                         this.dialog_.itemData_ = this.itemData_;
-                        this.dialog_.value1_ = (int)medal2;
+                        this.dialog_.value1_ = (int)departCost;
                         this.dialog_.value3_ = this.value3_;
                         return base.Push(this.dialog_);
                     }
@@ -823,15 +823,15 @@ namespace form
                             if (this.qlist1_[l][0] != -1 && this.qlist1_[l][1] != -1)
                             {
                                 boardCount++;
-                                Airplane airplane2 = (Airplane)this.apdat_.airplanes_.ElementAt(this.qlist1_[l][1]);
-                                if (airplane2.IsWeightOver())
+                                Airplane plane = (Airplane)this.apdat_.airplanes_.ElementAt(this.qlist1_[l][1]);
+                                if (plane.IsWeightOver())
                                 {
                                     weightOver++;
                                 }
                                 bool weaponless = true;
-                                for (int k7 = 0; k7 < airplane2.parts_[1].Length; k7++)
+                                for (int k7 = 0; k7 < plane.parts_[1].Length; k7++)
                                 {
-                                    if (airplane2.parts_[1][k7] != null)
+                                    if (plane.parts_[1][k7] != null)
                                     {
                                         weaponless = false;
                                     }
@@ -848,23 +848,23 @@ namespace form
                         }
                         if (this.enableInventory_)
                         {
-                            long medal3 = 0L;
+                            long departCost = 0L;
                             if (this.stage_ != null)
                             {
-                                medal3 = this.stage_.GetDepartCost();
+                                departCost = this.stage_.GetDepartCost();
                             }
                             if (this.itemData_ != null && this.value3_ == 0)
                             {
-                                medal3 += this.itemData_.GetPrice();
+                                departCost += this.itemData_.GetPrice();
                             }
                             for (int k8 = 0; k8 < this.adventureInventory_.Length; k8++)
                             {
                                 if (this.adventureInventory_[k8][0] != -1 && this.adventureInventory_[k8][1] == 1)
                                 {
-                                    medal3 += this.apdat_.itemData_[this.adventureInventory_[k8][0]].GetPrice();
+                                    departCost += this.apdat_.itemData_[this.adventureInventory_[k8][0]].GetPrice();
                                 }
                             }
-                            if (!this.apdat_.CheckMoney(medal3))
+                            if (!this.apdat_.CheckMoney(departCost))
                             {
                                 return this.Push(MyFormBase.LT("費用が不足しています"));
                             }
@@ -938,10 +938,10 @@ namespace form
                             int repair = 0;
                             for (int k9 = 0; k9 < this.qlist1_.Length; k9++)
                             {
-                                Airplane airplane3 = (this.qlist1_[k9][1] != -1) ? ((Airplane)this.apdat_.airplanes_.ElementAt(this.qlist1_[k9][1])) : ((Airplane)null);
-                                if (airplane3 != null && airplane3.durability_ < airplane3.GetDurabilityMax(true))
+                                Airplane plane = (this.qlist1_[k9][1] != -1) ? ((Airplane)this.apdat_.airplanes_.ElementAt(this.qlist1_[k9][1])) : ((Airplane)null);
+                                if (plane != null && plane.durability_ < plane.GetDurabilityMax(true))
                                 {
-                                    repair += airplane3.GetRepairCost();
+                                    repair += plane.GetRepairCost();
                                 }
                             }
                             if ((int)this.apdat_.save_.ints[15] < repair)
@@ -961,18 +961,18 @@ namespace form
                         this.stage_.UpdateMap();
                     }
                     this.apdat_.ResetFormation();
-                    int max2 = 4;
+                    int memberMax = 4;
                     if (this.type_ == TYPE_ADVENTURE_PLAN)
                     {
-                        max2 = ((!this.stage_.IsChallenge()) ? 3 : 2);
+                        memberMax = ((!this.stage_.IsChallenge()) ? 3 : 2);
                     }
-                    for (int k10 = 0; k10 < max2; k10++)
+                    for (int k10 = 0; k10 < memberMax; k10++)
                     {
                         if (this.qlist1_[k10][0] != -1 && this.qlist1_[k10][1] != -1)
                         {
-                            data.Character chara3 = this.apdat_.characters_[this.qlist1_[k10][0]];
-                            chara3.plane_ = (Airplane)this.apdat_.airplanes_.ElementAt(this.qlist1_[k10][1]);
-                            this.apdat_.battleTeam_[k10] = chara3;
+                            data.Character member = this.apdat_.characters_[this.qlist1_[k10][0]];
+                            member.plane_ = (Airplane)this.apdat_.airplanes_.ElementAt(this.qlist1_[k10][1]);
+                            this.apdat_.battleTeam_[k10] = member;
                         }
                     }
                     this.RecordSortie();
@@ -1243,27 +1243,27 @@ namespace form
                         }
                         for (int i7 = 0; i7 < floors.Size(); i7++)
                         {
-                            HangarFloor floor2 = (HangarFloor)floors.ElementAt(i7);
+                            HangarFloor floor = (HangarFloor)floors.ElementAt(i7);
                             int xi = i7 % 2;
-                            int yi2 = i7 / 2;
-                            floor2.xi_ = xi;
-                            floor2.yi_ = yi2;
-                            int[] list6 = this.apdat_.hangar_.GetFloorPosition(xi, yi2);
-                            floor2.x_ = list6[0];
-                            floor2.h_ = list6[1] + 72;
-                            this.apdat_.hangar_.floors_[yi2][xi] = floor2;
+                            int yi = i7 / 2;
+                            floor.xi_ = xi;
+                            floor.yi_ = yi;
+                            int[] position = this.apdat_.hangar_.GetFloorPosition(xi, yi);
+                            floor.x_ = position[0];
+                            floor.h_ = position[1] + 72;
+                            this.apdat_.hangar_.floors_[yi][xi] = floor;
                         }
                         this.floorTable_ = this.GetFloorEditTable();
                         for (int i8 = 0; i8 < this.floorEditImage_.Length; i8++)
                         {
                             for (int j10 = 0; j10 < this.floorEditImage_[i8].Length; j10++)
                             {
-                                int ri3 = this.floorEditScroll_ + i8;
-                                HangarFloor hf2 = this.floorTable_[ri3][j10];
-                                if (hf2 != null && saveFloorImage.ContainsKey(hf2))
+                                int tableRow = this.floorEditScroll_ + i8;
+                                HangarFloor floor = this.floorTable_[tableRow][j10];
+                                if (floor != null && saveFloorImage.ContainsKey(floor))
                                 {
-                                    this.floorEditImage_[i8][j10] = saveFloorImage[hf2];
-                                    saveFloorImage.Remove(hf2);
+                                    this.floorEditImage_[i8][j10] = saveFloorImage[floor];
+                                    saveFloorImage.Remove(floor);
                                 }
                             }
                         }
@@ -1419,10 +1419,10 @@ namespace form
                         this.floorEditImage_[yy][xx] = Image.CreateImage(FLOOR_WIDTH, FLOOR_HEIGHT, Image.Format.ARGB888, unchecked((Image.Filter)(-1)));
                         Offscreen.Render(this.floorEditImage_[yy][xx], delegate(Graphics g, Offscreen off)
                         {
-                            HangarFloor floor3 = this.floorTable_[this.scrollValue_ + yy][xx];
+                            HangarFloor floor = this.floorTable_[this.scrollValue_ + yy][xx];
                             int x3 = FLOOR_WIDTH / 2;
                             int y3 = FLOOR_HEIGHT + 2;
-                            if (floor3.modelId_ == -1)
+                            if (floor.modelId_ == -1)
                             {
                                 bririlin.unity.ui.Matrix unityMatrix = new bririlin.unity.ui.Matrix();
                                 unityMatrix.SetScale((float)scale / 100f, (float)scale / 100f, 0f, 0f);
@@ -1432,8 +1432,8 @@ namespace form
                             }
                             else
                             {
-                                int frame = floor3.GetData().seb_;
-                                if (floor3.state_ == 1)
+                                int frame = floor.GetData().seb_;
+                                if (floor.state_ == 1)
                                 {
                                     frame = 46;
                                 }
@@ -1443,9 +1443,9 @@ namespace form
                                 this.apdat_.resHangar_.DrawSeb(g, (float)x3, (float)y3, 37, xx);
                                 this.apdat_.resHangar_.DrawSeb(g, (float)x3, (float)y3, frame, 0);
                                 g.PopMatrix();
-                                if (floor3.modelId_ == 1 && floor3.planes_[0] != null)
+                                if (floor.modelId_ == 1 && floor.planes_[0] != null)
                                 {
-                                    this.apdat_.DrawAirplane(g, x3, y3 - (int)(15 * scale / 100f), 0, 2, floor3.planes_[0], 0, (data.Character)null, 3, scale, true, 0, false);
+                                    this.apdat_.DrawAirplane(g, x3, y3 - (int)(15 * scale / 100f), 0, 2, floor.planes_[0], 0, (data.Character)null, 3, scale, true, 0, false);
                                 }
                             }
                             return true;
@@ -1586,16 +1586,16 @@ namespace form
                     {
                         if (this.floor_.planes_[0] != null)
                         {
-                            SubForm subform3 = new SubForm(TYPE_AIRPLANE_INFO);
-                            subform3.list1_ = new int[1] { this.apdat_.airplanes_.IndexOf(this.floor_.planes_[0]) };
-                            subform3.airplane_ = this.floor_.planes_[0];
-                            return base.Push(subform3);
+                            SubForm planeForm = new SubForm(TYPE_AIRPLANE_INFO);
+                            planeForm.list1_ = new int[1] { this.apdat_.airplanes_.IndexOf(this.floor_.planes_[0]) };
+                            planeForm.airplane_ = this.floor_.planes_[0];
+                            return base.Push(planeForm);
                         }
                     }
                     else if (this.floor_.modelId_ == 4)
                     {
-                        SubForm subform2 = new SubForm(TYPE_BELONGINGS);
-                        return base.Push(subform2);
+                        SubForm belongingsForm = new SubForm(TYPE_BELONGINGS);
+                        return base.Push(belongingsForm);
                     }
                 }
                 else if (this.apdat_.IsPushSoftLabel(3))
@@ -1972,22 +1972,22 @@ namespace form
                 {
                     this.scrollValue_ = (this.select_ = 0);
                 }
-                int[] menu4 = this.qlist1_[this.page_];
-                if (menu4.Length > 0)
+                int[] planeIds = this.qlist1_[this.page_];
+                if (planeIds.Length > 0)
                 {
-                    this.ScrollControl(menu4.Length, 6);
+                    this.ScrollControl(planeIds.Length, 6);
                 }
                 if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
-                    if (menu4[this.select_] != -1 && this.apdat_.airplaneData_[menu4[this.select_]].isAcquire_)
+                    if (planeIds[this.select_] != -1 && this.apdat_.airplaneData_[planeIds[this.select_]].isAcquire_)
                     {
                         this.dialog_ = new SubForm(TYPE_AIRPLANE_BOOK);
                         java.util.Vector vec = new java.util.Vector();
-                        for (int i4 = 0; i4 < menu4.Length; i4++)
+                        for (int i4 = 0; i4 < planeIds.Length; i4++)
                         {
-                            if (menu4[i4] != -1 && this.apdat_.airplaneData_[menu4[i4]].isAcquire_)
+                            if (planeIds[i4] != -1 && this.apdat_.airplaneData_[planeIds[i4]].isAcquire_)
                             {
-                                vec.AddElement(new JInteger(menu4[i4]));
+                                vec.AddElement(new JInteger(planeIds[i4]));
                             }
                             if (i4 == this.select_)
                             {
@@ -3582,9 +3582,9 @@ namespace form
                             {
                                 if (this.arg1_ == 1)
                                 {
-                                    SubForm subform4 = new SubForm(TYPE_TEAM_INFO);
-                                    subform4.page_ = 2;
-                                    base.Push(subform4);
+                                    SubForm teamForm = new SubForm(TYPE_TEAM_INFO);
+                                    teamForm.page_ = 2;
+                                    base.Push(teamForm);
                                 }
                                 return base.Pop();
                             }
@@ -3816,8 +3816,8 @@ namespace form
                         {
                             for (int k16 = 0; k16 < this.ary2_.Size(); k16++)
                             {
-                                game.DataPack bonus2 = (game.DataPack)this.ary2_.ElementAt(k16);
-                                bonus2.opt_[0] = bonus2.opt_[1];
+                                game.DataPack bonus = (game.DataPack)this.ary2_.ElementAt(k16);
+                                bonus.opt_[0] = bonus.opt_[1];
                             }
                             if (this.frame3_ > count3 + 3)
                             {
@@ -3844,15 +3844,15 @@ namespace form
                 {
                     for (int j4 = 0; j4 < this.ary2_.Size(); j4++)
                     {
-                        game.DataPack bonus3 = (game.DataPack)this.ary2_.ElementAt(j4);
-                        data.ItemData medal = bonus3.GetItemData();
+                        game.DataPack bonus = (game.DataPack)this.ary2_.ElementAt(j4);
+                        data.ItemData medal = bonus.GetItemData();
                         if (medal.id_ == 20)
                         {
-                            this.apdat_.AddMedal(bonus3.opt_[1], 1, new int[0]);
+                            this.apdat_.AddMedal(bonus.opt_[1], 1, new int[0]);
                         }
                         else
                         {
-                            this.apdat_.AddStockItem(bonus3.GetItemData().id_, (long)bonus3.opt_[1]);
+                            this.apdat_.AddStockItem(bonus.GetItemData().id_, (long)bonus.opt_[1]);
                         }
                     }
                     return base.Pop();
@@ -3878,15 +3878,15 @@ namespace form
                     {
                         for (int j4 = 0; j4 < this.ary2_.Size(); j4++)
                         {
-                            game.DataPack bonus2 = (game.DataPack)this.ary2_.ElementAt(j4);
-                            data.ItemData bonusItem = bonus2.GetItemData();
+                            game.DataPack bonus = (game.DataPack)this.ary2_.ElementAt(j4);
+                            data.ItemData bonusItem = bonus.GetItemData();
                             if (bonusItem.id_ == 20)
                             {
-                                this.apdat_.AddMedal(bonus2.opt_[1], 1, new int[0]);
+                                this.apdat_.AddMedal(bonus.opt_[1], 1, new int[0]);
                             }
                             else
                             {
-                                this.apdat_.AddStockItem(bonus2.GetItemData().id_, (long)bonus2.opt_[1]);
+                                this.apdat_.AddStockItem(bonus.GetItemData().id_, (long)bonus.opt_[1]);
                             }
                         }
                         return base.Pop();
@@ -4816,10 +4816,10 @@ namespace form
                 else if (this.mode_ == 1)
                 {
                     bool arrived = true;
-                    MyObject[] materials2 = this.objMan_.SearchAll(1);
-                    for (int j4 = 0; j4 < materials2.Length; j4++)
+                    MyObject[] materials = this.objMan_.SearchAll(1);
+                    for (int j4 = 0; j4 < materials.Length; j4++)
                     {
-                        if (materials2[j4].count < 10)
+                        if (materials[j4].count < 10)
                         {
                             arrived = false;
                         }
@@ -4828,10 +4828,10 @@ namespace form
                     {
                         this.frame_ = 0;
                         this.mode_ = 2;
-                        for (int j4 = 0; j4 < materials2.Length; j4++)
+                        for (int j4 = 0; j4 < materials.Length; j4++)
                         {
-                            materials2[j4].state = 2;
-                            materials2[j4].count = 0;
+                            materials[j4].state = 2;
+                            materials[j4].count = 0;
                         }
                     }
                 }
@@ -5336,19 +5336,19 @@ namespace form
                     data.CreatureData cdata = this.apdat_.creatureData_[menu9[this.select_]];
                     if (cdata != null && cdata.state_ == 1)
                     {
-                        System.Collections.Generic.List<int> list7 = new System.Collections.Generic.List<int>();
+                        System.Collections.Generic.List<int> creatureIds = new System.Collections.Generic.List<int>();
                         for (int l5 = 0; l5 < menu9.Length; l5++)
                         {
                             cdata = this.apdat_.creatureData_[menu9[l5]];
                             if (cdata.state_ == 1)
                             {
-                                list7.Add(cdata.id_);
+                                creatureIds.Add(cdata.id_);
                             }
                         }
-                        if (list7.Count > 0)
+                        if (creatureIds.Count > 0)
                         {
                             this.dialog_ = new SubForm(TYPE_CREATURE_BOOK);
-                            this.dialog_.list1_ = list7.ToArray();
+                            this.dialog_.list1_ = creatureIds.ToArray();
                             this.dialog_.page_ = main.AppData.ClampMin(main.Util.Search(this.dialog_.list1_, menu9[this.select_], 0, -1), 0);
                             return base.Push(this.dialog_);
                         }
@@ -5669,10 +5669,10 @@ namespace form
                             else
                             {
                                 this.floor_.Init(this.floor_.modelId_);
-                                SubForm subform5 = new SubForm(TYPE_BUILD_FINISH);
-                                subform5.ary1_ = new java.util.Vector();
-                                subform5.ary1_.Add(this.floor_);
-                                base.Push(subform5);
+                                SubForm finishForm = new SubForm(TYPE_BUILD_FINISH);
+                                finishForm.ary1_ = new java.util.Vector();
+                                finishForm.ary1_.Add(this.floor_);
+                                base.Push(finishForm);
                             }
                         }
                         else
@@ -5833,9 +5833,9 @@ namespace form
                 {
                     if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_CHECK))
                     {
-                        SubForm subform6 = new SubForm(this.apdat_.Check(4398046511104L) ? TYPE_MEDAL_SHOP : TYPE_MEDAL_SHOP2);
-                        subform6.arg1_ = 1;
-                        base.Push(subform6);
+                        SubForm shopForm = new SubForm(this.apdat_.Check(4398046511104L) ? TYPE_MEDAL_SHOP : TYPE_MEDAL_SHOP2);
+                        shopForm.arg1_ = 1;
+                        base.Push(shopForm);
                         if (this.selectButtons_.Length == 1)
                         {
                             return base.Pop();
@@ -5971,13 +5971,13 @@ namespace form
                     }
                     if (this.apdat_.IsPushSoftLabel(41))
                     {
-                        SubForm subform7 = new SubForm(TYPE_SALE_PLANE_SELECT2);
-                        subform7.list1_ = new int[this.apdat_.trunkAirplanes_.Size()];
-                        for (int j4 = 0; j4 < subform7.list1_.Length; j4++)
+                        SubForm saleForm = new SubForm(TYPE_SALE_PLANE_SELECT2);
+                        saleForm.list1_ = new int[this.apdat_.trunkAirplanes_.Size()];
+                        for (int j4 = 0; j4 < saleForm.list1_.Length; j4++)
                         {
-                            subform7.list1_[j4] = 200 + j4;
+                            saleForm.list1_[j4] = 200 + j4;
                         }
-                        return base.Push(subform7);
+                        return base.Push(saleForm);
                     }
                 }
             }
@@ -6271,13 +6271,13 @@ namespace form
                     if (this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_CHECK))
                     {
                         game.ArenaTeam team = this.arenaTeams_[this.page_];
-                        SubForm subform8 = new SubForm(TYPE_ARENA_AIRPLANE_INFO);
-                        subform8.ary1_ = new java.util.Vector();
+                        SubForm planeInfoForm = new SubForm(TYPE_ARENA_AIRPLANE_INFO);
+                        planeInfoForm.ary1_ = new java.util.Vector();
                         for (int j4 = 0; j4 < team.pilots_.Length; j4++)
                         {
-                            subform8.ary1_.Add(team.pilots_[j4]);
+                            planeInfoForm.ary1_.Add(team.pilots_[j4]);
                         }
-                        return base.Push(subform8);
+                        return base.Push(planeInfoForm);
                     }
                     if (this.apdat_.IsPushSoftLabel(3))
                     {
@@ -6285,9 +6285,9 @@ namespace form
                     }
                     if (this.apdat_.IsPushSoftLabel(54))
                     {
-                        SubForm subform9 = new SubForm(TYPE_ARENA_LOG);
-                        subform9.page_ = 1;
-                        return base.Push(subform9);
+                        SubForm logForm = new SubForm(TYPE_ARENA_LOG);
+                        logForm.page_ = 1;
+                        return base.Push(logForm);
                     }
                     if (this.apdat_.IsPushSoftLabel(38))
                     {
