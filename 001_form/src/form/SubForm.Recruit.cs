@@ -549,10 +549,10 @@ namespace form
 			int[] costs = new int[apdat_.characters_.Length];
 			for (int j = 0; j < candidates.Size(); j++)
 			{
-				data.Character character2 = (data.Character)candidates.ElementAt(j);
-				data.JobData job = character2.GetJob();
+				data.Character candidate = (data.Character)candidates.ElementAt(j);
+				data.JobData job = candidate.GetJob();
 				int priority = 100;
-				int mercenaryCost = character2.GetMercenaryCost();
+				int mercenaryCost = candidate.GetMercenaryCost();
 				// The default priority is 100. A pilot under a third, a half or the whole of
 				// lowCost drops to 25, 50 or 75. Any cost above highCost then overrides this,
 				// falling from 50 down to 1 as the cost passes 1x to 20x highCost.
@@ -606,8 +606,8 @@ namespace form
 				{
 					priority--;
 				}
-				priorities[character2.id_] = priority;
-				costs[character2.id_] = mercenaryCost;
+				priorities[candidate.id_] = priority;
+				costs[candidate.id_] = mercenaryCost;
 			}
 			java.util.Vector result = new java.util.Vector();
 			// Draws whole groups of equal priority, highest first, removing each group from the
@@ -617,10 +617,10 @@ namespace form
 				int maxPriority = 0;
 				for (int k = 0; k < candidates.Size(); k++)
 				{
-					data.Character character3 = (data.Character)candidates.ElementAt(k);
-					if (maxPriority < priorities[character3.id_])
+					data.Character candidate = (data.Character)candidates.ElementAt(k);
+					if (maxPriority < priorities[candidate.id_])
 					{
-						maxPriority = priorities[character3.id_];
+						maxPriority = priorities[candidate.id_];
 					}
 				}
 				java.util.Vector group = new java.util.Vector();
@@ -648,9 +648,9 @@ namespace form
 				{
 					for (int n = group.Size() - 1; l < n; n--)
 					{
-						data.Character character4 = (data.Character)group.ElementAt(n - 1);
-						data.Character character5 = (data.Character)group.ElementAt(n);
-						if (costs[character4.id_] > costs[character5.id_])
+						data.Character earlier = (data.Character)group.ElementAt(n - 1);
+						data.Character later = (data.Character)group.ElementAt(n);
+						if (costs[earlier.id_] > costs[later.id_])
 						{
 							main.Util.ArrayChange(group, n - 1, n);
 						}
@@ -658,9 +658,8 @@ namespace form
 				}
 				while (result.Size() < num && 0 < group.Size())
 				{
-					int index2 = 0;
-					result.AddElement(group.ElementAt(index2));
-					group.RemoveElementAt(index2);
+					result.AddElement(group.ElementAt(0));
+					group.RemoveElementAt(0);
 				}
 			}
 			return result;
@@ -760,8 +759,8 @@ namespace form
 				for (int idx = entries.Size() - 1; 0 <= idx; idx--)
 				{
 					int[] entry = (int[])entries.ElementAt(idx);
-					data.Character character2 = apdat_.characters_[entry[0]];
-					if (lowLevel <= character2.level_ && character2.level_ <= highLevel)
+					data.Character member = apdat_.characters_[entry[0]];
+					if (lowLevel <= member.level_ && member.level_ <= highLevel)
 					{
 						candidates.AddElement(entry);
 						entries.RemoveElementAt(idx);
@@ -826,8 +825,8 @@ namespace form
 					jobs.AddElement(jobData);
 				}
 			}
-			int index2 = main.Util.Random(jobs.Size());
-			chara.job_ = ((data.JobData)jobs.ElementAt(index2)).id_;
+			int jobIndex = main.Util.Random(jobs.Size());
+			chara.job_ = ((data.JobData)jobs.ElementAt(jobIndex)).id_;
 			if (oldGender != chara.gender_ && 0 < java.lang.StringEx.Length(chara_.name_) && CREATEPC_DEFAULT_NAMES[oldGender][0]
 				.Equals(chara_.name_))
 			{
@@ -899,28 +898,28 @@ namespace form
 			{
 				prizeWidth = width;
 			}
-			int[] anchorPosition2 = bririlin.unity.ui.Graphics.GetAnchorPosition(x, y, prizeWidth, 12, 
+			int[] prizePosition = bririlin.unity.ui.Graphics.GetAnchorPosition(x, y, prizeWidth, 12, 
 				anchor);
 			if (prize[0] == 0)
 			{
-				int[] info2 = apdat_.UnpackElementsInfo(prize[1]);
-				if (info2[0] == 0)
+				int[] info = apdat_.UnpackElementsInfo(prize[1]);
+				if (info[0] == 0)
 				{
-					data.ItemData itemData2 = apdat_.itemData_[info2[3]];
-					apdat_.resCom_.DrawSeb(g, (float)anchorPosition2[0], (float)(anchorPosition2[1] - 
-						1), 9, itemData2.icon_);
-					anchorPosition2[0] += 20;
+					data.ItemData itemData = apdat_.itemData_[info[3]];
+					apdat_.resCom_.DrawSeb(g, (float)prizePosition[0], (float)(prizePosition[1] - 
+						1), 9, itemData.icon_);
+					prizePosition[0] += 20;
 				}
-				else if (info2[0] == 1)
+				else if (info[0] == 1)
 				{
-					data.PartsData partsData2 = apdat_.partsData_[info2[3]];
-					apdat_.DrawIcon(g, anchorPosition2[0], anchorPosition2[1] - 2, partsData2, false, info2
+					data.PartsData partsData = apdat_.partsData_[info[3]];
+					apdat_.DrawIcon(g, prizePosition[0], prizePosition[1] - 2, partsData, false, info
 						[1], null);
-					anchorPosition2[0] += 20;
+					prizePosition[0] += 20;
 				}
 			}
 			g.SetColor(30, 30, 30);
-			g.DrawText(text, (float)anchorPosition2[0], (float)y, (float)(x + width - anchorPosition2
+			g.DrawText(text, (float)prizePosition[0], (float)y, (float)(x + width - prizePosition
 				[0]), 0);
 		}
 	}
