@@ -475,9 +475,9 @@ namespace form
                             }
                         }
                         // クエスト状況をチェック
-                        int target2 = 1 + main.Util.Random(2);
-                        if (target2 < target) target2 = target;
-                        for (int c = 0; c < target2 - target; c++) {
+                        int eventCount = 1 + main.Util.Random(2);
+                        if (eventCount < target) eventCount = target;
+                        for (int c = 0; c < eventCount - target; c++) {
                             // 繰り返している内に対象がなくなることもあるので、ここでも再度チェックを行う
                             data.MapEventData event_ = null;
                             for (int i = 0; i < stage_.mapEvents_.Length; i++) {
@@ -505,22 +505,22 @@ namespace form
                                     // Only plain field chips (−1, 4, 5, 6) without a dropped item
                                     // on them can take an event.
                                     if (field == -1 || field == 4 || field == 6 || field == 5) {
-                                        bool flag1 = false;
+                                        bool occupied = false;
                                         for (int v = 0; v < stage_.fieldDropItems_.Size(); v++) {
-                                            game.DataPack target2_ = (game.DataPack)stage_.fieldDropItems_.ElementAt(v);
-                                            if (target2_.opt_[1] == x && target2_.opt_[2] == y) {
-                                                flag1 = true;
+                                            game.DataPack drop = (game.DataPack)stage_.fieldDropItems_.ElementAt(v);
+                                            if (drop.opt_[1] == x && drop.opt_[2] == y) {
+                                                occupied = true;
                                                 break;
                                             }
                                         }
-                                        if (flag1) continue;
-                                        int weight2 = 1;
+                                        if (occupied) continue;
+                                        int chipWeight = 1;
                                         // Unseen chips weigh 100 against 1 for seen ones, so
                                         // events strongly tend to land in unexplored space.
                                         if (stage_.visibleMapChips_[y][x] == 0)
-                                            weight2 = 100;
-                                        emptys.Add(new int[] { x, y, weight2 });
-                                        weight += weight2;
+                                            chipWeight = 100;
+                                        emptys.Add(new int[] { x, y, chipWeight });
+                                        weight += chipWeight;
                                     }
                                 }
                             }
@@ -545,7 +545,7 @@ namespace form
                             }
                         }
                         // The map is rebuilt only when placement was attempted.
-                        if (target2 - target > 0) stage_.ResetMap();
+                        if (eventCount - target > 0) stage_.ResetMap();
                     }
 
                     if (type_ == TYPE_ARENA_PLAN) {
@@ -743,11 +743,11 @@ namespace form
                                         if (StringEx.Length(filename) == 0) filename = apdat_.GetDefaultCreatureImageFile(i);
                                     }
                                     Image image = Image.Load(jar.GetData(filename));
-                                    String filename2 = main.Util.GetFileNameWithoutExtension(filename) + ".opt";
+                                    String optFileName = main.Util.GetFileNameWithoutExtension(filename) + ".opt";
                                     // The .opt sidecar is optional. Images without one load
                                     // unoptimised.
-                                    if (jar.Exist(filename2)) {
-                                        image.LoadOptimize(jar.GetData(filename2));
+                                    if (jar.Exist(optFileName)) {
+                                        image.LoadOptimize(jar.GetData(optFileName));
                                     }
 
                                     if (typei == RES_STAGE) {
@@ -771,18 +771,18 @@ namespace form
                         }
 
                         if (!area_.IsChallenge()) {
-                            Vector tmp2 = new Vector();
+                            Vector records = new Vector();
                             service = system.KairoService.GetInstance();
                             for (int i = 0; i < apdat_.pupilList_.Size(); i++) {
                                 data.Character c = (data.Character)apdat_.pupilList_.ElementAt(i);
                                 bririlin.unity.system.GameDataRecord g = new bririlin.unity.system.GameDataRecord(c.pupilNumber_, true);
                                 g.Add("chara_id");
-                                tmp2.AddElement(g);
+                                records.AddElement(g);
                             }
-                            bririlin.unity.system.GameDataRecord[] r = new bririlin.unity.system.GameDataRecord[tmp2.Size()];
-                            for (int i = 0; i < r.Length; i++) r[i] = (bririlin.unity.system.GameDataRecord)tmp2.ElementAt(i);
+                            bririlin.unity.system.GameDataRecord[] r = new bririlin.unity.system.GameDataRecord[records.Size()];
+                            for (int i = 0; i < r.Length; i++) r[i] = (bririlin.unity.system.GameDataRecord)records.ElementAt(i);
                             r = service.ConnectGameData(r);
-                            tmp2.RemoveAllElements();
+                            records.RemoveAllElements();
                             for (int i = 0; i < r.Length; i++) {
                                 bririlin.unity.system.GameDataRecord g = r[i];
                                 if (r[i].Exist()) {
@@ -799,7 +799,7 @@ namespace form
                                     // Every existing record is marked not current first. The
                                     // active pupil's record is then set back to current 1 below.
                                     g.Add("current", 0);
-                                    tmp2.AddElement(g);
+                                    records.AddElement(g);
                                 }
                             }
                             data.Character pupil = apdat_.GetPupil();
@@ -884,7 +884,7 @@ namespace form
 
                                     // Avoids sending the pupil's record twice when it is already
                                     // in the batch.
-                                    if (!tmp2.Contains(log)) tmp2.AddElement(log);
+                                    if (!records.Contains(log)) records.AddElement(log);
                                 }
                             }
 
@@ -901,7 +901,7 @@ namespace form
                                 log.Add("helper", "helper+1");
                                 log.Add("gift_point", "gift_point+1");
                                 if (apdat_.CheckFriend(last.belongTeamId_)) log.Add("gift_medal", "gift_medal+5");
-                                tmp2.AddElement(log);
+                                records.AddElement(log);
                             }
                             // 傭兵料を支払う
                             for (int i = 0; i < apdat_.battleTeam_.Length; i++) {
@@ -912,12 +912,12 @@ namespace form
                                     if (!apdat_.CheckFriend(ch.belongTeamId_)) continue;
                                     bririlin.unity.system.GameDataRecord log = new bririlin.unity.system.GameDataRecord((int)ch.belongTeamId_, ch.belongNumber_, true);
                                     log.Add("gift_medal", "gift_medal+5");
-                                    tmp2.AddElement(log);
+                                    records.AddElement(log);
                                 }
                             }
-                            if (tmp2.Size() > 0) {
-                                r = new bririlin.unity.system.GameDataRecord[tmp2.Size()];
-                                for (int i = 0; i < r.Length; i++) r[i] = (bririlin.unity.system.GameDataRecord)tmp2.ElementAt(i);
+                            if (records.Size() > 0) {
+                                r = new bririlin.unity.system.GameDataRecord[records.Size()];
+                                for (int i = 0; i < r.Length; i++) r[i] = (bririlin.unity.system.GameDataRecord)records.ElementAt(i);
                                 service.ConnectGameData(r);
                             }
 
@@ -1322,12 +1322,12 @@ namespace form
                         apdat_.save_.ints[146] = apdat_.save_.ints[24];
                         apdat_.save_.ints[148] = stage_.id_;
                     }
-                    bririlin.unity.system.GameDataRecord[] tmp1 = GetLobbyList();
-                    bririlin.unity.system.GameDataRecord tmp2 = null;
+                    bririlin.unity.system.GameDataRecord[] lobbyList = GetLobbyList();
+                    bririlin.unity.system.GameDataRecord myCoop = null;
                     if ((int)apdat_.save_.ints[121] == 1) {
-                        tmp2 = GetMyCoop();
+                        myCoop = GetMyCoop();
                     }
-                    thResult_ = new object[] { tmp1, tmp2 };
+                    thResult_ = new object[] { lobbyList, myCoop };
                     long sleep = 500 - (JSystem.CurrentTimeMillis() - time);
                     if (sleep > 0) {
                         JThread.Sleep(sleep);
