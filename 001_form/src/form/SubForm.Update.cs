@@ -679,13 +679,13 @@ namespace form {
                     this.dialog_ = null;
                 }
                 // Selection wraps in both directions. Example: 2 buttons, select 1 + 1 gives 0.
-                if (this.canvas_.CheckKeyRepeat(262144)) {
+                if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                     this.select_ = (this.select_ + 1) % this.selectButtons_.Length;
                 }
-                else if (this.canvas_.CheckKeyRepeat(65536)) {
+                else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                     this.select_ = (this.select_ - 1 + this.selectButtons_.Length) % this.selectButtons_.Length;
                 }
-                else if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
+                else if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
                     // Stamina option 1 checks fullness and medal balance before asking. Short
                     // conditions close this dialog and open a message in its place.
                     if (this.type_ == SubForm.TYPE_DIALOG_STAMINA && this.select_ == 1) {
@@ -782,7 +782,7 @@ namespace form {
                     return this.apdat_.RemoveAllMenuForms();
                 }
                 // Talking to the guest is blocked for guest 19 while the pupil-select flag is on.
-                if (this.canvas_.CheckKeyPulse(33554432)) {
+                if (this.canvas_.CheckKeyPulse(Canvas.KEY_CHECK)) {
                     if (this.select2_ == 19 && (int)this.apdat_.save_.ints[136] == 1) {
                         this.apdat_.ExecEvent(550, this.apdat_.characters_[this.select2_].name_);
                         return true;
@@ -1039,7 +1039,7 @@ namespace form {
                     }
                     return true;
                 }
-                else if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
+                else if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
                     if (this.textLay_.IsEnd()) {
                         this.textIdx_++;
                         if (this.textIdx_ < this.textAry_.Length) {
@@ -1098,7 +1098,7 @@ namespace form {
                 // Input is taken only after frame 17, once the opening animation has played.
                 if (this.frame_ >= 17) {
                     this.apdat_.resCom_.seb[42].Frame();
-                    if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
                         this.page_++;
                         if (this.page_ < this.eventIds_.Length) {
                             try {
@@ -1121,10 +1121,10 @@ namespace form {
                 // Config screen. CONFIG_VALUE_REVERSE entries store the opposite of what is shown,
                 // so the value is flipped on read and flipped back on write.
                 this.frame_ = (this.frame_ + 1) % 20;
-                if (this.canvas_.CheckKeyRepeat(131072)) {
+                if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                     this.select_ = (this.select_ - 1 + SubForm.CONFIG_NAMES.Length) % SubForm.CONFIG_NAMES.Length;
                 }
-                if (this.canvas_.CheckKeyRepeat(524288)) {
+                if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                     this.select_ = (this.select_ + 1) % SubForm.CONFIG_NAMES.Length;
                 }
                 int configValue = this.GetTouchValue(SubForm.CONFIG_VALUES[this.select_], 0);
@@ -1144,10 +1144,10 @@ namespace form {
                 // The change is written only when the shown value moved. Example: max 3 and left
                 // from 0 gives 2.
                 int previousValue = configValue;
-                if (this.canvas_.CheckKeyRepeat(65536)) {
+                if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                     configValue = (configValue - 1 + SubForm.CONFIG_VALUE_MAX[this.select_]) % SubForm.CONFIG_VALUE_MAX[this.select_];
                 }
-                if (this.canvas_.CheckKeyRepeat(262144)) {
+                if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                     configValue = (configValue + 1) % SubForm.CONFIG_VALUE_MAX[this.select_];
                 }
                 if (previousValue != configValue) {
@@ -1168,7 +1168,7 @@ namespace form {
                 system.billing.MyBilling billing = system.billing.MyBilling.GetInstance();
                 system.billing.ui.BillingItem item = billing.GetItem(0);
                 // On the billing row, an item in state 0 opens its purchase form.
-                if (SubForm.CONFIG_VALUES[this.select_] == 720896 && item.GetState() == 0 && this.canvas_.CheckKeyPulse(1048576)) {
+                if (SubForm.CONFIG_VALUES[this.select_] == 720896 && item.GetState() == 0 && this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                     SubForm billingForm = new SubForm(SubForm.TYPE_BUY_BILLING_ITEM);
                     billingForm.billingItem_ = item;
                     return base.Push(billingForm);
@@ -1192,22 +1192,22 @@ namespace form {
                 // Manual page 0 has a two-item selector; item 1 opens the attribute chart.
                 if (this.page_ == 0) {
                     int count = 2;
-                    if (this.canvas_.CheckKeyRepeat(131072)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                         this.select_ = (this.select_ - 1 + count) % count;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(524288)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                         this.select_ = (this.select_ + 1 + count) % count;
                     }
-                    if (this.select_ == 1 && this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.select_ == 1 && this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         return base.Push(new SubForm(SubForm.TYPE_ATTRIBUTE_CHART));
                     }
                 }
                 int previousPage = this.page_;
                 // The confirm key also moves to the next page. Pages wrap both ways.
-                if (this.canvas_.CheckKeyPulse(1048576) || this.canvas_.CheckKeyRepeat(262144)) {
+                if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK) || this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                     this.page_ = (this.page_ + 1) % this.apdat_.manualTexts_.Length;
                 }
-                if (this.canvas_.CheckKeyRepeat(65536)) {
+                if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                     this.page_ = (this.page_ - 1 + this.apdat_.manualTexts_.Length) % this.apdat_.manualTexts_.Length;
                 }
                 if (previousPage != this.page_) {
@@ -1251,13 +1251,13 @@ namespace form {
                 // Tutorial pages: finishing or skipping counts one more view in the save.
                 if (this.type_ == TYPE_NEWS) {
                     this.frame_ = (this.frame_ + 1) % 20;
-                    if (this.canvas_.CheckKeyRepeat(65536)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                         this.page_ = (this.page_ - 1 + this.pagesNum_) % this.pagesNum_;
                     }
-                    if (this.canvas_.CheckKeyRepeat(262144)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                         this.page_ = (this.page_ + 1 + this.pagesNum_) % this.pagesNum_;
                     }
-                    if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
                         this.page_++;
                         if (this.page_ >= this.pagesNum_) {
                             this.apdat_.save_.ints[108]++;
@@ -1482,17 +1482,17 @@ namespace form {
                             }
                         }
                         // Closing is allowed only once every effect has reached 0.
-                        if (this.switch1_ && this.canvas_.CheckKeyPulse(1048576)) {
+                        if (this.switch1_ && this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                             return base.Pop();
                         }
                         return true;
                     }
                     else {
                         int pageMove = 0;
-                        if (this.canvas_.CheckKeyRepeat(65536)) {
+                        if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                             pageMove = -1;
                         }
-                        else if (this.canvas_.CheckKeyRepeat(262144)) {
+                        else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                             pageMove = 1;
                         }
                         if (pageMove != 0) {
@@ -1504,10 +1504,10 @@ namespace form {
                             }
                         }
                         int previousScroll = this.scrollValue_;
-                        if (this.canvas_.CheckKeyRepeat(131072)) {
+                        if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                             this.scrollValue_ = (this.scrollValue_ - 1 + this.tabs_.Length) % this.tabs_.Length;
                         }
-                        else if (this.canvas_.CheckKeyRepeat(524288)) {
+                        else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                             this.scrollValue_ = (this.scrollValue_ + 1 + this.tabs_.Length) % this.tabs_.Length;
                         }
                         if (this.scrollValue_ != previousScroll) {
@@ -1542,7 +1542,7 @@ namespace form {
                             this.chara_ = this.apdat_.characters_[this.list1_[this.page_]];
                         }
                         int tab = this.tabs_[this.scrollValue_];
-                        if (this.canvas_.CheckKeyPulse(1048576)) {
+                        if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                             if (this.type_ == SubForm.TYPE_ARENA_CHARA_INFO) {
                             }
                             else if (this.type_ == TYPE_CHARA_RECRUIT) {
@@ -1702,7 +1702,7 @@ namespace form {
                                 this.dialog_.chara_ = character;
                                 return base.Push(this.dialog_);
                             }
-                            if (this.canvas_.CheckKeyPulse(33554432)) {
+                            if (this.canvas_.CheckKeyPulse(Canvas.KEY_CHECK)) {
                                 if (!character.IsMercenary()) {
                                     if (tab == 0) {
                                         this.dialog_ = new SubForm(TYPE_EQUIP_SKILL);
@@ -1739,13 +1739,13 @@ namespace form {
                         this.dialog_ = null;
                     }
                     this.ScrollControl(this.list1_.Length, 6);
-                    if (this.canvas_.CheckKeyRepeat(65536)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                         this.page_ = (this.page_ - 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(262144)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                         this.page_ = (this.page_ + 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         this.dialog_ = new SubForm(TYPE_CHARA_INFO);
                         this.dialog_.list1_ = this.list1_;
                         this.dialog_.page_ = this.select_;
@@ -1775,13 +1775,13 @@ namespace form {
                         this.dialog_ = null;
                     }
                     this.ScrollControl(this.ary1_.Size(), 6);
-                    if (this.canvas_.CheckKeyRepeat(65536)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                         this.page_ = (this.page_ - 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(262144)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                         this.page_ = (this.page_ + 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         this.dialog_ = new SubForm(TYPE_CHARA_RECRUIT);
                         this.dialog_.ary1_ = this.ary1_;
                         this.dialog_.page_ = this.select_;
@@ -1908,13 +1908,13 @@ namespace form {
                         this.dialog_ = null;
                     }
                     this.ScrollControl(this.list1_.Length, 4);
-                    if (this.canvas_.CheckKeyRepeat(65536)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                         this.page_ = (this.page_ - 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(262144)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                         this.page_ = (this.page_ + 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         if (this.type_ == SubForm.TYPE_PUPIL_SELECT_LIST) {
                             if (this.list1_[this.select_] == -1) {
                                 this.dialog_ = new SubForm(SubForm.TYPE_CREATE_PUPIL);
@@ -1939,23 +1939,23 @@ namespace form {
                         this.page_ = this.dialog_.page_;
                         this.dialog_ = null;
                     }
-                    if (this.canvas_.CheckKeyRepeat(65536)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                         // Pages wrap over ary1_; an empty list would divide by zero.
                         this.page_ = (this.page_ - 1 + this.ary1_.Size()) % this.ary1_.Size();
                     }
-                    if (this.canvas_.CheckKeyRepeat(262144)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                         this.page_ = (this.page_ + 1 + this.ary1_.Size()) % this.ary1_.Size();
                     }
                     this.GetPlane(this.list1_[this.page_]);
                     int tabMove = 0;
-                    if (this.canvas_.CheckKeyRepeat(131072)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                         tabMove = -1;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(524288)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                         tabMove = 1;
                     }
                     this.scrollValue_ = (this.scrollValue_ + tabMove + this.tabs_.Length) % this.tabs_.Length;
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         this.dialog_ = new SubForm(SubForm.TYPE_ARENA_CHARA_INFO);
                         this.dialog_.chara_ = (data.Character)this.ary1_.ElementAt(this.page_);
                         this.dialog_.ary1_ = this.ary1_;
@@ -2197,10 +2197,10 @@ namespace form {
                     }
                     int tab = this.tabs_[this.scrollValue_];
                     int pageMove = 0;
-                    if (this.canvas_.CheckKeyRepeat(65536)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                         pageMove = -1;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(262144)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                         pageMove = 1;
                     }
                     if (pageMove != 0) {
@@ -2216,10 +2216,10 @@ namespace form {
                     }
                     if (plane != null) {
                         int tabMove = 0;
-                        if (this.canvas_.CheckKeyRepeat(131072)) {
+                        if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                             tabMove = -1;
                         }
-                        else if (this.canvas_.CheckKeyRepeat(524288)) {
+                        else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                             tabMove = 1;
                         }
                         this.scrollValue_ = (this.scrollValue_ + tabMove + this.tabs_.Length) % this.tabs_.Length;
@@ -2235,7 +2235,7 @@ namespace form {
                         // carries, between 0 and its capacity.
                         if (tab == 0 && this.mode_ == 1) {
                             game.Parts arms = plane.parts_[1][this.scrollSelect_];
-                            if (this.canvas_.CheckKeyPulse(1048576)) {
+                            if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                                 this.dialog_ = new SubForm(TYPE_EQUIP_ARMS);
                                 this.dialog_.airplane_ = plane;
                                 this.dialog_.parts_ = arms;
@@ -2253,7 +2253,7 @@ namespace form {
                                 plane.AdjustAllMagazines();
                             }
                         }
-                        if (this.canvas_.CheckKeyPulse(1048576)) {
+                        if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                             if (this.type_ == SubForm.TYPE_TRUNK_PUSH_SELECT || this.type_ == SubForm.TYPE_TRUNK_POP_SELECT) {
                                 this.SwitchTrunkSelect(this.page_);
                             }
@@ -2439,7 +2439,7 @@ namespace form {
                                 }
                                 return base.Push(trunkForm);
                             }
-                            if (this.canvas_.CheckKeyPulse(33554432)) {
+                            if (this.canvas_.CheckKeyPulse(Canvas.KEY_CHECK)) {
                                 if (plane != null) {
                                     game.Parts arms = plane.parts_[1][this.scrollSelect_];
                                     this.dialog_ = new SubForm(TYPE_EQUIP_ARMS);
@@ -2556,22 +2556,22 @@ namespace form {
                         this.apdat_.ExecEvent(252);
                         return base.Pop();
                     }
-                    if (this.canvas_.CheckKeyRepeat(65536)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                         this.page_ = (this.page_ - 1 + this.ary1_.Size()) % this.ary1_.Size();
                     }
-                    if (this.canvas_.CheckKeyRepeat(262144)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                         this.page_ = (this.page_ + 1 + this.ary1_.Size()) % this.ary1_.Size();
                     }
                     game.Airplane shopPlane = (game.Airplane)this.ary1_.ElementAt(this.page_);
                     int tabMove = 0;
-                    if (this.canvas_.CheckKeyRepeat(131072)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                         tabMove = -1;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(524288)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                         tabMove = 1;
                     }
                     this.scrollValue_ = (this.scrollValue_ + tabMove + this.tabs_.Length) % this.tabs_.Length;
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         if (this.apdat_.airplanes_.Size() >= this.apdat_.GetAirplaneMax()) {
                             if (this.apdat_.CheckAlreadyEvent(582) && this.apdat_.trunkAirplanes_.Size() < this.apdat_.GetTrunkMax()) {
                                 return this.Push(LT("格納庫が足りません\n預かり所が利用できます"));
@@ -2690,19 +2690,19 @@ namespace form {
                         this.frame_ = (this.frame_ + 1) % 20;
                         if (this.type_ == SubForm.TYPE_PLANE_SHOP) {
                             int modeCount = 2;
-                            if (this.canvas_.CheckKeyRepeat(65536)) {
+                            if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                                 this.mode_ = (this.mode_ - 1 + modeCount) % modeCount;
                             }
-                            else if (this.canvas_.CheckKeyRepeat(262144)) {
+                            else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                                 this.mode_ = (this.mode_ + 1 + modeCount) % modeCount;
                             }
                         }
                         else {
                             int previousPage = this.page_;
-                            if (this.canvas_.CheckKeyRepeat(65536)) {
+                            if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                                 this.page_ = (this.page_ - 1 + this.list1_.Length) % this.list1_.Length;
                             }
-                            else if (this.canvas_.CheckKeyRepeat(262144)) {
+                            else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                                 this.page_ = (this.page_ + 1 + this.list1_.Length) % this.list1_.Length;
                             }
                             if (previousPage != this.page_) {
@@ -2713,7 +2713,7 @@ namespace form {
                         java.util.Vector goodsList = this.aryList_[this.page_];
                         if (goodsList.Size() > 0) {
                             this.ScrollControl(goodsList.Size(), 5);
-                            if (this.canvas_.CheckKeyPulse(1048576)) {
+                            if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                                 game.DataPack dataPack = (game.DataPack)goodsList.ElementAt(this.select_);
                                 // Entry type -1 is the sell entry: planes in the plane shop, items
                                 // elsewhere.
@@ -2860,7 +2860,7 @@ namespace form {
                         this.dialog_.skipUpdateBillingSales_ = true;
                         return base.Push(this.dialog_);
                     }
-                    if (this.canvas_.CheckKeyPulse(33554432)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_CHECK)) {
                         system.billing.MyBilling billing = system.billing.MyBilling.GetInstance();
                         if (this.select2_ == 0) {
                             java.util.Vector purchaseLog = billing.GetPurchaseLog();
@@ -2968,17 +2968,17 @@ namespace form {
                         }
                         else {
                             if (this.mode_ == 0) {
-                                if (this.canvas_.CheckKeyRepeat(131072)) {
+                                if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                                     this.select_ = (this.select_ - 1 + goodsList.Size()) % goodsList.Size();
                                 }
-                                else if (this.canvas_.CheckKeyRepeat(524288)) {
+                                else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                                     this.select_ = (this.select_ + 1 + goodsList.Size()) % goodsList.Size();
                                 }
                             }
                             else if (this.mode_ == 1) {
                                 this.ScrollControl(goodsList.Size(), SHOW_MEDALSHOP_H);
                             }
-                            if (this.canvas_.CheckKeyPulse(1048576)) {
+                            if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                                 game.DataPack dataPack = (game.DataPack)goodsList.ElementAt(this.select_);
                                 // A null entry links to the install offer.
                                 if (dataPack == null) {
@@ -3121,7 +3121,7 @@ namespace form {
                     // Input opens at frame 17.
                     if (this.frame_ >= 17) {
                         this.apdat_.resCom_.seb[42].Frame();
-                        if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
+                        if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
                             if (this.type_ == TYPE_GET_AIRPLANE && this.arg1_ == 1) {
                                 this.airplane_.GetData().new_ = false;
                             }
@@ -3166,7 +3166,7 @@ namespace form {
                     }
                     if (this.frame_ >= 17) {
                         this.apdat_.resCom_.seb[42].Frame();
-                        if (this.canvas_.CheckKeyPulse(1048576) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
+                        if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK) || (bririlin.common.cfg.Config.DEBUG_CMD && this.canvas_.CheckKeyState(64))) {
                             return base.Pop();
                         }
                     }
@@ -3196,14 +3196,14 @@ namespace form {
                     }
                     if (this.mode_ == 2) {
                         this.switch1_ = true;
-                        if (this.switch1_ && this.canvas_.CheckKeyPulse(1048576)) {
+                        if (this.switch1_ && this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                             return base.Pop();
                         }
                     }
                 }
                 else if (this.type_ == TYPE_EQUIP_PARTS || this.type_ == TYPE_EQUIP_ARMS) {
                     game.Parts parts = this.ControlPartsTable();
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         object[] category = (object[])this.ary1_.ElementAt(this.page_);
                         java.util.Vector categoryParts = (java.util.Vector)category[1];
                         if (categoryParts.Size() == 0) {
@@ -3292,10 +3292,10 @@ namespace form {
                     }
                     else {
                         int previousPage = this.page_;
-                        if (this.canvas_.CheckKeyRepeat(65536)) {
+                        if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                             this.page_ = (this.page_ - 1 + this.qlist1_.Length) % this.qlist1_.Length;
                         }
-                        else if (this.canvas_.CheckKeyRepeat(262144)) {
+                        else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                             this.page_ = (this.page_ + 1 + this.qlist1_.Length) % this.qlist1_.Length;
                         }
                         if (previousPage != this.page_) {
@@ -3313,7 +3313,7 @@ namespace form {
                         if (areas.Length > 0) {
                             this.ScrollControl(areas.Length, 4);
                         }
-                        if (this.canvas_.CheckKeyPulse(1048576)) {
+                        if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                             if (this.select_ < areas.Length) {
                                 // Entry -1 is the arena; its intro plays once first.
                                 if (areas[this.select_] == -1) {
@@ -3365,7 +3365,7 @@ namespace form {
                                     rankForm.arg_ = new object[] { new java.lang.JInteger(2) };
                                     return base.Push(rankForm);
                                 }
-                                if (this.canvas_.CheckKeyPulse(33554432)) {
+                                if (this.canvas_.CheckKeyPulse(Canvas.KEY_CHECK)) {
                                     this.dialog_ = new SubForm(SubForm.TYPE_TOWN_INFO);
                                     if (this.qlist1_[this.page_][this.select_] != -1) {
                                         data.AreaData areaData = this.apdat_.areaData_[this.qlist1_[this.page_][this.select_]];
@@ -3422,10 +3422,10 @@ namespace form {
                     else if (this.mode_ == 0) {
                         if (this.list1_.Length > 0) {
                             int previousPage = this.page_;
-                            if (this.canvas_.CheckKeyRepeat(65536)) {
+                            if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                                 this.page_ = (this.page_ - 1 + this.list1_.Length) % this.list1_.Length;
                             }
-                            else if (this.canvas_.CheckKeyRepeat(262144)) {
+                            else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                                 this.page_ = (this.page_ + 1 + this.list1_.Length) % this.list1_.Length;
                             }
                             if (previousPage != this.page_) {
@@ -3435,7 +3435,7 @@ namespace form {
                         if (this.type_ == SubForm.TYPE_CHALLENGE_AREA) {
                             this.frame3_++;
                             int previousBonus = this.list3_[this.page_];
-                            if (this.canvas_.CheckKeyRepeat(33554432)) {
+                            if (this.canvas_.CheckKeyRepeat(Canvas.KEY_CHECK)) {
                                 this.list3_[this.page_] = (this.list3_[this.page_] - 1 + this.clist2_[this.page_].Length) % this.clist2_[this.page_].Length;
                             }
                             if (this.canvas_.CheckKeyRepeat(67108864)) {
@@ -3446,7 +3446,7 @@ namespace form {
                             }
                         }
                         this.ScrollControl(2, 1);
-                        if (this.canvas_.CheckKeyPulse(1048576)) {
+                        if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                             if (this.page_ < this.list1_.Length) {
                                 this.stage_ = this.apdat_.stageData_[this.list1_[this.page_]];
                                 if (this.type_ == TYPE_STAGE_SELECT) {
@@ -3528,10 +3528,10 @@ namespace form {
                         }
                         this.dialog_ = null;
                     }
-                    if (this.canvas_.CheckKeyRepeat(65536)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                         this.page_ = (this.page_ - 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(262144)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                         this.page_ = (this.page_ + 1 + this.tabs_.Length) % this.tabs_.Length;
                     }
                     if (this.list1_.Length > 0) {
@@ -3549,7 +3549,7 @@ namespace form {
                         this.apdat_.UpdateAirplaneImages(visiblePlanes, true);
                         this.oldScrollValue_ = this.scrollValue_;
                     }
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         if (this.list1_.Length > 0 && this.select_ < this.list1_.Length) {
                             int tab = this.tabs_[this.page_];
                             if (this.type_ == TYPE_BOARD_AIRPLANELIST) {
@@ -3653,10 +3653,10 @@ namespace form {
                     }
                     this.apdat_.PlayBgm(2);
                     int previousPage = this.page_;
-                    if (this.canvas_.CheckKeyRepeat(65536)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                         this.page_ = (this.page_ - 1 + this.aryList_.Length) % this.aryList_.Length;
                     }
-                    if (this.canvas_.CheckKeyRepeat(262144)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                         this.page_ = (this.page_ + 1 + this.aryList_.Length) % this.aryList_.Length;
                     }
                     if (this.page_ != previousPage || this.page_ != this.oldPage_) {
@@ -3670,7 +3670,7 @@ namespace form {
                         rows *= 2;
                     }
                     this.ScrollControl(this.aryList_[this.page_].Size(), rows);
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         if (this.page_ < 2 && this.aryList_[this.page_].Size() > 0) {
                             this.dialog_ = new SubForm(TYPE_QUEST_INFO);
                             this.dialog_.arg1_ = this.page_;
@@ -3718,13 +3718,13 @@ namespace form {
                             }
                         }
                     }
-                    if (this.canvas_.CheckKeyRepeat(65536)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                         this.page_ = (this.page_ - 1 + this.ary1_.Size()) % this.ary1_.Size();
                     }
-                    if (this.canvas_.CheckKeyRepeat(262144)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                         this.page_ = (this.page_ + 1 + this.ary1_.Size()) % this.ary1_.Size();
                     }
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         game.Quest quest = (game.Quest)this.ary1_.ElementAt(this.page_);
                         if (quest.CheckClear()) {
                             // Type 3 quests are paid to start: fee charged, started at once, moved
@@ -3831,13 +3831,13 @@ namespace form {
                         this.dialog_ = null;
                     }
                     if (this.mode_ == 0) {
-                        if (this.canvas_.CheckKeyPulse(1048576)) {
+                        if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                             if (this.arg2_ == 1) {
                                 return this.Push(LT("あきらめて撤退します"), LT(SubForm.BUTTONSTR_HAI_IIE));
                             }
                             return base.Pop();
                         }
-                        else if (this.canvas_.CheckKeyPulse(33554432)) {
+                        else if (this.canvas_.CheckKeyPulse(Canvas.KEY_CHECK)) {
                             this.dialog_ = MakeMedalDialogYesNo(LT("<0>を使って\nｺﾝﾃｨﾆｭｰしますか？", "青空ﾒﾀﾞﾙ"), this.apdat_.GetRetryCost(), SubForm.DLGID_CONTINUE);
                             return base.Push(this.dialog_);
                         }
@@ -3916,20 +3916,20 @@ namespace form {
                     }
                     if (!improve) {
                         int count = 2;
-                        if (this.canvas_.CheckKeyRepeat(65536)) {
+                        if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                             this.page_ = (this.page_ - 1 + count) % count;
                         }
-                        else if (this.canvas_.CheckKeyRepeat(262144)) {
+                        else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                             this.page_ = (this.page_ + 1 + count) % count;
                         }
                         count = this.ary1_.Size() + 1;
-                        if (this.canvas_.CheckKeyRepeat(131072)) {
+                        if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                             this.select_ = (this.select_ - 1 + count) % count;
                         }
-                        else if (this.canvas_.CheckKeyRepeat(524288)) {
+                        else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                             this.select_ = (this.select_ + 1 + count) % count;
                         }
-                        if (this.canvas_.CheckKeyPulse(1048576)) {
+                        if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                             if (this.select_ < this.ary1_.Size()) {
                                 if ((int)this.apdat_.save_.ints[36] == 0) {
                                     bool noParts = true;
@@ -4014,25 +4014,25 @@ namespace form {
                     }
                 }
                 else if (this.type_ == TYPE_WORKSHOP_START) {
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         return base.Pop();
                     }
                 }
                 else if (this.type_ == TYPE_REINFORCE_PARTS_ITEM) {
-                    if (this.canvas_.CheckKeyRepeat(65536)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                         this.page_ = (this.page_ - 1 + this.qlist1_.Length) % this.qlist1_.Length;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(262144)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                         this.page_ = (this.page_ + 1 + this.qlist1_.Length) % this.qlist1_.Length;
                     }
                     int[] items = this.qlist1_[this.page_];
-                    if (this.canvas_.CheckKeyRepeat(131072)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                         this.select_ = (this.select_ - 1 + items.Length) % items.Length;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(524288)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                         this.select_ = (this.select_ + 1 + items.Length) % items.Length;
                     }
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         if (items[this.select_] == -1) {
                             this.item_ = null;
                         }
@@ -4056,7 +4056,7 @@ namespace form {
                         this.dialog_ = null;
                     }
                     game.Parts parts = this.ControlPartsTable();
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         if (parts != null) {
                             if (parts.IsWorking()) {
                                 return this.Push(LT("そのパーツは改良中です"));
@@ -4079,7 +4079,7 @@ namespace form {
                         this.dialog_ = null;
                     }
                     game.Parts parts = this.ControlPartsTable();
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         if (parts != null && parts.HasLevel()) {
                             this.dialog_ = new SubForm(SubForm.TYPE_COMPOSE_MATERIAL);
                             this.dialog_.parts_ = parts;
@@ -4136,14 +4136,14 @@ namespace form {
                         this.dialog_ = null;
                     }
                     int rowCount = slotCount + 1;
-                    if (this.canvas_.CheckKeyRepeat(131072)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                         this.select_ = (this.select_ - 1 + rowCount) % rowCount;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(524288)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                         this.select_ = (this.select_ + 1 + rowCount) % rowCount;
                     }
                     bool removeItem = false;
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         if (this.select_ < slotCount) {
                             int[] slot = this.qlist1_[this.select_];
                             if (slot[0] != -1 && slot[1] == 1) {
@@ -4248,7 +4248,7 @@ namespace form {
                     this.frame_++;
                     bool skip = false;
                     if (this.mode_ == 0 || this.mode_ == 1) {
-                        skip = this.canvas_.CheckKeyPulse(1048576);
+                        skip = this.canvas_.CheckKeyPulse(Canvas.KEY_OK);
                     }
                     // Reinforce result. Mode 0 goes to mode 1 at once (frame 10 or earlier, or on
                     // a tap). Tasks run one by one from the queue.
@@ -4457,7 +4457,7 @@ namespace form {
                         }
                         this.list1_[3]++;
                     }
-                    else if (this.mode_ == 2 && this.frame_ >= 3 && this.canvas_.CheckKeyPulse(1048576)) {
+                    else if (this.mode_ == 2 && this.frame_ >= 3 && this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         data.PartsData partsData = this.parts_.GetData();
                         for (int slot = 0; slot < this.parts_.reinforceSlot_.Length; slot++) {
                             if (this.parts_.reinforceSlot_[slot].itemId_ != -1) {
@@ -4694,13 +4694,13 @@ namespace form {
                     if (this.apdat_.Check(67108864L)) {
                         choiceCount = 2;
                     }
-                    if (this.canvas_.CheckKeyRepeat(131072)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                         this.select_ = (this.select_ - 1 + choiceCount) % choiceCount;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(524288)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                         this.select_ = (this.select_ + 1 + choiceCount) % choiceCount;
                     }
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         if (this.select_ == 0) {
                             return this.Pop(0);
                         }
@@ -4722,13 +4722,13 @@ namespace form {
                         return true;
                     }
                     data.Character[] consorts = this.consortList_;
-                    if (this.canvas_.CheckKeyRepeat(131072)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                         this.select_ = (this.select_ - 1 + consorts.Length) % consorts.Length;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(524288)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                         this.select_ = (this.select_ + 1 + consorts.Length) % consorts.Length;
                     }
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         data.Character consort = consorts[this.select_];
                         this.apdat_.battleTeam_[3] = consort;
                         if (consort.type_ == 2) {
@@ -4752,7 +4752,7 @@ namespace form {
                 }
                 else if (this.type_ == TYPE_EQUIP_SKILL) {
                     this.ScrollControl(this.list1_.Length, 6);
-                    if (this.canvas_.CheckKeyPulse(1048576) && this.select_ < this.list1_.Length) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK) && this.select_ < this.list1_.Length) {
                         int skillId = this.list1_[this.select_];
                         if (skillId == -1) {
                             return this.Pop(-99);
@@ -4768,10 +4768,10 @@ namespace form {
                 }
                 else if (this.type_ == TYPE_ACQUIRE_SKILL) {
                     int previousPage = this.page_;
-                    if (this.canvas_.CheckKeyRepeat(65536)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                         this.page_ = (this.page_ - 1 + this.qlist1_.Length) % this.qlist1_.Length;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(262144)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                         this.page_ = (this.page_ + 1 + this.qlist1_.Length) % this.qlist1_.Length;
                     }
                     if (this.page_ != previousPage || this.page_ != this.oldPage_) {
@@ -4780,7 +4780,7 @@ namespace form {
                     this.oldPage_ = this.page_;
                     int[] skills = this.qlist1_[this.page_];
                     this.ScrollControl(skills.Length, 5);
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         int skillId = this.qlist1_[this.page_][this.select_];
                         if (skillId != -1) {
                             data.SkillData skillData = this.apdat_.skillData_[skillId];
@@ -4804,10 +4804,10 @@ namespace form {
                     this.frame_++;
                     if (this.mode_ == 0) {
                         int medalMove = 0;
-                        if (this.canvas_.CheckKeyRepeat(262144)) {
+                        if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
                             medalMove = 1;
                         }
-                        else if (this.canvas_.CheckKeyRepeat(65536)) {
+                        else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
                             medalMove = -1;
                         }
                         // Holding the key speeds up the medal count: ×2 after 10 frames, ×5 after
@@ -4827,7 +4827,7 @@ namespace form {
                         if (medalMove != 0) {
                             this.value3_ = global::main.AppData.ClampMin(this.value3_ + medalMove, 0);
                         }
-                        if (this.canvas_.CheckKeyPulse(1048576)) {
+                        if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                             if (this.value3_ > this.apdat_.GetMedal()) {
                                 return base.Push(MakeMedalDialogInfo(LT("<0>が不足しています", "青空ﾒﾀﾞﾙ"), this.value3_, -1));
                             }
@@ -4909,7 +4909,7 @@ namespace form {
                         }
                         if (this.switch1_) {
                             this.apdat_.resCom_.seb[42].Frame();
-                            if (this.canvas_.CheckKeyPulse(1048576)) {
+                            if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                                 if (this.value1_ == 1) {
                                     this.chara_.skillLevel_[this.skill_.id_]++;
                                 }
@@ -4942,13 +4942,13 @@ namespace form {
                     }
                     this.frame_++;
                     if (this.mode_ == 0) {
-                        if (this.canvas_.CheckKeyRepeat(131072)) {
+                        if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                             this.select_ = (this.select_ - 1 + this.list1_.Length) % this.list1_.Length;
                         }
-                        if (this.canvas_.CheckKeyRepeat(524288)) {
+                        if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                             this.select_ = (this.select_ + 1 + this.list1_.Length) % this.list1_.Length;
                         }
-                        if (this.canvas_.CheckKeyPulse(1048576)) {
+                        if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                             if (this.list1_[this.select_] != -1) {
                                 data.JobData jobData = this.apdat_.jobData_[this.list1_[this.select_]];
                                 if (jobData.cost_ > 0 && (int)this.apdat_.save_.ints[15] < jobData.cost_) {
@@ -4975,7 +4975,7 @@ namespace form {
                                 this.qlist1_[status][2] = this.qlist1_[status][1] - this.qlist1_[status][0];
                             }
                         }
-                        if (this.mode_ == 2 && 69 < this.frame_ && this.canvas_.CheckKeyPulse(1048576)) {
+                        if (this.mode_ == 2 && 69 < this.frame_ && this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                             return this.Pop(1);
                         }
                     }
@@ -5041,17 +5041,17 @@ namespace form {
                     }
                     // Field use is told apart from battle use by the base form.
                     bool onField = this.formMan_.GetForm(0) == this.apdat_.frmField_;
-                    if (this.canvas_.CheckKeyRepeat(131072)) {
+                    if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                         this.select_ = (this.select_ - 1 + this.list1_.Length) % this.list1_.Length;
                     }
-                    else if (this.canvas_.CheckKeyRepeat(524288)) {
+                    else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                         this.select_ = (this.select_ + 1 + this.list1_.Length) % this.list1_.Length;
                     }
                     if (this.type_ == SubForm.TYPE_USE_INVENTORY_SELECT) {
                         this.itemData_ = this.apdat_.advInventory_[this.select_];
                         inventoryItem = this.itemData_;
                     }
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         if (this.list1_[this.select_] != -1) {
                             data.SkillData skillData = this.apdat_.skillData_[this.list1_[this.select_]];
                             if (this.fighter_.CheckUsableSkill(skillData, onField, this.card_, inventoryItem)) {
@@ -5116,10 +5116,10 @@ namespace form {
                     this.frame_++;
                     game.Parts[] armsList = this.fighter_.airplane_.parts_[1];
                     if (this.qlist1_.Length > 0) {
-                        if (this.canvas_.CheckKeyRepeat(131072)) {
+                        if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP)) {
                             this.select_ = (this.select_ - 1 + this.qlist1_.Length) % this.qlist1_.Length;
                         }
-                        else if (this.canvas_.CheckKeyRepeat(524288)) {
+                        else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) {
                             this.select_ = (this.select_ + 1 + this.qlist1_.Length) % this.qlist1_.Length;
                         }
                     }
@@ -5157,7 +5157,7 @@ namespace form {
                         ((BattleForm)baseForm).ExternalUpdate();
                     }
                     this.formMan_.DrawAllForms();
-                    if (this.canvas_.CheckKeyPulse(1048576)) {
+                    if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK)) {
                         if (this.qlist1_.Length == 0) {
                             return base.Pop();
                         }
@@ -5193,7 +5193,7 @@ namespace form {
                         if (this.apdat_.IsPushSoftLabel(3)) {
                             return base.Pop();
                         }
-                        if (this.canvas_.CheckKeyPulse(33554432)) {
+                        if (this.canvas_.CheckKeyPulse(Canvas.KEY_CHECK)) {
                             game.field.BattleTarget target = this.GetSelectTarget();
                             // A target needing more ammo than remains is refused.
                             if (target != null && target.IsNg() && target.parts_ != null && target.parts_.useNum_ < target.GetUseNum()) {
