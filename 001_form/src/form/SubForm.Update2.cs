@@ -37,7 +37,7 @@ namespace form
                     // The tallied values are written into the save only here, on confirmation.
                     // Until then qlist2_ holds both the running display value (column 0) and the
                     // amount still to count (column 1).
-                    if (canvas_.CheckKeyPulse(1048576))
+                    if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                     {
                         // アチーブ
                         stage_.achieveRatio_ = qlist2_[2][0];
@@ -85,7 +85,7 @@ namespace form
                 {
                     // A single key pulse is read once and reused below. It both skips the intro
                     // and fast-forwards the tally.
-                    bool pushed = canvas_.CheckKeyPulse(1048576);
+                    bool pushed = canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK);
 
                     if (mode_ == 0)
                     {
@@ -264,7 +264,7 @@ namespace form
                 if (frame_ >= 17)
                 {
                     apdat_.resCom_.seb[42].Frame();
-                    if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
+                    if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
                     {
                         select_++;
                         // After the last salvaged plane, one tutorial event is played, and only if
@@ -335,29 +335,29 @@ namespace form
                 }
 
                 // セレクトキー
-                if (canvas_.CheckKeyRepeat(65536))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
                 {
                     // The horizontal index wraps within row 0's length. This assumes every row of
                     // qlist1_ has the same width.
                     selects_[0] = (selects_[0] + qlist1_[0].Length - 1) % qlist1_[0].Length;
                 }
 
-                else if (canvas_.CheckKeyRepeat(262144))
+                else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
                 {
                     selects_[0] = (selects_[0] + 1 + qlist1_[0].Length) % qlist1_[0].Length;
                 }
-                if (canvas_.CheckKeyRepeat(131072))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP))
                 {
                     selects_[1] = (selects_[1] + qlist1_.Length - 1) % qlist1_.Length;
                 }
 
-                else if (canvas_.CheckKeyRepeat(524288))
+                else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN))
                 {
                     selects_[1] = (selects_[1] + 1 + qlist1_.Length) % qlist1_.Length;
                 }
 
                 // 決定
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
                     // qlist1_ holds indices into lotData_, laid out as [row][column].
                     data.LotData lot = apdat_.lotData_[qlist1_[selects_[1]][selects_[0]]];
@@ -502,18 +502,18 @@ namespace form
                         }
 
                         // 数量セレクト
-                        if (canvas_.CheckKeyRepeat(262144))
+                        if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
                         {
                             qlist3_[selects_[1]][1] = AppData.ClampMax(qlist3_[selects_[1]][1] + 1, maxCount);
                         }
 
-                        else if (canvas_.CheckKeyRepeat(65536))
+                        else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
                         {
                             qlist3_[selects_[1]][1] = AppData.ClampMin(qlist3_[selects_[1]][1] - 1, 1);
                         }
 
                         // 決定
-                        if (canvas_.CheckKeyPulse(1048576) && selects_[0] == 1)
+                        if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) && selects_[0] == 1)
                         {
                             // qlist3_[row] holds [0] currency kind (0 points, 1 medals, 2 ticket)
                             // and [1] chosen quantity.
@@ -625,7 +625,7 @@ namespace form
                 {
                     this.frame_++;
                     // 決定
-                    if (canvas_.CheckKeyPulse(1048576))
+                    if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                     {
                         this.apdat_.PlaySe(46);
                         this.lotteryRun();
@@ -669,7 +669,7 @@ namespace form
                 {
                     // Holding the confirm key runs five animation steps per frame.
                     int steps = 1;
-                    if (canvas_.CheckKeyState(1048576))
+                    if (canvas_.CheckKeyState(bririlin.unity.ui.Canvas.KEY_OK))
                     {
                         steps = 5;
                     }
@@ -966,7 +966,7 @@ namespace form
                     }
 
                     // 先に進む
-                    if (switch1_ && canvas_.CheckKeyPulse(1048576))
+                    if (switch1_ && canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                     {
                         finished = true;
                     }
@@ -1152,17 +1152,17 @@ namespace form
                 }
 
                 frame_++;
-                if (canvas_.CheckKeyRepeat(131072))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP))
                 {
                     select_ = (select_ + list1_.Length - 1) % list1_.Length;
                 }
 
-                else if (canvas_.CheckKeyRepeat(524288))
+                else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN))
                 {
                     select_ = (select_ + 1 + list1_.Length) % list1_.Length;
                 }
                 bool leave = false;
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
                     // list1_ maps menu rows to command ids: 0 shop, 1 refuel, 4 leave.
                     int command = list1_[select_];
@@ -1230,26 +1230,26 @@ namespace form
                 }
 
                 // セレクト
-                if (canvas_.CheckKeyRepeat(65536))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
                 {
                     select_ = (select_ + list1_.Length - 1) % list1_.Length;
                 }
 
-                else if (canvas_.CheckKeyRepeat(262144))
+                else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
                 {
                     select_ = (select_ + 1 + list1_.Length) % list1_.Length;
                 }
                 int columns = 2;
-                if (canvas_.CheckKeyRepeat(131072))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP))
                 {
                     select2_ = (select2_ + columns - 1) % columns;
                 }
 
-                else if (canvas_.CheckKeyRepeat(524288))
+                else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN))
                 {
                     select2_ = (select2_ + 1 + columns) % columns;
                 }
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
                     // Column 0 picks an item for the slot. Column 1 starts the analysis over all
                     // filled slots (not -1).
@@ -1295,26 +1295,26 @@ namespace form
             // 解析　アイテム
             else if (type_ == TYPE_ANALYZE_ITEM)
             {
-                if (canvas_.CheckKeyRepeat(65536))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
                 {
                     page_ = (page_ + qlist1_.Length - 1) % qlist1_.Length;
                 }
 
-                else if (canvas_.CheckKeyRepeat(262144))
+                else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
                 {
                     page_ = (page_ + 1 + qlist1_.Length) % qlist1_.Length;
                 }
                 int[] row = qlist1_[page_];
-                if (canvas_.CheckKeyRepeat(131072))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP))
                 {
                     select_ = (select_ + row.Length - 1) % row.Length;
                 }
 
-                else if (canvas_.CheckKeyRepeat(524288))
+                else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN))
                 {
                     select_ = (select_ + 1 + row.Length) % row.Length;
                 }
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
                     return Pop(row[select_]);
                 }
@@ -1471,7 +1471,7 @@ namespace form
                         }
                     }
                 }
-                if (switch1_ && canvas_.CheckKeyPulse(1048576))
+                if (switch1_ && canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
                     for (int i = 0; i < laboTask.analyzeResult_.Length; i++)
                     {
@@ -1519,19 +1519,19 @@ namespace form
                 }
                 frame_++;
                 int pageCount = 3;
-                if (canvas_.CheckKeyRepeat(65536))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
                 {
                     page_ = (page_ + pageCount - 1) % pageCount;
                 }
 
                 // RIGHTキー
-                else if (canvas_.CheckKeyRepeat(262144))
+                else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
                 {
                     page_ = (page_ + 1 + pageCount) % pageCount;
                 }
 
                 // 確定
-                if (page_ == 2 && canvas_.CheckKeyPulse(1048576) && qlist1_[selects_[1]][selects_[0]] != -1)
+                if (page_ == 2 && canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) && qlist1_[selects_[1]][selects_[0]] != -1)
                 {
                     dialog_ = new SubForm(TYPE_DECORATION_INFO);
                     dialog_.decoration_ = apdat_.decorationData_[qlist1_[selects_[1]][selects_[0]]];
@@ -1550,26 +1550,26 @@ namespace form
                     }
                     dialog_ = null;
                 }
-                if (canvas_.CheckKeyRepeat(65536))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
                 {
                     page_ = (page_ + qlist1_.Length - 1) % qlist1_.Length;
                 }
 
-                else if (canvas_.CheckKeyRepeat(262144))
+                else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
                 {
                     page_ = (page_ + 1 + qlist1_.Length) % qlist1_.Length;
                 }
                 int[] row = qlist1_[page_];
-                if (canvas_.CheckKeyRepeat(131072))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP))
                 {
                     select_ = (select_ + row.Length - 1) % row.Length;
                 }
 
-                else if (canvas_.CheckKeyRepeat(524288))
+                else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN))
                 {
                     select_ = (select_ + 1 + row.Length) % row.Length;
                 }
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
                     int technologyId = row[select_];
                     if (technologyId != -1)
@@ -1600,14 +1600,14 @@ namespace form
                 int oldPage = page_;
 
                 // LEFTキー
-                if (canvas_.CheckKeyRepeat(65536))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
                 {
                     // Pages wrap around. ary1_ must not be empty, or the modulo divides by zero.
                     page_ = (page_ + ary1_.Size() - 1) % ary1_.Size();
                 }
 
                 // RIGHTキー
-                if (canvas_.CheckKeyRepeat(262144))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
                 {
                     page_ = (page_ + 1 + ary1_.Size()) % ary1_.Size();
                 }
@@ -1625,14 +1625,14 @@ namespace form
 
                 ScrollControl(vector.Size(), 6);
 
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
 
                 }
                 else
                 {
                     // The use key works on items (type 10) that are in stock.
-                    if (canvas_.CheckKeyPulse(33554432))
+                    if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_CHECK))
                     {
 
                         // 使う
@@ -1700,17 +1700,17 @@ namespace form
                 {
                     // 年代/ランク/天賦/タイプ
                     int itemCount = 3;
-                    if (canvas_.CheckKeyRepeat(131072))
+                    if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP))
                     {
                         select_ = (select_ + itemCount - 1) % itemCount;
                     }
 
-                    else if (canvas_.CheckKeyRepeat(524288))
+                    else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN))
                     {
                         select_ = (select_ + 1 + itemCount) % itemCount;
                     }
 
-                    if (canvas_.CheckKeyPulse(1048576))
+                    if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                     {
                         // 内容確定
                         if (select_ == itemCount - 1)
@@ -1744,17 +1744,17 @@ namespace form
                     string[] table = MERCENARYREQUIRETABLES[select_];
 
                     // セレクト
-                    if (canvas_.CheckKeyRepeat(131072))
+                    if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP))
                     {
                         select2_ = (select2_ + table.Length - 1) % table.Length;
                     }
 
                     // RIGHTキー
-                    else if (canvas_.CheckKeyRepeat(524288))
+                    else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN))
                     {
                         select2_ = (select2_ + 1 + table.Length) % table.Length;
                     }
-                    if (canvas_.CheckKeyPulse(1048576))
+                    if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                     {
                         list1_[select_] = select2_;
                         mode_ = 0;
@@ -1806,18 +1806,18 @@ namespace form
                 // The rows are: name, the emblem slots, then confirm. With two slots, confirm is
                 // index 3.
                 int itemCount = list1_.Length + 2;
-                if (canvas_.CheckKeyRepeat(131072))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP))
                 {
                     select_ = (select_ + itemCount - 1) % itemCount;
                 }
 
-                else if (canvas_.CheckKeyRepeat(524288))
+                else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN))
                 {
                     select_ = (select_ + 1 + itemCount) % itemCount;
                 }
 
                 // 決定
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
                     // 名前
                     if (select_ == 0)
@@ -1877,27 +1877,27 @@ namespace form
             {
                 int[][] grid = (mode_ == 0) ? qlist1_ : qlist2_;
                 // セレクト
-                if (canvas_.CheckKeyRepeat(131072))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP))
                 {
                     selects_[1] = (selects_[1] + grid.Length - 1) % grid.Length;
                 }
 
-                else if (canvas_.CheckKeyRepeat(524288))
+                else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN))
                 {
                     selects_[1] = (selects_[1] + 1 + grid.Length) % grid.Length;
                 }
-                if (canvas_.CheckKeyRepeat(65536))
+                if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_LEFT))
                 {
                     selects_[0] = (selects_[0] + grid[selects_[1]].Length - 1) % grid[selects_[1]].Length;
                 }
 
-                else if (canvas_.CheckKeyRepeat(262144))
+                else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_RIGHT))
                 {
                     selects_[0] = (selects_[0] + 1 + grid[selects_[1]].Length) % grid[selects_[1]].Length;
                 }
 
                 // 決定
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
                     if (mode_ == 0)
                     {
@@ -1976,18 +1976,18 @@ namespace form
                 if (ary1_.Size() > 3)
                 {
                     // 上下キー
-                    if (canvas_.CheckKeyRepeat(131072))
+                    if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_UP))
                     {
                         scrollValue_ = AppData.ClampMin(scrollValue_ - 1, 0);
                     }
 
-                    else if (canvas_.CheckKeyRepeat(524288))
+                    else if (canvas_.CheckKeyRepeat(bririlin.unity.ui.Canvas.KEY_DOWN))
                     {
                         scrollValue_ = AppData.ClampMax(scrollValue_ + 1, ary1_.Size() - 3);
                     }
                 }
 
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK))
                 {
                     // Pending login data is cleared before the rewards are granted, so they are
                     // paid only once.
@@ -2039,7 +2039,7 @@ namespace form
                 if (frame_ >= 17)
                 {
                     apdat_.resCom_.seb[42].Frame();
-                    if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
+                    if (canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_OK) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
                     {
                         // The first prize is granted here only when the quest has no prize text.
                         if (StringEx.Length(quest_.data_.prizeText_) == 0 && quest_.GetPrizeList().Length > 0)
