@@ -74,13 +74,13 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 		}
 		if (!confirmed)
 		{
-			if (this.canvas_.CheckKeyRepeat(131072))
+			if (this.canvas_.CheckKeyRepeat(Canvas.KEY_UP))
 			{
 				// Up and down wrap around the rows of the current page; adding Length before the
 				// modulo keeps the index non-negative when stepping up from row 0.
 				this.select_ = (this.select_ - 1 + this.clist1_[this.page_].Length) % this.clist1_[this.page_].Length;
 			}
-			else if (this.canvas_.CheckKeyRepeat(524288))
+			else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_DOWN))
 			{
 				this.select_ = (this.select_ + 1 + this.clist1_[this.page_].Length) % this.clist1_[this.page_].Length;
 			}
@@ -99,11 +99,11 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 			{
 				int[] genders = this.qlist1_[0];
 				int oldGender = row[1];
-				if (this.canvas_.CheckKeyRepeat(65536))
+				if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT))
 				{
 					row[1] = (row[1] - 1 + genders.Length) % genders.Length;
 				}
-				else if (this.canvas_.CheckKeyRepeat(262144))
+				else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT))
 				{
 					row[1] = (row[1] + 1 + genders.Length) % genders.Length;
 				}
@@ -132,11 +132,11 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 			else if (rowKind == 2)
 			{
 				int[] faces = this.qlist1_[1];
-				if (this.canvas_.CheckKeyRepeat(65536))
+				if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT))
 				{
 					row[1] = (row[1] - 1 + faces.Length) % faces.Length;
 				}
-				else if (this.canvas_.CheckKeyRepeat(262144))
+				else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT))
 				{
 					row[1] = (row[1] + 1 + faces.Length) % faces.Length;
 				}
@@ -147,11 +147,11 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 			else if (rowKind == 3)
 			{
 				int[] jobs = this.qlist1_[2];
-				if (this.canvas_.CheckKeyRepeat(65536))
+				if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT))
 				{
 					row[1] = (row[1] - 1 + jobs.Length) % jobs.Length;
 				}
-				else if (this.canvas_.CheckKeyRepeat(262144))
+				else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT))
 				{
 					row[1] = (row[1] + 1 + jobs.Length) % jobs.Length;
 				}
@@ -163,13 +163,13 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 				// points past 50.
 				int step = 1;
 				int stat = row[1];
-				if (this.canvas_.CheckKeyRepeat(65536) && row[2] > 0)
+				if (this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT) && row[2] > 0)
 				{
 					step = AppData.ClampMax(step, row[2]);
 					row[2] -= step;
 					this.value1_ += step;
 				}
-				else if (this.canvas_.CheckKeyRepeat(262144) && this.value1_ > 0 && (int)this.chara_.status_[stat] + row[2] < 50)
+				else if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT) && this.value1_ > 0 && (int)this.chara_.status_[stat] + row[2] < 50)
 				{
 					int added = AppData.ClampMax(step, this.value1_);
 					// Example: base 47 with 2 added gives 50 - 49 = 1, so at most one more point
@@ -179,7 +179,7 @@ public partial class SubForm:MyFormBase,java.lang.JRunnable
 					this.value1_ -= added;
 				}
 			}
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(Canvas.KEY_OK))
 			{
 				if (rowKind == 0)
 				{
