@@ -137,7 +137,7 @@ namespace form {
 
 				public static SubForm MakeNoMymenu(string text) {
 						SubForm subForm = SubForm.MakeDialog (text, LT(SubForm.BUTTONSTR_HAI_IIE));
-						subForm.type_ = 14;
+						subForm.type_ = TYPE_NO_MYMENU;
 						return subForm;
 				}
 
@@ -164,35 +164,35 @@ namespace form {
 						subForm.x_ = 0;
 						subForm.y_ = 0;
 						subForm.select_ = 0;
-						subForm.type_ = 0;
+						subForm.type_ = TYPE_TALK;
 						return subForm;
 				}
 
 				public void InitTalkWindow(string text, string arg) {
 						AppData appData = AppData.GetInstance ();
 						text = appData.Replace (text, arg);
-						string[] array = StringUtil.Split (text, "\t");
-						int num = JInteger.ParseInt (array [0]);
-						if (num == -1) {
-								JInteger.ParseInt (array [1]);
+						string[] fields = StringUtil.Split (text, "\t");
+						int charaIndex = JInteger.ParseInt (fields [0]);
+						if (charaIndex == -1) {
+								JInteger.ParseInt (fields [1]);
 						}
-						if (num == -1) {
-								num = (int)appData.save_.ints [6];
+						if (charaIndex == -1) {
+								charaIndex = (int)appData.save_.ints [6];
 						}
-						if (num == -1) {
-								num = 0;
+						if (charaIndex == -1) {
+								charaIndex = 0;
 						}
 						this.talkArg_ = arg;
-						this.humanCharaIndex_ = num;
-						this.talkType_ = JInteger.ParseInt (array [2]);
-						this.nextIndex_ = JInteger.ParseInt (array [3]);
+						this.humanCharaIndex_ = charaIndex;
+						this.talkType_ = JInteger.ParseInt (fields [2]);
+						this.nextIndex_ = JInteger.ParseInt (fields [3]);
 						if (this.talkType_ == 99 || this.talkType_ == 0) {
-								if (num >= 10000) {
+								if (charaIndex >= 10000) {
 										this.talkType_ = 2;
 								}
 						}
-						this.textAry_ = new string[array.Length - 4];
-						JSystem.Arraycopy (array, 4, this.textAry_, 0, array.Length - 4);
+						this.textAry_ = new string[fields.Length - 4];
+						JSystem.Arraycopy (fields, 4, this.textAry_, 0, fields.Length - 4);
 						this.textIdx_ = 0;
 						this.textLay_ = new TextLayout (true, false);
 						this.textLay_.SetSize (174f, 60f);
@@ -215,7 +215,7 @@ namespace form {
 						SubForm subForm = new SubForm ();
 						subForm.talkType_ = talkType;
 						subForm.talkArg_ = arg;
-						subForm.type_ = 0;
+						subForm.type_ = TYPE_TALK;
 						subForm.x_ = 0;
 						subForm.y_ = 0;
 						subForm.select_ = 0;
@@ -263,7 +263,7 @@ namespace form {
 						SubForm subForm = new SubForm ();
 						subForm.talkType_ = talkType;
 						subForm.talkArg_ = arg;
-						subForm.type_ = 0;
+						subForm.type_ = TYPE_TALK;
 						subForm.x_ = 0;
 						subForm.y_ = 0;
 						subForm.select_ = 0;
@@ -284,19 +284,19 @@ namespace form {
 						return subForm;
 				}
 
-				public static SubForm MakeEvent(string var_event, string arg) {
+				public static SubForm MakeEvent(string eventText, string arg) {
 						AppData appData = AppData.GetInstance ();
-						var_event = appData.Replace (var_event, arg);
-						string[] array = StringUtil.Split (var_event, "\t");
+						eventText = appData.Replace (eventText, arg);
+						string[] entries = StringUtil.Split (eventText, "\t");
 						SubForm subForm = new SubForm ();
-						subForm.eventIds_ = new int[array.Length];
-						subForm.eventTexts_ = new string[array.Length];
-						for (int i = 0; i < array.Length; i++) {
-								string[] array2 = StringUtil.Split (array [i], "&", false, false, false);
-								subForm.eventIds_ [i] = JInteger.ParseInt (array2 [0]);
-								subForm.eventTexts_ [i] = array2 [1];
+						subForm.eventIds_ = new int[entries.Length];
+						subForm.eventTexts_ = new string[entries.Length];
+						for (int i = 0; i < entries.Length; i++) {
+								string[] idAndText = StringUtil.Split (entries [i], "&", false, false, false);
+								subForm.eventIds_ [i] = JInteger.ParseInt (idAndText [0]);
+								subForm.eventTexts_ [i] = idAndText [1];
 						}
-						subForm.type_ = 7;
+						subForm.type_ = TYPE_EVENT;
 						subForm.x_ = 0;
 						subForm.y_ = 0;
 						subForm.select_ = 0;
@@ -308,7 +308,7 @@ namespace form {
 						AppData appData = AppData.GetInstance ();
 						string text = appData.Replace (appData.newsTexts_ [id], arg);
 						SubForm subForm = new SubForm ();
-						subForm.type_ = 11;
+						subForm.type_ = TYPE_NEWS;
 						subForm.x_ = 0;
 						subForm.y_ = 0;
 						subForm.select_ = 0;
