@@ -22,7 +22,7 @@ namespace form
                 int[] list_ = qlist1_[page_];
                 cur_y_ = GetBoxHeaderY(dlg_r[6]);
                 cur_x_ = dlg_r[9] + 10;
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(LT("ｱｲﾃﾞｱの卵"), dlg_r[9], cur_y_);
                 int num_ = 0;
                 for (int i = 0; i < apdat_.itemData_.Length; i++)
@@ -30,17 +30,17 @@ namespace form
                     data.ItemData id_ = apdat_.itemData_[i];
                     if (id_ != null && id_.category_ == 6 && id_.state_ == 1)
                     {
-                        int ix_ = dlg_r[9] + TYPE_TARGET_SELECT + 10 + num_ * 15;
+                        int ix_ = dlg_r[9] + 54 + 10 + num_ * 15;
                         apdat_.DrawIcon(g, ix_, cur_y_ - 1, id_, false);
-                        apdat_.DrawNumImage(g, TYPE_CONTACT, (int)id_.GetStock(), ix_ + 7, cur_y_ + 7, 0, 34);
+                        apdat_.DrawNumImage(g, 167, (int)id_.GetStock(), ix_ + 7, cur_y_ + 7, 0, 34);
                         num_++;
                     }
                 }
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(LT("消費量"), dlg_r[7], cur_y_, 4);
                 int h3 = 20;
                 cur_y_ = dlg_r[6] + 11;
-                int max_ = TYPE_LOTTERY_SELECT;
+                int max_ = 70;
                 for (int x = scrollValue_; x < list_.Length; x++)
                 {
                     if (x >= list_.Length)
@@ -72,7 +72,7 @@ namespace form
                         if (td_.level_ > 0)
                         {
                             apdat_.resCom_.DrawSebAnchor(g, dlg_r[7] - 10 -max_ -12, cur_y_ + 4, 10, 0, 4);
-                            apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE, td_.level_, dlg_r[7] - 10 -max_, cur_y_, 0, 4);
+                            apdat_.DrawNumImage(g, 88, td_.level_, dlg_r[7] - 10 -max_, cur_y_, 0, 4);
                         }
 
                         if (td_.level_ < td_.levelups_.Length)
@@ -100,7 +100,7 @@ namespace form
                 }
 
                 cur_y_ = GetBoxFooterY(dlg_r[8]);
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(LT("どのﾃｸﾉﾛｼﾞｰを進化させますか？"), 120, cur_y_, 2);
                 return;
             }
@@ -116,11 +116,11 @@ namespace form
                 int[] array = null;
                 if (type_ == TYPE_BELONGINGS)
                 {
-                    array = DrawWindow(g, 218, TYPE_ARENA_AIRPLANE_INFO, str2, 8, 24, 21, 4, page_, ary1_.Size());
+                    array = DrawWindow(g, 218, 209, str2, 8, 24, 21, 4, page_, ary1_.Size());
                 }
                 else
                 {
-                    array = DrawWindow(g, 218, TYPE_ARENA_AIRPLANE_INFO, str2, 8, 24, 21, 4);
+                    array = DrawWindow(g, 218, 209, str2, 8, 24, 21, 4);
                 }
 
                 int num3 = array[9] + 10;
@@ -133,12 +133,12 @@ namespace form
                 if (type_ == TYPE_BELONGINGS)
                 {
                     int num7 = num3;
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     if (num5 == -1)
                     {
                         g.DrawString(LT("全て"), num7, num4);
                     }
-                    else if (num5 < TYPE_PAWN_SHOP)
+                    else if (num5 < 100)
                     {
                         apdat_.DrawIcon(g, num7, num4 - 1, data.ItemData.CATEGORYICONS[num5], false);
                         _drawStringLimitWidth(g, data.ItemData.CATEGORYNAMES[(num5 == 0) ? 2 : num5], num7 + 20,
@@ -146,20 +146,20 @@ namespace form
                     }
                     else
                     {
-                        apdat_.DrawIcon(g, num7, num4 - 2, apdat_.partsCategoryData_[num5 - TYPE_PAWN_SHOP], (game.Airplane) null);
-                        _drawStringLimitWidth(g, apdat_.partsCategoryData_[num5 - TYPE_PAWN_SHOP].name_, num7 + 20, num4 + 5, 45, 1);
+                        apdat_.DrawIcon(g, num7, num4 - 2, apdat_.partsCategoryData_[num5 - 100], (game.Airplane) null);
+                        _drawStringLimitWidth(g, apdat_.partsCategoryData_[num5 - 100].name_, num7 + 20, num4 + 5, 45, 1);
                     }
 
                     g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
-                    g.DrawString(LT("<0>種類", vector.Size()), num7 + TYPE_LVUP_TECHNOLOGY_CONFIRM + 20,
+                    g.DrawString(LT("<0>種類", vector.Size()), num7 + 80 + 20,
                         num4 + 5 - g.GetFont((bririlin.unity.ui.Font) null).GetHeight() / 2, 4);
                 }
                 else
                 {
-                    apdat_.resGame_.DrawSeb(g, array[9], num4 - 4, TYPE_ESCAPE_SELECT, 1);
+                    apdat_.resGame_.DrawSeb(g, array[9], num4 - 4, 55, 1);
                     long num8 = 21600000L - (AppData.GetTimeMillis() - (long) apdat_.save_.lngs[8]);
                     string timeText = AppData.GetTimeText(num8);
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString(LT("", timeText), array[9] + 25, num4);
                 }
 
@@ -204,14 +204,14 @@ namespace form
                         g.DrawString(item.GetName(), num3 + 20, num4, 17);
                         if (stock > 0L && (data2.IsUseCafe() || data2.IsUseCafePilot()))
                         {
-                            int x2 = num3 + TYPE_PAINT_EXEC;
+                            int x2 = num3 + 110;
                             int num11 = num4 - 1;
                             int w = apdat_.resCom_.seb[216].GetBoundingRect()[2];
                             int h = apdat_.resCom_.seb[216].GetBoundingRect()[3];
                             bool flag3 = view_.CheckTouch(3, 131072 | i);
                             if (flag3)
                             {
-                                g.PushBlendMode(1, 255, 255, 255, TYPE_DECORATION_INFO);
+                                g.PushBlendMode(1, 255, 255, 255, 128);
                             }
 
                             apdat_.resCom_.DrawSeb(g, x2, num11, 216);
@@ -227,13 +227,13 @@ namespace form
                         int rank_ = item.GetRank();
                         if (rank_ != -1)
                         {
-                            apdat_.resCom_.DrawSeb(g, array[7] - TYPE_ANALYZE, num4, TYPE_ARMS_SELECT, rank_);
+                            apdat_.resCom_.DrawSeb(g, array[7] - 74, num4, 53, rank_);
                         }
 
                         g.SetColor(colorOfRGB);
                         if (stock <= 0L)
                         {
-                            g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                            g.SetColor(128, 128, 128);
                         }
 
                         g.DrawString(item.GetNumText(item.GetStock()), array[7] - 10, num4, 4);
@@ -264,7 +264,7 @@ namespace form
 
                     if (dataPack.type_ == 0 && dataPack.GetParts().IsWorking())
                     {
-                        apdat_.resGame_.DrawSeb(g, array[7] - 15, num4 - 2, TYPE_ESCAPE_SELECT, 5);
+                        apdat_.resGame_.DrawSeb(g, array[7] - 15, num4 - 2, 55, 5);
                     }
 
                     num4 += num6;
@@ -287,21 +287,21 @@ namespace form
                     int rank = item2.GetRank();
                     if (rank != -1)
                     {
-                        g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                        g.SetColor(60, 100, 200);
                         g.DrawString(LT("ランク"), array[9] + 10, num4);
-                        apdat_.resCom_.DrawSeb(g, array[9] + 10 + 36 + 10, num4, TYPE_ARMS_SELECT, rank);
+                        apdat_.resCom_.DrawSeb(g, array[9] + 10 + 36 + 10, num4, 53, rank);
                     }
 
                     if (!flag4)
                     {
-                        g.SetColor(Graphics.GetColorOfRGB(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST));
+                        g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
                         g.DrawString(LT("所有数"), 130, num4, 17);
                         int num12 = (int) item2.GetStock();
                         g.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
                         g.DrawString(item2.GetNumText(num12), array[7] - 10, num4, 4);
                     }
 
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString2(item2.GetExplain(), 120, GetBoxFooterY(array[8]), 2);
                     return;
                 }
@@ -309,7 +309,7 @@ namespace form
                 if (dataPack2.type_ == 0)
                 {
                     DrawPartsInfo(g, array[9] + 5, num4, array[7] - array[9] - 10, dataPack2.GetParts());
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString2(dataPack2.GetParts().GetExplain(), 120,
                         GetBoxFooterY(array[8]), 2);
                     return;
@@ -326,22 +326,22 @@ namespace form
 
                     if (mode_ == 0)
                     {
-                        int[] array2 = DrawWindow(g, 218, TYPE_COMPOSE_MENU + list1_.Length * 4, LT("傭兵募集"), 8, 24, 21, 4);
+                        int[] array2 = DrawWindow(g, 218, 160 + list1_.Length * 4, LT("傭兵募集"), 8, 24, 21, 4);
                         int num13 = array2[9] + 10;
                         int num14 = GetBoxHeaderY(array2[6]);
                         apdat_.DrawResident(g, array2[9] + 10, num14 + 16, 1, 1, apdat_.characters_[5]);
-                        g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                        g.SetColor(60, 100, 200);
                         g.DrawString(LT("募集要項を記入してください"), 130, num14, 2);
                         num14 = array2[6] + 10;
-                        g.SetColor(TYPE_NEW_FIELD, TYPE_TRIAL_LIST, TYPE_PAWN_SHOP);
+                        g.SetColor(60, 200, 100);
                         g.DrawString(LT("『 傭兵募集 』"), 120, num14, 2);
                         num14 += 21;
-                        g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                        g.SetColor(60, 100, 200);
                         g.DrawString(LT("募集期間"), array2[9] + 10, num14);
                         g.SetColor(30, 30, 30);
                         g.DrawString(LT("", 30L), 110, num14, 4);
                         int num15 = GetMercenaryRequireCost();
-                        g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                        g.SetColor(60, 100, 200);
                         g.DrawString(LT("費用"), 130, num14);
                         g.SetColor(30, 30, 30);
                         if (!apdat_.CheckMoney(num15))
@@ -358,12 +358,12 @@ namespace form
                         for (int y = 0; y < list1_.Length; y++)
                         {
                             string name = MERCENARYREQUIRENAMES[y][0];
-                            int num19 = num13 + TYPE_NEW_FIELD;
+                            int num19 = num13 + 60;
                             g.SetColor(30, 30, 30);
                             g.DrawRect2(num13 - num16, num14 - num16, array2[7] - 10 - num13 + num16 * 2,
                                 16 + num16 * 2);
                             g.FillRect(num19 - 1, num14 - num16, 1, 16 + num16 * 2);
-                            g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                            g.SetColor(60, 100, 200);
                             g.FillRect(num13 - num16 + 1, num14 - num16 + 1, num19 - num13 + num16 - 2,
                                 16 + num16 * 2 - 2);
                             g.SetColor(255, 255, 255);
@@ -405,11 +405,11 @@ namespace form
 
                     if (mode_ == 1)
                     {
-                        int[] array4 = DrawWindow(g, TYPE_ARENA_LOG, TYPE_USE_TOOL + MERCENARYREQUIRETABLES[select_].Length * 4,
+                        int[] array4 = DrawWindow(g, 206, 158 + MERCENARYREQUIRETABLES[select_].Length * 4,
                             LT("傭兵募集"), 8, 24, 21, 4);
                         int num20 = array4[9] + 10;
                         int num21 = GetBoxHeaderY(array4[6]);
-                        g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                        g.SetColor(60, 100, 200);
                         g.DrawString(MERCENARYREQUIRENAMES[select_][0], array4[9] + 10, num21);
                         g.DrawString(LT("費用"), array4[7] - 10, num21, 4);
                         num21 = array4[6] + 10;
@@ -452,7 +452,7 @@ namespace form
                         }
 
                         num21 = GetBoxFooterY(array4[8]);
-                        g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                        g.SetColor(60, 100, 200);
                         g.DrawString(MERCENARYREQUIRENAMES[select_][1], 120, num21, 2);
                         return;
                     }
@@ -464,31 +464,31 @@ namespace form
                         return;
                     }
 
-                    int[] array6 = DrawWindow(g, 218, TYPE_FRIEND_INVITE, LT("チームの登録"), 8, 24, 21, 4);
+                    int[] array6 = DrawWindow(g, 218, 199, LT("チームの登録"), 8, 24, 21, 4);
                     int num25 = array6[9] + 10;
                     int num26 = GetBoxHeaderY(array6[6]);
                     apdat_.DrawResident(g, array6[9] + 10, num26 + 16, 1, 1, apdat_.characters_[18]);
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString(LT("チームについて教えて下さい"), 130, num26, 2);
                     num26 = array6[6] + 15;
-                    int num27 = (int) apdat_.save_.ints[TYPE_SKILL_SELECT];
-                    int num28 = (int) apdat_.save_.ints[TYPE_SKILL_CHARA];
+                    int num27 = (int) apdat_.save_.ints[51];
+                    int num28 = (int) apdat_.save_.ints[52];
                     try
                     {
-                        apdat_.save_.ints[TYPE_SKILL_SELECT] = (SecureInt) list1_[0];
-                        apdat_.save_.ints[TYPE_SKILL_CHARA] = (SecureInt) list1_[1];
+                        apdat_.save_.ints[51] = (SecureInt) list1_[0];
+                        apdat_.save_.ints[52] = (SecureInt) list1_[1];
                         apdat_.DrawAirplane(g, array6[9] + 50, array6[8] - 30, 0, 2, airplane_, 1,
-                            apdat_.GetLeader(), loopCounter_ % 3, TYPE_PAWN_SHOP, false, 0, false);
+                            apdat_.GetLeader(), loopCounter_ % 3, 100, false, 0, false);
                     }
                     finally
                     {
-                        apdat_.save_.ints[TYPE_SKILL_SELECT] = (SecureInt) num27;
-                        apdat_.save_.ints[TYPE_SKILL_CHARA] = (SecureInt) num28;
+                        apdat_.save_.ints[51] = (SecureInt) num27;
+                        apdat_.save_.ints[52] = (SecureInt) num28;
                     }
 
                     int w4 = 21;
                     int num29 = 5;
-                    int num30 = TYPE_RECRUIT_LIST;
+                    int num30 = 86;
                     int num31 = array6[7] - 10 - num30;
                     int num32 = num31 - num29;
                     int num33 = array6[9] + 10;
@@ -500,35 +500,35 @@ namespace form
                     apdat_.DrawHuman(g, num33 + num35 / 2, num34 + num36 - 1, 2, 0,
                         apdat_.GetLeader(), 0, 0, -1);
                     g.ClearClip();
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString(LT("チーム名"), num32, num26, 4);
                     string text2 = text_;
                     g.SetColor(30, 30, 30);
                     if (java.lang.StringEx.Length(text2) == 0)
                     {
                         text2 = LT("(未設定)");
-                        g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                        g.SetColor(128, 128, 128);
                     }
 
                     int[] array7 = DrawSelect(g, text2, num31, num26, num30, 2, select_ == 0, select_ == 0);
                     surface.GameView.AddTouch(g, 3, array7[0], array7[1], array7[2], array7[3], 131072,
                         TouchOption.Create(256));
                     num26 += w4;
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString(LT("リーダー"), num32, num26, 4);
                     g.SetColor(30, 30, 30);
                     g.DrawText(apdat_.GetLeader().name_, num31, num26, num30, 2);
-                    num26 = array6[8] - TYPE_ANALYZE_ITEM;
+                    num26 = array6[8] - 75;
                     num30 = 44;
                     num31 = array6[7] - 25 - num30;
                     num32 = num31 - num29;
-                    num26 = array6[8] - TYPE_SE_BOOK;
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    num26 = array6[8] - 65;
+                    g.SetColor(60, 100, 200);
                     g.DrawString(LT("ｴﾝﾌﾞﾚﾑ"), num31 + num30 / 2, num26, 2);
                     num26 += w4;
                     for (int num37 = 0; num37 < list1_.Length; num37++)
                     {
-                        g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                        g.SetColor(60, 100, 200);
                         g.DrawString(num37 == 0 ? LT("機体") : LT("主翼"), num32, num26, 4);
                         text2 = string.Empty;
                         if (list1_[num37] == -1)
@@ -559,17 +559,17 @@ namespace form
                 }
                 else if (type_ == TYPE_EMBLEM_SELECT)
                 {
-                    int[] array8 = DrawWindow(g, 218, TYPE_PHOTO_BONUS,LT("エンブレムの選択"), 8, 12, 8, 0);
+                    int[] array8 = DrawWindow(g, 218, 170,LT("エンブレムの選択"), 8, 12, 8, 0);
                     int num38 = array8[9] + 10;
                     int num39 = GetBoxHeaderY(array8[6]);
                     num39 = array8[6] + 35;
                     int[][] array9 = ((mode_ != 0) ? qlist2_ : qlist1_);
-                    int num40 = (int) apdat_.save_.ints[TYPE_SKILL_SELECT];
-                    int num41 = (int) apdat_.save_.ints[TYPE_SKILL_CHARA];
+                    int num40 = (int) apdat_.save_.ints[51];
+                    int num41 = (int) apdat_.save_.ints[52];
                     try
                     {
-                        apdat_.save_.ints[TYPE_SKILL_SELECT] = (SecureInt) list1_[0];
-                        apdat_.save_.ints[TYPE_SKILL_CHARA] = (SecureInt) list1_[1];
+                        apdat_.save_.ints[51] = (SecureInt) list1_[0];
+                        apdat_.save_.ints[52] = (SecureInt) list1_[1];
                         int num42 = array9[selects_[1]][selects_[0]];
                         if (mode_ == 0 && num42 == -99 || mode_ == 1)
                         {
@@ -578,28 +578,28 @@ namespace form
                                 num42 = -1;
                             }
 
-                            apdat_.save_.ints[value1_ == 0 ? TYPE_SKILL_SELECT : TYPE_SKILL_CHARA] = (SecureInt) num42;
+                            apdat_.save_.ints[value1_ == 0 ? 51 : 52] = (SecureInt) num42;
                         }
 
-                        apdat_.DrawAirplane(g, TYPE_CREATE_PC, array8[6] + array8[11] / 2 + 20, 0, 2,
-                            airplane_, 1, apdat_.GetLeader(), loopCounter_ % 3, TYPE_PAWN_SHOP, false, 0, false);
+                        apdat_.DrawAirplane(g, 56, array8[6] + array8[11] / 2 + 20, 0, 2,
+                            airplane_, 1, apdat_.GetLeader(), loopCounter_ % 3, 100, false, 0, false);
                     }
                     finally
                     {
-                        apdat_.save_.ints[TYPE_SKILL_SELECT] = (SecureInt) num40;
-                        apdat_.save_.ints[TYPE_SKILL_CHARA] = (SecureInt) num41;
+                        apdat_.save_.ints[51] = (SecureInt) num40;
+                        apdat_.save_.ints[52] = (SecureInt) num41;
                     }
 
                     int num43 = int.MaxValue;
                     int num44 = int.MaxValue;
-                    num38 = array8[9] + TYPE_LVUP_TECHNOLOGY_CONFIRM;
+                    num38 = array8[9] + 80;
                     num39 = array8[6];
                     apdat_.DrawBox(g, num38, num39, array8[7], array8[8]);
                     num39 += 10;
                     num38 += 10;
                     if (mode_ == 1 && embelm_ != null)
                     {
-                        g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                        g.SetColor(60, 100, 200);
                         g.DrawString(embelm_.name_, 56, num39, 2);
                         int num45 = array9[selects_[1]][selects_[0]];
                         string text3 = null;
@@ -673,7 +673,7 @@ namespace form
                 }
                 else if (type_ == TYPE_LOGIN)
                 {
-                    int[] array10 = DrawWindow(g, TYPE_TECHNOLOGY_LVUP, TYPE_DIALOG_INSTALL, LT("活動報告"), 8, 26, 21, 4);
+                    int[] array10 = DrawWindow(g, 188, 192, LT("活動報告"), 8, 26, 21, 4);
                     int num51 = array10[9] + 10;
                     int num52 = GetBoxHeaderY(array10[6]);
                     Character pupil = apdat_.GetPupil();
@@ -690,7 +690,7 @@ namespace form
                     {
                         str = LT("軽く仕事してきました。");
                     }
-                    else if (value1_ < TYPE_LVUP_TECHNOLOGY_CONFIRM)
+                    else if (value1_ < 80)
                     {
                         str = LT("けっこう頑張りました。");
                     }
@@ -707,20 +707,20 @@ namespace form
                     {
                         if (num55 == 0 || num55 == 1)
                         {
-                            g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                            g.SetColor(60, 100, 200);
                             g.DrawString(num55 == 0 ? LT("傭兵契約") : LT("お手伝い"), num51,
                                 num52);
                             int num56 = num55 == 0 ? apdat_.pupilLoginInfo_[0] : apdat_.pupilLoginInfo_[1];
                             int num57 = num56 -
                                         (int) ((num55 == 0)
-                                            ? apdat_.save_.ints[TYPE_ARMS_SELECT]
-                                            : apdat_.save_.ints[TYPE_TARGET_SELECT]);
+                                            ? apdat_.save_.ints[53]
+                                            : apdat_.save_.ints[54]);
                             g.SetColor(30, 30, 30);
                             g.DrawString(LT("", num56), array10[7] - 10, num52, 4);
                             if (num57 > 0)
                             {
                                 g.SetColor(0, 0, 255);
-                                g.DrawString("+" + num57, array10[7] - 10 - TYPE_LOTTERY_SELECT, num52);
+                                g.DrawString("+" + num57, array10[7] - 10 - 70, num52);
                             }
                         }
                         else
@@ -731,29 +731,29 @@ namespace form
                                 num58 = pupil.GetEstimateRating();
                             }
 
-                            g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                            g.SetColor(60, 100, 200);
                             g.DrawString(LT("総合評価"), num51, num52);
                             int num59 = 3;
-                            int num60 = array10[7] - TYPE_PAWN_SHOP;
+                            int num60 = array10[7] - 100;
                             for (int k = 0; k < num59; k++)
                             {
                                 int kind_ = 0;
-                                if ((k + 1) * TYPE_PAWN_SHOP <= num58)
+                                if ((k + 1) * 100 <= num58)
                                 {
                                     kind_ = 1;
                                 }
-                                else if (k * TYPE_PAWN_SHOP + 50 <= num58)
+                                else if (k * 100 + 50 <= num58)
                                 {
                                     kind_ = 2;
                                 }
 
-                                apdat_.resCom_.DrawSeb(g, num60 + k * 15, num52 - 1, TYPE_MEDAL_SHOP2, kind_);
+                                apdat_.resCom_.DrawSeb(g, num60 + k * 15, num52 - 1, 180, kind_);
                             }
 
                             g.SetColor(30, 30, 30);
                             g.DrawString(
-                                string.Concat("(", num58 / TYPE_PAWN_SHOP, ".",
-                                    Format(num58 % TYPE_PAWN_SHOP, 2, '0'), ")"),
+                                string.Concat("(", num58 / 100, ".",
+                                    Format(num58 % 100, 2, '0'), ")"),
                                 array10[7] - 10, num52, 4);
                         }
 
@@ -763,7 +763,7 @@ namespace form
                     g.SetColor(AppData.COLOR_RULED_LINE);
                     g.DrawLine(array10[9] + 5, num52, array10[7] - 5, num52, 1);
                     num52 += 7;
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString(LT("報酬"), num51, num52);
                     num53 = num51 + 40;
                     array10[6] = num52 - 5;
@@ -783,7 +783,7 @@ namespace form
                         Item item3 = dataPack3.GetItem();
                         int num61 = dataPack3.opt_[0];
                         apdat_.resCom_.DrawSeb(g, num53, num52 - 1, 9, item3.GetIcon());
-                        g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                        g.SetColor(60, 100, 200);
                         g.DrawString((item3.GetCategoryId() == 5) ? LT("お金") : item3.GetName(),
                             num53 + 20, num52);
                         g.SetColor(30, 30, 30);
@@ -805,17 +805,17 @@ namespace form
                     }
 
                     string str2 = LT("成功報酬");
-                    apdat_.DrawWindow(g, TYPE_TRIAL_LIST, TYPE_PHOTO_BONUS, 0, str2);
-                    apdat_.DrawBox(g, 25, TYPE_TARGET_SELECT, TYPE_JOB_TEST, TYPE_FRIEND_INVITE);
+                    apdat_.DrawWindow(g, 200, 170, 0, str2);
+                    apdat_.DrawBox(g, 25, 54, 212, 199);
                     int num62 = eventIds_[page_];
-                    int num63 = TYPE_CREATE_PC;
+                    int num63 = 56;
                     resEvents_[num62].seb[0].DrawFrame(g, 29, num63 + 2, resEvents_[num62].img, 0, -1);
                     g.SetClip(30, num63 + 2 + 1, 177, 78);
                     frame_++;
                     int num64 = frame_ * 3;
-                    if (num64 >= TYPE_CHARA_JOB)
+                    if (num64 >= 49)
                     {
-                        num64 = TYPE_CHARA_JOB;
+                        num64 = 49;
                     }
 
                     string msg_ = string.Empty;
@@ -823,8 +823,8 @@ namespace form
                     {
                         int[] array12 = quest_.GetPrizeList()[0];
                         resEvents_[num62].DrawSeb(g, 120, num63 + 42, 1);
-                        int x5 = TYPE_CHOOSE_PARTS_SE;
-                        int num66 = num63 + TYPE_DUMMY1;
+                        int x5 = 106;
+                        int num66 = num63 + 67;
                         if (array12[0] == 0)
                         {
                             int[] array13 = apdat_.UnpackElementsInfo(array12[1]);
@@ -847,21 +847,21 @@ namespace form
                             }
                         }
 
-                        apdat_.DrawResident(g, TYPE_DECORATION_INFO, num66, 0, loopCounter_ / 11 % 2,
+                        apdat_.DrawResident(g, 128, num66, 0, loopCounter_ / 11 % 2,
                             apdat_.characters_[quest_.client_]);
                         apdat_.DrawFukidashi(g, 128, num66 - 30, AppData.FUKIDASHI_DOUZO, loopCounter_);
                     }
 
                     g.ClearClip();
-                    resEvents_[num62].DrawSeb(g, 60, num63 + TYPE_LVUP_TECHNOLOGY_CONFIRM, 2, loopCounter_ % resEvents_[num62].seb[2].GetMaxFrame());
-                    resEvents_[num62].DrawSeb(g, 180, num63 + TYPE_LVUP_TECHNOLOGY_CONFIRM, 3, loopCounter_ % resEvents_[num62].seb[3].GetMaxFrame());
-                    g.SetClip(28, num63 + TYPE_POWERUP_CHARA_PLAN, 182, num64);
+                    resEvents_[num62].DrawSeb(g, 60, num63 + 80, 2, loopCounter_ % resEvents_[num62].seb[2].GetMaxFrame());
+                    resEvents_[num62].DrawSeb(g, 180, num63 + 80, 3, loopCounter_ % resEvents_[num62].seb[3].GetMaxFrame());
+                    g.SetClip(28, num63 + 90, 182, num64);
                     string text4 = LT("", msg_);
-                    TextLayout.Draw(g, text4, 28, num63 + TYPE_POWERUP_CHARA_PLAN, 182, 44, Graphics.GetColorOfRGB(37, 35, TYPE_TARGET_SELECT), 4, 2);
+                    TextLayout.Draw(g, text4, 28, num63 + 90, 182, 44, Graphics.GetColorOfRGB(37, 35, 54), 4, 2);
                     g.ClearClip();
                     if (frame_ >= 17)
                     {
-                        apdat_.resCom_.seb[42].Draw(g, 203, num63 + TYPE_SALEPLANE_LIST, apdat_.resCom_.img, -1);
+                        apdat_.resCom_.seb[42].Draw(g, 203, num63 + 145, apdat_.resCom_.img, -1);
                     }
 
                     surface.GameView.AddTouch(2);
