@@ -18,29 +18,29 @@ namespace form
 		{
 			if (type_ == TYPE_POWERUP_CHARA_PLAN)
 			{
-				int[] array = DrawWindow(g, 218, TYPE_DIALOG_MEDAL + data.Character.MAIN_STATUS.Length * 2, LT("特別指導"), 8, 24, 21, 4);
+				int[] array = DrawWindow(g, 218, 189 + data.Character.MAIN_STATUS.Length * 2, LT("特別指導"), 8, 24, 21, 4);
 				int num = array[9] + 10;
 				int num2 = GetBoxHeaderY(array[6]);
 				num2 = GetBoxHeaderY(array[6]);
 				num = array[9] + 8;
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("鍛えたい能力へ割り振りましょう"), 120f, (float)num2, 2);
 				num2 = array[6] + 8;
 				int num3 = array[9] + 10;
 				int num4 = num2;
 				int num5 = 21;
-				int num6 = TYPE_LOGIN_BONUS;
+				int num6 = 140;
 				g.SetColor(AppData.COLOR_LINE);
 				g.DrawLine((float)num6, (float)(array[6] + 4), (float)num6, (float)(array[8] - 5), 1f);
 				for (int i = 0; i < data.Character.MAIN_STATUS.Length; i++)
 				{
 					int num7 = data.Character.MAIN_STATUS[i];
 					apdat_.DrawPowerupGauge(g, num3, num4 + 12 + 1, num6 - 8 - num3, chara_, num7);
-					apdat_.resCom_.DrawSeb(g, (float)num3, (float)(num4 - 1), TYPE_RECRUIT_LIST, data.Character.STATUSICONS[num7]);
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					apdat_.resCom_.DrawSeb(g, (float)num3, (float)(num4 - 1), 86, data.Character.STATUSICONS[num7]);
+					g.SetColor(60, 100, 200);
 					g.DrawString(data.Character.STATUSNAME[num7], (float)(num3 + 18), (float)num4);
-					apdat_.DrawNumImage(g, 35, (long)chara_.GetStatus(num7), (float)(num3 + TYPE_ANALYZE), (float)(num4 + 1), 0, 4);
-					apdat_.DrawNumImage(g, TYPE_CONTACT, (long)chara_.powerupStatus_[num7], (float)(num6 - 8), (float)(num4 + 4), 0, 4);
+					apdat_.DrawNumImage(g, 35, (long)chara_.GetStatus(num7), (float)(num3 + 74), (float)(num4 + 1), 0, 4);
+					apdat_.DrawNumImage(g, 167, (long)chara_.powerupStatus_[num7], (float)(num6 - 8), (float)(num4 + 4), 0, 4);
 					int num8 = 28;
 					int num9 = array[7] - 18 - num8;
 					int num10 = num4 + 3;
@@ -49,7 +49,7 @@ namespace form
 						g.SetColor(AppData.COLOR_SELECT_BG);
 						g.FillRect((float)num9, (float)(num10 - 1), (float)num8, 14f);
 					}
-					apdat_.resCom_.DrawSebAnchor(g, (float)(num6 + 8), (float)num10, TYPE_CHOOSE_PARTS_SE, 0);
+					apdat_.resCom_.DrawSebAnchor(g, (float)(num6 + 8), (float)num10, 106, 0);
 					// The "less" arrow appears only when this stat has points assigned. The "more"
 					// arrow appears only while save_.ints[15] still has points left to assign.
 					if (0 < list1_[num7])
@@ -76,7 +76,7 @@ namespace form
 				// point has been assigned.
 				if (num11 == 0)
 				{
-					g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+					g.SetColor(128, 128, 128);
 				}
 				else
 				{
@@ -98,7 +98,7 @@ namespace form
 				{
 					return;
 				}
-				int[] array3 = DrawWindow(g, 218, TYPE_BUILD_FINISH, LT("特別指導"), 8, 8, 8, 0);
+				int[] array3 = DrawWindow(g, 218, 186, LT("特別指導"), 8, 8, 8, 0);
 				int num12 = array3[9] + 10;
 				int num13 = GetBoxHeaderY(array3[6]);
 				num13 = GetBoxHeaderY(array3[6]);
@@ -106,9 +106,9 @@ namespace form
 				int num14 = array3[9];
 				int num15 = array3[6];
 				int num16 = array3[10];
-				int num17 = TYPE_LVUP_TECHNOLOGY_CONFIRM;
+				int num17 = 80;
 				g.SetClip((float)num14, (float)num15, (float)num16, (float)num17);
-				int num18 = num15 + num17 + TYPE_PHOTO_BONUS;
+				int num18 = num15 + num17 + 170;
 				int num19 = list1_[0];
 				int num20 = apdat_.resRunway_.seb[0].GetBoundingRect(0)[2];
 				for (int k = num14; k < num14 + num16; k += num20)
@@ -116,7 +116,7 @@ namespace form
 					apdat_.resRunway_.DrawSeb(g, (float)k, (float)(num15 + num17), 0, 0);
 				}
 				num20 = apdat_.resRunway_.seb[3].GetBoundingRect(0)[2];
-				int num21 = TYPE_MEDAL_SHOP2;
+				int num21 = 180;
 				// The lane start is shifted left by list1_[0] modulo the tile width, and one extra
 				// tile is added. This scrolls the tiles smoothly while still covering the left
 				// edge of the clip.
@@ -126,12 +126,12 @@ namespace form
 				}
 				for (int m = 0; m < 5; m++)
 				{
-					int num22 = TYPE_PAWN_SHOP;
+					int num22 = 100;
 					int num23 = num18 - num21;
 					if (m == 0)
 					{
 						num22 = 20;
-						num23 -= TYPE_SKILL_CHARA;
+						num23 -= 52;
 					}
 					else if (m == 1)
 					{
@@ -150,17 +150,17 @@ namespace form
 					}
 					else if (m == 4)
 					{
-						num22 = TYPE_PAWN_SHOP;
+						num22 = 100;
 					}
 					num20 = apdat_.resRunway_.seb[4].GetBoundingRect(m)[2];
 					if (m == 3)
 					{
 						num20 += 40;
 					}
-					// Each layer scrolls at num22/TYPE_PAWN_SHOP of the ground speed, which gives
+					// Each layer scrolls at num22/100 of the ground speed, which gives
 					// a parallax effect. Layer 3 gets 40 extra pixels of spacing between its
 					// tiles.
-					for (int n = num14 - num19 * num22 / TYPE_PAWN_SHOP % num20 - num20; n < num14 + num16; n += num20)
+					for (int n = num14 - num19 * num22 / 100 % num20 - num20; n < num14 + num16; n += num20)
 					{
 						apdat_.resRunway_.DrawSeb(g, (float)n, (float)num23, 4, m);
 					}
@@ -196,7 +196,7 @@ namespace form
 					}
 				}
 				g.ClearClip();
-				g.SetColor(TYPE_REPAIR_FINISH, 19, 21);
+				g.SetColor(68, 19, 21);
 				g.DrawRect2((float)(num14 - 1), (float)(num15 - 1), (float)(num16 + 2), (float)(num17 + 2));
 				if (mode_ >= 1)
 				{
@@ -205,7 +205,7 @@ namespace form
 					{
 						if (frame_ < 10)
 						{
-							num29 = Graph.Easing(num29 + 40, num29 - 10, 10, frame_, TYPE_LVUP_TECHNOLOGY_CONFIRM);
+							num29 = Graph.Easing(num29 + 40, num29 - 10, 10, frame_, 80);
 						}
 						else
 						{
@@ -221,16 +221,16 @@ namespace form
 						{
 							num30 -= frame_ % 2 * 2;
 						}
-						apdat_.resCom_.DrawSebAnchor(g, (float)(num24 - 2), (float)num30, TYPE_CHOOSE_PARTS_SE, 0, 4);
+						apdat_.resCom_.DrawSebAnchor(g, (float)(num24 - 2), (float)num30, 106, 0, 4);
 						apdat_.DrawNumImage(g, 38, (long)num26, (float)num24, (float)num30, 0, 0);
 					}
 					if (mode_ == 3)
 					{
 						int num31 = frame_ / 2;
 						// The effect plays at half speed and stops drawing after its last frame.
-						if (num31 < apdat_.resEffect_.seb[TYPE_BELL_FIELD].GetMaxFrame())
+						if (num31 < apdat_.resEffect_.seb[131].GetMaxFrame())
 						{
-							apdat_.resEffect_.DrawSeb(g, (float)num24, (float)(num29 + 5), TYPE_BELL_FIELD, num31);
+							apdat_.resEffect_.DrawSeb(g, (float)num24, (float)(num29 + 5), 131, num31);
 						}
 					}
 					// Slot 8 holds the anchor of the point counter, the same way slots 0..n hold
@@ -247,7 +247,7 @@ namespace form
 					int num33 = data.Character.MAIN_STATUS[num32];
 					int[] evenlyDivisionArea = apdat_.GetEvenlyDivisionArea(array3[9] + 5, array3[7] - 5, 0, num32, data.Character.MAIN_STATUS.Length);
 					int num34 = num18;
-					apdat_.resCom_.DrawSebAnchor(g, (float)evenlyDivisionArea[2], (float)(num34 - 1), TYPE_RECRUIT_LIST, data.Character.STATUSICONS[num33], 2);
+					apdat_.resCom_.DrawSebAnchor(g, (float)evenlyDivisionArea[2], (float)(num34 - 1), 86, data.Character.STATUSICONS[num33], 2);
 					qlist2_[num33][0] = evenlyDivisionArea[2];
 					qlist2_[num33][1] = num34 + 5;
 					num34 += 16;
@@ -281,14 +281,14 @@ namespace form
 						int num37 = qlist1_[num33][1] - 1;
 						// qlist1_[stat][1] is a 1-based frame counter for the sparkle, where 0
 						// means none. It is drawn only until the animation runs out.
-						if (num37 < apdat_.resCom_.seb[TYPE_INVENTORY_SELECT].GetMaxFrame())
+						if (num37 < apdat_.resCom_.seb[154].GetMaxFrame())
 						{
-							apdat_.resCom_.DrawSeb(g, (float)qlist2_[num33][0], (float)qlist2_[num33][1], TYPE_INVENTORY_SELECT, num37);
+							apdat_.resCom_.DrawSeb(g, (float)qlist2_[num33][0], (float)qlist2_[num33][1], 154, num37);
 						}
 					}
 					if (qlist1_[num33][3] != 0 && qlist1_[num33][3] < 5)
 					{
-						apdat_.resCom_.DrawSebAnchor(g, (float)evenlyDivisionArea[2], (float)(array3[8] - 20 - AppData.ClampMax(qlist1_[num33][3] - 1, 2)), TYPE_TARGET_SELECT, 0, 2);
+						apdat_.resCom_.DrawSebAnchor(g, (float)evenlyDivisionArea[2], (float)(array3[8] - 20 - AppData.ClampMax(qlist1_[num33][3] - 1, 2)), 54, 0, 2);
 					}
 				}
 				int num38 = num15 + 5;
@@ -296,7 +296,7 @@ namespace form
 				for (int num39 = 0; num39 < ary1_.Size(); num39++)
 				{
 					int[] array4 = (int[])ary1_.ElementAt(num39);
-					apdat_.resBullet_.DrawSebAnchor(g, (float)array4[1], (float)array4[2], TYPE_DYMMY2, loopCounter_ % apdat_.resBullet_.seb[TYPE_DYMMY2].GetMaxFrame(), 34);
+					apdat_.resBullet_.DrawSebAnchor(g, (float)array4[1], (float)array4[2], 48, loopCounter_ % apdat_.resBullet_.seb[48].GetMaxFrame(), 34);
 				}
 				num13 = GetBoxFooterY(array3[8]);
 				num13 = array3[8] - 20;
@@ -315,7 +315,7 @@ namespace form
 					{
 						text = LT("能力が大幅にアップしました!!");
 					}
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(text, 120f, (float)num13, 2);
 					apdat_.resCom_.seb[42].Frame();
 					apdat_.resCom_.seb[42].Draw(g, (float)(array3[7] - 5), (float)(array3[8] + 5), apdat_.resCom_.img, -1);
@@ -324,13 +324,13 @@ namespace form
 			}
 			else if (type_ == TYPE_LUNCH_SELECT)
 			{
-				int[] array5 = DrawWindow(g, 218, TYPE_DIALOG_INSTALL, LT("お弁当の選択"), 8, 24, 21, 4);
+				int[] array5 = DrawWindow(g, 218, 192, LT("お弁当の選択"), 8, 24, 21, 4);
 				int num40 = array5[9] + 10;
 				int num41 = GetBoxHeaderY(array5[6]);
 				DrawScroll(g, array5, list1_.Length, 5, 0, 131072);
 				int num42 = 17;
 				apdat_.DrawResident(g, array5[9] + 8, num41 + 14, 1, 1, apdat_.characters_[5]);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("どれを持っていきますか？"), 120f, (float)num41, 2);
 				num41 = array5[6] + 8;
 				for (int num43 = scrollValue_; num43 < scrollValue_ + 5; num43++)
@@ -376,7 +376,7 @@ namespace form
 						}
 						else if (itemData.state_ == 4)
 						{
-							g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+							g.SetColor(128, 128, 128);
 							g.DrawString(LT("準備中"), (float)(array5[7] - 10), (float)num41, 4);
 						}
 						else if (value3_ == 0)
@@ -422,12 +422,12 @@ namespace form
 					TextLayout.Draw(g, itemData3.explain_, (float)(array5[9] + 5), (float)num41, (float)(array5[7] - array5[9] - 10), (float)num46, Graphics.GetColorOfRGB(30, 30, 30), 4, 34);
 				}
 				num41 = GetBoxFooterY(array5[8]);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("タッチで設定します"), 120f, (float)num41, 2);
 			}
 			else if (type_ == TYPE_FIGHTER_STATUS)
 			{
-				int[] array6 = DrawWindow(g, 218, TYPE_BUILD_FINISH, LT("機体の状態"), 8, 24, 21, 4, page_, fighters_.Length);
+				int[] array6 = DrawWindow(g, 218, 186, LT("機体の状態"), 8, 24, 21, 4, page_, fighters_.Length);
 				int num47 = array6[9] + 10;
 				int num48 = GetBoxHeaderY(array6[6]);
 				// The name and icon are drawn from fighter_, not from fighters_[page_]. The slot
@@ -435,22 +435,22 @@ namespace form
 				game.Fighter fighter = fighters_[page_];
 				game.Airplane airplane_ = fighter_.airplane_;
 				data.Character pilot_ = fighter_.pilot_;
-				apdat_.resCom_.DrawSeb(g, (float)array6[9], (float)(num48 - 1), TYPE_ADD_FLOOR, airplane_.GetPlaneType());
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				apdat_.resCom_.DrawSeb(g, (float)array6[9], (float)(num48 - 1), 117, airplane_.GetPlaneType());
+				g.SetColor(60, 100, 200);
 				g.DrawText(airplane_.GetName(), (float)(array6[9] + 20), (float)num48, 95f, 0);
 				if (fighter != null)
 				{
 					for (int num49 = 0; num49 < fighter.airplane_.parts_[1].Length; num49++)
 					{
 						game.Parts parts = fighter.airplane_.parts_[1][num49];
-						int num50 = TYPE_EQUIP_ITEM + num49 * 23;
+						int num50 = 151 + num49 * 23;
 						apdat_.DrawIconMagazine(g, num50, num48 - 2, parts, true, true, true, null);
 					}
 				}
 				DrawScroll(g, array6, fighter.enchants_.Size(), 4, 0, 131072);
 				int num51 = array6[9] + 3;
 				int num52 = array6[6] + 3;
-				int num53 = TYPE_PAWN_SHOP;
+				int num53 = 100;
 				int num54 = 46;
 				viewport_.SetViewportRect(num51, num52, num53, num54);
 				int[] viewRect = viewport_.GetViewRect();
@@ -476,12 +476,12 @@ namespace form
 				int num56 = num51 + num53 + 8;
 				int num57 = num52 + 8;
 				apdat_.DrawHuman(g, num56 + 8, num57 + 12, 1, 2, pilot_, 0, 0, -1);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawText(pilot_.name_, (float)(num56 + 20), (float)num57, 72f, 0);
 				num57 += 18;
 				for (int num58 = 0; num58 < 2; num58++)
 				{
-					int num59 = array6[7] - TYPE_LOTTERY_SELECT;
+					int num59 = array6[7] - 70;
 					int num60 = game.StatusBox.STATUSTABLE[num58];
 					int status = fighter.GetStatus(num60);
 					int[] array7 = game.StatusBox.STATUSSEB[num58];
@@ -505,8 +505,8 @@ namespace form
 				num57 = num52 + num54 + 8;
 				if (fighter.enchants_.Size() == 0)
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
-					TextLayout.Draw(g, LT("強化・弱体化の情報が\nここには表示されます"), (float)array6[9], (float)num57, (float)array6[10], 28f, Graphics.GetColorOfRGB(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST), 4, 2);
+					g.SetColor(60, 100, 200);
+					TextLayout.Draw(g, LT("強化・弱体化の情報が\nここには表示されます"), (float)array6[9], (float)num57, (float)array6[10], 28f, Graphics.GetColorOfRGB(60, 100, 200), 4, 2);
 				}
 				for (int num63 = scrollValue_; num63 < scrollValue_ + 4; num63++)
 				{
@@ -563,7 +563,7 @@ namespace form
 					{
 						if (select_ != num63)
 						{
-							g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+							g.SetColor(60, 100, 200);
 						}
 						// The remaining turn count is shown only for item enchants and for skills
 						// that are not bad enchants.
@@ -587,7 +587,7 @@ namespace form
 				num48 = GetBoxFooterY(array6[8]);
 				if (select_ < fighter.enchants_.Size())
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					game.Fighter.Enchant enchant2 = (game.Fighter.Enchant)fighter.enchants_.ElementAt(select_);
 					// The selected enchant is removed, the status is recomputed, and a snapshot is
 					// taken. The enchant is then put back at the same index and the status is
@@ -658,21 +658,21 @@ namespace form
 				if (type_ == TYPE_ARENA_PLAN)
 				{
 					num74 = 248;
-					num75 = TYPE_BUILD_FINISH;
+					num75 = 186;
 					text4 = LT("対戦準備");
 					num76 = 0;
 					if (enableInventory_)
 					{
-						num75 += TYPE_ADVENTURE_RESULT;
+						num75 += 64;
 					}
 				}
 				int[] array10 = DrawWindow(g, num74, num75 - 1, text4, num76, 17, 21, 4);
 				int num77 = array10[9] + 10;
 				int num78 = GetBoxHeaderY(array10[6]);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("機体・ﾊﾟｲﾛｯﾄをﾀｯﾁして編成しましょう"), 120f, (float)(num78 + 3), 2);
 				num78 = array10[6] + 5;
-				int num79 = TYPE_POWERUP_CHARA_PLAN;
+				int num79 = 90;
 				if (type_ == TYPE_ARENA_PLAN && enableInventory_ == false)
 				{
 					num79 += 13;
@@ -711,10 +711,10 @@ namespace form
 					int num86 = num78;
 					int num87 = num78 + num79;
 					g.SetClip((float)(num84 + 1), (float)(num86 + 1), (float)(num85 - num84 - 2), (float)(num87 - num86 - 2));
-					int num88 = TYPE_LVUP_TECHNOLOGY_CONFIRM;
+					int num88 = 80;
 					if (num80 <= 2)
 					{
-						num88 = TYPE_PAWN_SHOP;
+						num88 = 100;
 					}
 					int num89 = num87 - 25;
 					DrawHanger(g, num84, num86, num85 - num84, num87 - num86, num89, (float)num88 / 100f, false);
@@ -724,7 +724,7 @@ namespace form
 					}
 					if (selects_[0] == num83 && selects_[1] == 0)
 					{
-						g.SetRenderMode(1, TYPE_ADVENTURE_RESULT, TYPE_DIALOG_MONEY);
+						g.SetRenderMode(1, 64, 191);
 						g.SetColor(AppData.COLOR_SELECT_BG);
 						g.FillRect((float)num84, (float)num86, (float)(num85 - num84), (float)(num87 - num86));
 						g.SetRenderMode();
@@ -749,7 +749,7 @@ namespace form
 					int num92 = 16;
 					int num93 = num84;
 					int num94 = num86;
-					g.SetRenderMode(1, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+					g.SetRenderMode(1, 128, 128);
 					g.SetColor(0, 0, 0);
 					g.FillRect((float)num93, (float)num94, (float)num91, (float)num92);
 					g.SetRenderMode();
@@ -757,12 +757,12 @@ namespace form
 					g.DrawRect2((float)num93, (float)num94, (float)num91, (float)num92);
 					if (airplane3 != null)
 					{
-						apdat_.resCom_.DrawSeb(g, (float)(num93 + 1), (float)(num94 + 1), TYPE_ADD_FLOOR, airplane3.GetPlaneType());
+						apdat_.resCom_.DrawSeb(g, (float)(num93 + 1), (float)(num94 + 1), 117, airplane3.GetPlaneType());
 						apdat_.DrawDurabilityGauge(g, num93 + num91 + 1, num86 + 2, num85 - 2 - (num93 + num91 + 1), airplane3, true);
 					}
 					if (selects_[0] == num83 && selects_[1] == 0)
 					{
-						g.SetRenderMode(1, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+						g.SetRenderMode(1, 128, 128);
 						g.SetColor(AppData.COLOR_SELECT_BG);
 						g.FillRect((float)(num93 + 1), (float)(num94 + 1), (float)(num91 - 2), (float)(num92 - 2));
 						g.SetRenderMode();
@@ -773,7 +773,7 @@ namespace form
 					int num96 = 26;
 					int num97 = num84;
 					int num98 = num87 - num96;
-					g.SetRenderMode(1, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+					g.SetRenderMode(1, 128, 128);
 					g.SetColor(0, 0, 0);
 					g.FillRect((float)num97, (float)num98, (float)num95, (float)num96);
 					g.SetRenderMode();
@@ -787,7 +787,7 @@ namespace form
 					}
 					if (selects_[0] == num83 && selects_[1] == 1)
 					{
-						g.SetRenderMode(1, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+						g.SetRenderMode(1, 128, 128);
 						g.SetColor(AppData.COLOR_SELECT_BG);
 						g.FillRect((float)(num97 + 1), (float)(num98 + 1), (float)(num95 - 2), (float)(num96 - 2));
 						g.SetRenderMode();
@@ -846,7 +846,7 @@ namespace form
 					}
 					if (airplane3 != null)
 					{
-						GameView.AddTouch(g, 3, num99 + 2 - 1, num100 + 2 - 1, TYPE_REINFORCE_CONFIRM, 19, 983040 | BitUtil.Join((sbyte)num83, (sbyte)0), bririlin.unity.surface.TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
+						GameView.AddTouch(g, 3, num99 + 2 - 1, num100 + 2 - 1, 63, 19, 983040 | BitUtil.Join((sbyte)num83, (sbyte)0), bririlin.unity.surface.TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
 					}
 					qlist3_[num83][0] = num84 + (num85 - num84) / 2;
 					qlist3_[num83][1] = num94 + 5;
@@ -877,11 +877,11 @@ namespace form
 				}
 				if (array12 != null)
 				{
-					apdat_.resCom_.DrawSeb(g, (float)array12[0], (float)array12[1], TYPE_ARENA_RESULT, 0);
+					apdat_.resCom_.DrawSeb(g, (float)array12[0], (float)array12[1], 205, 0);
 				}
 				if (array13 != null)
 				{
-					apdat_.resCom_.DrawSeb(g, (float)array13[0], (float)array13[1], TYPE_ARENA_RESULT, 1);
+					apdat_.resCom_.DrawSeb(g, (float)array13[0], (float)array13[1], 205, 1);
 				}
 				num78 += num79 + 8 + 12 + 14;
 				int num106 = num77 + 36 + 10 + (array10[7] - 10 - (num77 + 36 + 10)) / 2;
@@ -893,8 +893,8 @@ namespace form
 					// guards against float rounding down.
 					int num109 = (int)(14 * num108 + 0.01f);
 					int num110 = num109 + 5;
-					int num111 = apdat_.resGame_.seb[TYPE_LOGIN_NEWS].GetBoundingRect(0)[2] / 2;
-					int num112 = apdat_.resGame_.seb[TYPE_LOGIN_NEWS].GetBoundingRect(1)[2] / 2;
+					int num111 = apdat_.resGame_.seb[96].GetBoundingRect(0)[2] / 2;
+					int num112 = apdat_.resGame_.seb[96].GetBoundingRect(1)[2] / 2;
 					int num113 = (array10[10] - (num111 + num112)) / 3;
 					int num114 = num78 - 8;
 					int num115 = 50;
@@ -913,7 +913,7 @@ namespace form
 							num117 = array10[7] - num113 - num118;
 						}
 						g.PushMatrix(Matrix.Scale(0.5f, 0.5f, 0f, 0f));
-						apdat_.resGame_.DrawSebAnchor(g, (float)(num117 + num118 / 2), (float)(num114 - 5), TYPE_LOGIN_NEWS, num116, 2);
+						apdat_.resGame_.DrawSebAnchor(g, (float)(num117 + num118 / 2), (float)(num114 - 5), 96, num116, 2);
 						g.PopMatrix();
 						int num119 = num114 + 15;
 						if (num116 == 0)
@@ -1005,7 +1005,7 @@ namespace form
 							else
 							{
 								g.PushFont(8);
-								g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+								g.SetColor(60, 100, 200);
 								g.DrawString(LT("準備中"), (float)(num122 + num109 / 2), (float)(num119 + num109 / 2 + 1), 34);
 								g.PopFont();
 								int num126 = num117 + 8;
@@ -1041,10 +1041,10 @@ namespace form
 					}
 					else
 					{
-						int idx = (num128 <= (int)apdat_.save_.ints[25]) ? TYPE_COMPOSE_EXECUTE : TYPE_CHALLENGE_AREA;
+						int idx = (num128 <= (int)apdat_.save_.ints[25]) ? 164 : 165;
 						apdat_.DrawNumImage(g, idx, (long)num128, 85f, (float)(num78 + 1), 0, 4);
 					}
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("費用"), 110f, (float)num78);
 					// The total cost adds up the departure cost, the lunch if it is paid in money,
 					// and every inventory slot marked as bought. The total turns red when the
@@ -1095,7 +1095,7 @@ namespace form
 					// The first pass, with value1_ at 0, only measures the text. It lays the text
 					// out in a full-size window to find the height the notice needs, stores that
 					// height in value1_, and then drops the layout. Later frames skip this step.
-					int[] array15 = DrawWindow(g, TYPE_TECHNOLOGY_LVUP, 233, string.Empty, 8, 8, 21, 16);
+					int[] array15 = DrawWindow(g, 188, 233, string.Empty, 8, 8, 21, 16);
 					int num131 = array15[10] - 20;
 					int num132 = array15[11] - 16;
 					// Rounds the text area down to a whole number of 14-pixel lines plus 10. For
@@ -1116,18 +1116,18 @@ namespace form
 					value1_ = 233;
 					int height = textLay_.GetHeight();
 					// Short text shrinks the window. It loses the unused height, but never more
-					// than TYPE_LOTTERY_SELECT.
+					// than 70.
 					if (height < textLay_.GetRenderingHeight())
 					{
 						int val = textLay_.GetRenderingHeight() - height;
-						value1_ -= AppData.Clamp(val, 0, TYPE_LOTTERY_SELECT);
+						value1_ -= AppData.Clamp(val, 0, 70);
 					}
 					textLay_ = null;
 				}
 				// Width and height ease in over 5 frames. The height grows from a tenth of value1_
 				// up to value1_, so the window opens up from a thin strip.
-				int num134 = Graph.Easing(18, TYPE_TECHNOLOGY_LVUP, 5, frame_, TYPE_LVUP_TECHNOLOGY_CONFIRM);
-				int num135 = Graph.Easing(value1_ / 10, value1_, 5, frame_, TYPE_LVUP_TECHNOLOGY_CONFIRM);
+				int num134 = Graph.Easing(18, 188, 5, frame_, 80);
+				int num135 = Graph.Easing(value1_ / 10, value1_, 5, frame_, 80);
 				int[] array16 = DrawWindow(g, num134, num135, LT("おしらせ"), 8, 8, 21, 4);
 				int num136 = array16[9] + 10;
 				int num137 = GetBoxHeaderY(array16[6]);
@@ -1147,7 +1147,7 @@ namespace form
 					{
 						textLay_ = new TextLayout(false, false);
 						textLay_.SetSize((float)num138, (float)num139);
-						textLay_.SetColor(Graphics.GetColorOfRGB(37, 35, TYPE_TARGET_SELECT));
+						textLay_.SetColor(Graphics.GetColorOfRGB(37, 35, 54));
 						textLay_.SetFontSize(10);
 						textLay_.SetLineSpace(4);
 						textLay_.SetAnchor(2);
