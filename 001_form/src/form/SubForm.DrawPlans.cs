@@ -18,63 +18,63 @@ namespace form
 		{
 			if (type_ == TYPE_POWERUP_CHARA_PLAN)
 			{
-				int[] array = DrawWindow(g, 218, 189 + data.Character.MAIN_STATUS.Length * 2, LT("特別指導"), 8, 24, 21, 4);
-				int num = array[9] + 10;
-				int num2 = GetBoxHeaderY(array[6]);
-				num2 = GetBoxHeaderY(array[6]);
-				num = array[9] + 8;
+				int[] rect = DrawWindow(g, 218, 189 + data.Character.MAIN_STATUS.Length * 2, LT("特別指導"), 8, 24, 21, 4);
+				int left = rect[9] + 10;
+				int y = GetBoxHeaderY(rect[6]);
+				y = GetBoxHeaderY(rect[6]);
+				left = rect[9] + 8;
 				g.SetColor(60, 100, 200);
-				g.DrawString(LT("鍛えたい能力へ割り振りましょう"), 120f, (float)num2, 2);
-				num2 = array[6] + 8;
-				int num3 = array[9] + 10;
-				int num4 = num2;
-				int num5 = 21;
-				int num6 = 140;
+				g.DrawString(LT("鍛えたい能力へ割り振りましょう"), 120f, (float)y, 2);
+				y = rect[6] + 8;
+				int statX = rect[9] + 10;
+				int rowY = y;
+				int rowH = 21;
+				int dividerX = 140;
 				g.SetColor(AppData.COLOR_LINE);
-				g.DrawLine((float)num6, (float)(array[6] + 4), (float)num6, (float)(array[8] - 5), 1f);
+				g.DrawLine((float)dividerX, (float)(rect[6] + 4), (float)dividerX, (float)(rect[8] - 5), 1f);
 				for (int i = 0; i < data.Character.MAIN_STATUS.Length; i++)
 				{
-					int num7 = data.Character.MAIN_STATUS[i];
-					apdat_.DrawPowerupGauge(g, num3, num4 + 12 + 1, num6 - 8 - num3, chara_, num7);
-					apdat_.resCom_.DrawSeb(g, (float)num3, (float)(num4 - 1), 86, data.Character.STATUSICONS[num7]);
+					int statId = data.Character.MAIN_STATUS[i];
+					apdat_.DrawPowerupGauge(g, statX, rowY + 12 + 1, dividerX - 8 - statX, chara_, statId);
+					apdat_.resCom_.DrawSeb(g, (float)statX, (float)(rowY - 1), 86, data.Character.STATUSICONS[statId]);
 					g.SetColor(60, 100, 200);
-					g.DrawString(data.Character.STATUSNAME[num7], (float)(num3 + 18), (float)num4);
-					apdat_.DrawNumImage(g, 35, (long)chara_.GetStatus(num7), (float)(num3 + 74), (float)(num4 + 1), 0, 4);
-					apdat_.DrawNumImage(g, 167, (long)chara_.powerupStatus_[num7], (float)(num6 - 8), (float)(num4 + 4), 0, 4);
-					int num8 = 28;
-					int num9 = array[7] - 18 - num8;
-					int num10 = num4 + 3;
+					g.DrawString(data.Character.STATUSNAME[statId], (float)(statX + 18), (float)rowY);
+					apdat_.DrawNumImage(g, 35, (long)chara_.GetStatus(statId), (float)(statX + 74), (float)(rowY + 1), 0, 4);
+					apdat_.DrawNumImage(g, 167, (long)chara_.powerupStatus_[statId], (float)(dividerX - 8), (float)(rowY + 4), 0, 4);
+					int boxW = 28;
+					int boxX = rect[7] - 18 - boxW;
+					int boxY = rowY + 3;
 					if (select_ == i)
 					{
 						g.SetColor(AppData.COLOR_SELECT_BG);
-						g.FillRect((float)num9, (float)(num10 - 1), (float)num8, 14f);
+						g.FillRect((float)boxX, (float)(boxY - 1), (float)boxW, 14f);
 					}
-					apdat_.resCom_.DrawSebAnchor(g, (float)(num6 + 8), (float)num10, 106, 0);
+					apdat_.resCom_.DrawSebAnchor(g, (float)(dividerX + 8), (float)boxY, 106, 0);
 					// The "less" arrow appears only when this stat has points assigned. The "more"
 					// arrow appears only while save_.ints[15] still has points left to assign.
-					if (0 < list1_[num7])
+					if (0 < list1_[statId])
 					{
 						// The arrows bob by one pixel, switching every 5 frames.
-						GameView.AddTouch(g, 27, num9 - 2 - loopCounter_ / 5 % 2, num10 + 5, apdat_.resCom_.seb[44], 0, 131072 | i);
+						GameView.AddTouch(g, 27, boxX - 2 - loopCounter_ / 5 % 2, boxY + 5, apdat_.resCom_.seb[44], 0, 131072 | i);
 					}
 					if (0 < (int)apdat_.save_.ints[15])
 					{
-						GameView.AddTouch(g, 28, num9 + num8 + 2 + loopCounter_ / 5 % 2, num10 + 5, apdat_.resCom_.seb[44], 1, 131072 | i);
+						GameView.AddTouch(g, 28, boxX + boxW + 2 + loopCounter_ / 5 % 2, boxY + 5, apdat_.resCom_.seb[44], 1, 131072 | i);
 					}
-					apdat_.DrawNumImage(g, 38, (long)list1_[num7], (float)(num9 + num8 / 2), (float)num10, 0, 2);
-					num4 += num5;
+					apdat_.DrawNumImage(g, 38, (long)list1_[statId], (float)(boxX + boxW / 2), (float)boxY, 0, 2);
+					rowY += rowH;
 				}
-				num2 = GetBoxFooterY(array[8]);
-				apdat_.DrawResident(g, array[9] + 1, num2 + 14, 2, loopCounter_ / 11 % 2, apdat_.characters_[11]);
-				apdat_.DrawHuman(g, array[7] - 1, num2 + 14, 3, apdat_.GetBodyFrame(3, loopCounter_), chara_, 0, 0, -1);
-				int num11 = 0;
+				y = GetBoxFooterY(rect[8]);
+				apdat_.DrawResident(g, rect[9] + 1, y + 14, 2, loopCounter_ / 11 % 2, apdat_.characters_[11]);
+				apdat_.DrawHuman(g, rect[7] - 1, y + 14, 3, apdat_.GetBodyFrame(3, loopCounter_), chara_, 0, 0, -1);
+				int assigned = 0;
 				for (int j = 0; j < list1_.Length; j++)
 				{
-					num11 += list1_[j];
+					assigned += list1_[j];
 				}
 				// The start button is drawn greyed out and gets no touch area until at least one
 				// point has been assigned.
-				if (num11 == 0)
+				if (assigned == 0)
 				{
 					g.SetColor(128, 128, 128);
 				}
@@ -82,12 +82,12 @@ namespace form
 				{
 					g.SetColor(30, 30, 30);
 				}
-				int[] array2 = DrawCommand(g, LT("スタート"), 120, num2, 2, select_ == 8, 5, select_ == 8);
-				if (num11 > 0)
+				int[] button = DrawCommand(g, LT("スタート"), 120, y, 2, select_ == 8, 5, select_ == 8);
+				if (assigned > 0)
 				{
 					// 131080 is the 131072 tag ORed with 8, the same index that select_ uses for
 					// the start button.
-					GameView.AddTouch(g, 2, array2[0], array2[1], array2[2], array2[3], 131080, bririlin.unity.surface.TouchOption.Create(2));
+					GameView.AddTouch(g, 2, button[0], button[1], button[2], button[3], 131080, bririlin.unity.surface.TouchOption.Create(2));
 				}
 			}
 			else if (type_ == TYPE_POWERUP_CHARA_EXEC)
@@ -98,286 +98,286 @@ namespace form
 				{
 					return;
 				}
-				int[] array3 = DrawWindow(g, 218, 186, LT("特別指導"), 8, 8, 8, 0);
-				int num12 = array3[9] + 10;
-				int num13 = GetBoxHeaderY(array3[6]);
-				num13 = GetBoxHeaderY(array3[6]);
-				num12 = array3[9] + 10;
-				int num14 = array3[9];
-				int num15 = array3[6];
-				int num16 = array3[10];
-				int num17 = 80;
-				g.SetClip((float)num14, (float)num15, (float)num16, (float)num17);
-				int num18 = num15 + num17 + 170;
-				int num19 = list1_[0];
-				int num20 = apdat_.resRunway_.seb[0].GetBoundingRect(0)[2];
-				for (int k = num14; k < num14 + num16; k += num20)
+				int[] rect = DrawWindow(g, 218, 186, LT("特別指導"), 8, 8, 8, 0);
+				int left = rect[9] + 10;
+				int y = GetBoxHeaderY(rect[6]);
+				y = GetBoxHeaderY(rect[6]);
+				left = rect[9] + 10;
+				int viewX = rect[9];
+				int viewY = rect[6];
+				int viewW = rect[10];
+				int viewH = 80;
+				g.SetClip((float)viewX, (float)viewY, (float)viewW, (float)viewH);
+				int baseY = viewY + viewH + 170;
+				int scroll = list1_[0];
+				int tileW = apdat_.resRunway_.seb[0].GetBoundingRect(0)[2];
+				for (int k = viewX; k < viewX + viewW; k += tileW)
 				{
-					apdat_.resRunway_.DrawSeb(g, (float)k, (float)(num15 + num17), 0, 0);
+					apdat_.resRunway_.DrawSeb(g, (float)k, (float)(viewY + viewH), 0, 0);
 				}
-				num20 = apdat_.resRunway_.seb[3].GetBoundingRect(0)[2];
-				int num21 = 180;
+				tileW = apdat_.resRunway_.seb[3].GetBoundingRect(0)[2];
+				int layerRise = 180;
 				// The lane start is shifted left by list1_[0] modulo the tile width, and one extra
 				// tile is added. This scrolls the tiles smoothly while still covering the left
 				// edge of the clip.
-				for (int l = num14 - num19 % num20 - num20; l < num14 + num16; l += num20)
+				for (int l = viewX - scroll % tileW - tileW; l < viewX + viewW; l += tileW)
 				{
-					apdat_.resRunway_.DrawSeb(g, (float)l, (float)num18, 3, 0);
+					apdat_.resRunway_.DrawSeb(g, (float)l, (float)baseY, 3, 0);
 				}
 				for (int m = 0; m < 5; m++)
 				{
-					int num22 = 100;
-					int num23 = num18 - num21;
+					int speed = 100;
+					int layerY = baseY - layerRise;
 					if (m == 0)
 					{
-						num22 = 20;
-						num23 -= 52;
+						speed = 20;
+						layerY -= 52;
 					}
 					else if (m == 1)
 					{
-						num22 = 25;
-						num23 -= 40;
+						speed = 25;
+						layerY -= 40;
 					}
 					else if (m == 2)
 					{
-						num22 = 50;
-						num23 -= 20;
+						speed = 50;
+						layerY -= 20;
 					}
 					else if (m == 3)
 					{
-						num22 = 50;
-						num23 -= 20;
+						speed = 50;
+						layerY -= 20;
 					}
 					else if (m == 4)
 					{
-						num22 = 100;
+						speed = 100;
 					}
-					num20 = apdat_.resRunway_.seb[4].GetBoundingRect(m)[2];
+					tileW = apdat_.resRunway_.seb[4].GetBoundingRect(m)[2];
 					if (m == 3)
 					{
-						num20 += 40;
+						tileW += 40;
 					}
-					// Each layer scrolls at num22/100 of the ground speed, which gives
+					// Each layer scrolls at speed/100 of the ground speed, which gives
 					// a parallax effect. Layer 3 gets 40 extra pixels of spacing between its
 					// tiles.
-					for (int n = num14 - num19 * num22 / 100 % num20 - num20; n < num14 + num16; n += num20)
+					for (int n = viewX - scroll * speed / 100 % tileW - tileW; n < viewX + viewW; n += tileW)
 					{
-						apdat_.resRunway_.DrawSeb(g, (float)n, (float)num23, 4, m);
+						apdat_.resRunway_.DrawSeb(g, (float)n, (float)layerY, 4, m);
 					}
 				}
-				int num24 = 120 + list1_[1];
-				int num25 = 120 + list1_[2];
-				int num26 = list1_[3];
-				int num27 = num15 + num17 - 5;
-				apdat_.resGame_.DrawSeb(g, (float)num25, (float)num27, list2_[3], list2_[4]);
-				int num28 = num15 + num17 - 5;
-				apdat_.DrawHuman(g, num24, num28, list2_[0], list2_[1], chara_, 0, 0, -1);
+				int charaX = 120 + list1_[1];
+				int trainerX = 120 + list1_[2];
+				int points = list1_[3];
+				int trainerY = viewY + viewH - 5;
+				apdat_.resGame_.DrawSeb(g, (float)trainerX, (float)trainerY, list2_[3], list2_[4]);
+				int charaY = viewY + viewH - 5;
+				apdat_.DrawHuman(g, charaX, charaY, list2_[0], list2_[1], chara_, 0, 0, -1);
 				if (mode_ == 2 && chara_.useAuraType_ == 1 && frame_ < 30)
 				{
-					apdat_.DrawFukidashi(g, (float)num24, (float)(num28 - 35), AppData.FUKIDASHI_AURA, frame_);
+					apdat_.DrawFukidashi(g, (float)charaX, (float)(charaY - 35), AppData.FUKIDASHI_AURA, frame_);
 				}
 				if (list1_[5] != -1)
 				{
-					apdat_.DrawFukidashi(g, (float)num25, (float)(num27 - 40), list1_[5], list1_[6]);
+					apdat_.DrawFukidashi(g, (float)trainerX, (float)(trainerY - 40), list1_[5], list1_[6]);
 				}
 				if (mode_ == 5)
 				{
 					if (list1_[7] == 0)
 					{
-						apdat_.DrawFukidashi(g, (float)num24, (float)(num28 - 35), AppData.FUKIDASHI_TSUKARETA, frame_);
+						apdat_.DrawFukidashi(g, (float)charaX, (float)(charaY - 35), AppData.FUKIDASHI_TSUKARETA, frame_);
 					}
 					else if (list1_[7] == 1)
 					{
-						apdat_.DrawFukidashi(g, (float)num24, (float)(num28 - 35), AppData.FUKIDASHI_YATTA, frame_);
+						apdat_.DrawFukidashi(g, (float)charaX, (float)(charaY - 35), AppData.FUKIDASHI_YATTA, frame_);
 					}
 					else if (list1_[7] == 2)
 					{
-						apdat_.DrawFukidashi(g, (float)num24, (float)(num28 - 35), AppData.FUKIDASHI_YOKUDEKITA, frame_);
+						apdat_.DrawFukidashi(g, (float)charaX, (float)(charaY - 35), AppData.FUKIDASHI_YOKUDEKITA, frame_);
 					}
 				}
 				g.ClearClip();
 				g.SetColor(68, 19, 21);
-				g.DrawRect2((float)(num14 - 1), (float)(num15 - 1), (float)(num16 + 2), (float)(num17 + 2));
+				g.DrawRect2((float)(viewX - 1), (float)(viewY - 1), (float)(viewW + 2), (float)(viewH + 2));
 				if (mode_ >= 1)
 				{
-					int num29 = num15 + 7;
+					int counterY = viewY + 7;
 					if (mode_ == 1)
 					{
 						if (frame_ < 10)
 						{
-							num29 = Graph.Easing(num29 + 40, num29 - 10, 10, frame_, 80);
+							counterY = Graph.Easing(counterY + 40, counterY - 10, 10, frame_, 80);
 						}
 						else
 						{
-							num29 = Graph.Easing(num29 - 10, num29, 5, frame_ - 10, -80);
+							counterY = Graph.Easing(counterY - 10, counterY, 5, frame_ - 10, -80);
 						}
 					}
-					if (num26 > 0)
+					if (points > 0)
 					{
-						int num30 = num29;
+						int pointsY = counterY;
 						// While the points are being spent in mode 2, the counter jitters up and
 						// down every other frame, until list1_[4] catches up with list1_[3].
 						if (mode_ == 2 && frame_ >= 5 && list1_[4] != list1_[3])
 						{
-							num30 -= frame_ % 2 * 2;
+							pointsY -= frame_ % 2 * 2;
 						}
-						apdat_.resCom_.DrawSebAnchor(g, (float)(num24 - 2), (float)num30, 106, 0, 4);
-						apdat_.DrawNumImage(g, 38, (long)num26, (float)num24, (float)num30, 0, 0);
+						apdat_.resCom_.DrawSebAnchor(g, (float)(charaX - 2), (float)pointsY, 106, 0, 4);
+						apdat_.DrawNumImage(g, 38, (long)points, (float)charaX, (float)pointsY, 0, 0);
 					}
 					if (mode_ == 3)
 					{
-						int num31 = frame_ / 2;
+						int effectFrame = frame_ / 2;
 						// The effect plays at half speed and stops drawing after its last frame.
-						if (num31 < apdat_.resEffect_.seb[131].GetMaxFrame())
+						if (effectFrame < apdat_.resEffect_.seb[131].GetMaxFrame())
 						{
-							apdat_.resEffect_.DrawSeb(g, (float)num24, (float)(num29 + 5), 131, num31);
+							apdat_.resEffect_.DrawSeb(g, (float)charaX, (float)(counterY + 5), 131, effectFrame);
 						}
 					}
 					// Slot 8 holds the anchor of the point counter, the same way slots 0..n hold
 					// the anchor of each stat icon. Other code reads these as effect positions.
-					qlist2_[8][0] = num24;
-					qlist2_[8][1] = num29 + 5;
+					qlist2_[8][0] = charaX;
+					qlist2_[8][1] = counterY + 5;
 				}
-				array3[6] = num15 + num17 + 5;
-				apdat_.DrawBox(g, array3[9], array3[6], array3[7], array3[8]);
-				num18 = array3[6] + 10;
-				num21 = array3[9] + 10;
-				for (int num32 = 0; num32 < data.Character.MAIN_STATUS.Length; num32++)
+				rect[6] = viewY + viewH + 5;
+				apdat_.DrawBox(g, rect[9], rect[6], rect[7], rect[8]);
+				baseY = rect[6] + 10;
+				layerRise = rect[9] + 10;
+				for (int statIndex = 0; statIndex < data.Character.MAIN_STATUS.Length; statIndex++)
 				{
-					int num33 = data.Character.MAIN_STATUS[num32];
-					int[] evenlyDivisionArea = apdat_.GetEvenlyDivisionArea(array3[9] + 5, array3[7] - 5, 0, num32, data.Character.MAIN_STATUS.Length);
-					int num34 = num18;
-					apdat_.resCom_.DrawSebAnchor(g, (float)evenlyDivisionArea[2], (float)(num34 - 1), 86, data.Character.STATUSICONS[num33], 2);
-					qlist2_[num33][0] = evenlyDivisionArea[2];
-					qlist2_[num33][1] = num34 + 5;
-					num34 += 16;
-					int num35 = num34 + 1;
+					int statId = data.Character.MAIN_STATUS[statIndex];
+					int[] evenlyDivisionArea = apdat_.GetEvenlyDivisionArea(rect[9] + 5, rect[7] - 5, 0, statIndex, data.Character.MAIN_STATUS.Length);
+					int statY = baseY;
+					apdat_.resCom_.DrawSebAnchor(g, (float)evenlyDivisionArea[2], (float)(statY - 1), 86, data.Character.STATUSICONS[statId], 2);
+					qlist2_[statId][0] = evenlyDivisionArea[2];
+					qlist2_[statId][1] = statY + 5;
+					statY += 16;
+					int valueY = statY + 1;
 					// qlist1_[stat][3] is a per-stat highlight phase. Phases 1 and 2 lift the
 					// number and redraw it in the added render mode, and phases 1 to 4 show the
 					// marker below it.
-					if (qlist1_[num33][3] != 0)
+					if (qlist1_[statId][3] != 0)
 					{
-						if (qlist1_[num33][3] == 1)
+						if (qlist1_[statId][3] == 1)
 						{
-							num35 -= 2;
+							valueY -= 2;
 						}
-						if (qlist1_[num33][3] == 2)
+						if (qlist1_[statId][3] == 2)
 						{
-							num35--;
+							valueY--;
 						}
 					}
-					apdat_.DrawNumImage(g, 35, (long)chara_.GetStatus(num33), (float)evenlyDivisionArea[2], (float)num35, 0, 2);
-					if (qlist1_[num33][3] != 0 && qlist1_[num33][3] < 3)
+					apdat_.DrawNumImage(g, 35, (long)chara_.GetStatus(statId), (float)evenlyDivisionArea[2], (float)valueY, 0, 2);
+					if (qlist1_[statId][3] != 0 && qlist1_[statId][3] < 3)
 					{
 						g.SetRenderMode(1, 255, 255);
-						apdat_.DrawNumImage(g, 35, (long)chara_.GetStatus(num33), (float)evenlyDivisionArea[2], (float)num35, 0, 2);
+						apdat_.DrawNumImage(g, 35, (long)chara_.GetStatus(statId), (float)evenlyDivisionArea[2], (float)valueY, 0, 2);
 						g.SetRenderMode();
 					}
-					num34 += 12;
-					int num36 = 20;
-					apdat_.DrawPowerupGauge(g, evenlyDivisionArea[2] - num36 / 2, num34, num36, chara_, num33);
-					if (qlist1_[num33][1] != 0)
+					statY += 12;
+					int gaugeW = 20;
+					apdat_.DrawPowerupGauge(g, evenlyDivisionArea[2] - gaugeW / 2, statY, gaugeW, chara_, statId);
+					if (qlist1_[statId][1] != 0)
 					{
-						int num37 = qlist1_[num33][1] - 1;
+						int sparkFrame = qlist1_[statId][1] - 1;
 						// qlist1_[stat][1] is a 1-based frame counter for the sparkle, where 0
 						// means none. It is drawn only until the animation runs out.
-						if (num37 < apdat_.resCom_.seb[154].GetMaxFrame())
+						if (sparkFrame < apdat_.resCom_.seb[154].GetMaxFrame())
 						{
-							apdat_.resCom_.DrawSeb(g, (float)qlist2_[num33][0], (float)qlist2_[num33][1], 154, num37);
+							apdat_.resCom_.DrawSeb(g, (float)qlist2_[statId][0], (float)qlist2_[statId][1], 154, sparkFrame);
 						}
 					}
-					if (qlist1_[num33][3] != 0 && qlist1_[num33][3] < 5)
+					if (qlist1_[statId][3] != 0 && qlist1_[statId][3] < 5)
 					{
-						apdat_.resCom_.DrawSebAnchor(g, (float)evenlyDivisionArea[2], (float)(array3[8] - 20 - AppData.ClampMax(qlist1_[num33][3] - 1, 2)), 54, 0, 2);
+						apdat_.resCom_.DrawSebAnchor(g, (float)evenlyDivisionArea[2], (float)(rect[8] - 20 - AppData.ClampMax(qlist1_[statId][3] - 1, 2)), 54, 0, 2);
 					}
 				}
-				int num38 = num15 + 5;
-				num38 += 14;
-				for (int num39 = 0; num39 < ary1_.Size(); num39++)
+				int topY = viewY + 5;
+				topY += 14;
+				for (int bulletIndex = 0; bulletIndex < ary1_.Size(); bulletIndex++)
 				{
-					int[] array4 = (int[])ary1_.ElementAt(num39);
-					apdat_.resBullet_.DrawSebAnchor(g, (float)array4[1], (float)array4[2], 48, loopCounter_ % apdat_.resBullet_.seb[48].GetMaxFrame(), 34);
+					int[] bullet = (int[])ary1_.ElementAt(bulletIndex);
+					apdat_.resBullet_.DrawSebAnchor(g, (float)bullet[1], (float)bullet[2], 48, loopCounter_ % apdat_.resBullet_.seb[48].GetMaxFrame(), 34);
 				}
-				num13 = GetBoxFooterY(array3[8]);
-				num13 = array3[8] - 20;
+				y = GetBoxFooterY(rect[8]);
+				y = rect[8] - 20;
 				if (mode_ == 5)
 				{
-					string text = string.Empty;
+					string message = string.Empty;
 					if (list1_[7] == 0)
 					{
-						text = LT("経験を積みました");
+						message = LT("経験を積みました");
 					}
 					else if (list1_[7] == 1)
 					{
-						text = LT("能力がアップしました!!");
+						message = LT("能力がアップしました!!");
 					}
 					else
 					{
-						text = LT("能力が大幅にアップしました!!");
+						message = LT("能力が大幅にアップしました!!");
 					}
 					g.SetColor(60, 100, 200);
-					g.DrawString(text, 120f, (float)num13, 2);
+					g.DrawString(message, 120f, (float)y, 2);
 					apdat_.resCom_.seb[42].Frame();
-					apdat_.resCom_.seb[42].Draw(g, (float)(array3[7] - 5), (float)(array3[8] + 5), apdat_.resCom_.img, -1);
+					apdat_.resCom_.seb[42].Draw(g, (float)(rect[7] - 5), (float)(rect[8] + 5), apdat_.resCom_.img, -1);
 				}
 				GameView.AddTouch(2);
 			}
 			else if (type_ == TYPE_LUNCH_SELECT)
 			{
-				int[] array5 = DrawWindow(g, 218, 192, LT("お弁当の選択"), 8, 24, 21, 4);
-				int num40 = array5[9] + 10;
-				int num41 = GetBoxHeaderY(array5[6]);
-				DrawScroll(g, array5, list1_.Length, 5, 0, 131072);
-				int num42 = 17;
-				apdat_.DrawResident(g, array5[9] + 8, num41 + 14, 1, 1, apdat_.characters_[5]);
+				int[] rect = DrawWindow(g, 218, 192, LT("お弁当の選択"), 8, 24, 21, 4);
+				int left = rect[9] + 10;
+				int y = GetBoxHeaderY(rect[6]);
+				DrawScroll(g, rect, list1_.Length, 5, 0, 131072);
+				int rowH = 17;
+				apdat_.DrawResident(g, rect[9] + 8, y + 14, 1, 1, apdat_.characters_[5]);
 				g.SetColor(60, 100, 200);
-				g.DrawString(LT("どれを持っていきますか？"), 120f, (float)num41, 2);
-				num41 = array5[6] + 8;
-				for (int num43 = scrollValue_; num43 < scrollValue_ + 5; num43++)
+				g.DrawString(LT("どれを持っていきますか？"), 120f, (float)y, 2);
+				y = rect[6] + 8;
+				for (int row = scrollValue_; row < scrollValue_ + 5; row++)
 				{
 					// The last page of the list can hold fewer than 5 rows.
-					if (num43 >= list1_.Length)
+					if (row >= list1_.Length)
 					{
 						break;
 					}
 					data.ItemData itemData = null;
 					// An entry of -1 is the cancel row. It has no item, so no icon or price is
 					// drawn for it.
-					if (list1_[num43] != -1)
+					if (list1_[row] != -1)
 					{
-						itemData = apdat_.itemData_[list1_[num43]];
+						itemData = apdat_.itemData_[list1_[row]];
 					}
-					bool flag = select_ == num43;
-					int num44 = flag ? AppData.COLOR_SELECT_TEXT : Graphics.GetColorOfRGB(30, 30, 30);
-					if (flag)
+					bool selected = select_ == row;
+					int textColor = selected ? AppData.COLOR_SELECT_TEXT : Graphics.GetColorOfRGB(30, 30, 30);
+					if (selected)
 					{
-						int num45 = num40 + 20;
+						int fromX = left + 20;
 						g.SetColor(AppData.COLOR_SELECT_BG);
-						g.FillRect((float)(num45 - 1), (float)(num41 - 1), (float)(array5[7] - 10 - num45 + 2), 14f);
+						g.FillRect((float)(fromX - 1), (float)(y - 1), (float)(rect[7] - 10 - fromX + 2), 14f);
 					}
-					GameView.AddTouch(g, 13, num40 + 20 - 1, num41 - 1, array5[7] - 10 - (num40 + 20) + 2, 14, 131072 | num43);
+					GameView.AddTouch(g, 13, left + 20 - 1, y - 1, rect[7] - 10 - (left + 20) + 2, 14, 131072 | row);
 					if (itemData == null)
 					{
-						g.SetColor(num44);
-						g.DrawString(LT("キャンセルする"), (float)(num40 + 20), (float)num41, 17);
+						g.SetColor(textColor);
+						g.DrawString(LT("キャンセルする"), (float)(left + 20), (float)y, 17);
 					}
 					else
 					{
-						apdat_.DrawIcon(g, num40, num41 - 3, itemData, false);
-						g.SetColor(num44);
-						g.DrawString(itemData.name_, (float)(num40 + 20), (float)num41, 17);
+						apdat_.DrawIcon(g, left, y - 3, itemData, false);
+						g.SetColor(textColor);
+						g.DrawString(itemData.name_, (float)(left + 20), (float)y, 17);
 						if (itemData == itemData_)
 						{
-							if (flag == false)
+							if (selected == false)
 							{
 								g.SetColor(0, 0, 255);
 							}
-							g.DrawString(LT("選択中"), (float)(array5[7] - 10), (float)num41, 4);
+							g.DrawString(LT("選択中"), (float)(rect[7] - 10), (float)y, 4);
 						}
 						else if (itemData.state_ == 4)
 						{
 							g.SetColor(128, 128, 128);
-							g.DrawString(LT("準備中"), (float)(array5[7] - 10), (float)num41, 4);
+							g.DrawString(LT("準備中"), (float)(rect[7] - 10), (float)y, 4);
 						}
 						else if (value3_ == 0)
 						{
@@ -388,154 +388,154 @@ namespace form
 							{
 								g.SetColor(255, 0, 0);
 							}
-							g.DrawString(YEN(price), (float)(array5[7] - 10), (float)num41, 4);
+							g.DrawString(YEN(price), (float)(rect[7] - 10), (float)y, 4);
 						}
 						else
 						{
-							data.ItemData itemData2 = apdat_.itemData_[5];
-							apdat_.DrawIcon(g, array5[7] - 10 - 14, num41 - 1, itemData2, false);
+							data.ItemData payItem = apdat_.itemData_[5];
+							apdat_.DrawIcon(g, rect[7] - 10 - 14, y - 1, payItem, false);
 						}
 						if (itemData.new_)
 						{
-							apdat_.DrawNew(g, num40 - 6, num41 - 2, 0, 0.67f);
+							apdat_.DrawNew(g, left - 6, y - 2, 0, 0.67f);
 						}
 						// Drawing a row marks its item as seen, so the "new" badge clears once the
 						// item has been shown.
 						itemData.read_ = true;
 					}
-					if (flag)
+					if (selected)
 					{
-						apdat_.resCom_.seb[2].Draw(g, (float)(num40 - 10), (float)(num41 + 6), apdat_.resCom_.img, -1);
+						apdat_.resCom_.seb[2].Draw(g, (float)(left - 10), (float)(y + 6), apdat_.resCom_.img, -1);
 					}
-					num41 += num42;
+					y += rowH;
 				}
-				num41 = array5[8] - 21 - 18;
+				y = rect[8] - 21 - 18;
 				g.SetColor(AppData.COLOR_RULED_LINE);
-				g.DrawLine((float)(array5[9] + 2), (float)num41, (float)(array5[7] - 3), (float)num41, 1f);
-				num41 += 4;
+				g.DrawLine((float)(rect[9] + 2), (float)y, (float)(rect[7] - 3), (float)y, 1f);
+				y += 4;
 				// The explanation box stays empty when select_ points at the cancel row or past
 				// the end of the list.
 				if (select_ < list1_.Length && list1_[select_] != -1)
 				{
-					data.ItemData itemData3 = apdat_.itemData_[list1_[select_]];
-					int num46 = 28;
-					TextLayout.Draw(g, itemData3.explain_, (float)(array5[9] + 5), (float)num41, (float)(array5[7] - array5[9] - 10), (float)num46, Graphics.GetColorOfRGB(30, 30, 30), 4, 34);
+					data.ItemData current = apdat_.itemData_[list1_[select_]];
+					int explainH = 28;
+					TextLayout.Draw(g, current.explain_, (float)(rect[9] + 5), (float)y, (float)(rect[7] - rect[9] - 10), (float)explainH, Graphics.GetColorOfRGB(30, 30, 30), 4, 34);
 				}
-				num41 = GetBoxFooterY(array5[8]);
+				y = GetBoxFooterY(rect[8]);
 				g.SetColor(60, 100, 200);
-				g.DrawString(LT("タッチで設定します"), 120f, (float)num41, 2);
+				g.DrawString(LT("タッチで設定します"), 120f, (float)y, 2);
 			}
 			else if (type_ == TYPE_FIGHTER_STATUS)
 			{
-				int[] array6 = DrawWindow(g, 218, 186, LT("機体の状態"), 8, 24, 21, 4, page_, fighters_.Length);
-				int num47 = array6[9] + 10;
-				int num48 = GetBoxHeaderY(array6[6]);
+				int[] rect = DrawWindow(g, 218, 186, LT("機体の状態"), 8, 24, 21, 4, page_, fighters_.Length);
+				int left = rect[9] + 10;
+				int y = GetBoxHeaderY(rect[6]);
 				// The name and icon are drawn from fighter_, not from fighters_[page_]. The slot
 				// list, enchants and status use fighter, the paged entry.
 				game.Fighter fighter = fighters_[page_];
-				game.Airplane airplane_ = fighter_.airplane_;
-				data.Character pilot_ = fighter_.pilot_;
-				apdat_.resCom_.DrawSeb(g, (float)array6[9], (float)(num48 - 1), 117, airplane_.GetPlaneType());
+				game.Airplane airplane = fighter_.airplane_;
+				data.Character pilot = fighter_.pilot_;
+				apdat_.resCom_.DrawSeb(g, (float)rect[9], (float)(y - 1), 117, airplane.GetPlaneType());
 				g.SetColor(60, 100, 200);
-				g.DrawText(airplane_.GetName(), (float)(array6[9] + 20), (float)num48, 95f, 0);
+				g.DrawText(airplane.GetName(), (float)(rect[9] + 20), (float)y, 95f, 0);
 				if (fighter != null)
 				{
-					for (int num49 = 0; num49 < fighter.airplane_.parts_[1].Length; num49++)
+					for (int slot = 0; slot < fighter.airplane_.parts_[1].Length; slot++)
 					{
-						game.Parts parts = fighter.airplane_.parts_[1][num49];
-						int num50 = 151 + num49 * 23;
-						apdat_.DrawIconMagazine(g, num50, num48 - 2, parts, true, true, true, null);
+						game.Parts parts = fighter.airplane_.parts_[1][slot];
+						int slotX = 151 + slot * 23;
+						apdat_.DrawIconMagazine(g, slotX, y - 2, parts, true, true, true, null);
 					}
 				}
-				DrawScroll(g, array6, fighter.enchants_.Size(), 4, 0, 131072);
-				int num51 = array6[9] + 3;
-				int num52 = array6[6] + 3;
-				int num53 = 100;
-				int num54 = 46;
-				viewport_.SetViewportRect(num51, num52, num53, num54);
+				DrawScroll(g, rect, fighter.enchants_.Size(), 4, 0, 131072);
+				int viewX = rect[9] + 3;
+				int viewY = rect[6] + 3;
+				int viewW = 100;
+				int viewH = 46;
+				viewport_.SetViewportRect(viewX, viewY, viewW, viewH);
 				int[] viewRect = viewport_.GetViewRect();
 				float[] camera = viewport_.GetCamera();
 				// These project the camera centre into the screen point where the fighter model is
 				// rendered.
-				int arg = (int)(viewRect[0] + viewRect[2] / 2 - (double)camera[0]);
-				int num55 = (int)(viewRect[1] + viewRect[3] / 2 + (double)camera[2] - (double)camera[1]);
-				g.SetClip((float)num51, (float)num52, (float)num53, (float)num54);
+				int screenX = (int)(viewRect[0] + viewRect[2] / 2 - (double)camera[0]);
+				int screenY = (int)(viewRect[1] + viewRect[3] / 2 + (double)camera[2] - (double)camera[1]);
+				g.SetClip((float)viewX, (float)viewY, (float)viewW, (float)viewH);
 				apdat_.ClearZSortObjects();
 				apdat_.RenderZBackGround(viewport_, apdat_.field_, loopCounter_);
 				if (fighter_ != null)
 				{
-					unit_.fighter_.Render(arg, num55);
+					unit_.fighter_.Render(screenX, screenY);
 				}
-				apdat_.RenderVapour(viewport_, arg, num55);
+				apdat_.RenderVapour(viewport_, screenX, screenY);
 				apdat_.Zsort(0);
 				apdat_.DrawZSortObjects(g, 0, false);
 				g.ClearClip();
 				g.SetColor(AppData.COLOR_LINE);
-				g.DrawLine((float)(num51 + num53), (float)num52, (float)(num51 + num53), (float)(num52 + num54), 1f);
-				g.DrawLine((float)(array6[9] + 2), (float)(num52 + num54), (float)(array6[7] - 3), (float)(num52 + num54), 1f);
-				int num56 = num51 + num53 + 8;
-				int num57 = num52 + 8;
-				apdat_.DrawHuman(g, num56 + 8, num57 + 12, 1, 2, pilot_, 0, 0, -1);
+				g.DrawLine((float)(viewX + viewW), (float)viewY, (float)(viewX + viewW), (float)(viewY + viewH), 1f);
+				g.DrawLine((float)(rect[9] + 2), (float)(viewY + viewH), (float)(rect[7] - 3), (float)(viewY + viewH), 1f);
+				int infoX = viewX + viewW + 8;
+				int infoY = viewY + 8;
+				apdat_.DrawHuman(g, infoX + 8, infoY + 12, 1, 2, pilot, 0, 0, -1);
 				g.SetColor(60, 100, 200);
-				g.DrawText(pilot_.name_, (float)(num56 + 20), (float)num57, 72f, 0);
-				num57 += 18;
-				for (int num58 = 0; num58 < 2; num58++)
+				g.DrawText(pilot.name_, (float)(infoX + 20), (float)infoY, 72f, 0);
+				infoY += 18;
+				for (int bar = 0; bar < 2; bar++)
 				{
-					int num59 = array6[7] - 70;
-					int num60 = game.StatusBox.STATUSTABLE[num58];
-					int status = fighter.GetStatus(num60);
-					int[] array7 = game.StatusBox.STATUSSEB[num58];
-					int num61 = fighter.GetStatusLimit(num60)[1];
-					int num62 = num61;
+					int barX = rect[7] - 70;
+					int statusId = game.StatusBox.STATUSTABLE[bar];
+					int status = fighter.GetStatus(statusId);
+					int[] icons = game.StatusBox.STATUSSEB[bar];
+					int max = fighter.GetStatusLimit(statusId)[1];
+					int limit = max;
 					// A fighter with stat 0 at or below zero shows the durability gauge in place
 					// of the bar.
-					if (num60 == 0 && status <= 0)
+					if (statusId == 0 && status <= 0)
 					{
-						apdat_.DrawDurabilityGauge(g, array6[7] - 24, num57 - 3, array6[7] - 24 - (num56 + 3), fighter.airplane_, true, 4);
+						apdat_.DrawDurabilityGauge(g, rect[7] - 24, infoY - 3, rect[7] - 24 - (infoX + 3), fighter.airplane_, true, 4);
 					}
 					else
 					{
-						apdat_.resField_.DrawSeb(g, (float)(num56 + 3), (float)num57, array7[0]);
-						game.StatusBox.DrawStatusBar(g, num56 + 20, num57 + 1, status, num61, num62, num60);
-						apdat_.DrawNumImage(g, array7[1], (long)status, (float)(array6[7] - 24), (float)num57, 0, 4);
+						apdat_.resField_.DrawSeb(g, (float)(infoX + 3), (float)infoY, icons[0]);
+						game.StatusBox.DrawStatusBar(g, infoX + 20, infoY + 1, status, max, limit, statusId);
+						apdat_.DrawNumImage(g, icons[1], (long)status, (float)(rect[7] - 24), (float)infoY, 0, 4);
 					}
-					num57 += 10;
+					infoY += 10;
 				}
-				num56 = array6[9] + 10;
-				num57 = num52 + num54 + 8;
+				infoX = rect[9] + 10;
+				infoY = viewY + viewH + 8;
 				if (fighter.enchants_.Size() == 0)
 				{
 					g.SetColor(60, 100, 200);
-					TextLayout.Draw(g, LT("強化・弱体化の情報が\nここには表示されます"), (float)array6[9], (float)num57, (float)array6[10], 28f, Graphics.GetColorOfRGB(60, 100, 200), 4, 2);
+					TextLayout.Draw(g, LT("強化・弱体化の情報が\nここには表示されます"), (float)rect[9], (float)infoY, (float)rect[10], 28f, Graphics.GetColorOfRGB(60, 100, 200), 4, 2);
 				}
-				for (int num63 = scrollValue_; num63 < scrollValue_ + 4; num63++)
+				for (int index = scrollValue_; index < scrollValue_ + 4; index++)
 				{
-					if (num63 >= fighter.enchants_.Size())
+					if (index >= fighter.enchants_.Size())
 					{
 						break;
 					}
-					game.Fighter.Enchant enchant = (game.Fighter.Enchant)fighter.enchants_.ElementAt(num63);
-					int num64 = (select_ == num63) ? AppData.COLOR_SELECT_TEXT : AppData.COLOR_FONT_BLACK;
-					int num65 = num56;
-					int num66 = num57 - 1;
-					apdat_.DrawEnchantIcon(g, num65, num66, enchant);
-					if (select_ == num63)
+					game.Fighter.Enchant enchant = (game.Fighter.Enchant)fighter.enchants_.ElementAt(index);
+					int textColor = (select_ == index) ? AppData.COLOR_SELECT_TEXT : AppData.COLOR_FONT_BLACK;
+					int iconX = infoX;
+					int iconY = infoY - 1;
+					apdat_.DrawEnchantIcon(g, iconX, iconY, enchant);
+					if (select_ == index)
 					{
-						int num67 = num56 + 20;
+						int fromX = infoX + 20;
 						g.SetColor(AppData.COLOR_SELECT_BG);
-						g.FillRect((float)(num67 - 1), (float)(num57 - 1), (float)(array6[7] - 10 - num67 + 2), 14f);
+						g.FillRect((float)(fromX - 1), (float)(infoY - 1), (float)(rect[7] - 10 - fromX + 2), 14f);
 					}
-					GameView.AddTouch(g, 13, num56 + 20 - 1, num57 - 1, array6[7] - 10 - (num56 + 20) + 2, 14, 131072 | num63);
-					string text2 = enchant.GetName();
+					GameView.AddTouch(g, 13, infoX + 20 - 1, infoY - 1, rect[7] - 10 - (infoX + 20) + 2, 14, 131072 | index);
+					string name = enchant.GetName();
 					if (enchant.skillId_ != -1)
 					{
 						data.SkillData skillData = apdat_.skillData_[enchant.skillId_];
 						if (skillData.Check(1024))
 						{
-							string text3 = text2;
-							text2 = string.Concat(new object[]
+							string baseName = name;
+							name = string.Concat(new object[]
 							{
-								text3,
+								baseName,
 								"(",
 								enchant.value_,
 								")"
@@ -544,24 +544,24 @@ namespace form
 					}
 					else
 					{
-						data.ItemData itemData4 = apdat_.itemData_[enchant.itemId_];
-						if (itemData4.lunchPotentValue_ > 0)
+						data.ItemData lunch = apdat_.itemData_[enchant.itemId_];
+						if (lunch.lunchPotentValue_ > 0)
 						{
-							string text3 = text2;
-							text2 = string.Concat(new object[]
+							string baseName = name;
+							name = string.Concat(new object[]
 							{
-								text3,
+								baseName,
 								"(",
 								enchant.value_,
 								")"
 							});
 						}
 					}
-					g.SetColor(num64);
-					g.DrawString(text2, (float)(num56 + 20), (float)num57);
+					g.SetColor(textColor);
+					g.DrawString(name, (float)(infoX + 20), (float)infoY);
 					if (enchant.turn_ != -1)
 					{
-						if (select_ != num63)
+						if (select_ != index)
 						{
 							g.SetColor(60, 100, 200);
 						}
@@ -571,24 +571,24 @@ namespace form
 						{
 							if (Jp())
 							{
-								g.DrawString(LT("残り"), (float)(array6[7] - 10 - 34), (float)num57, 4);
+								g.DrawString(LT("残り"), (float)(rect[7] - 10 - 34), (float)infoY, 4);
 							}
-							g.DrawString(LT("ﾀｰﾝ"), (float)(array6[7] - 10), (float)num57, 4);
-							g.SetColor(num64);
-							g.DrawString((long)enchant.turn_, (float)(array6[7] - 10 - g.StringWidth(LT("ﾀｰﾝ")) - 5), (float)num57, 4);
+							g.DrawString(LT("ﾀｰﾝ"), (float)(rect[7] - 10), (float)infoY, 4);
+							g.SetColor(textColor);
+							g.DrawString((long)enchant.turn_, (float)(rect[7] - 10 - g.StringWidth(LT("ﾀｰﾝ")) - 5), (float)infoY, 4);
 						}
 					}
-					if (select_ == num63)
+					if (select_ == index)
 					{
-						apdat_.resCom_.seb[2].Draw(g, (float)(num56 - 10), (float)(num57 + 6), apdat_.resCom_.img, -1);
+						apdat_.resCom_.seb[2].Draw(g, (float)(infoX - 10), (float)(infoY + 6), apdat_.resCom_.img, -1);
 					}
-					num57 += 16;
+					infoY += 16;
 				}
-				num48 = GetBoxFooterY(array6[8]);
+				y = GetBoxFooterY(rect[8]);
 				if (select_ < fighter.enchants_.Size())
 				{
 					g.SetColor(60, 100, 200);
-					game.Fighter.Enchant enchant2 = (game.Fighter.Enchant)fighter.enchants_.ElementAt(select_);
+					game.Fighter.Enchant selected = (game.Fighter.Enchant)fighter.enchants_.ElementAt(select_);
 					// The selected enchant is removed, the status is recomputed, and a snapshot is
 					// taken. The enchant is then put back at the same index and the status is
 					// recomputed again. Each stat that differs between the two passes is that
@@ -598,356 +598,356 @@ namespace form
 					fighter.UpdateStatus(true);
 					// Sized for 14 stats. The loop below writes fighter.status_.Length entries
 					// into it, so that length must not be more than 14.
-					int[] array8 = new int[14];
-					for (int num68 = 0; num68 < fighter.status_.Length; num68++)
+					int[] withoutStats = new int[14];
+					for (int s = 0; s < fighter.status_.Length; s++)
 					{
-						array8[num68] = fighter.GetStatus(num68);
+						withoutStats[s] = fighter.GetStatus(s);
 					}
-					fighter.enchants_.InsertElementAt(enchant2, select_);
+					fighter.enchants_.InsertElementAt(selected, select_);
 					fighter.UpdateStatus(true);
-					java.util.Vector vector = new java.util.Vector();
-					for (int num69 = 0; num69 < fighter.status_.Length; num69++)
+					java.util.Vector changes = new java.util.Vector();
+					for (int s = 0; s < fighter.status_.Length; s++)
 					{
-						int status2 = fighter.GetStatus(num69);
-						if (status2 != array8[num69])
+						int value = fighter.GetStatus(s);
+						if (value != withoutStats[s])
 						{
-							vector.AddElement(new int[]
+							changes.AddElement(new int[]
 							{
-								num69,
-								array8[num69],
-								status2
+								s,
+								withoutStats[s],
+								value
 							});
 						}
 					}
-					if (vector.Size() == 0)
+					if (changes.Size() == 0)
 					{
-						g.DrawString2(enchant2.GetExplain(), 120f, (float)num48, 2);
+						g.DrawString2(selected.GetExplain(), 120f, (float)y, 2);
 					}
 					else
 					{
-						for (int num70 = 0; num70 < vector.Size(); num70++)
+						for (int c = 0; c < changes.Size(); c++)
 						{
-							int[] array9 = (int[])vector.ElementAt(num70);
-							int[] evenlyDivisionArea2 = apdat_.GetEvenlyDivisionArea(array6[9], array6[7], 0, num70, vector.Size());
-							int num71 = evenlyDivisionArea2[2];
-							int num72 = array9[0];
-							int num73 = array9[2] - array9[1];
+							int[] change = (int[])changes.ElementAt(c);
+							int[] area = apdat_.GetEvenlyDivisionArea(rect[9], rect[7], 0, c, changes.Size());
+							int cx = area[2];
+							int statId = change[0];
+							int diff = change[2] - change[1];
 							g.SetColor(30, 30, 30);
-							g.DrawString(game.Fighter.STATUS_NAMES[num72], (float)num71, (float)num48, 4);
+							g.DrawString(game.Fighter.STATUS_NAMES[statId], (float)cx, (float)y, 4);
 							g.SetColor(0, 0, 255);
 							// Stat 13 is drawn in blue even when it drops. Every other stat is
 							// drawn in red when its change is negative.
-							if (num72 != 13 && num73 < 0)
+							if (statId != 13 && diff < 0)
 							{
 								g.SetColor(255, 0, 0);
 							}
 							// Adds a "+" for gains only. Negative numbers already carry their own
 							// "-" sign, and zero never reaches here because only changed stats are
 							// listed.
-							g.DrawString(((num73 > 0) ? "+" : string.Empty) + num73, (float)(num71 + 2), (float)num48);
+							g.DrawString(((diff > 0) ? "+" : string.Empty) + diff, (float)(cx + 2), (float)y);
 						}
 					}
 				}
 			}
 			else if (type_ == TYPE_ADVENTURE_PLAN || type_ == TYPE_ARENA_PLAN)
 			{
-				int num74 = 232;
-				int num75 = 252;
-				string text4 = LT("探検準備");
-				int num76 = 4;
+				int windowW = 232;
+				int windowH = 252;
+				string title = LT("探検準備");
+				int margin = 4;
 				if (type_ == TYPE_ARENA_PLAN)
 				{
-					num74 = 248;
-					num75 = 186;
-					text4 = LT("対戦準備");
-					num76 = 0;
+					windowW = 248;
+					windowH = 186;
+					title = LT("対戦準備");
+					margin = 0;
 					if (enableInventory_)
 					{
-						num75 += 64;
+						windowH += 64;
 					}
 				}
-				int[] array10 = DrawWindow(g, num74, num75 - 1, text4, num76, 17, 21, 4);
-				int num77 = array10[9] + 10;
-				int num78 = GetBoxHeaderY(array10[6]);
+				int[] rect = DrawWindow(g, windowW, windowH - 1, title, margin, 17, 21, 4);
+				int left = rect[9] + 10;
+				int y = GetBoxHeaderY(rect[6]);
 				g.SetColor(60, 100, 200);
-				g.DrawString(LT("機体・ﾊﾟｲﾛｯﾄをﾀｯﾁして編成しましょう"), 120f, (float)(num78 + 3), 2);
-				num78 = array10[6] + 5;
-				int num79 = 90;
+				g.DrawString(LT("機体・ﾊﾟｲﾛｯﾄをﾀｯﾁして編成しましょう"), 120f, (float)(y + 3), 2);
+				y = rect[6] + 5;
+				int slotH = 90;
 				if (type_ == TYPE_ARENA_PLAN && enableInventory_ == false)
 				{
-					num79 += 13;
+					slotH += 13;
 				}
-				int[] array11 = null;
-				data.Character ch = null;
-				game.Airplane airplane2 = null;
-				int num80 = 3;
+				int[] cursorRect = null;
+				data.Character selectedChara = null;
+				game.Airplane selectedPlane = null;
+				int slotCount = 3;
 				// A challenge area has 2 team slots, arena has 4, and everything else has 3. At 2
 				// slots or fewer, the hangar is drawn at the other scale.
 				if (area_ != null && area_.IsChallenge())
 				{
-					num80 = 2;
+					slotCount = 2;
 				}
 				if (type_ == TYPE_ARENA_PLAN)
 				{
-					num80 = 4;
+					slotCount = 4;
 				}
 				// int.MaxValue marks "no cursor". Whatever is selected last sets the position
 				// where the cursor sprite is drawn after the loop.
-				int num81 = int.MaxValue;
-				int num82 = int.MaxValue;
-				int[] array12 = null;
-				int[] array13 = null;
-				for (int num83 = 0; num83 < qlist1_.Length; num83++)
+				int cursorX = int.MaxValue;
+				int cursorY = int.MaxValue;
+				int[] pilotGuide = null;
+				int[] planeGuide = null;
+				for (int slot = 0; slot < qlist1_.Length; slot++)
 				{
-					data.Character character = (qlist1_[num83][0] == -1) ? null : apdat_.characters_[qlist1_[num83][0]];
-					game.Airplane airplane3 = (qlist1_[num83][1] == -1) ? null : ((game.Airplane)apdat_.airplanes_.ElementAt(qlist1_[num83][1]));
-					int[] evenlyDivisionArea3 = apdat_.GetEvenlyDivisionArea(array10[9] + 5, array10[7] - 5, 2, num83, num80);
-					int num84 = evenlyDivisionArea3[0];
-					int num85 = evenlyDivisionArea3[1];
+					data.Character character = (qlist1_[slot][0] == -1) ? null : apdat_.characters_[qlist1_[slot][0]];
+					game.Airplane airplane = (qlist1_[slot][1] == -1) ? null : ((game.Airplane)apdat_.airplanes_.ElementAt(qlist1_[slot][1]));
+					int[] area = apdat_.GetEvenlyDivisionArea(rect[9] + 5, rect[7] - 5, 2, slot, slotCount);
+					int slotLeft = area[0];
+					int slotRight = area[1];
 					g.SetColor(255, 255, 240);
-					g.FillRect((float)(num84 - 1), (float)(num78 - 1), (float)(num85 - num84 + 2), (float)(num79 + 2));
+					g.FillRect((float)(slotLeft - 1), (float)(y - 1), (float)(slotRight - slotLeft + 2), (float)(slotH + 2));
 					g.SetColor(AppData.COLOR_LINE);
-					g.DrawRect2((float)(num84 - 1), (float)(num78 - 1), (float)(num85 - num84 + 2), (float)(num79 + 2));
-					int num86 = num78;
-					int num87 = num78 + num79;
-					g.SetClip((float)(num84 + 1), (float)(num86 + 1), (float)(num85 - num84 - 2), (float)(num87 - num86 - 2));
-					int num88 = 80;
-					if (num80 <= 2)
+					g.DrawRect2((float)(slotLeft - 1), (float)(y - 1), (float)(slotRight - slotLeft + 2), (float)(slotH + 2));
+					int slotTop = y;
+					int slotBottom = y + slotH;
+					g.SetClip((float)(slotLeft + 1), (float)(slotTop + 1), (float)(slotRight - slotLeft - 2), (float)(slotBottom - slotTop - 2));
+					int scale = 80;
+					if (slotCount <= 2)
 					{
-						num88 = 100;
+						scale = 100;
 					}
-					int num89 = num87 - 25;
-					DrawHanger(g, num84, num86, num85 - num84, num87 - num86, num89, (float)num88 / 100f, false);
-					if (airplane3 != null)
+					int groundY = slotBottom - 25;
+					DrawHanger(g, slotLeft, slotTop, slotRight - slotLeft, slotBottom - slotTop, groundY, (float)scale / 100f, false);
+					if (airplane != null)
 					{
-						apdat_.DrawAirplane(g, num84 + (num85 - num84) / 2 + 4, num89, 0, 2, airplane3, 0, null, 3, num88, true, 0, false);
+						apdat_.DrawAirplane(g, slotLeft + (slotRight - slotLeft) / 2 + 4, groundY, 0, 2, airplane, 0, null, 3, scale, true, 0, false);
 					}
-					if (selects_[0] == num83 && selects_[1] == 0)
+					if (selects_[0] == slot && selects_[1] == 0)
 					{
 						g.SetRenderMode(1, 64, 191);
 						g.SetColor(AppData.COLOR_SELECT_BG);
-						g.FillRect((float)num84, (float)num86, (float)(num85 - num84), (float)(num87 - num86));
+						g.FillRect((float)slotLeft, (float)slotTop, (float)(slotRight - slotLeft), (float)(slotBottom - slotTop));
 						g.SetRenderMode();
 					}
 					// The touch value packs the slot index and a part code: 0 for plane, 1 for
 					// pilot, 2 for inventory, 3 for the start button. The other code reads
 					// selects_ in the same form.
-					int num90 = 983040 | BitUtil.Join((sbyte)num83, (sbyte)0);
-					GameView.AddTouch(g, 4, num84 - 2, num86 - 2, num85 - num84 + 4, num87 - num86 + 4, num90, bririlin.unity.surface.TouchOption.Create(2).Margin(5, 5, 5, 5));
-					if (selects_[0] == num83 && selects_[1] == 0)
+					int touchArg = 983040 | BitUtil.Join((sbyte)slot, (sbyte)0);
+					GameView.AddTouch(g, 4, slotLeft - 2, slotTop - 2, slotRight - slotLeft + 4, slotBottom - slotTop + 4, touchArg, bririlin.unity.surface.TouchOption.Create(2).Margin(5, 5, 5, 5));
+					if (selects_[0] == slot && selects_[1] == 0)
 					{
-						array11 = new int[]
+						cursorRect = new int[]
 						{
-							num84,
-							num86,
-							num85 - num84,
-							num87 - num86
+							slotLeft,
+							slotTop,
+							slotRight - slotLeft,
+							slotBottom - slotTop
 						};
-						airplane2 = airplane3;
+						selectedPlane = airplane;
 					}
-					int num91 = 16;
-					int num92 = 16;
-					int num93 = num84;
-					int num94 = num86;
+					int badgeW = 16;
+					int badgeH = 16;
+					int badgeX = slotLeft;
+					int badgeY = slotTop;
 					g.SetRenderMode(1, 128, 128);
 					g.SetColor(0, 0, 0);
-					g.FillRect((float)num93, (float)num94, (float)num91, (float)num92);
+					g.FillRect((float)badgeX, (float)badgeY, (float)badgeW, (float)badgeH);
 					g.SetRenderMode();
 					g.SetColor(255, 255, 240);
-					g.DrawRect2((float)num93, (float)num94, (float)num91, (float)num92);
-					if (airplane3 != null)
+					g.DrawRect2((float)badgeX, (float)badgeY, (float)badgeW, (float)badgeH);
+					if (airplane != null)
 					{
-						apdat_.resCom_.DrawSeb(g, (float)(num93 + 1), (float)(num94 + 1), 117, airplane3.GetPlaneType());
-						apdat_.DrawDurabilityGauge(g, num93 + num91 + 1, num86 + 2, num85 - 2 - (num93 + num91 + 1), airplane3, true);
+						apdat_.resCom_.DrawSeb(g, (float)(badgeX + 1), (float)(badgeY + 1), 117, airplane.GetPlaneType());
+						apdat_.DrawDurabilityGauge(g, badgeX + badgeW + 1, slotTop + 2, slotRight - 2 - (badgeX + badgeW + 1), airplane, true);
 					}
-					if (selects_[0] == num83 && selects_[1] == 0)
+					if (selects_[0] == slot && selects_[1] == 0)
 					{
 						g.SetRenderMode(1, 128, 128);
 						g.SetColor(AppData.COLOR_SELECT_BG);
-						g.FillRect((float)(num93 + 1), (float)(num94 + 1), (float)(num91 - 2), (float)(num92 - 2));
+						g.FillRect((float)(badgeX + 1), (float)(badgeY + 1), (float)(badgeW - 2), (float)(badgeH - 2));
 						g.SetRenderMode();
-						num81 = num93 - 5;
-						num82 = num94 + num92 / 2;
+						cursorX = badgeX - 5;
+						cursorY = badgeY + badgeH / 2;
 					}
-					int num95 = 24;
-					int num96 = 26;
-					int num97 = num84;
-					int num98 = num87 - num96;
+					int faceW = 24;
+					int faceH = 26;
+					int faceX = slotLeft;
+					int faceY = slotBottom - faceH;
 					g.SetRenderMode(1, 128, 128);
 					g.SetColor(0, 0, 0);
-					g.FillRect((float)num97, (float)num98, (float)num95, (float)num96);
+					g.FillRect((float)faceX, (float)faceY, (float)faceW, (float)faceH);
 					g.SetRenderMode();
 					g.SetColor(255, 255, 240);
-					g.DrawRect2((float)num97, (float)num98, (float)num95, (float)num96);
+					g.DrawRect2((float)faceX, (float)faceY, (float)faceW, (float)faceH);
 					if (character != null)
 					{
-						g.ClipRect((float)(num97 + 1), (float)(num98 + 1), (float)(num95 - 2), (float)(num96 - 2), true);
-						apdat_.DrawHuman(g, num97 + num95 / 2, num98 + num96 + 5, 2, apdat_.GetBodyFrame(2, loopCounter_), character.id_, 0, 0, -1);
+						g.ClipRect((float)(faceX + 1), (float)(faceY + 1), (float)(faceW - 2), (float)(faceH - 2), true);
+						apdat_.DrawHuman(g, faceX + faceW / 2, faceY + faceH + 5, 2, apdat_.GetBodyFrame(2, loopCounter_), character.id_, 0, 0, -1);
 						g.PopClip();
 					}
-					if (selects_[0] == num83 && selects_[1] == 1)
+					if (selects_[0] == slot && selects_[1] == 1)
 					{
 						g.SetRenderMode(1, 128, 128);
 						g.SetColor(AppData.COLOR_SELECT_BG);
-						g.FillRect((float)(num97 + 1), (float)(num98 + 1), (float)(num95 - 2), (float)(num96 - 2));
+						g.FillRect((float)(faceX + 1), (float)(faceY + 1), (float)(faceW - 2), (float)(faceH - 2));
 						g.SetRenderMode();
-						num81 = num97 - 5;
-						num82 = num98 + num96 / 2;
+						cursorX = faceX - 5;
+						cursorY = faceY + faceH / 2;
 					}
 					g.ClearClip();
 					// The touch guide arrows are only recorded here. They are drawn after all the
 					// slots, so the next slot cannot paint over them.
-					if (num83 == 1 && apdat_.touchGuide_[28][0] == 1 && apdat_.IsTopForm(this))
+					if (slot == 1 && apdat_.touchGuide_[28][0] == 1 && apdat_.IsTopForm(this))
 					{
-						array12 = new int[]
+						pilotGuide = new int[]
 						{
-							num97 + num95 - 2 - loopCounter_ / 10 % 2,
-							num98 + num96 / 2
+							faceX + faceW - 2 - loopCounter_ / 10 % 2,
+							faceY + faceH / 2
 						};
 					}
-					if (num83 == 0 && apdat_.touchGuide_[29][0] == 1 && apdat_.IsTopForm(this))
+					if (slot == 0 && apdat_.touchGuide_[29][0] == 1 && apdat_.IsTopForm(this))
 					{
-						array13 = new int[]
+						planeGuide = new int[]
 						{
-							num84 + (num85 - num84) / 2,
-							num78 + 30 + loopCounter_ / 10 % 2
+							slotLeft + (slotRight - slotLeft) / 2,
+							y + 30 + loopCounter_ / 10 % 2
 						};
 					}
-					num90 = (983040 | BitUtil.Join((sbyte)num83, (sbyte)1));
-					GameView.AddTouch(g, 4, num97 - 1, num98 - 1, num95 + 2, num96 + 2, num90, bririlin.unity.surface.TouchOption.Create(4).Margin(5, 15, 1, 10));
-					if (selects_[0] == num83 && selects_[1] == 1)
+					touchArg = (983040 | BitUtil.Join((sbyte)slot, (sbyte)1));
+					GameView.AddTouch(g, 4, faceX - 1, faceY - 1, faceW + 2, faceH + 2, touchArg, bririlin.unity.surface.TouchOption.Create(4).Margin(5, 15, 1, 10));
+					if (selects_[0] == slot && selects_[1] == 1)
 					{
-						array11 = new int[]
+						cursorRect = new int[]
 						{
-							num97,
-							num98,
-							num95,
-							num96
+							faceX,
+							faceY,
+							faceW,
+							faceH
 						};
-						ch = character;
+						selectedChara = character;
 					}
-					int num99 = num84;
-					int num100 = num87;
-					int num101 = num85 - num84;
-					int num102 = 20;
+					int magX = slotLeft;
+					int magY = slotBottom;
+					int magW = slotRight - slotLeft;
+					int magStep = 20;
 					if (type_ == TYPE_ARENA_PLAN)
 					{
-						num102--;
+						magStep--;
 					}
 					if (type_ == TYPE_ARENA_PLAN)
 					{
-						num99 -= 2;
+						magX -= 2;
 					}
 					g.SetColor(AppData.COLOR_LINE);
-					g.FillRect((float)num99, (float)num100, (float)num101, 1f);
-					for (int num103 = 0; num103 < 3; num103++)
+					g.FillRect((float)magX, (float)magY, (float)magW, 1f);
+					for (int k = 0; k < 3; k++)
 					{
-						apdat_.DrawIconMagazine(g, num99 + 2 + num103 * num102, num100 + 2, (airplane3 == null) ? null : airplane3.parts_[1][num103], true, true, true, null);
+						apdat_.DrawIconMagazine(g, magX + 2 + k * magStep, magY + 2, (airplane == null) ? null : airplane.parts_[1][k], true, true, true, null);
 					}
-					if (airplane3 != null)
+					if (airplane != null)
 					{
-						GameView.AddTouch(g, 3, num99 + 2 - 1, num100 + 2 - 1, 63, 19, 983040 | BitUtil.Join((sbyte)num83, (sbyte)0), bririlin.unity.surface.TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
+						GameView.AddTouch(g, 3, magX + 2 - 1, magY + 2 - 1, 63, 19, 983040 | BitUtil.Join((sbyte)slot, (sbyte)0), bririlin.unity.surface.TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
 					}
-					qlist3_[num83][0] = num84 + (num85 - num84) / 2;
-					qlist3_[num83][1] = num94 + 5;
-					num84 += 2;
-					num85 -= 2;
+					qlist3_[slot][0] = slotLeft + (slotRight - slotLeft) / 2;
+					qlist3_[slot][1] = badgeY + 5;
+					slotLeft += 2;
+					slotRight -= 2;
 				}
-				for (int num104 = 0; num104 < qlist1_.Length; num104++)
+				for (int slot = 0; slot < qlist1_.Length; slot++)
 				{
-					game.Airplane airplane4 = (qlist1_[num104][1] == -1) ? null : ((game.Airplane)apdat_.airplanes_.ElementAt(qlist1_[num104][1]));
-					if (airplane4 != null)
+					game.Airplane airplane = (qlist1_[slot][1] == -1) ? null : ((game.Airplane)apdat_.airplanes_.ElementAt(qlist1_[slot][1]));
+					if (airplane != null)
 					{
-						int num105 = -1;
+						int bubble = -1;
 						// The overweight warning wins over the low-durability warning. Only one
 						// bubble is shown for each plane.
-						if (airplane4.IsWeightOver())
+						if (airplane.IsWeightOver())
 						{
-							num105 = AppData.FUKIDASHI_WEIGHTOVER;
+							bubble = AppData.FUKIDASHI_WEIGHTOVER;
 						}
-						else if (airplane4.durability_ == 1)
+						else if (airplane.durability_ == 1)
 						{
-							num105 = AppData.FUKIDASHI_WARN_DURA;
+							bubble = AppData.FUKIDASHI_WARN_DURA;
 						}
-						if (num105 != -1)
+						if (bubble != -1)
 						{
-							apdat_.DrawFukidashi(g, (float)qlist3_[num104][0], (float)(qlist3_[num104][1] - loopCounter_ / 4 % 2), num105, loopCounter_);
+							apdat_.DrawFukidashi(g, (float)qlist3_[slot][0], (float)(qlist3_[slot][1] - loopCounter_ / 4 % 2), bubble, loopCounter_);
 						}
 					}
 				}
-				if (array12 != null)
+				if (pilotGuide != null)
 				{
-					apdat_.resCom_.DrawSeb(g, (float)array12[0], (float)array12[1], 205, 0);
+					apdat_.resCom_.DrawSeb(g, (float)pilotGuide[0], (float)pilotGuide[1], 205, 0);
 				}
-				if (array13 != null)
+				if (planeGuide != null)
 				{
-					apdat_.resCom_.DrawSeb(g, (float)array13[0], (float)array13[1], 205, 1);
+					apdat_.resCom_.DrawSeb(g, (float)planeGuide[0], (float)planeGuide[1], 205, 1);
 				}
-				num78 += num79 + 8 + 12 + 14;
-				int num106 = num77 + 36 + 10 + (array10[7] - 10 - (num77 + 36 + 10)) / 2;
+				y += slotH + 8 + 12 + 14;
+				int centerX = left + 36 + 10 + (rect[7] - 10 - (left + 36 + 10)) / 2;
 				if (enableInventory_)
 				{
-					int num107 = adventureInventory_.Length + 1;
-					float num108 = 2f;
+					int itemSlots = adventureInventory_.Length + 1;
+					float iconScale = 2f;
 					// Inventory icons are drawn at double scale. 14*2 is 28 pixels, and the 0.01
 					// guards against float rounding down.
-					int num109 = (int)(14 * num108 + 0.01f);
-					int num110 = num109 + 5;
-					int num111 = apdat_.resGame_.seb[96].GetBoundingRect(0)[2] / 2;
-					int num112 = apdat_.resGame_.seb[96].GetBoundingRect(1)[2] / 2;
-					int num113 = (array10[10] - (num111 + num112)) / 3;
-					int num114 = num78 - 8;
-					int num115 = 50;
-					for (int num116 = 0; num116 < 2; num116++)
+					int iconSize = (int)(14 * iconScale + 0.01f);
+					int iconStep = iconSize + 5;
+					int leftLabelW = apdat_.resGame_.seb[96].GetBoundingRect(0)[2] / 2;
+					int rightLabelW = apdat_.resGame_.seb[96].GetBoundingRect(1)[2] / 2;
+					int columnGap = (rect[10] - (leftLabelW + rightLabelW)) / 3;
+					int labelY = y - 8;
+					int residentDrop = 50;
+					for (int column = 0; column < 2; column++)
 					{
-						int num117;
-						int num118;
-						if (num116 == 0)
+						int columnX;
+						int columnW;
+						if (column == 0)
 						{
-							num118 = num111;
-							num117 = array10[9] + num113;
+							columnW = leftLabelW;
+							columnX = rect[9] + columnGap;
 						}
 						else
 						{
-							num118 = num112;
-							num117 = array10[7] - num113 - num118;
+							columnW = rightLabelW;
+							columnX = rect[7] - columnGap - columnW;
 						}
 						g.PushMatrix(Matrix.Scale(0.5f, 0.5f, 0f, 0f));
-						apdat_.resGame_.DrawSebAnchor(g, (float)(num117 + num118 / 2), (float)(num114 - 5), 96, num116, 2);
+						apdat_.resGame_.DrawSebAnchor(g, (float)(columnX + columnW / 2), (float)(labelY - 5), 96, column, 2);
 						g.PopMatrix();
-						int num119 = num114 + 15;
-						if (num116 == 0)
+						int iconY = labelY + 15;
+						if (column == 0)
 						{
 							// This centres the row of icons in the left column. The row is
 							// (count-1) steps plus one icon wide.
-							int num120 = num117 + num118 / 2 - ((adventureInventory_.Length - 1) * num110 + num109) / 2;
-							for (int num121 = 0; num121 < adventureInventory_.Length; num121++)
+							int iconX = columnX + columnW / 2 - ((adventureInventory_.Length - 1) * iconStep + iconSize) / 2;
+							for (int inv = 0; inv < adventureInventory_.Length; inv++)
 							{
-								int num122 = adventureInventory_[num121][0];
-								bool flag2 = adventureInventory_[num121][1] == 1;
-								if (selects_[0] == num121 && selects_[1] == 2)
+								int itemId = adventureInventory_[inv][0];
+								bool bought = adventureInventory_[inv][1] == 1;
+								if (selects_[0] == inv && selects_[1] == 2)
 								{
 									g.SetColor(AppData.COLOR_SELECT_BG);
-									g.FillRect((float)(num120 - 1), (float)(num119 - 1), (float)(num109 + 2), (float)(num109 + 2));
-									num81 = num120 - 3;
-									num82 = num119 + 6;
+									g.FillRect((float)(iconX - 1), (float)(iconY - 1), (float)(iconSize + 2), (float)(iconSize + 2));
+									cursorX = iconX - 3;
+									cursorY = iconY + 6;
 								}
-								g.PushMatrix(Matrix.Scale(num108, num108, 0f, 0f));
-								apdat_.DrawIcon(g, num120, num119, (num122 == -1) ? null : apdat_.itemData_[num122], true);
+								g.PushMatrix(Matrix.Scale(iconScale, iconScale, 0f, 0f));
+								apdat_.DrawIcon(g, iconX, iconY, (itemId == -1) ? null : apdat_.itemData_[itemId], true);
 								g.PopMatrix();
-								if (flag2)
+								if (bought)
 								{
 									g.PushFont(8);
-									TextLayout.Draw(g, YEN(apdat_.itemData_[num122].GetPrice()), (float)(num120 - 2), (float)(num119 + num109 + 2), (float)(num109 + 4), 9f, Graphics.GetColorOfRGB(30, 30, 30), 0, 34);
+									TextLayout.Draw(g, YEN(apdat_.itemData_[itemId].GetPrice()), (float)(iconX - 2), (float)(iconY + iconSize + 2), (float)(iconSize + 4), 9f, Graphics.GetColorOfRGB(30, 30, 30), 0, 34);
 									g.PopFont();
 								}
-								GameView.AddTouch(g, 3, num120 - 2, num119 - 2, num109 + 3, num109 + 3, 983040 | BitUtil.Join((sbyte)num121, (sbyte)2), bririlin.unity.surface.TouchOption.Create(2176));
-								num120 += num110;
+								GameView.AddTouch(g, 3, iconX - 2, iconY - 2, iconSize + 3, iconSize + 3, 983040 | BitUtil.Join((sbyte)inv, (sbyte)2), bririlin.unity.surface.TouchOption.Create(2176));
+								iconX += iconStep;
 							}
 						}
 						else
 						{
-							int num122 = num117 + num118 / 2 - num109 / 2;
+							int iconX = columnX + columnW / 2 - iconSize / 2;
 							// The lunch slot is usable only when flag 131072 is set. Otherwise it
 							// shows the "preparing" label.
 							if (apdat_.Check(131072L))
@@ -955,138 +955,138 @@ namespace form
 								if (selects_[0] == adventureInventory_.Length && selects_[1] == 2)
 								{
 									g.SetColor(AppData.COLOR_SELECT_BG);
-									g.FillRect((float)(num122 - 1), (float)(num119 - 1), (float)(num109 + 2), (float)(num109 + 2));
-									num81 = num122 - 3;
-									num82 = num119 + 6;
+									g.FillRect((float)(iconX - 1), (float)(iconY - 1), (float)(iconSize + 2), (float)(iconSize + 2));
+									cursorX = iconX - 3;
+									cursorY = iconY + 6;
 								}
 								if (itemData_ != null)
 								{
-									g.PushMatrix(Matrix.Scale(num108, num108, 0f, 0f));
-									apdat_.DrawIcon(g, num122, num119, itemData_, true);
+									g.PushMatrix(Matrix.Scale(iconScale, iconScale, 0f, 0f));
+									apdat_.DrawIcon(g, iconX, iconY, itemData_, true);
 									g.PopMatrix();
 									if (value3_ == 1)
 									{
-										data.ItemData itemData5 = apdat_.itemData_[5];
-										apdat_.DrawIcon(g, num117 + num118 - 10 - 14, num114 - 1, itemData5, false);
+										data.ItemData payItem = apdat_.itemData_[5];
+										apdat_.DrawIcon(g, columnX + columnW - 10 - 14, labelY - 1, payItem, false);
 									}
 									else
 									{
 										g.PushFont(8);
-										TextLayout.Draw(g, YEN(itemData_.GetPrice()), (float)(num122 - 2), (float)(num119 + num109 + 2), (float)(num109 + 4), 9f, Graphics.GetColorOfRGB(30, 30, 30), 0, 34);
+										TextLayout.Draw(g, YEN(itemData_.GetPrice()), (float)(iconX - 2), (float)(iconY + iconSize + 2), (float)(iconSize + 4), 9f, Graphics.GetColorOfRGB(30, 30, 30), 0, 34);
 										g.PopFont();
 									}
 								}
 								else
 								{
-									g.PushMatrix(Matrix.Scale(num108, num108, 0f, 0f));
-									apdat_.DrawIcon(g, num122, num119, itemData_, true);
+									g.PushMatrix(Matrix.Scale(iconScale, iconScale, 0f, 0f));
+									apdat_.DrawIcon(g, iconX, iconY, itemData_, true);
 									g.PopMatrix();
-									int num123 = num117 + 8;
-									int num124 = num114 + num115 - 2;
-									apdat_.DrawResident(g, num123, num124, 2, loopCounter_ / 10 % 2, apdat_.characters_[5]);
-									bool flag3 = false;
+									int residentX = columnX + 8;
+									int residentY = labelY + residentDrop - 2;
+									apdat_.DrawResident(g, residentX, residentY, 2, loopCounter_ / 10 % 2, apdat_.characters_[5]);
+									bool isNew = false;
 									// Stops at the first present category-8 item, and takes its
 									// new_ flag. Later items are not checked.
-									for (int num125 = 0; num125 < apdat_.itemData_.Length && flag3 == false; num125++)
+									for (int id = 0; id < apdat_.itemData_.Length && isNew == false; id++)
 									{
-										data.ItemData itemData6 = apdat_.itemData_[num125];
-										if (itemData6 != null && itemData6.state_ != 0 && itemData6.category_ == 8)
+										data.ItemData lunch = apdat_.itemData_[id];
+										if (lunch != null && lunch.state_ != 0 && lunch.category_ == 8)
 										{
-											flag3 = itemData6.new_;
+											isNew = lunch.new_;
 										}
 									}
-									if (flag3)
+									if (isNew)
 									{
-										apdat_.DrawFukidashi(g, (float)num123, (float)(num124 - 30), AppData.FUKIDASHI_NEW, loopCounter_);
+										apdat_.DrawFukidashi(g, (float)residentX, (float)(residentY - 30), AppData.FUKIDASHI_NEW, loopCounter_);
 									}
 								}
-								GameView.AddTouch(g, 3, num122 - 2, num119 - 2, num109 + 3, num109 + 3, 983040 | BitUtil.Join((sbyte)adventureInventory_.Length, (sbyte)2), bririlin.unity.surface.TouchOption.Create(2176));
+								GameView.AddTouch(g, 3, iconX - 2, iconY - 2, iconSize + 3, iconSize + 3, 983040 | BitUtil.Join((sbyte)adventureInventory_.Length, (sbyte)2), bririlin.unity.surface.TouchOption.Create(2176));
 							}
 							else
 							{
 								g.PushFont(8);
 								g.SetColor(60, 100, 200);
-								g.DrawString(LT("準備中"), (float)(num122 + num109 / 2), (float)(num119 + num109 / 2 + 1), 34);
+								g.DrawString(LT("準備中"), (float)(iconX + iconSize / 2), (float)(iconY + iconSize / 2 + 1), 34);
 								g.PopFont();
-								int num126 = num117 + 8;
-								int num127 = num114 + num115 - 2;
-								apdat_.DrawResident(g, num126, num127, 2, loopCounter_ / 10 % 2, apdat_.characters_[5]);
+								int residentX = columnX + 8;
+								int residentY = labelY + residentDrop - 2;
+								apdat_.DrawResident(g, residentX, residentY, 2, loopCounter_ / 10 % 2, apdat_.characters_[5]);
 							}
 						}
 					}
 				}
-				if (num81 != int.MaxValue)
+				if (cursorX != int.MaxValue)
 				{
-					apdat_.resCom_.DrawSeb(g, (float)num81, (float)num82, 2);
+					apdat_.resCom_.DrawSeb(g, (float)cursorX, (float)cursorY, 2);
 				}
 				if (enableInventory_)
 				{
-					num78 = array10[8] - 19;
-					int num128 = 0;
+					y = rect[8] - 19;
+					int stamina = 0;
 					if (type_ == TYPE_ADVENTURE_PLAN)
 					{
-						num128 = ((quest_ != null) ? quest_.GetStaminaCost() : stage_.GetStaminaCost());
+						stamina = ((quest_ != null) ? quest_.GetStaminaCost() : stage_.GetStaminaCost());
 					}
 					else
 					{
-						num128 = apdat_.GetArenaCost(arenaTeam_);
+						stamina = apdat_.GetArenaCost(arenaTeam_);
 					}
-					apdat_.DrawStamina(g, num77 + 10, num78 + 4, 0);
+					apdat_.DrawStamina(g, left + 10, y + 4, 0);
 					// A cost of 0 or less is shown as "--". The normal number image is used when
 					// the cost fits within save_.ints[25], and the other one when it does not.
-					if (num128 <= 0)
+					if (stamina <= 0)
 					{
 						g.SetColor(30, 30, 30);
-						g.DrawString("--", 85f, (float)num78, 4);
+						g.DrawString("--", 85f, (float)y, 4);
 					}
 					else
 					{
-						int idx = (num128 <= (int)apdat_.save_.ints[25]) ? 164 : 165;
-						apdat_.DrawNumImage(g, idx, (long)num128, 85f, (float)(num78 + 1), 0, 4);
+						int idx = (stamina <= (int)apdat_.save_.ints[25]) ? 164 : 165;
+						apdat_.DrawNumImage(g, idx, (long)stamina, 85f, (float)(y + 1), 0, 4);
 					}
 					g.SetColor(60, 100, 200);
-					g.DrawString(LT("費用"), 110f, (float)num78);
+					g.DrawString(LT("費用"), 110f, (float)y);
 					// The total cost adds up the departure cost, the lunch if it is paid in money,
 					// and every inventory slot marked as bought. The total turns red when the
 					// player cannot afford it.
-					long num129 = 0L;
+					long total = 0L;
 					if (stage_ != null)
 					{
-						num129 = stage_.GetDepartCost();
+						total = stage_.GetDepartCost();
 					}
 					if (itemData_ != null && value3_ == 0)
 					{
-						num129 += itemData_.GetPrice();
+						total += itemData_.GetPrice();
 					}
-					for (int num130 = 0; num130 < adventureInventory_.Length; num130++)
+					for (int inv = 0; inv < adventureInventory_.Length; inv++)
 					{
-						if (adventureInventory_[num130][0] != -1 && adventureInventory_[num130][1] == 1)
+						if (adventureInventory_[inv][0] != -1 && adventureInventory_[inv][1] == 1)
 						{
-							num129 += apdat_.itemData_[adventureInventory_[num130][0]].GetPrice();
+							total += apdat_.itemData_[adventureInventory_[inv][0]].GetPrice();
 						}
 					}
 					g.SetColor(30, 30, 30);
-					if (apdat_.CheckMoney(num129) == false)
+					if (apdat_.CheckMoney(total) == false)
 					{
 						g.SetColor(255, 0, 0);
 					}
-					g.DrawString((num129 <= 0L) ? "--" : YEN(num129), (float)(array10[7] - 20), (float)num78, 4);
+					g.DrawString((total <= 0L) ? "--" : YEN(total), (float)(rect[7] - 20), (float)y, 4);
 				}
-				num78 = GetBoxFooterY(array10[8]);
-				string text5 = string.Empty;
+				y = GetBoxFooterY(rect[8]);
+				string label = string.Empty;
 				if (type_ == TYPE_ADVENTURE_PLAN)
 				{
 					// A challenge stage goes to the waiting room rather than departing straight
 					// away.
-					text5 = ((stage_ != null && stage_.IsChallenge()) ? LT("待合室へ") : LT("出発する"));
+					label = ((stage_ != null && stage_.IsChallenge()) ? LT("待合室へ") : LT("出発する"));
 				}
 				else
 				{
-					text5 = LT("出発する");
+					label = LT("出発する");
 				}
 				g.SetColor(30, 30, 30);
-				int[] array14 = DrawCommand(g, text5, 120, num78, 2, selects_[0] == 0 && selects_[1] == 3, 10, selects_[0] == 0 && selects_[1] == 3);
-				GameView.AddTouch(g, 2, array14[0], array14[1], array14[2], array14[3], 983040 | BitUtil.Join((sbyte)0, (sbyte)3), bririlin.unity.surface.TouchOption.Create(2));
+				int[] button = DrawCommand(g, label, 120, y, 2, selects_[0] == 0 && selects_[1] == 3, 10, selects_[0] == 0 && selects_[1] == 3);
+				GameView.AddTouch(g, 2, button[0], button[1], button[2], button[3], 983040 | BitUtil.Join((sbyte)0, (sbyte)3), bririlin.unity.surface.TouchOption.Create(2));
 			}
 			else if (type_ == TYPE_LOGIN_NEWS)
 			{
@@ -1095,20 +1095,20 @@ namespace form
 					// The first pass, with value1_ at 0, only measures the text. It lays the text
 					// out in a full-size window to find the height the notice needs, stores that
 					// height in value1_, and then drops the layout. Later frames skip this step.
-					int[] array15 = DrawWindow(g, 188, 233, string.Empty, 8, 8, 21, 16);
-					int num131 = array15[10] - 20;
-					int num132 = array15[11] - 16;
+					int[] fullRect = DrawWindow(g, 188, 233, string.Empty, 8, 8, 21, 16);
+					int textW = fullRect[10] - 20;
+					int textH = fullRect[11] - 16;
 					// Rounds the text area down to a whole number of 14-pixel lines plus 10. For
 					// example, 150 gives 150/14*14+10 = 150, which is not over 150, so it stays
 					// 150. 145 gives 140+10 = 150, which is over 145, so it drops to 136.
-					int num133 = num132 / 14 * 14 + 10;
-					if (num133 > num132)
+					int fitH = textH / 14 * 14 + 10;
+					if (fitH > textH)
 					{
-						num133 -= 14;
+						fitH -= 14;
 					}
-					num132 = num133;
+					textH = fitH;
 					textLay_ = new TextLayout(false, false);
-					textLay_.SetSize((float)num131, (float)num132);
+					textLay_.SetSize((float)textW, (float)textH);
 					textLay_.SetFontSize(10);
 					textLay_.SetLineSpace(4);
 					textLay_.SetAnchor(2);
@@ -1126,27 +1126,27 @@ namespace form
 				}
 				// Width and height ease in over 5 frames. The height grows from a tenth of value1_
 				// up to value1_, so the window opens up from a thin strip.
-				int num134 = Graph.Easing(18, 188, 5, frame_, 80);
-				int num135 = Graph.Easing(value1_ / 10, value1_, 5, frame_, 80);
-				int[] array16 = DrawWindow(g, num134, num135, LT("おしらせ"), 8, 8, 21, 4);
-				int num136 = array16[9] + 10;
-				int num137 = GetBoxHeaderY(array16[6]);
+				int windowW = Graph.Easing(18, 188, 5, frame_, 80);
+				int windowH = Graph.Easing(value1_ / 10, value1_, 5, frame_, 80);
+				int[] rect = DrawWindow(g, windowW, windowH, LT("おしらせ"), 8, 8, 21, 4);
+				int left = rect[9] + 10;
+				int y = GetBoxHeaderY(rect[6]);
 				if (mode_ == 1)
 				{
-					int num138 = array16[10] - 20;
-					int num139 = array16[11] - 16;
-					int num140 = num139 / 14 * 14 + 10;
-					if (num140 > num139)
+					int textW = rect[10] - 20;
+					int textH = rect[11] - 16;
+					int fitH = textH / 14 * 14 + 10;
+					if (fitH > textH)
 					{
-						num140 -= 14;
+						fitH -= 14;
 					}
-					num139 = num140;
+					textH = fitH;
 					// The layout is built once, in mode 1, and kept so the scroll position can
 					// reuse it on every frame.
 					if (textLay_ == null)
 					{
 						textLay_ = new TextLayout(false, false);
-						textLay_.SetSize((float)num138, (float)num139);
+						textLay_.SetSize((float)textW, (float)textH);
 						textLay_.SetColor(Graphics.GetColorOfRGB(37, 35, 54));
 						textLay_.SetFontSize(10);
 						textLay_.SetLineSpace(4);
@@ -1154,16 +1154,16 @@ namespace form
 						textLay_.SetText(text_);
 						textLay_.Flush();
 					}
-					DrawScroll(g, array16, textLay_.GetHeight(), textLay_.GetRenderingHeight(), 0, -1);
-					num137 = array16[6] + 10;
-					textLay_.Draw(g, (float)(array16[9] + 10), (float)(array16[6] + 8), scrollValue_);
+					DrawScroll(g, rect, textLay_.GetHeight(), textLay_.GetRenderingHeight(), 0, -1);
+					y = rect[6] + 10;
+					textLay_.Draw(g, (float)(rect[9] + 10), (float)(rect[6] + 8), scrollValue_);
 				}
-				num137 = GetBoxFooterY(array16[8]);
+				y = GetBoxFooterY(rect[8]);
 				if (mode_ == 1)
 				{
 					g.SetColor(30, 30, 30);
-					int[] array17 = DrawCommand(g, LT("了解"), 120, num137, 2, true, 10, false);
-					GameView.AddTouch(g, 2, array17[0], array17[1], array17[2], array17[3]);
+					int[] button = DrawCommand(g, LT("了解"), 120, y, 2, true, 10, false);
+					GameView.AddTouch(g, 2, button[0], button[1], button[2], button[3]);
 				}
 				if (mode_ == 1)
 				{
