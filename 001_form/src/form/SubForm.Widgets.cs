@@ -26,8 +26,8 @@ namespace form
 		}
 		private void DrawTable(Graphics g, int x, int y, int row, int column, int[] widths, int[] columnColors)
 		{
-			int num = 18;
-			int num2 = 0;
+			int rowH = 18;
+			int colX = 0;
 			for (int i = 0; i < column; i++)
 			{
 				for (int j = 0; j < row; j++)
@@ -36,14 +36,14 @@ namespace form
 					// Each column is drawn one pixel further left and each row one pixel higher,
 					// so neighbouring cells share a border line. Cell (i=1, j=2) with widths[0]=50
 					// starts at x+49, y+34.
-					g.DrawRect2((float)(x + num2 - i), (float)(y + j * num - j), (float)widths[i], (float)num);
+					g.DrawRect2((float)(x + colX - i), (float)(y + j * rowH - j), (float)widths[i], (float)rowH);
 					if (columnColors[i] != -1)
 					{
 						g.SetColor(columnColors[i]);
-						g.FillRect((float)(x + num2 + 1 - i), (float)(y + j * num + 1 - j), (float)(widths[i] - 2), (float)(num - 2));
+						g.FillRect((float)(x + colX + 1 - i), (float)(y + j * rowH + 1 - j), (float)(widths[i] - 2), (float)(rowH - 2));
 					}
 				}
-				num2 += widths[i];
+				colX += widths[i];
 			}
 		}
 		private void DrawCheckBox(Graphics g, int x, int y, string text, bool check, bool select)
@@ -96,13 +96,13 @@ namespace form
 			// When this save flag is 1, the whole screen behind the window is darkened. The origin
 			// is cleared first so the fill starts at screen 0,0 whatever the caller's origin was,
 			// and it is restored after.
-			bool flag = (int)this.apdat_.save_.ints[8] == 1;
-			if (flag)
+			bool shade = (int)this.apdat_.save_.ints[8] == 1;
+			if (shade)
 			{
 				g.SetRenderMode(1, 48, 207);
 				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
-				int x_ = g.GetOriginX();
-				int y_ = g.GetOriginY();
+				int originX = g.GetOriginX();
+				int originY = g.GetOriginY();
 				g.SetOrigin(0f, 0f);
 				// The game form has its own view offset and size, so the shade must match its play
 				// area rather than the full view.
@@ -114,11 +114,11 @@ namespace form
 				{
 					g.FillRect(0f, 0f, (float)this.view_.GetGameWidth(), (float)this.view_.GetGameHeight());
 				}
-				g.SetOrigin((float)x_, (float)y_);
+				g.SetOrigin((float)originX, (float)originY);
 				g.SetRenderMode(0, 255, 0);
 			}
-			int num = 4;
-			int[] result = this.DrawWindow(g, 214, 118, system.KairoText.LT(caption), 6, 4, 7, num);
+			int option = 4;
+			int[] result = this.DrawWindow(g, 214, 118, system.KairoText.LT(caption), 6, 4, 7, option);
 			ResourceManager resource = system.form.FriendForm.resFriend_;
 			resource.seb[5].DrawFrame(g, (float)(result[9] + 4), (float)(result[6] + 6), resource.img, 0, -1);
 			if (title != null)
@@ -129,16 +129,16 @@ namespace form
 			}
 			if (text != null)
 			{
-				int num2 = result[6] + 41;
-				int num3 = this.frame_;
+				int textY = result[6] + 41;
+				int textH = this.frame_;
 				// The clip height grows with frame_, so the text is revealed downward over time.
 				// It is capped at the distance to the screen bottom.
-				if (num3 > this.view_.GetGameHeight() - num2)
+				if (textH > this.view_.GetGameHeight() - textY)
 				{
-					num3 = this.view_.GetGameHeight() - num2;
+					textH = this.view_.GetGameHeight() - textY;
 				}
-				g.SetClip(0f, (float)num2, (float)this.view_.GetGameWidth(), (float)num3);
-				TextLayout.Draw(g, system.KairoText.LT(text), (float)(result[9] + 88), (float)num2, 120f, 30f, Graphics.GetColorOfRGB(0, 0, 0), 4, 2);
+				g.SetClip(0f, (float)textY, (float)this.view_.GetGameWidth(), (float)textH);
+				TextLayout.Draw(g, system.KairoText.LT(text), (float)(result[9] + 88), (float)textY, 120f, 30f, Graphics.GetColorOfRGB(0, 0, 0), 4, 2);
 				g.ClearClip();
 			}
 			if (push)
@@ -150,204 +150,204 @@ namespace form
 		}
 		public void DrawGetItemWindow(Graphics g, int bx, int by, int bw, int bh, int frame, java.util.Vector list, bool lottery)
 		{
-			int num = 5;
-			int num2 = 33;
-			int num3 = num2 + 3;
-			int num4 = 22;
-			int num5 = 25;
+			int openFrames = 5;
+			int boxH = 33;
+			int rowStep = boxH + 3;
+			int headerH = 22;
+			int gap = 25;
 			// The box width eases from 40 to 200 over the first 5 frames. Its contents are drawn
 			// only from frame 5 on.
-			int num6 = Graph.Easing(40, 200, num, frame, 80);
+			int width = Graph.Easing(40, 200, openFrames, frame, 80);
 			// The height is header + gap + 10, then 36 per extra row, then 33 for the last. Three
 			// entries give 22+25+10+72+33 = 162.
-			int num7 = num4 + num5 + 10 + num3 * (((java.util.Vector<object>)list).Size() - 1) + num2;
-			int x_ = bx + bw / 2 - num6 / 2;
-			int num8 = by + bh / 2 - num7 / 2;
+			int height = headerH + gap + 10 + rowStep * (((java.util.Vector<object>)list).Size() - 1) + boxH;
+			int x = bx + bw / 2 - width / 2;
+			int y = by + bh / 2 - height / 2;
 			g.SetRenderMode(1, 200, 55);
 			g.SetColor(101, 118, 63);
-			g.DrawRect2((float)(x_ - 1), (float)(num8 - 1), (float)(num6 + 2), (float)(num7 + 2));
-			g.DrawRect2((float)x_, (float)num8, (float)num6, (float)num7);
+			g.DrawRect2((float)(x - 1), (float)(y - 1), (float)(width + 2), (float)(height + 2));
+			g.DrawRect2((float)x, (float)y, (float)width, (float)height);
 			g.SetColor(125, 164, 39);
-			g.FillRect((float)x_, (float)num8, (float)num6, (float)num7);
+			g.FillRect((float)x, (float)y, (float)width, (float)height);
 			g.SetRenderMode();
-			if (frame >= num)
+			if (frame >= openFrames)
 			{
-				int num9 = num8 + 7;
-				this.apdat_.resGame_.DrawSeb(g, (float)(x_ + num6 / 2), (float)(num8 + num4 / 2), 88, 0);
+				int rowY = y + 7;
+				this.apdat_.resGame_.DrawSeb(g, (float)(x + width / 2), (float)(y + headerH / 2), 88, 0);
 				g.PushMatrix(Matrix.Scale(0.5f, 0.5f, 0f, 0f));
-				this.apdat_.resGame_.DrawSeb(g, (float)(x_ + num6 / 2), (float)(num8 + num4 / 2), 90, 0);
+				this.apdat_.resGame_.DrawSeb(g, (float)(x + width / 2), (float)(y + headerH / 2), 90, 0);
 				g.PopMatrix();
-				num9 = num8 + 5 + num4;
+				rowY = y + 5 + headerH;
 				for (int i = 0; i < ((java.util.Vector<object>)list).Size(); i++)
 				{
 					DataPack data = null;
 					if (lottery)
 					{
-						object[] array = (object[])((java.util.Vector<object>)list).ElementAt(i);
-						data = (DataPack)array[0];
+						object[] entry = (object[])((java.util.Vector<object>)list).ElementAt(i);
+						data = (DataPack)entry[0];
 					}
 					else
 					{
 						data = (DataPack)((java.util.Vector<object>)list).ElementAt(i);
 					}
-					this.DrawGetItemBox(g, x_ + num6 / 2, num9, data, true, 2);
-					num9 += num3;
+					this.DrawGetItemBox(g, x + width / 2, rowY, data, true, 2);
+					rowY += rowStep;
 				}
 				this.switch1_ = true;
 				if (this.switch1_)
 				{
-					int x_2 = 120;
-					int y_ = num8 + num7 - 14;
-					bool flag = this.view_.CheckTouch(3);
+					int buttonX = 120;
+					int buttonY = y + height - 14;
+					bool pressed = this.view_.CheckTouch(3);
 					g.PushMatrix(Matrix.Scale(0.5f, 0.5f, 0f, 0f));
-					if (flag)
+					if (pressed)
 					{
 						g.PushBlendMode(1, 255, 255, 255, 96);
 					}
-					this.apdat_.resGame_.DrawSeb(g, (float)x_2, (float)y_, 89, 0);
-					if (flag)
+					this.apdat_.resGame_.DrawSeb(g, (float)buttonX, (float)buttonY, 89, 0);
+					if (pressed)
 					{
 						g.PopBlendMode();
 					}
 					g.PopMatrix();
 					// The touch id 3 must match CheckTouch(3) above, so the pressed tint follows
 					// this 60x20 area around the button.
-					global::surface.GameView.AddTouch(g, 3, x_2 - 30, y_ - 10, 60, 20);
+					global::surface.GameView.AddTouch(g, 3, buttonX - 30, buttonY - 10, 60, 20);
 				}
 			}
 		}
 		public void DrawGetItemBox(Graphics g, int x, int y, DataPack data, bool lottery, int anchor = 0)
 		{
-			int num = 33;
-			int num2 = 44;
+			int boxH = 33;
+			int iconW = 44;
 			int[] boundingRect = this.apdat_.resGame_.seb[36].GetBoundingRect();
-			int num3 = boundingRect[2];
-			int num4 = boundingRect[3];
+			int spriteW = boundingRect[2];
+			int spriteH = boundingRect[3];
 			// Turns the anchored point into the top-left corner of the box sprite, so everything
 			// after this is offset from the corner.
-			int[] anchorPosition = Graphics.GetAnchorPosition(x, y, num3, num4, anchor);
+			int[] anchorPosition = Graphics.GetAnchorPosition(x, y, spriteW, spriteH, anchor);
 			x = anchorPosition[0];
 			y = anchorPosition[1];
 			this.apdat_.resGame_.DrawSeb(g, (float)x, (float)y, 36, 0);
-			int num5 = y + num / 2 - 1;
-			int num7 = 0;
+			int iconY = y + boxH / 2 - 1;
+			int rarity = 0;
 			if (data.type_ == 10)
 			{
-				num7 = data.GetItem().GetData().rare_;
+				rarity = data.GetItem().GetData().rare_;
 			}
 			else if (data.type_ == 0)
 			{
-				num7 = data.GetParts().GetData().rare_;
+				rarity = data.GetParts().GetData().rare_;
 			}
-			int num8 = x + num2 + 5;
-			int num9 = y + num / 2 - 6;
+			int nameX = x + iconW + 5;
+			int nameY = y + boxH / 2 - 6;
 			g.SetRenderMode(1, 64, 255);
-			this.apdat_.resGame_.DrawSeb(g, (float)(x + num2), (float)(num9 - 2), 32, 0);
+			this.apdat_.resGame_.DrawSeb(g, (float)(x + iconW), (float)(nameY - 2), 32, 0);
 			g.SetRenderMode();
-			int num10 = 0;
-			bool flag = false;
+			int quality = 0;
+			bool isNew = false;
 			g.SetColor(0, 0, 0);
 			if (data.type_ == 10)
 			{
 				Item item = data.GetItem();
 				this.apdat_.resGame_.DrawSeb(g, (float)x, (float)(y - 1), 35, 0);
-				num10 = item.GetQuality();
-				if (num10 == 0)
+				quality = item.GetQuality();
+				if (quality == 0)
 				{
-					this.apdat_.DrawIcon(g, x + num2 / 2 - 7, num5 - 4, item, false, true);
+					this.apdat_.DrawIcon(g, x + iconW / 2 - 7, iconY - 4, item, false, true);
 				}
 				else
 				{
-					this.apdat_.DrawIcon(g, x + num2 / 2 - 7, num5 - 10, item, false, true);
+					this.apdat_.DrawIcon(g, x + iconW / 2 - 7, iconY - 10, item, false, true);
 				}
-				flag = item.GetData().new_;
+				isNew = item.GetData().new_;
 			}
 			else if (data.type_ == 0)
 			{
 				Parts parts = data.GetParts();
 				this.apdat_.resGame_.DrawSeb(g, (float)x, (float)y, 35, 1);
-				num10 = parts.quality_;
-				if (num10 == 0)
+				quality = parts.quality_;
+				if (quality == 0)
 				{
-					this.apdat_.DrawIcon(g, x + num2 / 2 - 8, num5 - 5, parts, true, true, true, true, null);
+					this.apdat_.DrawIcon(g, x + iconW / 2 - 8, iconY - 5, parts, true, true, true, true, null);
 				}
 				else
 				{
-					this.apdat_.DrawIcon(g, x + num2 / 2 - 8, num5 - 12, parts, true, true, true, true, null);
+					this.apdat_.DrawIcon(g, x + iconW / 2 - 8, iconY - 12, parts, true, true, true, true, null);
 				}
-				flag = parts.GetData().new_;
+				isNew = parts.GetData().new_;
 			}
-			if (flag)
+			if (isNew)
 			{
 				g.PushMatrix(Matrix.Scale(0.5f, 0.5f, 0f, 0f));
-				this.apdat_.resGame_.DrawSeb(g, (float)(x + num2 + 3), (float)(num9 + 1), 87, 0);
+				this.apdat_.resGame_.DrawSeb(g, (float)(x + iconW + 3), (float)(nameY + 1), 87, 0);
 				g.PopMatrix();
 				// Pushes the name right past the "new" badge drawn just above.
-				num8 += 35;
+				nameX += 35;
 			}
 			if (data.type_ == 0)
 			{
-				int num11 = x + num2 / 2 - 1;
-				int num12 = y + num - 10;
+				int markX = x + iconW / 2 - 1;
+				int markY = y + boxH - 10;
 				g.PushMatrix(Matrix.Scale(0.67f, 0.67f, 0f, 0f));
-				if (num10 > 0)
+				if (quality > 0)
 				{
-					this.apdat_.resCom_.DrawSebAnchor(g, (float)num11, (float)(num12 - 2), 148, 0, 2, 0);
+					this.apdat_.resCom_.DrawSebAnchor(g, (float)markX, (float)(markY - 2), 148, 0, 2, 0);
 				}
-				for (int j = 0; j < num10; j++)
+				for (int j = 0; j < quality; j++)
 				{
-					int num13 = 7;
-					// The quality marks are centred on num11 with 7 pixels between them. Three
+					int markStep = 7;
+					// The quality marks are centred on markX with 7 pixels between them. Three
 					// marks land at -7, 0 and +7.
-					int num14 = num11 - (num10 - 1) * num13 / 2 + j * num13;
-					this.apdat_.resCom_.DrawSebAnchor(g, (float)num14, (float)num12, 73, 0, 2, 0);
+					int mx = markX - (quality - 1) * markStep / 2 + j * markStep;
+					this.apdat_.resCom_.DrawSebAnchor(g, (float)mx, (float)markY, 73, 0, 2, 0);
 				}
 				g.PopMatrix();
 			}
-			string text = data.GetName();
+			string name = data.GetName();
 			if (!lottery && data.type_ == 10)
 			{
-				Item item2 = data.GetItem();
+				Item item = data.GetItem();
 				// The count suffix is added only when more than one is granted. Lottery boxes
 				// never show it.
 				if (data.opt_[0] > 1)
 				{
-					text = text + " " + item2.GetData().GetNumText((int)data.opt_[0]);
+					name = name + " " + item.GetData().GetNumText((int)data.opt_[0]);
 				}
 			}
 			g.SetColor(0, 0, 0);
-			Util.DrawStringShadow(g, text, num8, num9, Graphics.GetColorOfRGB(255, 255, 255));
-			if (!flag)
+			Util.DrawStringShadow(g, name, nameX, nameY, Graphics.GetColorOfRGB(255, 255, 255));
+			if (!isNew)
 			{
-				this.apdat_.resGame_.DrawSebAnchor(g, (float)(x + num3 - 5), (float)num9, 33, 0, 4, 0);
+				this.apdat_.resGame_.DrawSebAnchor(g, (float)(x + spriteW - 5), (float)nameY, 33, 0, 4, 0);
 			}
 			// Rarity 1 and 2 are drawn one pixel lower. The sprite frame is the rarity minus one.
-			if (num7 > 0)
+			if (rarity > 0)
 			{
-				int y_2 = y - 5;
-				if (num7 == 1)
+				int rarityY = y - 5;
+				if (rarity == 1)
 				{
-					y_2++;
+					rarityY++;
 				}
-				if (num7 == 2)
+				if (rarity == 2)
 				{
-					y_2++;
+					rarityY++;
 				}
 				g.PushMatrix(Matrix.Scale(0.34f, 0.34f, 0f, 0f));
-				this.apdat_.resGame_.DrawSebAnchor(g, (float)(x + num2 + 5), (float)y_2, 31, num7 - 1, 1, 0);
+				this.apdat_.resGame_.DrawSebAnchor(g, (float)(x + iconW + 5), (float)rarityY, 31, rarity - 1, 1, 0);
 				g.PopMatrix();
 			}
 		}
 		private void DrawIcon(Graphics g, DataPack data, int x, int y, int anchor = 0, bool level = true, bool quality = true)
 		{
-			int num = 14;
+			int size = 14;
 			if (data.type_ != 10)
 			{
-				num = 16;
+				size = 16;
 			}
 			// Items use a 14-pixel icon and other kinds 16. When a local matrix is active, the
 			// anchor shift is applied as a translation instead of moving the coordinates.
-			int[] anchorPosition = Graphics.GetAnchorPosition(x, y, num, num, anchor);
+			int[] anchorPosition = Graphics.GetAnchorPosition(x, y, size, size, anchor);
 			if (g.CheckLocalMatrix())
 			{
 				g.PushMatrix(Matrix.Translate((float)(anchorPosition[0] - x), (float)(anchorPosition[1] - y)));
@@ -376,58 +376,58 @@ namespace form
 		}
 		public void AddShineRopeEffect(int x, int y, int height, bool large)
 		{
-			int num = 20;
-			int num2 = 0;
+			int band = 20;
+			int offset = 0;
 			// The rope is walked in 20-pixel bands. Each band gets one random position, and one
 			// roll in four places a sparkle there. A height of 20 or less adds nothing.
-			while (num2 < height - num)
+			while (offset < height - band)
 			{
-				int num3 = num2 + Util.Random(num);
+				int dy = offset + Util.Random(band);
 				if (Util.Random(4) == 0)
 				{
-					int num4 = x;
+					int sparkX = x;
 					if (Util.Random(2) == 0)
 					{
-						num4 -= 1 + Util.Random(3);
+						sparkX -= 1 + Util.Random(3);
 					}
 					else
 					{
-						num4 += 1 - Util.Random(3);
+						sparkX += 1 - Util.Random(3);
 					}
-					int num5 = y + num3;
-					bool flag = false;
+					int sparkY = y + dy;
+					bool tooClose = false;
 					for (int i = 0; i < ((java.util.Vector<object>)this.ary2_).Size(); i++)
 					{
-						int[] array = (int[])((java.util.Vector<object>)this.ary2_).ElementAt(i);
-						if (array[0] == 1)
+						int[] spark = (int[])((java.util.Vector<object>)this.ary2_).ElementAt(i);
+						if (spark[0] == 1)
 						{
 							// This squared distance to each existing type-1 sparkle halves the
 							// horizontal part, so sparkles may sit closer side by side than
 							// stacked. A value under 64 means the new one is within 8 pixels
 							// vertically of an old one, and the new one is dropped.
-							int num6 = (num4 - array[2]) * (num4 - array[2]) / 2 + (num5 - array[3]) * (num5 - array[3]);
-							if (num6 < 64)
+							int distance = (sparkX - spark[2]) * (sparkX - spark[2]) / 2 + (sparkY - spark[3]) * (sparkY - spark[3]);
+							if (distance < 64)
 							{
-								flag = true;
+								tooClose = true;
 								break;
 							}
 						}
 					}
-					if (!flag)
+					if (!tooClose)
 					{
 						((java.util.Vector<object>)this.ary2_).AddElement(new int[]
 						{
 							1,
 							0,
-							num4,
-							num5,
+							sparkX,
+							sparkY,
 							0,
 							0,
 							0
 						});
 					}
 				}
-				num2 += num;
+				offset += band;
 			}
 		}
 		public void AddShineContainerEffect(int x, int y, int frame, int open)
@@ -437,49 +437,49 @@ namespace form
 			{
 				if (Util.Random(10) == 0)
 				{
-					int num = 3 + i;
-					int[] array = sprites[i];
-					float point_ = (float)array[6];
-					if (num == 3)
+					int spriteId = 3 + i;
+					int[] sprite = sprites[i];
+					float startX = (float)sprite[6];
+					if (spriteId == 3)
 					{
 						// The first sprite's start slides in from minus its width to its resting x
 						// as open goes from 0 to 100. The second sprite eases in from 0.
-						point_ = Graph.Easing(-array[4], array[6], 100, open, 0);
+						startX = Graph.Easing(-sprite[4], sprite[6], 100, open, 0);
 					}
-					else if (num == 4)
+					else if (spriteId == 4)
 					{
-						point_ = Graph.Easing(0, array[6], 100, open, 0);
+						startX = Graph.Easing(0, sprite[6], 100, open, 0);
 					}
-					int num2 = (int)point_;
-					int num3 = array[5];
-					int num4 = 5 + Util.Random(num3 - 15);
+					int sx = (int)startX;
+					int spriteH = sprite[5];
+					int sy = 5 + Util.Random(spriteH - 15);
 					// Below the second sprite's top row, x is limited to part of the width. The
 					// first sprite uses its right two thirds and the second its left two thirds.
-					if (sprites[1][7] <= num4)
+					if (sprites[1][7] <= sy)
 					{
 						if (i == 0)
 						{
-							num2 += array[4] / 3 + Util.Random(array[4] - array[4] / 3);
+							sx += sprite[4] / 3 + Util.Random(sprite[4] - sprite[4] / 3);
 						}
 						else
 						{
-							num2 += Util.Random(array[4] - array[4] / 3);
+							sx += Util.Random(sprite[4] - sprite[4] / 3);
 						}
 					}
 					else if (i == 0)
 					{
-						num2 += Util.Random(array[4]);
+						sx += Util.Random(sprite[4]);
 					}
 					else
 					{
-						num2 += Util.Random(array[4]);
+						sx += Util.Random(sprite[4]);
 					}
 					((java.util.Vector<object>)this.ary2_).AddElement(new int[]
 					{
 						2,
 						0,
-						x + num2,
-						y + array[7] + num4,
+						x + sx,
+						y + sprite[7] + sy,
 						0,
 						0,
 						0
@@ -538,8 +538,8 @@ namespace form
 			{
 				// For talk type 4, the opponent is taken from the first open form with id 6 that
 				// holds a coop lobby. Otherwise the challenge coop entry is used.
-				int num = this.formMan_.GetFormsNum();
-				for (int i = 0; i < num; i++)
+				int formCount = this.formMan_.GetFormsNum();
+				for (int i = 0; i < formCount; i++)
 				{
 					bririlin.unity.form.FormBase form = this.formMan_.GetForm(i);
 					if (form.GetId() == 6)
@@ -563,59 +563,59 @@ namespace form
 			int width = 213;
 			int height = 158;
 			this.apdat_.DrawTalkBox(g, x, y, width, height);
-			int num2 = 0;
-			this.apdat_.resCom_.seb[6].Draw(g, (float)(162 + num2), 158f, this.apdat_.resCom_.img, -1);
+			int shift = 0;
+			this.apdat_.resCom_.seb[6].Draw(g, (float)(162 + shift), 158f, this.apdat_.resCom_.img, -1);
 			this.textLay_.Draw(g, 35f, 90f);
 			if (this.textLay_.IsEnd() && this.mode_ == 0)
 			{
 				this.apdat_.resCom_.seb[42].Draw(g, 201f, 151f, this.apdat_.resCom_.img, -1);
 			}
-			int num3 = 104 + num2 / 2;
-			string text = string.Empty;
+			int nameX = 104 + shift / 2;
+			string name = string.Empty;
 			if (this.talkType_ == 1)
 			{
-				num3 -= 30;
-				text = SubForm.LT("お手伝い希望者");
+				nameX -= 30;
+				name = SubForm.LT("お手伝い希望者");
 			}
 			else if (this.talkType_ == 4)
 			{
 				if (opponent != null)
 				{
-					text = opponent.teamName_;
+					name = opponent.teamName_;
 				}
 			}
 			else if (this.talkType_ == 5)
 			{
 				if (this.apdat_.battleArenaTeam_ != null)
 				{
-					text = this.apdat_.battleArenaTeam_.teamName_;
+					name = this.apdat_.battleArenaTeam_.teamName_;
 				}
 				else if (this.apdat_.challengeContact_ != null)
 				{
-					text = this.apdat_.challengeContact_.teamName_[0];
+					name = this.apdat_.challengeContact_.teamName_[0];
 				}
 			}
 			else if (creatureData != null)
 			{
-				text = creatureData.name_;
+				name = creatureData.name_;
 			}
 			else if (chara != null)
 			{
-				text = chara.name_;
+				name = chara.name_;
 			}
 			// The name is never placed left of x 30, even after talk type 1 moves it 30 to the
 			// left.
-			if (num3 < 30)
+			if (nameX < 30)
 			{
-				num3 = 30;
+				nameX = 30;
 			}
 			g.SetColor(Graphics.GetColorOfRGB(7, 7, 7));
-			if (text != null)
+			if (name != null)
 			{
-				g.DrawString(text, (float)num3, 166f, 2);
+				g.DrawString(name, (float)nameX, 166f, 2);
 			}
-			int num4 = 3;
-			int num5 = this.loopCounter_;
+			int pose = 3;
+			int loop = this.loopCounter_;
 			if (this.talkType_ == 0 || this.talkType_ == 3 || this.talkType_ == 5)
 			{
 				if (this.talkType_ == 5)
@@ -633,23 +633,23 @@ namespace form
 				{
 					if (this.fighter_.escort_ && chara.talk_ != -1)
 					{
-						// num5 / 11 % 2 alternates between 0 and 1 every 11 frames, giving a
+						// loop / 11 % 2 alternates between 0 and 1 every 11 frames, giving a
 						// two-frame idle bob.
-						this.apdat_.DrawResident(g, 186, 179, 0, num5 / 11 % 2, chara);
+						this.apdat_.DrawResident(g, 186, 179, 0, loop / 11 % 2, chara);
 					}
 					else if (this.fighter_.state_ == 2 || this.fighter_.state_ == 3)
 					{
-						this.apdat_.DrawHuman(g, 186, 182 + num5 / 11 % 2, 4, 1, chara.id_, 0, 0, -1);
+						this.apdat_.DrawHuman(g, 186, 182 + loop / 11 % 2, 4, 1, chara.id_, 0, 0, -1);
 					}
 					else
 					{
-						int num6 = 0;
+						int dir = 0;
 						if (this.talkType_ == 5)
 						{
-							num6 = 1;
+							dir = 1;
 						}
 						g.ClipRect(0f, 150f, 240f, 36f, true);
-						this.apdat_.DrawAirplane(g, 186, 182, 17 + num5 / 11 % 2, 5, this.fighter_.airplane_, 1, this.fighter_.pilot_, this.loopCounter_ % 3, 67, false, num6, false);
+						this.apdat_.DrawAirplane(g, 186, 182, 17 + loop / 11 % 2, 5, this.fighter_.airplane_, 1, this.fighter_.pilot_, this.loopCounter_ % 3, 67, false, dir, false);
 						g.PopClip();
 					}
 				}
@@ -657,24 +657,24 @@ namespace form
 				{
 					if (chara.talk_ == -1)
 					{
-						this.apdat_.DrawHuman(g, 186, 179, num4, num5 / 11 % 2, chara.id_, 0, 0, -1);
+						this.apdat_.DrawHuman(g, 186, 179, pose, loop / 11 % 2, chara.id_, 0, 0, -1);
 					}
 					else
 					{
-						this.apdat_.DrawResident(g, 186, 179, 0, num5 / 11 % 2, chara);
+						this.apdat_.DrawResident(g, 186, 179, 0, loop / 11 % 2, chara);
 					}
 					if (this.talkType_ == 3)
 					{
-						this.apdat_.DrawResident(g, 206, 179, 0, num5 / 11 % 2, this.apdat_.characters_[21]);
+						this.apdat_.DrawResident(g, 206, 179, 0, loop / 11 % 2, this.apdat_.characters_[21]);
 					}
 				}
 			}
 			else if (this.talkType_ == 2)
 			{
-				int num7 = 172;
-				int num8 = 145;
-				int num9 = 222 - num7;
-				int num10 = 186 - num8;
+				int clipX = 172;
+				int clipY = 145;
+				int clipW = 222 - clipX;
+				int clipH = 186 - clipY;
 				// The talk fighter is built and placed only once, then reused on later frames.
 				if (this.talkFighter_ == null && creatureData != null)
 				{
@@ -691,13 +691,13 @@ namespace form
 					}
 					// These checks keep the fighter's render rectangle from starting left of x 172
 					// or above y 145.
-					if (fighter.x_ + (float)renderRect[0] < (float)num7)
+					if (fighter.x_ + (float)renderRect[0] < (float)clipX)
 					{
-						fighter.x_ = (float)(num7 - renderRect[0]);
+						fighter.x_ = (float)(clipX - renderRect[0]);
 					}
-					if (fighter.y_ + (float)renderRect[1] < (float)num8)
+					if (fighter.y_ + (float)renderRect[1] < (float)clipY)
 					{
-						fighter.y_ = (float)(num8 - renderRect[1]);
+						fighter.y_ = (float)(clipY - renderRect[1]);
 					}
 					if (fighter != null && fighter.creature_ != null && fighter.creature_.id_ == 30)
 					{
@@ -718,7 +718,7 @@ namespace form
 						this.apdat_.ClearZSortObjects(0);
 						fighter2.Render(0, 0);
 						this.apdat_.Zsort(0);
-						g.SetClip(0f, 0f, (float)(num7 + num9), (float)(num8 + num10));
+						g.SetClip(0f, 0f, (float)(clipX + clipW), (float)(clipY + clipH));
 						this.apdat_.DrawZSortObjects(g, 0, false);
 						g.ClearClip();
 					}
@@ -730,26 +730,26 @@ namespace form
 			}
 			else if (this.talkType_ == 1)
 			{
-				int num11 = 0;
+				int memberCount = 0;
 				for (int j = 0; j < this.apdat_.consortList_.Length; j++)
 				{
 					if (this.apdat_.consortList_[j] != null)
 					{
-						num11++;
+						memberCount++;
 					}
 				}
 				// Portraits are 16 pixels apart. Past two members the row moves 4 left, and past
 				// three it moves another 16 per member. Five members start at 180-4-32 = 144.
-				int num12 = num2 + 180;
-				if (num11 > 2)
+				int rowX = shift + 180;
+				if (memberCount > 2)
 				{
-					num12 -= 4;
+					rowX -= 4;
 				}
-				if (num11 > 3)
+				if (memberCount > 3)
 				{
-					num12 -= (num11 - 3) * 16;
+					rowX -= (memberCount - 3) * 16;
 				}
-				int num13 = 0;
+				int drawn = 0;
 				for (int k = 0; k < this.apdat_.consortList_.Length; k++)
 				{
 					// The consort list is walked from the end, so the last entry is drawn
@@ -757,20 +757,20 @@ namespace form
 					chara = this.apdat_.consortList_[this.apdat_.consortList_.Length - 1 - k];
 					if (chara != null)
 					{
-						this.apdat_.DrawHuman(g, num12 + num13 * 16, 182, 3, this.apdat_.GetBodyFrame(3, this.loopCounter_), chara, 0, 0, -1);
-						num13++;
+						this.apdat_.DrawHuman(g, rowX + drawn * 16, 182, 3, this.apdat_.GetBodyFrame(3, this.loopCounter_), chara, 0, 0, -1);
+						drawn++;
 					}
 				}
 			}
 			else if (this.talkType_ == 4 && opponent != null)
 			{
-				int num14 = num2 + 180;
+				int rowX = shift + 180;
 				for (int l = 0; l < opponent.members_.Length; l++)
 				{
 					chara = opponent.members_[l];
 					if (chara != null)
 					{
-						this.apdat_.DrawHuman(g, num14 + l * 16, 182, 3, this.apdat_.GetBodyFrame(3, this.loopCounter_), chara, 0, 0, -1);
+						this.apdat_.DrawHuman(g, rowX + l * 16, 182, 3, this.apdat_.GetBodyFrame(3, this.loopCounter_), chara, 0, 0, -1);
 					}
 				}
 			}
@@ -780,47 +780,47 @@ namespace form
 			if (this.type_ == 27 || this.type_ == 132 || this.type_ == 165)
 			{
 				data.StageData stageData = this.apdat_.stageData_[this.list1_[this.page_]];
-				int num = 7;
-				int num2 = 6;
-				int num3 = 183;
+				int cellW = 7;
+				int cellH = 6;
+				int areaW = 183;
 				// The visible map area is 183 pixels wide. Its height is 14 rows for type 165 and
 				// 5 rows otherwise, at 6 pixels per row plus 4.
-				int num4 = ((this.type_ == 165) ? 14 : 5) * num2 + 4;
-				int num5 = -num / 2 + 2;
-				int num6 = -num2 + 3;
-				int[][] array = this.clist1_[this.page_];
-				bool flag = false;
-				int num7 = 100;
+				int areaH = ((this.type_ == 165) ? 14 : 5) * cellH + 4;
+				int offsetX = -cellW / 2 + 2;
+				int offsetY = -cellH + 3;
+				int[][] map = this.clist1_[this.page_];
+				bool scaled = false;
+				int scale = 100;
 				if (stageData.IsChallenge())
 				{
-					int num8 = array.Length * num2 + num6;
-					int num9 = array[0].Length * num + num5;
-					// num7 is a scale percent that fits the whole challenge map into the area. Any
+					int mapH = map.Length * cellH + offsetY;
+					int mapW = map[0].Length * cellW + offsetX;
+					// scale is the percent that fits the whole challenge map into the area. Any
 					// scale of 95 or more snaps back to 100. Once it is scaled down, the offsets
 					// are reset to 0.
-					num7 = AppData.ClampMax(num4 * 100 / num8, num7);
-					num7 = AppData.ClampMax(num3 * 100 / num9, num7);
-					if (num7 >= 95)
+					scale = AppData.ClampMax(areaH * 100 / mapH, scale);
+					scale = AppData.ClampMax(areaW * 100 / mapW, scale);
+					if (scale >= 95)
 					{
-						num7 = 100;
+						scale = 100;
 					}
-					flag = (num7 < 100);
-					num5 = num3 / 2 - array[0].Length * num * num7 / 100 / 2 + num5 * num7 / 100;
-					num6 = num4 / 2 - array.Length * num2 * num7 / 100 / 2 + num6 * num7 / 100;
-					if (flag)
+					scaled = (scale < 100);
+					offsetX = areaW / 2 - map[0].Length * cellW * scale / 100 / 2 + offsetX * scale / 100;
+					offsetY = areaH / 2 - map.Length * cellH * scale / 100 / 2 + offsetY * scale / 100;
+					if (scaled)
 					{
-						num5 = (num6 = 0);
+						offsetX = (offsetY = 0);
 					}
 				}
-				// (a + cell - 1) / cell rounds up to whole cells. With scale 100, num5 = -1 and
+				// (a + cell - 1) / cell rounds up to whole cells. With scale 100, offsetX = -1 and
 				// cell 7, that is (184 + 6) / 7 = 27 columns.
-				int width2 = AppData.ClampMax(((num3 - num5) * 100 / num7 + num - 1) / num, array[0].Length);
-				int height2 = AppData.ClampMax(((num4 - num6) * 100 / num7 + num2 - 1) / num2, array.Length);
-				int width3 = AppData.ClampMin(((num3 - num5) * 100 / num7 + num - 1) / num, width2);
-				int height3 = AppData.ClampMin(((num4 - num6) * 100 / num7 + num2 - 1) / num2, height2);
+				int cols = AppData.ClampMax(((areaW - offsetX) * 100 / scale + cellW - 1) / cellW, map[0].Length);
+				int rows = AppData.ClampMax(((areaH - offsetY) * 100 / scale + cellH - 1) / cellH, map.Length);
+				int bufferCols = AppData.ClampMin(((areaW - offsetX) * 100 / scale + cellW - 1) / cellW, cols);
+				int bufferRows = AppData.ClampMin(((areaH - offsetY) * 100 / scale + cellH - 1) / cellH, rows);
 				// Adds a 40-pixel margin to the cell-sized buffer.
-				width = width3 * num + 40;
-				height = height3 * num2 + 40;
+				width = bufferCols * cellW + 40;
+				height = bufferRows * cellH + 40;
 				format = Image.Format.RGBA32;
 				filterMode = Image.Filter.Point;
 				return;
@@ -851,10 +851,10 @@ namespace form
 			}
 			else
 			{
-				int num10 = 73;
+				int baseH = 73;
 				width = 178;
 				// These types use a 178 x 153 buffer, which is 73 + 80 in height.
-				height = num10 + 80;
+				height = baseH + 80;
 				format = Image.Format.RGBA32;
 				filterMode = Image.Filter.Point;
 				return;
