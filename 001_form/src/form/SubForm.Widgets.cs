@@ -160,7 +160,7 @@ namespace form
 			int width = Graph.Easing(40, 200, openFrames, frame, 80);
 			// The height is header + gap + 10, then 36 per extra row, then 33 for the last. Three
 			// entries give 22+25+10+72+33 = 162.
-			int height = headerH + gap + 10 + rowStep * (((java.util.Vector<object>)list).Size() - 1) + boxH;
+			int height = headerH + gap + 10 + rowStep * (list.Size() - 1) + boxH;
 			int x = bx + bw / 2 - width / 2;
 			int y = by + bh / 2 - height / 2;
 			g.SetRenderMode(1, 200, 55);
@@ -178,17 +178,17 @@ namespace form
 				this.apdat_.resGame_.DrawSeb(g, (float)(x + width / 2), (float)(y + headerH / 2), 90, 0);
 				g.PopMatrix();
 				rowY = y + 5 + headerH;
-				for (int i = 0; i < ((java.util.Vector<object>)list).Size(); i++)
+				for (int i = 0; i < list.Size(); i++)
 				{
 					DataPack data = null;
 					if (lottery)
 					{
-						object[] entry = (object[])((java.util.Vector<object>)list).ElementAt(i);
+						object[] entry = (object[])list.ElementAt(i);
 						data = (DataPack)entry[0];
 					}
 					else
 					{
-						data = (DataPack)((java.util.Vector<object>)list).ElementAt(i);
+						data = (DataPack)list.ElementAt(i);
 					}
 					this.DrawGetItemBox(g, x + width / 2, rowY, data, true, 2);
 					rowY += rowStep;
@@ -396,9 +396,9 @@ namespace form
 					}
 					int sparkY = y + dy;
 					bool tooClose = false;
-					for (int i = 0; i < ((java.util.Vector<object>)this.ary2_).Size(); i++)
+					for (int i = 0; i < this.ary2_.Size(); i++)
 					{
-						int[] spark = (int[])((java.util.Vector<object>)this.ary2_).ElementAt(i);
+						int[] spark = (int[])this.ary2_.ElementAt(i);
 						if (spark[0] == 1)
 						{
 							// This squared distance to each existing type-1 sparkle halves the
@@ -415,7 +415,7 @@ namespace form
 					}
 					if (!tooClose)
 					{
-						((java.util.Vector<object>)this.ary2_).AddElement(new int[]
+						this.ary2_.AddElement(new int[]
 						{
 							1,
 							0,
@@ -474,7 +474,7 @@ namespace form
 					{
 						sx += Util.Random(sprite[4]);
 					}
-					((java.util.Vector<object>)this.ary2_).AddElement(new int[]
+					this.ary2_.AddElement(new int[]
 					{
 						2,
 						0,
@@ -708,7 +708,7 @@ namespace form
 				Fighter fighter2 = this.talkFighter_;
 				if (fighter2 != null)
 				{
-					((java.util.Vector<object>)this.apdat_.fighters_).AddElement(fighter2);
+					this.apdat_.fighters_.AddElement(fighter2);
 					// The fighter is appended to the shared list only while it is updated and
 					// drawn. The finally block removes the last element even on an exception, so
 					// nothing may append to the list in between.
@@ -724,7 +724,7 @@ namespace form
 					}
 					finally
 					{
-						((java.util.Vector<object>)this.apdat_.fighters_).RemoveElementAt(((java.util.Vector<object>)this.apdat_.fighters_).Size() - 1);
+						this.apdat_.fighters_.RemoveElementAt(this.apdat_.fighters_.Size() - 1);
 					}
 				}
 			}
@@ -777,7 +777,7 @@ namespace form
 		}
 		private void GetLayoutMethod(out int width, out int height, out Image.Format format, out Image.Filter filterMode)
 		{
-			if (this.type_ == 27 || this.type_ == 132 || this.type_ == 165)
+			if (this.type_ == TYPE_STAGE_SELECT || this.type_ == TYPE_BELL_STAGE || this.type_ == TYPE_CHALLENGE_AREA)
 			{
 				data.StageData stageData = this.apdat_.stageData_[this.list1_[this.page_]];
 				int cellW = 7;
@@ -785,7 +785,7 @@ namespace form
 				int areaW = 183;
 				// The visible map area is 183 pixels wide. Its height is 14 rows for type 165 and
 				// 5 rows otherwise, at 6 pixels per row plus 4.
-				int areaH = ((this.type_ == 165) ? 14 : 5) * cellH + 4;
+				int areaH = ((this.type_ == TYPE_CHALLENGE_AREA) ? 14 : 5) * cellH + 4;
 				int offsetX = -cellW / 2 + 2;
 				int offsetY = -cellH + 3;
 				int[][] map = this.clist1_[this.page_];
@@ -825,9 +825,9 @@ namespace form
 				filterMode = Image.Filter.Point;
 				return;
 			}
-			if (this.type_ != 129 && this.type_ != 149)
+			if (this.type_ != TYPE_RATING_UP && this.type_ != TYPE_ENDING)
 			{
-				if (this.type_ == 130)
+				if (this.type_ == TYPE_ACQUIRE_DECORATION)
 				{
 					width = 178;
 					height = 80;
@@ -835,7 +835,7 @@ namespace form
 					filterMode = Image.Filter.Point;
 					return;
 				}
-				if (this.type_ == 188)
+				if (this.type_ == TYPE_TECHNOLOGY_LVUP)
 				{
 					width = 177;
 					height = 75;
