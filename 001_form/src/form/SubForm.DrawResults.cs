@@ -8,12 +8,12 @@ namespace form
             if (type_ == TYPE_CONSORT_RESULT)
             {
                 /// 開始
-                int w_start = TYPE_JOB_TEST;
-                int h_start = TYPE_ARENA_RESULT;
+                int w_start = 212;
+                int h_start = 205;
                 if (mode_ == 0)
                 {
-                    w_start = bririlin.unity.graph.Graph.Easing(w_start / 10, w_start, 10, frame_, TYPE_LVUP_TECHNOLOGY_CONFIRM);
-                    h_start = bririlin.unity.graph.Graph.Easing(h_start / 10, h_start, 10, frame_, TYPE_LVUP_TECHNOLOGY_CONFIRM);
+                    w_start = bririlin.unity.graph.Graph.Easing(w_start / 10, w_start, 10, frame_, 80);
+                    h_start = bririlin.unity.graph.Graph.Easing(h_start / 10, h_start, 10, frame_, 80);
                 }
                 int[] area = DrawWindow(g, w_start, h_start,
                     system.KairoText.LT("戦績評価"), 5, 10, 8, 0);
@@ -34,11 +34,11 @@ namespace form
                 g.SetColor(30, 30, 30);
                 g.DrawText(chara_.name_, hx2, hy2, 72);
                 apdat_.resCom_.DrawSebAnchor(g, x_ + w_ - 10 - 30, hy2 + 4, 10, 0, 4);
-                apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE, chara_.level_, x_ + w_ - 10, hy2, 0, 4);
+                apdat_.DrawNumImage(g, 88, chara_.level_, x_ + w_ - 10, hy2, 0, 4);
                 hy2 += 16;
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 if (chara_.belongTeam_ == null)
-                    g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                    g.SetColor(128, 128, 128);
                 g.DrawText(chara_.GetBelongTeamName(), hx2, hy2, 65);
                 apdat_.DrawFukidashi(g, hx, hy - 35, main.AppData.FUKIDASHI_DOKIDOKI, loopCounter_);
                 g.PushFont(10);
@@ -51,18 +51,18 @@ namespace form
                 hy2 = y_ + 6;
                 int hy2_top = hy2;
                 int hy_inv = 15;
-                int center_x = TYPE_ADVENTURE_PLAN;
+                int center_x = 95;
                 int[] records_ = unit_.records_;
                 // Hit rate is records_[0] out of records_[0] + records_[1]; with 3 and 1 the text
                 // is "75%". A zero total shows "--" so there is never a division by zero.
                 int num1 = records_[0] + records_[1];
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("命中率"), hx2, hy2);
                 g.SetColor(30, 30, 30);
                 g.DrawString((num1 == 0) ? "--" : (records_[0] * 100 / num1 + "%"),
                     center_x - 5, hy2, 4);
                 hy2 += hy_inv;
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("ｸﾘﾃｨｶﾙ"), hx2, hy2);
                 // Critical rate is records_[2] per records_[0] (e.g. 2 of 8 gives 25). The guard
                 // on records_[0] keeps the division safe on its own, but the text on the next draw
@@ -72,7 +72,7 @@ namespace form
                 g.DrawString((num1 == 0) ? "--" : (num2 + "%"),
                     center_x - 5, hy2, 4);
                 hy2 += hy_inv;
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("回避率"), hx2, hy2);
                 // Evasion rate is records_[4] out of records_[3] + records_[4]; with 1 and 3 it
                 // shows "75%", and "--" when both are zero.
@@ -83,51 +83,51 @@ namespace form
                 // The right column restarts at the top row of the left column, so both columns
                 // share row heights; changing hy_inv moves both.
                 hy2 = hy2_top;
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("攻撃"), center_x + 5, hy2);
                 g.SetColor(30, 30, 30);
                 g.DrawString(java.lang.JString.ValueOf(records_[7]) + "pt", area[7] - 40, hy2, 4);
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 // The rank values come from list1_ at the same index as the record they sit beside
                 // (7, 5, 8), so the two arrays must keep the same layout.
                 g.DrawString(MyFormBase.LT("<0>位", (long)list1_[7]), area[7] - 10, hy2, 4);
                 hy2 += hy_inv;
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("行動"), center_x + 5, hy2);
                 g.SetColor(30, 30, 30);
                 g.DrawString(MyFormBase.LT("<0>回", java.lang.JString.ValueOf(records_[5])), area[7] - 40, hy2, 4);
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("<0>位", (long)list1_[5]), area[7] - 10, hy2, 4);
                 hy2 += hy_inv;
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("撃墜"), center_x + 5, hy2);
                 g.SetColor(30, 30, 30);
                 g.DrawString(MyFormBase.LT("<0>体", java.lang.JString.ValueOf(records_[8])), area[7] - 40, hy2, 4);
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("<0>位", (long)list1_[8]), area[7] - 10, hy2, 4);
                 hy2 += hy_inv;
                 g.SetColor(main.AppData.COLOR_LINE);
                 g.DrawLine(area[9] + 1, hy2, area[7] - 2, hy2);
                 hy2 += 4;
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("チームのフレンド数"), area[9] + 10, hy2);
                 hy2 += hy_inv;
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawText(apdat_.GetTeamName(null), area[9] + 10, hy2, 65);
                 g.SetColor(30, 30, 30);
                 g.DrawString(MyFormBase.LT("<0>件", (long)apdat_.advMyFriendNum_),
                     115, hy2, 4);
                 g.SetColor(main.AppData.COLOR_LINE);
                 g.DrawLine(120, hy2, 120, hy2 + 11);
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 if (chara_.belongTeam_ == null)
-                    g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                    g.SetColor(128, 128, 128);
                 g.DrawText(chara_.GetBelongTeamName(), 125, hy2, 65);
                 // -1 means the other team's friend count is unknown and is shown greyed as "--"
                 // instead of a number.
                 if (apdat_.advConsortFriendNum_ == -1)
                 {
-                    g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                    g.SetColor(128, 128, 128);
                     g.DrawString("--", area[7] - 10, hy2, 4);
                 }
                 else
@@ -142,7 +142,7 @@ namespace form
                 g.SetColor(main.AppData.COLOR_LINE);
                 g.DrawLine(area[9] + 1, hy2, area[7] - 2, hy2);
                 hy2 += 4;
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("今回の評価を送信しましょう"), hx2, hy2);
                 hy2 += hy_inv + 2;
                 int evaluate_num_max = 3;
@@ -164,11 +164,11 @@ namespace form
                         g.FillRect(x2 - 5, hy2 - 2 - 1, w2 + 10, 17);
                     }
                     surface.GameView.AddTouch(g, 3, x2 - 5, hy2 - 2 - 1, w2 + 10, 17,
-                        786432 | (i - 1), bririlin.unity.surface.TouchOption.Create(TYPE_DECORATION_INFO));
+                        786432 | (i - 1), bririlin.unity.surface.TouchOption.Create(128));
                     for (int j = 0; j < evaluate_num_max; j++)
                     {
                         int star_frame = j < i ? 1 : 0;
-                        apdat_.resCom_.DrawSeb(g, x2 + j * 15, hy2 - 1, TYPE_MEDAL_SHOP2, star_frame);
+                        apdat_.resCom_.DrawSeb(g, x2 + j * 15, hy2 - 1, 180, star_frame);
                     }
                 }
                 g.PopFont();
@@ -191,7 +191,7 @@ namespace form
                     // rm is reassigned to the same resource as at the top; the button sprites all
                     // come from it.
                     rm = system.form.FriendForm.resFriend_;
-                    int send_w = TYPE_ACQUIRE_DECORATION;
+                    int send_w = 130;
                     int send_h = 25;
                     int send_x = 120 - send_w / 2;
                     int send_y = area[2] + 10;
@@ -200,7 +200,7 @@ namespace form
                     // source rect in send_rect[2..5] of image send_rect[1].
                     g.DrawScaledImage(rm.img[send_rect[1]], send_x, send_y,
                         send_w, send_h, send_rect[2], send_rect[3], send_rect[4], send_rect[5]);
-                    g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_EMBLEM_SELECT, 50, 16));
+                    g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(85, 50, 16));
                     g.DrawStringBold(system.KairoText.LT("申請してみる"),
                         send_x + send_w / 2, send_y + 10,
                         bririlin.unity.ui.Graphics.GetColorOfRGB(255, 246, 222), 2);
@@ -218,7 +218,7 @@ namespace form
             #region 機体図鑑
             else if (type_ == TYPE_AIRPLANE_BOOKLIST)
             {
-                int[] top = DrawWindow(g, 218, TYPE_BUILD_FINISH, MyFormBase.LT("機体図鑑 索引"),
+                int[] top = DrawWindow(g, 218, 186, MyFormBase.LT("機体図鑑 索引"),
                     8, 24, 21, 4, page_, list1_.Length);
                 int win_x = top[9] + 10;
                 int hy2 = MyFormBase.GetBoxHeaderY(top[6]);
@@ -236,12 +236,12 @@ namespace form
                     if (indexs[i] != -1 && apdat_.airplaneData_[indexs[i]].isAcquire_)
                         acquire_num++;
                 }
-                apdat_.resCom_.DrawSeb(g, win_x, hy2 - 1, TYPE_ADD_FLOOR, ti);
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                apdat_.resCom_.DrawSeb(g, win_x, hy2 - 1, 117, ti);
+                g.SetColor(60, 100, 200);
                 g.DrawString(data.AirplaneData.TYPENAMES[ti], win_x + 20, hy2);
                 g.SetColor(30, 30, 30);
                 g.DrawString(MyFormBase.LT("<0> / <1>種類", acquire_num + "\t" + indexs.Length),
-                    top[7] - TYPE_ESCAPE_SELECT, hy2, 4);
+                    top[7] - 55, hy2, 4);
                 for (int i = 0; i < data.AirplaneData.COMPATI_SPECKS.Length; i++)
                 {
                     int param = data.AirplaneData.COMPATI_SPECKS[i];
@@ -249,7 +249,7 @@ namespace form
                         top[7] - 10, 5, i,
                         data.AirplaneData.COMPATI_SPECKS.Length);
                     apdat_.resCom_.DrawSebAnchor(g, rows[1] + 2, hy2 - 1,
-                        TYPE_TEAM_INFO, param == 6 ? 0 : 1,
+                        78, param == 6 ? 0 : 1,
                         4);
                 }
                 // Six rows are visible. The list loop below uses the same 6, and both must change
@@ -290,7 +290,7 @@ namespace form
                         data.AirplaneData airplaneData = apdat_.airplaneData_[indexs[n]];
                         if (airplaneData.isAcquire_)
                         {
-                            apdat_.resCom_.DrawSeb(g, win_x, hy2 - 1, TYPE_ADD_FLOOR, airplaneData.type_);
+                            apdat_.resCom_.DrawSeb(g, win_x, hy2 - 1, 117, airplaneData.type_);
                             g.DrawText(airplaneData.GetName(), win_x + 20,
                                 hy2, x_ - (win_x + 20));
                             DrawSpecialEffect(g, top[7] - 10 - 38 - 31, hy2 - 1, airplaneData, 1, 1);
@@ -301,7 +301,7 @@ namespace form
                                 int[] rows = apdat_.GetEvenlyDivisionArea(top[7] - 10 - 32,
                                     top[7] - 10, 5, i,
                                     data.AirplaneData.COMPATI_SPECKS.Length);
-                                apdat_.resCom_.DrawSebAnchor(g, rows[1], hy2 - 1, TYPE_FLOOR_BUILD,
+                                apdat_.resCom_.DrawSebAnchor(g, rows[1], hy2 - 1, 103,
                                     data.AirplaneData.GetCompatiFromValue(param_value), 4);
                             }
                         }
@@ -310,7 +310,7 @@ namespace form
                             // Unowned rows are greyed unless selected, so the selected text colour
                             // stays readable on the highlight.
                             if (select_ != n)
-                                g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                                g.SetColor(128, 128, 128);
                             g.DrawString("------------", win_x + 20, hy2);
                         }
                     }
@@ -336,7 +336,7 @@ namespace form
                     }
                     else
                     {
-                        g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                        g.SetColor(60, 100, 200);
                         g.DrawString(MyFormBase.LT("この機体は未発見です"), 120, hy2, 2);
                     }
                 }
@@ -345,11 +345,11 @@ namespace form
             #region カードの上書き
             else if (type_ == TYPE_CARD_REPAINT)
             {
-                int[] top = DrawWindow(g, TYPE_JOB_TEST, TYPE_PLANE_SORT_MENU,
+                int[] top = DrawWindow(g, 212, 144,
                     MyFormBase.LT("カードの上書き"), 8, 24, 21, 0);
                 int win_x = top[9] + 10;
                 int hy2 = MyFormBase.GetBoxHeaderY(top[6]);
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("どのカードへ上書きしますか？"), 120, hy2, 2);
                 win_x = top[9];
                 hy2 = top[6] + 8;
@@ -381,31 +381,31 @@ namespace form
                     // list1_, so the preview shows the result of the overwrite.
                     game.Card.DrawCard(g, card_x, card_y2, list1_[i], card_.value_);
                     if (select_ == i)
-                        apdat_.resCom_.DrawSeb(g, card_x + 17, card_y2 + 4, TYPE_IMPROVE_CONFIRM,
-                            loopCounter_ % apdat_.resCom_.seb[TYPE_IMPROVE_CONFIRM].GetMaxFrame());
-                    surface.GameView.AddTouch(g, 3, card_x - 1, card_y2 - 1, 35, TYPE_SKILL_CHARA, 131072 | i,
+                        apdat_.resCom_.DrawSeb(g, card_x + 17, card_y2 + 4, 61,
+                            loopCounter_ % apdat_.resCom_.seb[61].GetMaxFrame());
+                    surface.GameView.AddTouch(g, 3, card_x - 1, card_y2 - 1, 35, 52, 131072 | i,
                         bririlin.unity.surface.TouchOption.Create(16));
                 }
                 hy2 = MyFormBase.GetBoxFooterY(top[8]);
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("タッチで実行します"), 120, hy2, 2);
             }
             #endregion
             #region 大陸の成長
             else if (type_ == TYPE_TOWN_GROWTH)
             {
-                int w_start = TYPE_SALE_PLANE_SELECT2;
-                int h_start = TYPE_CHALLENGE_AREA;
+                int w_start = 198;
+                int h_start = 165;
                 int[] top = DrawWindow(g, w_start, h_start, town_.name_, 8, 8, 21, 0);
                 int win_x = top[9] + 10;
                 int hy2 = MyFormBase.GetBoxHeaderY(top[6]);
                 hy2 = top[6] + 40;
-                int[] area_tile = apdat_.resCom_.seb[TYPE_TECHNOLOGY_LVUP].GetBoundingRect();
+                int[] area_tile = apdat_.resCom_.seb[188].GetBoundingRect();
                 int w_tile = area_tile[2];
                 int h_tile = area_tile[3];
                 int tile_x = top[9] + top[10] / 2 - w_tile / 2;
                 int tile_y = top[6] + 5;
-                apdat_.resCom_.DrawSeb(g, tile_x, tile_y, TYPE_TECHNOLOGY_LVUP);
+                apdat_.resCom_.DrawSeb(g, tile_x, tile_y, 188);
                 // The clip keeps the 2× scaled map chip inside the tile frame, with a 3-pixel
                 // border. PopMatrix and ClearClip must follow before anything else is drawn.
                 g.SetClip(tile_x + 3, tile_y + 3, w_tile - 6, h_tile - 6);
@@ -464,11 +464,11 @@ namespace form
                 }
                 // The mode 1 effect plays once through its frames and is not drawn after the last
                 // one.
-                if (mode_ == 1 && frame_ < apdat_.resCom_.seb[TYPE_INVENTORY_SELECT]
+                if (mode_ == 1 && frame_ < apdat_.resCom_.seb[154]
                     .GetMaxFrame())
                 {
                     apdat_.resCom_.DrawSeb(g, tile_x + w_tile / 2,
-                        tile_y + h_tile / 2, TYPE_INVENTORY_SELECT, frame_);
+                        tile_y + h_tile / 2, 154, frame_);
                 }
                 int y = tile_y + h_tile - 2;
                 data.Character[][] pc2 = (data.Character[][])object_;
@@ -503,12 +503,12 @@ namespace form
                 hy2 += 8;
                 int hx2 = top[9] + 10;
                 int sub_list_value_x2 = top[7] - 10;
-                int px1 = TYPE_PAINT_EXEC;
-                int px2 = TYPE_COMPOSE_MENU;
+                int px1 = 110;
+                int px2 = 160;
                 for (int i = 0; i < qlist1_.Length; i++)
                 {
                     int[] status_ = qlist1_[i];
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     // Row 0 is the defeat count and row 1 the growth level; further rows get a
                     // value but no label.
                     if (i == 0)
@@ -537,7 +537,7 @@ namespace form
                             g.SetColor(0, 0, 255);
                             g.DrawString("+" + FixedNumber(status_[1]),
                                 px2_ + 2 + bririlin.unity.graph.Graph.Easing(-5, 0,
-                                3, status_[5], TYPE_LVUP_TECHNOLOGY_CONFIRM), hy2);
+                                3, status_[5], 80), hy2);
                         }
                     }
                     hy2 += 18;
@@ -552,7 +552,7 @@ namespace form
                     }
                     else
                     {
-                        g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                        g.SetColor(60, 100, 200);
                         g.DrawString(MyFormBase.LT("掘り出し物が追加されました!!"), 120, hy2, 2);
                     }
                     apdat_.resCom_.seb[42].Frame();
@@ -592,8 +592,8 @@ namespace form
                 bririlin.unity.ui.ResourceManager rm = system.form.FriendForm.resFriend_;
                 int w2 = 30;
                 int x_ = top[9] + 46;
-                int y_ = top[6] + TYPE_LOTTERY_SELECT;
-                apdat_.resCom_.DrawSeb(g, x_, y_, TYPE_BUILD_FINISH, 0);
+                int y_ = top[6] + 70;
+                apdat_.resCom_.DrawSeb(g, x_, y_, 186, 0);
                 // The chest animation runs in stages. Up to frame 19 it is closed (frame 1). From
                 // frame 20 it is open (frame 2) and the reward rises 25 pixels over 10 frames.
                 // From frame 38 the extra sprite drops by up to 2 pixels. Frames 30–45 play the
@@ -601,19 +601,19 @@ namespace form
                 int anim_frame = frame_ - (w2 - 10);
                 if (anim_frame < 0)
                 {
-                    apdat_.resCom_.DrawSeb(g, x_, y_, TYPE_BUILD_FINISH, 1);
+                    apdat_.resCom_.DrawSeb(g, x_, y_, 186, 1);
                 }
                 else
                 {
-                    apdat_.resCom_.DrawSeb(g, x_, y_, TYPE_BUILD_FINISH, 2);
-                    int subY = bririlin.unity.graph.Graph.Easing(0, 25, 10, anim_frame, TYPE_LVUP_TECHNOLOGY_CONFIRM);
+                    apdat_.resCom_.DrawSeb(g, x_, y_, 186, 2);
+                    int subY = bririlin.unity.graph.Graph.Easing(0, 25, 10, anim_frame, 80);
                     if (data_.type_ == 10)
                         apdat_.DrawIcon(g, x_ - 7, y_ - 14 - subY, data_.GetItem(), false, true);
                     if (data_.type_ == 0)
                         apdat_.DrawIcon(g, x_ - 8, y_ - 15 - subY, data_.GetParts(), true, true, true, true, (game.Airplane)null);
                     // The chest front (frame 3) is drawn after the icon so the rising reward looks
                     // like it comes out from inside.
-                    apdat_.resCom_.DrawSeb(g, x_, y_, TYPE_BUILD_FINISH, 3);
+                    apdat_.resCom_.DrawSeb(g, x_, y_, 186, 3);
                     anim_frame = frame_ - (w2 + 8);
                     if (anim_frame >= 0)
                         rm.seb[18].DrawFrame(g, x_ - 15, y_ - 25 - 14 - 15 - main.AppData.ClampMax(
@@ -634,16 +634,16 @@ namespace form
             #region 勲章情報
             else if (type_ == TYPE_DECORATION_INFO)
             {
-                int[] top = DrawWindow(g, 218, TYPE_BUILD_FINISH, MyFormBase.LT("勲章情報"),
+                int[] top = DrawWindow(g, 218, 186, MyFormBase.LT("勲章情報"),
                     8, 8, 8, 0, page_, list1_.Length);
                 int win_x = top[9] + 10;
                 int hy2 = MyFormBase.GetBoxHeaderY(top[6]);
                 // page_ picks the medal through list1_; each page is one medal.
                 data.DecorationData decoInfo = apdat_.decorationData_[list1_[page_]];
-                int explain_bar_height = TYPE_LOTTERY_SELECT;
+                int explain_bar_height = 70;
                 apdat_.DrawBox(g, top[9], top[6], top[7], top[6] + explain_bar_height);
                 hy2 = top[6] + 7 + 5;
-                g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("『 <0> 』", decoInfo.name_), 120, hy2, 2);
                 hy2 += 22;
                 bririlin.unity.ui.TextLayout.Draw(g, decoInfo.explain_, win_x, hy2,
@@ -680,17 +680,17 @@ namespace form
                         // rank up to GetRankMax().
                         int[] calendar_ = apdat_.GetCalendar(acquire_date, false);
                         hy += 5;
-                        g.SetRenderMode(1, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                        g.SetRenderMode(1, 128, 128);
                         apdat_.resDeco_.DrawSeb(g, hx + deco_width / 2, hy, 5, 1);
                         g.SetRenderMode();
-                        apdat_.DrawNumImage(g, TYPE_LOGIN_NEWS, string.Empty,
+                        apdat_.DrawNumImage(g, 96, string.Empty,
                             (long)calendar_[0], string.Empty, hx + deco_width / 2, hy - 3 - 4, 0f, 2);
-                        apdat_.DrawNumImage(g, TYPE_LOGIN_NEWS, calendar_[1] + ":" + calendar_[2],
+                        apdat_.DrawNumImage(g, 96, calendar_[1] + ":" + calendar_[2],
                             hx + deco_width / 2, hy - 3 + 3, 0f, 2);
                     }
                     else
                     {
-                        g.SetRenderMode(1, 0, TYPE_TRIAL_LIST);
+                        g.SetRenderMode(1, 0, 200);
                         apdat_.DrawDecoration(g, hx + deco_width / 2, hy + deco_height / 2 + 5,
                             decoInfo, 0, true);
                         g.SetRenderMode();
@@ -717,19 +717,19 @@ namespace form
             {
                 // Only drawn while this form is on top; otherwise nothing at all is drawn for it.
                 if (!apdat_.IsTopForm(this)) return;
-                apdat_.DrawWindow(g, TYPE_TRIAL_LIST, TYPE_BUILD_FINISH, 0,
+                apdat_.DrawWindow(g, 200, 186, 0,
                     type_ == TYPE_RATING_UP
                     ? MyFormBase.LT("チーム昇格")
                     : MyFormBase.LT("クリア"));
-                apdat_.DrawBox(g, 26, 46, TYPE_JOB_TEST, TYPE_ARENA_REVANGE);
+                apdat_.DrawBox(g, 26, 46, 212, 207);
                 int rank_image_index = 4;
                 bririlin.unity.ui.ResourceManager rm = resEvents_[rank_image_index];
-                int o_y = TYPE_DYMMY2;
-                int win_max_height = TYPE_TOWN_SHOP;
+                int o_y = 48;
+                int win_max_height = 73;
                 int win_x = 30;
                 int win_y = o_y + 2;
-                int win_width = TYPE_KIYAKU;
-                int win_height = TYPE_LVUP_TECHNOLOGY_CONFIRM + win_max_height;
+                int win_width = 178;
+                int win_height = 80 + win_max_height;
                 // The body comes from the offscreen image prepared elsewhere; the effects are
                 // drawn over it.
                 g.DrawImage(offscreen_.Image, win_x, win_y, 0, 0, win_width, win_height);
@@ -744,7 +744,7 @@ namespace form
                     {
                         // The saved rank is 0-based, so ranks with index below value + 1 are shown
                         // lit, including the current rank.
-                        int team_value = (int)apdat_.save_.ints[TYPE_TEAM_REGIST] + 1; // ランク配列番号
+                        int team_value = (int)apdat_.save_.ints[84] + 1; // ランク配列番号
                         for (int i = 0; i < apdat_.teamRatingData_.Length - 1; i++)
                         {
                             int rank_y = win_y + 20;
@@ -753,7 +753,7 @@ namespace form
                             int rank_frame = frame_ - (i * 2);
                             if (rank_frame < 0) continue;
                             rank_y = main.Util.Easing2(rank_y, rank_y - 20,
-                                12, rank_frame + 2, TYPE_NEW_FIELD);
+                                12, rank_frame + 2, 60);
                             if (i < team_value)
                             {
                                 apdat_.DrawSebShine(g, rank_x, rank_y,
@@ -782,7 +782,7 @@ namespace form
                             g.PushMatrix(mx);
                             int tframe2 = tframe - 5;
                             apdat_.DrawSebShine(g, win_x + win_width / 2,
-                                win_y + TYPE_NEW_FIELD,
+                                win_y + 60,
                                 rm.seb[9], 0, tframe2, 1f);
                             g.PopMatrix();
                         }
@@ -795,7 +795,7 @@ namespace form
                         // 255.
                         g.SetRenderMode(1, alpha, 255 - alpha);
                         apdat_.resField_.DrawSeb(g, win_x + win_width / 2,
-                            win_y + TYPE_NEW_FIELD, TYPE_CHARA_JOB);
+                            win_y + 60, 49);
                         g.SetRenderMode();
                         if (frame_ >= 18)
                         {
@@ -810,7 +810,7 @@ namespace form
                             g.PushMatrix(mx);
                             int tframe2 = tframe - 5;
                             apdat_.DrawSebShine(g, win_x + win_width / 2,
-                                win_y + TYPE_NEW_FIELD,
+                                win_y + 60,
                                 apdat_.resField_.seb[6], 0, tframe2, 1f);
                             g.PopMatrix();
                         }
@@ -833,7 +833,7 @@ namespace form
                 if (switch1_)
                 {
                     apdat_.resCom_.seb[42].Frame();
-                    apdat_.resCom_.seb[42].Draw(g, 203, o_y + TYPE_COMPOSE_PARTS_SELECT,
+                    apdat_.resCom_.seb[42].Draw(g, 203, o_y + 162,
                         apdat_.resCom_.img, -1);
                 }
                 surface.GameView.AddTouch(2);
@@ -843,26 +843,26 @@ namespace form
             else if (type_ == TYPE_ACQUIRE_DECORATION)
             {
                 if (!apdat_.IsTopForm(this)) return;
-                apdat_.DrawWindow(g, TYPE_TRIAL_LIST, TYPE_PHOTO_BONUS, 0,
+                apdat_.DrawWindow(g, 200, 170, 0,
                     MyFormBase.LT("勲章の授与式"));
-                apdat_.DrawBox(g, 26, TYPE_TARGET_SELECT, TYPE_JOB_TEST, TYPE_FRIEND_INVITE);
+                apdat_.DrawBox(g, 26, 54, 212, 199);
                 data.DecorationData dc = decoration_;
                 int rank_image_index = 4;
                 bririlin.unity.ui.ResourceManager rm = resEvents_[rank_image_index];
-                int o_y = TYPE_CREATE_PC;
+                int o_y = 56;
                 int win_x = 30;
                 int win_y = o_y + 2;
-                int win_width = TYPE_KIYAKU;
-                int win_height = TYPE_LVUP_TECHNOLOGY_CONFIRM;
+                int win_width = 178;
+                int win_height = 80;
                 g.DrawImage(offscreen_.Image, win_x, win_y, 0, 0, win_width, win_height);
                 if (mode_ == 1)
                 {
                     // The text is revealed 3 pixels per frame by growing the clip height, up to
                     // its cap.
                     int mx_height = frame_ * 3;
-                    if (mx_height >= TYPE_CHARA_JOB)
-                        mx_height = TYPE_CHARA_JOB;
-                    g.SetClip(28, o_y + TYPE_POWERUP_CHARA_PLAN, 182, mx_height);
+                    if (mx_height >= 49)
+                        mx_height = 49;
+                    g.SetClip(28, o_y + 90, 182, mx_height);
                     string text2_ = null;
                     if (mode_ == 1)
                     {
@@ -872,15 +872,15 @@ namespace form
                     }
                     if (text2_ != null)
                     {
-                        bririlin.unity.ui.TextLayout.Draw(g, text2_, 28, o_y + TYPE_POWERUP_CHARA_PLAN,
-                            182, 44, bririlin.unity.ui.Graphics.GetColorOfRGB(37, 35, TYPE_TARGET_SELECT),
+                        bririlin.unity.ui.TextLayout.Draw(g, text2_, 28, o_y + 90,
+                            182, 44, bririlin.unity.ui.Graphics.GetColorOfRGB(37, 35, 54),
                             4, 34);
                     }
                 }
                 if (switch1_)
                 {
                     apdat_.resCom_.seb[42].Frame();
-                    apdat_.resCom_.seb[42].Draw(g, 203, o_y + TYPE_DEBUG_TIMEADVANCE,
+                    apdat_.resCom_.seb[42].Draw(g, 203, o_y + 138,
                         apdat_.resCom_.img, -1);
                 }
                 // The touch code depends on switch1_, which also shows the arrow marker, so the
