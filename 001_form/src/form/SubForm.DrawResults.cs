@@ -21,20 +21,20 @@ namespace form
                 bririlin.unity.ui.ResourceManager rm = system.form.FriendForm.resFriend_;
                 int win_x = area[9];
                 int jy = area[6];
-                int x_ = win_x + 50;
-                int y_ = jy;
-                int w_ = area[7] - 10 - x_;
-                int h_ = 40;
-                int hx = win_x + (x_ - win_x) / 2 - 2;
-                int hy = jy + h_ - 2; // 足の座標
+                int box_x = win_x + 50;
+                int box_y = jy;
+                int box_w = area[7] - 10 - box_x;
+                int box_h = 40;
+                int hx = win_x + (box_x - win_x) / 2 - 2;
+                int hy = jy + box_h - 2; // 足の座標
                 apdat_.DrawHuman(g, hx, hy, 2, apdat_.GetBodyFrame(2, loopCounter_), chara_);
-                apdat_.DrawBox(g, x_, y_, x_ + w_, y_ + h_);
-                int hx2 = x_ + 10;
-                int hy2 = y_ + 6;
+                apdat_.DrawBox(g, box_x, box_y, box_x + box_w, box_y + box_h);
+                int hx2 = box_x + 10;
+                int hy2 = box_y + 6;
                 g.SetColor(30, 30, 30);
                 g.DrawText(chara_.name_, hx2, hy2, 72);
-                apdat_.resCom_.DrawSebAnchor(g, x_ + w_ - 10 - 30, hy2 + 4, 10, 0, 4);
-                apdat_.DrawNumImage(g, 88, chara_.level_, x_ + w_ - 10, hy2, 0, 4);
+                apdat_.resCom_.DrawSebAnchor(g, box_x + box_w - 10 - 30, hy2 + 4, 10, 0, 4);
+                apdat_.DrawNumImage(g, 88, chara_.level_, box_x + box_w - 10, hy2, 0, 4);
                 hy2 += 16;
                 g.SetColor(60, 100, 200);
                 if (chara_.belongTeam_ == null)
@@ -42,43 +42,43 @@ namespace form
                 g.DrawText(chara_.GetBelongTeamName(), hx2, hy2, 65);
                 apdat_.DrawFukidashi(g, hx, hy - 35, main.AppData.FUKIDASHI_DOKIDOKI, loopCounter_);
                 g.PushFont(10);
-                x_ = area[9];
-                y_ = jy + h_ + 3;
-                w_ = area[10];
-                h_ = area[8] - y_;
-                apdat_.DrawBox(g, x_, y_, x_ + w_, y_ + h_);
-                hx2 = x_ + 10;
-                hy2 = y_ + 6;
+                box_x = area[9];
+                box_y = jy + box_h + 3;
+                box_w = area[10];
+                box_h = area[8] - box_y;
+                apdat_.DrawBox(g, box_x, box_y, box_x + box_w, box_y + box_h);
+                hx2 = box_x + 10;
+                hy2 = box_y + 6;
                 int hy2_top = hy2;
                 int hy_inv = 15;
                 int center_x = 95;
-                int[] records_ = unit_.records_;
-                // Hit rate is records_[0] out of records_[0] + records_[1]; with 3 and 1 the text
+                int[] records = unit_.records_;
+                // Hit rate is records[0] out of records[0] + records[1]; with 3 and 1 the text
                 // is "75%". A zero total shows "--" so there is never a division by zero.
-                int num1 = records_[0] + records_[1];
+                int shot_total = records[0] + records[1];
                 g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("命中率"), hx2, hy2);
                 g.SetColor(30, 30, 30);
-                g.DrawString((num1 == 0) ? "--" : (records_[0] * 100 / num1 + "%"),
+                g.DrawString((shot_total == 0) ? "--" : (records[0] * 100 / shot_total + "%"),
                     center_x - 5, hy2, 4);
                 hy2 += hy_inv;
                 g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("ｸﾘﾃｨｶﾙ"), hx2, hy2);
-                // Critical rate is records_[2] per records_[0] (e.g. 2 of 8 gives 25). The guard
-                // on records_[0] keeps the division safe on its own, but the text on the next draw
-                // is still chosen by num1, so both must stay zero-safe.
-                int num2 = records_[0] <= 0 ? 0 : records_[2] * 100 / records_[0];
+                // Critical rate is records[2] per records[0] (e.g. 2 of 8 gives 25). The guard
+                // on records[0] keeps the division safe on its own, but the text on the next draw
+                // is still chosen by shot_total, so both must stay zero-safe.
+                int critical_rate = records[0] <= 0 ? 0 : records[2] * 100 / records[0];
                 g.SetColor(30, 30, 30);
-                g.DrawString((num1 == 0) ? "--" : (num2 + "%"),
+                g.DrawString((shot_total == 0) ? "--" : (critical_rate + "%"),
                     center_x - 5, hy2, 4);
                 hy2 += hy_inv;
                 g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("回避率"), hx2, hy2);
-                // Evasion rate is records_[4] out of records_[3] + records_[4]; with 1 and 3 it
+                // Evasion rate is records[4] out of records[3] + records[4]; with 1 and 3 it
                 // shows "75%", and "--" when both are zero.
-                int num3 = records_[3] + records_[4];
+                int dodge_total = records[3] + records[4];
                 g.SetColor(30, 30, 30);
-                g.DrawString((num3 == 0) ? "--" : (records_[4] * 100 / num3 + "%"),
+                g.DrawString((dodge_total == 0) ? "--" : (records[4] * 100 / dodge_total + "%"),
                     center_x - 5, hy2, 4);
                 // The right column restarts at the top row of the left column, so both columns
                 // share row heights; changing hy_inv moves both.
@@ -86,7 +86,7 @@ namespace form
                 g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("攻撃"), center_x + 5, hy2);
                 g.SetColor(30, 30, 30);
-                g.DrawString(java.lang.JString.ValueOf(records_[7]) + "pt", area[7] - 40, hy2, 4);
+                g.DrawString(java.lang.JString.ValueOf(records[7]) + "pt", area[7] - 40, hy2, 4);
                 g.SetColor(60, 100, 200);
                 // The rank values come from list1_ at the same index as the record they sit beside
                 // (7, 5, 8), so the two arrays must keep the same layout.
@@ -95,14 +95,14 @@ namespace form
                 g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("行動"), center_x + 5, hy2);
                 g.SetColor(30, 30, 30);
-                g.DrawString(MyFormBase.LT("<0>回", java.lang.JString.ValueOf(records_[5])), area[7] - 40, hy2, 4);
+                g.DrawString(MyFormBase.LT("<0>回", java.lang.JString.ValueOf(records[5])), area[7] - 40, hy2, 4);
                 g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("<0>位", (long)list1_[5]), area[7] - 10, hy2, 4);
                 hy2 += hy_inv;
                 g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("撃墜"), center_x + 5, hy2);
                 g.SetColor(30, 30, 30);
-                g.DrawString(MyFormBase.LT("<0>体", java.lang.JString.ValueOf(records_[8])), area[7] - 40, hy2, 4);
+                g.DrawString(MyFormBase.LT("<0>体", java.lang.JString.ValueOf(records[8])), area[7] - 40, hy2, 4);
                 g.SetColor(60, 100, 200);
                 g.DrawString(MyFormBase.LT("<0>位", (long)list1_[8]), area[7] - 10, hy2, 4);
                 hy2 += hy_inv;
@@ -271,12 +271,12 @@ namespace form
                         n2 += 20;
                     // The right edge of the name column sits left of the effect icon and the
                     // compatibility marks, so long names are cut there.
-                    int x_ = top[7] - 10 - 38 - 31 - 3;
+                    int name_right = top[7] - 10 - 38 - 31 - 3;
                     g.SetColor(30, 30, 30);
                     if (select_ == n)
                     {
                         g.SetColor(main.AppData.COLOR_SELECT_BG);
-                        g.FillRect(n2 - 1, hy2 - 1, x_ - n2 + 2, 14);
+                        g.FillRect(n2 - 1, hy2 - 1, name_right - n2 + 2, 14);
                         g.SetColor(main.AppData.COLOR_SELECT_TEXT);
                         // Only the selected row sets the cursor position. int.MaxValue means
                         // nothing is selected in view, and the cursor is then skipped below.
@@ -284,7 +284,7 @@ namespace form
                         sel_y = hy2 + 10;
                     }
                     surface.GameView.AddTouch(g, 13, n2 - 1,
-                        hy2 - 1, x_ - n2 + 2, 14, 131072 | n);
+                        hy2 - 1, name_right - n2 + 2, 14, 131072 | n);
                     if (indexs[n] != -1)
                     {
                         data.AirplaneData airplaneData = apdat_.airplaneData_[indexs[n]];
@@ -292,7 +292,7 @@ namespace form
                         {
                             apdat_.resCom_.DrawSeb(g, win_x, hy2 - 1, 117, airplaneData.type_);
                             g.DrawText(airplaneData.GetName(), win_x + 20,
-                                hy2, x_ - (win_x + 20));
+                                hy2, name_right - (win_x + 20));
                             DrawSpecialEffect(g, top[7] - 10 - 38 - 31, hy2 - 1, airplaneData, 1, 1);
                             for (int i = 0; i < data.AirplaneData.COMPATI_SPECKS.Length; i++)
                             {
@@ -423,26 +423,26 @@ namespace form
                     // Window width is the sum of the icon widths (14 for items of type 1 or 10, 16
                     // for others) plus 1 pixel between each. Two items and one part give 14 + 14 +
                     // 16 + 2 = 46. The drawing loop below must use the same widths.
-                    int max_frame_ = 0;
+                    int bubble_w = 0;
                     for (int i = 0; i < ((java.util.Vector<object>)ary1_).Size(); i++)
                     {
                         game.DataPack pack = (game.DataPack)((java.util.Vector<object>)ary1_).ElementAt(i);
                         if (pack.type_ == 1 || pack.type_ == 10)
-                            max_frame_ += 14;
+                            bubble_w += 14;
                         else
-                            max_frame_ += 16;
+                            bubble_w += 16;
                     }
-                    max_frame_ += (((java.util.Vector<object>)ary1_).Size() - 1) * next_position;
+                    bubble_w += (((java.util.Vector<object>)ary1_).Size() - 1) * next_position;
                     int arraw_x = tile_x + w_tile / 2;
                     int arraw_y = tile_y + h_tile / 2 - 8
                         - frame_ / 4 % 2;
-                    int x_ = arraw_x;
-                    int y_ = arraw_y;
-                    apdat_.DrawFukidashiWindow(g, x_, y_, max_frame_);
+                    int bubble_x = arraw_x;
+                    int bubble_y = arraw_y;
+                    apdat_.DrawFukidashiWindow(g, bubble_x, bubble_y, bubble_w);
                     arraw_y -= 16;
                     // Icons start half the window width left of centre, so the row is centred on
                     // the arrow.
-                    arraw_x -= max_frame_ / 2;
+                    arraw_x -= bubble_w / 2;
                     for (int i = 0; i < ((java.util.Vector<object>)ary1_).Size(); i++)
                     {
                         game.DataPack pack = (game.DataPack)((java.util.Vector<object>)ary1_).ElementAt(i);
@@ -459,7 +459,7 @@ namespace form
                             arraw_x += 16 + next_position;
                         }
                     }
-                    apdat_.DrawNew(g, x_ - max_frame_ / 2 - 8, y_ - 20, 0,
+                    apdat_.DrawNew(g, bubble_x - bubble_w / 2 - 8, bubble_y - 20, 0,
                         0.67f);
                 }
                 // The mode 1 effect plays once through its frames and is not drawn after the last
@@ -507,7 +507,7 @@ namespace form
                 int px2 = 160;
                 for (int i = 0; i < qlist1_.Length; i++)
                 {
-                    int[] status_ = qlist1_[i];
+                    int[] status = qlist1_[i];
                     g.SetColor(60, 100, 200);
                     // Row 0 is the defeat count and row 1 the growth level; further rows get a
                     // value but no label.
@@ -519,25 +519,25 @@ namespace form
                     {
                         g.DrawString(MyFormBase.LT("発展度"), px1, hy2, 4);
                     }
-                    int px2_ = px2;
+                    int value_x = px2;
                     g.SetColor(30, 30, 30);
                     if (i == 0)
                     {
-                        // status_[5] < 0 hides the row 0 value, and also stops the "+" gain on
+                        // status[5] < 0 hides the row 0 value, and also stops the "+" gain on
                         // other rows. It is used as the animation frame of the gain text, which
                         // slides in from 5 pixels left.
-                        if (status_[5] >= 0)
-                            g.DrawString((long)status_[0], px2_, hy2, 4);
+                        if (status[5] >= 0)
+                            g.DrawString((long)status[0], value_x, hy2, 4);
                     }
                     else
                     {
-                        g.DrawString(FixedNumber(status_[0]) + "%", px2_, hy2, 4);
-                        if (status_[5] >= 0 && select_ == i)
+                        g.DrawString(FixedNumber(status[0]) + "%", value_x, hy2, 4);
+                        if (status[5] >= 0 && select_ == i)
                         {
                             g.SetColor(0, 0, 255);
-                            g.DrawString("+" + FixedNumber(status_[1]),
-                                px2_ + 2 + bririlin.unity.graph.Graph.Easing(-5, 0,
-                                3, status_[5], 80), hy2);
+                            g.DrawString("+" + FixedNumber(status[1]),
+                                value_x + 2 + bririlin.unity.graph.Graph.Easing(-5, 0,
+                                3, status[5], 80), hy2);
                         }
                     }
                     hy2 += 18;
@@ -567,13 +567,13 @@ namespace form
                 game.Item p_item = null;
                 game.Parts p_parts = null;
                 int w = 0;
-                string text_ = null;
-                string text2_ = null;
-                // arg1_ picks the header text. Other values leave text_ null.
+                string header = null;
+                string message = null;
+                // arg1_ picks the header text. Other values leave header null.
                 if (arg1_ == 0)
-                    text_ = MyFormBase.LT("ｸﾘｱﾎﾞｰﾅｽGET");
+                    header = MyFormBase.LT("ｸﾘｱﾎﾞｰﾅｽGET");
                 else if (arg1_ == 1)
-                    text_ = MyFormBase.LT("探索ﾎﾞｰﾅｽGET");
+                    header = MyFormBase.LT("探索ﾎﾞｰﾅｽGET");
                 // data_.type_ 10 is an item and 0 a part. With any other type both stay null, and
                 // the part branch below would then be used with a null p_parts.
                 if (data_.type_ == 10)
@@ -583,17 +583,17 @@ namespace form
                 // opt_[0] is the amount passed to the item's number text.
                 w = data_.opt_[0];
                 if (p_item != null)
-                    text2_ = MyFormBase.LT("<co=0070FF><0> <1></co><br>獲得しました!!",
+                    message = MyFormBase.LT("<co=0070FF><0> <1></co><br>獲得しました!!",
                         p_item.GetName() + "\t" + p_item.GetNumText(w));
                 else
-                    text2_ = MyFormBase.LT("<co=0070FF><0></co><br>獲得しました!!",
+                    message = MyFormBase.LT("<co=0070FF><0></co><br>獲得しました!!",
                         p_parts.GetName());
-                int[] top = DrawGetWindow(g, MyFormBase.LT("報告"), text_, text2_, switch1_);
+                int[] top = DrawGetWindow(g, MyFormBase.LT("報告"), header, message, switch1_);
                 bririlin.unity.ui.ResourceManager rm = system.form.FriendForm.resFriend_;
                 int w2 = 30;
-                int x_ = top[9] + 46;
-                int y_ = top[6] + 70;
-                apdat_.resCom_.DrawSeb(g, x_, y_, 186, 0);
+                int chest_x = top[9] + 46;
+                int chest_y = top[6] + 70;
+                apdat_.resCom_.DrawSeb(g, chest_x, chest_y, 186, 0);
                 // The chest animation runs in stages. Up to frame 19 it is closed (frame 1). From
                 // frame 20 it is open (frame 2) and the reward rises 25 pixels over 10 frames.
                 // From frame 38 the extra sprite drops by up to 2 pixels. Frames 30–45 play the
@@ -601,28 +601,28 @@ namespace form
                 int anim_frame = frame_ - (w2 - 10);
                 if (anim_frame < 0)
                 {
-                    apdat_.resCom_.DrawSeb(g, x_, y_, 186, 1);
+                    apdat_.resCom_.DrawSeb(g, chest_x, chest_y, 186, 1);
                 }
                 else
                 {
-                    apdat_.resCom_.DrawSeb(g, x_, y_, 186, 2);
+                    apdat_.resCom_.DrawSeb(g, chest_x, chest_y, 186, 2);
                     int subY = bririlin.unity.graph.Graph.Easing(0, 25, 10, anim_frame, 80);
                     if (data_.type_ == 10)
-                        apdat_.DrawIcon(g, x_ - 7, y_ - 14 - subY, data_.GetItem(), false, true);
+                        apdat_.DrawIcon(g, chest_x - 7, chest_y - 14 - subY, data_.GetItem(), false, true);
                     if (data_.type_ == 0)
-                        apdat_.DrawIcon(g, x_ - 8, y_ - 15 - subY, data_.GetParts(), true, true, true, true, (game.Airplane)null);
+                        apdat_.DrawIcon(g, chest_x - 8, chest_y - 15 - subY, data_.GetParts(), true, true, true, true, (game.Airplane)null);
                     // The chest front (frame 3) is drawn after the icon so the rising reward looks
                     // like it comes out from inside.
-                    apdat_.resCom_.DrawSeb(g, x_, y_, 186, 3);
+                    apdat_.resCom_.DrawSeb(g, chest_x, chest_y, 186, 3);
                     anim_frame = frame_ - (w2 + 8);
                     if (anim_frame >= 0)
-                        rm.seb[18].DrawFrame(g, x_ - 15, y_ - 25 - 14 - 15 - main.AppData.ClampMax(
+                        rm.seb[18].DrawFrame(g, chest_x - 15, chest_y - 25 - 14 - 15 - main.AppData.ClampMax(
                             anim_frame, 2), rm.img, 0, -1);
                 }
                 if (frame_ >= w2 && frame_ < w2 + 16)
                 {
                     anim_frame = (frame_ - w2) / 4;
-                    rm.seb[4].DrawFrame(g, x_, y_ - 25 - 7, rm.img, anim_frame, -1);
+                    rm.seb[4].DrawFrame(g, chest_x, chest_y - 25 - 7, rm.img, anim_frame, -1);
                     // The sound plays on exactly one frame, so it does not repeat while the burst
                     // continues.
                     if (frame_ == w2)
@@ -658,14 +658,14 @@ namespace form
                 apdat_.DrawDecoCase(g, win2_x, win2_y, win2_height, false);
                 int deco_width = 34;
                 int deco_height = 40;
-                int deco_padding_ = deco_width + 4;
+                int deco_padding = deco_width + 4;
                 int rank_num = decoInfo.GetRankMax();
                 for (int i = 0; i < rank_num; i++)
                 {
                     // Medals are centred on x = 120, 38 pixels apart. With 3 ranks the first left
                     // edge is 120 − 17 − 38 = 65.
-                    int hx = 120 - deco_width / 2 - (rank_num - 1) * deco_padding_ / 2
-                        + i * deco_padding_;
+                    int hx = 120 - deco_width / 2 - (rank_num - 1) * deco_padding / 2
+                        + i * deco_padding;
                     int hy = win2_y + 19;
                     // Owned ranks show the medal and its award date. Unowned ranks draw the rank 0
                     // image in a tinted render mode. Each owned medal's animation is offset 5
@@ -678,14 +678,14 @@ namespace form
                         long acquire_date = decoInfo.acquireDate_[i];
                         // acquireDate_ is read by rank index i, so it must have an entry for every
                         // rank up to GetRankMax().
-                        int[] calendar_ = apdat_.GetCalendar(acquire_date, false);
+                        int[] calendar = apdat_.GetCalendar(acquire_date, false);
                         hy += 5;
                         g.SetRenderMode(1, 128, 128);
                         apdat_.resDeco_.DrawSeb(g, hx + deco_width / 2, hy, 5, 1);
                         g.SetRenderMode();
                         apdat_.DrawNumImage(g, 96, string.Empty,
-                            (long)calendar_[0], string.Empty, hx + deco_width / 2, hy - 3 - 4, 0f, 2);
-                        apdat_.DrawNumImage(g, 96, calendar_[1] + ":" + calendar_[2],
+                            (long)calendar[0], string.Empty, hx + deco_width / 2, hy - 3 - 4, 0f, 2);
+                        apdat_.DrawNumImage(g, 96, calendar[1] + ":" + calendar[2],
                             hx + deco_width / 2, hy - 3 + 3, 0f, 2);
                     }
                     else
@@ -863,16 +863,16 @@ namespace form
                     if (mx_height >= 49)
                         mx_height = 49;
                     g.SetClip(28, o_y + 90, 182, mx_height);
-                    string text2_ = null;
+                    string message = null;
                     if (mode_ == 1)
                     {
                         bririlin.unity.util.Log.Info(string.Empty + dc.GetName(dc.acquireRank_ + 1), null);
                         // acquireRank_ is 0-based and GetName takes a 1-based rank, hence the + 1.
-                        text2_ = MyFormBase.LT("<co=60,100,200><0></co>を\n受賞しました!!", dc.GetName(dc.acquireRank_ + 1));
+                        message = MyFormBase.LT("<co=60,100,200><0></co>を\n受賞しました!!", dc.GetName(dc.acquireRank_ + 1));
                     }
-                    if (text2_ != null)
+                    if (message != null)
                     {
-                        bririlin.unity.ui.TextLayout.Draw(g, text2_, 28, o_y + 90,
+                        bririlin.unity.ui.TextLayout.Draw(g, message, 28, o_y + 90,
                             182, 44, bririlin.unity.ui.Graphics.GetColorOfRGB(37, 35, 54),
                             4, 34);
                     }
