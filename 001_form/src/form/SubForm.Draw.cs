@@ -33,9 +33,9 @@ namespace form {
 
 		public void UpdateLotterySampleIndices() {
 			// Per-level decay factor. It grows with each refresh: 25 on the first, 40 on the
-			// second, capped at TYPE_ANALYZE_ITEM. Only slots still at -1 get a new pick; slots
+			// second, capped at 75. Only slots still at -1 get a new pick; slots
 			// already filled are kept.
-			int change = AppData.ClampMax(25 + lotSampleUpdateCount_ * 15, TYPE_ANALYZE_ITEM);
+			int change = AppData.ClampMax(25 + lotSampleUpdateCount_ * 15, 75);
 			
 			for(int sam = 0; sam < lotSampleIndices_.Length; sam++) {
 				if (lotSampleIndices_[sam] != -1)
@@ -192,7 +192,7 @@ namespace form {
 		public override void Draw(Graphics g) {
 			base.Draw(g);
 
-			if (type_ == 2 || submenuParent_ != null)
+			if (type_ == TYPE_MAIN_MENU || submenuParent_ != null)
 				UpdateMenuLayout();
 
 			int x = x_, y = y_;
@@ -200,8 +200,8 @@ namespace form {
 			if (formMan_.GetForm(0) == apdat_.frmGame_)
 				y += configData_[type_][2];
 
-			if (type_ == TYPE_LOGIN_NEWS || type_ == 21 || type_ == TYPE_PLANE_SHOP
-				|| type_ == TYPE_WEAPON_SHOP || type_ == 99 || type_ == TYPE_PAWN_SHOP || type_ == TYPE_TOOL_SHOP)
+			if (type_ == TYPE_LOGIN_NEWS || type_ == TYPE_PUMPKIN_SHOP || type_ == TYPE_PLANE_SHOP
+				|| type_ == TYPE_WEAPON_SHOP || type_ == TYPE_CUSTOM_SHOP || type_ == TYPE_PAWN_SHOP || type_ == TYPE_TOOL_SHOP)
 				y -= 10;
 							else if (type_ == TYPE_CONSORT_RESULT)
 				y -= 5;
@@ -220,7 +220,7 @@ namespace form {
 					bool menuOverBack = topFormId == 2 && IsMenu() && type_ != TYPE_PLANE_SORT_MENU;
 
 					if (!menuOverBack) {
-						if (topFormId == 1 && type_ == 5) {
+						if (topFormId == 1 && type_ == TYPE_SAVE_MENU) {
 							x += (view_.GetGameWidth() - 240) / 2;
 
 							if (view_.GetGameHeight() > 240)
@@ -231,8 +231,8 @@ namespace form {
 							x += (view_.GetGameWidth() - 240) / 2;
 							y += (view_.GetGameHeight() - 240) / 2;
 						}
-						else if (type_ == 8) {
-							const int HEIGHT = TYPE_ARENA_EXPLAIN;
+						else if (type_ == TYPE_CONFIG) {
+							const int HEIGHT = 210;
 
 							x += (view_.GetGameWidth() - 240) / 2;
 							y += (view_.GetGameHeight() - 240) / 2;
@@ -251,15 +251,15 @@ namespace form {
 				bririlin.unity.form.FormBase submenu = formMan_.GetTopForm();
 
 				if (type_ == TYPE_TOWN_SHOP || type_ == TYPE_PLANE_SHOP || type_ == TYPE_TOOL_SHOP
-					|| type_ == TYPE_WEAPON_SHOP || type_ == 99 || type_ == TYPE_PAWN_SHOP
-					|| type_ == TYPE_MEDAL_SHOP || type_ == TYPE_MEDAL_SHOP2 || type_ == 21) {
+					|| type_ == TYPE_WEAPON_SHOP || type_ == TYPE_CUSTOM_SHOP || type_ == TYPE_PAWN_SHOP
+					|| type_ == TYPE_MEDAL_SHOP || type_ == TYPE_MEDAL_SHOP2 || type_ == TYPE_PUMPKIN_SHOP) {
 					if (submenu.GetId() == 6 && ((SubForm)submenu).type_ == TYPE_PLANE_SORT_MENU)
 						x += 25;
 				}
 
 				int sx = 0;
 
-				if (type_ == 28 || type_ == 29 || type_ == TYPE_SALEPLANE_LIST
+				if (type_ == TYPE_AIRPLANE_LIST || type_ == TYPE_BOARD_AIRPLANELIST || type_ == TYPE_SALEPLANE_LIST
 					|| type_ == TYPE_PLANE_SHOP || type_ == TYPE_TRUNK_PUSH_LIST || type_ == TYPE_TRUNK_POP_LIST) {
 					if (apdat_.CheckForm(6, TYPE_PLANE_SORT_MENU))
 						sx = 20;
