@@ -66,7 +66,7 @@ namespace form
             }
             // A menu form that is not active draws nothing, except the type 2 menu, which stays
             // visible behind other forms.
-            if (IsMenu() && type_ != 2 && !Active())
+            if (IsMenu() && type_ != TYPE_MAIN_MENU && !Active())
             {
                 return;
             }
@@ -117,17 +117,17 @@ namespace form
             }
             // The plain message and purchase dialog types share one layout: a titled window, a
             // text box and a row of centred choice buttons.
-            if (type_ == 1 || type_ == TYPE_DIALOG_STAMINA || type_ == TYPE_DIALOG_MONEY || type_ == 10 || type_ == 14 || type_ == TYPE_DIALOG_INSTALL)
+            if (type_ == TYPE_DIALOG || type_ == TYPE_DIALOG_STAMINA || type_ == TYPE_DIALOG_MONEY || type_ == TYPE_SAVE || type_ == TYPE_NO_MYMENU || type_ == TYPE_DIALOG_INSTALL)
             {
-                apdat_.DrawWindow(g, TYPE_ARENA_EXPLAIN, TYPE_PAINT_EXEC, 0, MyFormBase.LT("メッセージ"));
-                apdat_.DrawBox(g, 26, TYPE_POWERUP_CHARA_PLAN, TYPE_METHODLOAD, TYPE_TOWN_INFO);
+                apdat_.DrawWindow(g, 210, 110, 0, MyFormBase.LT("メッセージ"));
+                apdat_.DrawBox(g, 26, 90, 213, 148);
                 // Localize setting is turned off around text_ and restored straight after, so the
                 // change never reaches later draws.
                 Font.PushLocalizeSetting(false);
                 TextLayout.Draw(g, text_, 26, 105, 187, 32, Graphics.GetColorOfRGB(6, 6, 6), 6, 34);
                 Font.PopLocalizeSetting();
                 // Type 10 hides the buttons until saveState_ reaches 2.
-                if (!(type_ == 10 && saveState_ != 2))
+                if (!(type_ == TYPE_SAVE && saveState_ != 2))
                 {
                     int w = 0;
                     // All buttons share the width of the widest label, so they line up evenly.
@@ -140,9 +140,9 @@ namespace form
                         }
                     }
                     w = w + 2;
-                    // The button pitch is at least TYPE_SE_BOOK, with a 20px gap added to the
+                    // The button pitch is at least 65, with a 20px gap added to the
                     // label width.
-                    int bw = main.AppData.ClampMin(TYPE_SE_BOOK, w + 20);
+                    int bw = main.AppData.ClampMin(65, w + 20);
                     for (int p = 0; p < selectButtons_.Length; p++)
                     {
                         // Buttons are centred on x 120; with 3 buttons and pitch 60 they sit at
@@ -150,10 +150,10 @@ namespace form
                         int x = 120 - ((selectButtons_.Length - 1) * bw / 2) + (p * bw);
                         if (p == select_)
                         {
-                            g.SetColor(Graphics.GetColorOfRGB(255, TYPE_USE_TOOL_CHARA, TYPE_WORK_SPEEDUP));
-                            g.FillRect((int)(x - (w / 2) - 5 - main.AppData.FILL_MARGIN_W), (int)(TYPE_INVENTORY_SELECT - main.AppData.FILL_MARGIN_H), (int)(w + 10 + main.AppData.FILL_MARGIN_W * 2), (int)(14 + main.AppData.FILL_MARGIN_H * 2));
+                            g.SetColor(Graphics.GetColorOfRGB(255, 157, 187));
+                            g.FillRect((int)(x - (w / 2) - 5 - main.AppData.FILL_MARGIN_W), (int)(154 - main.AppData.FILL_MARGIN_H), (int)(w + 10 + main.AppData.FILL_MARGIN_W * 2), (int)(14 + main.AppData.FILL_MARGIN_H * 2));
                         }
-                        g.SetColor(Graphics.GetColorOfRGB(37, 35, TYPE_TARGET_SELECT));
+                        g.SetColor(Graphics.GetColorOfRGB(37, 35, 54));
                         g.DrawString(selectButtons_[p], x, 155, 2);
                         // A single button takes the full-screen touch; with several, each gets its
                         // own rectangle whose value holds the button index in the low bits under
@@ -164,7 +164,7 @@ namespace form
                         }
                         else
                         {
-                            GameView.AddTouch(g, 2, x - (w / 2) - 5 - main.AppData.FILL_MARGIN_W, (int)(TYPE_INVENTORY_SELECT - main.AppData.FILL_MARGIN_H), w + 10 + main.AppData.FILL_MARGIN_W * 2, 14 + main.AppData.FILL_MARGIN_H * 2, (int)0x00020000 | p);
+                            GameView.AddTouch(g, 2, x - (w / 2) - 5 - main.AppData.FILL_MARGIN_W, (int)(154 - main.AppData.FILL_MARGIN_H), w + 10 + main.AppData.FILL_MARGIN_W * 2, 14 + main.AppData.FILL_MARGIN_H * 2, (int)0x00020000 | p);
                         }
                     }
                 }
@@ -172,7 +172,7 @@ namespace form
             else if (type_ == TYPE_AUTO_SAVE)
             {
             }
-            else if (type_ == 2)
+            else if (type_ == TYPE_MAIN_MENU)
             {
                 // The main menu, type 2, is drawn inside one GL render batch that is closed at the
                 // end of this branch.
@@ -180,11 +180,11 @@ namespace form
                 int menuBottom = 25 * menus_.Length + 3 + 2;
                 // Debug-only overlay: elapsed play time since the time stored in lngs[13], plus
                 // the calendar date and time, drawn just below the menu items.
-                if (Config.DEBUG && apdat_.IsTopForm(this) && (int)apdat_.save_.ints[TYPE_FLOOR_BUILD] == 1)
+                if (Config.DEBUG && apdat_.IsTopForm(this) && (int)apdat_.save_.ints[103] == 1)
                 {
                     int dy = menuBottom;
-                    int dw = TYPE_CREATE_PUPIL;
-                    g.SetRenderMode(1, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                    int dw = 82;
+                    g.SetRenderMode(1, 128, 128);
                     g.SetColor(0, 0, 0);
                     g.FillRect(0, dy, dw, 32);
                     g.SetRenderMode();
@@ -223,7 +223,7 @@ namespace form
                 if (guerrillaMenu != -1 && apdat_.GetAppearGuerrilla() != null)
                 {
                     List<AreaData> areas = apdat_.GetAppearGuerrilla();
-                    int barX = TYPE_CONTRACT_CONTINUE;
+                    int barX = 88;
                     // Each row is 25px high starting at y 8; the bars start 4px above the
                     // guerrilla row and then step 23px per area.
                     int barY = 8 + 25 * guerrillaMenu - 4;
@@ -233,19 +233,19 @@ namespace form
                     }
                 }
                 int panelY = view_.GetGameHeight() - 24 - 32;
-                // ints[TYPE_ADD_FLOOR] holds an item index, with -1 meaning none; the label shows
+                // ints[117] holds an item index, with -1 meaning none; the label shows
                 // the time left, worked out from lngs[22], lngs[23] and valueL1_.
-                if (itemMenu != -1 && (int)apdat_.save_.ints[TYPE_ADD_FLOOR] != -1)
+                if (itemMenu != -1 && (int)apdat_.save_.ints[117] != -1)
                 {
-                    ItemData item = apdat_.itemData_[(int)apdat_.save_.ints[TYPE_ADD_FLOOR]];
-                    int ix = TYPE_EMBLEM_SELECT;
+                    ItemData item = apdat_.itemData_[(int)apdat_.save_.ints[117]];
+                    int ix = 85;
                     // The item row is capped so it stays above the harvest panel at the bottom of
                     // the screen.
                     int iy = main.AppData.ClampMax(8 + 25 * itemMenu, panelY - harvestPanel_.GetHeight() - 20 - y_);
                     apdat_.resGame_.seb[2].Draw(g, ix, iy - 4, apdat_.resGame_.img, -1);
                     apdat_.DrawIcon(g, ix + 3, iy - 1, item, false);
                     g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
-                    g.DrawString(item.name_ + " " + main.AppData.GetTimeTextUnit((long)apdat_.save_.lngs[23] - (valueL1_ - (long)apdat_.save_.lngs[22])), ix + 26 + TYPE_SE_BOOK, iy, 2);
+                    g.DrawString(item.name_ + " " + main.AppData.GetTimeTextUnit((long)apdat_.save_.lngs[23] - (valueL1_ - (long)apdat_.save_.lngs[22])), ix + 26 + 65, iy, 2);
                 }
                 GameView.AddTouch(6, 22, TouchOption.Create(2));
                 if (Active())
@@ -281,9 +281,9 @@ namespace form
                     {
                         Character guest = apdat_.characters_[qlist1_[i][0]];
                         int awake = 1;
-                        // Guest 19 is drawn asleep while ints[TYPE_PUPIL_SELECT_LIST] is 1; a
+                        // Guest 19 is drawn asleep while ints[136] is 1; a
                         // sleeping guest does not animate and is tinted.
-                        if (guest.id_ == 19 && (int)apdat_.save_.ints[TYPE_PUPIL_SELECT_LIST] == 1)
+                        if (guest.id_ == 19 && (int)apdat_.save_.ints[136] == 1)
                         {
                             awake = 0;
                         }
@@ -298,7 +298,7 @@ namespace form
                         }
                         if (awake == 0)
                         {
-                            g.PushBlendMode(2, TYPE_PAWN_SHOP, TYPE_PAWN_SHOP, TYPE_PAWN_SHOP, 255);
+                            g.PushBlendMode(2, 100, 100, 100, 255);
                         }
                         apdat_.DrawResident(g, gx, gy, 0, anim, guest);
                         if (awake == 0)
@@ -309,7 +309,7 @@ namespace form
                         // with a dot bubble above it.
                         if (view_.CheckTouch(41, 0x000C0000 | guest.id_))
                         {
-                            g.PushRenderMode(1, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                            g.PushRenderMode(1, 128, 128);
                             g.PushBlendMode(1, 255, 255, 255, 255);
                             apdat_.DrawResident(g, gx, gy, 0, anim, guest);
                             g.PopBlendMode();
@@ -330,7 +330,7 @@ namespace form
                                 string restText = main.AppData.GetTimeTextUnit(115200000L - (main.AppData.GetTimeMillis() - (long)apdat_.save_.lngs[27]), false);
                                 apdat_.DrawFukidashiWindow(g, gx, gy - 25, 15, true);
                                 g.PushFont(8);
-                                g.SetColor(Graphics.GetColorOfRGB(TYPE_ARENA_CHARA_INFO, 214, TYPE_DIALOG_INSTALL));
+                                g.SetColor(Graphics.GetColorOfRGB(208, 214, 192));
                                 // The text is drawn twice, 1px apart, to give a shadow under the
                                 // dark top layer.
                                 g.DrawString(restText, gx, gy - 25 - 13 + 1, 2);
@@ -347,7 +347,7 @@ namespace form
                 }
                 g.EndGLRender(false);
             }
-            else if (type_ == 6)
+            else if (type_ == TYPE_TEAM_MENU)
             {
                 DrawMenu(g, 1);
                 GameView.AddTouch(6, 22, TouchOption.Create(2));
@@ -357,27 +357,27 @@ namespace form
                 DrawMenu(g, 1);
                 GameView.AddTouch(6, 22, TouchOption.Create(2));
             }
-            else if (type_ == 3)
+            else if (type_ == TYPE_ACTION_MENU)
             {
                 DrawMenu(g, 1);
                 GameView.AddTouch(6, 22, TouchOption.Create(2));
             }
-            else if (type_ == 4)
+            else if (type_ == TYPE_SYSTEM_MENU)
             {
                 DrawMenu(g, 1);
                 GameView.AddTouch(6, 22, TouchOption.Create(2));
             }
-            else if (type_ == 5)
+            else if (type_ == TYPE_SAVE_MENU)
             {
                 DrawMenu(g, 1);
                 GameView.AddTouch(6, 22, TouchOption.Create(2));
             }
-            else if (type_ == 0)
+            else if (type_ == TYPE_TALK)
             {
                 DrawTalkWindow(g, null);
                 GameView.AddTouch(2);
             }
-            else if (type_ == 7)
+            else if (type_ == TYPE_EVENT)
             {
                 // The event screen draws only while it is the top form, so it never shows behind
                 // another dialog.
@@ -385,12 +385,12 @@ namespace form
                 {
                     return;
                 }
-                apdat_.DrawWindow(g, TYPE_TRIAL_LIST, TYPE_PHOTO_BONUS, 0, MyFormBase.LT("イベント"));
-                apdat_.DrawBox(g, 26, TYPE_TARGET_SELECT, TYPE_JOB_TEST, TYPE_FRIEND_INVITE);
+                apdat_.DrawWindow(g, 200, 170, 0, MyFormBase.LT("イベント"));
+                apdat_.DrawBox(g, 26, 54, 212, 199);
 
                 int en = eventIds_[page_];
 
-                int ypos = TYPE_CREATE_PC;
+                int ypos = 56;
                 int frame = 29;
                 int baseypos = ypos + 2;
                 int frame2 = frame2_;
@@ -400,21 +400,21 @@ namespace form
                 frame2_ = (frame2_ + 1) % resEvents_[en].seb[0].GetMaxFrame();
 
                 frame_++;
-                // The text is revealed 3px of height per frame, up to TYPE_CHARA_JOB, through the
+                // The text is revealed 3px of height per frame, up to 49, through the
                 // clip rectangle.
                 int clippos = frame_ * 3;
-                if (clippos >= TYPE_CHARA_JOB)
+                if (clippos >= 49)
                 {
-                    clippos = TYPE_CHARA_JOB;
+                    clippos = 49;
                 }
-                g.SetClip(28, ypos + TYPE_POWERUP_CHARA_PLAN, 182, clippos);
+                g.SetClip(28, ypos + 90, 182, clippos);
 
                 Font.PushLocalizeSetting(false);
-                TextLayout.Draw(g, eventTexts_[page_], 28, ypos + TYPE_POWERUP_CHARA_PLAN, 182, 44, Graphics.GetColorOfRGB(37, 35, TYPE_TARGET_SELECT), 4, 34);
+                TextLayout.Draw(g, eventTexts_[page_], 28, ypos + 90, 182, 44, Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
                 Font.PopLocalizeSetting();
                 g.SetClip(30, ypos + 2 + 1, 178, 79);
 
-                int eyeblank = TYPE_TARGET_SELECT;
+                int eyeblank = 54;
                 if (en == 0 || en == 1)
                 {
                     int[] sideY;
@@ -464,7 +464,7 @@ namespace form
                                 xpos2 = xpos2 - 20;
                             }
                         }
-                        resEvents_[en].seb[1].DrawFrame(g, (int)xpos2, (int)(ypos + TYPE_CREATE_PUPIL + y2Pos), resEvents_[en].img, i, -1);
+                        resEvents_[en].seb[1].DrawFrame(g, (int)xpos2, (int)(ypos + 82 + y2Pos), resEvents_[en].img, i, -1);
                         eventAnim_[i]++;
                     }
                 }
@@ -473,15 +473,15 @@ namespace form
                 // appear.
                 if (frame_ >= 17)
                 {
-                    apdat_.resCom_.seb[42].Draw(g, 203, (int)(ypos + TYPE_DEBUG_TIMEADVANCE), apdat_.resCom_.img, -1);
+                    apdat_.resCom_.seb[42].Draw(g, 203, (int)(ypos + 138), apdat_.resCom_.img, -1);
                 }
                 // A notice that a video ad will follow is shown in mode 1 when a Tapjoy form of
                 // kind 3 is already present.
                 if (mode_ == 1 && TapjoyForm.AlreadyTapjoyForm(3))
                 {
                     g.PushFont(10);
-                    int dw = TYPE_TRIAL_LIST;
-                    int dh = TYPE_ITEM_TEST;
+                    int dw = 200;
+                    int dh = 211;
                     int dx = view_.GetGameWidth() / 2 - dw / 2;
                     apdat_.DrawRirekiBox(g, dx, dh, dw);
                     g.SetColor(0, 0, 0);
@@ -498,31 +498,31 @@ namespace form
                 {
                     return;
                 }
-                apdat_.DrawWindow(g, TYPE_TRIAL_LIST, TYPE_PHOTO_BONUS, 0, MyFormBase.LT("階級アップ"));
-                apdat_.DrawBox(g, 26, TYPE_TARGET_SELECT, TYPE_JOB_TEST, TYPE_FRIEND_INVITE);
+                apdat_.DrawWindow(g, 200, 170, 0, MyFormBase.LT("階級アップ"));
+                apdat_.DrawBox(g, 26, 54, 212, 199);
                 int en = eventIds_[page_];
-                int ypos = TYPE_CREATE_PC;
+                int ypos = 56;
                 resEvents_[en].seb[0].DrawFrame(g, 29, ypos + 2, resEvents_[en].img, frame2_, -1);
                 frame2_ = (frame2_ + 1) % resEvents_[en].seb[0].GetMaxFrame();
                 frame_++;
-                g.SetColor(37, 35, TYPE_TARGET_SELECT);
+                g.SetColor(37, 35, 54);
                 if (mode_ == 0)
                 {
-                    g.DrawString(MyFormBase.LT("階級が<0>から<1>に上がった！", value1_ + "\t" + value2_), 120, ypos + TYPE_POWERUP_CHARA_PLAN, 2);
+                    g.DrawString(MyFormBase.LT("階級が<0>から<1>に上がった！", value1_ + "\t" + value2_), 120, ypos + 90, 2);
                 }
                 else
                 {
-                    g.DrawString(MyFormBase.LT("スタミナ上限が<0>になった！", apdat_.GetStaminaMax(value2_).ToString()), 120, ypos + TYPE_POWERUP_CHARA_PLAN, 2);
+                    g.DrawString(MyFormBase.LT("スタミナ上限が<0>になった！", apdat_.GetStaminaMax(value2_).ToString()), 120, ypos + 90, 2);
                 }
                 GameView.AddTouch(2);
             }
-            else if (type_ == 8)
+            else if (type_ == TYPE_CONFIG)
             {
-                int[] drawRect = DrawWindow(g, TYPE_ARENA_EXPLAIN, TYPE_LOGIN_BONUS, MyFormBase.LT("設定"), 4, 4, 39, 4);
+                int[] drawRect = DrawWindow(g, 210, 140, MyFormBase.LT("設定"), 4, 4, 39, 4);
                 int cx = drawRect[9] + 10;
                 int cy = drawRect[6] + 10;
                 int dhei = 24;
-                int ix = cx + TYPE_SE_BOOK;
+                int ix = cx + 65;
                 int rix = drawRect[7] - 15;
                 // Each settings row is 24px high; rows 0 and 1 are volume sliders, the others are
                 // sets of options.
@@ -531,15 +531,15 @@ namespace form
                     int stringxofs = 36;
                     if (i == 0 || i == 1)
                     {
-                        stringxofs = TYPE_TARGET_SELECT;
+                        stringxofs = 54;
                     }
                     else if (i == 3)
                     {
-                        stringxofs = TYPE_DYMMY2;
+                        stringxofs = 48;
                     }
                     if (select_ == i)
                     {
-                        g.SetColor(TYPE_PARTS_LIST, TYPE_DIALOG_MEDAL, 255);
+                        g.SetColor(159, 189, 255);
                         if (MyFormBase.Jp())
                         {
                             g.FillRect(cx - 1, cy - 1, stringxofs + 2, 14);
@@ -605,12 +605,12 @@ namespace form
                             }
                             if (sel)
                             {
-                                int sw = TYPE_DYMMY2;
+                                int sw = 48;
                                 if (CONFIG_VALUE_NAMES[i].Length == 3)
                                 {
                                     sw = 24;
                                 }
-                                g.SetColor(TYPE_PARTS_LIST, TYPE_DIALOG_MEDAL, 255);
+                                g.SetColor(159, 189, 255);
                                 g.FillRect(dspMinMax[0] + (dspMinMax[1] - dspMinMax[0]) / 2 - (sw + 4) / 2 - 1, cy - 1, sw + 4 + 2, 14);
                             }
                             g.SetColor(30, 30, 30);
@@ -618,7 +618,7 @@ namespace form
                             {
                                 if (Config.ADMOB_ENABLE)
                                 {
-                                    g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                                    g.SetColor(128, 128, 128);
                                 }
                             }
                             g.DrawString(CONFIG_VALUE_NAMES[i][j], dspMinMax[0] + (dspMinMax[1] - dspMinMax[0]) / 2, cy, 2);
@@ -678,7 +678,7 @@ namespace form
                 {
                     if (Config.ADMOB_ENABLE && Config.TRIAL_VERSION)
                     {
-                        g.SetColor(Graphics.GetColorOfRGB(TYPE_TRIAL_LIST, 0, 0));
+                        g.SetColor(Graphics.GetColorOfRGB(200, 0, 0));
                         g.DrawString(MyFormBase.LT("横画面モードは"), drawRect[9] + 15, cy, 17);
                         g.DrawString(MyFormBase.LT("正式版でご利用頂けます!!"), drawRect[9] + 15, cy + 18, 17);
                     }
@@ -695,7 +695,7 @@ namespace form
                     g.DrawString(MyFormBase.LT("使用するか設定します"), drawRect[9] + 5, cy + 18);
                 }
             }
-            else if (type_ == 9)
+            else if (type_ == TYPE_MANUAL)
             {
                 int dypos = 0;
                 // Non-Japanese text gets a window 40px wider and taller by 20px to fit longer
@@ -709,24 +709,24 @@ namespace form
                 {
                     dwid = 40;
                 }
-                apdat_.DrawWindow(g, TYPE_MEDAL_SHOP2 + dwid, TYPE_MEDAL_SHOP2 + dypos, 0, MyFormBase.LT("遊び方 <0>/<1>", page_ + 1 + "\t" + apdat_.manualTexts_.Length));
+                apdat_.DrawWindow(g, 180 + dwid, 180 + dypos, 0, MyFormBase.LT("遊び方 <0>/<1>", page_ + 1 + "\t" + apdat_.manualTexts_.Length));
                 // Arrow touches for the page, bobbing horizontally with frame_.
-                GameView.AddTouch(g, 1, 44 - frame_ % 20 / 5 - dwid / 2, 7 + (240 - (TYPE_MEDAL_SHOP2 + dypos)) / 2, apdat_.resCom_.seb[0], 3, 16);
-                GameView.AddTouch(g, 1, TYPE_TRUNK_ROOM + frame_ % 20 / 5 + dwid / 2, 7 + (240 - (TYPE_MEDAL_SHOP2 + dypos)) / 2, apdat_.resCom_.seb[0], 1, 18);
+                GameView.AddTouch(g, 1, 44 - frame_ % 20 / 5 - dwid / 2, 7 + (240 - (180 + dypos)) / 2, apdat_.resCom_.seb[0], 3, 16);
+                GameView.AddTouch(g, 1, 193 + frame_ % 20 / 5 + dwid / 2, 7 + (240 - (180 + dypos)) / 2, apdat_.resCom_.seb[0], 1, 18);
                 if (page_ == 0)
                 {
-                    apdat_.DrawBox(g, 37 - dwid / 2, TYPE_ESCAPE_SELECT + dypos / 2 + TYPE_PAWN_SHOP, TYPE_ARENA + dwid / 2, TYPE_COMPENSATION + dypos / 2);
+                    apdat_.DrawBox(g, 37 - dwid / 2, 55 + dypos / 2 + 100, 203 + dwid / 2, 202 + dypos / 2);
                 }
                 else
                 {
-                    apdat_.DrawBox(g, 37 - dwid / 2, TYPE_ESCAPE_SELECT - dypos / 2, TYPE_ARENA + dwid / 2, TYPE_COMPENSATION + dypos / 2);
+                    apdat_.DrawBox(g, 37 - dwid / 2, 55 - dypos / 2, 203 + dwid / 2, 202 + dypos / 2);
                 }
                 // The first how-to-play page is a menu with two commands: read on, or the
                 // attribute chart.
                 if (page_ == 0)
                 {
-                    apdat_.resCom_.DrawSebAnchor(g, 120, 55, TYPE_LUNCH_SELECT, 0, 2);
-                    int y = TYPE_COMPOSE_EXECUTE + dypos / 2;
+                    apdat_.resCom_.DrawSebAnchor(g, 120, 55, 92, 0, 2);
+                    int y = 164 + dypos / 2;
                     for (int i = 0; i < 2; i++)
                     {
                         string str = string.Empty;
@@ -738,7 +738,7 @@ namespace form
                         {
                             str = MyFormBase.LT("属性の相性表");
                         }
-                        int strwidth = TYPE_CREATE_PUPIL;
+                        int strwidth = 82;
                         g.SetColor(30, 30, 30);
                         int[] comQQrect = DrawCommand(g, str, 120 - (strwidth / 2), y, strwidth, 2, i == select_, i == select_);
                         GameView.AddTouch(g, 3, comQQrect[0], comQQrect[1], comQQrect[2], comQQrect[3], (int)0x00020000 | i);
@@ -750,10 +750,10 @@ namespace form
                     g.SetColor(30, 30, 30);
                     g.DrawString(MyFormBase.LT("このゲームについて"), 120, 70, 2);
                     int ix = 47;
-                    int iy = TYPE_FLOOR_BUILD;
-                    int iw = TYPE_ESTIMATE_BONUS;
+                    int iy = 103;
+                    int iw = 146;
                     int ih = 42;
-                    g.SetColor(TYPE_REPAIR_FINISH, 19, 21);
+                    g.SetColor(68, 19, 21);
                     g.DrawRect2(ix - 1, iy - 1, iw + 2, ih + 2);
                     g.SetClip(ix, iy, iw, ih);
                     DrawHanger(g, ix, iy, iw, ih, iy + (ih - 5), 1, false);
@@ -768,7 +768,7 @@ namespace form
                     g.DrawString(MyFormBase.LT("属性相性"), 120, 70, 2);
                     int cy = 16;
                     int cx = 16;
-                    int baseypos = TYPE_CONTRACT_CONTINUE;
+                    int baseypos = 88;
                     int attrcnt = 0;
                     for (int appeartypes = 0; (appeartypes < apdat_.attributeData_.Length); appeartypes++)
                     {
@@ -801,15 +801,15 @@ namespace form
                 }
                 else
                 {
-                    textLay_.Draw(g, TYPE_DYMMY2 - dwid / 2, TYPE_LOTTERY_SELECT - dypos / 2);
+                    textLay_.Draw(g, 48 - dwid / 2, 70 - dypos / 2);
                     GameView.AddTouch(2, TouchOption.Create(2));
                 }
             }
-            else if (type_ == 11)
+            else if (type_ == TYPE_NEWS)
             {
                 string str_title = string.Empty;
                 int y = 33;
-                int hei = TYPE_WAIRO_GIFT;
+                int hei = 176;
                 // value1_ 0 is the newsletter with its issue number; otherwise it is an
                 // information window 11px taller and 7px higher.
                 if (value1_ == 0)
@@ -823,38 +823,38 @@ namespace form
                     hei = hei - 7;
                     hei = hei + 18;
                 }
-                int[] draw_area = DrawWindow(g, TYPE_MEDAL_SHOP2, hei, str_title, 8, y, 8, 4, page_, pagesNum_);
+                int[] draw_area = DrawWindow(g, 180, hei, str_title, 8, y, 8, 4, page_, pagesNum_);
                 int yhei = MyFormBase.GetBoxHeaderY(draw_area[6]);
                 if (value1_ == 0)
                 {
-                    apdat_.resGame_.DrawSeb(g, 29, yhei + 16, TYPE_ANALYZE);
+                    apdat_.resGame_.DrawSeb(g, 29, yhei + 16, 74);
                     string numtext = string.Empty;
                     // In Japanese issue 0 is named as the first issue and others use the stored
                     // number; other languages show the stored number plus one, so numbering starts
                     // at 1.
                     if (MyFormBase.Jp())
                     {
-                        if ((int)apdat_.save_.ints[TYPE_PAINT_COLOR] == 0)
+                        if ((int)apdat_.save_.ints[108] == 0)
                         {
                             numtext = MyFormBase.LT("創刊号");
                         }
                         else
                         {
-                            numtext = MyFormBase.LT("第 <0>号", (long)(int)apdat_.save_.ints[TYPE_PAINT_COLOR]);
+                            numtext = MyFormBase.LT("第 <0>号", (long)(int)apdat_.save_.ints[108]);
                         }
                     }
                     else
                     {
-                        numtext = MyFormBase.LT("第 <0>号", (long)(int)apdat_.save_.ints[TYPE_PAINT_COLOR] + 1);
+                        numtext = MyFormBase.LT("第 <0>号", (long)(int)apdat_.save_.ints[108] + 1);
                     }
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString(numtext, 170, yhei + 2, 4);
                 }
                 else if (value1_ == 1)
                 {
                     apdat_.DrawResident(g, draw_area[9] + 8, yhei + 14, 1, 0, apdat_.characters_[33]);
                     string title = (string)object_;
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString(title, 125, yhei, 2);
                 }
                 // Text scrolls by page: each page moves 18px per line times NEWS_LINES.
@@ -863,7 +863,7 @@ namespace form
             }
             else
             {
-                if (type_ != 12)
+                if (type_ != TYPE_WAIT)
                 {
                     _draw2(g);
                 }
