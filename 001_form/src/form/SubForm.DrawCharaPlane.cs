@@ -16,11 +16,11 @@ namespace form
 			//----------------
 			//キャラクタ関係
 			//----------------
-			if(type_ == 15||	//キャラクタ詳細
-			   type_ == 44||	//操縦者の選択
+			if(type_ == TYPE_CHARA_INFO||	//キャラクタ詳細
+			   type_ == TYPE_PILOT_SELECT||	//操縦者の選択
 			   type_ == TYPE_CHARA_JOB||	//転職者の選択
-			   type_ == 16||	//傭兵の契約
-			   type_ == 17||	//傭兵の解約
+			   type_ == TYPE_CHARA_RECRUIT||	//傭兵の契約
+			   type_ == TYPE_CHARA_LAYOFF||	//傭兵の解約
 			   type_ == TYPE_MERCENARY_EXPIRED||	//傭兵更新
 			   type_ == TYPE_PUPIL_SELECT||	//弟子呼び戻し
 			   type_ == TYPE_PUPIL_DELETE||	//弟子削除
@@ -34,10 +34,10 @@ namespace form
 
 				string title = LT("キャラクタの情報");
 
-				if(type_ == 44)title = LT("操縦者の選択");
+				if(type_ == TYPE_PILOT_SELECT)title = LT("操縦者の選択");
 				if(type_ == TYPE_CHARA_JOB)title = LT("転職者の選択");
-				if(type_ == 16)title = LT("傭兵の契約");
-				if(type_ == 17)title = LT("傭兵の解約");
+				if(type_ == TYPE_CHARA_RECRUIT)title = LT("傭兵の契約");
+				if(type_ == TYPE_CHARA_LAYOFF)title = LT("傭兵の解約");
 				if(type_ == TYPE_MERCENARY_EXPIRED)title = LT("傭兵の契約更新");
 				if(type_ == TYPE_PUPIL_SELECT)title = LT("どの弟子を呼び戻しますか？");
 				if(type_ == TYPE_PUPIL_DELETE)title = LT("どの弟子を削除しますか？");
@@ -63,7 +63,7 @@ namespace form
                 data.Character chara = null;
 				data.JobData job = null;
 				int price2 = 0;
-				if(type_ == 16)	//契約
+				if(type_ == TYPE_CHARA_RECRUIT)	//契約
 				{
 					//キャラクター情報
                     game.DataPack pack = (game.DataPack)ary1_.ElementAt(page_);
@@ -93,18 +93,18 @@ namespace form
 				{
 					if(job != null)
 					{
-						apdat_.resCom_.DrawSeb(g, xy[9], y-3, TYPE_LVUP_TECHNOLOGY_LIST, job.icon_);
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						apdat_.resCom_.DrawSeb(g, xy[9], y-3, 79, job.icon_);
+						g.SetColor(60, 100, 200);
 						g.DrawText(job.name_,xy[9]+20,y, 48, 0);
 					}
 					//キャラクタ名
 					g.SetColor(30, 30, 30);
-					g.DrawText(chara!=null ? chara.name_ : "--------",x1+TYPE_TRAINING,y, 90, 2);
+					g.DrawText(chara!=null ? chara.name_ : "--------",x1+58,y, 90, 2);
 
 					//レベル
 					apdat_.resCom_.DrawSebAnchor(g, xy[7]-30, y+4, 10,0,4);
 					if(chara!=null)
-						apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE, chara.level_, xy[7]-5, y, 0,4);
+						apdat_.DrawNumImage(g, 88, chara.level_, xy[7]-5, y, 0,4);
 				}
 				else if(tab==1)	//装備
 				{
@@ -148,17 +148,17 @@ namespace form
 
 					//ハンガー
 					int hangerX = xy[9]+10;
-					int hangerW = TYPE_NEW_FIELD;
+					int hangerW = 60;
 					int hangerY = xy[6]+10;
 					int hangerH = 38;
 					if((type_ == TYPE_PUPIL_SELECT || type_ == TYPE_PUPIL_DELETE)
-						&& (chara == null || chara.id_ != (int)apdat_.save_.ints[TYPE_TOWN]))
+						&& (chara == null || chara.id_ != (int)apdat_.save_.ints[72]))
 					{
 						//手元にいない弟子
-						g.SetColor(TYPE_REPAIR_FINISH, 19, 21);
+						g.SetColor(68, 19, 21);
 						g.DrawRect2(hangerX-1, hangerY-1, hangerW+2, hangerH+2);
 						g.SetClip(hangerX, hangerY, hangerW, hangerH);
-						apdat_.resGame_.DrawSeb(g, hangerX-40-page_*15, hangerY, TYPE_IMPROVE_FINISH);
+						apdat_.resGame_.DrawSeb(g, hangerX-40-page_*15, hangerY, 62);
 						g.ClearClip();
 					}
 					else
@@ -204,7 +204,7 @@ namespace form
 							{
 								planeX = hangerX + hangerW - rect[0] - rect[2];
 							}
-							apdat_.DrawAirplane(g, planeX, humanY-15, 0, 2, chara.plane_, 0, (data.Character)null, 3, TYPE_PAWN_SHOP, true, 0, false);
+							apdat_.DrawAirplane(g, planeX, humanY-15, 0, 2, chara.plane_, 0, (data.Character)null, 3, 100, true, 0, false);
 						}
 						apdat_.DrawHuman(g, humanX, humanY, motion, apdat_.GetBodyFrame(motion, motionFrame), chara, 0, 0, -1);
 						g.ClearClip();
@@ -215,21 +215,21 @@ namespace form
 							int gaugeX = hangerX + 29;
 							int gaugeW = hangerX + hangerW - 1 - gaugeX;
 							gaugeW = bririlin.unity.graph.Graph.Easing(2, gaugeW, 99, chara.GetEnergyMax(), 50);
-							apdat_.DrawNumImage(g, TYPE_PUPIL_MANAGER, MyFormBase.Format(chara.energy_, 2) + ":" + MyFormBase.Format(chara.GetEnergyMax(), 2), gaugeX, hangerY+hangerH-14, 0f, 0);
-							apdat_.DrawEnergyGauge(g, gaugeX, hangerY+hangerH-1, gaugeW, chara.energy_, chara.GetEnergyMax(), 0, TYPE_ADVENTURE_RESULT);
+							apdat_.DrawNumImage(g, 111, MyFormBase.Format(chara.energy_, 2) + ":" + MyFormBase.Format(chara.GetEnergyMax(), 2), gaugeX, hangerY+hangerH-14, 0f, 0);
+							apdat_.DrawEnergyGauge(g, gaugeX, hangerY+hangerH-1, gaugeW, chara.energy_, chara.GetEnergyMax(), 0, 64);
 						}
 
 						//フレンド
 						if(apdat_.CheckFriend(chara.belongTeamId_))
 						{
-							int alpha = main.Util.Easing2(TYPE_DECORATION_INFO, 0, 20, loopCounter_ % 20, 0);
+							int alpha = main.Util.Easing2(128, 0, 20, loopCounter_ % 20, 0);
 							g.PushBlendMode(1, 255, 255, 255, alpha);
 							apdat_.resCom_.DrawSebAnchor(g, hangerX+hangerW-1, hangerY+hangerH-27, 99, 0, 4);
 							g.PopBlendMode();
 						}
 
 						//転職可能
-						if(chara.CheckJobChange() && type_ == 15)
+						if(chara.CheckJobChange() && type_ == TYPE_CHARA_INFO)
 						{
 							if(frame2_ < 40)
 							{
@@ -244,11 +244,11 @@ namespace form
 							g.PushMatrix(bririlin.unity.ui.Matrix.Scale(0.67f, 0.67f, 0f, 0f));
 							if(Jp())
 							{
-								apdat_.DrawNumImage(g, TYPE_ANALYZE_FINISH, string.Empty, chara.GetSortieRemain(), ":", hangerX-2, hangerY-2, 0f, 0);
+								apdat_.DrawNumImage(g, 77, string.Empty, chara.GetSortieRemain(), ":", hangerX-2, hangerY-2, 0f, 0);
 							}
 							else
 							{
-								apdat_.DrawNumImage(g, TYPE_ANALYZE_FINISH, string.Empty, chara.GetSortieRemain(), string.Empty, hangerX-2, hangerY-2, 0f, 0);
+								apdat_.DrawNumImage(g, 77, string.Empty, chara.GetSortieRemain(), string.Empty, hangerX-2, hangerY-2, 0f, 0);
 							}
 							g.PopMatrix();
 						}
@@ -257,13 +257,13 @@ namespace form
 					//所属チーム名
 					x2 = hangerX + hangerW + 8;
 					y2 = hangerY;
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("所属ﾁｰﾑ"),x2,y2);
 					if(chara!=null)
 					{
 						string belong = chara.GetBelongTeamName();
 						if(chara.type_ == 1)
-							g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+							g.SetColor(128, 128, 128);
 						else if(chara.type_ == 2)
 							g.SetColor(30, 30, 30);
 						else if(chara.state_ == 2)
@@ -281,7 +281,7 @@ namespace form
 					{
 						int stateId = data.Character.SUB_STATUS[i];
 						y2+=14;
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(data.Character.STATUSNAME[stateId],x2,y2);
 
 						if(chara != null)
@@ -312,12 +312,12 @@ namespace form
 
 						//ゲージ
 						int x3 = x2+30+8;
-						apdat_.DrawGauge(g, x3, y2, xy[7]-10-18-x3, chara.GetStatus(stateId), 999, 1, TYPE_LVUP_TECHNOLOGY_CONFIRM);
+						apdat_.DrawGauge(g, x3, y2, xy[7]-10-18-x3, chara.GetStatus(stateId), 999, 1, 80);
 					}
 					g.SetColor(main.AppData.COLOR_RULED_LINE);
 					g.FillRect(xy[9]+10 -1, hangerY+hangerH+5, xy[7]-xy[9]-10*2 +2, 1);
 
-					int listW = TYPE_PAWN_SHOP;
+					int listW = 100;
 					int listY = hangerY+hangerH+12;
 					x2 = hangerX;
 					y2 = listY;
@@ -325,7 +325,7 @@ namespace form
 					if(tab == 0)
 					{
 						//装備スキル
-						apdat_.resCom_.DrawSeb(g, x2-1, y2, TYPE_PUPIL_SELECT_LIST, 0);
+						apdat_.resCom_.DrawSeb(g, x2-1, y2, 136, 0);
 						y2 += 9;
 						int slotNum = 4;
 						if(chara != null)
@@ -336,7 +336,7 @@ namespace form
 						g.SetColor(245, 245, 245);
 						if(chara.IsMercenary())
 						{
-							g.SetColor(TYPE_TRIAL_LIST, TYPE_TRIAL_LIST, TYPE_TRIAL_LIST);
+							g.SetColor(200, 200, 200);
 						}
 						g.FillRect(x2-1, y2-2, listRight-x2+2, lineHeight*slotNum+1);
 						g.SetColor(main.AppData.COLOR_LINE);
@@ -356,7 +356,7 @@ namespace form
 								}
 
 								int color = main.AppData.COLOR_FONT_BLACK;
-								if(type_ == 15 || type_ == 44)
+								if(type_ == TYPE_CHARA_INFO || type_ == TYPE_PILOT_SELECT)
 								{
 									if(scrollSelect_ == i && !chara.IsMercenary() && focus_ == 0)
 									{
@@ -369,7 +369,7 @@ namespace form
 								}
 								if(!chara.IsMercenary())
 								{
-									if(type_ == 15 || type_ == 44)
+									if(type_ == TYPE_CHARA_INFO || type_ == TYPE_PILOT_SELECT)
 									{
 										surface.GameView.AddTouch(g, 3, x2, y2-1, listRight-x2, lineHeight-2, 0x150000|i, bririlin.unity.surface.TouchOption.Create().Keys(0x02000000).ExtendValues(0x00160000));
 									}
@@ -378,7 +378,7 @@ namespace form
 								if(skillId != -1)
 								{
 									data.SkillData skill = apdat_.skillData_[skillId];
-									apdat_.resCom_.DrawSeb(g, x2+1, y2+1-1, TYPE_LOTTERY_SELECT, skill.icon_);
+									apdat_.resCom_.DrawSeb(g, x2+1, y2+1-1, 70, skill.icon_);
 									apdat_.DrawIcon(g, x2+1, y2, skill, -1, true);
 									int nameX = x2+18;
 									bririlin.unity.ui.TextLayout.Draw(g, skill.name_, nameX, y2+1+1, listRight-nameX-2, 10, color, 0, 32);
@@ -392,7 +392,7 @@ namespace form
 								{
 									if(color == main.AppData.COLOR_FONT_BLACK)
 									{
-										g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+										g.SetColor(128, 128, 128);
 									}
 									else
 									{
@@ -412,21 +412,21 @@ namespace form
 							int valueRight = x1+(listRight-x1)/2-3;
 							int rowHeight = 12;
 							y2 = topY;
-							g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+							g.SetColor(60, 100, 200);
 							g.DrawString(LT("傭兵"), x1, y2);
 							g.SetColor(30, 30, 30);
 							g.DrawText(chara.mercenaryCount_.ToString(), x1+20, y2, valueRight-(x1+20), 4);
 							y2 += rowHeight;
-							g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+							g.SetColor(60, 100, 200);
 							g.DrawString(LT("手伝"), x1, y2);
 							g.SetColor(30, 30, 30);
 							g.DrawText(chara.helperCount_.ToString(), x1+20, y2, valueRight-(x1+20), 4);
 							y2 += rowHeight;
-							g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+							g.SetColor(60, 100, 200);
 							g.DrawString(LT("評価"), x1, y2);
 							int rating = chara.GetEstimateRating();
 							g.SetColor(30, 30, 30);
-							g.DrawText((rating / TYPE_PAWN_SHOP) + "." + MyFormBase.Format(rating % TYPE_PAWN_SHOP, 2, '0'), x1+20, y2, valueRight-(x1+20), 4);
+							g.DrawText((rating / 100) + "." + MyFormBase.Format(rating % 100, 2, '0'), x1+20, y2, valueRight-(x1+20), 4);
 
 							valueRight += 6;
 							y2 = topY;
@@ -435,7 +435,7 @@ namespace form
 								g.PushMatrix(bririlin.unity.ui.Matrix.Scale(0.67f, 0.67f, 0f, 0f));
 								for(int j = 0;j < 3;j++)
 								{
-									apdat_.resCom_.DrawSeb(g, valueRight+j*6, y2, TYPE_MEDAL_SHOP2, j <= i ? 1 : 0);
+									apdat_.resCom_.DrawSeb(g, valueRight+j*6, y2, 180, j <= i ? 1 : 0);
 								}
 								g.PopMatrix();
 								g.SetColor(30, 30, 30);
@@ -448,7 +448,7 @@ namespace form
 					else if(tab == 1)
 					{
 						//装備品
-						apdat_.resCom_.DrawSeb(g, x2-1, y2, TYPE_PUPIL_SELECT_LIST, 1);
+						apdat_.resCom_.DrawSeb(g, x2-1, y2, 136, 1);
 						y2 += 9;
 						int itemX = x2+18;
 						int slotNum = 4;
@@ -456,7 +456,7 @@ namespace form
 						g.SetColor(245, 245, 245);
 						if(chara.IsMercenary())
 						{
-							g.SetColor(TYPE_TRIAL_LIST, TYPE_TRIAL_LIST, TYPE_TRIAL_LIST);
+							g.SetColor(200, 200, 200);
 						}
 						g.FillRect(x2-1, y2-2, listRight-x2+2, lineHeight*slotNum+1);
 						g.SetColor(main.AppData.COLOR_LINE);
@@ -478,11 +478,11 @@ namespace form
 								//カテゴリ名
 								g.PushFont(8);
 								int category = data.Character.EQUIP_TO_CATEGORY[i];
-								bririlin.unity.ui.TextLayout.Draw(g, data.ItemData.CATEGORYNAMES[category], x2, y2, itemX-x2-1, lineHeight-2, bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST), 0, 34);
+								bririlin.unity.ui.TextLayout.Draw(g, data.ItemData.CATEGORYNAMES[category], x2, y2, itemX-x2-1, lineHeight-2, bririlin.unity.ui.Graphics.GetColorOfRGB(60, 100, 200), 0, 34);
 								g.PopFont();
 
 								int color = main.AppData.COLOR_FONT_BLACK;
-								if(type_ == 15 || type_ == 44)
+								if(type_ == TYPE_CHARA_INFO || type_ == TYPE_PILOT_SELECT)
 								{
 									if(scrollSelect_ == i && !chara.IsMercenary() && focus_ == 0)
 									{
@@ -495,7 +495,7 @@ namespace form
 								}
 								if(!chara.IsMercenary())
 								{
-									if(type_ == 15 || type_ == 44)
+									if(type_ == TYPE_CHARA_INFO || type_ == TYPE_PILOT_SELECT)
 									{
 										surface.GameView.AddTouch(g, 3, itemX, y2-1, listRight-itemX, lineHeight-2, 0x150000|i, bririlin.unity.surface.TouchOption.Create().Keys(0x02000000).ExtendValues(0x00160000));
 									}
@@ -512,7 +512,7 @@ namespace form
 								{
 									if(color == main.AppData.COLOR_FONT_BLACK)
 									{
-										g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+										g.SetColor(128, 128, 128);
 									}
 									else
 									{
@@ -534,7 +534,7 @@ namespace form
 					{
 						int stateId = data.Character.MAIN_STATUS[i];
 						//名前
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(data.Character.STATUSNAME[stateId],x2,y2+1);
 
 						//値
@@ -564,7 +564,7 @@ namespace form
 							}
 
 							//ゲージ
-							apdat_.DrawGauge(g, x2+24,y2+1, listRight-18-(x2+22), chara.GetStatus(stateId), 999, 0, TYPE_LVUP_TECHNOLOGY_CONFIRM);
+							apdat_.DrawGauge(g, x2+24,y2+1, listRight-18-(x2+22), chara.GetStatus(stateId), 999, 0, 80);
 						}
 
 						y2+= statusHeight;
@@ -584,7 +584,7 @@ namespace form
 						int startY = GetBoxFooterY(xy[8]) -1 +7;
 						int endX = humanX;
 						int endY = humanY-18;
-						int ctrlX = startX - TYPE_LOTTERY_SELECT;
+						int ctrlX = startX - 70;
 						int ctrlY = startY + (endY-startY) / 3;
 						int maxFrame = 10;
 						if(frame3_ < maxFrame)
@@ -595,7 +595,7 @@ namespace form
 						if(frame3_ >= maxFrame)
 						{
 							int effectFrame = frame3_ - maxFrame;
-							int effectId = qlist1_.Length==0 ? TYPE_USE_INVENTORY_SELECT : TYPE_INVENTORY_SELECT;
+							int effectId = qlist1_.Length==0 ? 155 : 154;
 							if(effectFrame < apdat_.resCom_.seb[effectId].GetMaxFrame())
 							{
 								apdat_.resCom_.DrawSeb(g, endX,endY, effectId, effectFrame);
@@ -634,7 +634,7 @@ namespace form
 								g.FillRect(frameX, frameY, frameW, 1);
 								g.SetColor(224, 224, 224);
 								g.FillRect(frameX,frameY, 1,frameH);
-								g.SetColor(TYPE_BUILD_CONFIRM, TYPE_TECHNOLOGY_LVUP, TYPE_ITEM_TEST);
+								g.SetColor(185, 188, 211);
 								g.FillRect(frameX+1,frameY+frameH-1, frameW-1, 1);
 								g.FillRect(frameX+frameW-1,frameY, 1,frameH-1);
 
@@ -643,7 +643,7 @@ namespace form
 								{
 									if(skill.GetSkillType() == 0 || chara.CheckEquipSkill(id))
 									{
-										g.SetColor(TYPE_PAWN_SHOP, 255, TYPE_TRIAL_LIST);
+										g.SetColor(100, 255, 200);
 										g.DrawRect2(frameX-1,frameY-1, frameW+2,frameH+2-1);
 									}
 								}
@@ -652,11 +652,11 @@ namespace form
 								int sx = xWide[0]+3;
 								int x6 = sx+17;
 								int xx = xWide[1]-3;
-								apdat_.resCom_.DrawSeb(g, sx,y2-1, TYPE_LOTTERY_SELECT, skill.icon_);
+								apdat_.resCom_.DrawSeb(g, sx,y2-1, 70, skill.icon_);
 								g.PushFont(10);
 								if(chara.skillLevel_[id] == 0)
 								{
-									g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+									g.SetColor(128, 128, 128);
 									g.DrawString(LT("未習得"),x6+(xx-x6)/2,y2+1,2);
 								}
 								else if(chara.skillLevel_[id] < chara.skillLevelMax_[id])
@@ -687,7 +687,7 @@ namespace form
                 if (type_ == TYPE_ARENA_CHARA_INFO)
                 {
                     //搭乗機
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString(LT("搭乗機"), xy[9], y);
                     g.SetColor(30, 30, 30);
                     g.DrawText(chara.plane_.GetName(), xy[9] + 36 + 10, y, 95, 0);
@@ -725,7 +725,7 @@ namespace form
                         surface.GameView.AddTouch(2);
                     }
                 }
-                else if (type_ == 15 && arg1_ == 1)
+                else if (type_ == TYPE_CHARA_INFO && arg1_ == 1)
                 {
                     string str1 = string.Empty;
                     if (chara.type_ == 3)
@@ -735,12 +735,12 @@ namespace form
                     else
                         str1 = LT("<0>の傭兵");
 
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString(LT(str1, apdat_.GetTeamName(null)), 120, y, 2);
                 }
-                else if (type_ == 16)
+                else if (type_ == TYPE_CHARA_RECRUIT)
                 {
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString(LT("契約金"), xy[9], y);
                     g.SetColor(30, 30, 30);
                     if (!apdat_.CheckMoney(price2))
@@ -749,14 +749,14 @@ namespace form
                     }
                     g.DrawString(YEN(price2), 110, y, 4);
 
-                    x2 = TYPE_ACQUIRE_DECORATION;
+                    x2 = 130;
                     int[] xy6 = DrawCommand(g, LT("契約する"), x2 + (xy[7] - x2) / 2, y, 2, true, 5, true);
 
                     surface.GameView.AddTouch(g, 2, xy6[0], xy6[1], xy6[2], xy6[3]);
                 }
                 else if (type_ == TYPE_MERCENARY_EXPIRED)
                 {
-                    g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                    g.SetColor(60, 100, 200);
                     g.DrawString(LT("契約金"), xy[9], y);
                     g.SetColor(30, 30, 30);
                     if (!apdat_.CheckMoney(value1_))
@@ -765,12 +765,12 @@ namespace form
                     }
                     g.DrawString(YEN(value1_), 110, y, 4);
 
-                    x2 = TYPE_ACQUIRE_DECORATION;
+                    x2 = 130;
                     int[] xy6 = DrawCommand(g, LT("更新する"), x2 + (xy[7] - x2) / 2, y, 2, true, 5, true);
 
                     surface.GameView.AddTouch(g, 2, xy6[0], xy6[1], xy6[2], xy6[3]);
                 }
-                else if (type_ == 17)
+                else if (type_ == TYPE_CHARA_LAYOFF)
                 {
                     int[] xy6 = DrawCommand(g, LT("解約する"), 120, y, 2, true, 10, true, bririlin.unity.ui.Graphics.GetColorOfRGB(255, 0, 0));
 
@@ -778,9 +778,9 @@ namespace form
                 }
                 else if (type_ == TYPE_PUPIL_SELECT)
                 {
-                    if (list1_[page_] == (int)apdat_.save_.ints[TYPE_TOWN])
+                    if (list1_[page_] == (int)apdat_.save_.ints[72])
                     {
-                        g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                        g.SetColor(60, 100, 200);
                         g.DrawString(LT("既に手元にいます"), 120, y, 2);
                     }
                     else if (list1_[page_] != -1)
@@ -799,7 +799,7 @@ namespace form
                     apdat_.DrawIcon(g, xy[9] + 10, y - 1, itemData_, false);
                     g.DrawString(itemData_.GetName(), xy[9] + 10 + 20, y);
 
-                    x2 = TYPE_ACQUIRE_DECORATION;
+                    x2 = 130;
                     int[] xy6 = DrawCommand(g, LT("使用する"), x2 + (xy[7] - x2) / 2, y, 2, true, 5, true);
                     surface.GameView.AddTouch(g, 2, xy6[0], xy6[1], xy6[2], xy6[3]);
                 }
@@ -808,7 +808,7 @@ namespace form
                     //キャラクタ情報
                     int job2 = chara.GetNextJobLevel();
 
-                    g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                    g.SetColor(128, 128, 128);
                     if (chara.IsMercenary())
                     {
                         g.DrawString(LT("傭兵は転職出来ません"), 120, y, 2);
@@ -830,12 +830,12 @@ namespace form
                 }
                 else if (tab == 0 || tab == 1)
                 {
-                    if (type_ == 15)
+                    if (type_ == TYPE_CHARA_INFO)
                     {
-                        x2 = TYPE_ACQUIRE_DECORATION;
+                        x2 = 130;
                         if (chara.IsMercenary())
                         {
-                            g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+                            g.SetColor(60, 100, 200);
                             g.DrawString2(LT("あと <co=30,30,30><0>回</co>出撃可能です", chara.GetSortieRemain()), 120, y, 2);
                         }
                         else
@@ -844,7 +844,7 @@ namespace form
                             {
                                 if (chara.IsMercenary())
                                 {
-                                    g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                                    g.SetColor(128, 128, 128);
                                 }
                                 int[] xy5 = apdat_.GetEvenlyDivisionArea(xy[9] + 10, xy[7] - 10, 0, i, 2);
                                 int[] xy6 = DrawCommand(g, (i == 0) ? LT("スキルを成長") : LT("訓練する"), xy5[2], y, 2, select2_ == i && focus_ == 1, 5, select2_ == i && focus_ == 1);
@@ -852,7 +852,7 @@ namespace form
                             }
                         }
                     }
-                    else if (type_ == 44)
+                    else if (type_ == TYPE_PILOT_SELECT)
                     {
                         string strChoice = LT("搭乗する");
 
@@ -873,7 +873,7 @@ namespace form
                 {
                     if (chara.IsMercenary())
                     {
-                        g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+                        g.SetColor(128, 128, 128);
                     }
 
                     int[] xy6 = DrawCommand(g, LT("スキルを成長させる"), 120, y, 2, true, 10, true);
@@ -883,7 +883,7 @@ namespace form
 			//----------------
 			//メンバー一覧
 			//----------------
-			else if(type_ == 18
+			else if(type_ == TYPE_CHARALIST
 				|| type_ == TYPE_RECRUIT_LIST
 				|| type_ == TYPE_PUPIL_SELECT_LIST
 				|| type_ == TYPE_PUPIL_DELETE_LIST)
@@ -894,7 +894,7 @@ namespace form
 				if(type_ == TYPE_PUPIL_DELETE_LIST)	title = LT("弟子の登録削除");
 
 				//ウィンドウ
-				int yy = TYPE_BUILD_FINISH;
+				int yy = 186;
 				int num = 6;
 				if(type_ == TYPE_PUPIL_SELECT_LIST || type_ == TYPE_PUPIL_DELETE_LIST)
 				{
@@ -915,7 +915,7 @@ namespace form
 
 				if(type_ == TYPE_PUPIL_SELECT_LIST && list1_[select_] == -1)
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("タッチして新弟子を作成します"),120,y,2);
 				}
 				else
@@ -930,7 +930,7 @@ namespace form
 						chara = pack.GetChara();
 					}
 					//キャラクター種類
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(chara.GetTypeName(),xy[9]+5,y);
 
 					//ネーム
@@ -939,7 +939,7 @@ namespace form
 
 					//転職アイコン
 					data.JobData job2 = chara.GetJob();
-					apdat_.resCom_.DrawSeb(g, xy[7]-5-TYPE_LOTTERY_SELECT,y-3, TYPE_LVUP_TECHNOLOGY_LIST,job2.icon_);
+					apdat_.resCom_.DrawSeb(g, xy[7]-5-70,y-3, 79,job2.icon_);
 
 					//装備スキル
 					int max = chara.GetEquipSkillMax();
@@ -959,7 +959,7 @@ namespace form
 				}
 				else
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("タッチで詳細を見ます"), 120, y, 2);
 				}
 			}
@@ -967,9 +967,9 @@ namespace form
 			//飛行機関係
 			//----------------
 			 else if(
-				   type_ == 19 	//飛行機の情報
-				|| type_ == 23
-				|| type_ == 34
+				   type_ == TYPE_AIRPLANE_INFO 	//飛行機の情報
+				|| type_ == TYPE_BOARD_AIRPLANE
+				|| type_ == TYPE_IMPROVE_PLANE_SELECT
 				|| type_ == TYPE_SALE_PLANE_SELECT
 				|| type_ == TYPE_SALE_PLANE_SELECT2
 				|| type_ == TYPE_BUY_PLANE_SELECT
@@ -982,8 +982,8 @@ namespace form
 			)
 			{
 				string title = LT("飛行機の情報");
-				if(type_ == 23)    title = LT("搭乗機の選択");
-				if(type_ == 34)    title = LT("どの機体をｶｽﾀﾏｲｽﾞしますか？");
+				if(type_ == TYPE_BOARD_AIRPLANE)    title = LT("搭乗機の選択");
+				if(type_ == TYPE_IMPROVE_PLANE_SELECT)    title = LT("どの機体をｶｽﾀﾏｲｽﾞしますか？");
 				if(type_ == TYPE_SALE_PLANE_SELECT || type_ == TYPE_SALE_PLANE_SELECT2)    title = LT("どの機体を売却しますか？");
 				if(type_ == TYPE_BUY_PLANE_SELECT)    title = LT("どの機体を購入しますか？");
 				if(type_ == TYPE_PAINT_PLANE)    title = LT("どの機体をペイントしますか？");
@@ -1043,14 +1043,14 @@ namespace form
 					int y2 = xy[6] + xy[11]/2 - 6 - 8;
 					int w = g.GetFont(null).StringWidth(ms)+20;
 					apdat_.DrawResident(g, 120-w/2+8, y2+12, 1, 1, apdat_.characters_[12]);
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(ms, (120-w/2+20), y2);
 				}else
 				{
 					//機種
 					int type = airplane.GetPlaneType();
-					apdat_.resCom_.DrawSeb(g, xy[9], y-1, TYPE_ADD_FLOOR, type);
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					apdat_.resCom_.DrawSeb(g, xy[9], y-1, 117, type);
+					g.SetColor(60, 100, 200);
 					g.DrawString(data.AirplaneData.TYPENAMES[type], xy[9]+18, y);
 
 					//機体名
@@ -1074,7 +1074,7 @@ namespace form
 					//飛行機のレベル
 					apdat_.resCom_.DrawSeb(g, xy[7]-30, y+4, 10,0);
 					if(airplane != null)
-						apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE, airplane.level_, xy[7],y,0,4);
+						apdat_.DrawNumImage(g, 88, airplane.level_, xy[7],y,0,4);
 
 					y = xy[6]+10;
 					int sizeFragment = xy[6]+8;
@@ -1087,9 +1087,9 @@ namespace form
 					{
 					if(tab == 0)
 					{
-						x3 = xy[7]-TYPE_POWERUP_CHARA_PLAN - x2;
+						x3 = xy[7]-90 - x2;
 						int lineHeight = 14;
-						DrawAirplaneView(g, x2, sizeFragment, x3, q, airplane, TYPE_PAWN_SHOP);
+						DrawAirplaneView(g, x2, sizeFragment, x3, q, airplane, 100);
 
 						int x5 = xy[7]-10;
 						x1 = x2+x3+10;
@@ -1099,7 +1099,7 @@ namespace form
 						g.PushFont(10);
 
 						//耐久度
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("耐久度"),x1,y);
 						g.PushMatrix(bririlin.unity.ui.Matrix.Scale(0.84f, 0.84f, 0,0));
 						apdat_.DrawDurabilityGauge(g, x4+10, y, xy[7]-10-x4-10, airplane, true);
@@ -1107,7 +1107,7 @@ namespace form
 
 						//積載力
 						y+=lineHeight;
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("積載力"),x1,y);
 						g.SetColor(30, 30, 30);
 						g.DrawString(apdat_.GetWeight(airplane.GetSpeck(8)),xy[7]-10,y,4);
@@ -1120,7 +1120,7 @@ namespace form
 								int specIndex = data.AirplaneData.MAINSPECKS[i];
 
 								//名前
-								g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+								g.SetColor(60, 100, 200);
 								g.DrawString(data.AirplaneData.SPECKNAMES[specIndex],x1,y);
 								apdat_.DrawStatusGauge(g, x4, y+1, x44, airplane, specIndex);
 
@@ -1138,8 +1138,8 @@ namespace form
 							int specIndex = data.AirplaneData.COMPATI_SPECKS[i];
 							int[] xWide = apdat_.GetEvenlyDivisionArea(x1,x5,5,i,data.AirplaneData.COMPATI_SPECKS.Length);
 
-							apdat_.resCom_.DrawSeb(g, xWide[0],y-1, TYPE_TEAM_INFO, (specIndex==6)?0:1);
-							apdat_.resCom_.DrawSebAnchor(g, xWide[1],y-1, TYPE_FLOOR_BUILD, data.AirplaneData.GetCompatiFromValue(airplane.GetSpeck(specIndex)), 4);
+							apdat_.resCom_.DrawSeb(g, xWide[0],y-1, 78, (specIndex==6)?0:1);
+							apdat_.resCom_.DrawSebAnchor(g, xWide[1],y-1, 103, data.AirplaneData.GetCompatiFromValue(airplane.GetSpeck(specIndex)), 4);
 						}
 						g.PopMatrix();
 						g.PopFont();
@@ -1208,7 +1208,7 @@ namespace form
 								g.PushFont(10);
 								if(color == main.AppData.COLOR_FONT_BLACK)
 								{
-									g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+									g.SetColor(128, 128, 128);
 								}
 								else
 								{
@@ -1223,7 +1223,7 @@ namespace form
 
 								//ボーナスがあれば特殊マークを表示
 								if(airplane.IsArmsBonus(parts)){
-									apdat_.resCom_.DrawSeb(g, x5-2, y+1, TYPE_ARENA_CHARA_INFO, 0);
+									apdat_.resCom_.DrawSeb(g, x5-2, y+1, 208, 0);
 								}
 
 								//武装名
@@ -1243,7 +1243,7 @@ namespace form
 								{
 									//弾数
 									g.PushMatrix(bririlin.unity.ui.Matrix.Scale(0.67f, 0.67f, 0f, 0f));
-									apdat_.DrawNumImage(g, TYPE_LOGIN, parts.GetSpeck(12),armsX,y,0,4);
+									apdat_.DrawNumImage(g, 89, parts.GetSpeck(12),armsX,y,0,4);
 									apdat_.DrawArmsShotNum(g, armsX,y,maxUse);
 									g.PopMatrix();
 
@@ -1255,7 +1255,7 @@ namespace form
 								{
 									//弾数
 									g.PushMatrix(bririlin.unity.ui.Matrix.Scale(0.67f, 0.67f, 0f, 0f));
-									apdat_.DrawNumImage(g, TYPE_LOGIN, parts.GetSpeck(12),armsX,y+6,0,4);
+									apdat_.DrawNumImage(g, 89, parts.GetSpeck(12),armsX,y+6,0,4);
 									apdat_.DrawArmsShotNum(g, armsX,y+6,maxUse);
 									g.PopMatrix();
 								}
@@ -1312,10 +1312,10 @@ namespace form
 					}else if(tab == 1)
 					{
 						x3 = xy[7]-8-x2;
-						q = xy[8]-8 - sizeFragment - TYPE_SKILL_SELECT;
+						q = xy[8]-8 - sizeFragment - 51;
 						DrawAirplaneView(g, x2, sizeFragment, x3, q,
 							 			 sizeFragment+q-10,
-							 			 airplane, true, xy[7]-120 - x2, TYPE_PAWN_SHOP);
+							 			 airplane, true, xy[7]-120 - x2, 100);
 						x1 = xy[9]+6;
 
 						y = sizeFragment + q + 7;
@@ -1329,7 +1329,7 @@ namespace form
 
 							int slotY = sizeFragment+1 + i%3 * slotH;
 
-							g.SetColor(0, 120, TYPE_PAWN_SHOP, TYPE_DECORATION_INFO);
+							g.SetColor(0, 120, 100, 128);
 							g.FillRect(xWide[0], slotY, xWide[1]-xWide[0], slotH);
 						}
 
@@ -1339,7 +1339,7 @@ namespace form
 							int slotY = sizeFragment+1 + i%3 * slotH;
 
 							float lw = 0.8f;
-							g.SetColor(255,255,255,TYPE_PAWN_SHOP);
+							g.SetColor(255,255,255,100);
 							if(i/3 == 1)
 								g.FillRect(xWide[0], slotY, lw, slotH-lw);
 							g.FillRect(xWide[0], slotY+slotH-lw, xWide[1]-xWide[0], lw);
@@ -1371,7 +1371,7 @@ namespace form
 
 						slotH = 15;
 						g.PushFont(10);
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("属性耐性"),x1+5,y);
 
 						g.SetColor(30, 30, 30);
@@ -1402,7 +1402,7 @@ namespace form
 							g.FillRect(bookX,lineHeight-1, bookW,1);
 							//上半分の背景
 							g.SetClip(bookX+1,bookY+1, bookW-2,lineHeight-bookY-2);
-							apdat_.resCom_.DrawSeb(g, bookX+1,bookY+1, TYPE_FIGHTER_STATUS_LIST);
+							apdat_.resCom_.DrawSeb(g, bookX+1,bookY+1, 93);
 							g.ClearClip();
 							g.SetColor(230, 230, 230);
 							g.FillRect(bookX+1,lineHeight, bookW-2,bookY+bookH-lineHeight-1);
@@ -1410,14 +1410,14 @@ namespace form
 							//アイコン
 							int specImgId = data.AirplaneData.SPECKICONS[specId];
 							if(specImgId != -1)
-							apdat_.resCom_.DrawSebAnchor(g, xWide[0]+(xWide[1]-xWide[0])/2,y2, TYPE_RECRUIT_LIST, specImgId, 2);
+							apdat_.resCom_.DrawSebAnchor(g, xWide[0]+(xWide[1]-xWide[0])/2,y2, 86, specImgId, 2);
 
 							//数値
-							int value = airplane.GetSpeck(specId) - TYPE_PAWN_SHOP;
+							int value = airplane.GetSpeck(specId) - 100;
 							g.SetColor(30, 30, 30);
 							if(value > 0)
 							{
-								g.SetColor(0, TYPE_TRIAL_LIST, 0);
+								g.SetColor(0, 200, 0);
 							}else if(value < 0)
 							{
 								g.SetColor(255, 0 ,0);
@@ -1444,7 +1444,7 @@ namespace form
 						if(t.Length == 0)
 						{
 							int y6 = xy[6]+(xy[11]-28)/2;
-							g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+							g.SetColor(60, 100, 200);
 							g.DrawString(LT("パーツを装着すると、"),120,y6,2);
 							g.DrawString(LT("効果が発生する事があります"),120,y6+16,2);
 						}
@@ -1491,7 +1491,7 @@ namespace form
 									g.SetColor(color);
 								}else
 								{
-									g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+									g.SetColor(60, 100, 200);
 								}
 								g.DrawString(LT("効果"),xy[7]-50,y, 4);
 								int color2 = 36;
@@ -1573,10 +1573,10 @@ namespace form
 
 						if(selectList_[page_] == true)
 						{
-							g.SetColor(TYPE_NEW_FIELD, 255, TYPE_TRIAL_LIST);
+							g.SetColor(60, 255, 200);
 							if(hit)
 							{
-								g.SetColor(255, TYPE_AIRPLANE_BOOK, TYPE_NEW_FIELD);
+								g.SetColor(255, 150, 60);
 							}
 							g.FillRect(x07-10,y-1 , xs3+20, 14);
 						}
@@ -1588,7 +1588,7 @@ namespace form
 						if(selectList_[page_] == true)
 						{
 							//チェックマーク
-							apdat_.resCom_.DrawSeb(g, x07+2,y-1, TYPE_POWERUP_CHARA_PLAN);
+							apdat_.resCom_.DrawSeb(g, x07+2,y-1, 90);
 						}
 
 						g.SetColor(30, 30, 30);
@@ -1601,14 +1601,14 @@ namespace form
 					{
 						//コマンド描画
 						if(airplane.GetData().colorPattern_ == 0)
-							g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+							g.SetColor(128, 128, 128);
 						if(airplane.state_ == 1)
-							g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+							g.SetColor(128, 128, 128);
 						int[] xy6 = DrawCommand(g, LT("カラーリングを選ぶ"),120, y,2,check,10,check);
 
 						surface.GameView.AddTouch(g, 2, xy6[0], xy6[1], xy6[2], xy6[3], 0x160001);
 					}
-					else if(type_ == 23)
+					else if(type_ == TYPE_BOARD_AIRPLANE)
 					{
 						chara= null;
 						for(int i = 0;i < qlist2_.Length;i++)
@@ -1627,7 +1627,7 @@ namespace form
 
 						surface.GameView.AddTouch(g, 2, xy6[0], xy6[1], xy6[2], xy6[3], 0x160001);
 					}
-					else if(type_ == 34)
+					else if(type_ == TYPE_IMPROVE_PLANE_SELECT)
 					{
 						int num = airplane.GetSpeck(10);
 						for(int i = 0;i < num;i++)
@@ -1639,8 +1639,8 @@ namespace form
 
 						//コマンド描画
 						if(airplane.state_ == 1)
-							g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
-						int[] xy6 = DrawCommand(g, LT("次へ進む"),TYPE_PHOTO_BONUS,y,2,check,10,check);
+							g.SetColor(128, 128, 128);
+						int[] xy6 = DrawCommand(g, LT("次へ進む"),170,y,2,check,10,check);
 
 						surface.GameView.AddTouch(g, 2, xy6[0], xy6[1], xy6[2], xy6[3], 0x160001);
 					}
@@ -1650,7 +1650,7 @@ namespace form
 						apdat_.DrawExp(g, xy[9], y+1);
 
 						int gaugeX = xy[9]+18;
-						int xx = TYPE_ADVENTURE_PLAN;
+						int xx = 95;
 						apdat_.DrawExpGauge(g, gaugeX,y, xx-gaugeX, airplane.exp_, airplane.GetNextExp(), 0);
 
 						if(airplane.GetNextExp() != -1)
@@ -1663,14 +1663,14 @@ namespace form
 
 						//コマンド描画
 						g.SetColor(0, 0, 0);
-						int[] xy6 = DrawCommand(g, LT("次へ進む"),TYPE_MEDAL_SHOP2,y,2,check,10,check);
+						int[] xy6 = DrawCommand(g, LT("次へ進む"),180,y,2,check,10,check);
 
 						surface.GameView.AddTouch(g, 2, xy6[0], xy6[1], xy6[2], xy6[3], 0x160001);
 					}
 					else if(type_ == TYPE_BUY_PLANE_SELECT)
 					{
 						//購入費
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("購入費"),xy[9]+15,y);
 						long value = airplane.GetPrice();
 						g.SetColor(30, 30, 30);
@@ -1680,7 +1680,7 @@ namespace form
 
 						//コマンド描画
 						g.SetColor(0, 0, 0);
-						int[] xy6 = DrawCommand(g, LT("購入する"),TYPE_DIALOG_STAMINA,y,2,check,5,check);
+						int[] xy6 = DrawCommand(g, LT("購入する"),190,y,2,check,5,check);
 
 						surface.GameView.AddTouch(g, 2, xy6[0], xy6[1], xy6[2], xy6[3], 0x160001);
 					}
@@ -1690,13 +1690,13 @@ namespace form
 
 						//買取額
 						apdat_.DrawResident(g, xy[9]+3,y+13, 1,1, apdat_.characters_[12]);
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("買取額"),xy[9]+15,y);
 						g.SetColor(30, 30, 30);
 						g.DrawString(YEN(airplane.GetPurchasePrice()),145,y, 4);
 
 						//コマンド描画
-						int[] xy6 = DrawCommand(g, LT("売却する"),TYPE_DIALOG_STAMINA,y,2,check && select2_ == 0,5,check && select2_ == 0, bririlin.unity.ui.Graphics.GetColorOfRGB(255,0,0));
+						int[] xy6 = DrawCommand(g, LT("売却する"),190,y,2,check && select2_ == 0,5,check && select2_ == 0, bririlin.unity.ui.Graphics.GetColorOfRGB(255,0,0));
 
 						surface.GameView.AddTouch(g, 2, xy6[0], xy6[1], xy6[2], xy6[3], 0x0C0000, bririlin.unity.surface.TouchOption.Create().ExtendValues(0x00160001));
 
@@ -1706,7 +1706,7 @@ namespace form
 
 							//預かり所へ預ける
 							apdat_.DrawResident(g, xy[9]+3,y+13, 1,1, apdat_.characters_[34]);
-							g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+							g.SetColor(60, 100, 200);
 							g.DrawString(LT("預かり所"),xy[9]+15,y);
 							g.SetColor(30, 30, 30);
 							g.DrawString(LT("<0>/<1>機", apdat_.trunkAirplanes_.Size()+"\t"+apdat_.GetTrunkMax()), 145,y, 4);
@@ -1714,7 +1714,7 @@ namespace form
 							g.SetColor(30, 30, 30);
 
 							//コマンド描画
-							xy6 = DrawCommand(g,LT("預ける"),TYPE_DIALOG_STAMINA,y,2, check && select2_ == 1, 5, check && select2_ == 1);
+							xy6 = DrawCommand(g,LT("預ける"),190,y,2, check && select2_ == 1, 5, check && select2_ == 1);
 
 							surface.GameView.AddTouch(g, 2, xy6[0], xy6[1], xy6[2], xy6[3], 0x0C0001, bririlin.unity.surface.TouchOption.Create().ExtendValues(0x00160001));
 						}
@@ -1736,7 +1736,7 @@ namespace form
 							{
 								if(mode_ == 1)
 								{
-									g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+									g.SetColor(60, 100, 200);
 									g.DrawString(LT("使用回数を下げて重量を減らせます"),120,y,2);
 								}else
 								{
@@ -1776,10 +1776,10 @@ namespace form
 											int cost = airplane.GetRepairCost();
 											if(cost <= 0)
 											{
-												g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+												g.SetColor(128, 128, 128);
 											}else{
 												//修理費
-												apdat_.resCom_.DrawSeb(g, xx, y, TYPE_CHOOSE_PARTS_SE);
+												apdat_.resCom_.DrawSeb(g, xx, y, 106);
 												xx += 14;
 												apdat_.DrawNumImage(g, (cost>(int)apdat_.save_.ints[15])?41:38, cost, xx,y,0,0);
 												xx += main.Util.GetNumFigures(cost)*8+2;
@@ -1793,12 +1793,12 @@ namespace form
 							}else
 							{
 								//積載量
-								int x12 = xy[7]-TYPE_LVUP_TECHNOLOGY_CONFIRM;
+								int x12 = xy[7]-80;
 								apdat_.DrawPayload(g, data.AirplaneData.SPECKNAMES[8], xy[9],y,x12-5,
 										airplane.GetWeightParts(), airplane.GetWeightArms(), airplane.GetSpeck(8),null,null,true,
 										1,false);
 								if(!apdat_.Check(1024))
-									g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+									g.SetColor(128, 128, 128);
 								int[] xy6 = DrawCommand(g, LT("機体のｶｽﾀﾑ"),x12+(xy[7]-x12)/2,y,2,check,5,check);
 
 								surface.GameView.AddTouch(g, 2, xy6[0], xy6[1], xy6[2], xy6[3], 0x160001);
