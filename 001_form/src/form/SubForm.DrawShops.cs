@@ -18,16 +18,16 @@ namespace form{
 
 private void _draw2a(Graphics g){
 	Font fontBackup = g.GetFont (null);
-	if(   type_ == 21
+	if(   type_ == TYPE_PUMPKIN_SHOP
 	|| type_ == TYPE_TOWN_SHOP
 	|| type_ == TYPE_PLANE_SHOP
 	|| type_ == TYPE_WEAPON_SHOP
-	|| type_ == 99
+	|| type_ == TYPE_CUSTOM_SHOP
 	|| type_ == TYPE_PAWN_SHOP
 	|| type_ == TYPE_TOOL_SHOP
 	){
 		int y=218;
-		int h=TYPE_BUILD_FINISH;
+		int h=186;
 		h+=20;
 
 		string str = LT("パンプキン商会");
@@ -38,7 +38,7 @@ private void _draw2a(Graphics g){
 			str = LT("飛行機ディーラー");
 		}else if(type_ == TYPE_WEAPON_SHOP){
 			str = LT("兵器屋");
-		}else if(type_ == 99){
+		}else if(type_ == TYPE_CUSTOM_SHOP){
 			str = LT("カスタムショップ");
 		}else if(type_ == TYPE_TOOL_SHOP){
 			str = LT("道具屋");
@@ -67,7 +67,7 @@ private void _draw2a(Graphics g){
 		DrawScroll (g, rect, aryList.Size (), 5, 0 , 131072);
 
 		//ヘッダースペック
-		g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+		g.SetColor (60, 100, 200);
 		if (type_ == TYPE_PLANE_SHOP && mode_ == 1) {
 			int ss = 28;
 			int ix = rect [7] - 6;
@@ -75,13 +75,13 @@ private void _draw2a(Graphics g){
 			for (int i = 0; i < data.AirplaneData.MAINSPECKS.Length; i++) {
 				int j = data.AirplaneData.MAINSPECKS [data.AirplaneData.MAINSPECKS.Length - 1 - i];
 				if (j == 0 || j == 1) {
-					apdat_.resCom_.DrawSebAnchor (g, ix_now - ss/2, yy-1, TYPE_RECRUIT_LIST, data.AirplaneData.SPECKICONS [j], 2);
+					apdat_.resCom_.DrawSebAnchor (g, ix_now - ss/2, yy-1, 86, data.AirplaneData.SPECKICONS [j], 2);
 				}else{
-					g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor (60, 100, 200);
 					g.DrawString (data.AirplaneData.SPECKNAMES [j],ix_now - ss/2, yy, 2);
 				}
 				if( i%2 == 1 ){
-					g.SetColor( TYPE_ARENA_AIRPLANE_INFO, 247, 255 );
+					g.SetColor( 209, 247, 255 );
 					g.FillRect( ix_now-ss, rect[6]+4, ss, rect[11]-30 );
 				}
 				ix_now -= ss;
@@ -90,9 +90,9 @@ private void _draw2a(Graphics g){
 			//ヘッダーテキスト
 			if (soushutsuMode) {
 				g.DrawString (LT ("売価"), rect [7] - 10, yy, 4);
-				g.DrawString (LT ("所有"), rect [7] - TYPE_LOTTERY_SELECT + 9, yy, 4);
-				if (apdat_.GetRevisePurchaseRatio () > TYPE_PAWN_SHOP) {
-					apdat_.resCom_.DrawSebAnchor (g, rect [7] - 10, yy+13, TYPE_TARGET_SELECT, 2, 4);
+				g.DrawString (LT ("所有"), rect [7] - 70 + 9, yy, 4);
+				if (apdat_.GetRevisePurchaseRatio () > 100) {
+					apdat_.resCom_.DrawSebAnchor (g, rect [7] - 10, yy+13, 54, 2, 4);
 				}
 			} else if (type_ == TYPE_TOWN_SHOP) {
 				apdat_.resField_.DrawSebAnchor (g, rect [7], yy - 3, 40, 4);
@@ -102,8 +102,8 @@ private void _draw2a(Graphics g){
 					g.SetColor (Graphics.GetColorOfRGB (255, 0, 0));
 				}
 				g.DrawString (MyFormBase.YEN ((long)apdat_.save_.lngs [1]), rect [7] - 6, yy, 4);
-				if (apdat_.GetRevisePriceRatio () < TYPE_PAWN_SHOP) {
-					apdat_.resCom_.DrawSebAnchor (g, rect [7] - 10, yy+13, TYPE_TARGET_SELECT, 3, 4);
+				if (apdat_.GetRevisePriceRatio () < 100) {
+					apdat_.resCom_.DrawSebAnchor (g, rect [7] - 10, yy+13, 54, 3, 4);
 				}
 			} else {
 				int wx = 0;
@@ -112,11 +112,11 @@ private void _draw2a(Graphics g){
 					wx -= 15;
 				}
 				g.DrawString (LT ("価格"), rect [7] - 10 + wx, yy, 4);
-				if (apdat_.GetRevisePriceRatio () < TYPE_PAWN_SHOP) {
-					apdat_.resCom_.DrawSebAnchor (g, rect [7] - 10 + wx, yy+13, TYPE_TARGET_SELECT, 3, 4);
+				if (apdat_.GetRevisePriceRatio () < 100) {
+					apdat_.resCom_.DrawSebAnchor (g, rect [7] - 10 + wx, yy+13, 54, 3, 4);
 				}
-				if (type_ != TYPE_WEAPON_SHOP && type_ != 99) {
-					g.DrawString (LT ("在庫"), rect [7] - TYPE_LOTTERY_SELECT + 9, yy, 4);
+				if (type_ != TYPE_WEAPON_SHOP && type_ != TYPE_CUSTOM_SHOP) {
+					g.DrawString (LT ("在庫"), rect [7] - 70 + 9, yy, 4);
 				}
 			}
 			string gen = string.Empty;
@@ -134,10 +134,10 @@ private void _draw2a(Graphics g){
 				// 飛行機
 				gen = data.AirplaneData.TYPENAMES [tabGenre];
 			}
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			g.DrawString (gen, x, yy, 17);
 			g.SetColor (30, 30, 30);
-			g.DrawString (LT ("<0>種類",aryList.Size ()), x + TYPE_SE_BOOK + 12, yy, 4);
+			g.DrawString (LT ("<0>種類",aryList.Size ()), x + 65 + 12, yy, 4);
 		}
 
 		int wilL = 5;
@@ -221,7 +221,7 @@ private void _draw2a(Graphics g){
 					AirplaneData planeData = pack.GetPlaneData(true);
 					planeData.read_ = true;
 					isNew = planeData.new_;
-					apdat_.resCom_.DrawSeb( g, x, yy-1, TYPE_ADD_FLOOR, planeData.type_ );
+					apdat_.resCom_.DrawSeb( g, x, yy-1, 117, planeData.type_ );
 					if( soushutsuMode ){
 						surface.GameView.AddTouch(g,13,x-1,yy-1,rect[7]-10-x+2, 14, 131072|i, TouchOption.Create (16) );
 					}else{
@@ -292,13 +292,13 @@ private void _draw2a(Graphics g){
 						if (pack.type_ == 1 || pack.type_ == 10) {
 							int rank = pack.GetItemData (true).GetRank ();
 							if (rank != -1) {
-								apdat_.resCom_.DrawSeb (g, x+20+TYPE_NEW_FIELD + 10, yy, TYPE_ARMS_SELECT, rank);
+								apdat_.resCom_.DrawSeb (g, x+20+60 + 10, yy, 53, rank);
 							}
 						}
 					}
 
 					if (pack.opt_ [0] > 0 && isUnique) {
-						apdat_.DrawNumImage (g, 35, pack.opt_ [0], rect [7] - TYPE_NEW_FIELD, yy + 1, 0, 4);
+						apdat_.DrawNumImage (g, 35, pack.opt_ [0], rect [7] - 60, yy + 1, 0, 4);
 					}
 				}
 
@@ -306,7 +306,7 @@ private void _draw2a(Graphics g){
 				if (type_ == TYPE_PLANE_SHOP) {
 					AirplaneData planeData = pack.GetPlaneData (true);
 					if (planeData.isAcquire_ == true) {
-						apdat_.resCom_.DrawSeb (g, rect [7] - 8 - (mode_ == 0 ? 8 : 0), yy-1, TYPE_POWERUP_CHARA_PLAN);
+						apdat_.resCom_.DrawSeb (g, rect [7] - 8 - (mode_ == 0 ? 8 : 0), yy-1, 90);
 					}
 				}
 				if (isNew) {
@@ -319,7 +319,7 @@ private void _draw2a(Graphics g){
 					Parts parts = pack.GetParts();
 					if( parts !=null && parts.IsWorking() )
 					{
-						apdat_.resGame_.DrawSeb( g, rect[7]-15, yy-2,  TYPE_ESCAPE_SELECT, 5 );
+						apdat_.resGame_.DrawSeb( g, rect[7]-15, yy-2,  55, 5 );
 					}
 				}
 			}
@@ -344,7 +344,7 @@ private void _draw2a(Graphics g){
 			int ddd = g.GetFont (null).StringWidth (str2) + 20;
 			apdat_.DrawResident (g, 120 - ddd / 2+8, yyy+12, 1, 1, chara_);
 
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			g.DrawString (str2, 120 - ddd / 2 + 20, yyy);
 
 			surface.GameView.AddTouch(2,22,TouchOption.Create(2));
@@ -364,7 +364,7 @@ private void _draw2a(Graphics g){
 			if( pack.type_ == -1 ){
 
 				if( type_ == TYPE_PLANE_SHOP ){
-					g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor (60, 100, 200);
 					g.DrawString (LT("タッチで売却する飛行機を選びます"), 120, GetBoxFooterY(rect[8]), 2);
 				}
 
@@ -377,18 +377,18 @@ private void _draw2a(Graphics g){
 				int rank = item!=null? item.GetRank(): itemData.GetRank();
 
 				if( rank != -1 ){
-					g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor (60, 100, 200);
 					g.DrawString( LT("ランク"), rect [9] + 10, yy );
-					apdat_.resCom_.DrawSeb( g, rect [9] + 10 + 36 + 10, yy, TYPE_ARMS_SELECT, rank );
+					apdat_.resCom_.DrawSeb( g, rect [9] + 10 + 36 + 10, yy, 53, rank );
 				}
 				if( skip == false){
-					g.SetColor (Graphics.GetColorOfRGB (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST));
+					g.SetColor (Graphics.GetColorOfRGB (60, 100, 200));
 					g.DrawString( LT("所有数"), 130, yy, 17 );
 					int num = (int)itemData.GetStock ();
 					g.SetColor (Graphics.GetColorOfRGB (30, 30, 30));
 					g.DrawString( itemData.GetNumText( num ), rect [7] - 10, yy, 4 );
 				}
-				g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor (60, 100, 200);
 				g.DrawString2( itemData.explain_, 120, GetBoxFooterY(rect[8]), 2 );
 
 			}else if( pack.type_ == 2 || pack.type_ == 5 ){
@@ -399,7 +399,7 @@ private void _draw2a(Graphics g){
 				if (mode_ == 0) {
 
 					int x0 = rect [9] + 5;
-					int right = rect [7] - TYPE_ESCAPE_SELECT;
+					int right = rect [7] - 55;
 					int iy = x0;
 
 					//得意苦手
@@ -410,15 +410,15 @@ private void _draw2a(Graphics g){
 						int j = data.AirplaneData.DEFSPECKS [i];
 						int z = plane != null ? plane.GetSpeck (j) : planeData.GetSpeck (j);
 						// 得意な特性
-						if (z > TYPE_PAWN_SHOP) {
+						if (z > 100) {
 							specList.AddElement (new JInteger (j));
 						}
 						// 苦手な特性
-						if (z < TYPE_PAWN_SHOP) {
+						if (z < 100) {
 							compatiList.AddElement (new JInteger (j));
 						}
 					}
-					g.SetColor (0, TYPE_TRIAL_LIST, 0);
+					g.SetColor (0, 200, 0);
 					g.DrawString( LT("得意"), iy, yy );
 					int dy = 15;
 					iy += 26;
@@ -426,7 +426,7 @@ private void _draw2a(Graphics g){
 						int s = ((JInteger)specList.ElementAt (i)).IntValue ();
 						int c = data.AirplaneData.SPECKICONS [s];
 						if (c != -1) {
-							apdat_.resCom_.DrawSeb (g, iy, yy-1, TYPE_RECRUIT_LIST, c);
+							apdat_.resCom_.DrawSeb (g, iy, yy-1, 86, c);
 						}
 						iy += dy;
 					}
@@ -439,7 +439,7 @@ private void _draw2a(Graphics g){
 						int s = ((JInteger)compatiList.ElementAt (i)).IntValue ();
 						int c = data.AirplaneData.SPECKICONS [s];
 						if (c != -1) {
-							apdat_.resCom_.DrawSeb (g, iy, yy-1, TYPE_RECRUIT_LIST, c);
+							apdat_.resCom_.DrawSeb (g, iy, yy-1, 86, c);
 						}
 						iy += dy;
 					}
@@ -449,7 +449,7 @@ private void _draw2a(Graphics g){
 					apdat_.DrawWideAreaCompati (g, rect [7] - 5 - 20, yy - 2, false,
 						data.AirplaneData.GetCompatiFromValue ( plane!=null?plane.GetSpeck (7):planeData.GetSpeck (7) ),20);
 				} else {
-					g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor (60, 100, 200);
 					g.DrawString (planeData.GetName (), rect [9] + 10, yy);
 
 					long price = GetPrice (pack);
@@ -457,7 +457,7 @@ private void _draw2a(Graphics g){
 					if( soushutsuMode == false && apdat_.CheckMoney (price) == false){
 						g.SetColor (255, 0, 0);
 					}
-					g.DrawString (MyFormBase.YEN (price), rect [7] - TYPE_ESCAPE_SELECT, yy, 4);
+					g.DrawString (MyFormBase.YEN (price), rect [7] - 55, yy, 4);
 
 					apdat_.DrawWideAreaCompati (g, rect [7] - 5 - 20 - 21, yy - 2, true,
 						data.AirplaneData.GetCompatiFromValue (plane!=null?plane.GetSpeck (6):planeData.GetSpeck (6) ),20);
@@ -465,7 +465,7 @@ private void _draw2a(Graphics g){
 						data.AirplaneData.GetCompatiFromValue ( plane!=null?plane.GetSpeck (7):planeData.GetSpeck (7) ),20);
 				}
 
-				g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor (60, 100, 200);
 				g.DrawString2(plane!=null?plane.GetExplain():planeData.GetExplain(),120,GetBoxFooterY(rect[8]),2);
 			}else if( pack.type_ == 0 || pack.type_ == 4 ){
 
@@ -478,7 +478,7 @@ private void _draw2a(Graphics g){
 					DrawPartsInfo( g, rect[9]+5, yy, rect[7]-rect[9]-10, partsData );
 				}
 
-				g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor (60, 100, 200);
 				g.DrawString2 (partsData.explain_, 120, GetBoxFooterY (rect [8]), 2);
 
 			}
@@ -497,17 +497,17 @@ private void _draw2a(Graphics g){
 
 		if( type_ == TYPE_MEDAL_SHOP2 ){
 			str = chara_.name_;
-			h -= TYPE_CREATE_PC;
+			h -= 56;
 		}
 
 		int[] rect = DrawWindow( g, 222, h, system.KairoText.LT(str), 9, 21, 23, 0 );
 
-		apdat_.resGame_.DrawSebAnchor( g, 120, rect[0]+7+6, TYPE_FIGHTER_STATUS_LIST, 34 );
+		apdat_.resGame_.DrawSebAnchor( g, 120, rect[0]+7+6, 93, 34 );
 
 		// 挨拶
 		string str2 = system.KairoText.LT("いらっしゃいませ");
 		g.SetColor(255,255,255);
-		g.DrawStringBold( str2, 120, rect[0]+7, Graphics.GetColorOfRGB(29, TYPE_MARKET_NOTES, 255), 2 );
+		g.DrawStringBold( str2, 120, rect[0]+7, Graphics.GetColorOfRGB(29, 171, 255), 2 );
 
 		// 一覧リスト
 		Vector aryList = aryList_[page_];
@@ -519,10 +519,10 @@ private void _draw2a(Graphics g){
 		if (mode_ == 0 || (mode_ == 2 && frame_ < 1 || mode_ == 3 && frame_ >= 1)) {
 			int alpha = 255;
 			if( mode_ == 2 ){
-				alpha = Graph.Easing(TYPE_ADVENTURE_RESULT, TYPE_ADVENTURE_RESULT, 1, frame_, -60);
+				alpha = Graph.Easing(64, 64, 1, frame_, -60);
 			}
 			if( mode_ == 3 ){
-				alpha = Graph.Easing(TYPE_ADVENTURE_RESULT, 255, 1, frame_-1, TYPE_NEW_FIELD);
+				alpha = Graph.Easing(64, 255, 1, frame_-1, 60);
 			}
 			if( alpha != 255 ){
 				g.SetRenderMode(1,alpha,255-alpha);
@@ -539,7 +539,7 @@ private void _draw2a(Graphics g){
 				int touchH = listH;
 
 				int pieceType = (itemData.IsMedalshopCategory() && itemData.data_[0][0] == 1)? 1: 0;
-				apdat_.resGame_.DrawSebAnchor (g, 120, y, TYPE_ADVENTURE_PLAN, pieceType*2+(select? 1: 0), 2);
+				apdat_.resGame_.DrawSebAnchor (g, 120, y, 95, pieceType*2+(select? 1: 0), 2);
 
 				int textX = x+5;
 				int textY = y+(touchH-12)/2;
@@ -548,7 +548,7 @@ private void _draw2a(Graphics g){
 					surface.GameView.AddTouch (g, 3, x, y, touchW, touchH, 131072 | i);
 				}
 				// アイコン追加
-				apdat_.resGame_.DrawSebAnchor (g, textX + 1, textY - 6, TYPE_FIGHTER_STATUS, pieceType);
+				apdat_.resGame_.DrawSebAnchor (g, textX + 1, textY - 6, 94, pieceType);
 
 				// アイコン描画
 				apdat_.DrawIcon (g, textX + 5, textY - 1, itemData, false);
@@ -557,11 +557,11 @@ private void _draw2a(Graphics g){
 					g.SetColor (color);
 					g.DrawString (itemData.GetName (), textX + 30, textY);
 				} else if (KairoPlugin.IsWeakDrawDevice () == true) {
-					g.SetColor (0, TYPE_EMPLOY, 221);
+					g.SetColor (0, 57, 221);
 					g.DrawString (itemData.GetName (), textX + 30, textY);
 				} else {
 					g.SetColor(255,255,255);
-					g.DrawStringBold(itemData.GetName(), textX+30, textY,Graphics.GetColorOfRGB(0, TYPE_EMPLOY, 221));
+					g.DrawStringBold(itemData.GetName(), textX+30, textY,Graphics.GetColorOfRGB(0, 57, 221));
 				}
 
 				// メダルの場合
@@ -569,7 +569,7 @@ private void _draw2a(Graphics g){
 				{
 					int medal = itemData.GetMedalCost();
 
-					apdat_.resCom_.DrawSeb(g, rect[7]-10-40, textY-3, TYPE_SALEPLANE_LIST);
+					apdat_.resCom_.DrawSeb(g, rect[7]-10-40, textY-3, 145);
 					apdat_.DrawNumImage(g, apdat_.GetMedal()>=medal? 38: 41,
 					                    medal, rect[7]-10, textY, 0, 4);
 				}
@@ -608,10 +608,10 @@ private void _draw2a(Graphics g){
 		} else if (mode_ == 1 || (mode_ == 2 && frame_ >= 1 || mode_ == 3 && frame_ < 1)) {
 			int alpha = 255;
 			if( mode_ == 2 ){
-				alpha = Graph.Easing(TYPE_ADVENTURE_RESULT, 255, 1, frame_-1, TYPE_NEW_FIELD);
+				alpha = Graph.Easing(64, 255, 1, frame_-1, 60);
 			}
 			if( mode_ == 3 ){
-				alpha = Graph.Easing(TYPE_ADVENTURE_RESULT, TYPE_ADVENTURE_RESULT, 1, frame_, -60);
+				alpha = Graph.Easing(64, 64, 1, frame_, -60);
 			}
 			if( alpha != 255 ){
 				g.SetRenderMode(1,alpha,255-alpha);
@@ -642,7 +642,7 @@ private void _draw2a(Graphics g){
 					int touchW = rect[10]-10;
 					int touchH = listH;
 
-					apdat_.resGame_.DrawSebAnchor (g, 120, y, TYPE_ADVENTURE_PLAN, (select? 1: 0), 2);
+					apdat_.resGame_.DrawSebAnchor (g, 120, y, 95, (select? 1: 0), 2);
 
 					int textX = x+5;
 					int textY = y+(touchH-12)/2;
@@ -651,7 +651,7 @@ private void _draw2a(Graphics g){
 						surface.GameView.AddTouch(g,3,x,y,touchW,touchH,131072|i);
 					}
 					// アイコン追加
-					apdat_.resGame_.DrawSebAnchor( g, textX+1, textY-6, TYPE_FIGHTER_STATUS, 0 );
+					apdat_.resGame_.DrawSebAnchor( g, textX+1, textY-6, 94, 0 );
 
 					// アイコン描画
 					apdat_.DrawIcon(g, textX+5, textY-1, itemData, false);
@@ -675,8 +675,8 @@ private void _draw2a(Graphics g){
 			} else {
 				listX++;
 				int catalogH = 34 + (SHOW_MEDALSHOP_H-7) * 20;
-				FillRect3 (g, rect[3]+8, rect[0]+23, TYPE_ARENA_LOG, TYPE_PAINT_EXEC+catalogH, Graphics.GetColorOfRGB (TYPE_JOB_TEST, 216, 231), Graphics.GetColorOfRGB (TYPE_WAIRO_GIFT, TYPE_BUILD_CONFIRM, TYPE_ARENA_LOG), Graphics.GetColorOfRGB (255, 255, 255));
-				FillRect (g, rect[3]+TYPE_BELL_EXEC, rect[0]+25, TYPE_ANALYZE_FINISH, TYPE_CHOOSE_PARTS_SE+catalogH, Graphics.GetColorOfRGB (221, 224, 228));
+				FillRect3 (g, rect[3]+8, rect[0]+23, 206, 110+catalogH, Graphics.GetColorOfRGB (212, 216, 231), Graphics.GetColorOfRGB (176, 185, 206), Graphics.GetColorOfRGB (255, 255, 255));
+				FillRect (g, rect[3]+133, rect[0]+25, 77, 106+catalogH, Graphics.GetColorOfRGB (221, 224, 228));
 
 				surface.GameView.AddTouch(g, 14, rect[7]+2, rect[6]+1
 											, 3, rect[8]-rect[6]-20
@@ -691,7 +691,7 @@ private void _draw2a(Graphics g){
 				for (int i = scrollValue_; i < scrollValue_+SHOW_MEDALSHOP_H; i++) {
 					// 区切り線
 					if (scrollValue_ < i) {
-						DrawDotLine(g, rect[3]+12, listX, rect[1]-13, listX, Graphics.GetColorOfRGB(TYPE_KIYAKU, TYPE_SALE_PLANE_SELECT2, TYPE_METHODLOAD));
+						DrawDotLine(g, rect[3]+12, listX, rect[1]-13, listX, Graphics.GetColorOfRGB(178, 198, 213));
 					}
 					if( i >= aryList.Size() ){
 						break;
@@ -701,7 +701,7 @@ private void _draw2a(Graphics g){
 
 					// 選択中の項目
 					if (i == select_) {
-						FillRect(g, rect[3]+12, y-2, TYPE_SALE_PLANE_SELECT2, 16, Graphics.GetColorOfRGB (TYPE_PLANE_SORT_MENU, 229, TYPE_TRIAL_RESULT));
+						FillRect(g, rect[3]+12, y-2, 198, 16, Graphics.GetColorOfRGB (144, 229, 201));
 					}
 
 					DataPack pack = (DataPack)aryList.ElementAt(i);
@@ -713,7 +713,7 @@ private void _draw2a(Graphics g){
 						int price = 500;
 						int getMedal = MyInstall.GetInstance().GetBonusFromPrice (price);
 						g.PushMatrix( Matrix.Scale(0.8f,0.8f,0,0) );
-						apdat_.resCom_.DrawSeb( g, rect[3]+20, y-1, TYPE_SALEPLANE_LIST );
+						apdat_.resCom_.DrawSeb( g, rect[3]+20, y-1, 145 );
 						g.PopMatrix();
 						int ix = rect[3] + 20 + 18;
 
@@ -721,31 +721,31 @@ private void _draw2a(Graphics g){
 						ix = ix + 2;
 						apdat_.DrawNumImage( g, 38, getMedal, ix, y, 0, 0 );
 						ix = ix + 17;
-						g.SetColor(TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST);
+						g.SetColor(79, 79, 79);
 						g.DrawString( LT("枚"), ix, y, 1);
 
 						// +
 						ix = ix +14;
-						g.SetColor(TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST);
+						g.SetColor(79, 79, 79);
 						g.DrawString( "+", ix, y );
 						ix = ix +8;
 
 						g.PushMatrix( Matrix.Scale(0.5f,0.5f,0,0) );
-						apdat_.resGame_.DrawSeb( g, ix, y-2, TYPE_CHOOSE_PARTS_SE );
+						apdat_.resGame_.DrawSeb( g, ix, y-2, 106 );
 						g.PopMatrix();
 						ix = ix +16;
 
-						g.SetColor(TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST);
+						g.SetColor(79, 79, 79);
 						g.DrawString( LT("1本"), ix, y );
 
 						// 値段
 						g.SetColor(248, 248, 251);
-						g.DrawStringBold( LT("￥<0>", MyFormBase.Comma(price) ) , rect [3] + TYPE_DIALOG_INSTALL, y, Graphics.GetColorOfRGB(29, TYPE_TOWN_SHOP, TYPE_USE_TOOL_SELECT), 4  );
+						g.DrawStringBold( LT("￥<0>", MyFormBase.Comma(price) ) , rect [3] + 192, y, Graphics.GetColorOfRGB(29, 73, 156), 4  );
 
 						system.form.FriendForm.resFriend_.DrawSeb (g, ix+20, y-4, 2, 1);
 
 						// 有料ゲームつき
-						ix = rect[3] + TYPE_DIALOG_INSTALL - 16;
+						ix = rect[3] + 192 - 16;
 						y = y - 1 - loopCounter_/10%2;
 						g.PushMatrix( Matrix.Scale(0.67f,0.67f, 0,0) );
 						g.BeginLocalCoordination( ref ix, ref y );
@@ -754,9 +754,9 @@ private void _draw2a(Graphics g){
 						apdat_.DrawFukidashiWindow(g, ix, y, strW-2, true );
 						ix -= strW/2;
 						y -= 15;
-						g.SetColor(TYPE_ARENA_CHARA_INFO, 214, TYPE_DIALOG_INSTALL);
+						g.SetColor(208, 214, 192);
 						g.DrawString( badge, ix, y+1 );
-						g.SetColor(TYPE_ESCAPE_SELECT, TYPE_ANALYZE_ITEM, 255);
+						g.SetColor(55, 75, 255);
 						g.DrawString( badge, ix, y );
 
 						g.EndLocalCoordination();
@@ -767,7 +767,7 @@ private void _draw2a(Graphics g){
 						itemData.read_ = true;
 						apdat_.DrawIcon( g, x, y-1, itemData, false );
 
-						g.SetColor (TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST);
+						g.SetColor (79, 79, 79);
 						g.DrawString( itemData.GetName(), x+20, y );
 
 						if( itemData.IsMedalshopCategory() == false )
@@ -775,7 +775,7 @@ private void _draw2a(Graphics g){
 							int medal = itemData.GetMedalCost();
 
 							g.PushMatrix( Matrix.Scale(0.8f,0.8f,0,0) );
-							apdat_.resCom_.DrawSeb (g, rect [7] - 10 - 40, y-1, TYPE_SALEPLANE_LIST);
+							apdat_.resCom_.DrawSeb (g, rect [7] - 10 - 40, y-1, 145);
 							g.PopMatrix();
 							apdat_.DrawNumImage (g, apdat_.GetMedal () >= medal ? 38 : 41,
 							                    medal, rect [7] - 10, y, 0, 4);
@@ -788,36 +788,36 @@ private void _draw2a(Graphics g){
 						if( provisionType.Equals("medal") ){
 							// メダル表示
 							g.PushMatrix( Matrix.Scale(0.8f,0.8f,0,0) );
-							apdat_.resCom_.DrawSeb( g, rect[3]+20, y-1, TYPE_SALEPLANE_LIST );
+							apdat_.resCom_.DrawSeb( g, rect[3]+20, y-1, 145 );
 							g.PopMatrix();
 							string[] temp = StringUtil.Split(b.GetName(), "|");
 							int ix = rect[3] + 20 + 18;
 
 							int s1Width = g.StringWidth(temp[0]);
-							g.SetColor(TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST);
+							g.SetColor(79, 79, 79);
 							g.DrawString( temp[0], ix, y, 1);
 
 							// 枚数
 							ix = ix+s1Width + 25+2;
 							apdat_.DrawNumImage (g, 38, b.GetProvisionValue(), ix, y, 0, 4);
-							g.SetColor(TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST);
+							g.SetColor(79, 79, 79);
 							g.DrawString( temp[1], ix+2, y, 1);
 
 						}else{
 							if( b.id_ == 20 ){
 								g.PushMatrix( Matrix.Scale(0.5f,0.5f,0,0) );
-								apdat_.resCom_.DrawSeb( g, rect[3] + 20, y, TYPE_ARENA_LOG, 0 );
+								apdat_.resCom_.DrawSeb( g, rect[3] + 20, y, 206, 0 );
 								g.PopMatrix();
 								isBillingMedal2 = true;
 							}
 							if( b.id_ == 21 ){
 								g.PushMatrix( Matrix.Scale(0.5f,0.5f,0,0) );
-								apdat_.resCom_.DrawSeb( g, rect[3] + 20, y, TYPE_ARENA_LOG, 1 );
+								apdat_.resCom_.DrawSeb( g, rect[3] + 20, y, 206, 1 );
 								g.PopMatrix();
 								isBillingMedal2 = true;
 							}
 
-							g.SetColor(TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST, TYPE_LVUP_TECHNOLOGY_LIST);
+							g.SetColor(79, 79, 79);
 							g.DrawString( b.GetName(), rect[3]+20+18, y, 1);
 
 							if (b.id_ == 20 || b.id_ == 21) {
@@ -828,14 +828,14 @@ private void _draw2a(Graphics g){
 						// 値段
 						if (b.GetState () != 0) {
 							g.SetColor (255, 0, 0);
-							g.DrawString (system.KairoText.LT ("売り切れ"), rect [3] + TYPE_DIALOG_INSTALL, y, 4);
+							g.DrawString (system.KairoText.LT ("売り切れ"), rect [3] + 192, y, 4);
 						} else {
 							g.SetColor(248, 248, 251);
 
 							if( StringEx.Length( b.GetPrice () ) > 0 && cfg.MyConfig.LTCHECK == false ){
-								g.DrawStringBold (b.GetPrice (), rect [3] + TYPE_DIALOG_INSTALL, y, Graphics.GetColorOfRGB(29, TYPE_TOWN_SHOP, TYPE_USE_TOOL_SELECT), 4);
+								g.DrawStringBold (b.GetPrice (), rect [3] + 192, y, Graphics.GetColorOfRGB(29, 73, 156), 4);
 							}else{
-								g.DrawStringBold (LT ("販売中"), rect [3] + TYPE_DIALOG_INSTALL, y, Graphics.GetColorOfRGB(29, TYPE_TOWN_SHOP, TYPE_USE_TOOL_SELECT), 4);
+								g.DrawStringBold (LT ("販売中"), rect [3] + 192, y, Graphics.GetColorOfRGB(29, 73, 156), 4);
 							}
 						}
 
@@ -847,7 +847,7 @@ private void _draw2a(Graphics g){
 					if (isBillingMedal2 == false && pack != null) {
 						option.Flag(16);
 					}
-					surface.GameView.AddTouch (g, 13, rect [3] + 12, listX, TYPE_SALE_PLANE_SELECT2, 16, 131072 | i, option);
+					surface.GameView.AddTouch (g, 13, rect [3] + 12, listX, 198, 16, 131072 | i, option);
 					if (mode_ == 1 && i == select_) {
 						apdat_.resCom_.seb[2].Draw (g, x - 10, y + 6, apdat_.resCom_.img, -1);
 					}
@@ -862,7 +862,7 @@ private void _draw2a(Graphics g){
 		// アイテム情報
 		// ウィンドウ描画
 		int boxX = rect[3]+8;
-		int boxW = TYPE_ARENA_RESULT;
+		int boxW = 205;
 		int boxH = 37;
 		int boxY = rect[2] - boxH - 4;
 		apdat_.DrawBox( g, boxX, boxY, boxX+boxW, boxY+boxH );
@@ -896,7 +896,7 @@ private void _draw2a(Graphics g){
 			str3 = null;
 		}
 		if (str3 != null) {
-			TextLayout.Draw(g, str3, boxX + 5, boxY, boxW - 20-10, boxH, Graphics.GetColorOfRGB(37, 35, TYPE_TARGET_SELECT), 4, 34);
+			TextLayout.Draw(g, str3, boxX + 5, boxY, boxW - 20-10, boxH, Graphics.GetColorOfRGB(37, 35, 54), 4, 34);
 		}
 
 		// アイコン描画
@@ -917,9 +917,9 @@ private void _draw2a(Graphics g){
 			apdat_.DrawBox( g, debugLeft, debugY, debugRight, debugBottom);
 			g.SetColor(0, 0, 0);
 
-			int[] res = DrawCommand(g, LT("過去の購入履歴"), debugLeft+(debugRight-debugLeft)/2 - TYPE_ESCAPE_SELECT, debugY+6, 2, select2_==0, 1, false);
+			int[] res = DrawCommand(g, LT("過去の購入履歴"), debugLeft+(debugRight-debugLeft)/2 - 55, debugY+6, 2, select2_==0, 1, false);
 			surface.GameView.AddTouch (g, 2, res[0], res[1], res[2], res[3], 786432, TouchOption.Create ().Margin (30, 12, 20, 20).Keys (33554432));
-			res = DrawCommand (g, LT("現在の購入状態"), debugLeft+(debugRight-debugLeft)/2 + TYPE_ESCAPE_SELECT, debugY+6, 2, select2_==1, 1, false);
+			res = DrawCommand (g, LT("現在の購入状態"), debugLeft+(debugRight-debugLeft)/2 + 55, debugY+6, 2, select2_==1, 1, false);
 			surface.GameView.AddTouch (g, 2, res[0], res[1], res[2], res[3], 786433, TouchOption.Create ().Margin (12, 30, 20, 20).Keys (33554432));
 		}
 
@@ -951,7 +951,7 @@ private void _draw2a(Graphics g){
 			history_w = rect[1] - history_x;
 
 			apdat_.DrawRirekiBox(g, history_x, history_y, history_w);
-			g.SetColor(TYPE_NEW_FIELD, TYPE_NEW_FIELD, 0);
+			g.SetColor(60, 60, 0);
 			g.DrawString(LT("届かない場合はコチラ"), history_x+history_w/2, history_by, 2);
 			surface.GameView.AddTouch(g,2,history_x+3,history_y+3,history_w-6,history_h-6,1507329,TouchOption.Create(256).Keys(134217728));
 		}
@@ -969,11 +969,11 @@ private void _draw2a(Graphics g){
 		}
 
 		string str = LT("機体の修理");
-		apdat_.DrawWindow( g, TYPE_TRIAL_LIST, TYPE_PHOTO_BONUS, 0, str );
-		apdat_.DrawBox(g, 25, TYPE_TARGET_SELECT, TYPE_JOB_TEST, TYPE_MARKET_RIREKI);
+		apdat_.DrawWindow( g, 200, 170, 0, str );
+		apdat_.DrawBox(g, 25, 54, 212, 183);
 
 		int eventType = eventIds_[page_];
-		int by = TYPE_CREATE_PC;
+		int by = 56;
 		resEvents_[eventType].seb[0].DrawFrame(g, 29, by+2, resEvents_[eventType].img, 0, -1);
 		g.SetClip(30,by+2+1,177,78);
 		int by2 = by+42;
@@ -981,13 +981,13 @@ private void _draw2a(Graphics g){
 
 		int x = 120;
 		int y2 = by2+2;
-		apdat_.DrawAirplane(g, x, y2, 0, 2, airplane_, 0, (data.Character)null, 3, TYPE_PAWN_SHOP, true, 0, false);
+		apdat_.DrawAirplane(g, x, y2, 0, 2, airplane_, 0, (data.Character)null, 3, 100, true, 0, false);
 
 		g.ClearClip();
 		if( mode_ == 0 && frame_ >= 8 ){
 			int alp = (frame_-8)/2;
-			if (alp < apdat_.resEffect_.seb [TYPE_BELL_FIELD].GetMaxFrame ()) {
-				apdat_.resEffect_.DrawSeb(g, x, y2 - 20, TYPE_BELL_FIELD, alp);
+			if (alp < apdat_.resEffect_.seb [131].GetMaxFrame ()) {
+				apdat_.resEffect_.DrawSeb(g, x, y2 - 20, 131, alp);
 			}
 		}
 
@@ -995,14 +995,14 @@ private void _draw2a(Graphics g){
 		if( mode_ == 2 ){
 			frame = (20+frame_)%resEvents_[eventType].seb[2].GetMaxFrame();
 		}
-		resEvents_[eventType].DrawSeb(g, 60, by+TYPE_LVUP_TECHNOLOGY_CONFIRM, 2, frame);
-		resEvents_[eventType].DrawSeb(g, 180, by+TYPE_LVUP_TECHNOLOGY_CONFIRM, 3, frame);
+		resEvents_[eventType].DrawSeb(g, 60, by+80, 2, frame);
+		resEvents_[eventType].DrawSeb(g, 180, by+80, 3, frame);
 
-		by2 = by + TYPE_POWERUP_CHARA_PLAN;
+		by2 = by + 90;
 		int hw = 50;
-		g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+		g.SetColor (60, 100, 200);
 		g.DrawString(LT("耐久度"), 120-hw, by2);
-		apdat_.DrawNumImage( g, airplane_.durability_ < airplane_.GetDurabilityMax(true)*30/TYPE_PAWN_SHOP? TYPE_MARKET_NOTES: TYPE_PHOTO_BONUS,
+		apdat_.DrawNumImage( g, airplane_.durability_ < airplane_.GetDurabilityMax(true)*30/100? 171: 170,
 		                    airplane_.durability_, 120+hw, by2, 0, 4 );
 		by2 += 16;
 		int gw = 120;
@@ -1010,19 +1010,19 @@ private void _draw2a(Graphics g){
 		by2 += 16;
 
 		if( mode_ == 2 ){
-			g.SetColor(37,35,TYPE_TARGET_SELECT);
-			g.DrawString( LT("修理が完了しました!!"), 120, by+TYPE_SALEPLANE_LIST-14, 2 );
+			g.SetColor(37,35,54);
+			g.DrawString( LT("修理が完了しました!!"), 120, by+145-14, 2 );
 		}
 
 		g.ClearClip();
 
 		if( switch1_ ){
 			apdat_.resCom_.seb[42].Frame();
-			apdat_.resCom_.seb[42].Draw( g, 203, by+TYPE_SALEPLANE_LIST, apdat_.resCom_.img, -1 );
+			apdat_.resCom_.seb[42].Draw( g, 203, by+145, apdat_.resCom_.img, -1 );
 		}
 
 		surface.GameView.AddTouch(2);
-	}else if( type_ == 24 || type_ == 25 ){
+	}else if( type_ == TYPE_EQUIP_PARTS || type_ == TYPE_EQUIP_ARMS ){
 
 		int[] rect = DrawWindow(g, 222, 226, LT("パーツの装着"), 8, 24, 21, 4, page_, ary1_.Size() );
 		// 一覧
@@ -1037,33 +1037,33 @@ private void _draw2a(Graphics g){
 		apdat_.DrawPayload(g, data.AirplaneData.SPECKNAMES[8],
 			rect [9], yy, rect [7] - 36,
 			airplane_.GetWeightParts(), airplane_.GetWeightArms(),airplane_.GetSpeck(8),
-			parts_, parts, true, type_ == 25? 1: 0, true );
+			parts_, parts, true, type_ == TYPE_EQUIP_ARMS? 1: 0, true );
 
-	}else if( type_ == 26 || type_ == TYPE_BELL_FIELD ){
+	}else if( type_ == TYPE_FIELD_SELECT || type_ == TYPE_BELL_FIELD ){
 
 		if( mode_ == 1 ){
 			view_.SetTouchRegistEnable (false);
 		}
 
 		string str;
-		if (type_ == 26) {
+		if (type_ == TYPE_FIELD_SELECT) {
 			str = LT ("どこに行きますか？");
 		} else {
 			str = LT ("どこで鳴らしますか？");
 		}
-		int[] rect = DrawWindow (g, 218, TYPE_TECHNOLOGY_LVUP, str, 8, 26, 21, 4);
+		int[] rect = DrawWindow (g, 218, 188, str, 8, 26, 21, 4);
 
 		int x = rect [9] + 10;
 		int y = GetBoxHeaderY (rect [6]);
 		apdat_.DrawChatButton (g, rect [3], rect [0] - 23);
 
-		g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+		g.SetColor (60, 100, 200);
 
 		int cursorX = int.MaxValue;
 		int cursorY = int.MaxValue;
 
 		// カード所持状況
-		g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+		g.SetColor (60, 100, 200);
 		g.DrawString( LT("手持ちのカード"), rect [9] + 10, y );
 
 		int cardY = y;
@@ -1110,7 +1110,7 @@ private void _draw2a(Graphics g){
 				bool select = (select_ == i);
 				g.PushMatrix( Matrix.Scale(0.5f,0.5f, 0,0) );
 				if (select) {
-					g.PushBlendMode (1, 0, TYPE_RATING_UP, 255, TYPE_ADVENTURE_RESULT);
+					g.PushBlendMode (1, 0, 129, 255, 64);
 				}
 				apdat_.resCom_.DrawSeb(g, itemL+(itemR-itemL)/2, rects[1]+6, 222);
 				if (select) {
@@ -1125,7 +1125,7 @@ private void _draw2a(Graphics g){
 				             itemR-itemL, area, select_ == i, true );
 				if( area.IsChallenge() == false ){
 					if(area.state_ == 2){
-						apdat_.resCom_.DrawSeb( g, itemR - 30, y-3, TYPE_CHARA_COMMAND_MENU );
+						apdat_.resCom_.DrawSeb( g, itemR - 30, y-3, 143 );
 					}
 
 					// クリア済?
@@ -1143,16 +1143,16 @@ private void _draw2a(Graphics g){
 				}
 
 				if( area.IsChallenge() ){
-					if( (int)apdat_.save_.ints[TYPE_NEW_LUNCH] == 0 && mode_ == 0 )
+					if( (int)apdat_.save_.ints[main.AppData.SAVEI_CHALLENGE_CLOSE] == 0 && mode_ == 0 )
 					{
 						int ticketMax = apdat_.GetChallengeTicketMax();
 						for (int j = 0; j < ticketMax; j++) {
 							int tx = itemL + 2 + j*16;
 							int ty = y-1;
-							apdat_.resGame_.DrawSeb ( g, tx, ty, TYPE_PAINT_EXEC, (j< (int)apdat_.save_.ints[TYPE_PARTS_LIST]? 1: 0) );
+							apdat_.resGame_.DrawSeb ( g, tx, ty, 110, (j< (int)apdat_.save_.ints[main.AppData.SAVEI_CHALLENGE_TICKET]? 1: 0) );
 						}
 						// 回復用タイマー
-						if( (int)apdat_.save_.ints[TYPE_PARTS_LIST] < apdat_.GetChallengeTicketMax() ){
+						if( (int)apdat_.save_.ints[main.AppData.SAVEI_CHALLENGE_TICKET] < apdat_.GetChallengeTicketMax() ){
 							apdat_.UpdateChallengeTicket();
 
 							long t = 36000000L
@@ -1160,27 +1160,27 @@ private void _draw2a(Graphics g){
 
 							g.PushFont(7);
 							g.SetColor(255,255,255);
-							g.DrawStringBold( LT("発券まで"), itemR-5, y+4-2, Graphics.GetColorOfRGB(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST), 4 );
+							g.DrawStringBold( LT("発券まで"), itemR-5, y+4-2, Graphics.GetColorOfRGB(60, 100, 200), 4 );
 							g.SetColor( 255,255,255 );
 							apdat_.DrawTimeDigital(g, itemR-5, y+4+7, t, 4, false );
 							g.PopFont();
 						}
-					}else if( (int)apdat_.save_.ints[TYPE_NEW_LUNCH] == 1 || mode_ == 1 )
+					}else if( (int)apdat_.save_.ints[main.AppData.SAVEI_CHALLENGE_CLOSE] == 1 || mode_ == 1 )
 					{
-						int[] rects = apdat_.resGame_.seb[TYPE_POWERUP_CHARA_EXEC].GetSprite( 0, 0 );
+						int[] rects = apdat_.resGame_.seb[91].GetSprite( 0, 0 );
 						int picW = main.AppData.ClampMax( itemR - itemL, rects[4] );
 						if( mode_ == 0 ){
 							g.DrawScaledImage( apdat_.resGame_.img[rects[1]], itemL, y, itemR-itemL, rects[5], rects[2], rects[3], picW, rects[5] );
 
 							apdat_.UpdateChallengeTicket();
 
-							if( (int)apdat_.save_.ints[TYPE_PARTS_LIST] > 0 ){
-								apdat_.save_.ints[TYPE_NEW_LUNCH] = (SecureInt)0;
+							if( (int)apdat_.save_.ints[main.AppData.SAVEI_CHALLENGE_TICKET] > 0 ){
+								apdat_.save_.ints[main.AppData.SAVEI_CHALLENGE_CLOSE] = (SecureInt)0;
 							}
 
 							long t = 36000000L
 							      - (main.AppData.GetTimeMillis()-(long)apdat_.save_.lngs[36]);
-							if( (int)apdat_.save_.ints[TYPE_PARTS_LIST] > 0){
+							if( (int)apdat_.save_.ints[main.AppData.SAVEI_CHALLENGE_TICKET] > 0){
 								t = 0;
 							}
 
@@ -1188,7 +1188,7 @@ private void _draw2a(Graphics g){
 							for (int j = 0; j < ticketMax; j++) {
 								int tx = itemL + 2 + j*16;
 								int ty = y-1;
-								apdat_.resGame_.DrawSeb ( g, tx, ty, TYPE_PAINT_EXEC, (j< (int)apdat_.save_.ints[TYPE_PARTS_LIST]? 1: 0) );
+								apdat_.resGame_.DrawSeb ( g, tx, ty, 110, (j< (int)apdat_.save_.ints[main.AppData.SAVEI_CHALLENGE_TICKET]? 1: 0) );
 							}
 
 							g.PushFont ( 10 );
@@ -1200,7 +1200,7 @@ private void _draw2a(Graphics g){
 							g.DrawString(LF(",-5"), LT("再開まで"), itemR-45-30, y+5, 4);
 							g.DrawString(main.AppData.GetTimeTextUnit(t), itemR-45, y+5, 4);
 							int medal = apdat_.GetChallengeMedal();
-							apdat_.resCom_.DrawSebAnchor( g, itemR-22, y+1, TYPE_SALEPLANE_LIST, 4 );
+							apdat_.resCom_.DrawSebAnchor( g, itemR-22, y+1, 145, 4 );
 							apdat_.DrawNumImage(g, medal<=apdat_.GetMedal()?38:41, medal
 							                    , itemR-3, y+4
 							                    , 0, 4);
@@ -1211,7 +1211,7 @@ private void _draw2a(Graphics g){
 							for (int j = 0; j < ticketMax; j++) {
 								int tx = itemL + 2 + j*16;
 								int ty = y-1;
-								apdat_.resGame_.DrawSeb ( g, tx, ty, TYPE_PAINT_EXEC, (j< (int)apdat_.save_.ints[TYPE_PARTS_LIST]? 1: 0) );
+								apdat_.resGame_.DrawSeb ( g, tx, ty, 110, (j< (int)apdat_.save_.ints[main.AppData.SAVEI_CHALLENGE_TICKET]? 1: 0) );
 							}
 							for (int k = 0; k < 2; k++) {
 								float d2 = main.AppData.ClampMin((frame_-2)/2f, 0f);
@@ -1228,18 +1228,18 @@ private void _draw2a(Graphics g){
 								}
 
 								if (k == 0) {
-									g.SetRenderMode (1, TYPE_DECORATION_INFO, TYPE_DECORATION_LIST);
+									g.SetRenderMode (1, 128, 127);
 									g.SetColor (0, 0, 0);
 									if (h2+1 > 0) {
 										g.FillRect (itemL, h3, itemR-itemL, h2+1);
 									}
 									g.SetRenderMode ();
-									g.SetColor (120, TYPE_CHOOSE_PARTS_SE, 18);
+									g.SetColor (120, 106, 18);
 									if (h2+0.5f > 0) {
 										g.FillRect (itemL, h3, itemR-itemL, h2+0.5f);
 									}
 								} else if (k == 1 && d2 >= 0.5f && h2 > 0){
-									g.SetColor (255, 250, TYPE_POWERUP_CHARA_PLAN);
+									g.SetColor (255, 250, 90);
 									g.FillRect (itemL, h3-0.5f, itemR-itemL, h2);
 								}
 								if (h2 <= 0) {
@@ -1249,7 +1249,7 @@ private void _draw2a(Graphics g){
 
 								g.DrawScaledImage( apdat_.resGame_.img[rects[1]], itemL, y+d2, itemR-itemL, rects[5], rects[2], rects[3], picW, rects[5] );
 								g.PushMatrix( Matrix.Scale(0.5f,0.5f, 0,0) );
-								apdat_.resGame_.DrawSeb( g, itemL+5, y+4.5f+d2, TYPE_LUNCH_SELECT );
+								apdat_.resGame_.DrawSeb( g, itemL+5, y+4.5f+d2, 92 );
 								g.PopMatrix();
 								g.PopClip();
 							}
@@ -1275,7 +1275,7 @@ private void _draw2a(Graphics g){
 			}
 			TownData town = (area!=null)? area.GetTown(): null;
 			if( town == null || town.state_ == 0 || type_ == TYPE_BELL_FIELD ){
-				g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor (60, 100, 200);
 				g.DrawString( LT("エリアを選んでください"), 120, y, 2 );
 			}else{
 
@@ -1284,7 +1284,7 @@ private void _draw2a(Graphics g){
 				if( town.arrivalNoticeMsg_ ){
 					int fukidashix = rect[9] + 20;
 					int fukidashiy = y-loopCounter_/6%2;
-					apdat_.DrawSideFukidashi( g, fukidashix, fukidashiy-3, TYPE_ATTRIBUTE_CHART-fukidashix );
+					apdat_.DrawSideFukidashi( g, fukidashix, fukidashiy-3, 147-fukidashix );
 					g.SetColor (30, 30, 30);
 					g.DrawString( LT("掘り出し物アリ!!"), fukidashix+8, fukidashiy );
 				}else{
@@ -1292,16 +1292,16 @@ private void _draw2a(Graphics g){
 					g.DrawString (town.name_, rect [9] + 20, y);
 				}
 
-				g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor (60, 100, 200);
 				g.DrawString( LT("発展度"), 155, y );
 				int growth = town.GetGrowth ();
 				g.SetColor (30, 30, 30);
-				g.DrawString (growth/TYPE_PAWN_SHOP + "%", rect [7], y, 4);
+				g.DrawString (growth/100 + "%", rect [7], y, 4);
 
 				// 村の情報ボタン
 				y = rect[2] + 3;
 				g.PushFont( 10 );
-				int w = TYPE_PAWN_SHOP;
+				int w = 100;
 				int bx = 120 - w/2;
 				int bh = 24;
 
@@ -1329,12 +1329,12 @@ private void _draw2a(Graphics g){
 			}
 
 		}
-	}else if( type_ == 27
+	}else if( type_ == TYPE_STAGE_SELECT
 		|| type_ == TYPE_BELL_STAGE
 		|| type_ == TYPE_CHALLENGE_AREA ){
 
 		string str = null;
-		if (type_ == 27) {
+		if (type_ == TYPE_STAGE_SELECT) {
 			str = LT ("どこに行きますか？");
 		} else if (type_ == TYPE_BELL_STAGE) {
 			str = LT ("どこで鳴らしますか？");
@@ -1346,7 +1346,7 @@ private void _draw2a(Graphics g){
 			view_.SetTouchRegistEnable (false);
 		}
 
-		int h = TYPE_BUILD_FINISH;
+		int h = 186;
 		if ( type_ == TYPE_CHALLENGE_AREA) {
 			h += 25;
 		}
@@ -1365,15 +1365,15 @@ private void _draw2a(Graphics g){
 		if( area_.IsGuellira() ){
 			string str2 = null;
 			int offset = 0;
-			if( area_.id_ == TYPE_IMPROVE_CONFIRM ){
+			if( area_.id_ == 61 ){
 				offset = 44;
 				str2 = LT("倒して,Get!!");
 			}
-			if( area_.id_ == TYPE_REINFORCE_CONFIRM ){
+			if( area_.id_ == 63 ){
 				offset = 19;
 				str2 = LT("倒して,Get!!");
 			}
-			if( area_.id_ == TYPE_IMPROVE_FINISH ){
+			if( area_.id_ == 62 ){
 				offset = 44;
 				str2 = LT("高く売れる,Get!!");
 			}
@@ -1389,24 +1389,24 @@ private void _draw2a(Graphics g){
 				xx -= w/2;
 				yy -= 15;
 				for(int i=0;i< 2;i++ ){
-					g.SetColor(TYPE_ARENA_CHARA_INFO, 214, TYPE_DIALOG_INSTALL);
+					g.SetColor(208, 214, 192);
 					g.DrawString( temp2[i], xx, yy+1 );
-					g.SetColor(TYPE_ESCAPE_SELECT, TYPE_ANALYZE_ITEM, 255);
+					g.SetColor(55, 75, 255);
 					g.DrawString( temp2[i], xx, yy );
 					xx = xx + g.StringWidth(temp2[i]);
 					if( i == 0 ){
 						xx = xx + 1;
-						if( area_.id_ == TYPE_IMPROVE_CONFIRM ){
+						if( area_.id_ == 61 ){
 							for(int j=0; j<3;j++ ){
-								apdat_.DrawIcon(g, xx + 14*j, yy-1, apdat_.itemData_[TYPE_DECORATION_LIST+j], false );
+								apdat_.DrawIcon(g, xx + 14*j, yy-1, apdat_.itemData_[127+j], false );
 							}
 						}
-						if( area_.id_ == TYPE_REINFORCE_CONFIRM ){
-							apdat_.resCom_.DrawSeb(g, xx, yy-4, TYPE_SALEPLANE_LIST, 0 );
+						if( area_.id_ == 63 ){
+							apdat_.resCom_.DrawSeb(g, xx, yy-4, 145, 0 );
 						}
-						if( area_.id_ == TYPE_IMPROVE_FINISH ){
+						if( area_.id_ == 62 ){
 							for(int j=0; j<3;j++ ){
-								apdat_.DrawIcon(g, xx + 14*j, yy-1, apdat_.itemData_[TYPE_ADV_SPECIAL_BONUS+j], false );
+								apdat_.DrawIcon(g, xx + 14*j, yy-1, apdat_.itemData_[123+j], false );
 							}
 						}
 						xx = xx + offset;
@@ -1464,7 +1464,7 @@ private void _draw2a(Graphics g){
 				int ix = cx + stageW/2;
 				apdat_.resGame_.DrawSeb (g, ix, cy, 39, 0);
 				if( stage != null && stage.state_ == 2 ){
-					int rank = stage.achieveRatio_ / TYPE_PAWN_SHOP * 2 / TYPE_PAWN_SHOP;
+					int rank = stage.achieveRatio_ / 100 * 2 / 100;
 					apdat_.resGame_.DrawSeb (g, ix, cy - 3, 42, rank);
 				}
 
@@ -1541,21 +1541,21 @@ private void _draw2a(Graphics g){
 			StageData stage = apdat_.stageData_[list1_[i]];
 			if( stage.state_ != 0 ){
 				if( stage.IsChallenge() ){
-					int tw1 = apdat_.resCom_.seb[TYPE_MARKET_RIREKI].GetBoundingRect(0)[2]+1
+					int tw1 = apdat_.resCom_.seb[183].GetBoundingRect(0)[2]+1
 						+ main.Util.GetNumFigures( stage.stageNo_+1 )
-						*apdat_.resCom_.seb[TYPE_CONTRACT_CONTINUE].GetBoundingRect(0)[2];
+						*apdat_.resCom_.seb[88].GetBoundingRect(0)[2];
 					int tx1 = list5_[i]-tw1/2;
-					apdat_.resCom_.DrawSeb( g, tx1, itemY-10+5, TYPE_MARKET_RIREKI, 0);
-					tx1 += apdat_.resCom_.seb[TYPE_MARKET_RIREKI].GetBoundingRect(0)[2]+1;
-					apdat_.DrawNumImage (g, TYPE_CONTRACT_CONTINUE, stage.stageNo_+1, tx1+1, itemY-10+2, 0, 0);
+					apdat_.resCom_.DrawSeb( g, tx1, itemY-10+5, 183, 0);
+					tx1 += apdat_.resCom_.seb[183].GetBoundingRect(0)[2]+1;
+					apdat_.DrawNumImage (g, 88, stage.stageNo_+1, tx1+1, itemY-10+2, 0, 0);
 				}else{
 					int tw1 = apdat_.resCom_.seb[10].GetBoundingRect(0)[2]+1
 						+ main.Util.GetNumFigures( stage.GetLevel() )
-						*apdat_.resCom_.seb[TYPE_CONTRACT_CONTINUE].GetBoundingRect(0)[2];
+						*apdat_.resCom_.seb[88].GetBoundingRect(0)[2];
 					int tx1 = list5_[i]-tw1/2;
 					apdat_.resCom_.DrawSeb( g, tx1, itemY-10+4, 10, 0);
 					tx1 += apdat_.resCom_.seb[10].GetBoundingRect(0)[2]+1;
-					apdat_.DrawNumImage (g, TYPE_CONTRACT_CONTINUE, stage.GetLevel(), tx1+1, itemY-10, 0, 0);
+					apdat_.DrawNumImage (g, 88, stage.GetLevel(), tx1+1, itemY-10, 0, 0);
 				}
 			}
 		}
@@ -1570,7 +1570,7 @@ private void _draw2a(Graphics g){
 			DrawScroll (g, rect, 2, 1, 0, 131072);
 		}
 		if( scrollValue_ == 0 ){
-			int valueX = TYPE_SWEEP_ITEM;
+			int valueX = 105;
 			// 内容
 			y += 10;
 			if (stageData.new_) {
@@ -1581,9 +1581,9 @@ private void _draw2a(Graphics g){
 			{
 				g.SetColor(255,255,255);
 				g.DrawStringBold( stageData.name_,
-				                   100, y, Graphics.GetColorOfRGB(0, TYPE_DECORATION_INFO, 0), 2  );
+				                   100, y, Graphics.GetColorOfRGB(0, 128, 0), 2  );
 				apdat_.resCom_.DrawSebAnchor(g, rect[7]-10-25, y+4, 10, 0, 4 );
-				apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE
+				apdat_.DrawNumImage(g, 88
 									, stageData.GetLevel(), rect[7]-10, y, 0, 4);
 				y += 20;
 			}
@@ -1594,18 +1594,18 @@ private void _draw2a(Graphics g){
 			int mapX = rect [9] + rect [10]/2 - mapW/2;
 			int mapY = y;
 			DrawMiniMapFrame(g, mapX, mapY, mapW, mapH );
-			g.DrawScaledImage(offscreen_.Image, mapX, mapY, mapW, mapH, 0, 0, mapW*TYPE_PAWN_SHOP/minimapScale_, mapH*TYPE_PAWN_SHOP/minimapScale_ );
+			g.DrawScaledImage(offscreen_.Image, mapX, mapY, mapW, mapH, 0, 0, mapW*100/minimapScale_, mapH*100/minimapScale_ );
 			if( mode_ == 1 ){
 				int l = 5;
-				int m = apdat_.resGame_.seb[TYPE_TEAM_REGIST].GetMaxFrame();
+				int m = apdat_.resGame_.seb[84].GetMaxFrame();
 				float ei = 0.8f;
 				float s11 = l;
 				for (int j=0; j<m; j++){
-					s11 = s11 + apdat_.resGame_.seb[TYPE_TEAM_REGIST].GetBoundingRect(j)[2]*ei;
+					s11 = s11 + apdat_.resGame_.seb[84].GetBoundingRect(j)[2]*ei;
 				}
 				float ix = mapX + mapW/2 - s11/2f;
 				for (int j=0; j<m; j++){
-					s11 = apdat_.resGame_.seb[TYPE_TEAM_REGIST].GetBoundingRect(j)[2]*ei;
+					s11 = apdat_.resGame_.seb[84].GetBoundingRect(j)[2]*ei;
 					int ss = frame_-4-j*2;
 					if( ss < 0 ){
 						break;
@@ -1615,7 +1615,7 @@ private void _draw2a(Graphics g){
 						float sc = Graph.Easing(5f, ei, 5f, (float)ss, 80f);
 						g.PushMatrix( Matrix.Scale(sc,sc,0,0) );
 						g.SetColor(255, 255, 255, dotLineDrawA);
-						apdat_.resGame_.DrawSebAnchor (g, ix+s11/2f, mapY+mapH/2, TYPE_TEAM_REGIST, j, 34);
+						apdat_.resGame_.DrawSebAnchor (g, ix+s11/2f, mapY+mapH/2, 84, j, 34);
 						g.PopMatrix();
 
 					}
@@ -1626,19 +1626,19 @@ private void _draw2a(Graphics g){
 				}
 			}
 			if( mode_ == 0 ){
-				apdat_.resCom_.DrawSebAnchor(g, mapX+1, mapY+mapH-1, TYPE_PUPIL_MANAGER, stageData.stageNo_+1, TYPE_ADVENTURE_RESULT);
+				apdat_.resCom_.DrawSebAnchor(g, mapX+1, mapY+mapH-1, 111, stageData.stageNo_+1, 64);
 			}
 
 			if( type_ == TYPE_CHALLENGE_AREA ){
 				if( mode_ == 0 ){
 					y = by2 - 22;
-					g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor (60, 100, 200);
 					g.DrawString (LT("出発地点"), rect [9] + 10, y);
 
 					int sNum = list3_[page_];
 					int[] se = clist2_[page_][sNum];
 
-					int cw2 = TYPE_LVUP_TECHNOLOGY_CONFIRM;
+					int cw2 = 80;
 					int cx2 = rect[7] - 20 - cw2;
 					string startAt = "("+se[1] + "," + se[2] + ")";
 					g.SetColor (30, 30, 30);
@@ -1654,11 +1654,11 @@ private void _draw2a(Graphics g){
 
 			}else{
 				y = by2 - 35;
-				g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor (60, 100, 200);
 				g.DrawString (LT("探索率"), textX, y);
 				g.SetColor (30, 30, 30);
-				g.DrawString (stageData.achieveRatio_ / TYPE_PAWN_SHOP + "%", valueX-5, y, 4);
-				g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.DrawString (stageData.achieveRatio_ / 100 + "%", valueX-5, y, 4);
+				g.SetColor (60, 100, 200);
 				g.DrawString( LT("最短ｸﾘｱ"), valueX+10, y );
 
 				if (stageData.highscoreTurn_ == -1) {
@@ -1669,13 +1669,13 @@ private void _draw2a(Graphics g){
 					g.DrawString ((long)stageData.highscoreTurn_, rect [7] - 10, y, 4);
 				}
 				y += 16;
-				if (type_ == 27) {
-					g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				if (type_ == TYPE_STAGE_SELECT) {
+					g.SetColor (60, 100, 200);
 					g.DrawString (LT("ｽﾀﾐﾅ消費"), textX, y);
-					apdat_.DrawNumImage(g, stageData.GetStaminaCost() <= (int)apdat_.save_.ints[25]? TYPE_COMPOSE_EXECUTE : TYPE_CHALLENGE_AREA
+					apdat_.DrawNumImage(g, stageData.GetStaminaCost() <= (int)apdat_.save_.ints[25]? 164 : 165
 					                    , stageData.GetStaminaCost(), valueX-5, y+1, 0, 4);
 
-					g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor (60, 100, 200);
 					g.DrawString( LT("出発費用"), valueX+10, y );
 					long cost = stageData.GetDepartCost();
 					g.SetColor (30, 30, 30);
@@ -1684,9 +1684,9 @@ private void _draw2a(Graphics g){
 					}
 					g.DrawString( cost <= 0? "--": MyFormBase.YEN(cost), rect[7] - 10, y, 4 );
 				} else if (type_ == TYPE_BELL_STAGE) {
-					apdat_.resGame_.DrawSeb( g, rect[9]+10+9, y+13, TYPE_DUMMY1 );
+					apdat_.resGame_.DrawSeb( g, rect[9]+10+9, y+13, 67 );
 
-					g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor (60, 100, 200);
 					g.DrawString( LT("ベル"), rect[9]+10+25, y );
 					g.SetColor (30, 30, 30);
 					if( stageData.bellUseNum_ == 0 ){
@@ -1695,8 +1695,8 @@ private void _draw2a(Graphics g){
 						apdat_.DrawNumImage( g, 35, stageData.bellUseNum_, valueX-5, y+1, 0, 4 );
 					}
 
-					apdat_.resCom_.DrawSeb(g, valueX+10+8, y+12, TYPE_BUILD_FINISH, 1);
-					g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					apdat_.resCom_.DrawSeb(g, valueX+10+8, y+12, 186, 1);
+					g.SetColor (60, 100, 200);
 					g.DrawString( LT("宝箱"), valueX+10+25, y );
 					int[] res = stageData.GetCasketInfo();
 					g.SetColor (30, 30, 30);
@@ -1705,27 +1705,27 @@ private void _draw2a(Graphics g){
 			}
 
 		}else{
-			int valueX = TYPE_SWEEP_ITEM;
+			int valueX = 105;
 
 			// 解説
 			if (type_ == TYPE_CHALLENGE_AREA) {
-				TextLayout.Draw(g, area_.explain_, rect[9] + 5, y + 12, rect[10]-10, 28, Graphics.GetColorOfRGB(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO), 4, 34);
+				TextLayout.Draw(g, area_.explain_, rect[9] + 5, y + 12, rect[10]-10, 28, Graphics.GetColorOfRGB(128, 128, 128), 4, 34);
 			} else {
-				TextLayout.Draw(g, stageData.explain_, rect[9] + 5, y + 12, rect[10]-10, 28, Graphics.GetColorOfRGB(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO), 4, 34);
+				TextLayout.Draw(g, stageData.explain_, rect[9] + 5, y + 12, rect[10]-10, 28, Graphics.GetColorOfRGB(128, 128, 128), 4, 34);
 			}
 
 			cx = rect [9] + 10;
 			y = by2 - 35 - 20;
 
 			if (type_ == TYPE_CHALLENGE_AREA) {
-				g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor (60, 100, 200);
 				g.DrawString (LT("探索率"), textX, y);
 				g.SetColor (30, 30, 30);
-				g.DrawString (stageData.achieveRatio_ / TYPE_PAWN_SHOP + "%", valueX-5, y, 4);
+				g.DrawString (stageData.achieveRatio_ / 100 + "%", valueX-5, y, 4);
 			} else {
-				apdat_.resGame_.DrawSeb( g, cx+9, y+12, TYPE_DUMMY1 );
+				apdat_.resGame_.DrawSeb( g, cx+9, y+12, 67 );
 
-				g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor (60, 100, 200);
 				g.DrawString( LT("ベル"), rect[9]+10+25, y );
 				g.SetColor (30, 30, 30);
 				if( stageData.bellUseNum_ == 0 ){
@@ -1734,29 +1734,29 @@ private void _draw2a(Graphics g){
 					apdat_.DrawNumImage( g, 35, stageData.bellUseNum_, valueX-5, y+1, 0, 4 );
 				}
 			}
-			apdat_.resCom_.DrawSeb(g, valueX+10+8, y+11, TYPE_BUILD_FINISH, 1);
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			apdat_.resCom_.DrawSeb(g, valueX+10+8, y+11, 186, 1);
+			g.SetColor (60, 100, 200);
 			g.DrawString( LT("宝箱"), valueX+10+25, y );
 			int[] res = stageData.GetCasketInfo();
 			g.SetColor (30, 30, 30);
 			g.DrawString( LT("<0>個", res[3]), rect[7] - 10, y, 4 );
 
 			y += 20;
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			g.DrawString( LT("挑戦回数"), rect [9]+10, y );
 			g.SetColor (30, 30, 30);
 			g.DrawString( stageData.tryCnt_<=0? "--": string.Empty+stageData.tryCnt_, valueX-5, y, 4 );
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			g.DrawString( LT("ﾀｲﾑﾘﾐｯﾄ"), valueX+10, y );
 			g.SetColor (30, 30, 30);
 			g.DrawString( LT("<0> ﾀｰﾝ", stageData.timeLimit_), rect[7] - 10, y, 4 );
 
 			y += 16;
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			g.DrawString( LT("ｺﾞｰﾙ回数"), rect [9] + 10, y );
 			g.SetColor (30, 30, 30);
 			g.DrawString( stageData.clearCnt_<=0? "--": string.Empty+stageData.clearCnt_, valueX-5, y, 4 );
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			g.DrawString( LT("報酬"), valueX+10, y );
 			g.SetColor (30, 30, 30);
 			g.DrawString( MyFormBase.YEN(stageData.GetPrizeGold()), rect[7] - 10, y, 4 );
@@ -1766,15 +1766,15 @@ private void _draw2a(Graphics g){
 		// コマンドウィンドウ
 		y = GetBoxFooterY ( rect [8] );
 
-		if ( type_ == 27
+		if ( type_ == TYPE_STAGE_SELECT
 				|| type_ == TYPE_CHALLENGE_AREA) {
 			if( mode_ == 0 ){
 				string msg = LT("次へ進む");
 				if(quest_ != null && quest_.questType_ == 2){
 					msg = LT("出発する");
 				}
-				g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
-				int[] res = DrawCommand(g, msg, TYPE_PUPIL_SELECT, y, 2, true, 10, true );
+				g.SetColor (60, 100, 200);
+				int[] res = DrawCommand(g, msg, 112, y, 2, true, 10, true );
 
 				if(area_.IsChallenge()){
 					apdat_.DrawResident( g, rect[9] + 5, y + 15, 2, loopCounter_/11%2, apdat_.characters_[21] );
@@ -1811,7 +1811,7 @@ private void _draw2a(Graphics g){
 			apdat_.DrawResident( g, rect [9] + 5, y + 15, 2, loopCounter_/11%2, apdat_.characters_[19] );
 
 			// コスト
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			g.DrawString( LT("費用"), rect[9]+30, y );
 			long charge = stageData.GetBellCost();
 			g.SetColor (30, 30, 30);
@@ -1822,24 +1822,24 @@ private void _draw2a(Graphics g){
 
 			g.SetColor(30, 30, 30);
 			if( stageData.state_ != 2 ){
-				g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+				g.SetColor(128, 128, 128);
 			}
-			int[] res = DrawCommand(g, LT("実行する"), TYPE_RECEIVED_INSTALLBONUS, y, 2, true, 5, true );
+			int[] res = DrawCommand(g, LT("実行する"), 175, y, 2, true, 5, true );
 
 			if( stageData.state_ == 2 ){
 				surface.GameView.AddTouch(g, 2,res[0],res[1],res[2],res[3] );
 			}
 
 		}
-	}else if( type_ == 28
-		|| type_ == 29
+	}else if( type_ == TYPE_AIRPLANE_LIST
+		|| type_ == TYPE_BOARD_AIRPLANELIST
 		|| type_ == TYPE_SALEPLANE_LIST
 		|| type_ == TYPE_TRUNK_PUSH_LIST
 		|| type_ == TYPE_TRUNK_POP_LIST ){
 
 		// 飛行機一覧
 		string str = LT("飛行機の一覧");
-		if (type_ == 29) {
+		if (type_ == TYPE_BOARD_AIRPLANELIST) {
 			str = LT ("搭乗機を選びましょう");
 		}
 		if (type_ == TYPE_TRUNK_PUSH_LIST) {
@@ -1848,7 +1848,7 @@ private void _draw2a(Graphics g){
 		if (type_ == TYPE_TRUNK_POP_LIST) {
 			str = LT ("取り出す飛行機を選びましょう");
 		}
-		int by = TYPE_SALE_PLANE_SELECT2;
+		int by = 198;
 		int[] rect = DrawWindow (g, 228, by, str, 8, 24, 21, 4, page_, tabs_.Length);
 
 		// タブ
@@ -1859,7 +1859,7 @@ private void _draw2a(Graphics g){
 		// ヘッダースペック
 		int y = GetBoxHeaderY (rect [6]);
 		int x = rect [9] + 40;
-		g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+		g.SetColor (60, 100, 200);
 		int ix;
 		if( tab == 0 ){
 			g.DrawString( LT("機体名"), x, y );
@@ -1867,7 +1867,7 @@ private void _draw2a(Graphics g){
 				int n = data.AirplaneData.COMPATI_SPECKS[i];
 				int pic = data.AirplaneData.SPECKICONS[n];
 				ix = rect[7] - 42 - (data.AirplaneData.COMPATI_SPECKS.Length-i-1)*18-1;
-				apdat_.resCom_.DrawSebAnchor( g, ix, y-1, TYPE_RECRUIT_LIST, pic, 4 );
+				apdat_.resCom_.DrawSebAnchor( g, ix, y-1, 86, pic, 4 );
 			}
 			g.DrawString ( LT("耐久度"), rect [7] - 10 + 12, y, 4);
 		}else if( tab == 6 ){
@@ -1880,18 +1880,18 @@ private void _draw2a(Graphics g){
 				int j = data.AirplaneData.MAINSPECKS [i];
 				int pic = data.AirplaneData.SPECKICONS [j];
 				if( j == 0 || j == 1 ){
-					apdat_.resCom_.DrawSebAnchor (g, ix - ss/2, y-1, TYPE_RECRUIT_LIST, pic, 2);
+					apdat_.resCom_.DrawSebAnchor (g, ix - ss/2, y-1, 86, pic, 2);
 				}else{
-					g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor (60, 100, 200);
 					g.DrawString (data.AirplaneData.SPECKNAMES [j],ix - ss/2, y, 2);
 				}
 				if( i%2 == 0 ){
-					g.SetColor( TYPE_ARENA_AIRPLANE_INFO, 247, 255 );
+					g.SetColor( 209, 247, 255 );
 					g.FillRect( ix-ss, rect[6]+4, ss, rect[11]-9 );
 				}
 			}
 		}else if( tab == 2 ){
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			int ss = 24;
 			for( int i=0; i<data.AirplaneData.DEFSPECKSHOWS.Length; i++ ){
 				int j = data.AirplaneData.DEFSPECKSHOWS[i];
@@ -1900,22 +1900,22 @@ private void _draw2a(Graphics g){
 				int pic = data.AirplaneData.SPECKICONS[j];
 				if( pic != -1 )
 				{
-					apdat_.resCom_.DrawSebAnchor( g, ix-ss/2, y-1, TYPE_RECRUIT_LIST, pic, 2 );
+					apdat_.resCom_.DrawSebAnchor( g, ix-ss/2, y-1, 86, pic, 2 );
 				}
 				if( i%2 == 0 ){
-					g.SetColor( TYPE_ARENA_AIRPLANE_INFO, 247, 255 );
+					g.SetColor( 209, 247, 255 );
 					g.FillRect( ix-ss, rect[6]+4, ss, rect[11]-9 );
 				}
 			}
 		} else if (tab == 3) {
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			g.DrawString( LT("装備中の兵器ﾊﾟｰﾂ"), x + ((rect [7] - 10 - x) / 2), y, 2 );
 		}else if( tab == 4 ){
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			g.DrawString( LT("装備中のｶｽﾀﾑﾊﾟｰﾂ"), x, y );
 			g.DrawString( LT("積載量"), rect[7] - 10, y, 4 );
 		}else if( tab == 5 ){
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			g.DrawString( LT("発生している機体特性"), x + ((rect[7] - 10 - x) / 2), y, 2 );
 		}
 
@@ -1925,7 +1925,7 @@ private void _draw2a(Graphics g){
 			int yyy = rect [6] + rect [11] / 2 - 6 - 8;
 			int ddd = g.GetFont (null).StringWidth (str2) + 20;
 			apdat_.DrawResident (g, 120 - ddd / 2+8, yyy+12, 1, 1, apdat_.characters_[12]);
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			g.DrawString (str2, 120 - ddd / 2 + 20, yyy);
 		}else{
 			for (int i = scrollValue_; i < scrollValue_+6; i++) {
@@ -1949,17 +1949,17 @@ private void _draw2a(Graphics g){
 								eq = true;
 							}
 						}
-						g.SetColor (TYPE_NEW_FIELD, 255, TYPE_TRIAL_LIST);
+						g.SetColor (60, 255, 200);
 						if( eq ){
-							g.SetColor (255, TYPE_AIRPLANE_BOOK, TYPE_NEW_FIELD);
+							g.SetColor (255, 150, 60);
 						}
 						g.FillRect (rect[9] + 7-2, y-3-2, w+4, h+4);
 					}
 				}
-				if( type_ == 28 || type_ == 29 || type_ == TYPE_SALEPLANE_LIST ){
-					if( idx >= TYPE_TRIAL_LIST ){
+				if( type_ == TYPE_AIRPLANE_LIST || type_ == TYPE_BOARD_AIRPLANELIST || type_ == TYPE_SALEPLANE_LIST ){
+					if( idx >= 200 ){
 						g.PushMatrix( Matrix.Scale(0.5f,0.5f,0,0) );
-						apdat_.resGame_.DrawSeb( g, rect[9]+1, y-4, TYPE_FLOOR_INFO );
+						apdat_.resGame_.DrawSeb( g, rect[9]+1, y-4, 102 );
 						g.PopMatrix();
 					}
 				}
@@ -1977,7 +1977,7 @@ private void _draw2a(Graphics g){
 				}
 				g.ClearClip ();
 				data.Character chara = null;
-				if (type_ == 29) {
+				if (type_ == TYPE_BOARD_AIRPLANELIST) {
 					for (int j = 0; j < qlist1_.Length; j++) {
 						if (qlist1_ [j] [0] != -1 && qlist1_ [j] [1] != -1 && plane == apdat_.airplanes_.ElementAt (qlist1_ [j] [1])) {
 							chara = apdat_.characters_[qlist1_ [j] [0]];
@@ -2003,8 +2003,8 @@ private void _draw2a(Graphics g){
 				                          ,y-1
 				                          ,rect[7]-10-x+2
 				                          ,14, 131072
-				                          |i, TouchOption.Create().Margin(TYPE_LVUP_TECHNOLOGY_CONFIRM,-10,4,4) );
-				if( type_ == 29 && plane != null && airplane_ == plane ){
+				                          |i, TouchOption.Create().Margin(80,-10,4,4) );
+				if( type_ == TYPE_BOARD_AIRPLANELIST && plane != null && airplane_ == plane ){
 					int endX = rect[7]-10;
 					g.SetColor( main.AppData.COLOR_SELECT_BG );
 					g.DrawRect2( x-3, y-3, endX-x+6, 18 );
@@ -2020,7 +2020,7 @@ private void _draw2a(Graphics g){
 						for (int j=0;j<data.AirplaneData.COMPATI_SPECKS.Length;j++){
 							int n = data.AirplaneData.COMPATI_SPECKS[j];
 							ix = rect[7] - 42 - (data.AirplaneData.COMPATI_SPECKS.Length-j-1)*18-1;
-							apdat_.resCom_.DrawSebAnchor( g, ix, y-1, TYPE_FLOOR_BUILD, data.AirplaneData.GetCompatiFromValue(plane.GetSpeck(n)), 4 );
+							apdat_.resCom_.DrawSebAnchor( g, ix, y-1, 103, data.AirplaneData.GetCompatiFromValue(plane.GetSpeck(n)), 4 );
 						}
 						apdat_.DrawDurabilityGauge(g, rect[7]-10-25, y, 25, plane, true );
 					} else if( tab == 6 ){
@@ -2039,7 +2039,7 @@ private void _draw2a(Graphics g){
 							int k = data.AirplaneData.DEFSPECKSHOWS[j];
 							ix = rect[7] - 6 - (data.AirplaneData.DEFSPECKSHOWS.Length-1-j)*24;
 
-							int d = plane.GetSpeck(k) - TYPE_PAWN_SHOP;
+							int d = plane.GetSpeck(k) - 100;
 							g.SetColor (color);
 							if( d < 0 ){
 								g.SetColor (255, 0, 0);
@@ -2051,7 +2051,7 @@ private void _draw2a(Graphics g){
 					} else if (tab == 3) {
 						// 装備中の兵器パーツ
 						for (int j=0;j<3;j++){
-							int w1 = TYPE_SKILL_CHARA;
+							int w1 = 52;
 							ix = rect[7] - 10 - (2-j)*(w1+4)-w1;
 
 							Parts parts = plane.parts_ [1] [j];
@@ -2059,22 +2059,22 @@ private void _draw2a(Graphics g){
 							int x3 = ix;
 							int y3 = y - 2;
 							if (parts != null) {
-								g.SetColor (221, TYPE_JOB_TEST, TYPE_TOWN_INFO);
+								g.SetColor (221, 212, 148);
 							} else {
 								g.SetColor(224, 222, 219);
 							}
 							g.DrawRect2( x3+1, y3, w1-1, 16 );
 
 							if( parts != null){
-								g.SetColor( TYPE_BUY_BILLING_ITEM,TYPE_PARTS_LIST,TYPE_POWERUP_CHARA_EXEC);
+								g.SetColor( 173,159,91);
 							}else{
-								g.SetColor( TYPE_WAIRO_GIFT,TYPE_CREATURE_BOOK,TYPE_COMPOSE_PARTS_SELECT);
+								g.SetColor( 176,169,162);
 							}
 							g.FillRect( x3+1, y3, w1-1, 1 );
 
 							apdat_.DrawIconMagazine( g, x3, y3, parts, true, true, true, null );
 							if (parts != null) {
-								apdat_.DrawNumImage( g, TYPE_LOGIN, parts.GetSpeck (12), ix + w1 - 3, y + 1, 0, 4 );
+								apdat_.DrawNumImage( g, 89, parts.GetSpeck (12), ix + w1 - 3, y + 1, 0, 4 );
 							}
 						}
 					} else if( tab == 4 ){
@@ -2092,7 +2092,7 @@ private void _draw2a(Graphics g){
 						                        true, 1);
 					} else if( tab == 5 ){
 						// 機体特性
-						this.DrawSpecialEffect(g, rect[7] - 10 - 31 - TYPE_BELL_STAGE, y-1, plane, 5, 2);
+						this.DrawSpecialEffect(g, rect[7] - 10 - 31 - 132, y-1, plane, 5, 2);
 					}
 
 					// 作業中
@@ -2103,7 +2103,7 @@ private void _draw2a(Graphics g){
 
 					if( type_ == TYPE_TRUNK_PUSH_LIST || type_ == TYPE_TRUNK_POP_LIST ){
 						if( selectList_[i] ){
-							apdat_.resCom_.DrawSeb( g, rect[7] - 8, y-1, TYPE_POWERUP_CHARA_PLAN );
+							apdat_.resCom_.DrawSeb( g, rect[7] - 8, y-1, 90 );
 						}
 					}
 				}
@@ -2123,7 +2123,7 @@ private void _draw2a(Graphics g){
 		}
 		if( type_ == TYPE_TRUNK_PUSH_LIST || type_ == TYPE_TRUNK_POP_LIST ){
 
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 
 			apdat_.DrawResident( g, rect[9] + 8, y + 16, 1, 1, chara_ );
 			int dx = rect[9] + 20;
@@ -2175,15 +2175,15 @@ private void _draw2a(Graphics g){
 
 		}else if( selected != null && selected.state_ == 1 ){
 
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			if( MyFormBase.Jp() ){
 				g.DrawString( LT("あと"), rect[9]+10, y );
 			}
 			string str2 = selected.GetSalvageTimeLimitDate();
 			g.SetColor (30, 30, 30);
-			g.DrawString( str2, rect[9]+TYPE_NEW_FIELD, y, 4 );
+			g.DrawString( str2, rect[9]+60, y, 4 );
 
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			g.DrawString( LT("回収費用"), 110, y );
 			long cost = selected.GetSalvageCost();
 			g.SetColor (30, 30, 30);
@@ -2192,7 +2192,7 @@ private void _draw2a(Graphics g){
 			}
 			g.DrawString( MyFormBase.YEN(selected.GetSalvageCost()), rect[7] - 10, y, 4 );
 		}else if( tab == 0 || tab == 6 ){
-			g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+			g.SetColor (60, 100, 200);
 			g.DrawString( LT("搭載兵器"), rect [9], y );
 			for( int i=0;i<3;i++ ){
 				int w1 = 50;
@@ -2206,41 +2206,41 @@ private void _draw2a(Graphics g){
 				int y3 = y - 2;
 
 				if( parts != null){
-					g.SetRenderMode(1,TYPE_TRIAL_LIST,TYPE_ESCAPE_SELECT);
-					g.SetColor( 242, 235, TYPE_RECEIVED_MARKET );
+					g.SetRenderMode(1,200,55);
+					g.SetColor( 242, 235, 174 );
 					g.FillRect( ix, y-2, w1, 16 );
 					g.SetRenderMode();
 				}
 
 				if( parts != null){
-					g.SetColor(221, TYPE_JOB_TEST, TYPE_TOWN_INFO);
+					g.SetColor(221, 212, 148);
 				}else{
 					g.SetColor(224, 222, 219);
 				}
 				g.DrawRect2( x3+1, y3, w1-1, 16 );
 
 				if( parts != null){
-					g.SetColor( TYPE_BUY_BILLING_ITEM,TYPE_PARTS_LIST,TYPE_POWERUP_CHARA_EXEC);
+					g.SetColor( 173,159,91);
 				}else{
-					g.SetColor( TYPE_WAIRO_GIFT,TYPE_CREATURE_BOOK,TYPE_COMPOSE_PARTS_SELECT);
+					g.SetColor( 176,169,162);
 				}
 				g.FillRect( x3+1, y3, w1-1, 1 );
 
 				apdat_.DrawIconMagazine( g, x3, y3, parts, true, true, true, null );
 
 				if( parts != null ){
-					apdat_.DrawNumImage( g, TYPE_LOGIN, parts.GetSpeck (12), ix + w1-3, y + 1, 0, 4 );
+					apdat_.DrawNumImage( g, 89, parts.GetSpeck (12), ix + w1-3, y + 1, 0, 4 );
 				}
 			}
 		}else{
 			if( selected != null ){
-				apdat_.resCom_.DrawSeb( g, rect[9]+10, y-1, TYPE_ADD_FLOOR, selected.GetPlaneType() );
-				g.SetColor (TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				apdat_.resCom_.DrawSeb( g, rect[9]+10, y-1, 117, selected.GetPlaneType() );
+				g.SetColor (60, 100, 200);
 				g.DrawText( selected.GetName(), rect[9]+10+20, y, 95, 0);
 			}
 			if( tab == 3 ){
 				if( selected != null ){
-					apdat_.DrawPayload( g, string.Empty, rect[7] - TYPE_LVUP_TECHNOLOGY_CONFIRM, y, rect[7], selected.GetWeightParts (), selected.GetWeightArms (), selected.GetSpeck (8),
+					apdat_.DrawPayload( g, string.Empty, rect[7] - 80, y, rect[7], selected.GetWeightParts (), selected.GetWeightArms (), selected.GetSpeck (8),
 					                   null, null, true, 1, false );
 				}
 			} else {
@@ -2261,14 +2261,14 @@ private void _draw2a(Graphics g){
 
 		}
 
-	}else if( type_ == 30 ){
+	}else if( type_ == TYPE_QUEST_LIST ){
 
 		// 依頼の一覧
 		int[] rect = DrawWindow(g, 218, 223, LT("依頼の一覧"), 8, 24, 21, 4);
 		int x = rect[9] + 10;
 		int y = GetBoxHeaderY( rect[6] );
 		Vector list = aryList_[page_];
-		int tabW = TYPE_SKILL_CHARA;
+		int tabW = 52;
 		int tabStep = tabW - 1;
 
 		// タブ
@@ -2285,22 +2285,22 @@ private void _draw2a(Graphics g){
 			} else if (i == 2) {
 				label = LT("ｸﾘｱ済");
 			}
-			g.SetColor(TYPE_BUY_PLANE_SELECT, TYPE_PLANE_COMMAND_MENU, TYPE_ANALYZE_FINISH);
+			g.SetColor(141, 142, 77);
 			g.FillRect(tx, ty, tw, th);
 			if (i == page_) {
-				main.AppData.FillGradientRect(g, tx+1, ty+1, tw-2, th-2, 251, TYPE_METHODLOAD, TYPE_CREATE_FLOOR_SELECT, 248, 246, 223, 0);
+				main.AppData.FillGradientRect(g, tx+1, ty+1, tw-2, th-2, 251, 213, 104, 248, 246, 223, 0);
 			} else {
 				g.SetColor(33, 38, 37);
 				g.FillRect(tx+1, ty+1, tw-2, th-2);
-				g.SetColor(TYPE_TOWN_SHOP, TYPE_SALE_PLANE_SELECT, TYPE_IMPROVE_CONFIRM);
+				g.SetColor(73, 69, 61);
 				g.FillRect(tx+2, ty+2, tw-3, th-3);
-				g.SetColor(TYPE_DYMMY2, TYPE_TARGET_SELECT, TYPE_TARGET_SELECT);
+				g.SetColor(48, 54, 54);
 				g.FillRect(tx+3, ty+3, tw-5, th-4);
 			}
 			if (i == page_) {
 				g.SetColor(0, 0, 0);
 			} else {
-				g.SetColor(TYPE_AIRPLANE_BOOK, TYPE_AIRPLANE_BOOK, TYPE_AIRPLANE_BOOK);
+				g.SetColor(150, 150, 150);
 			}
 			g.DrawString(label, tx + tw/2, ty + th/2 + 1, 34);
 			if (!view_.CheckTouch(13) && !view_.CheckTouch(15)) {
@@ -2312,7 +2312,7 @@ private void _draw2a(Graphics g){
 			apdat_.resCom_.seb[44].DrawFrame(g, tabX + 4 - draw_%20/5 + 3, y + 7, apdat_.resCom_.img, 0, -1);
 			apdat_.resCom_.seb[44].DrawFrame(g, tabX + tabW - 4 + draw_%20/5 - 3, y + 7, apdat_.resCom_.img, 1, -1);
 		}
-		g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+		g.SetColor(60, 100, 200);
 		g.DrawString(LT("全 <0>件", Format(aryList_[page_].Size(), 2)), rect[7], y + 3, 4);
 
 		int cursorX = int.MaxValue;
@@ -2330,9 +2330,9 @@ private void _draw2a(Graphics g){
 				int by = y - 4;
 				int bw = rect[7] - 10 + 4 - bx;
 				int bh = y + rowH + 4 - by;
-				g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+				g.SetColor(128, 128, 128);
 				g.DrawRect2(bx, by, bw, bh);
-				g.SetColor(TYPE_ADVENTURE_RESULT, TYPE_ADVENTURE_RESULT, TYPE_ADVENTURE_RESULT);
+				g.SetColor(64, 64, 64);
 				g.DrawRect2(bx+1, by+1, bw-1, bh-1);
 
 				Quest quest = (Quest)list.ElementAt(i);
@@ -2340,7 +2340,7 @@ private void _draw2a(Graphics g){
 				g.SetColor(250, 250, 240);
 				g.FillRect(bx+1, by+1, bw-2, bh-2);
 				quest.read_ = true;
-				g.SetColor(255, TYPE_TRIAL_LIST, TYPE_PAWN_SHOP);
+				g.SetColor(255, 200, 100);
 				g.FillRect(bx+1, by+1, 20, bh-2);
 
 				// 依頼人
@@ -2366,14 +2366,14 @@ private void _draw2a(Graphics g){
 				if (questData == null) {
 					g.SetColor(color);
 					g.DrawString(LT("その他"), nameX, y);
-					g.DrawString(LT("<0>件", (int)apdat_.save_.ints[TYPE_CREATE_PC]), rect[7]-10, y, 4);
+					g.DrawString(LT("<0>件", (int)apdat_.save_.ints[56]), rect[7]-10, y, 4);
 				}
 
 				int ly = y;
 				apdat_.resCom_.DrawSeb(g, nameX, ly-1, 9, quest.GetIcon());
 				g.SetColor(color);
 				if (questData.Check(8)) {
-					apdat_.resCom_.DrawSeb(g, nameX+18+3, ly+13, TYPE_LOGIN_BONUS);
+					apdat_.resCom_.DrawSeb(g, nameX+18+3, ly+13, 140);
 					g.DrawString(quest.GetName(), nameX+18+8, ly);
 				} else {
 					g.DrawString(quest.GetName(), nameX+18, ly);
@@ -2388,7 +2388,7 @@ private void _draw2a(Graphics g){
 						int gx = lx;
 						int gy = ly + 2;
 						g.BeginLocalCoordination(ref gx, ref gy);
-						apdat_.resGame_.DrawSeb(g, gx, gy, TYPE_CREATE_FLOOR_SELECT, 0);
+						apdat_.resGame_.DrawSeb(g, gx, gy, 104, 0);
 						int point = quest.GetAcquireRankPoint();
 						if (point > 0) {
 							if (apdat_.GetNextRankPoint() > 0) {
@@ -2408,9 +2408,9 @@ private void _draw2a(Graphics g){
 									g.DrawImage(apdat_.resGame_.img[sp[1]], gx + 8 + sp[6], gy + 14 + sp[7], sp[2], sp[3], nowW, sp[5]);
 								}
 								if (after >= apdat_.GetNextRankPoint()) {
-									g.SetColor(255, 255, 255, TYPE_DECORATION_INFO);
+									g.SetColor(255, 255, 255, 128);
 									g.FillRect(gx + 8 - 1, gy + 14 - 1, 36, 5);
-									apdat_.resCom_.DrawSeb(g, gx + 25, gy, TYPE_ARENA_CHARA_INFO);
+									apdat_.resCom_.DrawSeb(g, gx + 25, gy, 208);
 								}
 							} else {
 								apdat_.DrawSeb(g, gx + 8, gy + 14, apdat_.resGame_.seb[11], apdat_.resGame_.img, 0, 1000, 1000);
@@ -2420,10 +2420,10 @@ private void _draw2a(Graphics g){
 						g.PopMatrix();
 						lx += 30;
 						apdat_.resCom_.DrawSeb(g, lx, ly + 4, 10, 0);
-						apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE, quest.level_, lx + 16, ly, 0, 0);
+						apdat_.DrawNumImage(g, 88, quest.level_, lx + 16, ly, 0, 0);
 						int stamina = quest.GetStaminaCost();
 						apdat_.DrawStamina(g, lx + 38, ly + 4, 0);
-						apdat_.DrawNumImage(g, stamina <= (int)apdat_.save_.ints[25] ? TYPE_COMPOSE_EXECUTE : TYPE_CHALLENGE_AREA, stamina, lx + 38 + 24 - (stamina >= 10 ? 2 : 0), ly + 1, 0, 0);
+						apdat_.DrawNumImage(g, stamina <= (int)apdat_.save_.ints[25] ? 164 : 165, stamina, lx + 38 + 24 - (stamina >= 10 ? 2 : 0), ly + 1, 0, 0);
 					} else if (quest.questType_ == 4) {
 						data.Character chara = apdat_.characters_[quest.GetChara()];
 						if (chara.talk_ != -1) {
@@ -2451,17 +2451,17 @@ private void _draw2a(Graphics g){
 						} else {
 							g.SetColor(255, 0, 0);
 						}
-						g.DrawString(itemData.GetNumText(itemData.GetStock()) + "/" + quest.questData_[1], lx + TYPE_IMPROVE_FINISH, ly, 4);
+						g.DrawString(itemData.GetNumText(itemData.GetStock()) + "/" + quest.questData_[1], lx + 62, ly, 4);
 					} else if (quest.questType_ == 3) {
 						if (quest.state_ == 2) {
-							g.SetColor(TYPE_LOGIN_NEWS, TYPE_LOGIN_NEWS, TYPE_DECORATION_INFO);
+							g.SetColor(96, 96, 128);
 							if (MyFormBase.Jp()) {
-								g.DrawString(LT("あと"), rect[7] - TYPE_POWERUP_CHARA_PLAN, ly, 4);
+								g.DrawString(LT("あと"), rect[7] - 90, ly, 4);
 							}
 							long remain = main.AppData.ClampMin(quest.GetInvestTimeLength() - (main.AppData.GetTimeMillis() - quest.investStartTime_), 0L);
 							g.DrawString(main.AppData.GetTimeText(remain), rect[7] - 10, ly, 4);
 						} else {
-							apdat_.resCom_.DrawSeb(g, lx, ly - 1, TYPE_PAWN_SHOP);
+							apdat_.resCom_.DrawSeb(g, lx, ly - 1, 100);
 							g.SetColor(30, 30, 30);
 							if (!apdat_.CheckMoney(quest.questData_[0])) {
 								g.SetColor(255, 0, 0);
@@ -2474,7 +2474,7 @@ private void _draw2a(Graphics g){
 					if (quest.state_ == 0 && quest.GetPostedRemainingTime() != -1L) {
 						g.PushFont(10);
 						long remain = quest.GetPostedRemainingTime();
-						g.SetColor(TYPE_LOGIN_NEWS, TYPE_LOGIN_NEWS, TYPE_DECORATION_INFO);
+						g.SetColor(96, 96, 128);
 						if (MyFormBase.Jp()) {
 							g.DrawString(LT("あと"), rect[7] - 40, ly + 2, 4);
 						}
@@ -2484,7 +2484,7 @@ private void _draw2a(Graphics g){
 						apdat_.resGame_.DrawSebAnchor(g, rect[7] - 10, ly - 1, 37, 0, 4);
 					}
 				} else {
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("報酬"), nameX, ly);
 					int px = nameX + 24;
 					DrawQuestPrize(g, px + 10, ly, rect[7] - 10 - (px + 10), quest, 1);
@@ -2511,13 +2511,13 @@ private void _draw2a(Graphics g){
 				int by = y - 3;
 				int bw = rect[7] - 10 + 4 - bx;
 				int bh = 18;
-				g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+				g.SetColor(128, 128, 128);
 				g.DrawRect2(bx, by, bw, bh);
-				g.SetColor(TYPE_ADVENTURE_RESULT, TYPE_ADVENTURE_RESULT, TYPE_ADVENTURE_RESULT);
+				g.SetColor(64, 64, 64);
 				g.DrawRect2(bx+1, by+1, bw-1, bh-1);
 				g.SetColor(250, 250, 240);
 				g.FillRect(bx+1, by+1, bw-2, bh-2);
-				g.SetColor(255, TYPE_TRIAL_LIST, TYPE_PAWN_SHOP);
+				g.SetColor(255, 200, 100);
 				g.FillRect(bx+1, by+1, 20, bh-2);
 				surface.GameView.AddTouch(g, 13, bx-1, by-1, bw+2, bh+2, 131072 | i);
 				if (client != -1) {
@@ -2543,11 +2543,11 @@ private void _draw2a(Graphics g){
 				if (questData == null) {
 					g.SetColor(color);
 					g.DrawString(LT("その他"), nameX + 18, y);
-					g.DrawString(LT("<0>件", (int)apdat_.save_.ints[TYPE_CREATE_PC]), rect[7]-10, y, 4);
+					g.DrawString(LT("<0>件", (int)apdat_.save_.ints[56]), rect[7]-10, y, 4);
 				} else {
 					g.SetColor(color);
 					if (questData.Check(8)) {
-						apdat_.resCom_.DrawSeb(g, nameX+18+3, y+13, TYPE_LOGIN_BONUS);
+						apdat_.resCom_.DrawSeb(g, nameX+18+3, y+13, 140);
 						g.DrawString(questData.GetName(), nameX+18+8, y);
 					} else {
 						g.DrawString(questData.GetName(), nameX+18, y);
@@ -2562,7 +2562,7 @@ private void _draw2a(Graphics g){
 
 		// フッター
 		y = GetBoxFooterY(rect[8]);
-		g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+		g.SetColor(60, 100, 200);
 		if (page_ == 0) {
 			int clearCount = 0;
 			for (int i = 0; i < list.Size(); i++) {
@@ -2583,7 +2583,7 @@ private void _draw2a(Graphics g){
 		} else if (page_ == 2) {
 			if (select_ < list.Size()) {
 				QuestData questData = (QuestData)list.ElementAt(select_);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("達成日"), rect[9], y);
 				if (questData != null) {
 					g.SetColor(30, 30, 30);
@@ -2595,7 +2595,7 @@ private void _draw2a(Graphics g){
 			}
 		}
 
-	}else if( type_ == 31 ){
+	}else if( type_ == TYPE_QUEST_INFO ){
 
 		// 依頼の詳細
 		string title = string.Empty;
@@ -2606,24 +2606,24 @@ private void _draw2a(Graphics g){
 		} else if (arg1_ == 2) {
 			title = LT("クリア済み依頼");
 		}
-		int[] rect = DrawWindow(g, 218, TYPE_BUILD_FINISH, title, 8, 24, 21, 4, page_, ary1_.Size());
+		int[] rect = DrawWindow(g, 218, 186, title, 8, 24, 21, 4, page_, ary1_.Size());
 		int x = rect[9] + 10;
 		int y = GetBoxHeaderY(rect[6]);
 		Quest quest = (Quest)ary1_.ElementAt(page_);
 		quest.read_ = true;
 		apdat_.resCom_.DrawSeb(g, rect[9], y - 1, 9, quest.GetIcon());
-		g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, 0);
+		g.SetColor(60, 100, 0);
 		g.DrawString(data.QuestData.QUESTTYPENAMES[quest.questType_], rect[9] + 18, y);
 		int nameW = fontBackup.StringWidth(quest.GetName());
 		if (quest.data_.Check(8)) {
 			nameW += 10;
 		}
-		int nameX = TYPE_ESTIMATE_BONUS - nameW/2;
+		int nameX = 146 - nameW/2;
 		if (quest.data_.Check(8)) {
-			apdat_.resCom_.DrawSeb(g, nameX + 3, y + 12, TYPE_LOGIN_BONUS);
+			apdat_.resCom_.DrawSeb(g, nameX + 3, y + 12, 140);
 			nameX += 10;
 		}
-		g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+		g.SetColor(60, 100, 200);
 		g.DrawString(quest.GetName(), nameX, y);
 
 		// 依頼文
@@ -2635,7 +2635,7 @@ private void _draw2a(Graphics g){
 		int by = y;
 		int bw = rect[10] - 12;
 		int bh = (12 + lineGap) * (lines - 1) + 12 + pad * 2;
-		g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+		g.SetColor(128, 128, 128);
 		g.FillRect(bx, by, bw, bh);
 		g.SetColor(30, 30, 30);
 		g.FillRect(bx + 1, by + 1, bw - 1, bh - 1);
@@ -2643,17 +2643,17 @@ private void _draw2a(Graphics g){
 		g.FillRect(bx + 1, by + 1, bw - 2, bh - 2);
 		TextLayout.Draw(g, quest.GetExplain(), bx + pad, by - 1, bw - pad*2 + 1, bh - pad*2, Graphics.GetColorOfRGB(30, 30, 30), lineGap, 32);
 		g.SetColor(30, 30, 30);
-		g.DrawText(apdat_.characters_[quest.client_].name_, bx + bw - pad - 22 - TYPE_TOWN, by + pad + (12 + lineGap) * (lines - 1) + 2, 72, 4);
+		g.DrawText(apdat_.characters_[quest.client_].name_, bx + bw - pad - 22 - 72, by + pad + (12 + lineGap) * (lines - 1) + 2, 72, 4);
 		apdat_.DrawResident(g, bx + bw - pad - 8, by + pad + (12 + lineGap) * (lines - 1) + 12 + 1 + 2, 1, 2, apdat_.characters_[quest.client_]);
 		if (quest.state_ == 0) {
 			long remain = quest.GetPostedRemainingTime();
 			if (remain != -1L) {
 				int ry = by + pad + (12 + lineGap) * (lines - 1) + 2;
-				g.SetColor(TYPE_LOGIN_NEWS, TYPE_LOGIN_NEWS, TYPE_DECORATION_INFO);
+				g.SetColor(96, 96, 128);
 				if (MyFormBase.Jp()) {
 					g.DrawString(LT("あと"), bx + pad, ry);
 				}
-				g.DrawString(main.AppData.GetTimeTextUnit(remain), bx + pad + TYPE_LOTTERY_SELECT, ry, 4);
+				g.DrawString(main.AppData.GetTimeTextUnit(remain), bx + pad + 70, ry, 4);
 			}
 		}
 
@@ -2665,7 +2665,7 @@ private void _draw2a(Graphics g){
 		if (quest.questType_ == 1 || quest.questType_ == 2) {
 			valueX -= 12;
 		}
-		g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+		g.SetColor(60, 100, 200);
 		if (quest.questType_ == 0) {
 			g.DrawString(LT("依頼品"), x, y);
 			ItemData itemData = apdat_.itemData_[quest.questData_[0]];
@@ -2685,7 +2685,7 @@ private void _draw2a(Graphics g){
 		} else if (quest.questType_ == 3) {
 			g.DrawString(LT("費用"), x, y);
 			string cost = MyFormBase.YEN(quest.questData_[0]);
-			apdat_.resCom_.DrawSeb(g, valueX, y - 1, TYPE_PAWN_SHOP, 0);
+			apdat_.resCom_.DrawSeb(g, valueX, y - 1, 100, 0);
 			g.SetColor(30, 30, 30);
 			if (!quest.CheckClear()) {
 				g.SetColor(255, 0, 0);
@@ -2710,13 +2710,13 @@ private void _draw2a(Graphics g){
 		if (quest.questType_ == 1 || quest.questType_ == 2) {
 			if (quest.level_ > 0) {
 				apdat_.resCom_.DrawSeb(g, rightX - 24 - 13, y + 4, 10);
-				apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE, quest.level_, rightX, y, 0, 4);
+				apdat_.DrawNumImage(g, 88, quest.level_, rightX, y, 0, 4);
 			}
 		}
 		y += 20;
 		g.SetColor(main.AppData.COLOR_LINE);
 		g.DrawLine(rect[9] + 9, y + 14, rect[7] - 9, y + 14, 1);
-		g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+		g.SetColor(60, 100, 200);
 		g.DrawString(LT("報酬"), x, y);
 		int stamina = quest.GetStaminaCost();
 		int prizeR = rect[7] - 10;
@@ -2726,7 +2726,7 @@ private void _draw2a(Graphics g){
 		DrawQuestPrize(g, valueX, y, prizeR - valueX, quest);
 		if (stamina > 0) {
 			apdat_.DrawStamina(g, rightX - 24 - 13, y + 4, 0);
-			apdat_.DrawNumImage(g, stamina <= (int)apdat_.save_.ints[25] ? TYPE_COMPOSE_EXECUTE : TYPE_CHALLENGE_AREA, stamina, rightX, y + 1, 0, 4);
+			apdat_.DrawNumImage(g, stamina <= (int)apdat_.save_.ints[25] ? 164 : 165, stamina, rightX, y + 1, 0, 4);
 		}
 
 		// コマンド
@@ -2744,17 +2744,17 @@ private void _draw2a(Graphics g){
 				if (!quest.CheckClear()) {
 					g.SetColor(255, 0, 0);
 				}
-				int[] res = DrawCommand(g, LT("資金提供する"), quest.CheckClear() ? TYPE_LOGIN_BONUS : 120, y, 2, true, 10, true);
+				int[] res = DrawCommand(g, LT("資金提供する"), quest.CheckClear() ? 140 : 120, y, 2, true, 10, true);
 				surface.GameView.AddTouch(g, 2, res[0], res[1], res[2], res[3]);
 			} else {
 				g.SetColor(0, 0, 0);
 				if (quest.CheckClear()) {
 					apdat_.resGame_.DrawSeb(g, rect[9] + 20, y - 1, 37);
-					int[] res = DrawCommand(g, LT("依頼品を渡す"), TYPE_LOGIN_BONUS, y, 2, true, 10, true);
+					int[] res = DrawCommand(g, LT("依頼品を渡す"), 140, y, 2, true, 10, true);
 					surface.GameView.AddTouch(g, 2, res[0], res[1], res[2], res[3]);
 				} else {
 					if (apdat_.GetAcceptQuestMax() <= apdat_.GetAcceptQuestNum()) {
-						g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+						g.SetColor(128, 128, 128);
 					}
 					int[] res = DrawCommand(g, LT("引き受ける"), 120, y, 2, true, 10, true);
 					surface.GameView.AddTouch(g, 2, res[0], res[1], res[2], res[3]);
@@ -2764,7 +2764,7 @@ private void _draw2a(Graphics g){
 			if (quest.CheckClear()) {
 				apdat_.resGame_.DrawSeb(g, rect[9] + 20, y - 1, 37);
 				g.SetColor(0, 0, 0);
-				int[] res = DrawCommand(g, LT("依頼品を渡す"), TYPE_LOGIN_BONUS, y, 2, true, 10, true);
+				int[] res = DrawCommand(g, LT("依頼品を渡す"), 140, y, 2, true, 10, true);
 				surface.GameView.AddTouch(g, 2, res[0], res[1], res[2], res[3]);
 			} else {
 				int[] res = DrawCommand(g, LT("キャンセルする"), 120, y, 2, true, 10, true, Graphics.GetColorOfRGB(255, 0, 0));
@@ -2779,7 +2779,7 @@ private void _draw2a(Graphics g){
 			g.DrawString(LT("この依頼は達成済みです"), 120, y, 2);
 		}
 
-	}else if( type_ == 32 ){
+	}else if( type_ == TYPE_NOTICE ){
 
 		int top = 0;
 		if( arg2_ == 1 ){
@@ -2802,11 +2802,11 @@ private void _draw2a(Graphics g){
 		g.DrawString( text_, wx, wy, 2 );
 
 		if( mode_ == 0 ){
-			apdat_.resCom_.seb[TYPE_IMPROVE_FINISH].Frame();
-			apdat_.resCom_.DrawSeb( g, 210, top + 14-8, TYPE_IMPROVE_FINISH );
+			apdat_.resCom_.seb[62].Frame();
+			apdat_.resCom_.DrawSeb( g, 210, top + 14-8, 62 );
 			if( arg2_ == 1 )
 			{
-				surface.GameView.AddTouch(g,2,20,top-14,TYPE_TRIAL_LIST,28);
+				surface.GameView.AddTouch(g,2,20,top-14,200,28);
 			}else{
 				surface.GameView.AddTouch(2);
 			}
