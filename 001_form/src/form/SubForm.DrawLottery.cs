@@ -19,7 +19,7 @@ namespace form
 				if(mode_==2) {
 					g.PushRenderMode(1,a2,255-a2);
 				}
-				int[] rect=DrawWindow(g,218,TYPE_ARENA_RESULT,LT("くじ引き"), 8,8, 21,4);
+				int[] rect=DrawWindow(g,218,205,LT("くじ引き"), 8,8, 21,4);
 				if(mode_==2) {
 					g.PopRenderMode();
 				}
@@ -38,8 +38,8 @@ namespace form
 						
 						int ww=lx;
 						int hh=ly;
-						int w=Graph.Easing(ww/2,ww,6,frame_,TYPE_LVUP_TECHNOLOGY_CONFIRM);
-						int h=Graph.Easing(hh/2,hh,6,frame_,TYPE_LVUP_TECHNOLOGY_CONFIRM);
+						int w=Graph.Easing(ww/2,ww,6,frame_,80);
+						int h=Graph.Easing(hh/2,hh,6,frame_,80);
 						if(mode_==2)
 						{
 							w=Graph.Easing(ww,0, 4,frame2_,-80);
@@ -52,7 +52,7 @@ namespace form
 						// 黒枠
 						if(w>0&&h>0)
 						{
-							g.SetRenderMode(1,TYPE_MEDAL_SHOP2,TYPE_ANALYZE_ITEM);
+							g.SetRenderMode(1,180,75);
 							g.SetColor(0,0,0);
 							g.FillRect(x,y,w,h);
 							g.SetRenderMode();
@@ -62,7 +62,7 @@ namespace form
 								x-=2; y-=2;
 							}
 							
-							g.SetColor(TYPE_ADVENTURE_RESULT,TYPE_ADVENTURE_RESULT,TYPE_ADVENTURE_RESULT);
+							g.SetColor(64,64,64);
 							g.FillRect(x-0.5f,y-0.5f,w+1,h+1);
 							g.SetColor(0xff,0xff,0xff);
 							g.FillRect(x,y,w,h);
@@ -90,21 +90,21 @@ namespace form
 								float r=main.Util.Easing2(0f,2f,15f,(float)(frame_%15),80f);
 								if(lo.id_==0)
 								{
-									g.SetRenderMode(1,TYPE_DECORATION_INFO,TYPE_DECORATION_INFO);
+									g.SetRenderMode(1,128,128);
 									apdat_.resLottery_.DrawSeb(g, tx,zy, 11,0);
 									g.SetRenderMode();
 									apdat_.resLottery_.DrawSeb(g, tx,zy-r, 14,0);
 								}
 								if(lo.id_==2)
 								{
-									g.SetRenderMode(1,TYPE_DECORATION_INFO,TYPE_DECORATION_INFO);
+									g.SetRenderMode(1,128,128);
 									apdat_.resLottery_.DrawSeb(g, tx,zy, 12,0);
 									g.SetRenderMode();
 									apdat_.resLottery_.DrawSeb(g, tx,zy-r, 1,2);
 								}
 								if(lo.id_==1||lo.id_==3)
 								{
-									g.SetRenderMode(1,TYPE_DECORATION_INFO,TYPE_DECORATION_INFO);
+									g.SetRenderMode(1,128,128);
 									DrawContainerShadow(g, tx,zy, null);
 									g.SetRenderMode();
 									DrawContainer(g, tx,zy-r, (lo.id_==1)?0:1, 0);
@@ -117,9 +117,9 @@ namespace form
 								
 								int nx=x2+rx/2;
 								int ny=y2+3;
-								int al=main.Util.Easing2(32,TYPE_ADVENTURE_RESULT,40,frame_%40,0);
-								int at=main.Util.Easing2(TYPE_DECORATION_INFO,255,40,frame_%40,0);
-								g.SetColor(0,0xff,TYPE_PAWN_SHOP,al);
+								int al=main.Util.Easing2(32,64,40,frame_%40,0);
+								int at=main.Util.Easing2(128,255,40,frame_%40,0);
+								g.SetColor(0,0xff,100,al);
 								g.FillRect(x2,ny-3, rx,16);
 								
 								g.PushFont(10);
@@ -143,16 +143,16 @@ namespace form
 								
 								g.PushMatrix(Matrix.Scale(0.8f,0.8f, 0,0));
 								g.PushMatrix(Matrix.Scale(0.5f,0.5f, 0,0));
-								apdat_.resCom_.DrawSebAnchor(g, nx-12,ny, TYPE_SALEPLANE_LIST,1,TYPE_REPAIR_FINISH);
+								apdat_.resCom_.DrawSebAnchor(g, nx-12,ny, 145,1,68);
 								g.PopMatrix();
 								
-								apdat_.DrawNumImage(g, (apdat_.GetMedal()>=lo.GetMedalCost())?38:41, lo.GetMedalCost(), nx-10,ny, 0,TYPE_ADVENTURE_RESULT);
+								apdat_.DrawNumImage(g, (apdat_.GetMedal()>=lo.GetMedalCost())?38:41, lo.GetMedalCost(), nx-10,ny, 0,64);
 								
 								nx=x2+2;
 								if(lo.GetPointCost()>0)
 								{
-									apdat_.resCom_.DrawSebAnchor(g, nx,ny, TYPE_CHOOSE_PARTS_SE,0,TYPE_ADVENTURE_RESULT);
-									apdat_.DrawNumImage(g, (((int)apdat_.save_.ints[15])>=lo.GetPointCost())?38:41, lo.GetPointCost(), nx+11,ny, 0,TYPE_ADVENTURE_RESULT);
+									apdat_.resCom_.DrawSebAnchor(g, nx,ny, 106,0,64);
+									apdat_.DrawNumImage(g, (((int)apdat_.save_.ints[15])>=lo.GetPointCost())?38:41, lo.GetPointCost(), nx+11,ny, 0,64);
 								}
 								
 								data.ItemData id=lo.GetTicket();
@@ -160,7 +160,7 @@ namespace form
 								{
 									apdat_.DrawIcon(g, nx-1,ny-11, id, false);
 									
-									apdat_.DrawNumImage(g, 38, id.GetStock(), nx+11,ny, 0,TYPE_ADVENTURE_RESULT);
+									apdat_.DrawNumImage(g, 38, id.GetStock(), nx+11,ny, 0,64);
 								}
 								
 								g.PopMatrix();
@@ -175,9 +175,9 @@ namespace form
 									g.PushMatrix(Matrix.Scale(0.5f,0.5f, 0,0));
 									float r2=1f;
 									g.PushMatrix(Matrix.Scale(r2,r2,0,0));
-									apdat_.resGame_.DrawSeb(g, nx2,ny2, TYPE_WEAPON_SHOP,0);
+									apdat_.resGame_.DrawSeb(g, nx2,ny2, 98,0);
 									g.PopMatrix();
-									apdat_.resGame_.DrawSeb(g, nx2,ny2, TYPE_WEAPON_SHOP,1);
+									apdat_.resGame_.DrawSeb(g, nx2,ny2, 98,1);
 									g.PopMatrix();
 								}
 							}
@@ -295,7 +295,7 @@ namespace form
 						apdat_.resLottery_.DrawSeb(g, x1,ry, u,v+((ls<=0)?0:1));
 						if(paper2)
 						{
-							g.PushRenderMode(1,TYPE_DECORATION_INFO,0xff);
+							g.PushRenderMode(1,128,0xff);
 							apdat_.resLottery_.DrawSeb(g, x1,ry, u,v+((ls<=0)?0:1));
 							g.PopRenderMode();
 						}
@@ -314,7 +314,7 @@ namespace form
 						g.DrawScaledImage(apdat_.resLottery_.img[id[1]],x1+id[6],ty4, id[4],th, id[2],id[3],id[4],h3);
 						if(paper2)
 						{
-							g.PushRenderMode(1,TYPE_DECORATION_INFO,0xff);
+							g.PushRenderMode(1,128,0xff);
 							g.DrawScaledImage(apdat_.resLottery_.img[id[1]],x1+id[6],ty4, id[4],th, id[2],id[3],id[4],h3);
 							g.PopRenderMode();
 						}
@@ -363,9 +363,9 @@ namespace form
 								
 								if(mode_==2)
 								{
-									wx=Graph.Easing(120,wx,8,frame_,TYPE_LVUP_TECHNOLOGY_CONFIRM);
-									wy=Graph.Easing(view_.GetGameHeight()+5,wy,8,frame_,TYPE_LVUP_TECHNOLOGY_CONFIRM);
-									g.PushBlendMode(1,0xff,0xff,0xff, Graph.Easing(255,0, 8,frame_,TYPE_LVUP_TECHNOLOGY_CONFIRM));
+									wx=Graph.Easing(120,wx,8,frame_,80);
+									wy=Graph.Easing(view_.GetGameHeight()+5,wy,8,frame_,80);
+									g.PushBlendMode(1,0xff,0xff,0xff, Graph.Easing(255,0, 8,frame_,80));
 								}
 								
 								apdat_.resLottery_.DrawSeb(g, wx,wy, 9, c);
@@ -435,7 +435,7 @@ namespace form
 						
 						int t=st[3];
 						
-						int a3=Graph.Easing(TYPE_TRIAL_LIST,0, TYPE_AIRPLANE_BOOK, t,0);
+						int a3=Graph.Easing(200,0, 150, t,0);
 						
 						if(dp.type_==2)
 						{
@@ -449,14 +449,14 @@ namespace form
 							
 							int rm=0;
 							if(st[0]==3)
-							{ rm=TYPE_PAWN_SHOP; }
+							{ rm=100; }
 							else if(st[0]==4)
 							{
-								rm=Graph.Easing(0,TYPE_PAWN_SHOP, 10, st[7]-20, -80);
+								rm=Graph.Easing(0,100, 10, st[7]-20, -80);
 							}
 							else if(st[0]==5)
 							{
-								rm=Graph.Easing(0,TYPE_PAWN_SHOP, 30, st[7]-20, -80);
+								rm=Graph.Easing(0,100, 30, st[7]-20, -80);
 							}
 							
 							DrawContainerFloor(g, px,y2-t,st[9]);
@@ -489,7 +489,7 @@ namespace form
 										if(fighter==null) {
 											fighter=new game.Fighter();
 											
-											fighter.Init(2, plane, 0, (data.Character)null, TYPE_PAWN_SHOP, 0, TYPE_PAWN_SHOP, true, 0);
+											fighter.Init(2, plane, 0, (data.Character)null, 100, 0, 100, true, 0);
 											ss[2]=fighter;
 										}
 										
@@ -510,7 +510,7 @@ namespace form
 										g.PushMatrix(Matrix.Scale(0.67f,0.67f,0,0));
 										g.BeginLocalCoordination(ref zx,ref cx11);
 										
-										apdat_.resCom_.DrawSebAnchor(g, zx,cx11, TYPE_TOWN_INFO, 0,TYPE_SALVAGE);
+										apdat_.resCom_.DrawSebAnchor(g, zx,cx11, 148, 0,66);
 										
 										for(int o=0;o<glitter;o++)
 										{
@@ -518,7 +518,7 @@ namespace form
 											
 											int sx3=zx-(glitter-1)*stw/2 +o*stw;
 											int sy3=cx11-3;
-											apdat_.resCom_.DrawSebAnchor(g, sx3,sy3, TYPE_TOWN_SHOP, 0,TYPE_SALVAGE);
+											apdat_.resCom_.DrawSebAnchor(g, sx3,sy3, 73, 0,66);
 										}
 										
 										g.EndLocalCoordination();
@@ -552,7 +552,7 @@ namespace form
 								if(dd2<36)
 								{
 									ds2=Graph.Easing(0f,ds3, 16f, (float)dd2, 80f);
-									da=Graph.Easing(0,0xff, 8,dd2,TYPE_LVUP_TECHNOLOGY_CONFIRM);
+									da=Graph.Easing(0,0xff, 8,dd2,80);
 								}
 								else
 								{
@@ -566,7 +566,7 @@ namespace form
 								if(dd2<36)
 								{
 									r2=Graph.Easing(0f,r3, 30f, (float)dd2, 80f);
-									a2=Graph.Easing(0,0xff, 8,dd2,TYPE_LVUP_TECHNOLOGY_CONFIRM);
+									a2=Graph.Easing(0,0xff, 8,dd2,80);
 								}
 								else
 								{
@@ -599,7 +599,7 @@ namespace form
 										int g2=Graph.Easing(0xff,0, 10, vv,-80);
 										g.PushBlendMode(1,0xff,0xff,0xff,g2);
 										
-										float py=y2-TYPE_LVUP_TECHNOLOGY_CONFIRM;
+										float py=y2-80;
 										
 										g.PushMatrix(Matrix.Scale(sd,sd2, 0,0));
 										if(vv<10)
@@ -642,7 +642,7 @@ namespace form
 							if(st[0]>=2)
 							{
 								int t2=st[7]-10;
-								if(st[0]==3) { t2=TYPE_PAWN_SHOP; }
+								if(st[0]==3) { t2=100; }
 								
 								if(t2>0)
 								{
@@ -658,7 +658,7 @@ namespace form
 									int cy2=y2-t;
 									
 									int th=40;
-									th=main.Util.Easing2(0,th, 16, main.AppData.ClampMax(t2,10), TYPE_LVUP_TECHNOLOGY_CONFIRM);
+									th=main.Util.Easing2(0,th, 16, main.AppData.ClampMax(t2,10), 80);
 									
 									int ww=0;
 									if(dp.type_==10)
@@ -678,9 +678,9 @@ namespace form
 									if(st[0]==2 && t2>=12)
 									{
 										int t22=t2-12;
-										if(t22<apdat_.resCom_.seb[TYPE_INVENTORY_SELECT].GetMaxFrame())
+										if(t22<apdat_.resCom_.seb[154].GetMaxFrame())
 										{
-											apdat_.resCom_.DrawSeb(g, cx2,cy2-th, TYPE_INVENTORY_SELECT,t22);
+											apdat_.resCom_.DrawSeb(g, cx2,cy2-th, 154,t22);
 										}
 									}
 								}
@@ -699,7 +699,7 @@ namespace form
 						{
 							int it=st[1]/2;
 							
-							if(it<apdat_.resCom_.seb[TYPE_TRAINING].GetMaxFrame())
+							if(it<apdat_.resCom_.seb[58].GetMaxFrame())
 							{
 								int cx2=x+w/2;
 								int cy2=0;
@@ -722,7 +722,7 @@ namespace form
 								
 								int x1=cx2+st[2];
 								int y1=cy2+st[3]-st[4];
-								apdat_.resCom_.DrawSeb(g, x1,y1, TYPE_TRAINING,it);
+								apdat_.resCom_.DrawSeb(g, x1,y1, 58,it);
 								if(b1)
 								{
 									g.PopMatrix();
@@ -753,45 +753,45 @@ namespace form
 					{
 						apdat_.frmGame_.DrawMedalPoint(g);
 						
-						apdat_.resGame_.DrawSeb(g, 0,GameForm.VIEW_Y, TYPE_TARGET_SELECT,1);
+						apdat_.resGame_.DrawSeb(g, 0,GameForm.VIEW_Y, 54,1);
 						if(lo.type_==1)
 						{
 							int nh=8;
-							apdat_.resGame_.DrawSeb(g, 0,GameForm.VIEW_Y+1, TYPE_ESCAPE_SELECT,2);
+							apdat_.resGame_.DrawSeb(g, 0,GameForm.VIEW_Y+1, 55,2);
 							
-							int z2=TYPE_SALVAGE;
+							int z2=66;
 							
 							int zb=((java.util.Vector<object>)apdat_.airplanes_).Size()+qlist3_[selects_[1]][1];
 							
-							apdat_.DrawNumImage(g, TYPE_WAIRO_GIFT,apdat_.GetAirplaneMax(), z2,GameForm.VIEW_Y+4, 0,4);
+							apdat_.DrawNumImage(g, 176,apdat_.GetAirplaneMax(), z2,GameForm.VIEW_Y+4, 0,4);
 							z2-=main.Util.GetNumFigures(apdat_.GetAirplaneMax())*nh+1;
-							apdat_.resCom_.DrawSebAnchor(g, z2,GameForm.VIEW_Y+4, TYPE_WAIRO_GIFT,10,4);
+							apdat_.resCom_.DrawSebAnchor(g, z2,GameForm.VIEW_Y+4, 176,10,4);
 							z2-=nh+1;
-							apdat_.DrawNumImage(g, (zb<=apdat_.GetAirplaneMax())?TYPE_WAIRO_GIFT:TYPE_GUEST,zb, z2,GameForm.VIEW_Y+4, 0,4);
+							apdat_.DrawNumImage(g, (zb<=apdat_.GetAirplaneMax())?176:177,zb, z2,GameForm.VIEW_Y+4, 0,4);
 						}
 						else
 						{
 							int nh=7;
-							apdat_.resGame_.DrawSeb(g, 4,GameForm.VIEW_Y+1, TYPE_ESCAPE_SELECT,0);
-							int z=TYPE_ANALYZE_FINISH;
-							apdat_.DrawNumImage(g, TYPE_KIYAKU,apdat_.GetStoreItemMax(), z,GameForm.VIEW_Y+5, 0,4);
+							apdat_.resGame_.DrawSeb(g, 4,GameForm.VIEW_Y+1, 55,0);
+							int z=77;
+							apdat_.DrawNumImage(g, 178,apdat_.GetStoreItemMax(), z,GameForm.VIEW_Y+5, 0,4);
 							
 							int z3=apdat_.GetStoreItemNum()+qlist3_[selects_[1]][1];
 							
 							z-=main.Util.GetNumFigures(apdat_.GetStoreItemMax())*nh+1;
-							apdat_.resCom_.DrawSebAnchor(g, z,GameForm.VIEW_Y+5, TYPE_KIYAKU,10,4);
+							apdat_.resCom_.DrawSebAnchor(g, z,GameForm.VIEW_Y+5, 178,10,4);
 							
 							z-=nh+1;
-							apdat_.DrawNumImage(g, (z3<=apdat_.GetStoreItemMax())?TYPE_KIYAKU:TYPE_ACQUIRE_SKILL_TRY,z3, z,GameForm.VIEW_Y+5, 0,4);
+							apdat_.DrawNumImage(g, (z3<=apdat_.GetStoreItemMax())?178:179,z3, z,GameForm.VIEW_Y+5, 0,4);
 						}
 						
 						g.PushOrigin((view_.GetGameWidth()-240)/2,(view_.GetGameHeight()-240)/2, false);
-						int[] rect=DrawWindow(g,220,TYPE_MEDAL_SHOP2,lo.name_, 4,8,4,0);
+						int[] rect=DrawWindow(g,220,180,lo.name_, 4,8,4,0);
 						
 						int sx=rect[0]+3;
 						
 						
-						int lw=TYPE_LOTTERY_SELECT;
+						int lw=70;
 						
 						int hx=rect[3]-1;
 						int hw=rect[4]+2;
@@ -802,7 +802,7 @@ namespace form
 						int hy=sx+hl-15;
 						DrawHanger(g, hx,sx,hw,lw,hy, 0.5f,false);
 						
-						g.SetColor(TYPE_SKILL_CHARA,41,35);
+						g.SetColor(52,41,35);
 						g.FillRect(hx,sx+lw,hw,1f);
 						
 						g.PushClip(hx,sx,hw,lw);
@@ -813,11 +813,11 @@ namespace form
 							int sn=lotSampleFrame_-i*10;
 							if(sn<5)
 							{
-								e=Graph.Easing(0,255, 5,sn,TYPE_LVUP_TECHNOLOGY_CONFIRM);
+								e=Graph.Easing(0,255, 5,sn,80);
 							}
-							if(sn>TYPE_CONSORT_RESULT)
+							if(sn>115)
 							{
-								e=Graph.Easing(255,0, 5,sn-TYPE_CONSORT_RESULT,-80);
+								e=Graph.Easing(255,0, 5,sn-115,-80);
 							}
 							
 							if(e==0) {
@@ -838,12 +838,12 @@ namespace form
 							{
 								game.Airplane plane=dp.GetPlane();
 								int[] rr=game.Fighter.GetRenderRect(plane.GetShapePattern(0), 2, 1f, 0f, false);
-								int scale=TYPE_PAWN_SHOP;
-								if(rr[2]*scale/TYPE_PAWN_SHOP>maxw)
+								int scale=100;
+								if(rr[2]*scale/100>maxw)
 								{
-									scale=java.lang.JMath.Abs(maxw*TYPE_PAWN_SHOP/rr[2]);
+									scale=java.lang.JMath.Abs(maxw*100/rr[2]);
 								}
-								int ox=-(rr[0]+rr[2]/2)*scale/TYPE_PAWN_SHOP;
+								int ox=-(rr[0]+rr[2]/2)*scale/100;
 								if(plane.GetData().isPropeller_)
 								{
 									ox--;
@@ -875,33 +875,33 @@ namespace form
 							int sn=lotSampleFrame_-i*10;
 							if(sn<5)
 							{
-								e=Graph.Easing(0,255, 5,sn,TYPE_LVUP_TECHNOLOGY_CONFIRM);
+								e=Graph.Easing(0,255, 5,sn,80);
 							}
-							if(sn>TYPE_CONSORT_RESULT)
+							if(sn>115)
 							{
-								e=Graph.Easing(255,0, 5,sn-TYPE_CONSORT_RESULT,-80);
+								e=Graph.Easing(255,0, 5,sn-115,-80);
 							}
 							
 							int[] area=apdat_.GetEvenlyDivisionArea(hx,hx+hw, 0, i, 3);
 							
 							int bw=apdat_.resLottery_.seb[20].GetBoundingRect()[2];
 							
-							g.SetColor(0,0,0,TYPE_WAPPEN_DETAIL);
+							g.SetColor(0,0,0,184);
 							g.FillRect(area[0],sx,area[2]-bw/2-area[0],lw);
 							g.FillRect(area[2]+bw/2,sx,area[1]-(area[2]+bw/2),lw);
 							
 							if(e!=255)
 							{
 								int a=255-e;
-								if(a<TYPE_DECORATION_INFO)
+								if(a<128)
 								{
-									a=Graph.Easing(0,TYPE_TRIAL_LIST, TYPE_DECORATION_INFO, a,TYPE_NEW_FIELD);
+									a=Graph.Easing(0,200, 128, a,60);
 								}
 								else
 								{
-									a=Graph.Easing(TYPE_TRIAL_LIST,255, TYPE_DECORATION_INFO, a-TYPE_DECORATION_INFO,50);
+									a=Graph.Easing(200,255, 128, a-128,50);
 								}
-								g.SetColor(0,0,0,TYPE_WAPPEN_DETAIL*a/255);
+								g.SetColor(0,0,0,184*a/255);
 								g.FillRect(area[2]-bw/2,sx,bw,lw);
 							}
 							
@@ -919,11 +919,11 @@ namespace form
 							int sn=lotSampleFrame_-i*10;
 							if(sn<5)
 							{
-								e=Graph.Easing(0,255, 5,sn,TYPE_LVUP_TECHNOLOGY_CONFIRM);
+								e=Graph.Easing(0,255, 5,sn,80);
 							}
-							if(sn>TYPE_CONSORT_RESULT)
+							if(sn>115)
 							{
-								e=Graph.Easing(255,0, 5,sn-TYPE_CONSORT_RESULT,-80);
+								e=Graph.Easing(255,0, 5,sn-115,-80);
 							}
 							
 							if(e==0) {
@@ -1017,12 +1017,12 @@ namespace form
 						
 						g.PushFont(10);
 						
-						g.SetColor(0x25,0x23,TYPE_TARGET_SELECT);
-						g.DrawString(lot_.explain_[lotSampleCount_/TYPE_NEW_FIELD], ex2,y2+1);
+						g.SetColor(0x25,0x23,54);
+						g.DrawString(lot_.explain_[lotSampleCount_/60], ex2,y2+1);
 						
 						g.PopFont();
 						
-						lotSampleCount_=(lotSampleCount_+1)%(lot_.explain_.Length*TYPE_NEW_FIELD);
+						lotSampleCount_=(lotSampleCount_+1)%(lot_.explain_.Length*60);
 						
 						g.PushFont(10);
 						
@@ -1071,11 +1071,11 @@ namespace form
 							g.PushMatrix(Matrix.Scale(0.8f,0.8f, 0,0));
 							if(zbx==0)
 							{
-								apdat_.resCom_.DrawSeb(g, zbw,y2, TYPE_CHOOSE_PARTS_SE);
+								apdat_.resCom_.DrawSeb(g, zbw,y2, 106);
 							}
 							else if(zbx==1)
 							{
-								apdat_.resCom_.DrawSeb(g, zbw-2,y2-3, TYPE_SALEPLANE_LIST);
+								apdat_.resCom_.DrawSeb(g, zbw-2,y2-3, 145);
 							}
 							else if(zbx==2)
 							{
@@ -1088,7 +1088,7 @@ namespace form
 							apdat_.DrawNumImage(g, (mx>=cost)?38:41, cost, zbw,y2-2, 0,0);
 							
 							zbw+=20;
-							g.SetColor(TYPE_NEW_FIELD,TYPE_PAWN_SHOP,TYPE_TRIAL_LIST);
+							g.SetColor(60,100,200);
 							if(zbx==0)
 							{
 								g.DrawString(LT("ptで"),zbw,y2);
@@ -1098,8 +1098,8 @@ namespace form
 								g.DrawString(LT("枚で"),zbw,y2);
 							}
 							
-							zbw=rect[7]-TYPE_NEW_FIELD;
-							g.SetColor(TYPE_NEW_FIELD,TYPE_PAWN_SHOP,TYPE_TRIAL_LIST);
+							zbw=rect[7]-60;
+							g.SetColor(60,100,200);
 							
 							g.DrawString(LT("本"),zbw,y2, 2);
 							
@@ -1114,7 +1114,7 @@ namespace form
 							
 							if(zby>1) { surface.GameView.AddTouch(g, 27, zbw-18-loopCounter_/5%2, y2+4, apdat_.resCom_.seb[44], 0, 0xf0000|BitUtil.Join((sbyte)0, (sbyte)j)); }
 							if(zby<zbz) { surface.GameView.AddTouch(g, 28, zbw+18+loopCounter_/5%2, y2+4, apdat_.resCom_.seb[44], 1, 0xf0000|BitUtil.Join((sbyte)0, (sbyte)j)); }
-							apdat_.DrawNumImage(g, TYPE_ANALYZE_FINISH, "", zby, "", zbw,y2, 0f,2);
+							apdat_.DrawNumImage(g, 77, "", zby, "", zbw,y2, 0f,2);
 							
 							g.SetColor(0x00,0x00,0x00);
 							
@@ -1150,11 +1150,11 @@ namespace form
 						}
 						
 						int za=g.StringWidth(zhext);
-						g.SetColor(0,0,0,TYPE_DECORATION_INFO);
+						g.SetColor(0,0,0,128);
 						g.FillRect(120-za-1,zhy-2-1, za+2,12);
 						g.PushFont(10);
 						g.SetColor(0xff,0xff,0xff);
-						g.DrawString(zhext, 120,zhy-2, TYPE_SALVAGE);
+						g.DrawString(zhext, 120,zhy-2, 66);
 						g.PopFont();
 						g.PopOrigin();
 					}
@@ -1224,7 +1224,7 @@ namespace form
 						
 						if(mode_==2)
 						{
-							cy=bririlin.unity.graph.Graph.Easing(cy+TYPE_LVUP_TECHNOLOGY_CONFIRM,cy, 5, frame_-3, TYPE_LVUP_TECHNOLOGY_CONFIRM);
+							cy=bririlin.unity.graph.Graph.Easing(cy+80,cy, 5, frame_-3, 80);
 						}
 						apdat_.resLottery_.DrawSeb(g, 120f,cy, 18,kus?1:0);
 						
@@ -1234,14 +1234,14 @@ namespace form
 							{
 								int d=bririlin.unity.graph.Graph.Easing(0,0xff, 2, frame_,0);
 								g.SetRenderMode(1,d,0xff-d);
-								apdat_.resLottery_.DrawSeb(g, cx,cy-TYPE_ANALYZE_ITEM+(loopCounter_/4%2*2),19);
+								apdat_.resLottery_.DrawSeb(g, cx,cy-75+(loopCounter_/4%2*2),19);
 								g.SetRenderMode();
 							}
 						}
 						
 						if(mode_==3)
 						{
-							surface.GameView.AddTouch(g, 35, cx-40, cy-50-20, TYPE_LVUP_TECHNOLOGY_CONFIRM, 40, 0, TouchOption.Create().Margin(0,0,0,0).Arg(new int[] { cx,cy }));
+							surface.GameView.AddTouch(g, 35, cx-40, cy-50-20, 80, 40, 0, TouchOption.Create().Margin(0,0,0,0).Arg(new int[] { cx,cy }));
 						}
 					}
 				}
@@ -1266,8 +1266,8 @@ namespace form
 			}
 			else if(type_==TYPE_TOWN)
 			{
-				int ww2=TYPE_SALE_PLANE_SELECT2;
-				int hh2=TYPE_DYMMY+list1_.Length*4;
+				int ww2=198;
+				int hh2=152+list1_.Length*4;
 				int[] rect=DrawWindow(g,ww2,hh2,town_.name_, 8,8, 8,0);
 				
 				int fx=rect[9]+10;
@@ -1276,7 +1276,7 @@ namespace form
 				fy=rect[6]+40;
 				
 				// ｷｬﾝﾌﾟの建物
-				int[] rct=apdat_.resCom_.seb[TYPE_TECHNOLOGY_LVUP].GetBoundingRect();
+				int[] rct=apdat_.resCom_.seb[188].GetBoundingRect();
 				
 				int atw=(rct[2]);
 				int ath=(rct[3]);
@@ -1284,7 +1284,7 @@ namespace form
 				int atx=rect[9]+rect[10]/2-atw/2;
 				int aty=rect[6]+5;
 				
-				apdat_.resCom_.DrawSeb(g, atx,aty, TYPE_TECHNOLOGY_LVUP);
+				apdat_.resCom_.DrawSeb(g, atx,aty, 188);
 				
 				g.SetClip(atx+3,aty+3, atw-6,ath-6);
 				Matrix m=new Matrix();
@@ -1336,7 +1336,7 @@ namespace form
 						int pw=0;
 						g.DrawString(CAMPMENUTEXT[j],fx,fy);
 						if(select_!=i) {
-							g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+							g.SetColor(60, 100, 200);
 						}
 						g.DrawString(LT("発展度"),x3-30,fy, 4);
 						
@@ -1344,17 +1344,17 @@ namespace form
 						if(select_!=i) {
 							g.SetColor(0x1e,0x1e,0x1e);
 						}
-						g.DrawString(""+(growth/TYPE_PAWN_SHOP)+"%",x3,fy, 4);
+						g.DrawString(""+(growth/100)+"%",x3,fy, 4);
 					}
 					else if(j==1)
 					{
 						int amount=GetRefuelSize();
 						int cost=GetRefuelCost();
 							if(amount==0) {
-							g.SetColor(TYPE_DECORATION_INFO,TYPE_DECORATION_INFO,TYPE_DECORATION_INFO);
+							g.SetColor(128,128,128);
 							}
 						g.DrawString(CAMPMENUTEXT[j],fx,fy);
-						g.DrawString(amount+"bbl",x3-TYPE_NEW_FIELD,fy, 4);
+						g.DrawString(amount+"bbl",x3-60,fy, 4);
 						if(!apdat_.CheckMoney(cost)) {
 							g.SetColor(255,0,0);
 						}
@@ -1374,7 +1374,7 @@ namespace form
 			}
 			else if(type_==TYPE_ANALYZE)
 			{
-				int[] rect=DrawWindow(g,218,TYPE_BUILD_FINISH,LT("ｱｲﾃﾑの解析"), 8,8, 21,4);
+				int[] rect=DrawWindow(g,218,186,LT("ｱｲﾃﾑの解析"), 8,8, 21,4);
 				
 				int x=rect[9]+10;
 				int y=GetBoxHeaderY(rect[6]);
@@ -1386,7 +1386,7 @@ namespace form
 				
 				int y2=rect[6]+7;
 				int x3=rect[7]-7-x2;
-				int mw=TYPE_REPAIR_FINISH;
+				int mw=68;
 				
 				int[] fr=DrawFloorView(g,x2,y2,x3,mw,floor_);
 				if(floor_.laboTask_.type_==-1)
@@ -1412,7 +1412,7 @@ namespace form
 				int fy=int.MaxValue;
 				
 				int yoffset=23;
-				int sx=TYPE_PUPIL_DELETE-((list1_.Length-1)*yoffset)/2;
+				int sx=113-((list1_.Length-1)*yoffset)/2;
 				int amount=0;
 				int t=0;
 				for(int i=0;i<list1_.Length;i++)
@@ -1433,7 +1433,7 @@ namespace form
 					if(list1_[i]!=-1)
 					{
 						game.Item item=apdat_.items_[list1_[i]];
-						apdat_.resCom_.DrawSeb(g, sx, y, TYPE_CREATE_FLOOR_SELECT,1);
+						apdat_.resCom_.DrawSeb(g, sx, y, 104,1);
 						apdat_.resCom_.DrawSeb(g, sx, y, 9,item.GetIcon());
 						int price=item.GetAnalyzeCost(list1_);
 						
@@ -1443,7 +1443,7 @@ namespace form
 					else
 					{
 						
-						apdat_.resCom_.DrawSeb(g, sx, y, TYPE_CREATE_FLOOR_SELECT,0);
+						apdat_.resCom_.DrawSeb(g, sx, y, 104,0);
 					}
 					
 					sx+=yoffset;
@@ -1454,13 +1454,13 @@ namespace form
 				}
 				
 				y=rect[8]-20;
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("成功率"), rect[7]-42,y, 4);
 				if(select2_==0 && list1_[select_]!=-1)
 				{
 					game.Item item2=apdat_.items_[list1_[select_]];
 					
-					apdat_.resCom_.DrawSeb(g, rect[9]+10,y-1, TYPE_CREATE_FLOOR_SELECT,1);
+					apdat_.resCom_.DrawSeb(g, rect[9]+10,y-1, 104,1);
 					apdat_.resCom_.DrawSeb(g, rect[9]+10,y-1, 9,item2.GetIcon());
 					
 					g.SetColor(0x1e,0x1e,0x1e);
@@ -1470,7 +1470,7 @@ namespace form
 				}
 				
 				y=GetBoxFooterY(rect[8]);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("合計費用"), rect[9]+10,y);
 				g.SetColor(0x1e,0x1e,0x1e);
 				if(!apdat_.CheckMoney(t))
@@ -1479,14 +1479,14 @@ namespace form
 				}
 				g.DrawString(YEN(t),130,y, 4);
 				
-				x2=TYPE_AIRPLANE_BOOK;
+				x2=150;
 				if(amount>0)
 				{
 					g.SetColor(0x1e,0x1e,0x1e);
 				}
 				else
 				{
-					g.SetColor(TYPE_DECORATION_INFO,TYPE_DECORATION_INFO,TYPE_DECORATION_INFO);
+					g.SetColor(128,128,128);
 				}
 				int[] rct2=DrawCommand(g,LT("スタート"), x2+(rect[7]-10-x2)/2,y, 2,select2_==1,5,select2_==1);
 				
@@ -1497,25 +1497,25 @@ namespace form
 			}
 			else if(type_==TYPE_ANALYZE_ITEM)
 			{
-				int[] rect=DrawWindow(g,218,TYPE_TRUNK_PUSH_SELECT,LT("解析ｱｲﾃﾑの選択"), 8,24, 21,4, page_, qlist1_.Length);
+				int[] rect=DrawWindow(g,218,196,LT("解析ｱｲﾃﾑの選択"), 8,24, 21,4, page_, qlist1_.Length);
 				
 				int x=rect[9]+10;
 				int y=GetBoxHeaderY(rect[6]);
 				
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				
 				int[] l=qlist1_[page_];
 				
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("解析ｱｲﾃﾑ"), rect[9]+10,y);
 				if(mode_==0)
 				{
-					g.DrawString(LT("所有"), rect[7]-TYPE_SE_BOOK,y, 4);
+					g.DrawString(LT("所有"), rect[7]-65,y, 4);
 					g.DrawString(LT("費用"), rect[7]-10,y, 4);
 				}
 				else
 				{
-					g.DrawString(LT("所有"), rect[7]-TYPE_SE_BOOK,y, 4);
+					g.DrawString(LT("所有"), rect[7]-65,y, 4);
 					g.DrawString(LT("成功率"), rect[7]-10,y, 4);
 				}
 				
@@ -1540,13 +1540,13 @@ namespace form
 						
 						if(mode_==0)
 						{
-							g.DrawString(info.GetNumText(list1_[info.id_]), rect[7]-TYPE_SE_BOOK,y, 4);
+							g.DrawString(info.GetNumText(list1_[info.id_]), rect[7]-65,y, 4);
 							g.DrawString(YEN(info.GetAnalyzeCost()), rect[7]-10,y, 4);
 						}
 						else
 						{
 							g.SetColor(c);
-							g.DrawString(info.GetNumText(list1_[info.id_]), rect[7]-TYPE_SE_BOOK,y, 4);
+							g.DrawString(info.GetNumText(list1_[info.id_]), rect[7]-65,y, 4);
 							g.DrawString(info.GetAnalyzeRatio()+"%", rect[7]-10,y, 4);
 						}
 					}
@@ -1603,19 +1603,19 @@ namespace form
 					}
 					else
 					{
-						g.SetColor(TYPE_DECORATION_INFO,TYPE_DECORATION_INFO,TYPE_DECORATION_INFO);
+						g.SetColor(128,128,128);
 						g.DrawString(LT("？？？"),x3,y2);
 					}
 					if(mode_==0)
 					{
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("成功率"), rect[7]-42,y2, 4);
 						g.SetColor(0x1e,0x1e,0x1e);
 						g.DrawString(sinfo.GetAnalyzeRatio()+"%", rect[7]-10,y2, 4);
 					}
 					else
 					{
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("所有数"), rect[7]-42,y2, 4);
 						g.SetColor(0x1e,0x1e,0x1e);
 						g.DrawString(sinfo.GetNumText(list1_[sinfo.id_]), rect[7]-10,y2, 4);
@@ -1629,14 +1629,14 @@ namespace form
 				
 				if(sinfo!=null)
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					
 					g.DrawString2(sinfo.GetExplain(), 120,y2, 2);
 				}
 			}
 			else if(type_==TYPE_ANALYZE_FINISH)
 			{
-				int hh=TYPE_MARKET_RIREKI;
+				int hh=183;
 				game.room.LaboTask lt=floor_.laboTask_;
 				
 				hh+=(lt.analyzeResult_.Length-4)*17;
@@ -1651,7 +1651,7 @@ namespace form
 				
 				int ey2=rect[6]+7;
 				int ex3=rect[7]-7-ex2;
-				int mw=TYPE_SKILL_CHARA;
+				int mw=52;
 				
 				int[] ffr=DrawFloorView(g,ex2,ey2,ex3,mw,floor_,(game.DataPack)null);
 				g.SetClip(ex2+1,ey2+1, ex3-2,mw-2);
@@ -1671,7 +1671,7 @@ namespace form
 					int l5=l2[6];
 					
 					if(l2[2]!=-1) {
-						apdat_.resCom_.DrawSeb(g, l3-7,l4-l5-14, TYPE_CREATE_FLOOR_SELECT, l2[2]);
+						apdat_.resCom_.DrawSeb(g, l3-7,l4-l5-14, 104, l2[2]);
 					}
 					
 					if(l2[3]==0)
@@ -1680,13 +1680,13 @@ namespace form
 					}
 					if(l2[3]==1 && lt.analyzeResult_[i][3]!=-1) {
 						apdat_.resCom_.DrawSeb(g, l3-7,l4-l5-14, 9,apdat_.itemData_[lt.analyzeResult_[i][3]].icon_);
-						apdat_.resCom_.DrawSeb(g, l3,l4, TYPE_RECEIVED_MARKET);
+						apdat_.resCom_.DrawSeb(g, l3,l4, 174);
 						if(lt.analyzeResult_[i][5]>1) {
-							apdat_.DrawNumImage(g, 29, lt.analyzeResult_[i][5], l3+7,l4-l5, 0,TYPE_REPAIR_FINISH);
+							apdat_.DrawNumImage(g, 29, lt.analyzeResult_[i][5], l3+7,l4-l5, 0,68);
 						}
 					}
 					if(l2[0]==1) {
-						apdat_.resEffect_.DrawSeb(g, l3,l4-l5-7, TYPE_DYMMY2,1+(l2[1]/2)%2);
+						apdat_.resEffect_.DrawSeb(g, l3,l4-l5-7, 48,1+(l2[1]/2)%2);
 					}
 				}
 				for(int i=0;i<((java.util.Vector<object>)ary1_).Size();i++)
@@ -1697,15 +1697,15 @@ namespace form
 					int y1=ffr[1]-5 +stat[4];
 					
 					int t=stat[5];
-					if(stat[1]==0 && stat[2]<apdat_.resCom_.seb[TYPE_INVENTORY_SELECT].GetMaxFrame()) {
-						apdat_.resCom_.DrawSeb(g, x1,y1-t, TYPE_INVENTORY_SELECT,stat[2]);
+					if(stat[1]==0 && stat[2]<apdat_.resCom_.seb[154].GetMaxFrame()) {
+						apdat_.resCom_.DrawSeb(g, x1,y1-t, 154,stat[2]);
 					}
 					if(stat[1]==1 && stat[2]<apdat_.resEffect_.seb[38].GetMaxFrame()) {
 						apdat_.resEffect_.DrawSeb(g, x1,y1-t, 38,stat[2]);
 					}
 				}
 				
-				int rx3=ffr[0]+TYPE_TRAINING;
+				int rx3=ffr[0]+58;
 				int ry3=ffr[1];
 				
 				apdat_.resHangar_.DrawSeb(g, rx3,ry3, 30, (loopCounter_/10)%2);
@@ -1727,7 +1727,7 @@ namespace form
 					g.SetColor(main.AppData.COLOR_LINE);
 					g.DrawRect2(x2-2,ry-3, hx2-x2+4, 18);
 					
-					apdat_.resCom_.DrawSeb(g, x2,ry-1, TYPE_CREATE_FLOOR_SELECT, 1);
+					apdat_.resCom_.DrawSeb(g, x2,ry-1, 104, 1);
 					apdat_.resCom_.DrawSeb(g, x2,ry-1, 9,info.icon_);
 					
 					g.SetColor(0x1e,0x1e,0x1e);
@@ -1735,7 +1735,7 @@ namespace form
 					
 					if(l2[7]>0)
 					{
-					int hfx=x2+TYPE_PAINT_EXEC;
+					int hfx=x2+110;
 						g.SetClip(0,ry-2, 240,16);
 					
 					int ofss=main.AppData.ClampMax(-18+l2[7]*2,0);
@@ -1750,7 +1750,7 @@ namespace form
 						else
 						{
 							apdat_.resCom_.DrawSeb(g, hfx,ry-1, 9, apdat_.itemData_[lt.analyzeResult_[i][3]].icon_);
-							apdat_.resCom_.DrawSeb(g, hfx+14,ry, TYPE_RECEIVED_MARKET,lt.analyzeResult_[i][4]);
+							apdat_.resCom_.DrawSeb(g, hfx+14,ry, 174,lt.analyzeResult_[i][4]);
 							g.DrawString(LT("<0> get!!",apdat_.itemData_[info.analyzeItem_].GetNumText(lt.analyzeResult_[i][5])), hfx+14+12+1,ry);
 						}
 					}
@@ -1766,7 +1766,7 @@ namespace form
 				if(switch1_)
 				{
 				y=GetBoxFooterY(rect[8]);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("ｱｲﾃﾑの解析が完了しました"), 120,y, 2);
 				
 				apdat_.resCom_.seb[42].Frame();
@@ -1777,7 +1777,7 @@ namespace form
 			}
 			else if(type_==TYPE_TEAM_INFO)
 			{
-				int[] rect=DrawWindow(g,218,TYPE_TRUNK_PUSH_SELECT,LT("チームの情報"), 8,24, 21,4, page_, 3);
+				int[] rect=DrawWindow(g,218,196,LT("チームの情報"), 8,24, 21,4, page_, 3);
 				
 				int x=rect[9]+10;
 				int y=GetBoxHeaderY(rect[6]);
@@ -1791,7 +1791,7 @@ namespace form
 					if(apdat_.save_.strs[0].Length()==0)
 					{
 						string cs=LT("(チーム名未登録)");
-						g.SetColor(TYPE_DECORATION_INFO,TYPE_DECORATION_INFO,TYPE_DECORATION_INFO);
+						g.SetColor(128,128,128);
 						g.DrawText(cs, rect[9]-5,y, 95, 2);
 					}
 					else
@@ -1806,7 +1806,7 @@ namespace form
 					{
 						data.DecorationData di=apdat_.decorationData_[i];
 						if(di.acquireRank_==0) {
-							g.SetRenderMode(1,0,TYPE_TRIAL_LIST);
+							g.SetRenderMode(1,0,200);
 						}
 						
 						apdat_.DrawDecoration(g, x,(rect[0]+17), di, di.acquireRank_, true, loopCounter_);
@@ -1870,7 +1870,7 @@ namespace form
 					for(int i=0;i<c;i++)
 					{
 						apdat_.resGame_.DrawSeb(g, x,ry, 6,0);
-						if(i<(int)apdat_.save_.ints[TYPE_TEAM_REGIST]) {
+						if(i<(int)apdat_.save_.ints[84]) {
 							apdat_.DrawSebShine(g, x,ry, apdat_.resGame_.seb[6],1, frame_-7, 1.0f);
 						}
 						x+=tw;
@@ -1887,10 +1887,10 @@ namespace form
 						{
 							if(i==0)
 							{
-								g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+								g.SetColor(60, 100, 200);
 								g.DrawString(LT("ﾁｰﾑﾗﾝｸ"), s[0],ry);
 								
-								apdat_.DrawNumImage(g, TYPE_MERCENARY_REQUIRE, (int)apdat_.save_.ints[24], s[1],y, 0,4);
+								apdat_.DrawNumImage(g, 83, (int)apdat_.save_.ints[24], s[1],y, 0,4);
 							}
 							else
 							{
@@ -1913,7 +1913,7 @@ namespace form
 						{
 							if(i==0)
 							{
-								g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+								g.SetColor(60, 100, 200);
 								g.DrawString(LT("達成依頼"), s[0],ry);
 								
 								int fs=0;
@@ -1927,7 +1927,7 @@ namespace form
 							}
 							else
 							{
-								g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+								g.SetColor(60, 100, 200);
 								g.DrawString(LT("機体"), s[0],ry);
 								
 								int fs=0;
@@ -1945,7 +1945,7 @@ namespace form
 						{
 							if(i==0)
 							{
-								g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+								g.SetColor(60, 100, 200);
 								g.DrawString(LT("攻略ｴﾘｱ"), s[0],ry);
 								
 								int fs=0;
@@ -1959,7 +1959,7 @@ namespace form
 							}
 							else
 							{
-								g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+								g.SetColor(60, 100, 200);
 								g.DrawString(LT("ﾊﾟｰﾂ"), s[0],ry);
 								
 								int fs=0;
@@ -1978,14 +1978,14 @@ namespace form
 					y=GetBoxFooterY(rect[8]);
 					
 					int acq=apdat_.GetAcquireDecorations();
-					if((int)apdat_.save_.ints[TYPE_DECORATION_INFO]==1)
+					if((int)apdat_.save_.ints[128]==1)
 					{
-						g.SetColor(TYPE_TRIAL_LIST,TYPE_PAWN_SHOP,TYPE_NEW_FIELD);
+						g.SetColor(200,100,60);
 						g.DrawString(LT("勲章は3ページ目で見られます"),120,y, 2);
 					}
 					else
 					{
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						if(acq==0)
 						{
 							g.DrawString(LT("獲得した勲章はありません"), 120,y, 2);
@@ -2015,13 +2015,13 @@ namespace form
 						apdat_.DrawIcon(g, ang[0],y3-3, td);
 						
 						g.PushFont(10);
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(td.name_, ang[0]+28,y3+2);
 						g.PopFont();
 						if(td.level_>0)
 						{
 							apdat_.resCom_.DrawSebAnchor(g, ang[1]-15,y3+4, 10 ,0,4);
-							apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE, td.level_, ang[1], y3, 0, 4);
+							apdat_.DrawNumImage(g, 88, td.level_, ang[1], y3, 0, 4);
 						}
 						
 						int idx2=y3+16-0;
@@ -2029,7 +2029,7 @@ namespace form
 					}
 					
 					y=GetBoxFooterY(rect[8]);
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("研究所で進化出来ます"), 120,y,2);
 				}
 				else if(page_==2)
@@ -2037,13 +2037,13 @@ namespace form
 					if(qlist1_[selects_[1]][selects_[0]]!=-1)
 					{
 						data.DecorationData di=apdat_.decorationData_[qlist1_[selects_[1]][selects_[0]]];
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(di.GetName(di.acquireRank_),rect[9]+10,y);
 						int l2=di.GetRankMax();
 						for(int i=0;i<l2;i++)
 						{
 							x=rect[7]-10-(l2-1-i)*14;
-							apdat_.resCom_.DrawSebAnchor(g, x,y-1, TYPE_WAPPEN_DETAIL,(di.CheckAcquire(i+1))?1:0,4);
+							apdat_.resCom_.DrawSebAnchor(g, x,y-1, 184,(di.CheckAcquire(i+1))?1:0,4);
 						}
 					}
 					
@@ -2087,7 +2087,7 @@ namespace form
 							int qc=di.acquireRank_;
 							if(qc==0)
 							{
-								g.SetRenderMode(1,0,TYPE_TRIAL_LIST);
+								g.SetRenderMode(1,0,200);
 							}
 							
 							apdat_.DrawDecoration(g, wx+w3/2,ty, di, qc, true, loopCounter_-(i*2+j*5));
@@ -2101,7 +2101,7 @@ namespace form
 							if(acq && di.Check(2) && !di.CheckRankMax())
 							{
 								y1+=5;
-								g.SetRenderMode(1,TYPE_DECORATION_INFO,TYPE_DECORATION_INFO);
+								g.SetRenderMode(1,128,128);
 								apdat_.resDeco_.DrawSeb(g, wx+w3/2,y1, 5,0);
 								g.SetRenderMode();
 								
@@ -2118,7 +2118,7 @@ namespace form
 									tx=":";
 									zz/=1000;
 								}
-								apdat_.DrawNumImage(g, TYPE_ADVENTURE_PLAN,"",zz,tx,wx+w3/2,y1-3, 0f,2);
+								apdat_.DrawNumImage(g, 95,"",zz,tx,wx+w3/2,y1-3, 0f,2);
 							}
 						}
 					}
@@ -2146,9 +2146,9 @@ namespace form
 							
 							if(!di.CheckRankMax())
 							{
-								g.SetColor(TYPE_TRIAL_LIST,255,255);
+								g.SetColor(200,255,255);
 								g.DrawString(LT("受賞条件"), rect[9],y);
-								int lx=rect[9]+TYPE_DYMMY2;
+								int lx=rect[9]+48;
 								g.SetColor(255,255,255);
 								g.DrawString2(di.GetAcquireTermsText(),lx+(rect[1]-lx)/2,y, 2);
 							}
@@ -2160,9 +2160,9 @@ namespace form
 						}
 					}
 					
-					if((int)apdat_.save_.ints[TYPE_DECORATION_INFO]==1)
+					if((int)apdat_.save_.ints[128]==1)
 					{
-						apdat_.save_.ints[TYPE_DECORATION_INFO]=(bririlin.unity.util.SecureInt)0;
+						apdat_.save_.ints[128]=(bririlin.unity.util.SecureInt)0;
 					}
 				}
 			}
