@@ -21,17 +21,17 @@ namespace form
 		/// </summary>
 		private void _draw3a(Graphics g)
 		{
-			if (type_ == 46)
+			if (type_ == TYPE_EQUIP_SKILL)
 			{
 				//=============================スキルの装備=============================
 
-				int[] pos = DrawWindow(g, 218, TYPE_ARENA_AIRPLANE_INFO, LT("スキルの装備"), 8, 24, 21, 4);
+				int[] pos = DrawWindow(g, 218, 209, LT("スキルの装備"), 8, 24, 21, 4);
 				// x is the left edge of the list rows; the header below uses its own offsets from
 				// pos[9].
 				int x = pos[9] + 10;
 				int y = GetBoxHeaderY(pos[6]);
 				apdat_.DrawHuman(g, pos[9] + 8, y + 13, 1, 0, chara_, 0, 0, -1);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawText(chara_.name_, pos[9] + 20, y, 72, 0);
 
 				// Six rows are visible at once; the row touch codes use 131072 | index, so the
@@ -59,7 +59,7 @@ namespace form
 					// selection band, so both can show on one row.
 					if (skill_ != null && skill_ == skill)
 					{
-						g.SetColor(TYPE_PAWN_SHOP, 255, TYPE_TRIAL_LIST);
+						g.SetColor(100, 255, 200);
 						g.FillRect(x - 1, y - 2, pos[7] - 10 - x + 3, 16);
 					}
 
@@ -82,11 +82,11 @@ namespace form
 					}
 					else
 					{
-						apdat_.resCom_.DrawSeb(g, x, y - 1, TYPE_LOTTERY_SELECT, skill.icon_);
+						apdat_.resCom_.DrawSeb(g, x, y - 1, 70, skill.icon_);
 						g.DrawString(skill.name_, x + 20, y);
 						int level = chara_.skillLevel_[skill.id_];
-						apdat_.resCom_.DrawSeb(g, x + TYPE_SWEEP_ITEM, y + 3, 10, 0);
-						apdat_.DrawSkillLevel(g, x + TYPE_SWEEP_ITEM + 21, y, skill, level, 2);
+						apdat_.resCom_.DrawSeb(g, x + 105, y + 3, 10, 0);
+						apdat_.DrawSkillLevel(g, x + 105 + 21, y, skill, level, 2);
 						// Fuel cost and use count are drawn at the same right edge; a skill is
 						// expected to have at most one of the two.
 						if (skill.fuels_[0] > 0)
@@ -95,7 +95,7 @@ namespace form
 							// rows switch to the label colour.
 							if (select_ != i)
 							{
-								g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+								g.SetColor(60, 100, 200);
 							}
 							g.DrawString(AirplaneData.SPECKNAMES[1], pos[7] - 10 - 18, y, 4);
 							apdat_.DrawNumImage(g, 34, skill.GetFuel(level), pos[7] - 10, y + 1, 0, 4);
@@ -115,7 +115,7 @@ namespace form
 				// form can still be closed.
 				if (list1_.Length == 0)
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("装備可能なスキルがありません"), 120, y, 2);
 					GameView.AddTouch(2, 0, bririlin.unity.surface.TouchOption.Create().Keys(4194304));
 				}
@@ -139,21 +139,21 @@ namespace form
 					}
 				}
 				y = GetBoxFooterY(pos[8]);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("タッチで装備します"), 120, y, 2);
 			}
-			else if (type_ == 47)
+			else if (type_ == TYPE_ACQUIRE_SKILL)
 			{
 				//=============================スキル習得=============================
 
-				int[] pos = DrawWindow(g, 222, TYPE_TRUNK_PUSH_SELECT, LT("習得するスキルを選びます"), 8, 24, 21, 4);
+				int[] pos = DrawWindow(g, 222, 196, LT("習得するスキルを選びます"), 8, 24, 21, 4);
 				int x = pos[9] + 10;
 				int y = GetBoxHeaderY(pos[6]);
 
 				// qlist1_ holds one skill id list per tab page; page_ picks the list shown here.
 				int[] list1 = qlist1_[page_];
 
-				int textw = TYPE_NEW_FIELD;
+				int textw = 60;
 
 				//ページ単位
 				int y2 = textw - 1;
@@ -173,19 +173,19 @@ namespace form
 						name = LT("ﾉｰﾏﾙｽｷﾙ");
 					}
 
-					g.SetColor(TYPE_BUY_PLANE_SELECT, TYPE_PLANE_COMMAND_MENU, TYPE_ANALYZE_FINISH);
+					g.SetColor(141, 142, 77);
 					g.FillRect(x2, oy2, w2, h2);
 					if (i == page_)
 					{
-						AppData.FillGradientRect(g, x2 + 1, oy2 + 1, w2 - 2, h2 - 2, 251, TYPE_METHODLOAD, TYPE_CREATE_FLOOR_SELECT, 248, 246, 223, 0);
+						AppData.FillGradientRect(g, x2 + 1, oy2 + 1, w2 - 2, h2 - 2, 251, 213, 104, 248, 246, 223, 0);
 					}
 					else
 					{
 						g.SetColor(33, 38, 37);
 						g.FillRect(x2 + 1, oy2 + 1, w2 - 2, h2 - 2);
-						g.SetColor(TYPE_TOWN_SHOP, TYPE_SALE_PLANE_SELECT, TYPE_IMPROVE_CONFIRM);
+						g.SetColor(73, 69, 61);
 						g.FillRect(x2 + 2, oy2 + 2, w2 - 3, h2 - 3);
-						g.SetColor(TYPE_DYMMY2, TYPE_TARGET_SELECT, TYPE_TARGET_SELECT);
+						g.SetColor(48, 54, 54);
 						g.FillRect(x2 + 3, oy2 + 3, w2 - 5, h2 - 4);
 					}
 					// Tab touch codes use 917504 | tab index, kept apart from the row codes based
@@ -197,7 +197,7 @@ namespace form
 					}
 					else
 					{
-						g.SetColor(TYPE_AIRPLANE_BOOK, TYPE_AIRPLANE_BOOK, TYPE_AIRPLANE_BOOK);
+						g.SetColor(150, 150, 150);
 					}
 					g.DrawString(name, x2 + w2 / 2, oy2 + h2 / 2 + 1, 34);
 
@@ -229,24 +229,24 @@ namespace form
 
 				if (Jp())
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LF(",+30"), LT("成功率"), pos[7] - 50 + 5, y, 4);
 					// The medal icon next to the success-rate label only appears while the revised
-					// skill point ratio is below the TYPE_PAWN_SHOP threshold.
-					if (apdat_.GetReviseSkillPointRatio() < TYPE_PAWN_SHOP)
+					// skill point ratio is below the 100 threshold.
+					if (apdat_.GetReviseSkillPointRatio() < 100)
 					{
-						apdat_.resCom_.DrawSebAnchor(g, pos[7] - 25, y - 1, TYPE_CHOOSE_PARTS_SE, 0, 2);
-						apdat_.resCom_.DrawSebAnchor(g, pos[7] - 25, y + 8, TYPE_TARGET_SELECT, 3, 2);
+						apdat_.resCom_.DrawSebAnchor(g, pos[7] - 25, y - 1, 106, 0, 2);
+						apdat_.resCom_.DrawSebAnchor(g, pos[7] - 25, y + 8, 54, 3, 2);
 					}
 				}
 				else
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
-					g.DrawText(LT("成功率"), pos[7] - TYPE_MERCENARY_EXPIRED + 5, y + 12, 50, TYPE_SALVAGE);
-					if (apdat_.GetReviseSkillPointRatio() < TYPE_PAWN_SHOP)
+					g.SetColor(60, 100, 200);
+					g.DrawText(LT("成功率"), pos[7] - 87 + 5, y + 12, 50, 66);
+					if (apdat_.GetReviseSkillPointRatio() < 100)
 					{
-						apdat_.resCom_.DrawSebAnchor(g, pos[7] - 14, y - 1, TYPE_CHOOSE_PARTS_SE, 0, 2);
-						apdat_.resCom_.DrawSebAnchor(g, pos[7] - 14, y + 8, TYPE_TARGET_SELECT, 3, 2);
+						apdat_.resCom_.DrawSebAnchor(g, pos[7] - 14, y - 1, 106, 0, 2);
+						apdat_.resCom_.DrawSebAnchor(g, pos[7] - 14, y + 8, 54, 3, 2);
 					}
 				}
 
@@ -276,12 +276,12 @@ namespace form
 					if (skill != null)
 					{
 						g.SetColor(color);
-						apdat_.resCom_.DrawSeb(g, x - 1, y - 1, TYPE_LOTTERY_SELECT, skill.icon_);
+						apdat_.resCom_.DrawSeb(g, x - 1, y - 1, 70, skill.icon_);
 						g.DrawString(skill.name_, x + 17, y);
 						int lv = chara_.skillLevel_[skill.id_];
 
 						//レベル
-						int gx = pos[7] - TYPE_ANALYZE_CONFIRM + (Jp() ? 0 : 10);
+						int gx = pos[7] - 76 + (Jp() ? 0 : 10);
 						// Level 0 shows the "first" label, levels below max show the level number,
 						// and max level shows a marker instead.
 						if (lv == 0)
@@ -304,19 +304,19 @@ namespace form
 						{
 							int[] ratio = chara_.GetAcquireSkillRatio(skill.id_, 0);
 							g.SetColor(color);
-							// A rate of 0 or less is red, a rate at or above the TYPE_PAWN_SHOP
+							// A rate of 0 or less is red, a rate at or above the 100
 							// value is blue unless the row is selected.
 							if (ratio[0] <= 0)
 							{
 								g.SetColor(255, 30, 30);
 							}
-							if (ratio[0] >= TYPE_PAWN_SHOP && select_ != i)
+							if (ratio[0] >= 100 && select_ != i)
 							{
 								g.SetColor(30, 30, 255);
 							}
 							g.DrawString(ratio[0] + "%", pos[7] - 50 + (Jp() ? 0 : 5), y, 4);
 							int mx = pos[7] - 7;
-							apdat_.resCom_.DrawSebAnchor(g, mx - 20, y + 1, TYPE_CHOOSE_PARTS_SE, 0, 4);
+							apdat_.resCom_.DrawSebAnchor(g, mx - 20, y + 1, 106, 0, 4);
 							// The cost is that of the next level, and it turns to the other number
 							// style when it exceeds the points held in save_.ints[15].
 							int cost = skill.GetAcquirePoint(chara_.skillLevel_[skill.id_] + 1);
@@ -365,12 +365,12 @@ namespace form
 				// otherwise the cap message is shown.
 				if (s != null && chara_.skillLevel_[s.id_] < chara_.skillLevelMax_[s.id_])
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("タッチで習得します"), 120, y, 2);
 				}
 				else
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("レベルが上限に達しています"), 120, y, 2);
 				}
 			}
@@ -378,7 +378,7 @@ namespace form
 			{
 				//=============================スキル習得確認=============================
 
-				int[] pos = DrawWindow(g, TYPE_DIALOG_STAMINA, TYPE_BUILD_FINISH, chara_.name_, 8, 24, 21, 4);
+				int[] pos = DrawWindow(g, 190, 186, chara_.name_, 8, 24, 21, 4);
 				int x = pos[9] + 10;
 				int y = GetBoxHeaderY(pos[6]);
 
@@ -399,7 +399,7 @@ namespace form
 				int ox = 120 - (lw + tw + lv + iw) / 2;
 				apdat_.DrawIcon(g, ox, y - 1, skill_, 0, true);
 				ox += iw;
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(name, ox, y);
 				ox += lw;
 				if (lv > 0)
@@ -413,7 +413,7 @@ namespace form
 				int ax = pos[9] + 8;
 				int ay = pos[6] + 8;
 				int am = pos[7] - 8 - ax;
-				int ah = TYPE_NEW_FIELD;
+				int ah = 60;
 				DrawHanger(g, ax, ay, am, ah, ay + ah - 5, 1, true);
 				int ddx = ax + am / 2;
 				int ddy = ay + ah - 5;
@@ -425,19 +425,19 @@ namespace form
 					apdat_.DrawHuman(g, ddx, ddy, 25, apdat_.GetBodyFrame(25, frame_), chara_, 0, 0, -1);
 					if (Jp())
 					{
-						apdat_.DrawFukidashiWindow(g, ddx, ddy - 35, TYPE_ANALYZE_ITEM);
+						apdat_.DrawFukidashiWindow(g, ddx, ddy - 35, 75);
 						int fy = ddy - 35 - 15;
 						// The rate is computed with value3_ medals added, so it updates as the
 						// player changes the medal count.
 						int[] ratio = chara_.GetAcquireSkillRatio(skill_.id_, value3_);
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LT("成功率"), 125, fy, 4);
 						g.SetColor(30, 30, 30);
 						if (ratio[0] <= 0)
 						{
 							g.SetColor(255, 0, 0);
 						}
-						else if (ratio[0] >= TYPE_PAWN_SHOP)
+						else if (ratio[0] >= 100)
 						{
 							g.SetColor(0, 0, 255);
 						}
@@ -445,17 +445,17 @@ namespace form
 					}
 					else
 					{
-						apdat_.DrawFukidashiWindow(g, ddx, ddy - 35, TYPE_POWERUP_CHARA_PLAN);
+						apdat_.DrawFukidashiWindow(g, ddx, ddy - 35, 90);
 						int fy = ddy - 35 - 15;
 						int[] ratio = chara_.GetAcquireSkillRatio(skill_.id_, value3_);
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(LF("10,-3,+1"), LT("成功率"), 125, fy, 4);
 						g.SetColor(30, 30, 30);
 						if (ratio[0] <= 0)
 						{
 							g.SetColor(255, 0, 0);
 						}
-						else if (ratio[0] >= TYPE_PAWN_SHOP)
+						else if (ratio[0] >= 100)
 						{
 							g.SetColor(0, 0, 255);
 						}
@@ -463,18 +463,18 @@ namespace form
 					}
 
 					y = pos[8] - 18 - 22;
-					g.SetColor(247, 221, TYPE_GUEST);
+					g.SetColor(247, 221, 177);
 					g.DrawRect2(90, y - 6, 60, 23);
-					apdat_.resCom_.DrawSeb(g, 94, y - 4, TYPE_SALEPLANE_LIST, 0);
-					DrawInputValue(g, TYPE_SALEPLANE_LIST, y, value3_, inputMode_, true, 3);
-					int btnx = TYPE_ANALYZE_FINISH;
-					int btnx2 = TYPE_COMPOSE_MENU;
+					apdat_.resCom_.DrawSeb(g, 94, y - 4, 145, 0);
+					DrawInputValue(g, 145, y, value3_, inputMode_, true, 3);
+					int btnx = 77;
+					int btnx2 = 160;
 					// The two arrow touches step the medal count down and up; their wide margins
 					// make the small arrows easier to hit.
 					GameView.AddTouch(g, 26, btnx, y + 5, apdat_.resCom_.seb[0], 3, 16, bririlin.unity.surface.TouchOption.Create().Margin(30, 15, 25, 25));
 					GameView.AddTouch(g, 26, btnx2, y + 5, apdat_.resCom_.seb[0], 1, 18, bririlin.unity.surface.TouchOption.Create().Margin(15, 30, 25, 25));
 					y += 20;
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("メダルで成功率アップ!!"), 120, y, 2);
 
 					y = GetBoxFooterY(pos[8]);
@@ -486,13 +486,13 @@ namespace form
 				{
 					int bodyid = 12;
 					int bodyframe = 0;
-					// Before 0 the body stays still, up to TYPE_PAWN_SHOP it animates, until 120
+					// Before 0 the body stays still, up to 100 it animates, until 120
 					// it pauses, and from 120 it plays the fail (value1_ 0) or success pose.
 					if (frame_ < 0)
 					{
 						bodyframe = 0;
 					}
-					else if (frame_ < TYPE_PAWN_SHOP)
+					else if (frame_ < 100)
 					{
 						int fr = frame_;
 						bodyframe = apdat_.GetBodyFrame(bodyid, fr);
@@ -521,7 +521,7 @@ namespace form
 					{
 						apdat_.DrawFukidashi(g, ddx, ddy - 35, AppData.FUKIDASHI_HUMUHUMU, frame_);
 					}
-					if (TYPE_NEW_FIELD <= frame_ && frame_ < TYPE_POWERUP_CHARA_PLAN)
+					if (60 <= frame_ && frame_ < 90)
 					{
 						apdat_.DrawFukidashi(g, ddx, ddy - 35, AppData.FUKIDASHI_DOT3, frame_);
 					}
@@ -530,14 +530,14 @@ namespace form
 					if (frame_ >= 120 && value1_ == 1)
 					{
 						int fr = frame_ - 120;
-						if (0 <= fr && fr / 2 < apdat_.resEffect_.seb[TYPE_BELL_FIELD].GetMaxFrame())
+						if (0 <= fr && fr / 2 < apdat_.resEffect_.seb[131].GetMaxFrame())
 						{
-							apdat_.resEffect_.DrawSeb(g, ddx, ddy - 22, TYPE_BELL_FIELD, fr / 2);
+							apdat_.resEffect_.DrawSeb(g, ddx, ddy - 22, 131, fr / 2);
 						}
 						fr -= 12;
 						if (0 <= fr && fr < 18)
 						{
-							apdat_.DrawIcon(g, ddx - 7, ddy - 32 - Graph.Easing(0, 20, 8, fr, TYPE_LVUP_TECHNOLOGY_CONFIRM), skill_, 0, true);
+							apdat_.DrawIcon(g, ddx - 7, ddy - 32 - Graph.Easing(0, 20, 8, fr, 80), skill_, 0, true);
 						}
 					}
 					y = pos[8] - 18 - 18;
@@ -551,11 +551,11 @@ namespace form
 						if (0 <= frame_)
 						{
 							// The gauge width is in thousandths of full length, reaching 1000 when
-							// frame_ equals TYPE_LVUP_TECHNOLOGY_CONFIRM.
-							width = frame_ * 1000 / TYPE_LVUP_TECHNOLOGY_CONFIRM;
+							// frame_ equals 80.
+							width = frame_ * 1000 / 80;
 						}
-						apdat_.resCom_.DrawSeb(g, gx - 40, y, TYPE_ESCAPE_SELECT, 0);
-						apdat_.DrawSeb(g, gx - 40, y, apdat_.resCom_.seb[TYPE_ESCAPE_SELECT], apdat_.resCom_.img, 1, width, 1000);
+						apdat_.resCom_.DrawSeb(g, gx - 40, y, 55, 0);
+						apdat_.DrawSeb(g, gx - 40, y, apdat_.resCom_.seb[55], apdat_.resCom_.img, 1, width, 1000);
 					}
 					else
 					{
@@ -579,7 +579,7 @@ namespace form
 								txt = LT("『<co=60,100,200><0></co>』の\n強化に失敗しました…");
 							}
 							TextLayout.Draw(
-								g, LT(txt, skill_.name_), pos[9], y, pos[10], 28, Graphics.GetColorOfRGB(255, TYPE_ESCAPE_SELECT, TYPE_ESCAPE_SELECT), 4, 34);
+								g, LT(txt, skill_.name_), pos[9], y, pos[10], 28, Graphics.GetColorOfRGB(255, 55, 55), 4, 34);
 						}
 						else if (value1_ == 1)
 						{
@@ -593,7 +593,7 @@ namespace form
 								txt = LT("『<co=60,100,200><0></co>』を\n強化しました!!");
 							}
 							TextLayout.Draw(
-								g, LT(txt, skill_.name_), pos[9], y, pos[10], 28, Graphics.GetColorOfRGB(TYPE_ESCAPE_SELECT, TYPE_ESCAPE_SELECT, TYPE_ESCAPE_SELECT), 4, 34);
+								g, LT(txt, skill_.name_), pos[9], y, pos[10], 28, Graphics.GetColorOfRGB(55, 55, 55), 4, 34);
 						}
 
 						g.PopClip();
@@ -620,11 +620,11 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 50)
+			else if (type_ == TYPE_JOB_SELECT)
 			{
 				//=============================転職=============================
 
-				int[] pos = DrawWindow(g, TYPE_ARENA_CHARA_INFO, TYPE_TRUNK_PUSH_LIST, LT("<0> 転職", chara_.name_), 8, 26, 37, 4);
+				int[] pos = DrawWindow(g, 208, 194, LT("<0> 転職", chara_.name_), 8, 26, 37, 4);
 				int x = pos[9] + 10;
 				int y = GetBoxHeaderY(pos[6]);
 
@@ -641,16 +641,16 @@ namespace form
 
 				if (mode_ == 0)
 				{
-					apdat_.resCom_.DrawSeb(g, x2, y - 3, TYPE_LVUP_TECHNOLOGY_LIST, job.icon_);
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					apdat_.resCom_.DrawSeb(g, x2, y - 3, 79, job.icon_);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("<0> から", job.name_), x2 + 20, y);
 				}
 				else
 				{
 					// Outside mode 0 the header shows the chosen target job from list1_[select_].
 					data.JobData jjj = apdat_.jobData_[list1_[select_]];
-					apdat_.resCom_.DrawSeb(g, x2, y - 3, TYPE_LVUP_TECHNOLOGY_LIST, jjj.icon_);
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					apdat_.resCom_.DrawSeb(g, x2, y - 3, 79, jjj.icon_);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("<0> へ", jjj.name_), x2 + 20, y);
 				}
 
@@ -663,9 +663,9 @@ namespace form
 				// The frame computed above is discarded, so the body is still until the mode 2
 				// pose starts.
 				bodyframe = 0;
-				if (mode_ == 2 && frame_ >= TYPE_LOTTERY_SELECT)
+				if (mode_ == 2 && frame_ >= 70)
 				{
-					bodyframe = frame_ - TYPE_LOTTERY_SELECT;
+					bodyframe = frame_ - 70;
 					bodyid = 6;
 					// The pose frame alternates between 0 and 1 via the % 2, starting four frames
 					// into the pose.
@@ -679,19 +679,19 @@ namespace form
 				if (mode_ == 2)
 				{
 					int effframe = frame_ - 4;
-					if (0 <= effframe && effframe / 2 < apdat_.resEffect_.seb[TYPE_BELL_FIELD].GetMaxFrame())
+					if (0 <= effframe && effframe / 2 < apdat_.resEffect_.seb[131].GetMaxFrame())
 					{
-						apdat_.resEffect_.DrawSeb(g, ddx - 1, ddy - 13, TYPE_BELL_FIELD, effframe / 2);
+						apdat_.resEffect_.DrawSeb(g, ddx - 1, ddy - 13, 131, effframe / 2);
 					}
 				}
 				// The mode 1 effect loops at one frame per 3 ticks for four full cycles and then
 				// stops.
-				if (mode_ == 1 && frame_ < apdat_.resGame_.seb[TYPE_ANALYZE_CONFIRM].GetMaxFrame() * 3 * 4)
+				if (mode_ == 1 && frame_ < apdat_.resGame_.seb[76].GetMaxFrame() * 3 * 4)
 				{
-					apdat_.resGame_.DrawSeb(g, ddx, ddy, TYPE_ANALYZE_CONFIRM, frame_ / 3 % apdat_.resGame_.seb[TYPE_ANALYZE_CONFIRM].GetMaxFrame());
+					apdat_.resGame_.DrawSeb(g, ddx, ddy, 76, frame_ / 3 % apdat_.resGame_.seb[76].GetMaxFrame());
 				}
 
-				if (mode_ == 2 && frame_ >= TYPE_LOTTERY_SELECT)
+				if (mode_ == 2 && frame_ >= 70)
 				{
 					apdat_.DrawFukidashi(g, imageh + imagew / 2, imagex + imagey - 5 - 36, AppData.FUKIDASHI_YATTA, frame_);
 				}
@@ -714,10 +714,10 @@ namespace form
 							g.FillRect(gx - 1, gy - 1, cx - gx + 2, 14);
 						}
 						GameView.AddTouch(g, 12, gx - 1, gy - 1, cx - gx + 2, 14, 131072 | i);
-						apdat_.resCom_.DrawSeb(g, x2, gy - 3, TYPE_LVUP_TECHNOLOGY_LIST, jjj.icon_);
+						apdat_.resCom_.DrawSeb(g, x2, gy - 3, 79, jjj.icon_);
 						g.SetColor(color);
 						g.DrawString(jjj.name_, x2 + 20, gy);
-						apdat_.resCom_.DrawSebAnchor(g, cx - 26, gy, TYPE_CHOOSE_PARTS_SE, 0, 4);
+						apdat_.resCom_.DrawSebAnchor(g, cx - 26, gy, 106, 0, 4);
 						int cost = jjj.cost_;
 						apdat_.DrawNumImage(g, cost <= apdat_.save_.ints[15] ? 38 : 41, cost, cx, gy, 0, 4);
 						if (select_ == i)
@@ -730,31 +730,31 @@ namespace form
 					//説明
 					data.JobData jjj2 = apdat_.jobData_[list1_[select_]];
 					gy = pos[8] - 22;
-					TextLayout.Draw(g, jjj2.explain_, pos[9], gy, imageh - pos[9], 12, Graphics.GetColorOfRGB(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST), 0, 2);
+					TextLayout.Draw(g, jjj2.explain_, pos[9], gy, imageh - pos[9], 12, Graphics.GetColorOfRGB(60, 100, 200), 0, 2);
 				}
 				else
 				{
 					y = pos[6] + 9;
 					if (mode_ == 1 || mode_ == 2)
 					{
-						g.SetColor(Graphics.GetColorOfRGB(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST));
+						g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 						g.DrawString(LT("転職中"), x2 + (cx - x2) / 2, y + 20, 2);
 						int gx = frame_;
-						if (mode_ == 1 && frame_ < TYPE_NEW_FIELD)
+						if (mode_ == 1 && frame_ < 60)
 						{
-							apdat_.DrawGauge(g, x2 + (cx - x2) / 2 - 50, y + 50, TYPE_PAWN_SHOP, frame_, 50, 1);
+							apdat_.DrawGauge(g, x2 + (cx - x2) / 2 - 50, y + 50, 100, frame_, 50, 1);
 						}
 					}
 					// The "done" label slides in through a 12 pixel clip in mode 1 and stays in
 					// place in mode 2.
-					if (mode_ == 2 || mode_ == 1 && frame_ >= TYPE_REINFORCE_CONFIRM)
+					if (mode_ == 2 || mode_ == 1 && frame_ >= 63)
 					{
 						int gy3 = y + 50;
 						g.SetClip(0, gy3, view_.GetGameWidth(), 12);
 						if (mode_ == 1)
 						{
-							int mx = frame_ - TYPE_SALVAGE;
-							// gy3 moves up one pixel per frame after TYPE_SALVAGE until the label
+							int mx = frame_ - 66;
+							// gy3 moves up one pixel per frame after 66 until the label
 							// sits at the top of the clip.
 							gy3 = gy3 + 12 - AppData.ClampMax(mx, 12);
 						}
@@ -776,7 +776,7 @@ namespace form
 					// Main stats are laid out three per row, each in one third of the width.
 					int[] area = apdat_.GetEvenlyDivisionArea(pos[9] + 2, pos[7], 5, i % 3, 3);
 					int yyy = y + (i / 3) * 16;
-					g.SetColor(Graphics.GetColorOfRGB(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST));
+					g.SetColor(Graphics.GetColorOfRGB(60, 100, 200));
 					g.DrawString(data.Character.STATUSNAME[sid], area[0], yyy);
 					if (mode_ == 0)
 					{
@@ -849,9 +849,9 @@ namespace form
 					}
 				}
 
-				if (mode_ == 2 && TYPE_SALE_PLANE_SELECT < frame_)
+				if (mode_ == 2 && 69 < frame_)
 				{
-					int dframe = frame_ - TYPE_CREATE_PC;
+					int dframe = frame_ - 56;
 					// The closing marker blinks on a 24 frame cycle, 12 on and 12 off.
 					if (dframe / 12 % 2 == 0)
 					{
@@ -863,7 +863,7 @@ namespace form
 			{
 				//=============================スキルの使用=============================
 
-				int[] pos = DrawWindow(g, 218, TYPE_BUY_BILLING_ITEM, LT("どれを使いますか？"), 8, 24, 21, 4);
+				int[] pos = DrawWindow(g, 218, 173, LT("どれを使いますか？"), 8, 24, 21, 4);
 				int x = pos[9] + 10;
 				int y = GetBoxHeaderY(pos[6]);
 
@@ -872,7 +872,7 @@ namespace form
 				bool field = (formMan_.GetForm(0) == apdat_.frmField_);
 
 				apdat_.DrawHuman(g, x, y + 13, 1, 2, chara_, 0, 0, -1);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawText(chara_.name_, x + 20, y, 72, 0);
 
 				g.DrawString(LT("消費FP"), pos[7] - 10 + 12, y, 4);
@@ -886,7 +886,7 @@ namespace form
 					// Skills the fighter cannot use now are drawn grey but still selectable.
 					if (!fighter_.CheckUsableSkill(skill, field, card_, null))
 					{
-						color = Graphics.GetColorOfRGB(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+						color = Graphics.GetColorOfRGB(128, 128, 128);
 					}
 
 					//選択タッチ
@@ -907,8 +907,8 @@ namespace form
 						//レベル
 						if (skill.GetLevelMax() > 1)
 						{
-							apdat_.resCom_.DrawSeb(g, x + TYPE_SWEEP_ITEM, y + 3, 10, 0);
-							apdat_.DrawSkillLevel(g, x + TYPE_NEW_PARTS, y, skill, level, 2);
+							apdat_.resCom_.DrawSeb(g, x + 105, y + 3, 10, 0);
+							apdat_.DrawSkillLevel(g, x + 135, y, skill, level, 2);
 						}
 
 						//消費FPなど
@@ -923,7 +923,7 @@ namespace form
 							}
 							else
 							{
-								apdat_.DrawNumImage(g, TYPE_TOOL_SHOP, cost, pos[7] - 10, y + 1, 0, 4);
+								apdat_.DrawNumImage(g, 153, cost, pos[7] - 10, y + 1, 0, 4);
 							}
 						}
 						else if (skill.countsMax_[0] > 0)
@@ -947,7 +947,7 @@ namespace form
 							// The aura sprite frame is two per aura level, toggling between the
 							// pair every two loop ticks.
 							int auraf = chara_.auraLevel_ * 2 + (loopCounter_ / 2 % 2);
-							apdat_.resField_.DrawSeb(g, pos[7] - 1, y + 13, TYPE_ESCAPE_SELECT, auraf);
+							apdat_.resField_.DrawSeb(g, pos[7] - 1, y + 13, 55, auraf);
 						}
 					}
 					if (select_ == i)
@@ -980,17 +980,17 @@ namespace form
 					// then duration, then aura bonus, then the touch prompt.
 					if (s.IsSing() == false)
 					{
-						g.SetColor(TYPE_PAWN_SHOP, TYPE_PAWN_SHOP, TYPE_PAWN_SHOP);
+						g.SetColor(100, 100, 100);
 						g.DrawString(LT("このスキルは常に有効です"), 120, y, 2);
 					}
 					else if (field && s.IsField() == false)
 					{
-						g.SetColor(TYPE_PAWN_SHOP, TYPE_PAWN_SHOP, TYPE_PAWN_SHOP);
+						g.SetColor(100, 100, 100);
 						g.DrawString(LT("フィールドでは使えません"), 120, y, 2);
 					}
 					else if (field == false && s.IsBattle() == false)
 					{
-						g.SetColor(TYPE_PAWN_SHOP, TYPE_PAWN_SHOP, TYPE_PAWN_SHOP);
+						g.SetColor(100, 100, 100);
 						g.DrawString(LT("戦闘中は使えません"), 120, y, 2);
 					}
 					else
@@ -998,16 +998,16 @@ namespace form
 						bool n = true;
 						if (s.IsEnchant() && s.enchantTurn_[0] != -1)
 						{
-							g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+							g.SetColor(60, 100, 200);
 							g.DrawString(LT("効果時間"), pos[9], y);
 							g.SetColor(30, 30, 30);
 							if (s.enchantTurn_.Length == 1)
 							{
-								g.DrawString(LT("<0>ﾀｰﾝ", s.GetEnchantTurn(true)), (pos[9] + TYPE_DYMMY2) + 6, y);
+								g.DrawString(LT("<0>ﾀｰﾝ", s.GetEnchantTurn(true)), (pos[9] + 48) + 6, y);
 							}
 							else
 							{
-								g.DrawString(s.GetEnchantTurn(0, true) + "〜", (pos[9] + TYPE_DYMMY2) + 6, y);
+								g.DrawString(s.GetEnchantTurn(0, true) + "〜", (pos[9] + 48) + 6, y);
 							}
 							n = false;
 						}
@@ -1015,28 +1015,28 @@ namespace form
 						{
 							if (card_ != null && s.IsUseAura() && chara_.auraLevel_ != -1)
 							{
-								g.SetColor(TYPE_PAWN_SHOP, TYPE_TRIAL_LIST, TYPE_NEW_FIELD);
+								g.SetColor(100, 200, 60);
 								int a = s.GetAuraRevShot(chara_.auraLevel_);
 								string rev = string.Empty;
 								g.SetColor(255, 255, 255);
 								if (s.auraRevType_ == 1)
 								{
-									// a holds the multiplier times TYPE_PAWN_SHOP; the integer
+									// a holds the multiplier times 100; the integer
 									// part and first decimal digit are passed separated by a tab.
-									g.DrawStringBold(LT("オーラを使って発射数 <0>.<1>倍!!", (a / TYPE_PAWN_SHOP) + "\t" + (a % TYPE_PAWN_SHOP / 10)), 120, y, Graphics.GetColorOfRGB(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST), 2);
+									g.DrawStringBold(LT("オーラを使って発射数 <0>.<1>倍!!", (a / 100) + "\t" + (a % 100 / 10)), 120, y, Graphics.GetColorOfRGB(60, 100, 200), 2);
 								}
 								else if (s.auraRevType_ == 0)
 								{
-									g.DrawStringBold(LT("オーラを使って効果アップ!!"), 120, y, Graphics.GetColorOfRGB(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST), 2);
+									g.DrawStringBold(LT("オーラを使って効果アップ!!"), 120, y, Graphics.GetColorOfRGB(60, 100, 200), 2);
 								}
 								else if (s.auraRevType_ == 2)
 								{
-									g.DrawStringBold(LT("オーラを使って効果時間アップ!!"), 120, y, Graphics.GetColorOfRGB(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST), 2);
+									g.DrawStringBold(LT("オーラを使って効果時間アップ!!"), 120, y, Graphics.GetColorOfRGB(60, 100, 200), 2);
 								}
 							}
 							else
 							{
-								g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+								g.SetColor(60, 100, 200);
 								g.DrawString(LT("タッチで使用します"), 120, y, 2);
 							}
 						}
@@ -1048,11 +1048,11 @@ namespace form
 				//=============================兵器の装備=============================
 
 				int areax = view_.GetGameWidth();
-				int areah = TYPE_DUMMY1;
+				int areah = 67;
 				int ax = 0;
 				// The panel slides up from the bottom of the screen over four frames by its height
 				// areah.
-				int ay = view_.GetGameHeight() + Graph.Easing(0, -areah, 4, frame_, TYPE_LVUP_TECHNOLOGY_CONFIRM);
+				int ay = view_.GetGameHeight() + Graph.Easing(0, -areah, 4, frame_, 80);
 
 				int[] ePos = apdat_.resBattle_.seb[5].GetSprite(0, 0);
 
@@ -1074,7 +1074,7 @@ namespace form
 
 				//共通
 				int x = ax + 9, ofs = ay + 5;
-				int height = ay + areah - 2 - ofs, width = ax + areax - 3 - x - TYPE_TEAM_INFO;
+				int height = ay + areah - 2 - ofs, width = ax + areax - 3 - x - 78;
 				int drawY = ofs, drawX = x;
 				int limitx = drawX + width - 12;
 				Parts[] parts = fighter_.airplane_.parts_[1];
@@ -1088,7 +1088,7 @@ namespace form
 					{
 						g.SetColor(0, 244, 30);
 						g.FillRect(x - 1, dy - 1, limitx - x + 2, 14);
-						g.SetColor(TYPE_ESTIMATE_BONUS, 255, 217);
+						g.SetColor(146, 255, 217);
 						if (Jp())
 						{
 							g.DrawString((loopCounter_ / 8) % 2 == 0 ? LT("■") : LT("◆"), drawX + 4, dy);
@@ -1139,7 +1139,7 @@ namespace form
 						}
 						if (p != null && fighter_.airplane_.IsArmsBonus(p))
 						{
-							apdat_.resCom_.DrawSebAnchor(g, limitx - 1, dy, TYPE_ARENA_CHARA_INFO, 0, 4);
+							apdat_.resCom_.DrawSebAnchor(g, limitx - 1, dy, 208, 0, 4);
 						}
 						int lvx = 4, lvy = 4, lvw = 3, lvh = 3;
 						int max = p.GetSpeck(10);
@@ -1171,9 +1171,9 @@ namespace form
 							}
 							else if (k < p.GetUseMax())
 							{
-								g.SetColor(TYPE_MERCENARY_EXPIRED, 30, TYPE_NEW_FIELD);
+								g.SetColor(87, 30, 60);
 								g.FillRect(ttx, tty, lvw, lvh);
-								g.SetColor(255, TYPE_PLANE_COMMAND_MENU, TYPE_DIALOG_MONEY);
+								g.SetColor(255, 142, 191);
 								g.FillRect(ttx, tty, lvw - 1, lvh - 1);
 							}
 							else
@@ -1186,7 +1186,7 @@ namespace form
 				}
 
 				//説明
-				x = ax + areax - TYPE_TOWN_SHOP;
+				x = ax + areax - 73;
 				width = ax + areax - 9 - x;
 				drawX = x + 5;
 				drawY = ofs + 5;
@@ -1198,11 +1198,11 @@ namespace form
 						if (parts[qlist1_[select_][0]] != null)
 						{
 							Parts p = parts[qlist1_[select_][0]];
-							g.SetColor(TYPE_ESCAPE_SELECT, 255, TYPE_DECORATION_INFO);
-							g.DrawStringBold(apdat_.attributeData_[p.GetAttribute()].name_, drawX, drawY, Graphics.GetColorOfRGB(0, TYPE_MERCENARY_EXPIRED, 27));
-							g.DrawStringBold(string.Empty + p.GetSpeck(12), x + width, drawY, Graphics.GetColorOfRGB(0, TYPE_MERCENARY_EXPIRED, 27), 4);
+							g.SetColor(55, 255, 128);
+							g.DrawStringBold(apdat_.attributeData_[p.GetAttribute()].name_, drawX, drawY, Graphics.GetColorOfRGB(0, 87, 27));
+							g.DrawStringBold(string.Empty + p.GetSpeck(12), x + width, drawY, Graphics.GetColorOfRGB(0, 87, 27), 4);
 							drawY += 18;
-							g.DrawStringBold("x " + p.GetSpeck(13), x + width, drawY, Graphics.GetColorOfRGB(0, TYPE_MERCENARY_EXPIRED, 27), 4);
+							g.DrawStringBold("x " + p.GetSpeck(13), x + width, drawY, Graphics.GetColorOfRGB(0, 87, 27), 4);
 							drawY += 18;
 							for (int i = 0; i < ((java.util.Vector<object>)p.specialEffects_).Size(); i++)
 							{
@@ -1213,7 +1213,7 @@ namespace form
 								if (sp.partsSpeck_ == -1 && sp.airplaneSpeck_ == -1)
 								{
 									string huki = sp.name_;
-									g.DrawTextBold(huki, drawX, drawY, 40, Graphics.GetColorOfRGB(0, TYPE_MERCENARY_EXPIRED, 27), 0);
+									g.DrawTextBold(huki, drawX, drawY, 40, Graphics.GetColorOfRGB(0, 87, 27), 0);
 									if (sp.Check(2))
 									{
 										string n = null;
@@ -1259,11 +1259,11 @@ namespace form
 					s = LT("機体の状態一覧");
 				}
 
-				int[] pos = DrawWindow(g, 218, TYPE_BUILD_FINISH, s, 8, 24, 21, 4);
+				int[] pos = DrawWindow(g, 218, 186, s, 8, 24, 21, 4);
 				int x = pos[9] + 10;
 				int y = GetBoxHeaderY(pos[6]);
 
-				g.SetColor(30, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(30, 100, 200);
 				if (type_ == TYPE_ESCAPE_SELECT)
 				{
 					g.DrawString(LT("誰を退却させますか？"), 120, y, 2);
@@ -1317,7 +1317,7 @@ namespace form
 									continue;
 								}
 								SkillData skill = apdat_.skillData_[s2];
-								int tx = pos[7] - TYPE_EMBLEM_SELECT - (12 + 2) + (n - 3) * (12 + 3) + 5;
+								int tx = pos[7] - 85 - (12 + 2) + (n - 3) * (12 + 3) + 5;
 								apdat_.DrawIcon(g, tx, y - 1, skill, c.skillLevel_[skill.id_], f.CheckUsableSkill(skill, true, null, null));
 								n++;
 							}
@@ -1335,7 +1335,7 @@ namespace form
 								{
 									en = (Enchant)((java.util.Vector<object>)f.enchants_).ElementAt(m);
 								}
-								int ewx = pos[7] - TYPE_EMBLEM_SELECT - (12 + 2) + (m - (j - 1)) * (12 + 3);
+								int ewx = pos[7] - 85 - (12 + 2) + (m - (j - 1)) * (12 + 3);
 								int ex = ewx, ey = y - 1;
 								apdat_.DrawEnchantIcon(g, ex, ey, en);
 								if (m == j - 1 && ((java.util.Vector<object>)f.enchants_).Size() > j)
@@ -1348,7 +1348,7 @@ namespace form
 						int gy = y - 3;
 						for (int i2 = 0; i2 < 2; i2++)
 						{
-							int gx = pos[7] - TYPE_LOTTERY_SELECT;
+							int gx = pos[7] - 70;
 							int status = StatusBox.STATUSTABLE[i2];
 							int value = f.GetStatus(status);
 							int[] spr = StatusBox.STATUSSEB[i2];
@@ -1388,15 +1388,15 @@ namespace form
 				}
 				if (type_ == TYPE_ESCAPE_SELECT)
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("搭乗機"), pos[9], y);
 					if (ff != null)
 					{
 						g.SetColor(30, 30, 30);
 						g.DrawText(LF(",-15"), ff.airplane_.GetName(), pos[9] + 36 + 10, y, 80, 0);
 					}
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
-					g.DrawString(LT("耐久度"), pos[7] - TYPE_DYMMY2, y, 4);
+					g.SetColor(60, 100, 200);
+					g.DrawString(LT("耐久度"), pos[7] - 48, y, 4);
 					if (ff != null)
 					{
 						apdat_.DrawDurabilityGauge(g, pos[7], y, 45, ff.airplane_, true, 4);
@@ -1409,7 +1409,7 @@ namespace form
 					{
 						ch = ff.pilot_;
 					}
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("兵器"), pos[9], y);
 
 					if (ff != null)
@@ -1423,17 +1423,17 @@ namespace form
 					}
 					if (ch != null)
 					{
-						apdat_.resCom_.DrawSeb(g, pos[7] - TYPE_LVUP_TECHNOLOGY_CONFIRM - 20, y - 3, TYPE_LVUP_TECHNOLOGY_LIST, ch.GetJob().icon_);
+						apdat_.resCom_.DrawSeb(g, pos[7] - 80 - 20, y - 3, 79, ch.GetJob().icon_);
 					}
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					if (ch != null)
 					{
-						g.DrawString(ch.GetJob().name_, pos[7] - TYPE_LVUP_TECHNOLOGY_CONFIRM, y);
+						g.DrawString(ch.GetJob().name_, pos[7] - 80, y);
 					}
 					apdat_.resCom_.DrawSeb(g, pos[7] - 30, y + 4, 10, 0);
 					if (ch != null)
 					{
-						apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE, ch.level_, pos[7], y, 0, 4);
+						apdat_.DrawNumImage(g, 88, ch.level_, pos[7], y, 0, 4);
 					}
 				}
 			}
