@@ -21,7 +21,7 @@ namespace form
 		/// </summary>
 		private void _draw3(Graphics g)
 		{
-			if (type_ == 35)
+			if (type_ == TYPE_IMPROVE_PLANE)
 			{
 				int windowH = 226;
 				int cw = 222;
@@ -47,7 +47,7 @@ namespace form
 						apdat_.DrawIcon(g, resA[9], y - 2, pd, true, true, true, true, null);
 						g.SetColor(30, 30, 30);
 						g.DrawString(pd.GetName(), resA[9] + 20, y);
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(PartsData.SPECKNAMES[0], resA[7] - 35, y, 4);
 						g.SetColor(30, 30, 30);
 						g.DrawString(pd.GetSpeckText(0), resA[7], y, 4);
@@ -55,12 +55,12 @@ namespace form
 				}
 				else
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("どんなパーツ構成にしますか？"), 120, y, 2);
 				}
 
 				int sizeH = 20;
-				g.SetRenderMode(1, TYPE_LOGIN_NEWS, TYPE_PARTS_LIST);
+				g.SetRenderMode(1, 96, 159);
 				int imgwidth = resA[10] - 5;
 				int imgheight = resA[11] - 5;
 
@@ -72,11 +72,11 @@ namespace form
 
 				y = resA[6] + 6;
 
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawText(airplane_.GetName(), x, y, 95, 0);
 				if (n == 0)
 				{
-					g.DrawString(PartsData.SPECKNAMES[0], resA[7] - TYPE_SE_BOOK, y, 4);
+					g.DrawString(PartsData.SPECKNAMES[0], resA[7] - 65, y, 4);
 					g.DrawString(LT("費用"), resA[7] - 10, y, 4);
 				}
 				else
@@ -84,7 +84,7 @@ namespace form
 					g.DrawString(LT("ﾊﾟｰﾂ性能"), resA[7] - 10, y, 4);
 				}
 				y += 14;
-				g.SetColor(0, TYPE_DECORATION_INFO, 255);
+				g.SetColor(0, 128, 255);
 				g.DrawLine(resA[9] + 5, y, resA[7] - 5, y);
 				y += 5;
 
@@ -142,7 +142,7 @@ namespace form
 						// left out of totalCost.
 						if (ary1_.Contains(pd))
 						{
-							g.SetColor(TYPE_ADVENTURE_RESULT, TYPE_ADVENTURE_RESULT, TYPE_ADVENTURE_RESULT);
+							g.SetColor(64, 64, 64);
 						}
 
 						if (select_ == listi)
@@ -155,7 +155,7 @@ namespace form
 						{
 							g.DrawString(pd.GetName(), x2, y2);
 							bool issave = ary1_.Contains(pd);
-							g.DrawString(pd.GetSpeckText(0), resA[7] - TYPE_SE_BOOK, y2, 4);
+							g.DrawString(pd.GetSpeckText(0), resA[7] - 65, y2, 4);
 							// Only parts not kept are charged, so the footer total equals the sum
 							// of the prices listed on this page.
 							if (!issave)
@@ -174,7 +174,7 @@ namespace form
 							{
 								int specki = catedat.specks_[listi2];
 								int[] area = apdat_.GetEvenlyDivisionArea(x2, listx2 - 40, 10, listi2, 2);
-								g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+								g.SetColor(60, 100, 200);
 								if (select_ == listi)
 								{
 									g.SetColor(fontcolor);
@@ -201,10 +201,10 @@ namespace form
 					apdat_.resCom_.DrawSeb(g, pxTmp, pyTmp, 2);
 				}
 				y = resA[8] - 23;
-				g.SetColor(0, TYPE_DECORATION_INFO, 255);
+				g.SetColor(0, 128, 255);
 				g.DrawLine(resA[9] + 5, y, resA[7] - 5, y);
 				y += 5;
-				int xTmp = x + (TYPE_PAWN_SHOP - x) / 2;
+				int xTmp = x + (100 - x) / 2;
 
 
 				g.SetColor(30, 30, 30);
@@ -213,9 +213,9 @@ namespace form
 				// touch area, so it cannot be pressed.
 				if (costtimes == 0)
 				{
-					g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+					g.SetColor(128, 128, 128);
 				}
-				int[] iarysTmp = DrawCommand(g, LT("次へ"), x + (TYPE_PAWN_SHOP - x) / 2, y, 2, select_ == ary1_.Size(), 5, false);
+				int[] iarysTmp = DrawCommand(g, LT("次へ"), x + (100 - x) / 2, y, 2, select_ == ary1_.Size(), 5, false);
 
 				if (costtimes > 0)
 				{
@@ -233,8 +233,8 @@ namespace form
 					}
 				}
 
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
-				g.DrawString(LT("合計"), resA[7] - TYPE_SE_BOOK, y, 4);
+				g.SetColor(60, 100, 200);
+				g.DrawString(LT("合計"), resA[7] - 65, y, 4);
 
 				g.SetColor(30, 30, 30);
 				if (!apdat_.CheckMoney(totalCost))
@@ -256,9 +256,9 @@ namespace form
 						airplane_.GetWeightParts(), airplane_.GetWeightArms(), airplane_.GetSpeck(8),
 						pd2, pd2, true, 0, true);
 			}
-			else if (type_ == 36)
+			else if (type_ == TYPE_WORKSHOP_START)
 			{
-				int[] resA = DrawWindow(g, TYPE_ARENA_CHARA_INFO, TYPE_WAIRO_GIFT, LT("作業開始"), 8, 8, 8, 4);
+				int[] resA = DrawWindow(g, 208, 176, LT("作業開始"), 8, 8, 8, 4);
 				int y = GetBoxHeaderY(resA[6]);
 				game.room.LaboTask task = floor_.laboTask_;
 
@@ -266,7 +266,7 @@ namespace form
 				int x3 = resA[9] + 3;
 				int y3 = resA[6] + 3;
 				int width3 = resA[7] - 3 - x3;
-				int height3 = TYPE_LOTTERY_SELECT;
+				int height3 = 70;
 				int[] resA2 = DrawFloorView(g, x3, y3, width3, height3, floor_);
 				g.SetClip(x3, y3, width3, height3);
 				int x3_ = resA2[0] + 45;
@@ -314,7 +314,7 @@ namespace form
 				g.DrawString(name, x2 + 10, y);
 
 				y = resA[8] - 30;
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(AppData.GetTimeText(task.GetRemainingTime(), true), 120, y, 2);
 
 				apdat_.resCom_.seb[42].Frame();
@@ -323,11 +323,11 @@ namespace form
 				// The whole screen is one touch target that dismisses it.
 				GameView.AddTouch(2);
 			}
-			else if (type_ == 37 || type_ == TYPE_COMPOSE_PARTS_SELECT)
+			else if (type_ == TYPE_REINFORCE_PARTS_SELECT || type_ == TYPE_COMPOSE_PARTS_SELECT)
 			{
 				int cy = 214;
 				int[] resA;
-				if (type_ == 37)
+				if (type_ == TYPE_REINFORCE_PARTS_SELECT)
 				{
 					resA = DrawWindow(g, 218, cy, LT("改良するパーツの選択"),
 							8, 24, 8, 4, page_, ary1_.Size());
@@ -361,9 +361,9 @@ namespace form
 						{
 							if (pd.HasLevel())
 							{
-								apdat_.resCom_.DrawSebAnchor(g, resA[9], y + 11, 10, 0, TYPE_ADVENTURE_RESULT);
-								apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE, pd.level_, resA[9] + 18, y + 11, 0, TYPE_SE_BOOK);
-								apdat_.resCom_.DrawSeb(g, resA[9] + 40, y + 1, TYPE_SALVAGE);
+								apdat_.resCom_.DrawSebAnchor(g, resA[9], y + 11, 10, 0, 64);
+								apdat_.DrawNumImage(g, 88, pd.level_, resA[9] + 18, y + 11, 0, 65);
+								apdat_.resCom_.DrawSeb(g, resA[9] + 40, y + 1, 66);
 								int x2 = resA[9] + 40 + 18;
 								int width2 = resA[7] - 45;
 								apdat_.DrawExpGauge(g, x2, y, width2 - x2, pd.exp_, pd.GetNextExp(), 0);
@@ -386,22 +386,22 @@ namespace form
 					}
 				}
 			}
-			else if (type_ == 38)
+			else if (type_ == TYPE_REINFORCE_PARTS_ITEM)
 			{
 				string title = LT("ﾊﾟｰﾂ改良に使うｱｲﾃﾑ");
-				int[] resA2 = DrawWindow(g, 218, TYPE_TRUNK_PUSH_SELECT, title, 8, 24, 0x15, 4, page_, qlist1_.Length);
+				int[] resA2 = DrawWindow(g, 218, 196, title, 8, 24, 0x15, 4, page_, qlist1_.Length);
 				int x = resA2[9] + 10;
 				int y = GetBoxHeaderY(resA2[6]);
 
 				apdat_.DrawIcon(g, resA2[9], y - 2, parts_, true, true, true, true, null);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(parts_.GetName(), resA2[9] + 20, y);
 				int[] calA = qlist1_[page_];
 
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				if (mode_ == 0)
 				{
-					g.DrawString(LT("所有"), resA2[7] - TYPE_NEW_FIELD, y, 4);
+					g.DrawString(LT("所有"), resA2[7] - 60, y, 4);
 					g.DrawString(LT("費用"), resA2[7] - 10, y, 4);
 				}
 				else
@@ -438,16 +438,16 @@ namespace form
 							int rank = itemtTmp.GetRank();
 							if (rank != -1)
 							{
-								apdat_.resCom_.DrawSeb(g, (MyFormBase.Jp() ? 0 : 14) + x + 20 + TYPE_NEW_FIELD + 5, y, TYPE_ARMS_SELECT, rank);
+								apdat_.resCom_.DrawSeb(g, (MyFormBase.Jp() ? 0 : 14) + x + 20 + 60 + 5, y, 53, rank);
 							}
 
-							g.DrawString(itemtTmp.GetNumText(list2_[itemtTmp.id_]), resA2[7] - TYPE_NEW_FIELD, y, 4);
+							g.DrawString(itemtTmp.GetNumText(list2_[itemtTmp.id_]), resA2[7] - 60, y, 4);
 							g.DrawString(YEN(itemtTmp.GetReinforceCost()), resA2[7] - 10, y, 4);
 						}
 						else
 						{
 							int fr = resA2[7] - 10;
-							int fl = fr - TYPE_PAWN_SHOP;
+							int fl = fr - 100;
 							DrawReinforceEffect(g, reinSlot_.type_, itemtTmp, 0, parts_, fl, y, fr - fl, 0, (select_ == j));
 						}
 					}
@@ -473,11 +473,11 @@ namespace form
 
 				if (mode_ == 0)
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("効果"), resA2[9] + 10, y);
 
 					int fr = resA2[7] - 10;
-					int fl = fr - TYPE_PAWN_SHOP;
+					int fl = fr - 100;
 					if (itemSel != null)
 					{
 						DrawReinforceEffect(g, reinSlot_.type_, itemSel, 0, parts_, fl, y, fr - fl, 0, false);
@@ -485,14 +485,14 @@ namespace form
 				}
 				else
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("所有"), resA2[9] + 10, y);
 					if (itemSel != null)
 					{
 						g.SetColor(30, 30, 30);
 						g.DrawString(itemSel.GetNumText(list2_[itemSel.id_]), 95, y, 4);
 					}
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString(LT("費用"), 125, y);
 					if (itemSel != null)
 					{
@@ -504,23 +504,23 @@ namespace form
 				y = GetBoxFooterY(resA2[8]);
 				if (itemSel != null)
 				{
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					g.DrawString2(itemSel.GetExplain(), 120, y, 2);
 				}
 			}
-			else if (type_ == 39)
+			else if (type_ == TYPE_REINFORCE_PARTS)
 			{
 				string title = LT("パーツの改良内容");
 				int slotMax = parts_.GetSpeck(11);
 				int rowH = 21;
 				// Window height grows by rowH per reinforce slot, e.g. 3 slots add 63 px on top of
 				// the fixed part.
-				int windowH = TYPE_GIFT + slotMax * rowH;
+				int windowH = 126 + slotMax * rowH;
 				int[] resA = DrawWindow(g, 218, windowH + 8, title, 8, 24, 29, 4);
 				int y = GetBoxHeaderY(resA[6]);
 
 				apdat_.DrawIcon(g, resA[9], y - 2, parts_, true, true, true, true, null);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(parts_.GetName(), resA[9] + 20, y);
 				if (parts_.GetSpecialEffectSlot() > 0)
 				{
@@ -529,7 +529,7 @@ namespace form
 
 				int viewX = resA[9] + 8;
 				int viewY = resA[6] + 8;
-				int viewW = TYPE_PAWN_SHOP;
+				int viewW = 100;
 				int viewH = 45;
 				DrawFloorView(g, viewX, viewY, viewW, viewH, floor_, new DataPack(parts_));
 				apdat_.resHangar_.DrawSeb(g, viewX + viewW - 10, viewY + viewH - 2, 10, loopCounter_ / 10 % 2);
@@ -555,19 +555,19 @@ namespace form
 
 					if (specki != -1)
 					{
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(PartsData.SPECKNAMES[specki], specX, specY);
 						int right = resA[7] - 10;
 						if (specki == 12)
 						{
-							apdat_.DrawNumImage(g, TYPE_LOGIN, parts_.GetSpeck(12), right - 15, specY + 1, 0, 4);
+							apdat_.DrawNumImage(g, 89, parts_.GetSpeck(12), right - 15, specY + 1, 0, 4);
 							int shots = parts_.GetSpeck(13);
 							apdat_.DrawArmsShotNum(g, right - 15 + 1, specY + 1, shots);
 						}
 						else if (specki == 14)
 						{
 							int hitRank = parts_.GetHitRank();
-							apdat_.resCom_.DrawSebAnchor(g, right, specY, TYPE_ARMS_SELECT, hitRank, 4);
+							apdat_.resCom_.DrawSebAnchor(g, right, specY, 53, hitRank, 4);
 						}
 						else
 						{
@@ -592,11 +592,11 @@ namespace form
 				{
 					if (i == 0)
 					{
-						g.SetColor(TYPE_KIYAKU, TYPE_DIALOG_INSTALL, TYPE_BELL_STAGE);
+						g.SetColor(178, 192, 132);
 						g.DrawLine(resA[9] + 1, y - 2, resA[7] - 2, y - 2);
 						g.SetColor(239, 246, 231);
 						g.DrawLine(resA[9] + 2, y - 1, resA[7] - 3, y - 1);
-						g.SetColor(219, 232, TYPE_CREATURE_LIST);
+						g.SetColor(219, 232, 168);
 						g.DrawLine(resA[9] + 3, y, resA[7] - 4, y);
 					}
 					else
@@ -619,7 +619,7 @@ namespace form
 					// shows its effect instead of a price, and adds nothing to totalCost.
 					if (qlist1_[i][1] == 1)
 					{
-						fontcolor = Graphics.GetColorOfRGB(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+						fontcolor = Graphics.GetColorOfRGB(128, 128, 128);
 					}
 					GameView.AddTouch(g, 12, listx - 1, y + 1, listx2 - listx + 2, rowH - 1, 131072 | i);
 
@@ -646,7 +646,7 @@ namespace form
 									reuse = true;
 								}
 							}
-							g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+							g.SetColor(128, 128, 128);
 							if (reuse)
 							{
 								g.DrawString(LT("予定：ｱｲﾃﾑの再利用"), listx + 20, textY);
@@ -664,7 +664,7 @@ namespace form
 						if (qlist1_[i][1] == 1)
 						{
 							int fr = listx2 - 5;
-							int fl = fr - TYPE_PAWN_SHOP;
+							int fl = fr - 100;
 							DrawReinforceEffect(g, parts_.reinforceSlot_[i], parts_, fl, textY, fr - fl, 0, isSelect);
 						}
 						else
@@ -672,7 +672,7 @@ namespace form
 							int rank = item.GetRank();
 							if (rank != -1)
 							{
-								apdat_.resCom_.DrawSeb(g, listx + 20 + TYPE_NEW_FIELD + 10, textY, TYPE_ARMS_SELECT, rank);
+								apdat_.resCom_.DrawSeb(g, listx + 20 + 60 + 10, textY, 53, rank);
 							}
 							totalCost += item.GetReinforceCost();
 							g.DrawString(YEN(item.GetReinforceCost()), listx2 - 5, textY, 4);
@@ -709,9 +709,9 @@ namespace form
 						{
 							apdat_.resCom_.DrawSeb(g, ax, ay - 1, 9, apdat_.items_[itemId].GetIcon());
 						}
-						apdat_.resGame_.DrawSeb(g, ax + 7, ay + 7, TYPE_NEW_FIELD, frame);
+						apdat_.resGame_.DrawSeb(g, ax + 7, ay + 7, 60, frame);
 						anim[2]++;
-						if (anim[2] >= apdat_.resGame_.seb[TYPE_NEW_FIELD].GetMaxFrame())
+						if (anim[2] >= apdat_.resGame_.seb[60].GetMaxFrame())
 						{
 							finished = true;
 						}
@@ -761,7 +761,7 @@ namespace form
 
 				y = GetBoxFooterY(resA[8]) + 8;
 				long costtimes = apdat_.GetPartsReinforceTime(parts_, qlist1_);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("費用"), resA[9] + 10, y);
 				g.SetColor(30, 30, 30);
 				if (!apdat_.CheckMoney(totalCost))
@@ -773,18 +773,18 @@ namespace form
 				g.SetColor(30, 30, 30);
 				if (costtimes == 0)
 				{
-					g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+					g.SetColor(128, 128, 128);
 				}
-				int[] iarysTmp = DrawCommand(g, LT("スタートする"), TYPE_AUTO_SAVE + (resA[7] - TYPE_AUTO_SAVE) / 2, y, 2, select_ == slotMax, 5, select_ == slotMax);
+				int[] iarysTmp = DrawCommand(g, LT("スタートする"), 125 + (resA[7] - 125) / 2, y, 2, select_ == slotMax, 5, select_ == slotMax);
 				if (costtimes > 0)
 				{
 					GameView.AddTouch(g, 2, iarysTmp[0], iarysTmp[1], iarysTmp[2], iarysTmp[3], 131072 | slotMax,
 							TouchOption.Create(0x102));
 				}
 			}
-			else if (type_ == 41)
+			else if (type_ == TYPE_REINFORCE_FINISH)
 			{
-				int windowH = TYPE_GIFT;
+				int windowH = 126;
 				Parts.ReinforceSlot[] slots = parts_.reinforceSlot_;
 				int slotMax = parts_.GetSpeck(11);
 				int rowH = 17;
@@ -794,7 +794,7 @@ namespace form
 				y++;
 
 				apdat_.DrawIcon(g, resA[9], y - 2, parts_, true, true, true, true, null);
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(parts_.GetName(), resA[9] + 20, y);
 				if (parts_.GetSpecialEffectSlot() > 0)
 				{
@@ -803,7 +803,7 @@ namespace form
 
 				int viewX = resA[9] + 8;
 				int viewY = resA[6] + 8;
-				int viewW = TYPE_LVUP_TECHNOLOGY_CONFIRM;
+				int viewW = 80;
 				int viewH = 45;
 				DrawFloorView(g, viewX, viewY, viewW, viewH, floor_, new DataPack(parts_));
 
@@ -830,7 +830,7 @@ namespace form
 					int specki = ((JInteger)specks.ElementAt(i)).IntValue();
 					if (specki != -1)
 					{
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+						g.SetColor(60, 100, 200);
 						g.DrawString(PartsData.SPECKNAMES[specki], specX, specY);
 						string txt = JString.ValueOf(qlist2_[specki][0]);
 						if (specki == 0 || specki == 1)
@@ -880,11 +880,11 @@ namespace form
 					int rowY = y + i * rowH;
 					if (i == 0)
 					{
-						g.SetColor(TYPE_KIYAKU, TYPE_DIALOG_INSTALL, TYPE_BELL_STAGE);
+						g.SetColor(178, 192, 132);
 						g.DrawLine(resA[9] + 1, rowY - 2, resA[7] - 2, rowY - 2);
 						g.SetColor(239, 246, 231);
 						g.DrawLine(resA[9] + 2, rowY - 1, resA[7] - 3, rowY - 1);
-						g.SetColor(219, 232, TYPE_CREATURE_LIST);
+						g.SetColor(219, 232, 168);
 						g.DrawLine(resA[9] + 3, rowY, resA[7] - 4, rowY);
 					}
 					else
@@ -905,7 +905,7 @@ namespace form
 						g.SetColor(AppData.COLOR_FONT_BLACK);
 						g.DrawString(item.GetName(), listx + 15, textY);
 						int fr = listx2 - 5;
-						int fl = fr - TYPE_PAWN_SHOP;
+						int fl = fr - 100;
 						int effectY = textY;
 						g.SetClip(0, textY - 3, view_.GetGameWidth(), 18);
 						int[][] effects = (int[][])aryList_[i].ElementAt(0);
@@ -931,10 +931,10 @@ namespace form
 								colors[k] = color;
 							}
 						}
-						// While the task in progress (TYPE_FLOOR_EDIT) targets this slot, its
+						// While the task in progress (kind 101) targets this slot, its
 						// effect text slides up from 16 px below into place after frame 15; the
 						// clip above hides the overflow.
-						if (task != null && task[0] == TYPE_FLOOR_EDIT && task[2] == i)
+						if (task != null && task[0] == 101 && task[2] == i)
 						{
 							effectY += Graph.Easing(16, 0, 4, task[1] - 15, 0);
 						}
@@ -973,7 +973,7 @@ namespace form
 						int ax = listx + 7;
 						// The rising icon is lifted by at most 2 px, however large wait gets.
 						ay -= AppData.ClampMax(wait, 2);
-						apdat_.resGame_.DrawSeb(g, ax, ay, TYPE_IMPROVE_CONFIRM, frame >= 0 ? 0 : 1);
+						apdat_.resGame_.DrawSeb(g, ax, ay, 61, frame >= 0 ? 0 : 1);
 					}
 				}
 
@@ -986,7 +986,7 @@ namespace form
 					int hy = rowY + 14;
 					int anime = 14;
 					int animeFrame = 2;
-					if (kind == TYPE_PAWN_SHOP)
+					if (kind == 100)
 					{
 						if (frame < 10)
 						{
@@ -999,7 +999,7 @@ namespace form
 							animeFrame = 0;
 						}
 					}
-					else if (kind == TYPE_FLOOR_EDIT)
+					else if (kind == 101)
 					{
 						// For the slot-insert task, the helper's pose changes at frames 7, 9 and
 						// 15. The carried item icon is drawn only from frame 2 to 14, offset to
@@ -1066,9 +1066,9 @@ namespace form
 						if (frame >= 15)
 						{
 							animeFrame = (4 + frame - 15) / 2;
-							if (animeFrame < apdat_.resEffect_.seb[TYPE_BELL_FIELD].GetMaxFrame())
+							if (animeFrame < apdat_.resEffect_.seb[131].GetMaxFrame())
 							{
-								apdat_.resEffect_.DrawSeb(g, listx + 7, rowY + 2 + 7, TYPE_BELL_FIELD, animeFrame);
+								apdat_.resEffect_.DrawSeb(g, listx + 7, rowY + 2 + 7, 131, animeFrame);
 							}
 						}
 					}
@@ -1097,7 +1097,7 @@ namespace form
 							improved++;
 						}
 					}
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					g.SetColor(60, 100, 200);
 					if (improved > 0)
 					{
 						g.DrawString(LT("ﾊﾟｰﾂ改良が完了しました"), 120, y, 2);
@@ -1111,10 +1111,10 @@ namespace form
 				}
 				GameView.AddTouch(2);
 			}
-			else if (type_ == 40)
+			else if (type_ == TYPE_REINFORCE_REMOVE)
 			{
 				bool canReuse = apdat_.Check(67108864L);
-				int cy = TYPE_CREATURE_LIST;
+				int cy = 168;
 				// Without flag 67108864 the reuse option is hidden and the window shrinks by one
 				// 21 px row.
 				if (!canReuse)
@@ -1126,9 +1126,9 @@ namespace form
 				int x2 = resA2[9] + 10;
 				int y2 = GetBoxHeaderY(resA2[6]);
 
-				apdat_.DrawBox(g, resA2[9], resA2[6], resA2[7], resA2[6] + TYPE_REPAIR_FINISH);
+				apdat_.DrawBox(g, resA2[9], resA2[6], resA2[7], resA2[6] + 68);
 
-				int xr = resA2[7] - TYPE_EMBLEM_SELECT;
+				int xr = resA2[7] - 85;
 				y2 = resA2[6] + 9;
 				int sizeh = 18;
 				int y_2 = y2 + sizeh * 2;
@@ -1143,10 +1143,10 @@ namespace form
 				
 				if (rank != -1)
 				{
-					apdat_.resCom_.DrawSebAnchor(g, xr - 10, yt, TYPE_ARMS_SELECT, rank, 4);
+					apdat_.resCom_.DrawSebAnchor(g, xr - 10, yt, 53, rank, 4);
 				}
 				yt += sizeh;
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("所有"), x2, yt);
 				g.SetColor(30, 30, 30);
 				g.DrawString(item_.GetNumText(item_.GetStock()), xr - 10, yt, 4);
@@ -1154,14 +1154,14 @@ namespace form
 				x2 = xr + 10;
 				DrawReinforceEffect(g, reinSlot_, parts_, x2, yt, resA2[7] - 10 - x2, sizeh, false);
 				yt = y2 + sizeh * 2 + 5;
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString2(item_.GetExplain(), 120, yt, 2);
 
 			
-				y2 = resA2[6] + TYPE_TOWN_SHOP;
+				y2 = resA2[6] + 73;
 				apdat_.DrawBox(g, resA2[9], y2, resA2[7], resA2[8]);
 				y2 += 6;
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("ｱｲﾃﾑを..."), resA2[9] + 10, y2);
 				y2 += 18;
 				int cv = canReuse ? 2 : 1;
@@ -1186,7 +1186,7 @@ namespace form
 						string txt = LT("使って再利用");
 						int width2 = g.GetFont(null).StringWidth(txt) + 45;
 						int x3 = 120 - width2 / 2;
-						apdat_.resCom_.DrawSeb(g, x3, y2, TYPE_CHOOSE_PARTS_SE);
+						apdat_.resCom_.DrawSeb(g, x3, y2, 106);
 						// The recycle cost uses image 38 when save value 15 covers it and image 41
 						// when it does not.
 						int img2 = (cost <= (int)apdat_.save_.ints[15]) ? 38 : 41;
@@ -1202,7 +1202,7 @@ namespace form
 					y2 += 20;
 				}
 			}
-			else if (type_ == 45)
+			else if (type_ == TYPE_CONSORT_SELECT)
 			{
 				int[] resA = DrawWindow(g, 234, 230, LT("お手伝いの選択"), 4, 24, 0x15, 4);
 				int x = resA[9] + 10;
@@ -1254,7 +1254,7 @@ namespace form
 					int width3 = 30;
 					DrawHanger(g, x3, y, width3, subSpace - 1, y + subSpace, 0.67f, true);
 					g.PushClip(x3, y, width3, subSpace);
-					apdat_.DrawAirplane(g, x3 + width3 / 2, y + subSpace - 6, 0, 2, cd.plane_, 0, null, 3, TYPE_DUMMY1, true, 0, false);
+					apdat_.DrawAirplane(g, x3 + width3 / 2, y + subSpace - 6, 0, 2, cd.plane_, 0, null, 3, 67, true, 0, false);
 					g.PopClip();
 
 					int xl = x3 + width3 + 5;
@@ -1281,13 +1281,13 @@ namespace form
 					}
 					g.PushMatrix(Matrix.Scale(0.84f, 0.84f, 0, 0));
 
-					int x22_ = TYPE_NEW_FIELD;
+					int x22_ = 60;
 					int x22_2 = resA[7] - 10 - x22_;
 					x2 = xl + 25;
 					y2++;
 					//職業
-					apdat_.resCom_.DrawSebAnchor(g, xl + 18, y2 - 2, TYPE_LVUP_TECHNOLOGY_LIST, job.icon_, 4);
-					g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+					apdat_.resCom_.DrawSebAnchor(g, xl + 18, y2 - 2, 79, job.icon_, 4);
+					g.SetColor(60, 100, 200);
 					if (select_ == charsi)
 					{
 						g.SetColor(fc);
@@ -1296,11 +1296,11 @@ namespace form
 
 					//Lvとキャラ名
 					int level = cd.level_;
-					// Levels at or above TYPE_PAWN_SHOP shift the "Lv" badge 3 px left to make
+					// Levels at or above 100 shift the "Lv" badge 3 px left to make
 					// room for the wider number.
-					apdat_.resCom_.DrawSebAnchor(g, xl + 5 + ((level < TYPE_PAWN_SHOP) ? 0 : -3), y2 + mainSpace + 3 + 7, TYPE_CREATURE_LIST, TYPE_REPAIR_FINISH);
+					apdat_.resCom_.DrawSebAnchor(g, xl + 5 + ((level < 100) ? 0 : -3), y2 + mainSpace + 3 + 7, 168, 68);
 
-					apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE, level, xl + 18, y2 + mainSpace + 1, 0, 4); //Lv
+					apdat_.DrawNumImage(g, 88, level, xl + 18, y2 + mainSpace + 1, 0, 4); //Lv
 					g.SetColor(fc);
 					g.DrawText(cd.name_, x2, y2 + mainSpace, 72, 0);
 
@@ -1312,7 +1312,7 @@ namespace form
 						int slgs = cd.equipSkill_[m];
 						if (slgs == -1)
 						{
-							apdat_.resCom_.DrawSeb(g, x22_2, y3 - 1, TYPE_CREATE_FLOOR_SELECT, 0);
+							apdat_.resCom_.DrawSeb(g, x22_2, y3 - 1, 104, 0);
 						}
 						else
 						{
@@ -1345,10 +1345,10 @@ namespace form
 				Character cd2 = charsA[select_];
 				Airplane plane = cd2.plane_;
 				x = resA[9];
-				g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST);
+				g.SetColor(60, 100, 200);
 				g.DrawString(LT("乗機"), x, y);
 				x += 34;
-				apdat_.resCom_.DrawSeb(g, x, y - 1, TYPE_ADD_FLOOR, plane.GetPlaneType());
+				apdat_.resCom_.DrawSeb(g, x, y - 1, 117, plane.GetPlaneType());
 				x += 18;
 				g.SetColor(30, 30, 30);
 				g.DrawText(plane.GetName(), x, y, 95, 0);
