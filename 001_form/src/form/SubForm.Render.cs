@@ -22,7 +22,7 @@ namespace form
 			if(!offscreen.IsEmpty && !Active())
 				return false;
 
-			if(this.type_ == 27 || this.type_ == TYPE_BELL_STAGE || this.type_ == TYPE_CHALLENGE_AREA) {
+			if(this.type_ == TYPE_STAGE_SELECT || this.type_ == TYPE_BELL_STAGE || this.type_ == TYPE_CHALLENGE_AREA) {
 				StageData stage = this.apdat_.stageData_[this.list1_[this.page_]];
 				int mapW = 7, mapH = 6;
 				int x = 183;//ミニマップ左上x
@@ -60,7 +60,7 @@ namespace form
 						if(data[3] < 0){
 							continue;
 						}
-						this.apdat_.resEffect_.DrawSeb(g, x + width / 2 + data[1], y + data[2], TYPE_ARENA_CHARA_INFO + data[0], data[3] / 2);
+						this.apdat_.resEffect_.DrawSeb(g, x + width / 2 + data[1], y + data[2], 208 + data[0], data[3] / 2);
 					}
 				}
 				for(int i = 0; i < this.qlist1_.Length; i++){
@@ -99,7 +99,7 @@ namespace form
 							//前.
 							if(chara.id_ == 0) {
 								//エレン.
-								this.apdat_.resGame_.DrawSeb(g, drawX, drawY, TYPE_LOTTERY_SELECT, (frame / 3) % 2);
+								this.apdat_.resGame_.DrawSeb(g, drawX, drawY, 70, (frame / 3) % 2);
 							}
 							else if(chara.id_ == 20) {
 								//ユリ子.
@@ -160,7 +160,7 @@ namespace form
 				}
 
 				//枠線.
-				g.SetColor(TYPE_REPAIR_FINISH, 19, 21);
+				g.SetColor(68, 19, 21);
 				g.DrawRect2(x, y, width, height);
 			}
 			else if(this.type_ == TYPE_ACQUIRE_DECORATION) {
@@ -196,7 +196,7 @@ namespace form
 							this.apdat_.DrawResident(g, drawX, drawY, 2, (frame / 11) % 2, chara);
 						}else if(kind == 1){
 							//前.
-							this.apdat_.resGame_.DrawSeb(g, drawX, drawY, TYPE_LOTTERY_SELECT, (frame / 3) % 2);
+							this.apdat_.resGame_.DrawSeb(g, drawX, drawY, 70, (frame / 3) % 2);
 						}
 					}
 					if(i == 1 || i == 2){
@@ -332,7 +332,7 @@ namespace form
 					resEvents_now.DrawSeb(g, x + width / 2, drawY, 1 + napkin[0], napkin[1]);
 				}
 
-				g.SetColor(TYPE_REPAIR_FINISH, 19, 21);
+				g.SetColor(68, 19, 21);
 				g.DrawRect2(x, y, width, height);
 			}
 			else if(this.type_ == TYPE_TECHNOLOGY_LVUP) {
@@ -408,7 +408,7 @@ namespace form
 			// Frame 0 is the not-yet-pressable state, so its label is drawn in grey instead of
 			// black.
 			if(frame == 0){//まだ押せない
-				g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO);
+				g.SetColor(128, 128, 128);
 			}
 			g.DrawString(text, xy[0] + rect[2] * scale01 / 2, xy[1] + rect[3] * scale01 / 2 - 0.5f, 34);
 			g.PopFont();
@@ -416,7 +416,7 @@ namespace form
 			// and blend modes on top of the text. The pushes and pops must stay paired in this
 			// nesting order.
 			if(focus){
-				g.PushRenderMode(1, TYPE_DECORATION_INFO, 255);
+				g.PushRenderMode(1, 128, 255);
 					g.PushBlendMode(1, 255, 255, 255, 255);
 						g.PushMatrix(Matrix.Scale(scale01, scale01, 0, 0));
 							seb.DrawFrame(g, xy[0], xy[1], seb.GetManager().img, frame, -1);
