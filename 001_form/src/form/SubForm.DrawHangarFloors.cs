@@ -24,7 +24,7 @@ namespace form
 			// here, so a new type belongs either in this chain or in _draw5a.
 			if( type_ == TYPE_FLOOR_EDIT )
 			{
-				int	height = TYPE_BUILD_FINISH;
+				int	height = 186;
 				
 				//・部屋の数が4未満の場合は高さを修正する
 				if( floorTable_.Length < 4 )
@@ -59,7 +59,7 @@ namespace form
 					DrawScroll( g , sy , floorTable_.Length , 4 , 0 , 0x20000 );
 				}
 				
-				int	floorWidth = TYPE_FIGHTER_STATUS;
+				int	floorWidth = 94;
 				int	floorHeight = 27;
 				int	padding = 2;
 				int	next = floorHeight + padding;
@@ -152,17 +152,17 @@ namespace form
 						else 
 						if( floor2.state_ == 1 )
 						{
-							apdat_.DrawWorkInfo( g , tx + tw/2 - 10 , ty + th - 8 , floor2 , TYPE_SALVAGE );
+							apdat_.DrawWorkInfo( g , tx + tw/2 - 10 , ty + th - 8 , floor2 , 66 );
 						}
 						else
 						{
 							if( floor2.modelId_ == 3 && floor2.laboTask_.type_ != -1 )
 							{
-								apdat_.DrawWorkInfo( g , tx + tw/2 , ty + th - 3 , floor2 , TYPE_SALVAGE );
+								apdat_.DrawWorkInfo( g , tx + tw/2 , ty + th - 3 , floor2 , 66 );
 							}
 							if( floor2.modelId_ == 2 && floor2.laboTask_.type_ != -1 )
 							{
-								apdat_.DrawWorkInfo( g , tx + tw/2 , ty + th - 3 , floor2 , TYPE_SALVAGE );
+								apdat_.DrawWorkInfo( g , tx + tw/2 , ty + th - 3 , floor2 , 66 );
 							}
 	
 							if( floor2.modelId_ == 0 )
@@ -175,7 +175,7 @@ namespace form
 						{
 							int	fy = ty + th/2 - 6;
 							
-							g.SetRenderMode( 1 , TYPE_DECORATION_INFO , TYPE_DECORATION_INFO );
+							g.SetRenderMode( 1 , 128 , 128 );
 							if( flag )
 							{
 								g.SetColor( AppData.COLOR_SELECT_BG );
@@ -220,9 +220,9 @@ namespace form
 						
 							// The ticket icon shows only while at least one ticket is in stock,
 							// which matches the footer choosing ticket or money below.
-							if( floor2.modelId_ == -1 && apdat_.itemData_[ TYPE_GIFT ].GetStock() > 0 )
+							if( floor2.modelId_ == -1 && apdat_.itemData_[ 126 ].GetStock() > 0 )
 							{
-								apdat_.DrawIcon( g , tx + 8 , fy - 1 , apdat_.itemData_[ TYPE_GIFT ] , false );
+								apdat_.DrawIcon( g , tx + 8 , fy - 1 , apdat_.itemData_[ 126 ] , false );
 							}
 						}
 						
@@ -252,22 +252,22 @@ namespace form
 					
 					if( frame_ < 5 )
 					{
-						apdat_.resGame_.DrawSeb( g , sx , sy2 , TYPE_DYMMY2 , 0 );
+						apdat_.resGame_.DrawSeb( g , sx , sy2 , 48 , 0 );
 					}
 					else
 					{
 						int	framex = (frame_ - 5);
 						
-						apdat_.resGame_.DrawSeb( g , sx , sy2 , TYPE_CHARA_JOB , AppData.ClampMax( framex , apdat_.resGame_.seb[ TYPE_CHARA_JOB ].GetMaxFrame() - 1 ) );
+						apdat_.resGame_.DrawSeb( g , sx , sy2 , 49 , AppData.ClampMax( framex , apdat_.resGame_.seb[ 49 ].GetMaxFrame() - 1 ) );
 						
 						int		framex2 = framex - 30;
 						if( 0 <= framex2 )
 						{
 							framex2 /= 2;
 							
-							if( framex2 < apdat_.resEffect_.seb[ TYPE_BELL_FIELD ].GetMaxFrame() )
+							if( framex2 < apdat_.resEffect_.seb[ 131 ].GetMaxFrame() )
 							{
-								apdat_.resEffect_.DrawSeb( g , matrix[0] + matrix[2]/2 , matrix[1] + matrix[3] - 7 , TYPE_BELL_FIELD , framex2 );
+								apdat_.resEffect_.DrawSeb( g , matrix[0] + matrix[2]/2 , matrix[1] + matrix[3] - 7 , 131 , framex2 );
 							}
 						}
 						
@@ -292,7 +292,7 @@ namespace form
 					int		fy = matrix[3] - 2;
 					// The visible height eases from 0 to fy over 8 frames. The clip is anchored at
 					// the bottom, so the new room appears to rise into the cell.
-					int		h = Graph.Easing( 0 , fy , 8 , frame_ , TYPE_LVUP_TECHNOLOGY_CONFIRM );
+					int		h = Graph.Easing( 0 , fy , 8 , frame_ , 80 );
 					
 					g.SetClip( matrix[0]+1 , matrix[1]+1 + (fy-h) , matrix[2]-2 , h );
 					
@@ -338,12 +338,12 @@ namespace form
 
 					if( frame_ < 10 )
 					{
-						apdat_.resGame_.DrawSeb( g , sx + ( int )Graph.Easing( 20 , 0 , 10 , frame_ , 0 ) , sy2 , TYPE_DYMMY2 , ( frame_/4 ) % 4 );
+						apdat_.resGame_.DrawSeb( g , sx + ( int )Graph.Easing( 20 , 0 , 10 , frame_ , 0 ) , sy2 , 48 , ( frame_/4 ) % 4 );
 					}
 					else
 					if( frame_ < 15 )
 					{
-						apdat_.resGame_.DrawSeb( g , sx , sy2 , TYPE_DYMMY2 , 0 );
+						apdat_.resGame_.DrawSeb( g , sx , sy2 , 48 , 0 );
 					}
 					else
 					{
@@ -365,7 +365,7 @@ namespace form
 				if( mode_ == 3 )
 				{
 					int[]	matrix = floor;
-					int		offset = apdat_.resGame_.seb[ TYPE_RANKUP ].GetBoundingRect( 1 )[3];
+					int		offset = apdat_.resGame_.seb[ 59 ].GetBoundingRect( 1 )[3];
 					int	centerX = matrix[0] + matrix[2]/2;
 					int	y = matrix[1] + matrix[3] + list5_[ 2 ];
 					
@@ -380,9 +380,9 @@ namespace form
 						// of frame 1, until the top of the cell is passed.
 						for( int yy = sy2;yy >= matrix[1];yy-=offset )
 						{
-							apdat_.resGame_.DrawSeb( g , sx , yy , TYPE_RANKUP , 1 );
+							apdat_.resGame_.DrawSeb( g , sx , yy , 59 , 1 );
 						}
-						apdat_.resGame_.DrawSeb( g , sx , sy2 , TYPE_EMPLOY );
+						apdat_.resGame_.DrawSeb( g , sx , sy2 , 57 );
 						
 						g.ClearClip();
 					}
@@ -402,11 +402,11 @@ namespace form
 						g.PopMatrix();
 					
 						
-						apdat_.resGame_.DrawSeb( g , sx , sy2 , TYPE_TRAINING , list5_[3] );
+						apdat_.resGame_.DrawSeb( g , sx , sy2 , 58 , list5_[3] );
 						
 						for( int yy = sy2;yy >= matrix[1];yy-=offset )
 						{
-							int[]	bounds = apdat_.resGame_.seb[ TYPE_RANKUP ].GetSprite( 1 , 0 );
+							int[]	bounds = apdat_.resGame_.seb[ 59 ].GetSprite( 1 , 0 );
 							// Tiles lying wholly below or wholly above the cell rectangle are
 							// skipped. The clip would hide them anyway.
 							if( yy + bounds[7] > matrix[1] + matrix[3] )
@@ -418,9 +418,9 @@ namespace form
 								continue;
 							}
 							
-							apdat_.resGame_.DrawSeb( g , sx , yy , TYPE_RANKUP , 1 );
+							apdat_.resGame_.DrawSeb( g , sx , yy , 59 , 1 );
 						}
-						apdat_.resGame_.DrawSeb( g , sx , sy2 , TYPE_RANKUP , 0 );
+						apdat_.resGame_.DrawSeb( g , sx , sy2 , 59 , 0 );
 						
 						g.ClearClip();
 					}
@@ -451,14 +451,14 @@ namespace form
 					//・増築出来る場合
 					if( floor2.modelId_ == -1 )
 					{
-						g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+						g.SetColor( 60 , 100 , 200 );
 						g.DrawString( LT("部屋を増やします") , sy[9] , top );
 						
 						//・増設チケットで増築できる場合
-						if( apdat_.itemData_[ TYPE_GIFT ].GetStock() > 0 )
+						if( apdat_.itemData_[ 126 ].GetStock() > 0 )
 						{
-							apdat_.DrawIcon( g , sy[7] - 40 , top - 1 , apdat_.itemData_[ TYPE_GIFT ] , false );
-							g.DrawString( LT("<0>枚",apdat_.itemData_[ TYPE_GIFT ].GetStock()) , sy[7] , top , 4 );
+							apdat_.DrawIcon( g , sy[7] - 40 , top - 1 , apdat_.itemData_[ 126 ] , false );
+							g.DrawString( LT("<0>枚",apdat_.itemData_[ 126 ].GetStock()) , sy[7] , top , 4 );
 						}
 						//・資金で増築
 						else
@@ -468,7 +468,7 @@ namespace form
 							string	t = YEN( cost );
 							int		sw = g.GetFont().StringWidth( t );
 							
-							apdat_.resCom_.DrawSebAnchor( g , sy[7] - sw - 6 , top - 1 , TYPE_PAWN_SHOP , 0 , 4 );
+							apdat_.resCom_.DrawSebAnchor( g , sy[7] - sw - 6 , top - 1 , 100 , 0 , 4 );
 				
 							g.SetColor( 30 , 30 , 30 );
 							
@@ -487,14 +487,14 @@ namespace form
 					{
 						//・フロア未建設の場合
 					
-						g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+						g.SetColor( 60 , 100 , 200 );
 						g.DrawString( LT( "タッチで作成出来ます" ) , 120 , top , 2 );
 					}
 					else
 					{
 						//・設置済みフロアの場合
 					
-						g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+						g.SetColor( 60 , 100 , 200 );
 						g.DrawString( LT( "タッチで詳細を見ます" ) , 120 , top , 2 );
 					}
 				}
@@ -522,11 +522,11 @@ namespace form
 				// is its size.
 				if( type_ == TYPE_FLOOR_INFO && ary1_ != null )
 				{
-					matrix = DrawWindow( g , 218 , TYPE_BUILD_FINISH , title , 8 , 24 , 21 , 4 , page_ , ary1_.Size() );
+					matrix = DrawWindow( g , 218 , 186 , title , 8 , 24 , 21 , 4 , page_ , ary1_.Size() );
 				}
 				else
 				{
-					matrix = DrawWindow( g , 218 , TYPE_BUILD_FINISH , title , 8 , 24 , 21 , 4 );
+					matrix = DrawWindow( g , 218 , 186 , title , 8 , 24 , 21 , 4 );
 				}
 				
 				int		left = matrix[9] + 10;
@@ -540,7 +540,7 @@ namespace form
 				int		floor_x = matrix[9] + 10;
 				int		floor_y = matrix[6] + 10;
 				int		floor_width = matrix[10] - 20;
-				int		floor_height = TYPE_ARMS_SELECT;
+				int		floor_height = 53;
 				
 				// Rooms with model 5 in state 0 get a 17 px taller view.
 				if( floor_.state_ == 0 && floor_.modelId_ == 5 )
@@ -668,7 +668,7 @@ namespace form
 						
 					g.DrawLine( left3 , block_y , left3 , block_y + block_height - 1 , 1 );
 					
-					g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+					g.SetColor( 60 , 100 , 200 );
 					g.DrawString( LT("建築中") , center3 , top2 , 2 );
 					
 					g.SetColor( 30 , 30 , 30 );
@@ -738,7 +738,7 @@ namespace form
 						// thing that changes here.
 						if( input == 0 )
 						{
-							g.SetColor( TYPE_DECORATION_INFO , TYPE_DECORATION_INFO , TYPE_DECORATION_INFO );
+							g.SetColor( 128 , 128 , 128 );
 						}
 						else
 						if( flag )
@@ -767,7 +767,7 @@ namespace form
 						
 						g.DrawLine( left3 , block_y , left3 , block_y + block_height - 1 , 1 );
 					
-						g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+						g.SetColor( 60 , 100 , 200 );
 						if( floor_.modelId_ == 1 )
 						{
 							g.DrawString( LT("機体") , center3 , top2 , 2 );
@@ -780,7 +780,7 @@ namespace form
 							{
 								game.Airplane	plane = floor_.planes_[ 0 ];
 							
-								apdat_.resCom_.DrawSeb( g , right3 , top2 - 1 , TYPE_ADD_FLOOR , plane.GetPlaneType() );
+								apdat_.resCom_.DrawSeb( g , right3 , top2 - 1 , 117 , plane.GetPlaneType() );
 								g.DrawText( plane.GetName() , right3 + 20 , top2 , 95 , 0 );
 							}
 						}
@@ -806,7 +806,7 @@ namespace form
 									g.DrawText( LT("修理中") , block_x + 1 , top2 , (left3 - block_x) - 2 , 2 );
 								}
 							
-								apdat_.resCom_.DrawSeb( g , right3 , top2 - 1 , TYPE_ADD_FLOOR , plane.GetPlaneType() );
+								apdat_.resCom_.DrawSeb( g , right3 , top2 - 1 , 117 , plane.GetPlaneType() );
 								g.SetColor( 30 , 30 , 30 );
 								g.DrawText( plane.GetName() , right3 + 20 , top2 , 95 , 0 );
 							}
@@ -837,7 +837,7 @@ namespace form
 								{
 									int	sin = laboTask.analyzeResult_[ i ][ 0 ];
 
-									apdat_.resCom_.DrawSeb( g , right3 + i*17 , top2 - 1 , TYPE_CREATE_FLOOR_SELECT , 1 );
+									apdat_.resCom_.DrawSeb( g , right3 + i*17 , top2 - 1 , 104 , 1 );
 						
 									apdat_.resCom_.DrawSeb( g , right3 + i*17 , top2 - 1 , 9 , apdat_.itemData_[sin].icon_ );
 								}
@@ -921,7 +921,7 @@ namespace form
 				// The explanation is placed 20 px above the window's bottom edge, independent of
 				// the blocks above it.
 				floor_y2 = matrix[8] - 20;
-				g.SetColor( TYPE_DECORATION_INFO , TYPE_DECORATION_INFO , TYPE_DECORATION_INFO );
+				g.SetColor( 128 , 128 , 128 );
 				g.DrawString2( floor_.GetData().explain_ , 120 , floor_y2 , 2 );
 				
 				top = GetBoxFooterY( matrix[8] );
@@ -947,7 +947,7 @@ namespace form
 	
 							if( btnWidth != -1 )
 							{
-								g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+								g.SetColor( 60 , 100 , 200 );
 								g.DrawString( LABOMENUTEXT[ btnWidth ][ 1 ] , 120 , top , 2 );
 							}
 						}
@@ -988,7 +988,7 @@ namespace form
 							}
 							else
 							{
-								g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+								g.SetColor( 60 , 100 , 200 );
 								g.DrawString( LT("この格納庫は空いてます") , 120 , top , 2 );
 							}
 						}
@@ -1000,7 +1000,7 @@ namespace form
 						}
 						if( floor_.modelId_ == 6 || floor_.modelId_ == 7 )
 						{
-							g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+							g.SetColor( 60 , 100 , 200 );
 							if( floor_.param_[ 0 ] == -1 )
 							{
 								g.DrawString( LT("時間経過で果実ができます") , 120 , top , 2 );
@@ -1012,7 +1012,7 @@ namespace form
 						}
 						if( floor_.modelId_ == 0 )
 						{
-							g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+							g.SetColor( 60 , 100 , 200 );
 							// The build hint names the resident only once that progress flag is
 							// set.
 							if( apdat_.Check( 0x1000000L ) )
@@ -1037,7 +1037,7 @@ namespace form
 			else
 			if( type_ == TYPE_CREATE_FLOOR_SELECT )
 			{
-				int[]	matrix = DrawWindow( g , 218 , TYPE_BUILD_FINISH , LT("どの部屋を建設しますか？") , 8 , 24 , 21 , 4 , page_ , list1_.Length );
+				int[]	matrix = DrawWindow( g , 218 , 186 , LT("どの部屋を建設しますか？") , 8 , 24 , 21 , 4 , page_ , list1_.Length );
 
 				int		left = matrix[9] + 10;
 				int		top = GetBoxHeaderY( matrix[6] );
@@ -1054,7 +1054,7 @@ namespace form
 				int		floor_x = matrix[9] + 10;
 				int		floor_y = matrix[6] + 10;
 				int		floor_width = matrix[10] - 20;
-				int		floor_height = TYPE_NEW_FIELD;
+				int		floor_height = 60;
 				
 				g.SetColor( 0 , 0 , 0 );
 				g.DrawRect2( floor_x - 1 , floor_y - 1 , floor_width+2 , floor_height+2 );
@@ -1093,7 +1093,7 @@ namespace form
 
 				top2 = floor_y + floor_height + 6;
 			
-				g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+				g.SetColor( 60 , 100 , 200 );
 				g.DrawString( LT("工期") , 115 , top2 , 4 );
 				
 				//・工期表示
@@ -1104,7 +1104,7 @@ namespace form
 				top2 += 14;
 				
 				//・建設費
-				g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+				g.SetColor( 60 , 100 , 200 );
 				g.DrawString( LT("建設費") , 115 , top2 , 4 );
 				
 				long	cost = floor.GetBuildCost();
@@ -1119,7 +1119,7 @@ namespace form
 				
 				
 				top = matrix[8] - 19;
-				g.SetColor( TYPE_DECORATION_INFO , TYPE_DECORATION_INFO , TYPE_DECORATION_INFO );
+				g.SetColor( 128 , 128 , 128 );
 				g.DrawString2( floor.explain_ , 120 , top , 2 );
 
 				
@@ -1131,7 +1131,7 @@ namespace form
 				// added.
 				if( floor.IsUnique() && floor.haveNum_ <= 0 )
 				{
-					g.SetColor( TYPE_DECORATION_INFO , TYPE_DECORATION_INFO , TYPE_DECORATION_INFO );
+					g.SetColor( 128 , 128 , 128 );
 				}
 			
 				int[]	matrix2 = DrawCommand( g , LT("次へ") , 120 , top , 2 , true , 10 , true );
@@ -1156,13 +1156,13 @@ namespace form
 					count = list1_.Length;
 				}
 			
-				int		height = TYPE_USE_INVENTORY_SELECT;
+				int		height = 155;
 				if( count > 3 )
 				{
 					height += 19 * ( count - 3 );
 				}
 				
-				int[]	matrix = DrawWindow( g , 218 , TYPE_PUPIL_SELECT_LIST + count*2 , title , 8 , 24 , 21 , 4 );
+				int[]	matrix = DrawWindow( g , 218 , 136 + count*2 , title , 8 , 24 , 21 , 4 );
 
 				int		left = matrix[9] + 10;
 				int		top = GetBoxHeaderY( matrix[6] );
@@ -1177,7 +1177,7 @@ namespace form
 				
 				int		x = left2 + 1 + 18;
 				int		y = top;
-				g.SetColor( 30 , TYPE_AIRPLANE_BOOK , TYPE_LVUP_TECHNOLOGY_CONFIRM );
+				g.SetColor( 30 , 150 , 80 );
 				g.FillRect( x - 18 - 1 , y - 1 , 38 , 14 );
 				g.SetColor( 255 , 255 , 255 );
 				g.DrawString( ct.name_ , x , y , 2 );
@@ -1285,13 +1285,13 @@ namespace form
 				
 				top = GetBoxFooterY( matrix[8] );
 				
-				g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+				g.SetColor( 60 , 100 , 200 );
 				g.DrawString( LT("タッチで<0>を確定させます",type_ == TYPE_CHOOSE_PARTS_ATTRIBUTE?LT("属性"):LT("特性 ")) , 120 , top , 2 );
 			}
 			else
 			if( type_ == TYPE_PAINT_COLOR )
 			{
-				int[]	matrix = DrawWindow( g , TYPE_ARENA_LOG , TYPE_DYMMY , LT("カラーの選択") , 8 , 24 , 21 , 4 );
+				int[]	matrix = DrawWindow( g , 206 , 152 , LT("カラーの選択") , 8 , 24 , 21 , 4 );
 
 				int		left = matrix[9] + 10;
 				int		top = GetBoxHeaderY( matrix[6] );
@@ -1301,7 +1301,7 @@ namespace form
 				top = GetBoxHeaderY( matrix[6] );
 				
 				int		type = airplane_.GetPlaneType();
-				apdat_.resCom_.DrawSeb( g , matrix[9] , top - 1 , TYPE_ADD_FLOOR , type );
+				apdat_.resCom_.DrawSeb( g , matrix[9] , top - 1 , 117 , type );
 				
 				g.SetColor( 30 , 30 , 30 );
 				g.DrawString( LT("<0> へ",airplane_.GetName()) , matrix[9] + 20 , top );
@@ -1332,10 +1332,10 @@ namespace form
 					// The plane's current colour is greyed and shows no price.
 					if( muki == airplane_.color_ )
 					{
-						c = Graphics.GetColorOfRGB( TYPE_DECORATION_INFO , TYPE_DECORATION_INFO , TYPE_DECORATION_INFO );
+						c = Graphics.GetColorOfRGB( 128 , 128 , 128 );
 					}
 
-					apdat_.resGame_.DrawSeb( g , left , top - 1 , TYPE_TOWN , muki );
+					apdat_.resGame_.DrawSeb( g , left , top - 1 , 72 , muki );
 					
 					g.SetColor( c );
 					g.DrawString( data.AirplaneData.PAINTNAMES[ muki ] , left + 20 , top );
@@ -1372,7 +1372,7 @@ namespace form
 			if( type_ == TYPE_PAINT_EXEC )
 			{
 			
-				int[]	matrix = DrawWindow( g , TYPE_TECHNOLOGY_LVUP , TYPE_LOBBY , LT("ペイント") , 8 , 24 , 8 , 4 );
+				int[]	matrix = DrawWindow( g , 188 , 166 , LT("ペイント") , 8 , 24 , 8 , 4 );
 
 				int		left = matrix[9] + 10;
 				int		top = GetBoxHeaderY( matrix[6] );
@@ -1382,7 +1382,7 @@ namespace form
 				
 				top = GetBoxHeaderY( matrix[6] );
 
-				g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+				g.SetColor( 60 , 100 , 200 );
 				g.DrawString( airplane_.GetName() , 120 , top , 2 );
 				
 				left2 = matrix[9] + 7;
@@ -1391,10 +1391,10 @@ namespace form
 				int		height = matrix[11] - 14 - 20;
 				int		bottom = top2 + height - 20;
 				
-				DrawAirplaneView( g , left2 , top2 , width , height , bottom , airplane_ , TYPE_PAWN_SHOP );
+				DrawAirplaneView( g , left2 , top2 , width , height , bottom , airplane_ , 100 );
 
 
-				apdat_.resGame_.DrawSeb( g , left2 + width/2 + 29-7 , bottom + 8 - 14 , TYPE_TOWN , value1_ );
+				apdat_.resGame_.DrawSeb( g , left2 + width/2 + 29-7 , bottom + 8 - 14 , 72 , value1_ );
 
 				// In mode 1 the painting animation continues for 10 more frames before the
 				// resident replaces it.
@@ -1418,9 +1418,9 @@ namespace form
 					// The bell effect plays at half speed and stops after its last frame.
 					int	framex = frame_/2;
 					
-					if( framex < apdat_.resEffect_.seb[ TYPE_BELL_FIELD ].GetMaxFrame() )
+					if( framex < apdat_.resEffect_.seb[ 131 ].GetMaxFrame() )
 					{
-						apdat_.resEffect_.DrawSeb( g , left2 + width/2 , bottom - 10 , TYPE_BELL_FIELD , framex );
+						apdat_.resEffect_.DrawSeb( g , left2 + width/2 , bottom - 10 , 131 , framex );
 					}
 				}
 				
@@ -1428,7 +1428,7 @@ namespace form
 				
 				if( mode_ == 2 )
 				{
-					g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+					g.SetColor( 60 , 100 , 200 );
 					g.DrawString( LT("ペイントが完了しました"), 120 , top , 2 );
 				}
 				else
@@ -1438,7 +1438,7 @@ namespace form
 					
 					int		w2 = g.GetFont().StringWidth( t );
 					
-					g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+					g.SetColor( 60 , 100 , 200 );
 					g.DrawString( t , 120 - w2/2 , top );
 					
 					t = string.Empty;
@@ -1459,7 +1459,7 @@ namespace form
 			else
 			if( type_ == TYPE_PUPIL_MANAGER )
 			{
-				int	MESSAGE_TOP2 = TYPE_BUILD_FINISH;
+				int	MESSAGE_TOP2 = 186;
 			
 				int[]	matrix = DrawWindow( g , 218 , MESSAGE_TOP2 , LT("弟子の管理") , 8 , 8 , 21 , 4 );
 
@@ -1475,10 +1475,10 @@ namespace form
 				int		iw = matrix[10] - 16;
 				int		ih = 40;
 				int		ft = iy + ih - 5;
-				g.SetColor( TYPE_REPAIR_FINISH , 19 , 21 );
+				g.SetColor( 68 , 19 , 21 );
 				g.DrawRect2( ix - 1 , iy - 1 , iw + 2 , ih + 2 );
 				g.SetClip( ix , iy , iw , ih );
-				apdat_.resGame_.DrawSeb( g , ix , iy , TYPE_IMPROVE_FINISH );
+				apdat_.resGame_.DrawSeb( g , ix , iy , 62 );
 				g.ClearClip();
 				
 				//・師匠キャラ画像
@@ -1497,14 +1497,14 @@ namespace form
 					}
 					else
 					{
-						apdat_.resGame_.DrawSeb( g , x , ft , TYPE_SKILL_SELECT );
+						apdat_.resGame_.DrawSeb( g , x , ft , 51 );
 					}
 					
 					// The pupil whose id matches the stored save value gets a marker here and a
 					// highlighted row below.
-					if( chara != null && chara.id_ == apdat_.save_.ints[ TYPE_TOWN ] )
+					if( chara != null && chara.id_ == apdat_.save_.ints[ 72 ] )
 					{
-						apdat_.resGame_.DrawSeb( g , x , ft+5 , TYPE_SKILL_CHARA , loopCounter_/2%apdat_.resGame_.seb[ TYPE_SKILL_CHARA ].GetMaxFrame() );
+						apdat_.resGame_.DrawSeb( g , x , ft+5 , 52 , loopCounter_/2%apdat_.resGame_.seb[ 52 ].GetMaxFrame() );
 					}
 				}
 				
@@ -1529,7 +1529,7 @@ namespace form
 					
 					bool	flag = false;
 				
-					if( chara != null && chara.id_ == apdat_.save_.ints[ TYPE_TOWN ] )
+					if( chara != null && chara.id_ == apdat_.save_.ints[ 72 ] )
 					{
 						flag = true;
 					}
@@ -1539,11 +1539,11 @@ namespace form
 					
 					if( flag )
 					{
-						g.SetColor( TYPE_PAWN_SHOP , 255 , TYPE_TRIAL_LIST );
+						g.SetColor( 100 , 255 , 200 );
 						g.FillRect( ix + 1 , y - 2 , iw - 2 , 16 );
 					}
 					
-					g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+					g.SetColor( 60 , 100 , 200 );
 					g.DrawString( LT("No.<0>" , ( long )( i+1 ) ) , x , y );
 					x += 34;
 					
@@ -1557,12 +1557,12 @@ namespace form
 						
 						if( chara != null )
 						{
-							apdat_.DrawNumImage( g , TYPE_CONTRACT_CONTINUE , chara.level_ , ( float )( ix + iw - 5 ) , ( float )y , 0 , 4 );
+							apdat_.DrawNumImage( g , 88 , chara.level_ , ( float )( ix + iw - 5 ) , ( float )y , 0 , 4 );
 						}
 					}
 					else
 					{
-						g.SetColor( TYPE_DECORATION_INFO , TYPE_DECORATION_INFO , TYPE_DECORATION_INFO );
+						g.SetColor( 128 , 128 , 128 );
 						g.DrawString( "----------" , x + 10 , y );
 					}
 					
@@ -1582,7 +1582,7 @@ namespace form
 					
 					int	sy = top2 - 4;
 					int	sh = wakuHeight + 1;
-					int	sw = TYPE_ANALYZE;
+					int	sw = 74;
 
 					bool	flag = select_ == i;
 					
@@ -1601,7 +1601,7 @@ namespace form
 					
 					if( input == 0 )
 					{
-						g.SetColor( TYPE_DECORATION_INFO , TYPE_DECORATION_INFO , TYPE_DECORATION_INFO );
+						g.SetColor( 128 , 128 , 128 );
 					}
 					else
 					if( flag )
@@ -1624,7 +1624,7 @@ namespace form
 				
 				if( metaId != -1 )
 				{
-					g.SetColor( TYPE_NEW_FIELD , TYPE_PAWN_SHOP , TYPE_TRIAL_LIST );
+					g.SetColor( 60 , 100 , 200 );
 					g.DrawString( LABOMENUTEXT[ metaId ][ 1 ] , 120 , top , 2 );
 				}
 			}
