@@ -17,7 +17,7 @@ namespace form
 				// Window height for the create screens; page 1 is 40 shorter and sits lower (dy
 				// grows by 36 plus 44 instead of 32), so the stats page is drawn as a smaller box.
 				int h = 218 ;
-				int dy = TYPE_PHOTO_BONUS ;
+				int dy = 170 ;
 				//
 				if(page_==1)
 				{
@@ -73,9 +73,9 @@ namespace form
 				//
 				data.JobData pspd = this.apdat_.jobData_[boy[ps]] ;
 				//
-				g.SetColor(TYPE_NEW_FIELD, 
-					TYPE_PAWN_SHOP, 
-					TYPE_TRIAL_LIST) ;
+				g.SetColor(60, 
+					100, 
+					200) ;
 				//
 				string str = "" ;
 				if(page_==0)
@@ -106,7 +106,7 @@ namespace form
 				// Item rows start 13 below the box top and move down by item_hei (24) per row.
 				y = rect[6] + 13 ;
 				int y1 = y ;
-				int x0 = rect[9] + TYPE_LOTTERY_SELECT ;
+				int x0 = rect[9] + 70 ;
 				int x2 = rect[7]-10 ;
 				int x1 = x0 + 24 + 5 ;
 				y1 = y ;
@@ -120,7 +120,7 @@ namespace form
 					this.chara_.head_ = this.qlist1_[1][fc] ;
 					//
 					int x3 = rect[9] + 36 ;
-					int y2 = y1 + TYPE_DYMMY2 + 16 ;
+					int y2 = y1 + 48 + 16 ;
 					// In non-Japanese layouts the preview figure moves 10 pixels left, which
 					// leaves room for longer labels.
 					this.apdat_.DrawHuman(g, x3+(MyFormBase.Jp()?0:-10), y2, 
@@ -137,9 +137,9 @@ namespace form
 						// travels in the low bits of the touch id.
 						if(i==0)
 						{
-							g.SetColor(TYPE_NEW_FIELD, 
-								TYPE_PAWN_SHOP, 
-								TYPE_TRIAL_LIST) ;
+							g.SetColor(60, 
+								100, 
+								200) ;
 							g.DrawString(
 								LF(",-20"), 
 								MyFormBase.LT("名前"), 
@@ -151,7 +151,7 @@ namespace form
 							// An empty name is drawn as a grey placeholder; chara_.name_ itself is
 							// left unchanged.
 							if(java.lang.StringEx.Length(str2)==0)
-							{ str2 = MyFormBase.LT("(未設定)") ; g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO) ; }
+							{ str2 = MyFormBase.LT("(未設定)") ; g.SetColor(128, 128, 128) ; }
 							//
 							int[] rect2 = DrawSelect(g, str2, x1, y1, x2-x1, 2, (param1==0), (param1==0)) ;
 							//
@@ -166,9 +166,9 @@ namespace form
 						else
 						if(i==1)
 						{
-							g.SetColor(TYPE_NEW_FIELD, 
-								TYPE_PAWN_SHOP, 
-								TYPE_TRIAL_LIST) ;
+							g.SetColor(60, 
+								100, 
+								200) ;
 							g.DrawString(
 								LF(",-20"), 
 								MyFormBase.LT("略称"), 
@@ -178,7 +178,7 @@ namespace form
 							string str2 = this.chara_.omit_ ;
 							g.SetColor(0, 0, 0) ;
 							if(java.lang.StringEx.Length(str2)==0)
-							{ str2 = MyFormBase.LT("(未設定)") ; g.SetColor(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO) ; }
+							{ str2 = MyFormBase.LT("(未設定)") ; g.SetColor(128, 128, 128) ; }
 							//
 							int[] rect2 = DrawSelect(g, str2, x1, y1, x2-x1, 2, (param1==6), (param1==6)) ;
 							//
@@ -193,9 +193,9 @@ namespace form
 						else
 						if(i==2)
 						{
-							g.SetColor(TYPE_NEW_FIELD, 
-								TYPE_PAWN_SHOP, 
-								TYPE_TRIAL_LIST) ;
+							g.SetColor(60, 
+								100, 
+								200) ;
 							g.DrawString(
 								LF(",-20"), 
 								MyFormBase.LT("性別"), 
@@ -227,9 +227,9 @@ namespace form
 						else
 						if(i==3)
 						{
-							g.SetColor(TYPE_NEW_FIELD, 
-								TYPE_PAWN_SHOP, 
-								TYPE_TRIAL_LIST) ;
+							g.SetColor(60, 
+								100, 
+								200) ;
 							g.DrawString(
 								LF(",-26"), 
 								MyFormBase.LT("顔"), 
@@ -259,9 +259,9 @@ namespace form
 						else
 						if(i==4)
 						{
-							g.SetColor(TYPE_NEW_FIELD, 
-								TYPE_PAWN_SHOP, 
-								TYPE_TRIAL_LIST) ;
+							g.SetColor(60, 
+								100, 
+								200) ;
 							g.DrawString(
 								LF(",-20"), 
 								MyFormBase.LT("職業"), 
@@ -273,7 +273,7 @@ namespace form
 							this.apdat_.resCom_.DrawSeb(g, 
 								(float)(x1 + (x2 - x1)/2 - wid/2), 
 								(float)(y1 - 3), 
-								TYPE_LVUP_TECHNOLOGY_LIST, 
+								79, 
 								pspd.icon_) ;
 							g.DrawString(pspd.name_, 
 								(float)(x1 + (x2 - x1)/2 - wid/2 + 20), 
@@ -301,9 +301,9 @@ namespace form
 					x0 = rect[9] + 20 ;
 					x2 = rect[7]-20 ;
 					x1 = x2-50 ;
-					g.SetColor(TYPE_NEW_FIELD, 
-						TYPE_PAWN_SHOP, 
-						TYPE_TRIAL_LIST) ;
+					g.SetColor(60, 
+						100, 
+						200) ;
 					g.DrawString(MyFormBase.LT("残り"), 
 						(float)x0, 
 						(float)y1);
@@ -311,9 +311,9 @@ namespace form
 					g.DrawString(""+this.value1_, 
 						(float)(x0+24+20), 
 						(float)y1, 4);
-					g.SetColor(TYPE_NEW_FIELD, 
-						TYPE_PAWN_SHOP, 
-						TYPE_TRIAL_LIST) ;
+					g.SetColor(60, 
+						100, 
+						200) ;
 					g.DrawString("P", 
 						(float)(x0+24+20+2), 
 						(float)y1);
@@ -342,10 +342,10 @@ namespace form
 						//アイコン
 						this.apdat_.resCom_.DrawSeb(g, (float)x0, 
 							(float)(y1-1), 
-							TYPE_RECRUIT_LIST, 
+							86, 
 							data.Character.STATUSICONS[index]) ;
 						//
-						g.SetColor(TYPE_NEW_FIELD, TYPE_PAWN_SHOP, TYPE_TRIAL_LIST) ;
+						g.SetColor(60, 100, 200) ;
 						g.DrawString(data.Character.STATUSNAME[index], 
 							(float)(x0+20), 
 							(float)y1);
@@ -478,7 +478,7 @@ namespace form
 				if(this.mode_!=0)
 				{ ob |= 8 ; }
 				//
-				int[] rect = DrawWindow(g, 218, TYPE_DIALOG_STAMINA, 
+				int[] rect = DrawWindow(g, 218, 190, 
 					MyFormBase.LT("訓練"), 
 					8, 24, 37, ob,
 					this.page_, 
@@ -486,7 +486,7 @@ namespace form
 				//
 				int y = MyFormBase.GetBoxHeaderY(rect[6]) ;
 				//
-				int x0 = rect[9] + TYPE_SE_BOOK ;
+				int x0 = rect[9] + 65 ;
 				int x1 = rect[7]-10 ;
 				//
 				data.TrainingData td = null ;
@@ -500,9 +500,9 @@ namespace form
 					{ td = this.apdat_.trainingData_[this.list1_[this.page_*5+this.select_]] ; }
 				}
 				//
-				g.SetColor(TYPE_NEW_FIELD, 
-					TYPE_PAWN_SHOP, 
-					TYPE_TRIAL_LIST) ;
+				g.SetColor(60, 
+					100, 
+					200) ;
 				
 				//タイトル
 				if(this.mode_==0)
@@ -517,7 +517,7 @@ namespace form
 						// ちゃーじ
 						long tt = (this.chara_.GetEnergyHealTime()-(AppData.GetTimeMillis()-this.chara_.energyHealTime_))/1000 ;
 						string stt = MyFormBase.Format(tt % 60, 2, '0') ;
-						this.apdat_.DrawNumImage(g, TYPE_TEAM_REGIST, 
+						this.apdat_.DrawNumImage(g, 84, 
 							stt, 
 							(float)(x2+25), 
 							(float)(y3+3), 0f, 4) ;
@@ -525,9 +525,9 @@ namespace form
 						{
 							this.apdat_.resCom_.DrawSebAnchor(g, (float)(x2+14), 
 								(float)(y3+3), 
-								TYPE_TEAM_REGIST, 
+								84, 
 								10, 4) ;
-							this.apdat_.DrawNumImage(g, TYPE_TEAM_REGIST, 
+							this.apdat_.DrawNumImage(g, 84, 
 								tt / 60, 
 								(float)(x2+9), 
 								(float)(y3+3), 0, 4) ;
@@ -537,7 +537,7 @@ namespace form
 					{
 						// まんたん
 						this.apdat_.resGame_.DrawSeb(g, (float)(x2+6), 
-							(float)(y3+3), TYPE_ANALYZE_FINISH) ;
+							(float)(y3+3), 77) ;
 					}
 					//
 					g.DrawString(MyFormBase.LT("気力"), (float)x0, (float)y);
@@ -556,7 +556,7 @@ namespace form
 				else
 				{
 					g.DrawText(this.chara_.name_,
-						(float)((this.view_.GetGameWidth()-TYPE_TOWN)/2), (float)y, 72f, 2) ;
+						(float)((this.view_.GetGameWidth()-72)/2), (float)y, 72f, 2) ;
 				}
 				//
 				int sy = rect[9]+8 ;
@@ -569,7 +569,7 @@ namespace form
 				int hy = sy + shi/2 ;
 				int hx = sx + swd-8 ;
 				//背景
-				g.SetColor(TYPE_REPAIR_FINISH, 19, 21) ;
+				g.SetColor(68, 19, 21) ;
 				// In the hanger area sy is used as the x coordinate and sx as the y coordinate (sy
 				// comes from rect[9], sx from rect[6]).
 				g.DrawRect2((float)(sy-1), (float)(sx-1), (float)(shi+2), (float)(swd+2)) ;
@@ -665,7 +665,7 @@ namespace form
 						}
 					}
 					//枠
-					g.SetColor(TYPE_REPAIR_FINISH, 19, 21) ;
+					g.SetColor(68, 19, 21) ;
 					g.DrawRect2((float)(sy-1), (float)(sx-1), (float)(shi+2), (float)(swd+2)) ;
 					//情報下に人を挿入する
 					if(tid==2)
@@ -681,29 +681,29 @@ namespace form
 						this.apdat_.ClearZSortObjects() ;
 						//背景情報
 						int x3 = sy - 6 ;
-						int y3 = sx + TYPE_NEW_PARTS + TYPE_ANALYZE_ITEM ;
-						foreach(bririlin.unity.ui.DepthInfo di in this.apdat_.resPub_.seb[40].GetDepthInfo(0,TYPE_TRIAL_LIST,0))
+						int y3 = sx + 135 + 75 ;
+						foreach(bririlin.unity.ui.DepthInfo di in this.apdat_.resPub_.seb[40].GetDepthInfo(0,200,0))
 						{
-							this.apdat_.InsertGameObject(0, 23, 0, y3*TYPE_TRIAL_LIST+di.depth, 40, 0, x3, y3, 0, 
+							this.apdat_.InsertGameObject(0, 23, 0, y3*200+di.depth, 40, 0, x3, y3, 0, 
 								(di.start << 16) | (di.GetLast() << 8)) ;
 						}
 						//人
-						foreach(bririlin.unity.ui.DepthInfo di in this.apdat_.resBody_.seb[hu].GetDepthInfo(hi,TYPE_TRIAL_LIST,0))
+						foreach(bririlin.unity.ui.DepthInfo di in this.apdat_.resBody_.seb[hu].GetDepthInfo(hi,200,0))
 						{
-							// The depth key is the row times TYPE_TRIAL_LIST plus the layer depth,
+							// The depth key is the row times 200 plus the layer depth,
 							// so layers of one sprite stay in order within its row.
-							this.apdat_.InsertGameObject(0, 2, this.chara_.id_, (hx+5)*TYPE_TRIAL_LIST+di.depth, 
+							this.apdat_.InsertGameObject(0, 2, this.chara_.id_, (hx+5)*200+di.depth, 
 								hu, hi, hy, hx, 0, 
 								(di.start << 16) | (di.GetLast() << 8)) ;
 						}
 						//本
 						int x4 = sy + 33 ;
-						int y4 = sx + TYPE_LOTTERY ;
+						int y4 = sx + 71 ;
 						hi = 0 ;
 						if(this.mode_==1)
 						{
 							int fs = 0 ;
-							if(this.frame_ < (fs+=TYPE_NEW_FIELD))
+							if(this.frame_ < (fs+=60))
 							{ hi = 0 ; }
 							else
 							if(this.frame_ < (fs+=20))
@@ -713,7 +713,7 @@ namespace form
 						}
 						else
 						{ hi = 2 ; }
-						this.apdat_.InsertGameObject(0, 3, -1, y4*TYPE_TRIAL_LIST, 8, hi, x4, y4) ;
+						this.apdat_.InsertGameObject(0, 3, -1, y4*200, 8, hi, x4, y4) ;
 						//
 						this.apdat_.Zsort(0) ;
 						this.apdat_.DrawZSortObjects(g, 0, false) ;
@@ -788,7 +788,7 @@ namespace form
 							{ td2 = this.apdat_.trainingData_[this.list1_[tgt]] ; }
 							// Trainings the current energy cannot pay for are greyed out.
 							if(td2!=null && this.chara_.energy_-td2.energy_ < 0)
-							{ sclr = bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_DECORATION_INFO, TYPE_DECORATION_INFO, TYPE_DECORATION_INFO) ; }
+							{ sclr = bririlin.unity.ui.Graphics.GetColorOfRGB(128, 128, 128) ; }
 							//
 							g.SetColor(sclr) ;
 							if(td2==null)
@@ -796,7 +796,7 @@ namespace form
 								g.DrawString(MyFormBase.LT("スキルを成長"), (float)x0, (float)y);
 								this.apdat_.resCom_.DrawSebAnchor(g, 
 									(float)(rect[7]-10), (float)y, 
-									TYPE_CHOOSE_PARTS_SE, 
+									106, 
 									0, 4) ;
 							}
 							else
@@ -837,9 +837,9 @@ namespace form
 					
 					//
 					string text = MyFormBase.LT("<0>中", this.training_.execText_) ;
-					g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_NEW_FIELD, 
-						TYPE_PAWN_SHOP, 
-						TYPE_TRIAL_LIST)); 
+					g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 
+						100, 
+						200)); 
 					g.DrawString(text, (float)cx0, (float)(y+20), 2) ;
 					//
 					int tm = 40 ;
@@ -850,10 +850,10 @@ namespace form
 					if(this.frame_ < tm)
 					{
 						this.apdat_.resCom_.DrawSeb(g, (float)(cx0-40), 
-							(float)(y+50), TYPE_ESCAPE_SELECT, 0) ;
+							(float)(y+50), 55, 0) ;
 						this.apdat_.DrawSeb(g, cx0-40, 
 							y+50, 
-							this.apdat_.resCom_.seb[TYPE_ESCAPE_SELECT], 
+							this.apdat_.resCom_.seb[55], 
 							this.apdat_.resCom_.img, 
 							1, 
 							this.frame_* 1000/(tm-10),
@@ -866,9 +866,9 @@ namespace form
 				if(this.mode_==2)
 				{
 					int cx0 = x5 + (rect[7]-10-x5)/2 ;
-					g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_NEW_FIELD, 
-						TYPE_PAWN_SHOP, 
-						TYPE_TRIAL_LIST)); 
+					g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 
+						100, 
+						200)); 
 					g.DrawString(MyFormBase.LT("<0>中", this.training_.execText_), (float)cx0, (float)(y+20), 2) ;
 					//
 					GameView.AddTouch(2) ;
@@ -933,9 +933,9 @@ namespace form
 					//
 					int yy = y+i/3*16 ;
 					//
-					g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_NEW_FIELD, 
-						TYPE_PAWN_SHOP, 
-						TYPE_TRIAL_LIST)) ;
+					g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(60, 
+						100, 
+						200)) ;
 					g.DrawString(data.Character.STATUSNAME[index], 
 						(float)rectf[0], 
 						(float)yy);
@@ -1034,7 +1034,7 @@ namespace form
 			if(type_==TYPE_IMPROVE_CONFIRM ||
 				type_==TYPE_REINFORCE_CONFIRM || type_==TYPE_ANALYZE_CONFIRM || type_==TYPE_LVUP_TECHNOLOGY_CONFIRM)
 			{
-				int[] rect = DrawWindow(g, TYPE_SALE_PLANE_SELECT2, TYPE_WAIRO_GIFT, MyFormBase.LT("作業確認"), 
+				int[] rect = DrawWindow(g, 198, 176, MyFormBase.LT("作業確認"), 
 					8, 8, 21, 4) ;
 				//
 				int y = MyFormBase.GetBoxHeaderY(rect[6]) ;
@@ -1044,7 +1044,7 @@ namespace form
 				int x1 = rect[9]+3 ;
 				int y1 = rect[6]+3 ;
 				int w1 = rect[7]-3-x1 ;
-				int h1 = TYPE_LOTTERY_SELECT ;
+				int h1 = 70 ;
 				// DrawFloorView returns the floor origin, and the worker is placed 45 pixels right
 				// of it.
 				int[] fc = DrawFloorView(g,x1,y1,w1,h1, floor_) ;
@@ -1092,20 +1092,20 @@ namespace form
 				g.ClearClip() ;
 				//勲章
 				y = y1+h1+10 ;
-				g.SetColor(TYPE_NEW_FIELD, 
-					TYPE_PAWN_SHOP, 
-					TYPE_TRIAL_LIST) ;
+				g.SetColor(60, 
+					100, 
+					200) ;
 				g.DrawString(MyFormBase.LT("ﾒﾀﾞﾙを使ってｽﾋﾟｰﾄﾞｱｯﾌﾟ!!"), 
 					120f, 
 					(float)y, 2);
 				int wv = this.value3_ ;
 				y += 20 ;
 				this.apdat_.resCom_.DrawSeb(g, 90f, (float)(y-4), 
-					TYPE_SALEPLANE_LIST, 0) ;
-				this.DrawInputValue(g, TYPE_SALEPLANE_LIST, y, 
+					145, 0) ;
+				this.DrawInputValue(g, 145, y, 
 					wv, this.inputMode_, true, 3) ;
-				int px1 = TYPE_ANALYZE_FINISH ;
-				int px2 = TYPE_COMPOSE_MENU ;
+				int px1 = 77 ;
+				int px2 = 160 ;
 				// The two arrows send ids 16 and 18 to change the medal count; their margins widen
 				// the hit areas toward the outer sides.
 				GameView.AddTouch(g, 26, 
@@ -1141,7 +1141,7 @@ namespace form
 			else
 			if(type_==TYPE_IMPROVE_FINISH)
 			{
-				int[] rect = DrawWindow(g, 218, TYPE_BUILD_FINISH, 
+				int[] rect = DrawWindow(g, 218, 186, 
 					MyFormBase.LT("機体のカスタマイズ結果"), 
 					8, 8, 21, 4) ;
 				//
@@ -1151,7 +1151,7 @@ namespace form
 				int x1 = rect[9]+7 ;
 				int y1 = rect[6]+7 ;
 				int w1 = rect[7]-7-x1 ;
-				int h1 = TYPE_ARMS_SELECT ;
+				int h1 = 53 ;
 				DrawFloorView(g, x1, y1, w1, h1, floor_, new game.DataPack(this.airplane_)) ;
 				//
 				g.SetClip( (float)(x1+1), (float)(y1+1), (float)(w1-2), (float)(h1-2)) ;
@@ -1170,7 +1170,7 @@ namespace form
 					int bfrm = 2 ;
 					// 背景
 					apdat_.resCom_.DrawSeb(g, (float)(xi-8), (float)yi, 
-						TYPE_TOWN, 0) ;
+						72, 0) ;
 					if(parts[0][i]!=null)
 					{
 						// Slot backgrounds switch from the old icon to the new one at frame 14;
@@ -1178,7 +1178,7 @@ namespace form
 						if(mode_==0 || (mode_==1 && frame_ <= bwid))
 						{
 							apdat_.resCom_.DrawSeb(g, (float)(xi-8), (float)yi, 
-								TYPE_TOWN, parts[0][i].GetIconBg()) ;
+								72, parts[0][i].GetIconBg()) ;
 						}
 					}
 					if(parts[1][i]!=null)
@@ -1186,7 +1186,7 @@ namespace form
 						if(mode_>=2 || (mode_==1 && frame_ >= bwid+bfrm))
 						{
 							apdat_.resCom_.DrawSeb(g, (float)(xi-8), (float)yi, 
-								TYPE_TOWN, parts[1][i].GetIconBg()) ;
+								72, parts[1][i].GetIconBg()) ;
 						}
 					}
 					int ty = int.MaxValue ;
@@ -1289,21 +1289,21 @@ namespace form
 					int wy2 = y1+h1-17+7 ;
 					if(dat[1]==0)
 					{
-						if(frm < this.apdat_.resCom_.seb[TYPE_TRAINING].GetMaxFrame())
+						if(frm < this.apdat_.resCom_.seb[58].GetMaxFrame())
 						{
 							this.apdat_.resCom_.DrawSeb(g, 
 								(float)wx2, (float)(wy2+2), 
-								TYPE_TRAINING, frm) ;
+								58, frm) ;
 						}
 					}
 					else
 					{
 						frm += 4 ;
-						if(frm < this.apdat_.resEffect_.seb[TYPE_BELL_FIELD].GetMaxFrame())
+						if(frm < this.apdat_.resEffect_.seb[131].GetMaxFrame())
 						{
 							this.apdat_.resEffect_.DrawSeb(g, 
 								(float)wx2, (float)wy2, 
-								TYPE_BELL_FIELD, frm) ;
+								131, frm) ;
 						}
 						
 					}
@@ -1327,14 +1327,14 @@ namespace form
 					if(spi!=-1)
 					{
 						this.apdat_.resCom_.DrawSeb(g, (float)rect2[0], (float)(y2-1), 
-							TYPE_RECRUIT_LIST, 
+							86, 
 							spi) ;
 					}
 					else
 					{
-						g.SetColor(TYPE_NEW_FIELD, 
-							TYPE_PAWN_SHOP, 
-							TYPE_TRIAL_LIST) ;
+						g.SetColor(60, 
+							100, 
+							200) ;
 						g.DrawString(data.AirplaneData.SPECKNAMES[wx], 
 							(float)rect2[0], 
 							(float)y2);
@@ -1348,7 +1348,7 @@ namespace form
 					{
 						this.apdat_.resCom_.DrawSebAnchor(g, 
 							(float)x2, (float)(y2-1), 
-							TYPE_FLOOR_BUILD, 
+							103, 
 							data.AirplaneData.GetCompatiFromValue(pwr), 4) ;
 					}
 					else
@@ -1368,7 +1368,7 @@ namespace form
 						// counter in qlist1_[wx][4].
 						x2 = Graph.Easing(x2-10,x2, 5, 
 							this.qlist1_[wx][4], 
-							TYPE_LVUP_TECHNOLOGY_CONFIRM) ;
+							80) ;
 						g.SetColor(0, 0, 255) ;
 						// A change counts as bad according to the spec, not its sign, so some
 						// increases are shown in red.
@@ -1388,9 +1388,9 @@ namespace form
 				{
 					y = MyFormBase.GetBoxFooterY(rect[8]);
 					//「機体のカスタマイズが終了しました」
-					g.SetColor(TYPE_NEW_FIELD, 
-						TYPE_PAWN_SHOP, 
-						TYPE_TRIAL_LIST) ;
+					g.SetColor(60, 
+						100, 
+						200) ;
 					g.DrawString(MyFormBase.LT("機体のｶｽﾀﾏｲｽﾞが完了しました"), 
 						120f, 
 						(float)y, 2) ;
@@ -1410,14 +1410,14 @@ namespace form
 			{
 				// 出現アニメーション
 				int wid = 218 ;
-				int hei = TYPE_DIALOG_MEDAL ;
+				int hei = 189 ;
 				int pap = 21 ;
 				if(this.mode_==0)
 				{ 
 					// On the opening mode the window grows from zero over 6 frames. The +1 means
 					// the first drawn frame is already partly open.
-					wid = Graph.Easing(0, wid, 6, this.frame_+1, TYPE_LVUP_TECHNOLOGY_CONFIRM) ;
-					hei = Graph.Easing(0, hei, 6, this.frame_+1, TYPE_LVUP_TECHNOLOGY_CONFIRM) ;
+					wid = Graph.Easing(0, wid, 6, this.frame_+1, 80) ;
+					hei = Graph.Easing(0, hei, 6, this.frame_+1, 80) ;
 				}
 				int[] rect = DrawWindow(g, wid, hei, 
 					MyFormBase.LT("探検結果"), 
@@ -1440,9 +1440,9 @@ namespace form
 						g.DrawStringBold(this.quest_.GetName(), 
 							(float)(rif[0]-22), 
 							(float)rif[1], 
-							bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_NEW_FIELD, 
-							TYPE_PAWN_SHOP, 
-							TYPE_TRIAL_LIST), 2) ;
+							bririlin.unity.ui.Graphics.GetColorOfRGB(60, 
+							100, 
+							200), 2) ;
 					}
 					else
 					if(this.stage_.IsChallenge())
@@ -1452,21 +1452,21 @@ namespace form
 						// For a challenge stage the title is the area name, a separator sprite,
 						// and the stage number drawn 1-based. The full width is measured first so
 						// the group can be centred on the bar.
-						int wid4 = wid3+5+this.apdat_.resCom_.seb[TYPE_MARKET_RIREKI].GetBoundingRect(0)[2]+1+
-							(main.Util.GetNumFigures(this.stage_.stageNo_+1)*this.apdat_.resCom_.seb[TYPE_CONTRACT_CONTINUE].GetBoundingRect(0)[2]);
+						int wid4 = wid3+5+this.apdat_.resCom_.seb[183].GetBoundingRect(0)[2]+1+
+							(main.Util.GetNumFigures(this.stage_.stageNo_+1)*this.apdat_.resCom_.seb[88].GetBoundingRect(0)[2]);
 						int x2 = rif[0]-22 - wid4/2 ;
 
 						g.DrawStringBold(this.stage_.GetArea().name_, 
 							(float)x2, (float)(rif[1]+1), 
-							bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_NEW_FIELD, 
-							TYPE_PAWN_SHOP, 
-							TYPE_TRIAL_LIST)) ;
+							bririlin.unity.ui.Graphics.GetColorOfRGB(60, 
+							100, 
+							200)) ;
 						x2 += wid3+5 ;
 						this.apdat_.resCom_.DrawSeb(g, 
 							(float)x2, (float)(rif[1]+4-2),
-							TYPE_MARKET_RIREKI, 0) ;
-						x2 += this.apdat_.resCom_.seb[TYPE_MARKET_RIREKI].GetBoundingRect(0)[2]+1 ;
-						this.apdat_.DrawNumImage(g, TYPE_CONTRACT_CONTINUE, (long)(this.stage_.stageNo_+1),
+							183, 0) ;
+						x2 += this.apdat_.resCom_.seb[183].GetBoundingRect(0)[2]+1 ;
+						this.apdat_.DrawNumImage(g, 88, (long)(this.stage_.stageNo_+1),
 							 (float)(x2+1), 
 							(float)(rif[1]+1-1), 0, 0) ;
 						g.PopFont() ;
@@ -1476,9 +1476,9 @@ namespace form
 						g.DrawStringBold(this.stage_.name_, 
 							(float)(rif[0]-22), 
 							(float)rif[1], 
-							bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_NEW_FIELD, 
-							TYPE_PAWN_SHOP, 
-							TYPE_TRIAL_LIST), 2) ;
+							bririlin.unity.ui.Graphics.GetColorOfRGB(60, 
+							100, 
+							200), 2) ;
 					}
 					
 					g.SetColor(255, 255, 255) ;
@@ -1489,9 +1489,9 @@ namespace form
 						g.DrawStringBold(MyFormBase.LT("ｸﾘｱ!!"), 
 							(float)(x1+wid2-25), 
 							(float)rif[1], 
-							bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_NEW_FIELD, 
-							TYPE_PAWN_SHOP, 
-							TYPE_TRIAL_LIST), 2) ;
+							bririlin.unity.ui.Graphics.GetColorOfRGB(60, 
+							100, 
+							200), 2) ;
 					}
 					else
 					if(this.arg1_==2)
@@ -1499,9 +1499,9 @@ namespace form
 						g.DrawStringBold(MyFormBase.LT("救助"), 
 							(float)(x1+wid2-25), 
 							(float)rif[1], 
-							bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_NEW_FIELD, 
-							TYPE_PAWN_SHOP, 
-							TYPE_TRIAL_LIST), 2) ;
+							bririlin.unity.ui.Graphics.GetColorOfRGB(60, 
+							100, 
+							200), 2) ;
 					}
 					else
 					{
@@ -1521,7 +1521,7 @@ namespace form
 					{
 						this.viewport_ = new game.field.Viewport() ;
 						this.viewport_.Init((game.field.FieldUnit[])null, 0, 0, 
-							TYPE_PAWN_SHOP, TYPE_PAWN_SHOP, false, 
+							100, 100, false, 
 							0f, 0f, 0f, 0, true, 
 							game.field.Viewport.ViewTypes.Command) ;
 					}
@@ -1554,7 +1554,7 @@ namespace form
 						{
 							// A unit with flag 4 set shakes vertically, and the shake dies out
 							// over 10 steps of counter 5.
-							wy5 -= main.Util.Around(bririlin.unity.m3d4.util3d.FastMath.Cos((float)(this.qlist1_[i][5]*TYPE_POWERUP_CHARA_PLAN))*
+							wy5 -= main.Util.Around(bririlin.unity.m3d4.util3d.FastMath.Cos((float)(this.qlist1_[i][5]*90))*
 								Graph.Easing(4f, 0f, 
 								10f, (float)this.qlist1_[i][5], 0f)) ;
 						}
@@ -1571,14 +1571,14 @@ namespace form
 						for(int qq = 0; qq < 4; ++qq)
 						{
 							if(qq==0)
-							{ g.SetColor(TYPE_SALEPLANE_LIST, TYPE_WAIRO_GIFT, 
-								TYPE_DECORATION_INFO) ; }
+							{ g.SetColor(145, 176, 
+								128) ; }
 							if(qq==1)
 							{ g.SetColor(246, 255, 241) ; }
 							if(qq==2)
-							{ g.SetColor(TYPE_GIFT, 
-								TYPE_TECHNOLOGY_LVUP, 
-								TYPE_LUNCH_SELECT) ; }
+							{ g.SetColor(126, 
+								188, 
+								92) ; }
 							if(qq==3)
 							{ g.SetColor(247, 255, 231) ; }
 							//
@@ -1636,7 +1636,7 @@ namespace form
 								0.5f, false) ;
 						}
 						//
-						g.SetRenderMode(1, TYPE_DYMMY2, TYPE_ARENA_REVANGE) ;
+						g.SetRenderMode(1, 48, 207) ;
 						g.SetColor(0,0,0) ;
 						g.FillRect((float)wx4, (float)wy4, (float)ww4, (float)wh4) ;
 						g.SetRenderMode() ;
@@ -1651,9 +1651,9 @@ namespace form
 							int[] list = this.qlist1_[i] ;
 							int wx6 ;
 							int wy6 = wy5+1 ;
-							g.SetColor(TYPE_NEW_FIELD, 
-								TYPE_PAWN_SHOP, 
-								TYPE_TRIAL_LIST) ;
+							g.SetColor(60, 
+								100, 
+								200) ;
 							int texw = 40 ;
 							wx5++ ;
 							wy5++ ;
@@ -1700,14 +1700,14 @@ namespace form
 									g.DrawStringBold(MyFormBase.LT("帰還"), 
 										(float)(rect[7]-10), 
 										(float)wy6, 
-										bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_NEW_FIELD, 
-										TYPE_PAWN_SHOP, 
-										TYPE_TRIAL_LIST), 4) ;
+										bririlin.unity.ui.Graphics.GetColorOfRGB(60, 
+										100, 
+										200), 4) ;
 								}
 								//
 								wy6 += 14 ;
 								wx6 = wx5+texw+10 ;
-								g.SetColor(TYPE_COMPOSE_MENU, 240, 255) ;
+								g.SetColor(160, 240, 255) ;
 								g.DrawString(MyFormBase.LT("耐久度"), (float)wx6, (float)wy6);
 								wx6 += 41 ;
 								wx6 += 24 ;
@@ -1728,7 +1728,7 @@ namespace form
 										(float)(wx6 + Graph.Easing(-5, 0, 
 										3, 
 										list[1]-5, 
-										TYPE_LVUP_TECHNOLOGY_CONFIRM)), 
+										80)), 
 										(float)(wy6+1), 0f,0) ;
 								}
 								wx6 += 24 ;
@@ -1769,7 +1769,7 @@ namespace form
 					//成績の表示
 					y = rect[6]+12 ;
 					int x2 = rect[9]+15 ;
-					int y2 = x2+TYPE_TARGET_SELECT ;
+					int y2 = x2+54 ;
 					int x3 = y2+5 ;
 					int x4 = rect[7]-15 ;
 					int x6 = x2+(y2-x2)/2 ;
@@ -1794,15 +1794,15 @@ namespace form
 						}
 						if(bw <= 0 || bh <= 0)
 						{ continue ; }
-						g.SetColor(TYPE_SALEPLANE_LIST,
-							TYPE_WAIRO_GIFT,
-							TYPE_DECORATION_INFO) ;
+						g.SetColor(145,
+							176,
+							128) ;
 						g.DrawRect2((float)(x01-5), (float)(y01-5), (float)(bw+10), (float)(bh+10)) ;
 						g.SetColor(246, 255, 241) ;
 						g.DrawRect2((float)(x01-4), (float)(y01-4), (float)(bw+8), (float)(bh+8)) ;
-						g.SetColor(TYPE_GIFT,
-							TYPE_TECHNOLOGY_LVUP,
-							TYPE_LUNCH_SELECT) ;
+						g.SetColor(126,
+							188,
+							92) ;
 						g.DrawRect2((float)(x01-3), (float)(y01-3), 
 							(float)(bw+6), 
 							(float)(bh+6)) ;
@@ -1810,23 +1810,23 @@ namespace form
 						g.FillRect((float)(x01-2), (float)(y01-2), (float)(bw+4), (float)(bh+4)) ;
 						//
 						int yoffset = y+2 ;
-						g.SetColor(TYPE_NEW_FIELD, 
-							TYPE_PAWN_SHOP, 
-							TYPE_TRIAL_LIST) ;
+						g.SetColor(60, 
+							100, 
+							200) ;
 						g.DrawString(ADVRESULTTEXT[i], (float)x6, (float)yoffset, 2) ;
 						if(i==3)
 						{
-							if(apdat_.GetReviseMoneyRatio() > TYPE_PAWN_SHOP)
+							if(apdat_.GetReviseMoneyRatio() > 100)
 							{
 								this.apdat_.resCom_.DrawSebAnchor(g, 
 								(float)(x6+g.GetFont((bririlin.unity.ui.Font)null).StringWidth(ADVRESULTTEXT[i])/2), (float)(y+9), 
-								TYPE_TARGET_SELECT, 
+								54, 
 								2, 4) ;
 							}
 						}
 						int x11 = x01+bw-5 ;
 						x11 -= Graph.Easing(10, 0, 5, li[5], 
-							TYPE_LVUP_TECHNOLOGY_CONFIRM) ;
+							80) ;
 						if(this.mode_==1)
 						{
 							if(i==0)
@@ -1912,10 +1912,10 @@ namespace form
 							if((i==2 && (stage_.acquireAchievePrize_==false && stage_.achievePrizeItem_!=-1)) || 
 								(i==3 && (stage_.acquireFirstPrize_==false && stage_.firstPrizeItem_!=-1)))
 							{
-								int icx = x5-TYPE_NEW_FIELD ;
+								int icx = x5-60 ;
 								int icy = yoffset+12 ;
 								int yn = 0 ;
-								int icnt = TYPE_WORK_SPEEDUP ;
+								int icnt = 187 ;
 								int cq = 1 ;
 								if(li[6] > 0)
 								{
@@ -1928,7 +1928,7 @@ namespace form
 									if(li[6]==5)
 									{ yn = 1 ; }
 									//
-									icnt = TYPE_BUILD_FINISH ;
+									icnt = 186 ;
 								}
 								this.apdat_.resCom_.DrawSeb(g, (float)icx, 
 									(float)icy, icnt, 0) ;
