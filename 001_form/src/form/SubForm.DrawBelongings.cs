@@ -797,7 +797,7 @@ namespace form
                     surface.GameView.AddTouch(g, 2, button[0], button[1], button[2], button[3]);
                     return;
                 }
-                else if (type_ == 43)
+                else if (type_ == TYPE_QUEST_PRIZE)
                 {
                     if (!apdat_.IsTopForm(this))
                     {
