@@ -491,9 +491,9 @@ namespace form
                     }
                     else
                     {
-                        int[] array5 = apdat_.Check(35184372088832L) ? Airplane.SHOOTDOWN_DURABILITY_DOWN2 : Airplane.SHOOTDOWN_DURABILITY_DOWN;
+                        int[] array5 = apdat_.Check(AppData.FLAG_DURABILITY_UP) ? Airplane.SHOOTDOWN_DURABILITY_DOWN2 : Airplane.SHOOTDOWN_DURABILITY_DOWN;
                         int num6 = array5[AppData.ClampMax(airplane.shootDownDamageCount_, array5.Length - 1)];
-                        int num7 = apdat_.Check(35184372088832L) ? 30 : 5;
+                        int num7 = apdat_.Check(AppData.FLAG_DURABILITY_UP) ? 30 : 5;
                         int durabilityMax = airplane.GetDurabilityMax(false);
                         airplane.durabilityMax_ = AppData.ClampMin(airplane.durabilityMax_ - durabilityMax * num6 / 100, durabilityMax * num7 / 100);
                         airplane.durability_ = AppData.ClampMax(airplane.durability_, airplane.durabilityMax_);
@@ -654,7 +654,7 @@ namespace form
                 errLine_ = 1015;
                 passersCount_ = 0;
                 errLine_ = 1016;
-                apdat_.save_.lngs[14] = AppData.GetTimeMillis();
+                apdat_.save_.lngs[AppData.SAVEL_CONSIDER_PLAY_MILLSTIME] = AppData.GetTimeMillis();
                 if ((int)apdat_.save_.ints[142] == 0 && !apdat_.CheckAlreadyEvent(556))
                 {
                     apdat_.save_.ints[141]++;
@@ -1821,7 +1821,7 @@ namespace form
                     return true;
                 }
                 apdat_.UpdateArenaLog();
-                if (guerrillaCheckFrame_ % 40 == 10 && apdat_.Check(281474976710656L) && !apdat_.CheckAlreadyEvent(616) && apdat_.GetArenaChallenger() != null)
+                if (guerrillaCheckFrame_ % 40 == 10 && apdat_.Check(AppData.FLAG_ARENA) && !apdat_.CheckAlreadyEvent(616) && apdat_.GetArenaChallenger() != null)
                 {
                     apdat_.ExecEvent(616);
                 }
@@ -2083,7 +2083,7 @@ namespace form
                     apdat_.ExecEvent(162);
                     return true;
                 }
-                if (!apdat_.CheckAlreadyEvent(163) && (int)apdat_.save_.ints[15] > 0)
+                if (!apdat_.CheckAlreadyEvent(163) && (int)apdat_.save_.ints[AppData.SAVEI_POINT] > 0)
                 {
                     apdat_.ExecEvent(163);
                     return true;
@@ -2229,7 +2229,7 @@ namespace form
                     }
                 }
                 apdat_.UpdateChallengeTicket();
-                if ((int)apdat_.save_.ints[119] == 1 && (int)apdat_.save_.ints[159] > 0)
+                if ((int)apdat_.save_.ints[119] == 1 && (int)apdat_.save_.ints[AppData.SAVEI_CHALLENGE_TICKET] > 0)
                 {
                     apdat_.save_.ints[119] = 0;
                     apdat_.save_.ints[125] = 0;
@@ -3079,7 +3079,7 @@ namespace form
 			{
 				DrawMedalPoint(g);
 			}
-			if (apdat_.Check(281474976710656L) && state_ != GameForm.STATE_OPEN)
+			if (apdat_.Check(AppData.FLAG_ARENA) && state_ != GameForm.STATE_OPEN)
 			{
 				int num2 = GameForm.VIEW_Y + 11;
 				ArenaLog arenaChallenger = apdat_.GetArenaChallenger();
@@ -3188,7 +3188,7 @@ namespace form
 				if (state_ == GameForm.STATE_HANGAR)
 				{
 					RoomObject roomObject = GetRoomObject(5, 0);
-					if (roomObject != null && apdat_.Check(16L))
+					if (roomObject != null && apdat_.Check(AppData.FLAG_QUEST))
 					{
 						int num10 = GameForm.VIEW_X + 1;
 						int num11 = GameForm.VIEW_Y + 12;
@@ -4104,7 +4104,7 @@ namespace form
                 roomObject2.boundRect_ = new int[] { -num15 / 2, 0, num15, num16 };
             }
             RoomObject roomObject3 = GetRoomObject(5, GameForm.STATE_OPEN);
-            if (roomObject3 != null && apdat_.Check(16L))
+            if (roomObject3 != null && apdat_.Check(AppData.FLAG_QUEST))
             {
                 roomObject3.FlagOn(1);
             }
