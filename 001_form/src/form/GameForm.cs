@@ -384,8 +384,8 @@ namespace form
         {
             errFunc_ = 3;
             errLine_ = 1000;
-            List<int> list = new List<int>();
-            List<int> list2 = new List<int>();
+            List<int> npcTables = new List<int>();
+            List<int> memberTables = new List<int>();
             seatTable_ = new int[GameForm.PUB_TABLE.Length][][];
             if (objTables_ == null)
             {
@@ -394,61 +394,58 @@ namespace form
             }
             for (int i = 0; i < GameForm.PUB_TABLE.Length; i++)
             {
-                int[] array = GameForm.PUB_TABLE[i];
-                int num = array[0];
-                int w = array[1];
-                int h = array[2];
-                int num2 = array[3];
-                int num3 = array[4];
-                if (num2 == 0)
+                int[] table = GameForm.PUB_TABLE[i];
+                int chairSet = table[0];
+                int x = table[1];
+                int y = table[2];
+                int seatKind = table[3];
+                int chairMask = table[4];
+                if (seatKind == 0)
                 {
-                    list.Add(i);
+                    npcTables.Add(i);
                 }
-                else if (num2 == 1)
+                else if (seatKind == 1)
                 {
-                    list2.Add(i);
+                    memberTables.Add(i);
                 }
-                List<int> list3 = new List<int>();
+                List<int> chairs = new List<int>();
                 for (int j = 0; j < 4; j++)
                 {
-                    if (BitUtil.Check(num3, 1 << j))
+                    if (BitUtil.Check(chairMask, 1 << j))
                     {
-                        list3.Add(j);
+                        chairs.Add(j);
                     }
                 }
                 if (objChairs_[i] == null)
                 {
-                    objChairs_[i] = new RoomObject[list3.Count];
+                    objChairs_[i] = new RoomObject[chairs.Count];
                 }
-                GameForm.PUB_TABLE_CHAIRS[i] = new int[list3.Count][];
-                seatTable_[i] = new int[list3.Count][];
-                for (int k = 0; k < list3.Count; k++)
+                GameForm.PUB_TABLE_CHAIRS[i] = new int[chairs.Count][];
+                seatTable_[i] = new int[chairs.Count][];
+                for (int k = 0; k < chairs.Count; k++)
                 {
-                    GameForm.PUB_TABLE_CHAIRS[i][k] = GameForm.PUB_CHAIR[num][(int)list3[k]];
-                    int[] array2 = GameForm.PUB_TABLE_CHAIRS[i][k];
-                    seatTable_[i][k] = new int[6];
-                    int[] array3 = seatTable_[i][k];
-                    array3[5] = i;
-                    int[] array4 = GameForm.PUB_TABLE[i];
-                    int num4 = array4[1] + array2[0];
-                    int num5 = array4[2] + array2[1];
-                    array3[0] = num4;
-                    array3[1] = num5;
-                    if (array4[0] == 0)
+                    GameForm.PUB_TABLE_CHAIRS[i][k] = GameForm.PUB_CHAIR[chairSet][chairs[k]];
+                    int[] chair = GameForm.PUB_TABLE_CHAIRS[i][k];
+                    seatTable_[i][k] = new int[GameForm.SEATPARAM_END];
+                    int[] seat = seatTable_[i][k];
+                    seat[GameForm.SEATPARAM_TABLE] = i;
+                    seat[GameForm.SEATPARAM_X] = x + chair[0];
+                    seat[GameForm.SEATPARAM_Y] = y + chair[1];
+                    if (chairSet == 0)
                     {
-                        array3[2] = 7;
+                        seat[GameForm.SEATPARAM_H] = 7;
                     }
                     else
                     {
-                        array3[2] = 5;
+                        seat[GameForm.SEATPARAM_H] = 5;
                     }
-                    array3[3] = array2[2];
-                    array3[4] = -1;
+                    seat[GameForm.SEATPARAM_DIR] = chair[2];
+                    seat[GameForm.SEATPARAM_CHARA] = -1;
                 }
             }
 
-            GameForm.SEATTABLE_NPC = list.ToArray();
-            GameForm.SEATTABLE_MEMBER = list2.ToArray();
+            GameForm.SEATTABLE_NPC = npcTables.ToArray();
+            GameForm.SEATTABLE_MEMBER = memberTables.ToArray();
             for (int l = 0; l < apdat_.statusBox_.Length; l++)
             {
                 if (apdat_.statusBox_[l] != null)
@@ -491,11 +488,11 @@ namespace form
                     }
                     else
                     {
-                        int[] array5 = apdat_.Check(AppData.FLAG_DURABILITY_UP) ? Airplane.SHOOTDOWN_DURABILITY_DOWN2 : Airplane.SHOOTDOWN_DURABILITY_DOWN;
-                        int num6 = array5[AppData.ClampMax(airplane.shootDownDamageCount_, array5.Length - 1)];
-                        int num7 = apdat_.Check(AppData.FLAG_DURABILITY_UP) ? 30 : 5;
+                        int[] durabilityDown = apdat_.Check(AppData.FLAG_DURABILITY_UP) ? Airplane.SHOOTDOWN_DURABILITY_DOWN2 : Airplane.SHOOTDOWN_DURABILITY_DOWN;
+                        int downRatio = durabilityDown[AppData.ClampMax(airplane.shootDownDamageCount_, durabilityDown.Length - 1)];
+                        int minRatio = apdat_.Check(AppData.FLAG_DURABILITY_UP) ? 30 : 5;
                         int durabilityMax = airplane.GetDurabilityMax(false);
-                        airplane.durabilityMax_ = AppData.ClampMin(airplane.durabilityMax_ - durabilityMax * num6 / 100, durabilityMax * num7 / 100);
+                        airplane.durabilityMax_ = AppData.ClampMin(airplane.durabilityMax_ - durabilityMax * downRatio / 100, durabilityMax * minRatio / 100);
                         airplane.durability_ = AppData.ClampMax(airplane.durability_, airplane.durabilityMax_);
                         airplane.shootDownCount_++;
                         airplane.shootDownDamageCount_++;
@@ -505,34 +502,34 @@ namespace form
                 }
             }
             errLine_ = 1005;
-            bool[] array6 = new bool[apdat_.airplaneShapeFiles_.Length];
-            for (int num8 = 0; num8 < apdat_.airplanes_.Size(); num8++)
+            bool[] shapeUsed = new bool[apdat_.airplaneShapeFiles_.Length];
+            for (int i = 0; i < apdat_.airplanes_.Size(); i++)
             {
-                Airplane airplane2 = (Airplane)apdat_.airplanes_.ElementAt(num8);
-                array6[airplane2.GetShapeIndex()] = true;
+                Airplane airplane = (Airplane)apdat_.airplanes_.ElementAt(i);
+                shapeUsed[airplane.GetShapeIndex()] = true;
             }
-            for (int num9 = 0; num9 < apdat_.salvageAirplanes_.Size(); num9++)
+            for (int i = 0; i < apdat_.salvageAirplanes_.Size(); i++)
             {
-                Airplane airplane3 = (Airplane)apdat_.salvageAirplanes_.ElementAt(num9);
-                array6[airplane3.GetShapeIndex()] = true;
+                Airplane airplane = (Airplane)apdat_.salvageAirplanes_.ElementAt(i);
+                shapeUsed[airplane.GetShapeIndex()] = true;
             }
-            java.util.Vector vector = new java.util.Vector();
-            for (int num10 = 0; num10 < apdat_.creatureShape_.Length; num10++)
+            java.util.Vector shapesToLoad = new java.util.Vector();
+            for (int i = 0; i < apdat_.creatureShape_.Length; i++)
             {
-                apdat_.creatureShape_[num10] = null;
+                apdat_.creatureShape_[i] = null;
             }
-            for (int num11 = 0; num11 < apdat_.airplaneShape_.Length; num11++)
+            for (int i = 0; i < apdat_.airplaneShape_.Length; i++)
             {
-                if (apdat_.airplaneShape_[num11] != null && !array6[num11])
+                if (apdat_.airplaneShape_[i] != null && !shapeUsed[i])
                 {
-                    apdat_.airplaneShape_[num11] = null;
+                    apdat_.airplaneShape_[i] = null;
                 }
-                if (apdat_.airplaneShape_[num11] == null && array6[num11])
+                if (apdat_.airplaneShape_[i] == null && shapeUsed[i])
                 {
-                    vector.AddElement(new java.lang.JInteger(num11));
+                    shapesToLoad.AddElement(new java.lang.JInteger(i));
                 }
             }
-            apdat_.LoadShapeData(Util.IntegerVectorToIntAry(vector), null);
+            apdat_.LoadShapeData(Util.IntegerVectorToIntAry(shapesToLoad), null);
             errLine_ = 1006;
             if (apdat_.Check(4L) && !apdat_.Check(17179869184L) && AppData.GetTimeMillis() - (long)apdat_.save_.lngs[13] >= 64800000L)
             {
@@ -544,18 +541,18 @@ namespace form
                 {
                     apdat_.save_.lngs[17] = apdat_.save_.lngs[13];
                 }
-                long num12 = AppData.GetTimeMillis() - (long)apdat_.save_.lngs[17];
-                if (num12 >= 82800000L)
+                long elapsed = AppData.GetTimeMillis() - (long)apdat_.save_.lngs[17];
+                if (elapsed >= 82800000L)
                 {
                     DataPack dataPack = null;
                     Util.Randomize(JSystem.CurrentTimeMillis());
-                    int num13 = Util.Random(100);
-                    if (num13 < 50)
+                    int roll = Util.Random(100);
+                    if (roll < 50)
                     {
-                        int[] array7 = apdat_.RandomChoiceCashItem(false);
-                        if (array7 != null)
+                        int[] cashItem = apdat_.RandomChoiceCashItem(false);
+                        if (cashItem != null)
                         {
-                            dataPack = new DataPack(new Item(apdat_.itemData_[array7[0]])).SetOption(array7[1]);
+                            dataPack = new DataPack(new Item(apdat_.itemData_[cashItem[0]])).SetOption(cashItem[1]);
                         }
                     }
                     else
@@ -574,12 +571,12 @@ namespace form
             {
                 apdat_.pubObjects_.RemoveAllElements();
             }
-            for (int num14 = 0; num14 < apdat_.airplanes_.Size(); num14++)
+            for (int i = 0; i < apdat_.airplanes_.Size(); i++)
             {
-                Airplane airplane4 = (Airplane)apdat_.airplanes_.ElementAt(num14);
-                for (int num15 = 0; num15 < airplane4.parts_[1].Length; num15++)
+                Airplane airplane = (Airplane)apdat_.airplanes_.ElementAt(i);
+                for (int j = 0; j < airplane.parts_[1].Length; j++)
                 {
-                    Parts parts = airplane4.parts_[1][num15];
+                    Parts parts = airplane.parts_[1][j];
                     if (parts != null)
                     {
                         parts.advUseMax_ = 0;
@@ -587,26 +584,26 @@ namespace form
                     }
                 }
             }
-            for (int num16 = 0; num16 < apdat_.salvageAirplanes_.Size(); num16++)
+            for (int i = 0; i < apdat_.salvageAirplanes_.Size(); i++)
             {
-                Airplane airplane5 = (Airplane)apdat_.salvageAirplanes_.ElementAt(num16);
-                for (int num17 = 0; num17 < airplane5.parts_[1].Length; num17++)
+                Airplane airplane = (Airplane)apdat_.salvageAirplanes_.ElementAt(i);
+                for (int j = 0; j < airplane.parts_[1].Length; j++)
                 {
-                    Parts parts2 = airplane5.parts_[1][num17];
-                    if (parts2 != null)
+                    Parts parts = airplane.parts_[1][j];
+                    if (parts != null)
                     {
-                        parts2.advUseMax_ = 0;
-                        parts2.useNum_ = parts2.GetUseMax();
+                        parts.advUseMax_ = 0;
+                        parts.useNum_ = parts.GetUseMax();
                     }
                 }
             }
-            for (int num18 = 0; num18 < apdat_.parts_.Size(); num18++)
+            for (int i = 0; i < apdat_.parts_.Size(); i++)
             {
-                Parts parts3 = (Parts)apdat_.parts_.ElementAt(num18);
-                if (parts3.IsArms())
+                Parts parts = (Parts)apdat_.parts_.ElementAt(i);
+                if (parts.IsArms())
                 {
-                    parts3.advUseMax_ = 0;
-                    parts3.useNum_ = parts3.GetUseMax();
+                    parts.advUseMax_ = 0;
+                    parts.useNum_ = parts.GetUseMax();
                 }
             }
             errLine_ = 1008;
@@ -620,9 +617,9 @@ namespace form
                 errLine_ = 1011;
                 if ((int)apdat_.save_.ints[21] == 1)
                 {
-                    for (int num19 = 1; num19 < apdat_.checkScriptData_.Length; num19++)
+                    for (int i = 1; i < apdat_.checkScriptData_.Length; i++)
                     {
-                        foreach (data.BaseData baseData in apdat_.checkScriptData_[num19])
+                        foreach (data.BaseData baseData in apdat_.checkScriptData_[i])
                         {
                             if (baseData.CheckNotFind())
                             {
@@ -644,10 +641,10 @@ namespace form
                 fadeType_ = -1;
                 apdat_.objects_.RemoveAllElements();
                 errLine_ = 1013;
-                for (int num20 = 0; num20 < viewports_.Length; num20++)
+                for (int i = 0; i < viewports_.Length; i++)
                 {
-                    viewports_[num20] = new Viewport();
-                    viewports_[num20].Init((FieldUnit[])null, 0, 0, GameForm.DLGID_TESTLIMIT, GameForm.DLGID_TESTLIMIT, false, 0f, 0f, 0f, 0, true, Viewport.ViewTypes.Command);
+                    viewports_[i] = new Viewport();
+                    viewports_[i].Init((FieldUnit[])null, 0, 0, 100, 100, false, 0f, 0f, 0f, 0, true, Viewport.ViewTypes.Command);
                 }
                 errLine_ = 1014;
                 Util.ArrayInit(noticeGarbageLock_, false);
@@ -669,16 +666,16 @@ namespace form
             errLine_ = 1017;
             while (apdat_.cards_.Size() < 5)
             {
-                int[] array8 = CommandBox.MakeCard();
-                Card card = new Card(array8[0], array8[1]);
+                int[] cardValues = CommandBox.MakeCard();
+                Card card = new Card(cardValues[0], cardValues[1]);
                 apdat_.cards_.AddElement(card);
             }
             errLine_ = 1018;
             errLine_ = 1019;
             apdat_.viewportList_.RemoveAllElements();
-            for (int num21 = 0; num21 < viewports_.Length; num21++)
+            for (int i = 0; i < viewports_.Length; i++)
             {
-                apdat_.viewportList_.AddElement(viewports_[num21]);
+                apdat_.viewportList_.AddElement(viewports_[i]);
             }
             errLine_ = 1020;
             apdat_.UpdateGuestChara(true);
@@ -736,7 +733,7 @@ namespace form
             UpdateStamina();
             if ((int)apdat_.save_.ints[145] > 0)
             {
-                apdat_.AddMoney((long)(int)apdat_.save_.ints[145]);
+                apdat_.AddMoney((int)apdat_.save_.ints[145]);
             }
             apdat_.save_.ints[145] = 0;
             if ((int)apdat_.save_.ints[144] > 0)
@@ -755,29 +752,29 @@ namespace form
                 if (stageData != null && stageData.IsChallenge())
                 {
                     stageData.achieveRatio_ = stageData.CalcAchieveRatio();
-                    for (int num22 = 0; num22 < 2; num22++)
+                    for (int i = 0; i < 2; i++)
                     {
-                        data.Character character = apdat_.characters_[apdat_.characters_.Length - 1 - num22];
-                        bool flag2 = false;
-                        for (int num23 = 2; num23 < apdat_.battleTeam_.Length; num23++)
+                        data.Character character = apdat_.characters_[apdat_.characters_.Length - 1 - i];
+                        bool inTeam = false;
+                        for (int j = 2; j < apdat_.battleTeam_.Length; j++)
                         {
-                            if (apdat_.battleTeam_[num23] != null && apdat_.battleTeam_[num23].id_ == character.id_)
+                            if (apdat_.battleTeam_[j] != null && apdat_.battleTeam_[j].id_ == character.id_)
                             {
-                                apdat_.battleTeam_[num23] = null;
-                                flag2 = true;
+                                apdat_.battleTeam_[j] = null;
+                                inTeam = true;
                             }
                         }
-                        if (!flag2)
+                        if (!inTeam)
                         {
                             break;
                         }
-                        data.Character[] array9 = new data.Character[apdat_.characters_.Length - 1];
-                        JSystem.Arraycopy(apdat_.characters_, 0, array9, 0, array9.Length);
-                        apdat_.characters_ = array9;
+                        data.Character[] characters = new data.Character[apdat_.characters_.Length - 1];
+                        JSystem.Arraycopy(apdat_.characters_, 0, characters, 0, characters.Length);
+                        apdat_.characters_ = characters;
                     }
-                    for (int num24 = 2; num24 < apdat_.battleTeam_.Length; num24++)
+                    for (int i = 2; i < apdat_.battleTeam_.Length; i++)
                     {
-                        apdat_.battleTeam_[num24] = null;
+                        apdat_.battleTeam_[i] = null;
                     }
                 }
                 else
@@ -785,16 +782,16 @@ namespace form
                     data.Character character = apdat_.characters_[apdat_.characters_.Length - 1];
                     if (character != null && character.id_ == (int)apdat_.save_.ints[109] && character.state_ != 2 && character.type_ != 4 && !apdat_.members_.Contains(character))
                     {
-                        for (int num25 = 0; num25 < apdat_.battleTeam_.Length; num25++)
+                        for (int i = 0; i < apdat_.battleTeam_.Length; i++)
                         {
-                            if (apdat_.battleTeam_[num25] != null && apdat_.battleTeam_[num25].id_ == character.id_)
+                            if (apdat_.battleTeam_[i] != null && apdat_.battleTeam_[i].id_ == character.id_)
                             {
-                                apdat_.battleTeam_[num25] = null;
+                                apdat_.battleTeam_[i] = null;
                             }
                         }
-                        data.Character[] array10 = new data.Character[apdat_.characters_.Length - 1];
-                        JSystem.Arraycopy(apdat_.characters_, 0, array10, 0, array10.Length);
-                        apdat_.characters_ = array10;
+                        data.Character[] characters = new data.Character[apdat_.characters_.Length - 1];
+                        JSystem.Arraycopy(apdat_.characters_, 0, characters, 0, characters.Length);
+                        apdat_.characters_ = characters;
                     }
                 }
                 try
@@ -810,8 +807,8 @@ namespace form
                 if (apdat_.battleArenaLog_ != null || apdat_.arenaLog_[1].Count > 0)
                 {
 					ArenaLog arenaLog = (apdat_.battleArenaLog_ == null) ? System.Linq.Enumerable.Last(apdat_.arenaLog_[1]) : apdat_.battleArenaLog_;
-					bool flag3 = apdat_.battleArenaResult_ == 1 && apdat_.battleArenaTeam_ != null;
-                    if (flag3)
+					bool won = apdat_.battleArenaResult_ == 1 && apdat_.battleArenaTeam_ != null;
+                    if (won)
                     {
                         apdat_.AddMoney(apdat_.GetArenaBonus(apdat_.battleArenaTeam_));
                         arenaLog.result_ = 1;
@@ -825,15 +822,11 @@ namespace form
                         {
                             if (arenaLog.isRevenge_)
                             {
-                                SecureInt[] ints = apdat_.save_.ints;
-                                int num26 = 160;
-                                ints[num26] -= arenaLog.revengeScore_;
+                                apdat_.save_.ints[160] -= arenaLog.revengeScore_;
                             }
                             int[] arenaResultScores2 = apdat_.GetArenaResultScores(apdat_.battleArenaTeam_, true);
                             arenaLog.revengeScore_ = arenaResultScores2[0];
-                            SecureInt[] ints2 = apdat_.save_.ints;
-                            int num27 = 160;
-                            ints2[num27] += arenaLog.revengeScore_;
+                            apdat_.save_.ints[160] += arenaLog.revengeScore_;
                         }
                     }
                     if (apdat_.battleArenaLog_ == null)
@@ -848,7 +841,7 @@ namespace form
                     }
                 }
             }
-            bool flag4 = (int)apdat_.save_.ints[163] == 1;
+            bool wasArena = (int)apdat_.save_.ints[163] == 1;
             apdat_.battleArenaTeam_ = null;
             apdat_.battleArenaLog_ = null;
             apdat_.battleArenaResult_ = -1;
@@ -857,7 +850,7 @@ namespace form
                 apdat_.save_.ints[161]++;
             }
             apdat_.save_.ints[163] = 0;
-            if (flag4)
+            if (wasArena)
             {
                 apdat_.AutoSave();
             }
@@ -872,7 +865,7 @@ namespace form
             }
             IApplication.GetCurrentApp().RunOnUiThread(() =>
             {
-                offscreen_ = Offscreen.CreateOffscreen(new Offscreen.RenderMethod(this.DynamicRender), null, new Offscreen.GetLayoutMethod(this.GetLayoutMethod), GameForm.STATE_OPEN, 1);
+                offscreen_ = Offscreen.CreateOffscreen(new Offscreen.RenderMethod(this.DynamicRender), null, new Offscreen.GetLayoutMethod(this.GetLayoutMethod), 0, 1);
             }, true);
             errFunc_ = -1;
         }
