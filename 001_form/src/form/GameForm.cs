@@ -884,13 +884,13 @@ namespace form
             {
                 return false;
             }
-            long num = JSystem.CurrentTimeMillis();
+            long startTime = JSystem.CurrentTimeMillis();
             try
             {
-                bool flag = Active();
+                bool active = Active();
                 int sceneType = GetSceneType();
-                int num2 = GameForm.VIEW_X - cam_[sceneType][0];
-                int num3 = GameForm.VIEW_Y - cam_[sceneType][1];
+                int offsetX = GameForm.VIEW_X - cam_[sceneType][0];
+                int offsetY = GameForm.VIEW_Y - cam_[sceneType][1];
                 apdat_.ClearZSortObjects();
                 frontClips_[0] = GameForm.VIEW_X;
                 frontClips_[1] = GameForm.VIEW_Y;
@@ -899,26 +899,26 @@ namespace form
                 MakeZObjects(frontClips_, new int[][] { frontClips_ });
                 for (int i = 0; i < 5; i++)
                 {
-                    apdat_.Zsort(i, num3 * 200);
+                    apdat_.Zsort(i, offsetY * 200);
                 }
                 apdat_.DrawZSortObjects(g, 1, BitUtil.Off(-1, 1), false);
                 apdat_.DrawZSortObjects(g, 0, BitUtil.Off(-1, 1), false);
                 if (state_ != GameForm.STATE_OPEN)
                 {
-                    if (flag)
+                    if (active)
                     {
                         apdat_.DrawZSortObjects(g, 0, 1, false);
                     }
-                    if (flag)
+                    if (active)
                     {
-                        apdat_.DrawEffect(g, -num2, -num3);
+                        apdat_.DrawEffect(g, -offsetX, -offsetY);
                     }
                 }
                 apdat_.resGame_.DrawSeb(g, 0f, 0f, 1);
                 apdat_.DrawNumImage(g, 83, (long)(int)apdat_.save_.ints[24], 47f, 5f, 0, 4);
                 if (apdat_.GetNextRankPoint() > 0)
                 {
-                    apdat_.DrawSeb(g, 10, 16, apdat_.resGame_.seb[11], apdat_.resGame_.img, 0, AppData.ClampMax((int)apdat_.save_.ints[CURSOR_HIDE_WAIT] * 1000 / (apdat_.GetNextRankPoint() - 1), 1000), 1000);
+                    apdat_.DrawSeb(g, 10, 16, apdat_.resGame_.seb[11], apdat_.resGame_.img, 0, AppData.ClampMax((int)apdat_.save_.ints[40] * 1000 / (apdat_.GetNextRankPoint() - 1), 1000), 1000);
                 }
                 else
                 {
@@ -944,15 +944,15 @@ namespace form
                     apdat_.resCom_.DrawSebAnchor(g, 115f, 12f, 54, 2, 4);
                 }
                 int[] sprite = apdat_.resGame_.seb[13].GetSprite(0, 0);
-                int num5 = (int)apdat_.save_.ints[25] * (sprite[5] - 1) / apdat_.GetStaminaMax();
+                int staminaBar = (int)apdat_.save_.ints[25] * (sprite[5] - 1) / apdat_.GetStaminaMax();
                 if ((int)apdat_.save_.ints[25] > 0)
                 {
-                    num5++;
+                    staminaBar++;
                 }
-                num5 = AppData.Clamp(num5, 0, sprite[5]);
-                if (num5 > 0)
+                staminaBar = AppData.Clamp(staminaBar, 0, sprite[5]);
+                if (staminaBar > 0)
                 {
-                    apdat_.DrawSebRepeat(g, apdat_.resGame_, 57, 21 - num5, 13, 0, sprite[4], num5);
+                    apdat_.DrawSebRepeat(g, apdat_.resGame_, 57, 21 - staminaBar, 13, 0, sprite[4], staminaBar);
                 }
                 if (state_ != GameForm.STATE_OPEN && (int)apdat_.save_.ints[43] > 0 && (int)apdat_.save_.ints[42] > 0)
                 {
@@ -960,31 +960,29 @@ namespace form
                     int y = 17 - Util.Easing2(0, 6, 12, (int)apdat_.save_.ints[43] + 1, 80);
                     apdat_.DrawNumImage(g, 65, ":", (long)((int)apdat_.save_.ints[42]), string.Empty, 31f, (float)y, 0f, 2);
                 }
-                int time = apdat_.GetTime();
-                int num4 = time / 3600;
-                int num6 = 0;
-                int num7 = GameForm.VIEW_Y;
+                int x = 0;
+                int infoY = GameForm.VIEW_Y;
                 if (IsHangarInfo())
                 {
-                    int num8 = GameForm.VIEW_Y - 3;
-                    apdat_.resGame_.DrawSeb(g, 0f, (float)num8, 54, 1);
-                    int num9 = 8;
-                    apdat_.resGame_.DrawSeb(g, 0f, (float)(num8 + 1), 55, 2);
-                    num6 = 66;
-                    apdat_.DrawNumImage(g, 176, (long)apdat_.GetAirplaneMax(), (float)num6, (float)(num8 + 4), 0, 4);
-                    num6 -= Util.GetNumFigures(apdat_.GetAirplaneMax()) * num9 + 1;
-                    apdat_.resCom_.DrawSebAnchor(g, (float)num6, (float)(num8 + 4), 176, 10, 4);
-                    num6 -= num9 + 1;
-                    apdat_.DrawNumImage(g, (apdat_.airplanes_.Size() <= apdat_.GetAirplaneMax()) ? 176 : 177, (long)apdat_.airplanes_.Size(), (float)num6, (float)(num8 + 4), 0, 4);
+                    int hangarInfoY = GameForm.VIEW_Y - 3;
+                    apdat_.resGame_.DrawSeb(g, 0f, (float)hangarInfoY, 54, 1);
+                    int digitWidth = 8;
+                    apdat_.resGame_.DrawSeb(g, 0f, (float)(hangarInfoY + 1), 55, 2);
+                    x = 66;
+                    apdat_.DrawNumImage(g, 176, (long)apdat_.GetAirplaneMax(), (float)x, (float)(hangarInfoY + 4), 0, 4);
+                    x -= Util.GetNumFigures(apdat_.GetAirplaneMax()) * digitWidth + 1;
+                    apdat_.resCom_.DrawSebAnchor(g, (float)x, (float)(hangarInfoY + 4), 176, 10, 4);
+                    x -= digitWidth + 1;
+                    apdat_.DrawNumImage(g, (apdat_.airplanes_.Size() <= apdat_.GetAirplaneMax()) ? 176 : 177, (long)apdat_.airplanes_.Size(), (float)x, (float)(hangarInfoY + 4), 0, 4);
                 }
-                int num10 = view_.GetGameHeight() - GameForm.BOTTOM_INFO_BAR;
-                bool flag2 = true;
+                int barY = view_.GetGameHeight() - GameForm.BOTTOM_INFO_BAR;
+                bool showBar = true;
                 RoomObject touchObject = GetTouchObject(false);
                 if (touchObject != null)
                 {
-                    num7 = view_.GetGameHeight() - 26;
-                    int num11 = num7 + 7;
-                    int num12 = view_.GetGameWidth() - 8;
+                    infoY = view_.GetGameHeight() - 26;
+                    int textY = infoY + 7;
+                    int right = view_.GetGameWidth() - 8;
                     if (touchObject.type_ == 1)
                     {
                         Airplane airplane = null;
@@ -993,190 +991,188 @@ namespace form
                         {
                             airplane = touchObject.data_.GetPlane();
                         }
-                        apdat_.resGame_.DrawSeb(g, 0f, (float)num7, 16);
-                        apdat_.resCom_.DrawSeb(g, 8f, (float)(num11 - 1), 117, airplane.GetPlaneType());
+                        apdat_.resGame_.DrawSeb(g, 0f, (float)infoY, 16);
+                        apdat_.resCom_.DrawSeb(g, 8f, (float)(textY - 1), 117, airplane.GetPlaneType());
                         g.SetColor(255, 255, 255);
-                        g.DrawText(airplane.GetName(), 28f, (float)num11, 95f, 0);
+                        g.DrawText(airplane.GetName(), 28f, (float)textY, 95f, 0);
                         HangarFloor workshop = airplane.GetWorkshop();
 
                         if (workshop == null || workshop.laboTask_.type_ == -1)
                         {
                             g.SetColor(100, 200, 255);
-                            g.DrawString(MyFormBase.LT("耐久"), (float)(num12 - 48), (float)num11, 4);
-                            apdat_.DrawDurabilityGauge(g, num12 - 44, num11, 44, airplane, true);
+                            g.DrawString(MyFormBase.LT("耐久"), (float)(right - 48), (float)textY, 4);
+                            apdat_.DrawDurabilityGauge(g, right - 44, textY, 44, airplane, true);
                         }
                         else
                         {
 							long remainingTime = workshop.laboTask_.GetRemainingTime();
-							string empty = string.Empty;
+							string workName = string.Empty;
 							if (workshop.laboTask_.type_ == 1)
 							{
-								empty = MyFormBase.LT("改修");
+								workName = MyFormBase.LT("改修");
 							}
 
 							if (workshop.laboTask_.type_ == 2)
 							{
-								empty = MyFormBase.LT("修理");
+								workName = MyFormBase.LT("修理");
 							}
 
                             g.SetColor(100, 200, 255);
-                            g.DrawString(empty, (float)(num12 - 48), (float)num11, 4);
+                            g.DrawString(workName, (float)(right - 48), (float)textY, 4);
                             g.SetColor(255, 255, 255);
-                            g.DrawString(AppData.GetTimeText(remainingTime, true), (float)num12, (float)num11, 4);
+                            g.DrawString(AppData.GetTimeText(remainingTime, true), (float)right, (float)textY, 4);
                         }
-                        flag2 = false;
+                        showBar = false;
                     }
                     else if (touchObject.type_ == 0)
                     {
                         data.Character chara = touchObject.data_.GetChara();
                         if (chara.state_ == 2)
                         {
-                            apdat_.resGame_.DrawSeb(g, 0f, (float)num7, 16);
-                            int num13 = num7 + apdat_.resGame_.img[52].GetHeight() / 2;
+                            apdat_.resGame_.DrawSeb(g, 0f, (float)infoY, 16);
+                            int centerY = infoY + apdat_.resGame_.img[52].GetHeight() / 2;
                             g.SetColor(255, 255, 255);
-                            g.DrawText(chara.name_, 8f, (float)num11, 72f, 0);
-                            num12 -= 50;
-                            apdat_.resCom_.DrawSebAnchor(g, (float)num12, (float)(num13 - apdat_.resCom_.img[61].GetHeight() / 2), 66, 0, 4);
-                            apdat_.DrawExpGauge(g, num12, num11, 50, chara.exp_, chara.GetNextExp(), 0L);
-                            num12 -= apdat_.resCom_.img[61].GetWidth();
+                            g.DrawText(chara.name_, 8f, (float)textY, 72f, 0);
+                            right -= 50;
+                            apdat_.resCom_.DrawSebAnchor(g, (float)right, (float)(centerY - apdat_.resCom_.img[61].GetHeight() / 2), 66, 0, 4);
+                            apdat_.DrawExpGauge(g, right, textY, 50, chara.exp_, chara.GetNextExp(), 0L);
+                            right -= apdat_.resCom_.img[61].GetWidth();
                             if (bririlin.unity.util.Language.GetLanguageCode() == "zh-CN")
                             {
                                 int height = apdat_.resCom_.img[37].GetHeight();
-                                apdat_.resCom_.DrawSebAnchor(g, (float)(num12 - 16), (float)(num13 - height / 2), 10, 2, 4);
+                                apdat_.resCom_.DrawSebAnchor(g, (float)(right - 16), (float)(centerY - height / 2), 10, 2, 4);
                             }
                             else
                             {
-                                apdat_.resCom_.DrawSebAnchor(g, (float)(num12 - 16), (float)(num11 + 4), 10, 0, 4);
+                                apdat_.resCom_.DrawSebAnchor(g, (float)(right - 16), (float)(textY + 4), 10, 0, 4);
                             }
-                            apdat_.DrawNumImage(g, 88, (long)chara.level_, (float)(num12 - 1), (float)(num11 + 1), 0, 4);
-                            flag2 = false; 
+                            apdat_.DrawNumImage(g, 88, (long)chara.level_, (float)(right - 1), (float)(textY + 1), 0, 4);
+                            showBar = false; 
                         }
                     }
                 }
-                if (flag2)
+                if (showBar)
                 {
-                    apdat_.resGame_.DrawSeb(g, 0f, (float)num10, 54);
-                    int num16 = num10;
-                    int num17 = view_.GetGameHeight() - num16;
-                    int num18 = 7;
-                    int num19 = num10 + 10;
+                    apdat_.resGame_.DrawSeb(g, 0f, (float)barY, 54);
+                    int width = 7;
+                    int numY = barY + 10;
                     if ((int)apdat_.save_.ints[69] == 0)
                     {
-                        apdat_.resGame_.DrawSeb(g, 4f, (float)(num10 + 6), 55, 0);
+                        apdat_.resGame_.DrawSeb(g, 4f, (float)(barY + 6), 55, 0);
                     }
                     else
                     {
-                        apdat_.resGame_.DrawSeb(g, 2f, (float)(num10 + 5), 55, 1);
-                        apdat_.resGame_.DrawSeb(g, 21f, (float)(num10 + 19), 53, 0);
+                        apdat_.resGame_.DrawSeb(g, 2f, (float)(barY + 5), 55, 1);
+                        apdat_.resGame_.DrawSeb(g, 21f, (float)(barY + 19), 53, 0);
                         int skeletonByUnit = (int)AppData.Clamp(1000L - (AppData.GetTimeMillis() - (long)apdat_.save_.lngs[8]) * (long)1000 / 21600000L, 0L, 1000L);
-                        apdat_.DrawSeb(g, 22, num10 + 19 + 1, apdat_.resGame_.seb[53], apdat_.resGame_.img, 1, skeletonByUnit, 1000);
-                        num19 = num10 + 8;
+                        apdat_.DrawSeb(g, 22, barY + 19 + 1, apdat_.resGame_.seb[53], apdat_.resGame_.img, 1, skeletonByUnit, 1000);
+                        numY = barY + 8;
                     }
-                    num6 = 77;
-                    apdat_.DrawNumImage(g, 178, (long)apdat_.GetStoreItemMax(), (float)num6, (float)num19, 0, 4);
-                    num6 -= Util.GetNumFigures(apdat_.GetStoreItemMax()) * num18 + 1;
-                    apdat_.resCom_.DrawSebAnchor(g, (float)num6, (float)num19, 178, 10, 4);
-                    num6 -= num18 + 1;
-                    apdat_.DrawNumImage(g, apdat_.GetStoreItemNum() <= apdat_.GetStoreItemMax() ? 178 : 179, (long)apdat_.GetStoreItemNum(), (float)num6, (float)num19, 0, 4);
-                    num18 = 8;
+                    x = 77;
+                    apdat_.DrawNumImage(g, 178, (long)apdat_.GetStoreItemMax(), (float)x, (float)numY, 0, 4);
+                    x -= Util.GetNumFigures(apdat_.GetStoreItemMax()) * width + 1;
+                    apdat_.resCom_.DrawSebAnchor(g, (float)x, (float)numY, 178, 10, 4);
+                    x -= width + 1;
+                    apdat_.DrawNumImage(g, apdat_.GetStoreItemNum() <= apdat_.GetStoreItemMax() ? 178 : 179, (long)apdat_.GetStoreItemNum(), (float)x, (float)numY, 0, 4);
+                    width = 8;
                     if (apdat_.salvageAirplanes_.Size() == 0)
                     {
-                        apdat_.resGame_.DrawSeb(g, 94f, (float)(num10 + 5), 55, 2);
-                        num6 = 160;
+                        apdat_.resGame_.DrawSeb(g, 94f, (float)(barY + 5), 55, 2);
+                        x = 160;
                     }
                     else
                     {
-                        apdat_.resGame_.DrawSeb(g, 91f, (float)(num10 + 5), 55, 2);
-                        num6 = 150;
+                        apdat_.resGame_.DrawSeb(g, 91f, (float)(barY + 5), 55, 2);
+                        x = 150;
                     }
-                    apdat_.DrawNumImage(g, 176, (long)apdat_.GetAirplaneMax(), (float)num6, (float)(num10 + 8), 0, 4);
-                    num6 -= Util.GetNumFigures(apdat_.GetAirplaneMax()) * num18 + 1;
-                    apdat_.resCom_.DrawSebAnchor(g, (float)num6, (float)(num10 + 8), 176, 10, 4);
-                    num6 -= num18 + 1;
-                    apdat_.DrawNumImage(g, (apdat_.airplanes_.Size() <= apdat_.GetAirplaneMax()) ? 176 : 177, (long)apdat_.airplanes_.Size(), (float)num6, (float)(num10 + 8), 0, 4);
+                    apdat_.DrawNumImage(g, 176, (long)apdat_.GetAirplaneMax(), (float)x, (float)(barY + 8), 0, 4);
+                    x -= Util.GetNumFigures(apdat_.GetAirplaneMax()) * width + 1;
+                    apdat_.resCom_.DrawSebAnchor(g, (float)x, (float)(barY + 8), 176, 10, 4);
+                    x -= width + 1;
+                    apdat_.DrawNumImage(g, (apdat_.airplanes_.Size() <= apdat_.GetAirplaneMax()) ? 176 : 177, (long)apdat_.airplanes_.Size(), (float)x, (float)(barY + 8), 0, 4);
                     if (apdat_.salvageAirplanes_.Size() > 0)
                     {
-                        apdat_.resGame_.DrawSeb(g, 156f, (float)(num10 + 5), 55, 3);
-                        apdat_.DrawNumImage(g, 177, (long)apdat_.salvageAirplanes_.Size(), 174f, (float)(num10 + 8), 0, 4);
+                        apdat_.resGame_.DrawSeb(g, 156f, (float)(barY + 5), 55, 3);
+                        apdat_.DrawNumImage(g, 177, (long)apdat_.salvageAirplanes_.Size(), 174f, (float)(barY + 8), 0, 4);
                     }
-                    int num20 = 0;
-                    int num21 = 0;
-                    int num22 = 0;
-                    int num23 = 0;
-                    long num24 = 9223372036854775807L;
-                    HangarFloor hangarFloor = null;
+                    int workshops = 0;
+                    int busyWorkshops = 0;
+                    int labs = 0;
+                    int busyLabs = 0;
+                    long soonest = 9223372036854775807L;
+                    HangarFloor soonestFloor = null;
                     for (int i = 0; i < apdat_.hangar_.floors_.Length; i++)
                     {
                         for (int j = 0; j < apdat_.hangar_.floors_[i].Length; j++)
                         {
-                            HangarFloor hangarFloor2 = apdat_.hangar_.floors_[i][j];
-                            if (hangarFloor2 != null && hangarFloor2.state_ == GameForm.STATE_OPEN)
+                            HangarFloor floor = apdat_.hangar_.floors_[i][j];
+                            if (floor != null && floor.state_ == HangarFloor.STATE_NORMAL)
                             {
-                                if (hangarFloor2.modelId_ == 2)
+                                if (floor.modelId_ == 2)
                                 {
-                                    num20++;
+                                    workshops++;
                                 }
-                                if (hangarFloor2.modelId_ == 3)
+                                if (floor.modelId_ == 3)
                                 {
-                                    num22++;
+                                    labs++;
                                 }
-                                if (hangarFloor2.laboTask_ != null && hangarFloor2.laboTask_.type_ != -1)
+                                if (floor.laboTask_ != null && floor.laboTask_.type_ != -1)
                                 {
-                                    long remainingTime2 = hangarFloor2.laboTask_.GetRemainingTime();
-                                    if (remainingTime2 < num24)
+                                    long remaining = floor.laboTask_.GetRemainingTime();
+                                    if (remaining < soonest)
                                     {
-                                        num24 = remainingTime2;
-                                        hangarFloor = hangarFloor2;
+                                        soonest = remaining;
+                                        soonestFloor = floor;
                                     }
-                                    if (hangarFloor2.modelId_ == 2)
+                                    if (floor.modelId_ == 2)
                                     {
-                                        num21++;
+                                        busyWorkshops++;
                                     }
-                                    if (hangarFloor2.modelId_ == 3)
+                                    if (floor.modelId_ == 3)
                                     {
-                                        num23++;
+                                        busyLabs++;
                                     }
                                 }
                             }
                         }
                     }
-                    if (hangarFloor == null)
+                    if (soonestFloor == null)
                     {
-                        apdat_.resGame_.DrawSeb(g, 192f, (float)(num10 + 6), 55, 4);
-                        apdat_.DrawNumImage(g, 176, (long)(num20 + num22), 227f, (float)(num10 + 8), 0, 4);
+                        apdat_.resGame_.DrawSeb(g, 192f, (float)(barY + 6), 55, 4);
+                        apdat_.DrawNumImage(g, 176, (long)(workshops + labs), 227f, (float)(barY + 8), 0, 4);
                     }
                     else
                     {
-                        apdat_.resGame_.DrawSeb(g, 186f, (float)(num10 + 6), 55, hangarFloor.GetWorkIcon());
-                        if (num21 + num23 == 1)
+                        apdat_.resGame_.DrawSeb(g, 186f, (float)(barY + 6), 55, soonestFloor.GetWorkIcon());
+                        if (busyWorkshops + busyLabs == 1)
                         {
-                            apdat_.DrawWorkGauge(g, 210, num10 + 11, 28, hangarFloor.laboTask_.GetProgressRatio(), 100);
+                            apdat_.DrawWorkGauge(g, 210, barY + 11, 28, soonestFloor.laboTask_.GetProgressRatio(), 100);
                         }
                         else
                         {
-                            int num25 = 2;
-                            int num26 = num21 + num23 - 1;
-                            if (num26 >= 3)
+                            int gaugeMax = 2;
+                            int othersBusy = busyWorkshops + busyLabs - 1;
+                            if (othersBusy >= 3)
                             {
-                                num25 = 3;
+                                gaugeMax = 3;
                             }
-                            apdat_.DrawWorkGauge(g, 210, num10 + 7, 28, hangarFloor.laboTask_.GetProgressRatio(), 100);
-                            int num27 = 0;
+                            apdat_.DrawWorkGauge(g, 210, barY + 7, 28, soonestFloor.laboTask_.GetProgressRatio(), 100);
+                            int gauges = 0;
                             int l = 0;
                             while (l < apdat_.hangar_.floors_.Length)
                             {
                                 for (int j = 0; j < apdat_.hangar_.floors_[l].Length; j++)
                                 {
-                                    if (num27 >= num25)
+                                    if (gauges >= gaugeMax)
                                     {
                                         break;
                                     }
-                                    HangarFloor hangarFloor2 = apdat_.hangar_.floors_[l][j];
-                                    if (hangarFloor2 != null && hangarFloor2.state_ == GameForm.STATE_OPEN && hangarFloor2 != hangarFloor && hangarFloor2.laboTask_ != null && hangarFloor2.laboTask_.type_ != -1)
+                                    HangarFloor floor = apdat_.hangar_.floors_[l][j];
+                                    if (floor != null && floor.state_ == HangarFloor.STATE_NORMAL && floor != soonestFloor && floor.laboTask_ != null && floor.laboTask_.type_ != -1)
                                     {
-                                        int[] evenlyDivisionArea = apdat_.GetEvenlyDivisionArea(0, 28, -1, num27, num25);
-                                        apdat_.DrawWorkGauge(g, 210 + evenlyDivisionArea[0], num10 + 14, evenlyDivisionArea[1] - evenlyDivisionArea[0], hangarFloor2.laboTask_.GetProgressRatio(), 100);
-                                        num27++;
+                                        int[] evenlyDivisionArea = apdat_.GetEvenlyDivisionArea(0, 28, -1, gauges, gaugeMax);
+                                        apdat_.DrawWorkGauge(g, 210 + evenlyDivisionArea[0], barY + 14, evenlyDivisionArea[1] - evenlyDivisionArea[0], floor.laboTask_.GetProgressRatio(), 100);
+                                        gauges++;
                                     }
                                 }
                                 l++;
@@ -1197,15 +1193,15 @@ namespace form
                                 else if (0 <= noticeGarbageFrame_[j])
                                 {
                                     string str = MyFormBase.LT("あと <0>", AppData.GetTimeTextUnit(noticeGarbageRemaining_[j], true));
-                                    num18 = g.GetFont((Font)null).StringWidth(str);
-                                    int num28 = (j == 0) ? 10 : 162;
-                                    int num29 = AppData.ClampMin(num28 - num18 / 2, 5);
-                                    num19 = num10 + 7;
+                                    width = g.GetFont((Font)null).StringWidth(str);
+                                    int anchorX = (j == 0) ? 10 : 162;
+                                    int windowX = AppData.ClampMin(anchorX - width / 2, 5);
+                                    numY = barY + 7;
                                     if (noticeGarbageFrame_[j] < 32)
                                     {
-                                        num19 -= noticeGarbageFrame_[j] / 4 % 2;
+                                        numY -= noticeGarbageFrame_[j] / 4 % 2;
                                     }
-                                    apdat_.DrawFukidashiWindow2(g, num29, num19, num18, true, num28, str, true);
+                                    apdat_.DrawFukidashiWindow2(g, windowX, numY, width, true, anchorX, str, true);
                                 }
                             }
                         }
@@ -1214,7 +1210,7 @@ namespace form
             }
             finally
             {
-                drawRenderTime_ = JSystem.CurrentTimeMillis() - num;
+                drawRenderTime_ = JSystem.CurrentTimeMillis() - startTime;
             }
             return true;
         }
