@@ -1263,28 +1263,27 @@ namespace form
                     errFunc_ = -1;
                     return formMan_.Push(new DebugForm());
                 }
-                int num = 1;
+                int stepsPerFrame = 1;
                 if (formMan_.GetTargetFps() <= 10)
                 {
-                    num = 2;
+                    stepsPerFrame = 2;
                 }
-                int num2 = 2;
-                apdat_.PlayBgm(num2);
-                int num3 = 1;
+                apdat_.PlayBgm(2);
+                int speed = 1;
                 if ((int)apdat_.save_.ints[9] == 1)
                 {
-                    num3 = 2;
+                    speed = 2;
                 }
                 if (state_ != GameForm.STATE_PUB)
                 {
-                    num3 = 1;
+                    speed = 1;
                 }
                 if (Config.DEBUG && canvas_.CheckKeyState(16))
                 {
-                    num3 = 20;
+                    speed = 20;
                     if (canvas_.CheckKeyState(32))
                     {
-                        num3 = 400;
+                        speed = 400;
                     }
                 }
                 if (fadeType_ != -1)
@@ -1353,21 +1352,21 @@ namespace form
                         }
                         if (select_ == 2)
                         {
-                            HangarFloor[] floors = apdat_.hangar_.GetFloors(3, false);
-                            HangarFloor[] floors2 = apdat_.hangar_.GetFloors(2, false);
-                            java.util.Vector vector = new java.util.Vector();
-                            for (int i = 0; i < floors2.Length; i++)
+                            HangarFloor[] labs = apdat_.hangar_.GetFloors(3, false);
+                            HangarFloor[] workshops = apdat_.hangar_.GetFloors(2, false);
+                            java.util.Vector floors = new java.util.Vector();
+                            for (int i = 0; i < workshops.Length; i++)
                             {
-                                vector.Add(floors2[i]);
+                                floors.Add(workshops[i]);
                             }
-                            for (int j = 0; j < floors.Length; j++)
+                            for (int j = 0; j < labs.Length; j++)
                             {
-                                vector.Add(floors[j]);
+                                floors.Add(labs[j]);
                             }
-                            if (vector.Size() > 0)
+                            if (floors.Size() > 0)
                             {
-                                SubForm subForm = new SubForm(DLGID_FACTORY_QUEST);
-                                subForm.ary1_ = vector;
+                                SubForm subForm = new SubForm(102);
+                                subForm.ary1_ = floors;
                                 return base.Push(subForm);
                             }
                         }
@@ -1378,7 +1377,7 @@ namespace form
                         return true;
                     }
                 }
-                for (int k = 0; k < num3 * num; k++)
+                for (int k = 0; k < speed * stepsPerFrame; k++)
                 {
                     if (!apdat_.IsTopForm(this))
                     {
@@ -1429,7 +1428,7 @@ namespace form
                     formMan_.RemoveAllForms();
                     return true;
                 }
-                if (subForm.dialogId_ == 101)
+                if (subForm.dialogId_ == GameForm.DLGID_CONTRACT_MINAKO)
                 {
                     if (subForm.result_ == 0)
                     {
@@ -1443,7 +1442,7 @@ namespace form
                         return Push(dialog_);
 					}
 				}
-                else if (subForm.dialogId_ == 102)
+                else if (subForm.dialogId_ == GameForm.DLGID_FACTORY_QUEST)
                 {
                     if (subForm.result_ == 0)
                     {
@@ -1451,7 +1450,7 @@ namespace form
                         return true;
                     }
                 }
-                else if (subForm.dialogId_ == 103)
+                else if (subForm.dialogId_ == GameForm.DLGID_LOGIN_RETRY)
                 {
                     if (subForm.result_ == 0)
                     {
@@ -1460,7 +1459,7 @@ namespace form
                     }
                     apdat_.StartUpdateGuildRankOrTechnology();
                 }
-                else if (subForm.dialogId_ == 104)
+                else if (subForm.dialogId_ == GameForm.DLGID_TRANSFER_RECIPE)
                 {
                     if (subForm.result_ == 0)
                     {
@@ -1471,47 +1470,47 @@ namespace form
                             if (itemData.GetStock() > 0L)
                             {
                                 itemData.AddStock((long)(int)(-itemData.GetStock()));
-                                data.ItemData itemData2 = apdat_.itemData_[itemData.data_[0][0]];
-                                itemData2.Find();
-                                SubForm subForm2 = new SubForm(119);
-                                subForm2.itemData_ = itemData2;
-                                base.Push(subForm2);
+                                data.ItemData transferred = apdat_.itemData_[itemData.data_[0][0]];
+                                transferred.Find();
+                                SubForm notice = new SubForm(119);
+                                notice.itemData_ = transferred;
+                                base.Push(notice);
                             }
                         }
                         apdat_.save_.ints[90] = 0;
                         return true;
                     }
                 }
-                else if (subForm.dialogId_ == 105)
+                else if (subForm.dialogId_ == GameForm.DLGID_TRANSFER_PLANE)
                 {
                     if (subForm.result_ == 0)
                     {
                         apdat_.ExecEvent(338);
                         for (int j = 0; j < apdat_.itemDataTable_[13].Length; j++)
                         {
-                            data.ItemData itemData3 = apdat_.itemDataTable_[13][j];
-                            if (itemData3.GetStock() > 0L)
+                            data.ItemData itemData = apdat_.itemDataTable_[13][j];
+                            if (itemData.GetStock() > 0L)
                             {
-                                itemData3.AddStock((long)(int)(-itemData3.GetStock()));
-                                itemData3.ChangeState(3);
-                                data.AirplaneData airplaneData = apdat_.airplaneData_[itemData3.data_[0][0]];
+                                itemData.AddStock((long)(int)(-itemData.GetStock()));
+                                itemData.ChangeState(3);
+                                data.AirplaneData airplaneData = apdat_.airplaneData_[itemData.data_[0][0]];
                                 airplaneData.Find();
                                 airplaneData.StartShopSale(true);
-                                SubForm subForm3 = new SubForm(134);
-                                subForm3.data_ = new DataPack(airplaneData);
-                                base.Push(subForm3);
+                                SubForm notice = new SubForm(134);
+                                notice.data_ = new DataPack(airplaneData);
+                                base.Push(notice);
                             }
                         }
                         apdat_.save_.ints[87] = 0;
                         return true;
                     }
                 }
-                else if (subForm.dialogId_ == 106 || subForm.dialogId_ == 107)
+                else if (subForm.dialogId_ == GameForm.DLGID_TRANSFER_WEAPON || subForm.dialogId_ == GameForm.DLGID_TRANSFER_CUSTOM)
                 {
                     if (subForm.result_ == 0)
                     {
-                        bool flag = subForm.dialogId_ == 106;
-                        if (flag)
+                        bool isWeapon = subForm.dialogId_ == GameForm.DLGID_TRANSFER_WEAPON;
+                        if (isWeapon)
                         {
                             apdat_.ExecEvent(339);
                         }
@@ -1521,20 +1520,20 @@ namespace form
                         }
                         for (int k = 0; k < apdat_.itemDataTable_[14].Length; k++)
                         {
-                            data.ItemData itemData4 = apdat_.itemDataTable_[14][k];
-                            if (itemData4.GetStock() > 0L && apdat_.partsData_[itemData4.data_[0][0]].IsArms() == flag)
+                            data.ItemData itemData = apdat_.itemDataTable_[14][k];
+                            if (itemData.GetStock() > 0L && apdat_.partsData_[itemData.data_[0][0]].IsArms() == isWeapon)
                             {
-                                itemData4.AddStock((long)(int)(-itemData4.GetStock()));
-                                itemData4.ChangeState(3);
-                                data.PartsData partsData = apdat_.partsData_[itemData4.data_[0][0]];
+                                itemData.AddStock((long)(int)(-itemData.GetStock()));
+                                itemData.ChangeState(3);
+                                data.PartsData partsData = apdat_.partsData_[itemData.data_[0][0]];
                                 partsData.Find();
                                 partsData.StartShopSale(true);
-                                SubForm subForm4 = new SubForm(135);
-                                subForm4.data_ = new DataPack(partsData);
-                                base.Push(subForm4);
+                                SubForm notice = new SubForm(135);
+                                notice.data_ = new DataPack(partsData);
+                                base.Push(notice);
                             }
                         }
-                        if (flag)
+                        if (isWeapon)
                         {
                             apdat_.save_.ints[88] = 0;
                         }
@@ -1545,14 +1544,14 @@ namespace form
                         return true;
                     }
                 }
-                else if (subForm.dialogId_ == 108)
+                else if (subForm.dialogId_ == GameForm.DLGID_BOSS_LICENSE)
                 {
                     if (subForm.result_ == 0)
                     {
-                        data.ItemData itemData5 = apdat_.itemData_[202];
-                        if (apdat_.CheckMoney(itemData5.GetPrice()))
+                        data.ItemData license = apdat_.itemData_[202];
+                        if (apdat_.CheckMoney(license.GetPrice()))
                         {
-                            apdat_.SubMoney(itemData5.GetPrice());
+                            apdat_.SubMoney(license.GetPrice());
                             apdat_.Off(8L);
                             apdat_.ExecEvent(361);
                         }
@@ -1587,7 +1586,7 @@ namespace form
                 }
                 else
                 {
-                    if (subForm.dialogId_ == 200)
+                    if (subForm.dialogId_ == GameForm.DLGID_PUSHINTRO)
                     {
                         if (subForm.result_ == 0)
                         {
@@ -1602,7 +1601,7 @@ namespace form
             {
                 pushIntro_ = false;
                 dialog_ = SubForm.MakeDialog(MyFormBase.LT("プッシュ通知をONにしていると<br>プレゼントがもらえたり<br>カイロ社の新作ゲームやセール情報が届くかも"), "はい\tいいえ", 1);
-                dialog_.dialogId_ = 200;
+                dialog_.dialogId_ = GameForm.DLGID_PUSHINTRO;
                 base.Push(dialog_);
             }
             errLine_ = 3;
@@ -1639,7 +1638,7 @@ namespace form
                         if (thMode_ == 0)
                         {
                             dialog_ = SubForm.MakeDialog(MyFormBase.LT("エラーが発生しました\nリトライしますか？"), MyFormBase.LT("はい\tいいえ"));
-                            dialog_.dialogId_ = 103;
+                            dialog_.dialogId_ = GameForm.DLGID_LOGIN_RETRY;
                             return base.Push(dialog_);
                         }
                         else if (thMode_ == 1)
@@ -1661,15 +1660,15 @@ namespace form
             if (Config.DEBUG && loopCounter_ % 20 == 0)
             {
                 long timeMillis = AppData.GetTimeMillis();
-                long num = timeMillis - (long)apdat_.save_.lngs[13];
-                int[] timeElements = AppData.GetTimeElements(num);
-                int num2 = timeElements[4];
-                int num3 = timeElements[3];
-                int num4 = timeElements[2];
-                if ((long)num2 != (long)apdat_.save_.lngs[21])
+                long elapsed = timeMillis - (long)apdat_.save_.lngs[13];
+                int[] timeElements = AppData.GetTimeElements(elapsed);
+                int days = timeElements[4];
+                int hours = timeElements[3];
+                int minutes = timeElements[2];
+                if ((long)days != (long)apdat_.save_.lngs[21])
                 {
-                    apdat_.save_.lngs[21] = num2;
-                    apdat_.save_.strs[2] += MyFormBase.LT("<0>日 <1>時 <2>\n", MyFormBase.Format(num2, 2) + "\t" + MyFormBase.Format(num3, 2) + "\t" + MyFormBase.Format((int)apdat_.save_.ints[BOTTOM_INFO_BAR], 2));
+                    apdat_.save_.lngs[21] = days;
+                    apdat_.save_.strs[2] += MyFormBase.LT("<0>日 <1>時 <2>\n", MyFormBase.Format(days, 2) + "\t" + MyFormBase.Format(hours, 2) + "\t" + MyFormBase.Format((int)apdat_.save_.ints[24], 2));
                 }
             }
             apdat_.UpdateEffect();
@@ -1707,44 +1706,44 @@ namespace form
                         openTask_++;
                         if (apdat_.pupilLoginInfo_ != null)
                         {
-                            bool flag = false;
+                            bool hasInfo = false;
                             if (apdat_.pupilLoginInfo_[2] > 0)
                             {
-                                flag = true;
+                                hasInfo = true;
                             }
                             if (apdat_.pupilLoginInfo_[3] > 0)
                             {
-                                flag = true;
+                                hasInfo = true;
                             }
                             if (apdat_.pupilLoginInfo_[4] > 0)
                             {
-                                flag = true;
+                                hasInfo = true;
                             }
-                            if (flag)
+                            if (hasInfo)
                             {
                                 base.Push(new SubForm(89));
                             }
                         }
 
-                        bool flag2 = false;
-                        long timeMillis2 = AppData.GetTimeMillis();
+                        bool newDay = false;
+                        long now = AppData.GetTimeMillis();
                         if (loginNewsDate_ == 0L)
                         {
-                            flag2 = true;
+                            newDay = true;
                         }
                         else
                         {
-                            int[] array = Util.ArrayCopy(apdat_.GetCalendar(loginNewsDate_, false));
-                            int[] array2 = Util.ArrayCopy(apdat_.GetCalendar(timeMillis2, false));
-                            if (array[0] != array2[0] || array[1] != array2[1] || array[2] != array2[2])
+                            int[] lastDate = Util.ArrayCopy(apdat_.GetCalendar(loginNewsDate_, false));
+                            int[] today = Util.ArrayCopy(apdat_.GetCalendar(now, false));
+                            if (lastDate[0] != today[0] || lastDate[1] != today[1] || lastDate[2] != today[2])
                             {
-                                flag2 = true;
+                                newDay = true;
                             }
                         }
-                        if (flag2)
+                        if (newDay)
                         {
-                            int[] calendar = apdat_.GetCalendar(timeMillis2, false);
-                            loginNewsDate_ = timeMillis2;
+                            int[] calendar = apdat_.GetCalendar(now, false);
+                            loginNewsDate_ = now;
                             SubForm subForm = new SubForm(96);
                             subForm.list1_ = Util.ArrayCopy(calendar);
                             base.Push(subForm);
@@ -1781,7 +1780,6 @@ namespace form
                         }
                     }
                 }
-                int num5 = openFrame_;
                 if (thState_ == 0 && Active())
                 {
                     openFrame_++;
@@ -1798,9 +1796,9 @@ namespace form
                 RoomObject roomObject = GetRoomObject(0, apdat_.GetLeader());
                 if (roomObject != null)
                 {
-                    int num6 = openFrame_ - 5;
-                    roomObject.x_ = (float)(AppData.ClampMax(GameForm.PLAYER_X - 2 + num6 / 2, GameForm.PLAYER_X));
-                    roomObject.y_ = (float)(AppData.ClampMin(GameForm.PLAYER_Y + 5 - num6, GameForm.PLAYER_Y));
+                    int step = openFrame_ - 5;
+                    roomObject.x_ = (float)(AppData.ClampMax(GameForm.PLAYER_X - 2 + step / 2, GameForm.PLAYER_X));
+                    roomObject.y_ = (float)(AppData.ClampMin(GameForm.PLAYER_Y + 5 - step, GameForm.PLAYER_Y));
                 }
             }
             else if (state_ == GameForm.STATE_PUB || state_ == GameForm.STATE_HANGAR)
@@ -1826,9 +1824,9 @@ namespace form
                     lastUpdateCampaignTime_ = AppData.GetTimeMillis();
                     lastUpdateCampaignDay_ = (long)apdat_.GetCalendar((int[])null, false)[2];
                 }
-                bool flag3 = bootDayCheckFrame_ % 20 == 0;
+                bool checkBootDay = bootDayCheckFrame_ % 20 == 0;
                 bootDayCheckFrame_++;
-                if (flag3 && UpdateBootDays())
+                if (checkBootDay && UpdateBootDays())
                 {
                     return true;
                 }
@@ -1854,12 +1852,12 @@ namespace form
                     data.StageData stageData = apdat_.stageData_[(int)apdat_.save_.ints[27]];
                     if ((long)apdat_.save_.lngs[6] != 0L)
                     {
-                        long num7 = (long)apdat_.save_.lngs[6] - (long)apdat_.save_.lngs[3];
-                        if (num7 < 0L)
+                        long sortieTime = (long)apdat_.save_.lngs[6] - (long)apdat_.save_.lngs[3];
+                        if (sortieTime < 0L)
                         {
-                            num7 = 0L;
+                            sortieTime = 0L;
                         }
-                        apdat_.save_.lngs[3] = AppData.GetTimeMillis() - num7;
+                        apdat_.save_.lngs[3] = AppData.GetTimeMillis() - sortieTime;
                         apdat_.save_.lngs[6] = 0L;
                     }
                     apdat_.save_.lngs[6] = 0L;
@@ -1874,16 +1872,16 @@ namespace form
                     }
                     else if ((int)apdat_.save_.ints[28] != -1)
                     {
-                        Quest quest2 = apdat_.GetQuest((int)apdat_.save_.ints[28]);
-                        if (quest2 != null)
+                        Quest quest = apdat_.GetQuest((int)apdat_.save_.ints[28]);
+                        if (quest != null)
                         {
                             if ((int)apdat_.save_.ints[29] == 1)
                             {
-                                apdat_.CompleteQuest(quest2, false);
+                                apdat_.CompleteQuest(quest, false);
                             }
                             else
                             {
-                                apdat_.FailedQuest(quest2, false);
+                                apdat_.FailedQuest(quest, false);
                             }
                         }
                         else
@@ -1903,30 +1901,30 @@ namespace form
                             }
                             else
                             {
-                                java.util.Vector vector = new java.util.Vector();
-                                vector.AddElement(new int[] { 154 });
+                                java.util.Vector events = new java.util.Vector();
+                                events.AddElement(new int[] { 154 });
                                 if (apdat_.Check(4L))
                                 {
-                                    vector.AddElement(new int[] { 420 });
-                                    vector.AddElement(new int[] { 421 });
-                                    vector.AddElement(new int[] { 422 });
+                                    events.AddElement(new int[] { 420 });
+                                    events.AddElement(new int[] { 421 });
+                                    events.AddElement(new int[] { 422 });
                                 }
                                 for (int i = 0; i < apdat_.battleTeam_.Length; i++)
                                 {
                                     data.Character character = apdat_.battleTeam_[i];
                                     if (character != null && character.IsMercenary())
                                     {
-                                        vector.AddElement(new int[] { 423, character.id_ });
-                                        vector.AddElement(new int[] { 424, character.id_ });
+                                        events.AddElement(new int[] { 423, character.id_ });
+                                        events.AddElement(new int[] { 424, character.id_ });
                                     }
                                 }
-                                int index = Util.Random(vector.Size());
-                                int[] array3 = (int[])vector.ElementAt(index);
-                                if (1 < array3.Length)
+                                int index = Util.Random(events.Size());
+                                int[] chosen = (int[])events.ElementAt(index);
+                                if (1 < chosen.Length)
                                 {
-                                    apdat_.save_.ints[6] = array3[1];
+                                    apdat_.save_.ints[6] = chosen[1];
                                 }
-                                apdat_.ExecEvent(array3[0]);
+                                apdat_.ExecEvent(chosen[0]);
                             }
                         }
                         if (!apdat_.Check(4L) && (int)apdat_.save_.ints[29] == 1)
@@ -1956,24 +1954,24 @@ namespace form
                             }
                             else if (stageData.stageNo_ + 1 < areaData.stages_.Length)
                             {
-                                data.StageData stageData2 = apdat_.stageData_[areaData.stages_[stageData.stageNo_ + 1]];
-                                if (stageData2.state_ == 0)
+                                data.StageData nextStage = apdat_.stageData_[areaData.stages_[stageData.stageNo_ + 1]];
+                                if (nextStage.state_ == 0)
                                 {
-                                    apdat_.AddPopupScriptBuffer(new int[] { 19, stageData2.id_ }, -1, null);
+                                    apdat_.AddPopupScriptBuffer(new int[] { 19, nextStage.id_ }, -1, null);
                                     apdat_.save_.ints[130] = -1;
                                 }
                             }
                             else if (areaData.state_ != 2)
                             {
                                 areaData.ChangeState(2);
-                                long num8 = AppData.GetTimeMillis() - (long)apdat_.save_.lngs[13];
-                                int[] timeElements2 = AppData.GetTimeElements(num8);
-                                int num9 = timeElements2[4];
-                                int num10 = timeElements2[3];
-                                int num11 = timeElements2[2];
+                                long playTime = AppData.GetTimeMillis() - (long)apdat_.save_.lngs[13];
+                                int[] timeElements = AppData.GetTimeElements(playTime);
+                                int days = timeElements[4];
+                                int hours = timeElements[3];
+                                int minutes = timeElements[2];
                                 if (Config.DEBUG)
                                 {
-                                    apdat_.save_.strs[2] += MyFormBase.LT("<0>日 <1>時 <2> <3>\n", MyFormBase.Format(num9, 2) + "\t" + MyFormBase.Format(num10, 2) + "\t" + MyFormBase.Format((int)apdat_.save_.ints[BOTTOM_INFO_BAR], 2) + "\t" + areaData.name_);
+                                    apdat_.save_.strs[2] += MyFormBase.LT("<0>日 <1>時 <2> <3>\n", MyFormBase.Format(days, 2) + "\t" + MyFormBase.Format(hours, 2) + "\t" + MyFormBase.Format((int)apdat_.save_.ints[24], 2) + "\t" + areaData.name_);
                                 }
                                 if (areaData.clearScript_.Length > 0)
                                 {
@@ -2018,7 +2016,7 @@ namespace form
                 }
                 if (apdat_.lotteryGiftBuffer_.Count > 0)
                 {
-                    int num12 = 0;
+                    int planesGot = 0;
                     for (int i = 0; i < apdat_.lotteryGiftBuffer_.Count; i++)
                     {
                         DataPack dataPack = apdat_.lotteryGiftBuffer_[i];
@@ -2040,17 +2038,17 @@ namespace form
                             airplane.GetData().SetAcquire();
                             airplane.Regist();
                             apdat_.AddAirplane(airplane);
-                            SubForm subForm2 = new SubForm(22);
-                            subForm2.airplane_ = airplane;
-                            subForm2.arg1_ = 2;
-                            base.Push(subForm2);
-                            num12++;
+                            SubForm planeForm = new SubForm(22);
+                            planeForm.airplane_ = airplane;
+                            planeForm.arg1_ = 2;
+                            base.Push(planeForm);
+                            planesGot++;
                         }
                     }
                     ResetOffscreen();
                     apdat_.lotteryGiftBuffer_.Clear();
                     apdat_.SaveGame(false, true);
-                    if (num12 > 0)
+                    if (planesGot > 0)
                     {
                         return true;
                     }
@@ -2058,9 +2056,9 @@ namespace form
                 if (apdat_.airplanes_.Size() > apdat_.GetAirplaneMax())
                 {
                     apdat_.ExecEvent(551);
-                    SubForm subForm3 = new SubForm(69);
-                    subForm3.arg1_ = 1;
-                    return base.Push(subForm3);
+                    SubForm planesForm = new SubForm(69);
+                    planesForm.arg1_ = 1;
+                    return base.Push(planesForm);
                 }
                 if (!apdat_.CheckAlreadyEvent(161) && (int)apdat_.save_.ints[35] == 1 && apdat_.Check(4L))
                 {
@@ -2084,18 +2082,18 @@ namespace form
                 }
                 if (apdat_.salvageAirplanes_.Size() > 0 && apdat_.Check(4L) && !apdat_.CheckAlreadyEvent(184))
                 {
-                    Airplane airplane2 = (Airplane)apdat_.salvageAirplanes_.FirstElement();
-                    apdat_.ExecEvent(184, airplane2.GetName() + "\t" + apdat_.areaData_[airplane2.fallField_].name_);
+                    Airplane salvage = (Airplane)apdat_.salvageAirplanes_.FirstElement();
+                    apdat_.ExecEvent(184, salvage.GetName() + "\t" + apdat_.areaData_[salvage.fallField_].name_);
                     return true;
                 }
                 if (!apdat_.CheckAlreadyEvent(187))
                 {
                     for (int j = 0; j < apdat_.airplanes_.Size(); j++)
                     {
-                        Airplane airplane3 = (Airplane)apdat_.airplanes_.ElementAt(j);
-                        if (1 < airplane3.durability_ && airplane3.durability_ < airplane3.GetDurabilityMax(false) * 75 / 100)
+                        Airplane airplane = (Airplane)apdat_.airplanes_.ElementAt(j);
+                        if (1 < airplane.durability_ && airplane.durability_ < airplane.GetDurabilityMax(false) * 75 / 100)
                         {
-                            apdat_.ExecEvent(187, airplane3.GetName(), new int[] { airplane3.GetRepairCost() });
+                            apdat_.ExecEvent(187, airplane.GetName(), new int[] { airplane.GetRepairCost() });
                             return true;
                         }
                     }
@@ -2141,16 +2139,16 @@ namespace form
                 }
                 for (int i = 0; i < apdat_.members_.Size(); i++)
                 {
-                    data.Character character2 = (data.Character)apdat_.members_.ElementAt(i);
-                    if (character2.IsMercenary() && character2.GetSortieRemain() <= 0)
+                    data.Character member = (data.Character)apdat_.members_.ElementAt(i);
+                    if (member.IsMercenary() && member.GetSortieRemain() <= 0)
                     {
-                        character2.mercenaryExpireWait_++;
-                        if (character2.mercenaryExpireWait_ >= 15)
+                        member.mercenaryExpireWait_++;
+                        if (member.mercenaryExpireWait_ >= 15)
                         {
-                            apdat_.ExecEvent(218, character2.name_);
-                            SubForm subForm4 = new SubForm(87);
-                            subForm4.chara_ = character2;
-                            base.Push(subForm4);
+                            apdat_.ExecEvent(218, member.name_);
+                            SubForm expireForm = new SubForm(87);
+                            expireForm.chara_ = member;
+                            base.Push(expireForm);
                             return true;
                         }
                     }
@@ -2159,10 +2157,10 @@ namespace form
                 {
                     for (int i = 0; i < apdat_.questList_.Size(); i++)
                     {
-                        Quest quest3 = (Quest)apdat_.questList_.ElementAt(i);
-                        if (quest3.state_ == 1 && quest3.CheckClear())
+                        Quest quest = (Quest)apdat_.questList_.ElementAt(i);
+                        if (quest.state_ == 1 && quest.CheckClear())
                         {
-                            apdat_.ExecEvent(227, quest3.GetName());
+                            apdat_.ExecEvent(227, quest.GetName());
                             break;
                         }
                     }
@@ -2180,40 +2178,40 @@ namespace form
                 }
                 if ((int)apdat_.save_.ints[117] != -1)
                 {
-                    data.ItemData itemData6 = apdat_.itemData_[(int)apdat_.save_.ints[117]];
-                    if (itemData6.GetStock() == 0L)
+                    data.ItemData usingItem = apdat_.itemData_[(int)apdat_.save_.ints[117]];
+                    if (usingItem.GetStock() == 0L)
                     {
                         apdat_.save_.ints[117] = -1;
                     }
                     else
                     {
-                        long num13 = AppData.GetTimeMillis() - (long)apdat_.save_.lngs[22];
-                        if ((long)apdat_.save_.lngs[23] <= num13)
+                        long usedFor = AppData.GetTimeMillis() - (long)apdat_.save_.lngs[22];
+                        if ((long)apdat_.save_.lngs[23] <= usedFor)
                         {
-                            apdat_.ExecEvent(517, itemData6.GetName());
-                            SubForm subForm5 = new SubForm(158);
-                            subForm5.mode_ = 1;
-                            subForm5.itemData_ = itemData6;
-                            subForm5.arg1_ = 1;
-                            return base.Push(subForm5);
+                            apdat_.ExecEvent(517, usingItem.GetName());
+                            SubForm itemForm = new SubForm(158);
+                            itemForm.mode_ = 1;
+                            itemForm.itemData_ = usingItem;
+                            itemForm.arg1_ = 1;
+                            return base.Push(itemForm);
                         }
                     }
                 }
                 java.util.Vector salvageLostAirplanes = apdat_.GetSalvageLostAirplanes();
                 if (salvageLostAirplanes != null)
                 {
-                    SubForm subForm6 = new SubForm(181);
-                    subForm6.ary1_ = salvageLostAirplanes;
-                    return base.Push(subForm6);
+                    SubForm lostForm = new SubForm(181);
+                    lostForm.ary1_ = salvageLostAirplanes;
+                    return base.Push(lostForm);
                 }
                 if (frame_ % 60 == 5 && apdat_.GetStockItem(647) > 0L)
                 {
-                    int[] calendar2 = apdat_.GetCalendar((int[])null, false);
-                    if (calendar2[1] != 12 || (calendar2[1] == 12 && calendar2[2] >= 25))
+                    int[] calendar = apdat_.GetCalendar((int[])null, false);
+                    if (calendar[1] != 12 || (calendar[1] == 12 && calendar[2] >= 25))
                     {
-                        int num14 = (int)apdat_.GetStockItem(647);
-                        apdat_.SubStockItem(647, (long)num14);
-                        apdat_.AddStockItem(648, (long)num14);
+                        int stock = (int)apdat_.GetStockItem(647);
+                        apdat_.SubStockItem(647, (long)stock);
+                        apdat_.AddStockItem(648, (long)stock);
                         apdat_.AddPopupMessage(0, MyFormBase.LT("<co=60,100,200>ｸﾘｽﾏｽ･ｿｯｸｽ</co>にﾌﾞﾚｾﾞﾝﾄが入ってますよ"));
                     }
                 }
@@ -2228,22 +2226,22 @@ namespace form
                 apdat_.UpdateAuraGauge();
                 for (int i = 0; i < apdat_.members_.Size(); i++)
                 {
-                    data.Character character3 = (data.Character)apdat_.members_.ElementAt(i);
-                    character3.UpdateAura();
+                    data.Character member = (data.Character)apdat_.members_.ElementAt(i);
+                    member.UpdateAura();
                 }
-                int num15 = 0;
+                int noticeCount = 0;
                 for (int i = 0; i < noticeGarbageLock_.Length; i++)
                 {
-                    bool flag4 = false;
+                    bool show = false;
                     if (i == 0)
                     {
-                        flag4 = ((int)apdat_.save_.ints[69] == 1);
+                        show = ((int)apdat_.save_.ints[69] == 1);
                     }
                     if (i == 1)
                     {
-                        flag4 = (apdat_.salvageAirplanes_.Size() > 0);
+                        show = (apdat_.salvageAirplanes_.Size() > 0);
                     }
-                    if (flag4)
+                    if (show)
                     {
                         if (!noticeGarbageLock_[i])
                         {
@@ -2251,7 +2249,7 @@ namespace form
                             {
                                 noticeGarbageLock_[i] = true;
                                 noticeGarbageShow_[i] = true;
-                                if (num15 == 0)
+                                if (noticeCount == 0)
                                 {
                                     noticeGarbageFrame_[i] = -10;
                                 }
@@ -2259,7 +2257,7 @@ namespace form
                                 {
                                     noticeGarbageFrame_[i] = -30;
                                 }
-                                num15++;
+                                noticeCount++;
                                 if (i == 0)
                                 {
                                     noticeGarbageRemaining_[i] = apdat_.GetRemainingSweepTime();
@@ -2269,8 +2267,8 @@ namespace form
                                     noticeGarbageRemaining_[i] = 9223372036854775807L;
                                     for (int j = 0; j < apdat_.salvageAirplanes_.Size(); j++)
                                     {
-                                        Airplane airplane4 = (Airplane)apdat_.salvageAirplanes_.ElementAt(j);
-                                        long salvageTimeLimit = airplane4.GetSalvageTimeLimit();
+                                        Airplane airplane = (Airplane)apdat_.salvageAirplanes_.ElementAt(j);
+                                        long salvageTimeLimit = airplane.GetSalvageTimeLimit();
                                         if (salvageTimeLimit < noticeGarbageRemaining_[i])
                                         {
                                             noticeGarbageRemaining_[i] = salvageTimeLimit;
@@ -2292,45 +2290,38 @@ namespace form
                     if ((int)apdat_.save_.ints[41] > 0)
                     {
                         int nextRankPoint = apdat_.GetNextRankPoint();
-                        int num16 = (int)apdat_.save_.ints[41];
+                        int points = (int)apdat_.save_.ints[41];
                         if (nextRankPoint != -1)
                         {
-                            num16 = AppData.ClampMin(nextRankPoint / 30, 1);
+                            points = AppData.ClampMin(nextRankPoint / 30, 1);
                         }
-                        SecureInt[] ints2 = apdat_.save_.ints;
-                        int num17 = CURSOR_HIDE_WAIT;
-                        ints2[num17] += num16;
-                        SecureInt[] ints3 = apdat_.save_.ints;
-                        int num18 = 41;
-                        ints3[num18] -= num16;
+                        apdat_.save_.ints[40] += points;
+                        apdat_.save_.ints[41] -= points;
                         if (nextRankPoint == -1)
                         {
-                            apdat_.save_.ints[CURSOR_HIDE_WAIT] = 0;
+                            apdat_.save_.ints[40] = 0;
                         }
                     }
-                    int num19 = (int)apdat_.save_.ints[24];
+                    int oldRank = (int)apdat_.save_.ints[24];
                     while (true)
                     {
-                        int nextRankPoint2 = apdat_.GetNextRankPoint();
-                        if (nextRankPoint2 == -1 || nextRankPoint2 > (int)apdat_.save_.ints[CURSOR_HIDE_WAIT])
+                        int nextRankPoint = apdat_.GetNextRankPoint();
+                        if (nextRankPoint == -1 || nextRankPoint > (int)apdat_.save_.ints[40])
                         {
                             break;
                         }
-                        SecureInt[] ints4 = apdat_.save_.ints;
-                        int num20 = CURSOR_HIDE_WAIT;
-                        ints4[num20] -= nextRankPoint2;
+                        apdat_.save_.ints[40] -= nextRankPoint;
                         apdat_.RankUp();
                     }
-                    if (num19 < (int)apdat_.save_.ints[24])
+                    if (oldRank < (int)apdat_.save_.ints[24])
                     {
-                        SubForm subForm7 = new SubForm(59);
-                        subForm7.value1_ = num19;
-                        subForm7.value2_ = (int)apdat_.save_.ints[24];
-                        return base.Push(subForm7);
+                        SubForm rankUpForm = new SubForm(59);
+                        rankUpForm.value1_ = oldRank;
+                        rankUpForm.value2_ = (int)apdat_.save_.ints[24];
+                        return base.Push(rankUpForm);
                     }
                 }
-                bool flag5 = apdat_.UpdateQuest();
-                if (flag5)
+                if (apdat_.UpdateQuest())
                 {
                     return true;
                 }
@@ -2344,7 +2335,7 @@ namespace form
                 {
                     return true;
                 }
-                java.util.Vector vector2 = null;
+                java.util.Vector builtFloors = null;
                 for (int i = 0; i < apdat_.hangar_.floors_.Length; i++)
                 {
                     for (int j = 0; j < apdat_.hangar_.floors_[i].Length; j++)
@@ -2352,25 +2343,25 @@ namespace form
                         HangarFloor hangarFloor = apdat_.hangar_.floors_[i][j];
                         if (hangarFloor != null && hangarFloor.state_ == 1)
                         {
-                            long num21 = hangarFloor.buildTimeLength_ - (AppData.GetTimeMillis() - hangarFloor.buildTimeBegin_);
-                            if (num21 <= 0L)
+                            long remaining = hangarFloor.buildTimeLength_ - (AppData.GetTimeMillis() - hangarFloor.buildTimeBegin_);
+                            if (remaining <= 0L)
                             {
                                 hangarFloor.Init(hangarFloor.modelId_);
-                                if (vector2 == null)
+                                if (builtFloors == null)
                                 {
-                                    vector2 = new java.util.Vector();
+                                    builtFloors = new java.util.Vector();
                                 }
-                                vector2.Add(hangarFloor);
+                                builtFloors.Add(hangarFloor);
                             }
                         }
                     }
                 }
-                if (vector2 != null)
+                if (builtFloors != null)
                 {
                     apdat_.ExecEvent(545);
-                    SubForm subForm8 = new SubForm(186);
-                    subForm8.ary1_ = vector2;
-                    return base.Push(subForm8);
+                    SubForm builtForm = new SubForm(186);
+                    builtForm.ary1_ = builtFloors;
+                    return base.Push(builtForm);
                 }
                 if (ReserveAutoSave)
                 {
@@ -2378,35 +2369,35 @@ namespace form
                     ReserveAutoSave = false;
                 }
                 errLine_ = 12;
-                int num22 = -1;
+                int ready = -1;
                 for (int i = 0; i < apdat_.popupScriptBuffer_.Size(); i++)
                 {
-                    object[] array4 = (object[])apdat_.popupScriptBuffer_.ElementAt(i);
-                    int[] array5 = (int[])array4[3];
-                    if (array5[1] > 0)
+                    object[] popup = (object[])apdat_.popupScriptBuffer_.ElementAt(i);
+                    int[] param = (int[])popup[3];
+                    if (param[1] > 0)
                     {
-                        array5[1]--;
+                        param[1]--;
                     }
-                    if (num22 == -1 && array5[1] <= 0)
+                    if (ready == -1 && param[1] <= 0)
                     {
-                        num22 = i;
+                        ready = i;
                     }
                 }
-                if (apdat_.popupMessages_.Size() == 0 && num22 != -1)
+                if (apdat_.popupMessages_.Size() == 0 && ready != -1)
                 {
-                    object[] array6 = (object[])apdat_.popupScriptBuffer_.ElementAt(num22);
-                    apdat_.popupScriptBuffer_.RemoveElementAt(num22);
-                    string empty = (string)array6[2];
-                    apdat_.ExecuteScript((int[])array6[0], empty.Length == 0, null, null);
-                    if (empty.Length > 0)
+                    object[] popup = (object[])apdat_.popupScriptBuffer_.ElementAt(ready);
+                    apdat_.popupScriptBuffer_.RemoveElementAt(ready);
+                    string message = (string)popup[2];
+                    apdat_.ExecuteScript((int[])popup[0], message.Length == 0, null, null);
+                    if (message.Length > 0)
                     {
-                        int num23 = ((java.lang.JInteger)array6[1]).IntValue();
-                        int[] array7 = (int[])array6[3];
-                        apdat_.AddPopupMessage(num23, empty, array7[2], -1, 44, array7[1], true, array7[0]);
+                        int type = ((java.lang.JInteger)popup[1]).IntValue();
+                        int[] param = (int[])popup[3];
+                        apdat_.AddPopupMessage(type, message, param[2], -1, 44, param[1], true, param[0]);
                     }
                 }
-                int num24 = apdat_.delayEvents_.Size();
-                for (int i = 0; i < num24; i++)
+                int count = apdat_.delayEvents_.Size();
+                for (int i = 0; i < count; i++)
                 {
                     DelayEvent delayEvent = (DelayEvent)apdat_.delayEvents_.ElementAt(i);
                     if (delayEvent.hour_ != -1)
@@ -2422,7 +2413,7 @@ namespace form
                     {
                         apdat_.delayEvents_.RemoveElementAt(i);
                         i--;
-                        num24--;
+                        count--;
                         apdat_.save_.ints[6] = delayEvent.chara_;
                         apdat_.ExecuteScript(delayEvent.script_, true, delayEvent.args_, delayEvent.argi_, delayEvent.line_);
                     }
@@ -2434,8 +2425,7 @@ namespace form
                     apdat_.resCom_.seb[2].Frame();
                     if (Config.DEBUG_MONEYUP && canvas_.CheckKeyRepeat(2048))
                     {
-                        SecureLong[] lngs = apdat_.save_.lngs;
-                        lngs[1] += 100000L;
+                        apdat_.save_.lngs[1] += 100000L;
                     }
                 }
                 apdat_.checkScriptIndex_[1] = 0;
@@ -2445,25 +2435,25 @@ namespace form
                 }
                 else
                 {
-                    int num25 = apdat_.popupMessages_.Size();
-                    int[] array8 = apdat_.checkScriptIndex_;
+                    int messageCount = apdat_.popupMessages_.Size();
+                    int[] indexes = apdat_.checkScriptIndex_;
                     bool found = false;
                     for (int i = 1; i < apdat_.checkScriptData_.Length && !found; i++)
                     {
-                        data.BaseData[] array9 = apdat_.checkScriptData_[i];
-                        while (array8[i] < array9.Length)
+                        data.BaseData[] scripts = apdat_.checkScriptData_[i];
+                        while (indexes[i] < scripts.Length)
                         {
-                            data.BaseData baseData = array9[array8[i]];
+                            data.BaseData baseData = scripts[indexes[i]];
                             if (baseData.CheckNotFind() && baseData.CheckTerm())
                             {
-                                if (num25 != apdat_.popupMessages_.Size() || !apdat_.IsTopForm(this))
+                                if (messageCount != apdat_.popupMessages_.Size() || !apdat_.IsTopForm(this))
                                 {
                                     apdat_.checkScriptWait_ = 40 + Util.Random(40);
                                 }
                                 found = true;
                                 break;
                             }
-                            array8[i]++;
+                            indexes[i]++;
                         }
                     }
                 }
@@ -2514,34 +2504,34 @@ namespace form
                 int sceneType = GetSceneType();
                 for (int i = 0; i < 2; i++)
                 {
-                    java.util.Vector vector3;
+                    java.util.Vector objects;
                     if (i == 1)
                     {
-                        vector3 = apdat_.hangar_.roomObjects_;
+                        objects = apdat_.hangar_.roomObjects_;
                     }
                     else
                     {
-                        vector3 = apdat_.pubObjects_;
+                        objects = apdat_.pubObjects_;
                     }
-                    for (int j = 0; j < vector3.Size(); j++)
+                    for (int j = 0; j < objects.Size(); j++)
                     {
-                        RoomObject roomObject = (RoomObject)vector3.ElementAt(j);
+                        RoomObject roomObject = (RoomObject)objects.ElementAt(j);
                         if (roomObject.state_ != 1)
                         {
                             roomObject.Update();
                         }
                         if (roomObject.state_ == 1)
                         {
-                            vector3.RemoveElementAt(j);
+                            objects.RemoveElementAt(j);
                             j--;
                         }
                     }
                 }
-                bool flag6 = true;
+                bool result = true;
                 errLine_ = 19;
                 if (frameCount == 0 && openWait_ == 0)
                 {
-                    flag6 = Key();
+                    result = Key();
                 }
                 if (openWait_ > 0)
                 {
@@ -2549,7 +2539,7 @@ namespace form
                 }
                 errLine_ = 19;
                 apdat_.UpdateTakeData(false);
-                return flag6;
+                return result;
             }
             return true;
         }
