@@ -2547,18 +2547,18 @@ namespace form
         public bool Key()
         {
             int sceneType = GetSceneType();
-            long num = JSystem.CurrentTimeMillis();
-            diffKeyTime_ = AppData.Clamp(num - lastKeyTime_, 0L, 1000L);
-            lastKeyTime_ = num;
+            long now = JSystem.CurrentTimeMillis();
+            diffKeyTime_ = AppData.Clamp(now - lastKeyTime_, 0L, 1000L);
+            lastKeyTime_ = now;
             MoveCursor();
-            bool flag = canvas_.CheckKeyPulse(1048576) && keyInvalidWait_ <= 0;
-            if (flag)
+            bool pushed = canvas_.CheckKeyPulse(1048576) && keyInvalidWait_ <= 0;
+            if (pushed)
             {
                 RoomObject touchObject = GetTouchObject(false);
                 if (touchObject != null)
                 {
                     touchObject.FlagOff(4);
-                    flag = false;
+                    pushed = false;
                     touchObject.Talk();
                 }
                 else if (sceneType == 0 && cursor_[sceneType][1] < -10 && apdat_.airplanes_.Size() > 0)
@@ -2574,98 +2574,98 @@ namespace form
 		{
 			int sceneType = GetSceneType();
 			cursorAccel_ = AppData.Clamp((float)diffKeyTime_ / 50f, 1f, 2f);
-			int num = 0;
-			int num2 = 0;
-			int num3;
-			int num4;
+			int dx = 0;
+			int dy = 0;
+			int step;
+			int diagonalStep;
 			if (sceneType == 0)
 			{
 				if (cursorPressCnt_ <= (int)(5f / cursorAccel_))
 				{
-					num3 = (int)(4f * cursorAccel_);
-					num4 = (int)(4f * cursorAccel_);
+					step = (int)(4f * cursorAccel_);
+					diagonalStep = (int)(4f * cursorAccel_);
 				}
 				else
 				{
-					num3 = (int)(6f * cursorAccel_);
-					num4 = (int)(6f * cursorAccel_);
+					step = (int)(6f * cursorAccel_);
+					diagonalStep = (int)(6f * cursorAccel_);
 				}
 			}
 			else
 			{
 				if (cursorPressCnt_ <= (int)(3f / cursorAccel_))
 				{
-					num3 = (int)(9f * cursorAccel_);
-					num4 = (int)(9f * cursorAccel_);
+					step = (int)(9f * cursorAccel_);
+					diagonalStep = (int)(9f * cursorAccel_);
 				}
 				else
 				{
 					if (cursorPressCnt_ <= (int)(20f / cursorAccel_))
 					{
-						num3 = (int)(12f * cursorAccel_);
-						num4 = (int)(12f * cursorAccel_);
+						step = (int)(12f * cursorAccel_);
+						diagonalStep = (int)(12f * cursorAccel_);
 					}
 					else
 					{
-						num3 = (int)(15f * cursorAccel_);
-						num4 = (int)(15f * cursorAccel_);
+						step = (int)(15f * cursorAccel_);
+						diagonalStep = (int)(15f * cursorAccel_);
 					}
 				}
 			}
-			bool flag = canvas_.CheckKeyState(131072);
-			bool flag2 = canvas_.CheckKeyState(524288);
-			bool flag3 = canvas_.CheckKeyState(65536);
-			bool flag4 = canvas_.CheckKeyState(262144);
-			bool flag5 = false;
-			if (flag4 && flag)
+			bool up = canvas_.CheckKeyState(131072);
+			bool down = canvas_.CheckKeyState(524288);
+			bool left = canvas_.CheckKeyState(65536);
+			bool right = canvas_.CheckKeyState(262144);
+			bool moveCamera = false;
+			if (right && up)
 			{
-				num = num4;
-				num2 = -num4 / 2;
+				dx = diagonalStep;
+				dy = -diagonalStep / 2;
 			}
 			else
 			{
-				if (flag4 && flag2)
+				if (right && down)
 				{
-					num = num4;
-					num2 = num4 / 2;
+					dx = diagonalStep;
+					dy = diagonalStep / 2;
 				}
 				else
 				{
-					if (flag3 && flag)
+					if (left && up)
 					{
-						num = -num4;
-						num2 = -num4 / 2;
+						dx = -diagonalStep;
+						dy = -diagonalStep / 2;
 					}
 					else
 					{
-						if (flag3 && flag2)
+						if (left && down)
 						{
-							num = -num4;
-							num2 = num4 / 2;
+							dx = -diagonalStep;
+							dy = diagonalStep / 2;
 						}
 						else
 						{
-							if (flag)
+							if (up)
 							{
-								num2 = -num3;
+								dy = -step;
 							}
 							else
 							{
-								if (flag2)
+								if (down)
 								{
-									num2 = num3;
+									dy = step;
 								}
 								else
 								{
-									if (flag4)
+									if (right)
 									{
-										num = num3;
+										dx = step;
 									}
 									else
 									{
-										if (flag3)
+										if (left)
 										{
-											num = -num3;
+											dx = -step;
 										}
 									}
 								}
@@ -2674,22 +2674,22 @@ namespace form
 					}
 				}
 			}
-			int num5 = cursor_[sceneType][0];
-			int num6 = cursor_[sceneType][1];
-			if (num != 0 || num2 != 0)
+			int oldX = cursor_[sceneType][0];
+			int oldY = cursor_[sceneType][1];
+			if (dx != 0 || dy != 0)
 			{
 				cursorPressCnt_++;
-				SetCursor(cursor_[sceneType][0] + num, cursor_[sceneType][1] + num2);
-				if (flag5)
+				SetCursor(cursor_[sceneType][0] + dx, cursor_[sceneType][1] + dy);
+				if (moveCamera)
 				{
 					int[] sceneView = GetSceneView();
-					int num7 = sceneView[0] + sceneView[2];
-					int num8 = sceneView[1] + sceneView[3];
-					cursor_[sceneType][0] = AppData.Clamp(cursor_[sceneType][0] + num, sceneView[0], num7 - 6);
-					cursor_[sceneType][1] = AppData.Clamp(cursor_[sceneType][1] + num2, sceneView[1], num8 - 6);
-					cam_[sceneType][0] = AppData.Clamp(cam_[sceneType][0] + num, sceneView[0], num7 - GetGameWidth());
-					cam_[sceneType][1] = AppData.ClampMin(cam_[sceneType][1] + num2, sceneView[1]);
-					cam_[sceneType][1] = AppData.ClampMax(cam_[sceneType][1], num8 - GetGameHeight());
+					int viewRight = sceneView[0] + sceneView[2];
+					int viewBottom = sceneView[1] + sceneView[3];
+					cursor_[sceneType][0] = AppData.Clamp(cursor_[sceneType][0] + dx, sceneView[0], viewRight - 6);
+					cursor_[sceneType][1] = AppData.Clamp(cursor_[sceneType][1] + dy, sceneView[1], viewBottom - 6);
+					cam_[sceneType][0] = AppData.Clamp(cam_[sceneType][0] + dx, sceneView[0], viewRight - GetGameWidth());
+					cam_[sceneType][1] = AppData.ClampMin(cam_[sceneType][1] + dy, sceneView[1]);
+					cam_[sceneType][1] = AppData.ClampMax(cam_[sceneType][1], viewBottom - GetGameHeight());
 				}
 				else
 				{
@@ -2699,7 +2699,7 @@ namespace form
 						cursor_[sceneType][1] = cam_[sceneType][1] + GetGameHeight() / 2;
 						touchCursorRevision_ = false;
 					}
-					SetCursor(cursor_[sceneType][0] + num, cursor_[sceneType][1] + num2);
+					SetCursor(cursor_[sceneType][0] + dx, cursor_[sceneType][1] + dy);
 				}
 				touchCameraSpeed_.Set(0f, 0f, 0f);
 			}
@@ -2710,9 +2710,9 @@ namespace form
 				{
 					if (touchCameraDelay_ <= 0)
 					{
-						float num9 = 1.75f;
+						float friction = 1.75f;
 						touchCameraDecimal_.Add(touchCameraSpeed_);
-						touchCameraSpeed_.Set(touchCameraSpeed_.GetX() / num9, touchCameraSpeed_.GetY() / num9, touchCameraSpeed_.GetZ() / num9);
+						touchCameraSpeed_.Set(touchCameraSpeed_.GetX() / friction, touchCameraSpeed_.GetY() / friction, touchCameraSpeed_.GetZ() / friction);
 						if (JMath.Abs(touchCameraSpeed_.GetX()) < 0.5f)
 						{
 							touchCameraSpeed_.SetX(0f);
@@ -2721,10 +2721,10 @@ namespace form
 						{
 							touchCameraSpeed_.SetZ(0f);
 						}
-						num = (int)touchCameraDecimal_.GetX();
-						num2 = (int)touchCameraDecimal_.GetZ();
-						touchCameraDecimal_.Add((float)(-(float)num), 0f, (float)(-(float)num2));
-						SetCameraPosition(cam_[sceneType][0] + num, cam_[sceneType][1] + num2);
+						dx = (int)touchCameraDecimal_.GetX();
+						dy = (int)touchCameraDecimal_.GetZ();
+						touchCameraDecimal_.Add((float)(-(float)dx), 0f, (float)(-(float)dy));
+						SetCameraPosition(cam_[sceneType][0] + dx, cam_[sceneType][1] + dy);
 					}
 					else
 					{
@@ -2732,7 +2732,7 @@ namespace form
 					}
 					if (touchCameraSpeed_.GetX() == 0f && touchCameraSpeed_.GetZ() == 0f)
 					{
-						cursorHideWait_ = 40;
+						cursorHideWait_ = CURSOR_HIDE_WAIT;
 					}
 					else
 					{
@@ -2741,10 +2741,10 @@ namespace form
 					return true;
 				}
 			}
-			bool result = cursor_[sceneType][0] != num5 || cursor_[sceneType][1] != num6;
+			bool result = cursor_[sceneType][0] != oldX || cursor_[sceneType][1] != oldY;
 			if (result)
 			{
-				cursorHideWait_ = 40;
+				cursorHideWait_ = CURSOR_HIDE_WAIT;
 			}
 			else
 			{
@@ -2757,10 +2757,8 @@ namespace form
         {
             int sceneType = GetSceneType();
             int[] sceneView = GetSceneView();
-            bool flag = apdat_.CheckNightTime() && apdat_.IsTimeEffectEnable();
-            bool flag2 = (int)apdat_.save_.ints[8] == AppData.QUALITY_HIGH;
-            int num = GameForm.VIEW_X - cam_[sceneType][0];
-            int num2 = GameForm.VIEW_Y - cam_[sceneType][1];
+            int offsetX = GameForm.VIEW_X - cam_[sceneType][0];
+            int offsetY = GameForm.VIEW_Y - cam_[sceneType][1];
             errLine_ = 100;
             if (sceneType == 0)
             {
@@ -2768,7 +2766,7 @@ namespace form
             }
             if (sceneType == 1)
             {
-                apdat_.hangar_.Render(num, num2, frontClips, backClips);
+                apdat_.hangar_.Render(offsetX, offsetY, frontClips, backClips);
             }
             java.util.Vector roomObjects = GetRoomObjects();
             for (int i = 0; i < roomObjects.Size(); i++)
@@ -2780,7 +2778,7 @@ namespace form
             i4_[1] = GameForm.VIEW_Y;
             i4_[2] = GetGameWidth();
             i4_[3] = GetGameHeight();
-            apdat_.DrawEffect3D(GetViewport(), num, num2);
+            apdat_.DrawEffect3D(GetViewport(), offsetX, offsetY);
         }
 
         public int GetZListBits(int[] frontClips, int[][] backClips, int[] rect)
@@ -5228,7 +5226,7 @@ namespace form
                     touchCameraPoint_.RemoveAllElements();
                     touchCameraSpeed_.Set(0f, 0f, 0f);
                     touchDragCamera_ = true;
-                    cursorHideWait_ = 40;
+                    cursorHideWait_ = CURSOR_HIDE_WAIT;
 					
                     buildDownX_ = e.x;
                     buildDownY_ = e.y;
