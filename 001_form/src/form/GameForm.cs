@@ -2910,7 +2910,7 @@ namespace form
             base.Draw(g);
             errFunc_ = 2;
             errLine_ = 0;
-            long num = JSystem.CurrentTimeMillis();
+            long startTime = JSystem.CurrentTimeMillis();
             UpdateGameViewSize();
             if (thState_ != 0 && thMode_ == 1)
             {
@@ -2946,18 +2946,18 @@ namespace form
             }
             if (fadeType_ != -1)
             {
-                int skeletonProportion = 0;
+                int alpha = 0;
                 if (fadeType_ == 1)
                 {
-                    skeletonProportion = Graph.Easing(0, 255, 6, fadeFrame_, 0);
+                    alpha = Graph.Easing(0, 255, 6, fadeFrame_, 0);
                 }
                 else
                 {
-                    skeletonProportion = Graph.Easing(255, 0, 6, fadeFrame_, 0);
+                    alpha = Graph.Easing(255, 0, 6, fadeFrame_, 0);
                 }
-                if (skeletonProportion != 0)
+                if (alpha != 0)
                 {
-                    g.SetRenderMode(1, skeletonProportion, 255 - skeletonProportion);
+                    g.SetRenderMode(1, alpha, 255 - alpha);
                     g.SetColor(0, 0, 0);
                     g.FillRect(0f, 0f, (float)view_.GetGameWidth(), (float)view_.GetGameHeight());
                     g.SetRenderMode(0, 255, 0);
@@ -2965,32 +2965,32 @@ namespace form
             }
             if (state_ == GameForm.STATE_OPEN)
             {
-                int data = 150;
+                int alpha = 150;
                 if (!bririlin.unity.native.BririlinPlugin.IsWeakDrawDevice())
                 {
-                    int num2 = 10;
-                    for (int i = 0; i < view_.GetGameHeight(); i += num2)
+                    int rowHeight = 10;
+                    for (int i = 0; i < view_.GetGameHeight(); i += rowHeight)
                     {
-                        data = Graph.Easing(0, 150, 90, JMath.Abs(120 - i) + 60 - (openFrame_ - 12) * 45 + 30, 0);
-                        if (data > 0)
+                        alpha = Graph.Easing(0, 150, 90, JMath.Abs(120 - i) + 60 - (openFrame_ - 12) * 45 + 30, 0);
+                        if (alpha > 0)
                         {
-                            g.SetRenderMode(1, data, 255 - data);
+                            g.SetRenderMode(1, alpha, 255 - alpha);
                             g.SetColor(0, 0, 0);
-                            g.FillRect(0f, (float)i, (float)view_.GetGameWidth(), (float)num2);
+                            g.FillRect(0f, (float)i, (float)view_.GetGameWidth(), (float)rowHeight);
                             g.SetRenderMode();
                         }
                     }
                     if (openFrame_ < 10)
                     {
-                        int num3 = 10;
-                        for (int i = 0; i < view_.GetGameWidth(); i += num3)
+                        int columnWidth = 10;
+                        for (int i = 0; i < view_.GetGameWidth(); i += columnWidth)
                         {
-                            data = Graph.Easing(0, 255, 90, JMath.Abs(120 - i) + 60 - openFrame_ * 30 + 30, 0);
-                            if (data > 0)
+                            alpha = Graph.Easing(0, 255, 90, JMath.Abs(120 - i) + 60 - openFrame_ * 30 + 30, 0);
+                            if (alpha > 0)
                             {
-                                g.SetRenderMode(1, data, 255 - data);
+                                g.SetRenderMode(1, alpha, 255 - alpha);
                                 g.SetColor(0, 0, 0);
-                                g.FillRect((float)i, 0f, (float)num3, (float)view_.GetGameHeight());
+                                g.FillRect((float)i, 0f, (float)columnWidth, (float)view_.GetGameHeight());
                                 g.SetRenderMode();
                             }
                         }
@@ -3001,15 +3001,14 @@ namespace form
             {
                 apdat_.DrawConnecting(g, view_.GetGameWidth() / 2, view_.GetGameHeight() / 2);
             }
-            drawGUITime_ = JSystem.CurrentTimeMillis() - num;
+            drawGUITime_ = JSystem.CurrentTimeMillis() - startTime;
             errFunc_ = -1;
         }
 
 		public void _draw(Graphics g)
 		{
 			int sceneType = GetSceneType();
-			bool noSound = (int)apdat_.save_.ints[8] == 1;
-			bool flag = Active();
+			bool active = Active();
 			int x = GameForm.VIEW_X - cam_[sceneType][0];
 			int y = GameForm.VIEW_Y - cam_[sceneType][1];
 			errLine_ = 3;
@@ -3039,7 +3038,7 @@ namespace form
 			}
 			g.DrawString(YEN((long)apdat_.save_.lngs[1]), 231f, 6f, 4);
 
-			bool flag2 = true;
+			bool showMedals = true;
 			for (int i = 0; i < formMan_.GetFormsNum(); i++)
 			{
 				bririlin.unity.form.FormBase form = formMan_.GetForm(i);
@@ -3048,106 +3047,105 @@ namespace form
 					SubForm subForm = (SubForm)form;
 					if (subForm.type_ == 166 || subForm.type_ == 71)
 					{
-						flag2 = false;
+						showMedals = false;
 					}
 				}
 			}
-			if (flag2)
+			if (showMedals)
 			{
 				DrawMedalPoint(g);
 			}
 			if (apdat_.Check(AppData.FLAG_ARENA) && state_ != GameForm.STATE_OPEN)
 			{
-				int num2 = GameForm.VIEW_Y + 11;
+				int barY = GameForm.VIEW_Y + 11;
 				ArenaLog arenaChallenger = apdat_.GetArenaChallenger();
-				int num3;
+				int frame;
 				if (arenaChallenger != null)
 				{
-					num3 = 1;
+					frame = 1;
 				}
 				else
 				{
-					num3 = 0;
+					frame = 0;
 				}
-				int num4 = num3;
-				bool flag3 = view_.CheckTouch(43);
-				if (flag3)
+				bool pressed = view_.CheckTouch(43);
+				if (pressed)
 				{
 					g.PushBlendMode(1, 255, 255, 255, 128);
 				}
-				apdat_.resGame_.DrawSeb(g, 0f, (float)num2, 111, num4);
-				apdat_.resCom_.DrawSeb(g, 1f, (float)num2, 223);
-				apdat_.DrawNumImage(g, 224, (long)apdat_.GetArenaScore(), 20f, (float)(num2 + 2), 0, 0);
+				apdat_.resGame_.DrawSeb(g, 0f, (float)barY, 111, frame);
+				apdat_.resCom_.DrawSeb(g, 1f, (float)barY, 223);
+				apdat_.DrawNumImage(g, 224, (long)apdat_.GetArenaScore(), 20f, (float)(barY + 2), 0, 0);
 
-				int num5 = (arenaChallenger == null) ? -1 : arenaChallenger.vsFriendid_;
-				if (vsFriendId_ != num5)
+				int friendId = (arenaChallenger == null) ? -1 : arenaChallenger.vsFriendid_;
+				if (vsFriendId_ != friendId)
 				{
-					vsFriendId_ = num5;
+					vsFriendId_ = friendId;
 					vsTime_ = -10;
 				}
 				vsTime_++;
 				if (arenaChallenger != null)
 				{
-					int num6 = 85;
-					int num7 = num2 + 14;
-					g.PushClip(0f, (float)(num2 + 1), 240f, 12f);
-					apdat_.DrawHuman(g, num6, num7, 1, 2, arenaChallenger.members_[0], 0, 0, -1);
+					int humanX = 85;
+					int humanY = barY + 14;
+					g.PushClip(0f, (float)(barY + 1), 240f, 12f);
+					apdat_.DrawHuman(g, humanX, humanY, 1, 2, arenaChallenger.members_[0], 0, 0, -1);
 					g.PopClip();
 					if (0 <= vsTime_ && vsTime_ < 60)
 					{
-						apdat_.DrawFukidashi(g, (float)num6, (float)(num7 - 11), AppData.FUKIDASHI_SYOUBU, vsTime_);
+						apdat_.DrawFukidashi(g, (float)humanX, (float)(humanY - 11), AppData.FUKIDASHI_SYOUBU, vsTime_);
 					}
 				}
-				if (flag3)
+				if (pressed)
 				{
 					g.PopBlendMode();
 				}
 				if (apdat_.touchGuide_[30][0] == 1 && apdat_.IsTopForm(this))
 				{
-					apdat_.resCom_.DrawSeb(g, (float)(95 - loopCounter_ / 10 % 2), (float)(num2 + 5), 205, 0);
+					apdat_.resCom_.DrawSeb(g, (float)(95 - loopCounter_ / 10 % 2), (float)(barY + 5), 205, 0);
 				}
-				bool flag4 = false;
+				bool hasNew = false;
 				for (int j = 0; j < apdat_.arenaLog_.Length; j++)
 				{
 					for (int k = 0; k < apdat_.arenaLog_[j].Count; k++)
 					{
 						if (apdat_.arenaLog_[j][k].new_)
 						{
-							flag4 = true;
+							hasNew = true;
 							break;
 						}
 					}
 				}
-				if (flag4)
+				if (hasNew)
 				{
-					apdat_.DrawNew(g, 37, num2 - 1, 0, 0.67f);
+					apdat_.DrawNew(g, 37, barY - 1, 0, 0.67f);
 				}
-				surface.GameView.AddTouch(g, 43, 0, num2, (arenaChallenger == null) ? 50 : GameForm.DLGID_TESTLIMIT, 14, 1507328, TouchOption.Create(4).Margin(10, 10, 10, 10));
+				surface.GameView.AddTouch(g, 43, 0, barY, (arenaChallenger == null) ? 50 : 100, 14, 1507328, TouchOption.Create(4).Margin(10, 10, 10, 10));
 			}
 			for (int l = apdat_.usingItems_.Count - 1; l >= 0; l--)
 			{
-				long[] array = (long[])apdat_.usingItems_[l];
-				data.ItemData itemData = apdat_.itemData_[(int)array[0]];
-				int num8 = GameForm.VIEW_X + GameForm.VIEW_W - 15 - l * 15;
-				int num9 = GameForm.VIEW_Y + 16;
-				apdat_.DrawIcon(g, num8, num9, itemData, true);
+				long[] usingItem = (long[])apdat_.usingItems_[l];
+				data.ItemData itemData = apdat_.itemData_[(int)usingItem[0]];
+				int iconX = GameForm.VIEW_X + GameForm.VIEW_W - 15 - l * 15;
+				int iconY = GameForm.VIEW_Y + 16;
+				apdat_.DrawIcon(g, iconX, iconY, itemData, true);
 				g.PushMatrix(Matrix.Scale(0.5f, 0.5f, 0f, 0f));
-				long t = AppData.ClampMin(array[2] - (AppData.GetTimeMillis() - array[1]), 0L);
-				apdat_.DrawTimeDigital(g, num8 + 7, num9 + 10, t, 2, true);
+				long t = AppData.ClampMin(usingItem[2] - (AppData.GetTimeMillis() - usingItem[1]), 0L);
+				apdat_.DrawTimeDigital(g, iconX + 7, iconY + 10, t, 2, true);
 				g.PopMatrix();
 			}
-			bool flag5 = false;
+			bool staminaBoost = false;
 			for (int m = 0; m < apdat_.usingItems_.Count; m++)
 			{
-				long[] array2 = (long[])apdat_.usingItems_[m];
-				data.ItemData itemData2 = apdat_.itemData_[(int)array2[0]];
-				if (itemData2.toolUseEffect_[0] == 9)
+				long[] usingItem = (long[])apdat_.usingItems_[m];
+				data.ItemData itemData = apdat_.itemData_[(int)usingItem[0]];
+				if (itemData.toolUseEffect_[0] == 9)
 				{
-					flag5 = true;
+					staminaBoost = true;
 					break;
 				}
 			}
-			if (flag5)
+			if (staminaBoost)
 			{
 				apdat_.resCom_.DrawSeb(g, 87f, (float)(GameForm.VIEW_Y - 5), 218);
 			}
@@ -3167,66 +3165,65 @@ namespace form
 					RoomObject roomObject = GetRoomObject(5, 0);
 					if (roomObject != null && apdat_.Check(AppData.FLAG_QUEST))
 					{
-						int num10 = GameForm.VIEW_X + 1;
-						int num11 = GameForm.VIEW_Y + 12;
-						int num12 = 33;
-						int num13 = 19;
-						int num14 = (int)roomObject.x_ - 1;
-						int num15 = (int)(roomObject.y_ - roomObject.h_);
-						int num16 = num10 + num12 / 2;
-						int num17 = num11 + 2 - 7;
-						g.SetClip((float)num10, (float)num11, (float)num12, (float)num13);
+						int boardX = GameForm.VIEW_X + 1;
+						int boardY = GameForm.VIEW_Y + 12;
+						int boardW = 33;
+						int boardH = 19;
+						int camX = (int)roomObject.x_ - 1;
+						int camY = (int)(roomObject.y_ - roomObject.h_);
+						int originX = boardX + boardW / 2;
+						int originY = boardY + 2 - 7;
+						g.SetClip((float)boardX, (float)boardY, (float)boardW, (float)boardH);
 						
-						apdat_.resPub_.DrawSeb(g, (float)(num16 + 120 - num14), (float)(num17 + 176 - num15), 9);
+						apdat_.resPub_.DrawSeb(g, (float)(originX + 120 - camX), (float)(originY + 176 - camY), 9);
 						apdat_.ClearZSortObjects();
-						roomObject.Render(num16, num17, num14, num15, null, null);
+						roomObject.Render(originX, originY, camX, camY, null, null);
 						apdat_.DrawZSortObjects(g, 0, false);
 						g.ClearClip();
 						g.SetColor(148, 182, 197);
-						g.DrawRect2((float)(num10 - 1), (float)(num11 - 1), (float)(num12 + 2), (float)(num13 + 2));
-						surface.GameView.AddTouch(g, 2, num10, num11, num12, num13, 0, TouchOption.Create().Keys(67108864));
+						g.DrawRect2((float)(boardX - 1), (float)(boardY - 1), (float)(boardW + 2), (float)(boardH + 2));
+						surface.GameView.AddTouch(g, 2, boardX, boardY, boardW, boardH, 0, TouchOption.Create().Keys(67108864));
 					}
 				}
-				int num18 = view_.GetGameHeight() - GameForm.BOTTOM_INFO_BAR;
-				bool flag6 = true;
+				int infoBarY = view_.GetGameHeight() - GameForm.BOTTOM_INFO_BAR;
+				bool showBar = true;
 				RoomObject touchObject = GetTouchObject(false);
 				if (touchObject != null)
 				{
 					if (touchObject.type_ == 1)
 					{
-						flag6 = false;
+						showBar = false;
 					}
 					else if (touchObject.type_ == 0)
 					{
 						data.Character chara = touchObject.data_.GetChara();
 						if (chara.state_ == 2)
 						{
-							flag6 = false;
+							showBar = false;
 						}
 					}
 				}
-				if (flag6)
+				if (showBar)
 				{
-					int num19 = num18;
-					int num20 = view_.GetGameHeight() - num19;
+					int barHeight = view_.GetGameHeight() - infoBarY;
 					if (state_ == GameForm.STATE_PUB || state_ == GameForm.STATE_HANGAR)
 					{
-						surface.GameView.AddTouch(g, 3, 0, num19, 86, num20, 131072, TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
+						surface.GameView.AddTouch(g, 3, 0, infoBarY, 86, barHeight, 131072, TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
 					}
 					if (state_ == GameForm.STATE_PUB || state_ == GameForm.STATE_HANGAR)
 					{
-						surface.GameView.AddTouch(g, 3, 86, num19, 94, num20, 131073, TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
+						surface.GameView.AddTouch(g, 3, 86, infoBarY, 94, barHeight, 131073, TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
 					}
 					if (state_ == GameForm.STATE_PUB || state_ == GameForm.STATE_HANGAR)
 					{
-						surface.GameView.AddTouch(g, 3, 180, num19, 60, num20, 131074, TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
+						surface.GameView.AddTouch(g, 3, 180, infoBarY, 60, barHeight, 131074, TouchOption.Create(2048).Margin(0, 0, 0, 0).Keys(33554432));
 					}
 				}
-				if (apdat_.IsTopForm(this) && flag)
+				if (apdat_.IsTopForm(this) && active)
 				{
-					int num21 = view_.GetGameHeight() - GameForm.BOTTOM_INFO_BAR;
-					g.SetClip((float)GameForm.VIEW_X, (float)GameForm.VIEW_Y, (float)GetGameWidth(), (float)(num21 - GameForm.VIEW_Y));
-					apdat_.DrawPopupMessage(g, num21);
+					int popupBottom = view_.GetGameHeight() - GameForm.BOTTOM_INFO_BAR;
+					g.SetClip((float)GameForm.VIEW_X, (float)GameForm.VIEW_Y, (float)GetGameWidth(), (float)(popupBottom - GameForm.VIEW_Y));
+					apdat_.DrawPopupMessage(g, popupBottom);
 					g.ClearClip();
 				}
 			}
