@@ -3871,7 +3871,7 @@ namespace form
 
         public void UpdatePubObjects()
         {
-            bool flag = apdat_.pubObjects_.Size() == 0;
+            bool rebuild = apdat_.pubObjects_.Size() == 0;
             for (int i = apdat_.pubObjects_.Size() - 1; i >= 0; i--)
             {
                 RoomObject roomObject = (RoomObject)apdat_.pubObjects_.ElementAt(i);
@@ -3891,73 +3891,73 @@ namespace form
             {
                 for (int k = 0; k < seatTable_[j].Length; k++)
                 {
-                    int num = seatTable_[j][k][4];
-                    if (num != -1)
+                    int charaId = seatTable_[j][k][GameForm.SEATPARAM_CHARA];
+                    if (charaId != -1)
                     {
-                        bool flag2 = false;
+                        bool seated = false;
                         for (int l = 0; l < apdat_.pubObjects_.Size(); l++)
                         {
                             RoomObject roomObject = (RoomObject)apdat_.pubObjects_.ElementAt(l);
-                            if (roomObject.sitTableIndex_ == j && roomObject.sitChairIndex_ == k && roomObject.data_ != null && roomObject.data_.type_ == 3 && roomObject.data_.GetChara().id_ == num)
+                            if (roomObject.sitTableIndex_ == j && roomObject.sitChairIndex_ == k && roomObject.data_ != null && roomObject.data_.type_ == 3 && roomObject.data_.GetChara().id_ == charaId)
                             {
-                                flag2 = true;
+                                seated = true;
                                 break;
                             }
                         }
-                        if (!flag2)
+                        if (!seated)
                         {
-                            seatTable_[j][k][4] = -1;
+                            seatTable_[j][k][GameForm.SEATPARAM_CHARA] = -1;
                         }
                     }
                 }
             }
-            if (flag)
+            if (rebuild)
             {
-                AddRoomObject(2, new DataPack(23), 0, GameForm.VIEW_H, 0, 0, 0, null);
-                AddRoomObject(2, new DataPack(23), 120, 176, 9, 0, 0, null);
-                AddRoomObject(2, new DataPack(23), 88, 90, 36, 0, 0, null);
-                AddRoomObject(2, new DataPack(23), 170, 90, 36, 0, 0, null);
-                AddRoomObject(2, new DataPack(23), 54, 127, 35, 0, 0, null);
-                AddRoomObject(2, new DataPack(23), 184, 127, 35, 0, 0, null);
-                AddRoomObject(2, new DataPack(23), 7, 127, 36, 0, 0, null);
-                AddRoomObject(2, new DataPack(23), 231, 127, 36, 0, 0, null);
-                AddRoomObject(20, new DataPack(23), 119, 124, 38, 0, 0, null);
-                AddRoomObject(2, new DataPack(23), 119, 124, 37, 0, 0, null);
+                AddRoomObject(RoomObject.TYPE_IMAGE, new DataPack(23), 0, GameForm.VIEW_H, 0, 0, 0, null);
+                AddRoomObject(RoomObject.TYPE_IMAGE, new DataPack(23), 120, 176, 9, 0, 0, null);
+                AddRoomObject(RoomObject.TYPE_IMAGE, new DataPack(23), 88, 90, 36, 0, 0, null);
+                AddRoomObject(RoomObject.TYPE_IMAGE, new DataPack(23), 170, 90, 36, 0, 0, null);
+                AddRoomObject(RoomObject.TYPE_IMAGE, new DataPack(23), 54, 127, 35, 0, 0, null);
+                AddRoomObject(RoomObject.TYPE_IMAGE, new DataPack(23), 184, 127, 35, 0, 0, null);
+                AddRoomObject(RoomObject.TYPE_IMAGE, new DataPack(23), 7, 127, 36, 0, 0, null);
+                AddRoomObject(RoomObject.TYPE_IMAGE, new DataPack(23), 231, 127, 36, 0, 0, null);
+                AddRoomObject(RoomObject.TYPE_FOUNTAIN, new DataPack(23), 119, 124, 38, 0, 0, null);
+                AddRoomObject(RoomObject.TYPE_IMAGE, new DataPack(23), 119, 124, 37, 0, 0, null);
             }
-            int[] array = DISTVIEW_INFO[0];
-            int num2 = array[0];
-            int num3 = array[1];
-            if (flag)
+            int[] distView = DISTVIEW_INFO[0];
+            int distY = distView[GameForm.DISTVIEWINFO_Y];
+            int distScroll = distView[GameForm.DISTVIEWINFO_SCROLL];
+            if (rebuild)
             {
                 distViewHeli_ = (distViewPlane_ = (distViewBoat_ = null));
                 distViewEtc_ = new java.util.Vector();
                 distViewPlaneCount_ = new int[2];
-                int num4 = 2 + Util.Random(3);
-                for (int i = 0; i < num4; i++)
+                int count = 2 + Util.Random(3);
+                for (int i = 0; i < count; i++)
                 {
-                    int num5 = 155;
-                    int num6 = num2 - 50;
-                    int num7 = 60;
-                    int num8 = 18;
+                    int areaX = 155;
+                    int areaY = distY - 50;
+                    int areaW = 60;
+                    int areaH = 18;
                     for (int m = 0; m < 10; m++)
                     {
-                        int num9 = num5 + Util.Random(num7);
-                        int num10 = num6 + Util.Random(num8);
-                        bool flag3 = true;
+                        int x = areaX + Util.Random(areaW);
+                        int y = areaY + Util.Random(areaH);
+                        bool free = true;
                         for (int n = 0; n < distViewEtc_.Size(); n++)
                         {
-                            RoomObject roomObject2 = (RoomObject)distViewEtc_.ElementAt(n);
-                            if (BririlinMath.CheckHitRect(num9 - 6, num10 - 3, 12, 6, (int)roomObject2.x_ - 6, (int)roomObject2.y_ - 3, 12, 6))
+                            RoomObject other = (RoomObject)distViewEtc_.ElementAt(n);
+                            if (BririlinMath.CheckHitRect(x - 6, y - 3, 12, 6, (int)other.x_ - 6, (int)other.y_ - 3, 12, 6))
                             {
-                                flag3 = false;
+                                free = false;
                                 break;
                             }
                         }
-                        if (flag3)
+                        if (free)
                         {
                             int viewObjId = 0;
-                            int num11 = Util.Random(100);
-                            if (num11 < 50)
+                            int roll = Util.Random(100);
+                            if (roll < 50)
                             {
                                 viewObjId = 7;
                             }
@@ -3965,9 +3965,9 @@ namespace form
                             {
                                 viewObjId = 8;
                             }
-                            RoomObject roomObject2 = AddRoomViewObject(viewObjId, num9, num10, 0, (Util.Random(2) == 0) ? 1 : 3, num3);
-                            roomObject2.count_ = Util.Random(1000);
-                            distViewEtc_.AddElement(roomObject2);
+                            RoomObject viewObject = AddRoomViewObject(viewObjId, x, y, 0, (Util.Random(2) == 0) ? 1 : 3, distScroll);
+                            viewObject.count_ = Util.Random(1000);
+                            distViewEtc_.AddElement(viewObject);
                             break;
                         }
                     }
@@ -3975,7 +3975,7 @@ namespace form
                 if (Util.Random(3) == 0)
                 {
                     int[] takeoffPosition = RoomObject.GetTakeoffPosition(1);
-                    distViewHeli_ = AddRoomViewObject(1 + Util.Random(3), takeoffPosition[0], takeoffPosition[1], 0, (Util.Random(2) == 0) ? 3 : 1, num3);
+                    distViewHeli_ = AddRoomViewObject(1 + Util.Random(3), takeoffPosition[0], takeoffPosition[1], 0, (Util.Random(2) == 0) ? 3 : 1, distScroll);
                     distViewHeli_.AddCommandWait(60 + Util.Random(200));
                     distViewHeli_.AddCommandTakeOff();
                     distViewHeli_.AddCommandRemove();
@@ -3983,7 +3983,7 @@ namespace form
                 if (Util.Random(3) == 0)
                 {
                     int[] takeoffPosition = RoomObject.GetTakeoffPosition(0);
-                    distViewBoat_ = AddRoomViewObject(0, takeoffPosition[0], takeoffPosition[1], 0, 3, num3);
+                    distViewBoat_ = AddRoomViewObject(0, takeoffPosition[0], takeoffPosition[1], 0, 3, distScroll);
                     distViewBoat_.AddCommandWait(60 + Util.Random(200));
                     distViewBoat_.AddCommandTakeOff();
                     distViewBoat_.AddCommandRemove();
@@ -3995,10 +3995,10 @@ namespace form
             }
             if (Util.Random(100) == 0)
             {
-                int num12 = -1;
+                int flight = -1;
                 if (distViewPlane_ == null)
                 {
-                    num12 = Util.Random(2);
+                    flight = Util.Random(2);
                 }
                 else
                 {
@@ -4006,26 +4006,26 @@ namespace form
                     if (firstScriptId == 10 || firstScriptId == 9)
                     {
                         object[] firstScript = distViewPlane_.GetFirstScript();
-                        int[] array2 = (int[])firstScript[0];
-                        if (array2[9] >= 6 && Util.Random(5) == 0)
+                        int[] scriptArgs = (int[])firstScript[0];
+                        if (scriptArgs[9] >= 6 && Util.Random(5) == 0)
                         {
-                            num12 = ((firstScriptId == 10) ? 1 : 0);
+                            flight = ((firstScriptId == 10) ? 1 : 0);
                         }
                     }
                 }
-                if (num12 != -1 && distViewPlaneCount_[num12] < 3)
+                if (flight != -1 && distViewPlaneCount_[flight] < 3)
                 {
-                    distViewPlaneCount_[num12]++;
-                    distViewPlaneCount_[(num12 + 1) % 2] = 0;
-                    int[] takeoffPosition2 = RoomObject.GetTakeoffPosition(4);
-                    if (num12 == 0)
+                    distViewPlaneCount_[flight]++;
+                    distViewPlaneCount_[(flight + 1) % 2] = 0;
+                    int[] takeoffPosition = RoomObject.GetTakeoffPosition(4);
+                    if (flight == 0)
                     {
-                        distViewPlane_ = AddRoomViewObject(4 + Util.Random(3), -20, takeoffPosition2[1], 0, 1, num3);
+                        distViewPlane_ = AddRoomViewObject(4 + Util.Random(3), -20, takeoffPosition[1], 0, 1, distScroll);
                         distViewPlane_.AddCommandTakeOff();
                     }
                     else
                     {
-                        distViewPlane_ = AddRoomViewObject(4 + Util.Random(3), 260, takeoffPosition2[1], 15, 3, num3);
+                        distViewPlane_ = AddRoomViewObject(4 + Util.Random(3), 260, takeoffPosition[1], 15, 3, distScroll);
                         distViewPlane_.AddCommandLanding();
                     }
                     distViewPlane_.AddCommandRemove();
@@ -4040,14 +4040,14 @@ namespace form
             }
             if (distViewHeli_ == null && Util.Random(80) == 0)
             {
-                int[] takeoffPosition3 = RoomObject.GetTakeoffPosition(1);
+                int[] takeoffPosition = RoomObject.GetTakeoffPosition(1);
                 if (Util.Random(2) == 0)
                 {
-                    distViewHeli_ = AddRoomViewObject(1 + Util.Random(3), -20, takeoffPosition3[1], 15, 1, num3);
+                    distViewHeli_ = AddRoomViewObject(1 + Util.Random(3), -20, takeoffPosition[1], 15, 1, distScroll);
                 }
                 else
                 {
-                    distViewHeli_ = AddRoomViewObject(1 + Util.Random(3), 260, takeoffPosition3[1], 15, 3, num3);
+                    distViewHeli_ = AddRoomViewObject(1 + Util.Random(3), 260, takeoffPosition[1], 15, 3, distScroll);
                 }
                 distViewHeli_.AddCommandLanding();
                 distViewHeli_.AddCommandWait(40 + Util.Random(80));
@@ -4060,169 +4060,169 @@ namespace form
             }
             if (distViewBoat_ == null && Util.Random(80) == 0)
             {
-                int[] takeoffPosition4 = RoomObject.GetTakeoffPosition(0);
-                distViewBoat_ = AddRoomViewObject(0, 260, takeoffPosition4[1], 0, 3, num3);
+                int[] takeoffPosition = RoomObject.GetTakeoffPosition(0);
+                distViewBoat_ = AddRoomViewObject(0, 260, takeoffPosition[1], 0, 3, distScroll);
                 distViewBoat_.AddCommandLanding();
                 distViewBoat_.AddCommandWait(60 + Util.Random(200));
                 distViewBoat_.AddCommandTakeOff();
                 distViewBoat_.AddCommandRemove();
             }
-            if (!ExistRoomObject(5, GameForm.STATE_OPEN))
+            if (!ExistRoomObject(RoomObject.TYPE_QUEST, GameForm.SCENE_PUB))
             {
-                int num13 = 122;
-                int num14 = 177;
-                int x = 39;
-                int num15 = 50;
-                int num16 = 26;
-                RoomObject roomObject2 = AddRoomObject(5, null, num13, num14, x, -1, 0, 0, null);
-                roomObject2.boundRect_ = new int[] { -num15 / 2, 0, num15, num16 };
+                int boardX = 122;
+                int boardY = 177;
+                int h = 39;
+                int boundW = 50;
+                int boundH = 26;
+                RoomObject board = AddRoomObject(RoomObject.TYPE_QUEST, null, boardX, boardY, h, -1, 0, 0, null);
+                board.boundRect_ = new int[] { -boundW / 2, 0, boundW, boundH };
             }
-            RoomObject roomObject3 = GetRoomObject(5, GameForm.STATE_OPEN);
-            if (roomObject3 != null && apdat_.Check(AppData.FLAG_QUEST))
+            RoomObject questBoard = GetRoomObject(RoomObject.TYPE_QUEST, GameForm.SCENE_PUB);
+            if (questBoard != null && apdat_.Check(AppData.FLAG_QUEST))
             {
-                roomObject3.FlagOn(1);
+                questBoard.FlagOn(1);
             }
-            for (int num17 = 0; num17 < AppData.SHOPCHARAS.Length; num17++)
+            for (int i = 0; i < AppData.SHOPCHARAS.Length; i++)
             {
-                int num18 = (int)AppData.SHOPCHARAS[num17][0];
-                if (AppData.SHOPCHARAS[num17][1] == 0L || apdat_.Check(AppData.SHOPCHARAS[num17][1]))
+                int charaIndex = (int)AppData.SHOPCHARAS[i][0];
+                if (AppData.SHOPCHARAS[i][1] == 0L || apdat_.Check(AppData.SHOPCHARAS[i][1]))
                 {
-                    if (CheckSeatSpace() && !ExistRoomObject(4, apdat_.characters_[num18], 0))
+                    if (CheckSeatSpace() && !ExistRoomObject(RoomObject.TYPE_SHOP, apdat_.characters_[charaIndex], 0))
                     {
-                        AddRoomObject(4, new DataPack(apdat_.characters_[num18]), 0, 0, 0, 2, 0, 1, null);
+                        AddRoomObject(RoomObject.TYPE_SHOP, new DataPack(apdat_.characters_[charaIndex]), 0, 0, 0, 2, 0, 1, null);
                     }
-                    SetSeatChara(apdat_.characters_[num18]);
+                    SetSeatChara(apdat_.characters_[charaIndex]);
                 }
             }
             if (apdat_.Check(4398046511104L))
             {
-                RoomObject roomObject4 = GetRoomObject(22, GameForm.STATE_OPEN);
-                if (roomObject4 != null)
+                RoomObject wairoPhone = GetRoomObject(RoomObject.TYPE_WAIROPHONE, GameForm.SCENE_PUB);
+                if (wairoPhone != null)
                 {
-                    apdat_.pubObjects_.RemoveElement(roomObject4);
+                    apdat_.pubObjects_.RemoveElement(wairoPhone);
                 }
-                if (!ExistRoomObject(21, GameForm.STATE_OPEN))
+                if (!ExistRoomObject(RoomObject.TYPE_WAIRO, GameForm.SCENE_PUB))
                 {
-                    AddRoomObject(21, new DataPack(apdat_.characters_[9]),155, 129, 11, 39, 0, 1, null);
+                    AddRoomObject(RoomObject.TYPE_WAIRO, new DataPack(apdat_.characters_[9]),155, 129, 11, 39, 0, 1, null);
                 }
             }
             else
             {
-                if (!ExistRoomObject(22, GameForm.STATE_OPEN))
+                if (!ExistRoomObject(RoomObject.TYPE_WAIROPHONE, GameForm.SCENE_PUB))
                 {
-                    AddRoomObject(22, new DataPack(apdat_.characters_[31]), 160, 134, 0, 41, 0, 1, null);
+                    AddRoomObject(RoomObject.TYPE_WAIROPHONE, new DataPack(apdat_.characters_[31]), 160, 134, 0, 41, 0, 1, null);
                 }
             }
-            RoomObject roomObject5 = GetRoomObject(23, GameForm.STATE_OPEN);
+            RoomObject post = GetRoomObject(RoomObject.TYPE_POST, GameForm.SCENE_PUB);
             if ((int)apdat_.save_.ints[149] == 0)
             {
-                if (roomObject5 != null)
+                if (post != null)
                 {
-                    apdat_.pubObjects_.RemoveElement(roomObject5);
+                    apdat_.pubObjects_.RemoveElement(post);
                 }
             }
             else
             {
-                if (roomObject5 == null)
+                if (post == null)
                 {
-                    roomObject5 = AddRoomObject(23, new DataPack(apdat_.characters_[33]), 0, 0, 0, 0, 0, 1, null);
+                    post = AddRoomObject(RoomObject.TYPE_POST, new DataPack(apdat_.characters_[33]), 0, 0, 0, 0, 0, 1, null);
                 }
-                roomObject5.x_ = 43f;
-                roomObject5.y_ = 176f;
+                post.x_ = 43f;
+                post.y_ = 176f;
             }
             if (apdat_.Check(4L))
             {
-                RoomObject roomObject6 = GetRoomObject(24, GameForm.STATE_OPEN);
+                RoomObject campaign = GetRoomObject(RoomObject.TYPE_CAMPAIGN, GameForm.SCENE_PUB);
                 if (!apdat_.IsCampaign())
                 {
-                    if (roomObject6 != null)
+                    if (campaign != null)
                     {
-                        apdat_.pubObjects_.RemoveElement(roomObject6);
+                        apdat_.pubObjects_.RemoveElement(campaign);
                     }
                 }
                 else
                 {
-                    if (roomObject6 == null)
+                    if (campaign == null)
                     {
-                        roomObject6 = AddRoomObject(24, new DataPack(apdat_.characters_[30]), 0, 0, 0, 0, 0, 1, null);
+                        campaign = AddRoomObject(RoomObject.TYPE_CAMPAIGN, new DataPack(apdat_.characters_[30]), 0, 0, 0, 0, 0, 1, null);
                     }
-                    roomObject6.x_ = 85f;
-                    roomObject6.y_ = 95f;
+                    campaign.x_ = 85f;
+                    campaign.y_ = 95f;
                 }
             }
             if (apdat_.Check(8589934592L))
             {
                 data.Character chara = apdat_.characters_[16];
-                if (CheckSeatSpace() && !ExistRoomObject(18, chara, 0))
+                if (CheckSeatSpace() && !ExistRoomObject(RoomObject.TYPE_MINSTREL, chara, 0))
                 {
-                    AddRoomObject(18, new DataPack(chara), 0, 0, 0, 2, 0, 1, null);
+                    AddRoomObject(RoomObject.TYPE_MINSTREL, new DataPack(chara), 0, 0, 0, 2, 0, 1, null);
                 }
                 SetSeatChara(chara);
             }
             if (apdat_.Check(70368744177664L))
             {
                 data.Character chara = apdat_.characters_[34];
-                if (CheckSeatSpace() && !ExistRoomObject(25, chara, 0))
+                if (CheckSeatSpace() && !ExistRoomObject(RoomObject.TYPE_TRUNK, chara, 0))
                 {
-                    AddRoomObject(25, new DataPack(chara), 0, 0, 0, 2, 0, 1, null);
+                    AddRoomObject(RoomObject.TYPE_TRUNK, new DataPack(chara), 0, 0, 0, 2, 0, 1, null);
                 }
                 SetSeatChara(chara);
             }
             if ((long)apdat_.save_.lngs[34] != -1L)
             {
                 data.Character chara = apdat_.characters_[35];
-                if (CheckSeatSpace() && !ExistRoomObject(26, chara, 0))
+                if (CheckSeatSpace() && !ExistRoomObject(RoomObject.TYPE_TRIAL, chara, 0))
                 {
-                    AddRoomObject(26, new DataPack(chara), 0, 0, 0, 2, 0, 1, null);
+                    AddRoomObject(RoomObject.TYPE_TRIAL, new DataPack(chara), 0, 0, 0, 2, 0, 1, null);
                 }
                 SetSeatChara(chara);
             }
             else
             {
                 data.Character character = apdat_.characters_[35];
-                RoomObject roomObject7 = GetRoomObject(26, character, 0);
-                if (roomObject7 != null)
+                RoomObject trial = GetRoomObject(RoomObject.TYPE_TRIAL, character, 0);
+                if (trial != null)
                 {
-                    apdat_.pubObjects_.RemoveElement(roomObject7);
+                    apdat_.pubObjects_.RemoveElement(trial);
                 }
             }
             if (!apdat_.CheckAlreadyEvent(175) && apdat_.Check(256L))
             {
-                if (CheckSeatSpace() && !ExistRoomObject(0, apdat_.characters_[6], 0) && CheckSeatSpace())
+                if (CheckSeatSpace() && !ExistRoomObject(RoomObject.TYPE_CHARA, apdat_.characters_[6], 0) && CheckSeatSpace())
                 {
-                    AddRoomObject(0, new DataPack(apdat_.characters_[6]), 0, 0, 0, 2, 0, 5, null);
+                    AddRoomObject(RoomObject.TYPE_CHARA, new DataPack(apdat_.characters_[6]), 0, 0, 0, 2, 0, 5, null);
                 }
                 SetSeatChara(apdat_.characters_[6]);
             }
             if (apdat_.Check(68719476736L))
             {
-                if (!ExistRoomObject(0, apdat_.characters_[27], 0))
+                if (!ExistRoomObject(RoomObject.TYPE_CHARA, apdat_.characters_[27], 0))
                 {
-                    AddRoomObject(0, new DataPack(apdat_.characters_[27]), 24, 168, 0, 2, 0, 5, null);
+                    AddRoomObject(RoomObject.TYPE_CHARA, new DataPack(apdat_.characters_[27]), 24, 168, 0, 2, 0, 5, null);
                 }
             }
             else
             {
-                RoomObject roomObject8 = GetRoomObject(0, apdat_.characters_[27], 0);
-                if (roomObject8 != null)
+                RoomObject roomObject = GetRoomObject(RoomObject.TYPE_CHARA, apdat_.characters_[27], 0);
+                if (roomObject != null)
                 {
-                    apdat_.pubObjects_.RemoveElement(roomObject8);
+                    apdat_.pubObjects_.RemoveElement(roomObject);
                 }
             }
-            RoomObject roomObject9 = GetRoomObject(14);
-            if (roomObject9 != null)
+            RoomObject obj = GetRoomObject(RoomObject.TYPE_FREE_MERCENARY);
+            if (obj != null)
             {
-                data.Character character2 = roomObject9.data_.GetChara();
-                if (character2.state_ == 2 || character2.id_ != (int)apdat_.save_.ints[91])
+                data.Character mercenary = obj.data_.GetChara();
+                if (mercenary.state_ == 2 || mercenary.id_ != (int)apdat_.save_.ints[91])
                 {
-                    apdat_.pubObjects_.RemoveElement(roomObject9);
-                    for (int num19 = 0; num19 < GameForm.SEATTABLE_NPC.Length; num19++)
+                    apdat_.pubObjects_.RemoveElement(obj);
+                    for (int i = 0; i < GameForm.SEATTABLE_NPC.Length; i++)
                     {
-                        for (int num20 = 0; num20 < seatTable_[GameForm.SEATTABLE_NPC[num19]].Length; num20++)
+                        for (int j = 0; j < seatTable_[GameForm.SEATTABLE_NPC[i]].Length; j++)
                         {
-                            if (seatTable_[GameForm.SEATTABLE_NPC[num19]][num20][4] == character2.id_)
+                            if (seatTable_[GameForm.SEATTABLE_NPC[i]][j][GameForm.SEATPARAM_CHARA] == mercenary.id_)
                             {
-                                seatTable_[GameForm.SEATTABLE_NPC[num19]][num20][4] = -1;
+                                seatTable_[GameForm.SEATTABLE_NPC[i]][j][GameForm.SEATPARAM_CHARA] = -1;
                             }
                         }
                     }
@@ -4233,253 +4233,253 @@ namespace form
                 data.Character chara = apdat_.characters_[(int)apdat_.save_.ints[91]];
                 if (chara.state_ != 2)
                 {
-                    if (CheckSeatSpace() && !ExistRoomObject(14, chara, 0))
+                    if (CheckSeatSpace() && !ExistRoomObject(RoomObject.TYPE_FREE_MERCENARY, chara, 0))
                     {
-                        AddRoomObject(14, new DataPack(chara), 0, 0, 0, 2, 0, 1, null);
+                        AddRoomObject(RoomObject.TYPE_FREE_MERCENARY, new DataPack(chara), 0, 0, 0, 2, 0, 1, null);
                     }
                     SetSeatChara(chara);
                 }
             }
-            if (flag)
+            if (rebuild)
             {
-                java.util.Vector vector = new java.util.Vector();
+                java.util.Vector residents = new java.util.Vector();
                 bool[] existResidentList = GetExistResidentList();
-                for (int num21 = 0; num21 < apdat_.sitResidents_.Length; num21++)
+                for (int i = 0; i < apdat_.sitResidents_.Length; i++)
                 {
-                    int num22 = apdat_.sitResidents_[num21];
-                    if (!existResidentList[num22])
+                    int residentId = apdat_.sitResidents_[i];
+                    if (!existResidentList[residentId])
                     {
-                        vector.AddElement(new java.lang.JInteger(num22));
+                        residents.AddElement(new java.lang.JInteger(residentId));
                     }
                 }
                 int seatSpace = GetSeatSpace();
-                bool flag4 = false;
-                int num23 = 1;
+                bool presentGiven = false;
+                int count = 1;
                 if (seatSpace >= 3)
                 {
-                    num23 += Util.Random(2);
+                    count += Util.Random(2);
                 }
-                for (int num24 = 0; num24 < num23 && vector.Size() > 0; num24++)
+                for (int i = 0; i < count && residents.Size() > 0; i++)
                 {
-                    int index = Util.Random(vector.Size());
-                    int num25 = ((java.lang.JInteger)vector.ElementAt(index)).IntValue();
-                    vector.RemoveElementAt(index);
+                    int index = Util.Random(residents.Size());
+                    int chosenId = ((java.lang.JInteger)residents.ElementAt(index)).IntValue();
+                    residents.RemoveElementAt(index);
                     if (!CheckSeatSpace())
                     {
                         break;
                     }
-                    roomObject9 = AddRoomObject(16, new DataPack(apdat_.characters_[num25]), 0, 0, 0, 5, 0, 1, null);
-                    if (!flag4 && (int)apdat_.save_.ints[97] != -1)
+                    obj = AddRoomObject(RoomObject.TYPE_RESIDENT, new DataPack(apdat_.characters_[chosenId]), 0, 0, 0, 5, 0, 1, null);
+                    if (!presentGiven && (int)apdat_.save_.ints[97] != -1)
                     {
-                        roomObject9.present_ = true;
-                        flag4 = true;
+                        obj.present_ = true;
+                        presentGiven = true;
                     }
-                    SetSeatChara(apdat_.characters_[num25]);
+                    SetSeatChara(apdat_.characters_[chosenId]);
                 }
             }
             UpdateGuestObject();
             if (apdat_.Check(536870912L))
             {
-                num2 = 154;
+                int x = 154;
                 int y = 176;
                 data.Character chara = apdat_.characters_[21];
-                roomObject9 = GetRoomObject(13, GameForm.STATE_OPEN);
-                if (roomObject9 == null)
+                obj = GetRoomObject(RoomObject.TYPE_GUILD, GameForm.SCENE_PUB);
+                if (obj == null)
                 {
-                    roomObject9 = AddRoomObject(13, new DataPack(chara), num2, y, 0, 0, 0, 1, null);
+                    obj = AddRoomObject(RoomObject.TYPE_GUILD, new DataPack(chara), x, y, 0, 0, 0, 1, null);
                 }
                 if (apdat_.CheckAcquireDecoration())
                 {
-                    roomObject9.FlagOn(4);
+                    obj.FlagOn(4);
                 }
             }
-            num2 = 21;
-            int y2 = 42;
-            if (!ExistRoomObject(3, GameForm.STATE_OPEN))
+            int objX = 21;
+            int objY = 42;
+            if (!ExistRoomObject(RoomObject.TYPE_MASTER, GameForm.SCENE_PUB))
             {
-                AddRoomObject(3, new DataPack(apdat_.characters_[5]), num2, y2, 0, 2, 0, 0, null);
+                AddRoomObject(RoomObject.TYPE_MASTER, new DataPack(apdat_.characters_[5]), objX, objY, 0, 2, 0, 0, null);
             }
-            roomObject9 = GetRoomObject(3, GameForm.STATE_OPEN);
-            if (roomObject9 != null && apdat_.Check(64L))
+            obj = GetRoomObject(RoomObject.TYPE_MASTER, GameForm.SCENE_PUB);
+            if (obj != null && apdat_.Check(64L))
             {
-                roomObject9.FlagOn(1);
+                obj.FlagOn(1);
             }
-            if (flag)
+            if (rebuild)
             {
-                for (int num26 = 0; num26 < GameForm.PUB_TABLE.Length; num26++)
+                for (int i = 0; i < GameForm.PUB_TABLE.Length; i++)
                 {
-                    int num27 = GameForm.PUB_TABLE[num26][0];
-                    num2 = GameForm.PUB_TABLE[num26][1];
-                    y2 = GameForm.PUB_TABLE[num26][2];
-                    int frame = GameForm.PUB_TABLE[num26][3];
-                    if (num27 == 1)
+                    int chairSet = GameForm.PUB_TABLE[i][0];
+                    objX = GameForm.PUB_TABLE[i][1];
+                    objY = GameForm.PUB_TABLE[i][2];
+                    int frame = GameForm.PUB_TABLE[i][3];
+                    if (chairSet == 1)
                     {
-                        objTables_[num26] = AddRoomObject(2, new DataPack(23), num2, y2, 4, frame, 0, null);
+                        objTables_[i] = AddRoomObject(RoomObject.TYPE_IMAGE, new DataPack(23), objX, objY, 4, frame, 0, null);
                     }
-                    for (int num28 = 0; num28 < GameForm.PUB_TABLE_CHAIRS[num26].Length; num28++)
+                    for (int j = 0; j < GameForm.PUB_TABLE_CHAIRS[i].Length; j++)
                     {
-                        if (num27 == 0)
+                        if (chairSet == 0)
                         {
-                            objChairs_[num26][num28] = AddRoomObject(2, new DataPack(23), num2 + GameForm.PUB_TABLE_CHAIRS[num26][num28][0], y2 + GameForm.PUB_TABLE_CHAIRS[num26][num28][1], 5, GameForm.PUB_TABLE_CHAIRS[num26][num28][2], 0, null);
+                            objChairs_[i][j] = AddRoomObject(RoomObject.TYPE_IMAGE, new DataPack(23), objX + GameForm.PUB_TABLE_CHAIRS[i][j][0], objY + GameForm.PUB_TABLE_CHAIRS[i][j][1], 5, GameForm.PUB_TABLE_CHAIRS[i][j][2], 0, null);
                         }
                         else
                         {
-                            objChairs_[num26][num28] = AddRoomObject(2, new DataPack(23), num2 + GameForm.PUB_TABLE_CHAIRS[num26][num28][0], y2 + GameForm.PUB_TABLE_CHAIRS[num26][num28][1], 2, GameForm.PUB_TABLE_CHAIRS[num26][num28][2], 0, null);
+                            objChairs_[i][j] = AddRoomObject(RoomObject.TYPE_IMAGE, new DataPack(23), objX + GameForm.PUB_TABLE_CHAIRS[i][j][0], objY + GameForm.PUB_TABLE_CHAIRS[i][j][1], 2, GameForm.PUB_TABLE_CHAIRS[i][j][2], 0, null);
                         }
                     }
                 }
             }
-            for (int num29 = 0; num29 < apdat_.members_.Size(); num29++)
+            for (int i = 0; i < apdat_.members_.Size(); i++)
             {
-                data.Character character3 = (data.Character)apdat_.members_.ElementAt(num29);
-                if (character3.type_ == 3)
+                data.Character member = (data.Character)apdat_.members_.ElementAt(i);
+                if (member.type_ == 3)
                 {
-                    num2 = GameForm.PLAYER_X;
-                    y2 = GameForm.PLAYER_Y;
-                    if (!ExistRoomObject(0, character3, 0))
+                    objX = GameForm.PLAYER_X;
+                    objY = GameForm.PLAYER_Y;
+                    if (!ExistRoomObject(RoomObject.TYPE_CHARA, member, 0))
                     {
-                        AddRoomObject(0, new DataPack(character3), num2, y2, 0, 3, 0, 1, null);
+                        AddRoomObject(RoomObject.TYPE_CHARA, new DataPack(member), objX, objY, 0, 3, 0, 1, null);
                     }
-                    RoomObject roomObject10 = GetRoomObject(0, character3, 0);
-                    roomObject10.x_ = (float)num2;
-                    roomObject10.y_ = (float)y2;
-                    roomObject10.seb_ = 10;
+                    RoomObject roomObject = GetRoomObject(RoomObject.TYPE_CHARA, member, 0);
+                    roomObject.x_ = (float)objX;
+                    roomObject.y_ = (float)objY;
+                    roomObject.seb_ = 10;
                 }
                 else
                 {
-                    if (!ExistRoomObject(0, character3, 0))
+                    if (!ExistRoomObject(RoomObject.TYPE_CHARA, member, 0))
                     {
-                        AddRoomObject(0, new DataPack(character3), num2, y2, 0, 3, 0, 1, null);
+                        AddRoomObject(RoomObject.TYPE_CHARA, new DataPack(member), objX, objY, 0, 3, 0, 1, null);
                     }
-                    SetSeatChara(character3);
+                    SetSeatChara(member);
                 }
             }
-            for (int num30 = 0; num30 < objTables_.Length; num30++)
+            for (int i = 0; i < objTables_.Length; i++)
             {
-                if (objTables_[num30] != null)
+                if (objTables_[i] != null)
                 {
-                    bool flag5 = false;
-                    int num31 = 0;
-                    while (num31 < seatTable_[num30].Length && !flag5)
+                    bool occupied = false;
+                    int j = 0;
+                    while (j < seatTable_[i].Length && !occupied)
                     {
-                        if (seatTable_[num30][num31][4] != -1)
+                        if (seatTable_[i][j][GameForm.SEATPARAM_CHARA] != -1)
                         {
-                            flag5 = true;
+                            occupied = true;
                         }
-                        num31++;
+                        j++;
                     }
-                    if (flag5)
+                    if (occupied)
                     {
-                        objTables_[num30].frame_ = 10 + objTables_[num30].frame_ % 10;
+                        objTables_[i].frame_ = 10 + objTables_[i].frame_ % 10;
                     }
                     else
                     {
-                        objTables_[num30].frame_ = objTables_[num30].frame_ % 10;
+                        objTables_[i].frame_ = objTables_[i].frame_ % 10;
                     }
                 }
             }
-            for (int num32 = 0; num32 < objChairs_.Length; num32++)
+            for (int i = 0; i < objChairs_.Length; i++)
             {
-                for (int num33 = 0; num33 < objChairs_[num32].Length; num33++)
+                for (int j = 0; j < objChairs_[i].Length; j++)
                 {
-                    roomObject9 = objChairs_[num32][num33];
-                    roomObject9.x_ = (float)(GameForm.PUB_TABLE[num32][1] + GameForm.PUB_TABLE_CHAIRS[num32][num33][0]);
-                    roomObject9.y_ = (float)(GameForm.PUB_TABLE[num32][2] + GameForm.PUB_TABLE_CHAIRS[num32][num33][1]);
-                    if (seatTable_[num32][num33][4] == -1)
+                    obj = objChairs_[i][j];
+                    obj.x_ = (float)(GameForm.PUB_TABLE[i][1] + GameForm.PUB_TABLE_CHAIRS[i][j][0]);
+                    obj.y_ = (float)(GameForm.PUB_TABLE[i][2] + GameForm.PUB_TABLE_CHAIRS[i][j][1]);
+                    if (seatTable_[i][j][GameForm.SEATPARAM_CHARA] == -1)
                     {
-                        if (GameForm.PUB_TABLE[num32][0] == 0)
+                        if (GameForm.PUB_TABLE[i][0] == 0)
                         {
-                            roomObject9.y_ -= 1f;
+                            obj.y_ -= 1f;
                         }
                         else
                         {
-                            roomObject9.x_ += ((GameForm.PUB_TABLE_CHAIRS[num32][num33][0] > 0) ? -6 : 6);
-                            roomObject9.y_ += ((GameForm.PUB_TABLE_CHAIRS[num32][num33][1] > 0) ? -1 : 1);
+                            obj.x_ += ((GameForm.PUB_TABLE_CHAIRS[i][j][0] > 0) ? -6 : 6);
+                            obj.y_ += ((GameForm.PUB_TABLE_CHAIRS[i][j][1] > 0) ? -1 : 1);
                         }
                     }
                 }
             }
-            if (!flag)
+            if (!rebuild)
             {
-                int num34 = 50;
+                int chance = 50;
                 if (passersCount_ == 0)
                 {
-                    num34 = 50;
+                    chance = 50;
                 }
                 else
                 {
                     if (passersCount_ == 1)
                     {
-                        num34 = 100;
+                        chance = 100;
                     }
                     else
                     {
                         if (passersCount_ == 2)
                         {
-                            num34 = 150;
+                            chance = 150;
                         }
                         else
                         {
                             if (passersCount_ == 3)
                             {
-                                num34 = 200;
+                                chance = 200;
                             }
                             else
                             {
                                 if (passersCount_ == 4)
                                 {
-                                    num34 = 250;
+                                    chance = 250;
                                 }
                                 else
                                 {
                                     if (passersCount_ >= 5)
                                     {
-                                        num34 = 300;
+                                        chance = 300;
                                     }
                                 }
                             }
                         }
                     }
                 }
-                if (Util.Random(num34) == 0)
+                if (Util.Random(chance) == 0)
                 {
                     bool[] existResidentList = GetExistResidentList();
-                    java.util.Vector vector2 = new java.util.Vector();
-                    for (int num35 = 0; num35 < apdat_.walkResidents_.Length; num35++)
+                    java.util.Vector walkers = new java.util.Vector();
+                    for (int i = 0; i < apdat_.walkResidents_.Length; i++)
                     {
-                        int num36 = apdat_.walkResidents_[num35];
-                        if (!existResidentList[num36])
+                        int residentId = apdat_.walkResidents_[i];
+                        if (!existResidentList[residentId])
                         {
-                            vector2.AddElement(new java.lang.JInteger(num36));
+                            walkers.AddElement(new java.lang.JInteger(residentId));
                         }
                     }
-                    if (vector2.Size() > 0)
+                    if (walkers.Size() > 0)
                     {
-                        int num37 = ((java.lang.JInteger)vector2.ElementAt(Util.Random(vector2.Size()))).IntValue();
-                        roomObject9 = AddRoomObject(15, new DataPack(apdat_.characters_[num37]), 0, 0, 0, 12, 0, 0, null);
+                        int residentId = ((java.lang.JInteger)walkers.ElementAt(Util.Random(walkers.Size()))).IntValue();
+                        obj = AddRoomObject(RoomObject.TYPE_PASSERS, new DataPack(apdat_.characters_[residentId]), 0, 0, 0, 12, 0, 0, null);
                         if (Util.Random(2) == 0)
                         {
-                            roomObject9.dir_ = 1;
-                            roomObject9.x_ = -20f;
-                            roomObject9.y_ = (float)(GameForm.VIEW_H - 115 - 50);
+                            obj.dir_ = 1;
+                            obj.x_ = -20f;
+                            obj.y_ = (float)(GameForm.VIEW_H - 115 - 50);
                         }
                         else
                         {
-                            roomObject9.dir_ = 3;
-                            roomObject9.x_ = (float)(view_.GetGameWidth() + 20);
-                            roomObject9.y_ = (float)(GameForm.VIEW_H - 122 - 50);
+                            obj.dir_ = 3;
+                            obj.x_ = (float)(view_.GetGameWidth() + 20);
+                            obj.y_ = (float)(GameForm.VIEW_H - 122 - 50);
                         }
-                        roomObject9.seb_ = apdat_.GetResidentRotateBody(11, roomObject9.dir_);
-                        if (roomObject9.dir_ == 1)
+                        obj.seb_ = apdat_.GetResidentRotateBody(11, obj.dir_);
+                        if (obj.dir_ == 1)
                         {
-                            roomObject9.AddCommandMove(view_.GetGameWidth() + 20, 2147483647);
+                            obj.AddCommandMove(view_.GetGameWidth() + 20, 2147483647);
                         }
                         else
                         {
-                            roomObject9.AddCommandMove(-20, 2147483647);
+                            obj.AddCommandMove(-20, 2147483647);
                         }
-                        roomObject9.AddCommandWait(200);
-                        roomObject9.AddCommandRemove();
+                        obj.AddCommandWait(200);
+                        obj.AddCommandRemove();
                         passersCount_++;
                     }
                 }
@@ -4660,7 +4660,7 @@ namespace form
             {
                 for (int j = 0; j < seatTable_[GameForm.SEATTABLE_NPC[i]].Length; j++)
                 {
-                    if (seatTable_[GameForm.SEATTABLE_NPC[i]][j][4] == -1)
+                    if (seatTable_[GameForm.SEATTABLE_NPC[i]][j][GameForm.SEATPARAM_CHARA] == -1)
                     {
                         return true;
                     }
