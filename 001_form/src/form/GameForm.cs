@@ -4510,7 +4510,7 @@ namespace form
 
         public void SetSeatChara(data.Character chara)
         {
-            RoomObject roomObject = GetRoomObject(chara, GameForm.STATE_OPEN);
+            RoomObject roomObject = GetRoomObject(chara, GameForm.SCENE_PUB);
             if (roomObject == null)
             {
                 return;
@@ -4519,17 +4519,17 @@ namespace form
             {
                 return;
             }
-            int[] array = null;
+            int[] tables = null;
             if (chara.state_ == 2)
             {
-                array = GameForm.SEATTABLE_MEMBER;
+                tables = GameForm.SEATTABLE_MEMBER;
             }
             else
             {
-                array = GameForm.SEATTABLE_NPC;
+                tables = GameForm.SEATTABLE_NPC;
             }
-            int[] array2 = SearchSeatChara(chara);
-            if (array2 != null && Util.Search(array, array2[0], 0, -1) == -1)
+            int[] place = SearchSeatChara(chara);
+            if (place != null && Util.Search(tables, place[0], 0, -1) == -1)
             {
                 RemoveSeatChara(chara);
             }
@@ -4537,67 +4537,67 @@ namespace form
             {
                 return;
             }
-            java.util.Vector vector = new java.util.Vector();
-            java.util.Vector vector2 = new java.util.Vector();
-            java.util.Vector vector3 = new java.util.Vector();
-            for (int i = 0; i < array.Length; i++)
+            java.util.Vector freeSeats = new java.util.Vector();
+            java.util.Vector freeSideSeats = new java.util.Vector();
+            java.util.Vector takenSideSeats = new java.util.Vector();
+            for (int i = 0; i < tables.Length; i++)
             {
-                int num = array[i];
-                for (int j = 0; j < seatTable_[num].Length; j++)
+                int table = tables[i];
+                for (int j = 0; j < seatTable_[table].Length; j++)
                 {
-                    int[] array3 = seatTable_[num][j];
-                    if (array3[3] == 2 || array3[3] == 1)
+                    int[] seat = seatTable_[table][j];
+                    if (seat[GameForm.SEATPARAM_DIR] == 2 || seat[GameForm.SEATPARAM_DIR] == 1)
                     {
-                        if (array3[4] == -1)
+                        if (seat[GameForm.SEATPARAM_CHARA] == -1)
                         {
-                            vector2.AddElement(new int[] { num, j });
+                            freeSideSeats.AddElement(new int[] { table, j });
                         }
                         else
                         {
-                            vector3.AddElement(new int[] { num, j });
+                            takenSideSeats.AddElement(new int[] { table, j });
                         }
                     }
-                    if (array3[4] == -1)
+                    if (seat[GameForm.SEATPARAM_CHARA] == -1)
                     {
-                        vector.AddElement(new int[] { num, j });
+                        freeSeats.AddElement(new int[] { table, j });
                     }
                 }
             }
-            if (roomObject != null && roomObject.type_ == 14)
+            if (roomObject != null && roomObject.type_ == RoomObject.TYPE_FREE_MERCENARY)
             {
-                vector = vector2;
-                if (vector.Size() == 0)
+                freeSeats = freeSideSeats;
+                if (freeSeats.Size() == 0)
                 {
-                    vector = vector3;
+                    freeSeats = takenSideSeats;
                 }
             }
-            int[] array4 = new int[vector.Size()];
-            Util.ArrayInit(array4, 100);
-            for (int k = 0; k < vector.Size(); k++)
+            int[] weights = new int[freeSeats.Size()];
+            Util.ArrayInit(weights, 100);
+            for (int k = 0; k < freeSeats.Size(); k++)
             {
-                array2 = (int[])vector.ElementAt(k);
+                place = (int[])freeSeats.ElementAt(k);
             }
-            int num2 = Util.RandomChoice(array4);
-            if (num2 == -1)
+            int choice = Util.RandomChoice(weights);
+            if (choice == -1)
             {
                 return;
             }
-            array2 = (int[])vector.ElementAt(num2);
-            int[] array6 = seatTable_[array2[0]][array2[1]];
+            place = (int[])freeSeats.ElementAt(choice);
+            int[] chosenSeat = seatTable_[place[0]][place[1]];
             if (roomObject != null)
             {
-                int num3 = array6[4];
-                if (num3 != -1)
+                int sitter = chosenSeat[GameForm.SEATPARAM_CHARA];
+                if (sitter != -1)
                 {
-                    RemoveSeatChara(apdat_.characters_[num3]);
+                    RemoveSeatChara(apdat_.characters_[sitter]);
                 }
-                roomObject.x_ = (float)array6[0];
-                roomObject.y_ = (float)array6[1];
-                roomObject.h_ = (float)array6[2];
-                roomObject.dir_ = array6[3];
-                roomObject.sitTableIndex_ = array2[0];
-                roomObject.sitChairIndex_ = array2[1];
-                array6[4] = chara.id_;
+                roomObject.x_ = (float)chosenSeat[GameForm.SEATPARAM_X];
+                roomObject.y_ = (float)chosenSeat[GameForm.SEATPARAM_Y];
+                roomObject.h_ = (float)chosenSeat[GameForm.SEATPARAM_H];
+                roomObject.dir_ = chosenSeat[GameForm.SEATPARAM_DIR];
+                roomObject.sitTableIndex_ = place[0];
+                roomObject.sitChairIndex_ = place[1];
+                chosenSeat[GameForm.SEATPARAM_CHARA] = chara.id_;
                 if (chara.talk_ != -1)
                 {
                     roomObject.seb_ = apdat_.GetResidentRotateBody(3, roomObject.dir_);
@@ -4611,9 +4611,9 @@ namespace form
                 {
                     chara.drink_ = Util.Random(4);
                 }
-                if (num3 != -1)
+                if (sitter != -1)
                 {
-                    SetSeatChara(apdat_.characters_[num3]);
+                    SetSeatChara(apdat_.characters_[sitter]);
                 }
             }
         }
