@@ -4620,15 +4620,15 @@ namespace form
 
         public void RemoveSeatChara(data.Character chara)
         {
-            int[] array = SearchSeatChara(chara);
-            if (array != null)
+            int[] place = SearchSeatChara(chara);
+            if (place != null)
             {
-                seatTable_[array[0]][array[1]][4] = -1;
+                seatTable_[place[0]][place[1]][GameForm.SEATPARAM_CHARA] = -1;
             }
             for (int i = 0; i < apdat_.pubObjects_.Size(); i++)
             {
                 RoomObject roomObject = (RoomObject)apdat_.pubObjects_.ElementAt(i);
-                if (roomObject.sitTableIndex_ == array[0] && roomObject.sitChairIndex_ == array[1])
+                if (roomObject.sitTableIndex_ == place[0] && roomObject.sitChairIndex_ == place[1])
                 {
                     roomObject.sitTableIndex_ = -1;
                     roomObject.sitChairIndex_ = -1;
@@ -4642,12 +4642,12 @@ namespace form
             {
                 for (int j = 0; j < seatTable_[i].Length; j++)
                 {
-                    if (chara.id_ == seatTable_[i][j][4])
+                    if (chara.id_ == seatTable_[i][j][GameForm.SEATPARAM_CHARA])
                     {
-                        int[] array = searchSeatChara_result;
-                        array[0] = i;
-                        array[1] = j;
-                        return array;
+                        int[] place = searchSeatChara_result;
+                        place[0] = i;
+                        place[1] = j;
+                        return place;
                     }
                 }
             }
@@ -4671,18 +4671,18 @@ namespace form
 
         public int GetSeatSpace()
         {
-            int num = 0;
+            int count = 0;
             for (int i = 0; i < 2; i++)
             {
                 for (int j = 0; j < seatTable_[i].Length; j++)
                 {
-                    if (seatTable_[i][j][4] == -1)
+                    if (seatTable_[i][j][GameForm.SEATPARAM_CHARA] == -1)
                     {
-                        num++;
+                        count++;
                     }
                 }
             }
-            return num;
+            return count;
         }
 
         public Viewport GetViewport()
