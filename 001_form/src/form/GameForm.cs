@@ -4734,23 +4734,23 @@ namespace form
                 }
                 if (thMode_ == 0)
                 {
-                    BririlinService instance = BririlinService.GetInstance();
-                    MyFriend instance2 = MyFriend.GetInstance();
-                    long num = JSystem.CurrentTimeMillis();
-                    long num2 = 0L;
-                    long num3 = 0L;
-                    long num4 = 0L;
-                    long num5 = 0L;
-                    long num6 = 0L;
-                    string text = null;
-                    long num7 = 0L;
-                    long num8 = 0L;
-                    long num9 = 0L;
+                    BririlinService service = BririlinService.GetInstance();
+                    MyFriend friend = MyFriend.GetInstance();
+                    long startTime = JSystem.CurrentTimeMillis();
+                    long mercenaryCount = 0L;
+                    long helperCount = 0L;
+                    long giftGold = 0L;
+                    long giftPoint = 0L;
+                    long giftMedal = 0L;
+                    string giftItems = null;
+                    long estimation1 = 0L;
+                    long estimation2 = 0L;
+                    long estimation3 = 0L;
                     GameDataRecord gameDataRecord = null;
                     data.Character pupil = apdat_.GetPupil();
                     if (pupil != null)
                     {
-                        gameDataRecord = new GameDataRecord((int)java.lang.JInteger.ParseInt(instance2.GetFriendID()), pupil.pupilNumber_, true);
+                        gameDataRecord = new GameDataRecord((int)java.lang.JInteger.ParseInt(friend.GetFriendID()), pupil.pupilNumber_, true);
                         gameDataRecord.Add("mercenary");
                         gameDataRecord.Add("helper");
                         gameDataRecord.Add("gift_gold");
@@ -4760,16 +4760,16 @@ namespace form
                         gameDataRecord.Add("es1");
                         gameDataRecord.Add("es2");
                         gameDataRecord.Add("es3");
-                        gameDataRecord = instance.ConnectGameData(gameDataRecord);
-                        num2 = gameDataRecord.GetValue("mercenary");
-                        num3 = gameDataRecord.GetValue("helper");
-                        num4 = gameDataRecord.GetValue("gift_gold");
-                        num5 = gameDataRecord.GetValue("gift_point");
-                        num6 = gameDataRecord.GetValue("gift_medal");
-                        text = gameDataRecord.GetString("s_gift_items");
-                        num7 = gameDataRecord.GetValue("es1");
-                        num8 = gameDataRecord.GetValue("es2");
-                        num9 = gameDataRecord.GetValue("es3");
+                        gameDataRecord = service.ConnectGameData(gameDataRecord);
+                        mercenaryCount = gameDataRecord.GetValue("mercenary");
+                        helperCount = gameDataRecord.GetValue("helper");
+                        giftGold = gameDataRecord.GetValue("gift_gold");
+                        giftPoint = gameDataRecord.GetValue("gift_point");
+                        giftMedal = gameDataRecord.GetValue("gift_medal");
+                        giftItems = gameDataRecord.GetString("s_gift_items");
+                        estimation1 = gameDataRecord.GetValue("es1");
+                        estimation2 = gameDataRecord.GetValue("es2");
+                        estimation3 = gameDataRecord.GetValue("es3");
                     }
                     if (pupil != null)
                     {
@@ -4777,123 +4777,123 @@ namespace form
                         gameDataRecord.Add("gift_point", 0L);
                         gameDataRecord.Add("gift_medal", 0L);
                         gameDataRecord.Add("s_gift_items", string.Empty);
-                        instance.ConnectGameData(gameDataRecord);
+                        service.ConnectGameData(gameDataRecord);
                     }
-                    int num10 = 0;
+                    int medals = 0;
                     if (pupil != null)
                     {
-                        pupil.giftMedal_ += (int)num6;
-                        num10 = AppData.ClampMax(pupil.giftMedal_ / GameForm.DLGID_TESTLIMIT, 50 - (int)apdat_.save_.ints[132]);
-                        pupil.giftMedal_ %= GameForm.DLGID_TESTLIMIT;
+                        pupil.giftMedal_ += (int)giftMedal;
+                        medals = AppData.ClampMax(pupil.giftMedal_ / 100, 50 - (int)apdat_.save_.ints[132]);
+                        pupil.giftMedal_ %= 100;
                     }
                     int loginGoldMax = apdat_.GetLoginGoldMax();
                     int loginPointMax = apdat_.GetLoginPointMax();
-                    long num11 = num4 * (long)100;
-                    if (num11 > (long)loginGoldMax / 2L)
+                    long gold = giftGold * (long)100;
+                    if (gold > (long)loginGoldMax / 2L)
                     {
-                        num11 = (long)loginGoldMax / 2L + (num11 - (long)loginGoldMax / 2L) / 2L;
+                        gold = (long)loginGoldMax / 2L + (gold - (long)loginGoldMax / 2L) / 2L;
                     }
-                    num10 = AppData.ClampMax(num10, apdat_.GetLoginMedalMax());
-                    int[] array = Util.ArrayCopy(apdat_.GetCalendar(ClockTime.GetTime(), false));
-                    int num12 = array[0] * 10000 + array[1] * GameForm.DLGID_TESTLIMIT + array[2];
-                    if ((int)apdat_.save_.ints[138] != num12)
+                    medals = AppData.ClampMax(medals, apdat_.GetLoginMedalMax());
+                    int[] calendar = Util.ArrayCopy(apdat_.GetCalendar(ClockTime.GetTime(), false));
+                    int today = calendar[0] * 10000 + calendar[1] * 100 + calendar[2];
+                    if ((int)apdat_.save_.ints[138] != today)
                     {
-                        apdat_.save_.ints[138] = num12;
+                        apdat_.save_.ints[138] = today;
                         apdat_.save_.ints[139] = 0;
                         apdat_.save_.ints[140] = 0;
                     }
-                    apdat_.save_.ints[140] = (int)AppData.ClampMax((int)apdat_.save_.ints[140] + num5, 9999L);
-                    int num13 = (int)apdat_.save_.ints[140];
-                    int num14 = loginPointMax / 2;
+                    apdat_.save_.ints[140] = (int)AppData.ClampMax((int)apdat_.save_.ints[140] + giftPoint, 9999L);
+                    int points = (int)apdat_.save_.ints[140];
+                    int threshold = loginPointMax / 2;
                     while (true)
                     {
-                        if (num13 > num14)
+                        if (points > threshold)
                         {
-                            num13 = num14 + (num13 - num14) / 2;
+                            points = threshold + (points - threshold) / 2;
                         }
                         else
                         {
                             break;
                         }
-                        num14 += loginPointMax / 2;
+                        threshold += loginPointMax / 2;
                     }
-                    int num15 = AppData.ClampMax(num13 - (int)apdat_.save_.ints[139], loginPointMax);
-                    apdat_.save_.ints[139] = num13;
-                    apdat_.pupilLoginInfo_[0] = (int)num2;
-                    apdat_.pupilLoginInfo_[1] = (int)num3;
-                    apdat_.pupilLoginInfo_[2] = (int)AppData.ClampMax(num11, (long)loginGoldMax);
-                    apdat_.pupilLoginInfo_[3] = num15;
-                    apdat_.pupilLoginInfo_[4] = num10;
+                    int pointGain = AppData.ClampMax(points - (int)apdat_.save_.ints[139], loginPointMax);
+                    apdat_.save_.ints[139] = points;
+                    apdat_.pupilLoginInfo_[0] = (int)mercenaryCount;
+                    apdat_.pupilLoginInfo_[1] = (int)helperCount;
+                    apdat_.pupilLoginInfo_[2] = (int)AppData.ClampMax(gold, (long)loginGoldMax);
+                    apdat_.pupilLoginInfo_[3] = pointGain;
+                    apdat_.pupilLoginInfo_[4] = medals;
                     if (pupil != null)
                     {
-                        pupil.estimation_[0] = (int)AppData.ClampMax(num7, 2147483647L);
-                        pupil.estimation_[1] = (int)AppData.ClampMax(num8, 2147483647L);
-                        pupil.estimation_[2] = (int)AppData.ClampMax(num9, 2147483647L);
-                        num3 = (int)AppData.ClampMax(num3, 2147483647L);
-                        num2 = (int)AppData.ClampMax(num2, 2147483647L);
+                        pupil.estimation_[0] = (int)AppData.ClampMax(estimation1, 2147483647L);
+                        pupil.estimation_[1] = (int)AppData.ClampMax(estimation2, 2147483647L);
+                        pupil.estimation_[2] = (int)AppData.ClampMax(estimation3, 2147483647L);
+                        helperCount = (int)AppData.ClampMax(helperCount, 2147483647L);
+                        mercenaryCount = (int)AppData.ClampMax(mercenaryCount, 2147483647L);
                         apdat_.save_.ints[53] = pupil.mercenaryCount_;
                         apdat_.save_.ints[54] = pupil.helperCount_;
-                        pupil.helperCount_ = (int)num3;
-                        pupil.mercenaryCount_ = (int)num2;
-                        if (num2 > (int)apdat_.save_.ints[53] || num3 > (int)apdat_.save_.ints[54])
+                        pupil.helperCount_ = (int)helperCount;
+                        pupil.mercenaryCount_ = (int)mercenaryCount;
+                        if (mercenaryCount > (int)apdat_.save_.ints[53] || helperCount > (int)apdat_.save_.ints[54])
                         {
                             if (apdat_.pupilLoginInfo_[2] == 0 && apdat_.pupilLoginInfo_[3] == 0 && apdat_.pupilLoginInfo_[4] == 0)
                             {
-                                long num16 = (num3 - (long)((int)apdat_.save_.ints[54]) + (num2 - (long)((int)apdat_.save_.ints[53]))) * (long)10;
-                                if (num16 > (long)loginGoldMax / 2L)
+                                long bonusGold = (helperCount - (long)((int)apdat_.save_.ints[54]) + (mercenaryCount - (long)((int)apdat_.save_.ints[53]))) * (long)10;
+                                if (bonusGold > (long)loginGoldMax / 2L)
                                 {
-                                    num16 = AppData.ClampMax((long)loginGoldMax / 2L + (num16 - (long)loginGoldMax / 2L) / 2L, (long)loginGoldMax);
+                                    bonusGold = AppData.ClampMax((long)loginGoldMax / 2L + (bonusGold - (long)loginGoldMax / 2L) / 2L, (long)loginGoldMax);
                                 }
-                                num16 = num16 / 10L * (long)10;
-                                if (num16 > 0L)
+                                bonusGold = bonusGold / 10L * (long)10;
+                                if (bonusGold > 0L)
                                 {
-                                    apdat_.pupilLoginInfo_[2] = (int)num16;
+                                    apdat_.pupilLoginInfo_[2] = (int)bonusGold;
                                 }
                             }
                         }
                     }
-                    if (text != null)
+                    if (giftItems != null)
                     {
-                        string[] array2 = StringUtil.Split(text, "&");
-                        for (int i = 0; i < array2.Length; i++)
+                        string[] items = StringUtil.Split(giftItems, "&");
+                        for (int i = 0; i < items.Length; i++)
                         {
-                            string[] array3 = StringUtil.Split(array2[i], ",");
-                            int num17 = java.lang.JInteger.ParseInt(array3[0]);
-                            int num18 = java.lang.JInteger.ParseInt(array3[1]);
-                            bool flag = false;
+                            string[] fields = StringUtil.Split(items[i], ",");
+                            int itemId = java.lang.JInteger.ParseInt(fields[0]);
+                            int itemCount = java.lang.JInteger.ParseInt(fields[1]);
+                            bool found = false;
                             for (int j = 0; j < apdat_.pupilLoginItems_.Size(); j++)
                             {
-                                int[] array4 = (int[])apdat_.pupilLoginItems_.ElementAt(j);
-                                if (array4[0] == num17)
+                                int[] held = (int[])apdat_.pupilLoginItems_.ElementAt(j);
+                                if (held[0] == itemId)
                                 {
-                                    array4[1] += num18;
-                                    flag = true;
+                                    held[1] += itemCount;
+                                    found = true;
                                     break;
                                 }
                             }
-                            if (!flag)
+                            if (!found)
                             {
-                                apdat_.pupilLoginItems_.AddElement(new int[] { num17, num18 });
+                                apdat_.pupilLoginItems_.AddElement(new int[] { itemId, itemCount });
                             }
                         }
                     }
                     try
                     {
-                        gameDataRecord = new GameDataRecord(instance.GetFriendIdInt(), 0, true);
+                        gameDataRecord = new GameDataRecord(service.GetFriendIdInt(), 0, true);
                         gameDataRecord.Add("f_invite");
-                        gameDataRecord = instance.ConnectGameData("t_gamedata_chal", gameDataRecord);
+                        gameDataRecord = service.ConnectGameData("t_gamedata_chal", gameDataRecord);
                         if (gameDataRecord.Exist())
                         {
-                            int integer = gameDataRecord.GetInteger("f_invite");
-                            int num19 = integer - (int)apdat_.save_.ints[153];
-                            if (num19 != 0)
+                            int invites = gameDataRecord.GetInteger("f_invite");
+                            int newInvites = invites - (int)apdat_.save_.ints[153];
+                            if (newInvites != 0)
                             {
-                                apdat_.save_.ints[153] += num19;
-                                if (num19 > 0)
+                                apdat_.save_.ints[153] += newInvites;
+                                if (newInvites > 0)
                                 {
-                                    int num20 = AppData.ClampMax(num19, apdat_.GetFriendInviteMax() - (int)apdat_.save_.ints[155]);
-                                    apdat_.save_.ints[155] += num20;
-                                    apdat_.save_.ints[154] += num20;
+                                    int granted = AppData.ClampMax(newInvites, apdat_.GetFriendInviteMax() - (int)apdat_.save_.ints[155]);
+                                    apdat_.save_.ints[155] += granted;
+                                    apdat_.save_.ints[154] += granted;
                                 }
                             }
                         }
@@ -4901,10 +4901,10 @@ namespace form
                     catch (System.Exception)
                     {
                     }
-                    long num23 = AppData.Clamp(500L - (JSystem.CurrentTimeMillis() - num), 0L, 500L);
-                    if (num23 > 0L)
+                    long wait = AppData.Clamp(500L - (JSystem.CurrentTimeMillis() - startTime), 0L, 500L);
+                    if (wait > 0L)
                     {
-                        JThread.Sleep(num23);
+                        JThread.Sleep(wait);
                     }
                 }
                 else if (thMode_ == 1)
@@ -4934,7 +4934,7 @@ namespace form
                 }
                 else if (thMode_ == 3)
                 {
-                    BririlinService instance4 = BririlinService.GetInstance();
+                    BririlinService service = BririlinService.GetInstance();
                     apdat_.UpdateArenaLog();
                     for (int k = 0; k < 3; k++)
                     {
@@ -4943,15 +4943,15 @@ namespace form
                             apdat_.SendArena();
                             break;
                         }
-                        catch (System.Exception ex3)
+                        catch (System.Exception ex)
                         {
                             if (Config.PRINT)
                             {
-                                Log.Info(ex3);
+                                Log.Info(ex);
                             }
                             if (k == 2)
                             {
-                                throw ex3;
+                                throw ex;
                             }
                         }
                     }
@@ -4964,15 +4964,15 @@ namespace form
                                 apdat_.UpdateServerArenaLog();
                                 break;
                             }
-                            catch (System.Exception ex4)
+                            catch (System.Exception ex)
                             {
                                 if (Config.PRINT)
                                 {
-                                    Log.Info(ex4);
+                                    Log.Info(ex);
                                 }
                                 if (l == 2)
                                 {
-                                    throw ex4;
+                                    throw ex;
                                 }
                             }
                         }
@@ -4980,13 +4980,13 @@ namespace form
                         {
                             try
                             {
-                                GameDataRecord gameDataRecord2 = new GameDataRecord(instance4.GetFriendIdInt(), 0, true);
-                                gameDataRecord2.Add("v0");
-                                gameDataRecord2 = instance4.ConnectGameData("t_gamedata_arena", gameDataRecord2);
-                                if (gameDataRecord2.Exist())
+                                GameDataRecord record = new GameDataRecord(service.GetFriendIdInt(), 0, true);
+                                record.Add("v0");
+                                record = service.ConnectGameData("t_gamedata_arena", record);
+                                if (record.Exist())
                                 {
-                                    int integer2 = gameDataRecord2.GetInteger("v0");
-                                    apdat_.save_.ints[160] = integer2;
+                                    int score = record.GetInteger("v0");
+                                    apdat_.save_.ints[160] = score;
                                     for (int n = 0; n < apdat_.arenaLog_[0].Count; n++)
                                     {
                                         ArenaLog arenaLog = apdat_.arenaLog_[0][n];
@@ -4996,33 +4996,33 @@ namespace form
                                         }
                                     }
                                     int arenaScore = apdat_.GetArenaScore();
-                                    int num34 = 0;
+                                    int correction = 0;
                                     if (arenaScore < 0)
                                     {
-                                        num34 = -arenaScore;
+                                        correction = -arenaScore;
                                     }
                                     if (arenaScore > 5000)
                                     {
-                                        num34 = 5000 - arenaScore;
+                                        correction = 5000 - arenaScore;
                                     }
-                                    apdat_.save_.ints[160] += num34;
-                                    if (num34 != 0)
+                                    apdat_.save_.ints[160] += correction;
+                                    if (correction != 0)
                                     {
-                                        gameDataRecord2.Add("v0", "v0" + ((num34 >= 0) ? "+" : "-") + System.Math.Abs(num34));
-                                        instance4.ConnectGameData("t_gamedata_arena", gameDataRecord2);
+                                        record.Add("v0", "v0" + ((correction >= 0) ? "+" : "-") + System.Math.Abs(correction));
+                                        service.ConnectGameData("t_gamedata_arena", record);
                                     }
                                 }
                                 break;
                             }
-                            catch (System.Exception ex5)
+                            catch (System.Exception ex)
                             {
                                 if (Config.PRINT)
                                 {
-                                    Log.Info(ex5);
+                                    Log.Info(ex);
                                 }
                                 if (m == 2)
                                 {
-                                    throw ex5;
+                                    throw ex;
                                 }
                             }
                         }
@@ -5031,13 +5031,13 @@ namespace form
                 }
                 thState_ = GameForm.THSTATE_OK;
             }
-            catch (System.Exception ex6)
+            catch (System.Exception ex)
             {
                 if (Config.DEBUG)
                 {
-                    Log.Info(ex6);
+                    Log.Info(ex);
                 }
-                thExp_ = ex6;
+                thExp_ = ex;
                 thState_ = GameForm.THSTATE_NG;
             }
             finally
