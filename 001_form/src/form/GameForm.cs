@@ -362,7 +362,7 @@ namespace form
             }
             keyInvalidWait_ = 2;
             initFrame_ = 0;
-            ThreadStart(1);
+            ThreadStart(GameForm.THMODE_INIT);
             pushIntro_ = false;
             if (!BririlinPlugin.CheckNotification())
             {
@@ -1249,7 +1249,7 @@ namespace form
             base.Update();
             UpdateGameViewSize();
             UpdateNotifyValue();
-            if (thState_ == 1 && thMode_ == 1)
+            if (thState_ == GameForm.THSTATE_RUN && thMode_ == GameForm.THMODE_INIT)
             {
                 this.initFrame_++;
                 return true;
@@ -1454,7 +1454,7 @@ namespace form
                 {
                     if (subForm.result_ == 0)
                     {
-                        ThreadStart(0);
+                        ThreadStart(GameForm.THMODE_LOGIN);
                         return true;
                     }
                     apdat_.StartUpdateGuildRankOrTechnology();
@@ -1616,32 +1616,32 @@ namespace form
             frame_ = (frame_ + 1) % 2147483647;
             int hour = apdat_.GetHour();
             errLine_ = 4;
-            if (thState_ != 0)
+            if (thState_ != GameForm.THSTATE_NONE)
             {
-                if (thState_ == 1)
+                if (thState_ == GameForm.THSTATE_RUN)
                 {
                     return true;
                 }
                 try
                 {
-                    if (thState_ == 2)
+                    if (thState_ == GameForm.THSTATE_OK)
                     {
-                        if (thMode_ == 0)
+                        if (thMode_ == GameForm.THMODE_LOGIN)
                         {
                             apdat_.AutoSave();
                             apdat_.UpdateAirplaneResource();
                             apdat_.StartUpdateGuildRankOrTechnology();
                         }
                     }
-                    else if (thState_ == 3)
+                    else if (thState_ == GameForm.THSTATE_NG)
                     {
-                        if (thMode_ == 0)
+                        if (thMode_ == GameForm.THMODE_LOGIN)
                         {
                             dialog_ = SubForm.MakeDialog(MyFormBase.LT("エラーが発生しました\nリトライしますか？"), MyFormBase.LT("はい\tいいえ"));
                             dialog_.dialogId_ = GameForm.DLGID_LOGIN_RETRY;
                             return base.Push(dialog_);
                         }
-                        else if (thMode_ == 1)
+                        else if (thMode_ == GameForm.THMODE_INIT)
                         {
                             if (thExp_ != null)
                             {
@@ -1654,7 +1654,7 @@ namespace form
                 finally
                 {
                     thResult_ = null;
-                    thState_ = 0;
+                    thState_ = GameForm.THSTATE_NONE;
                 }
             }
             if (Config.DEBUG && loopCounter_ % 20 == 0)
@@ -1686,7 +1686,7 @@ namespace form
                             apdat_.UpdateArenaLog();
                             if (apdat_.IsSendArena() || !initialArenaUpdate_)
                             {
-                                ThreadStart(3);
+                                ThreadStart(GameForm.THMODE_ARENA);
                             }
                             return true;
                         }
@@ -1697,7 +1697,7 @@ namespace form
                         if (!apdat_.isLoginPupil_)
                         {
                             apdat_.isLoginPupil_ = true;
-                            ThreadStart(0);
+                            ThreadStart(GameForm.THMODE_LOGIN);
                             return true;
                         }
                     }
@@ -1775,12 +1775,12 @@ namespace form
                         openTask_++;
                         if (BririlinService.GetInstance().GetAsyncConnectNum() > 0)
                         {
-                            ThreadStart(2);
+                            ThreadStart(GameForm.THMODE_ASYNC);
                             return true;
                         }
                     }
                 }
-                if (thState_ == 0 && Active())
+                if (thState_ == GameForm.THSTATE_NONE && Active())
                 {
                     openFrame_++;
                 }
@@ -2912,7 +2912,7 @@ namespace form
             errLine_ = 0;
             long startTime = JSystem.CurrentTimeMillis();
             UpdateGameViewSize();
-            if (thState_ != 0 && thMode_ == 1)
+            if (thState_ != GameForm.THSTATE_NONE && thMode_ == GameForm.THMODE_INIT)
             {
                 try
                 {
@@ -2997,7 +2997,7 @@ namespace form
                     }
                 }
             }
-            if (thState_ != 0)
+            if (thState_ != GameForm.THSTATE_NONE)
             {
                 apdat_.DrawConnecting(g, view_.GetGameWidth() / 2, view_.GetGameHeight() / 2);
             }
@@ -4728,11 +4728,11 @@ namespace form
         {
             try
             {
-                if (thMode_ != 1)
+                if (thMode_ != GameForm.THMODE_INIT)
                 {
                     BririlinBase.ExecuteAsyncConnects();
                 }
-                if (thMode_ == 0)
+                if (thMode_ == GameForm.THMODE_LOGIN)
                 {
                     BririlinService service = BririlinService.GetInstance();
                     MyFriend friend = MyFriend.GetInstance();
@@ -4907,7 +4907,7 @@ namespace form
                         JThread.Sleep(wait);
                     }
                 }
-                else if (thMode_ == 1)
+                else if (thMode_ == GameForm.THMODE_INIT)
                 {
                     IApplication.GetCurrentApp().RunOnUiThread(() =>
                     {
@@ -4932,7 +4932,7 @@ namespace form
                         image.Dispose();
                     }
                 }
-                else if (thMode_ == 3)
+                else if (thMode_ == GameForm.THMODE_ARENA)
                 {
                     BririlinService service = BririlinService.GetInstance();
                     apdat_.UpdateArenaLog();
