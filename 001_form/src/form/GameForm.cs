@@ -3280,40 +3280,34 @@ namespace form
 
         public void SetStateSoftLabel(int state)
         {
-            int[] array = (int[])softLabels_[state];
-            if (array != null)
+            int[] labels = softLabels_[state];
+            if (labels != null)
             {
-                int num = array[0];
-                int num2 = array[1];
-                int leftSoftkify = (2 < array.Length) ? array[2] : -1;
-                int rightSoftkify = (3 < array.Length) ? array[3] : -1;
+                int left = labels[0];
+                int right = labels[1];
+                int soft3 = (2 < labels.Length) ? labels[2] : -1;
+                int soft4 = (3 < labels.Length) ? labels[3] : -1;
                 if (fadeType_ != -1)
                 {
-                    num = 0;
-                    num2 = 0;
-                    rightSoftkify = (leftSoftkify = -1);
+                    left = 0;
+                    right = 0;
+                    soft4 = (soft3 = -1);
                 }
                 if (openWait_ > 0)
                 {
-                    num = 0;
-                    num2 = 0;
-                    rightSoftkify = (leftSoftkify = -1);
+                    left = 0;
+                    right = 0;
+                    soft4 = (soft3 = -1);
                 }
-                SetSoftLabel(num, num2, leftSoftkify, rightSoftkify);
+                SetSoftLabel(left, right, soft3, soft4);
             }
         }
 
         public void ProgressTime(int add, int frameCount)
         {
-            int num = (int)apdat_.save_.ints[3];
-            int num2 = apdat_.GetTime();
-            int num3 = (int)apdat_.save_.ints[0];
-            int num4 = (int)apdat_.save_.ints[1];
-            int num5 = (int)apdat_.save_.ints[2];
-            int num6 = apdat_.GetHour();
-            int num7 = apdat_.GetMinute();
-            system.friend.MyFriend instance = system.friend.MyFriend.GetInstance();
-            instance.UpdatePlayTime();
+            int oldYear = (int)apdat_.save_.ints[0];
+            int oldMonth = (int)apdat_.save_.ints[1];
+            system.friend.MyFriend.GetInstance().UpdatePlayTime();
 
             UpdateStamina();
             data.ItemData itemData = apdat_.itemData_[491];
@@ -3356,21 +3350,21 @@ namespace form
             {
                 if ((int)apdat_.save_.ints[16 + i] <= 0)
                 {
-                    float num10 = 0f;
+                    float limitSeconds = 0f;
                     if (i == 0)
                     {
-                        num10 = 0.5f;
+                        limitSeconds = 0.5f;
                     }
                     if (i == 1)
                     {
-                        num10 = 5f;
+                        limitSeconds = 5f;
                     }
                     if (i == 2)
                     {
-                        num10 = 30f;
+                        limitSeconds = 30f;
                     }
                     apdat_.save_.lngs[10 + i] += 50L;
-                    if ((long)apdat_.save_.lngs[10 + i] >= (long)(num10 * 1000f))
+                    if ((long)apdat_.save_.lngs[10 + i] >= (long)(limitSeconds * 1000f))
                     {
                         apdat_.save_.ints[16 + i] = 5 + 5 * i;
                     }
@@ -3411,16 +3405,16 @@ namespace form
             }
             if (!apdat_.CheckAlreadyEvent(105) && rackMoneyCount_ >= 120 && apdat_.Check(4L))
             {
-                int num15 = 5000;
-                apdat_.ExecEvent(105, MyFormBase.YEN((long)num15), new int[] { num15 });
+                int amount = 5000;
+                apdat_.ExecEvent(105, MyFormBase.YEN((long)amount), new int[] { amount });
                 rackMoneyCount_ = 0;
             }
-            if (apdat_.GetSeason(num4) != apdat_.GetSeason())
+            if (apdat_.GetSeason(oldMonth) != apdat_.GetSeason())
             {
                 ResetOffscreen();
                 seasonFrame_ = 0;
             }
-            if (num4 != (int)apdat_.save_.ints[1])
+            if (oldMonth != (int)apdat_.save_.ints[1])
             {
                 for (int k = 0; k < apdat_.recordReports_[0].Length; k++)
                 {
@@ -3431,7 +3425,7 @@ namespace form
                 }
                 apdat_.save_.ints[13]++;
             }
-            if (num3 != (int)apdat_.save_.ints[0])
+            if (oldYear != (int)apdat_.save_.ints[0])
             {
                 for (int m = 0; m < apdat_.recordReports_[1].Length; m++)
                 {
@@ -3443,8 +3437,8 @@ namespace form
             }
             if (apdat_.recruitRun_)
             {
-                long num16 = apdat_.recruitTimeMax_ - (AppData.GetTimeMillis() - apdat_.recruitBegin_);
-                if (num16 <= 0L)
+                long remaining = apdat_.recruitTimeMax_ - (AppData.GetTimeMillis() - apdat_.recruitBegin_);
+                if (remaining <= 0L)
                 {
                     base.Push(new SubForm(86));
                     return;
@@ -3454,10 +3448,10 @@ namespace form
             {
                 apdat_.ExecEvent(274);
             }
-            for (int num17 = 0; num17 < apdat_.members_.Size(); num17++)
+            for (int i = 0; i < apdat_.members_.Size(); i++)
             {
-                data.Character character = (data.Character)apdat_.members_.ElementAt(num17);
-                character.UpdateEnergy();
+                data.Character member = (data.Character)apdat_.members_.ElementAt(i);
+                member.UpdateEnergy();
             }
             if ((int)apdat_.save_.ints[69] == 1 && apdat_.GetRemainingSweepTime() <= 0L)
             {
@@ -3468,9 +3462,9 @@ namespace form
                     try
                     {
                         apdat_.SetUpdateStore(false);
-                        for (int num18 = 0; num18 < apdat_.overflowGoods_.Size(); num18++)
+                        for (int i = 0; i < apdat_.overflowGoods_.Size(); i++)
                         {
-                            DataPack dataPack = (DataPack)apdat_.overflowGoods_.ElementAt(num18);
+                            DataPack dataPack = (DataPack)apdat_.overflowGoods_.ElementAt(i);
                             if (dataPack.type_ == 10)
                             {
                                 Item item = dataPack.GetItem();
@@ -3536,33 +3530,33 @@ namespace form
         {
             int sceneType = GetSceneType();
             int[] sceneView = GetSceneView();
-            int num = sceneView[0] + sceneView[2];
-            int num2 = sceneView[1] + sceneView[3];
-            int num3 = cursor_[sceneType][0];
-            int num4 = cursor_[sceneType][1];
-            cursor_[sceneType][0] = AppData.Clamp(x, sceneView[0], num - 6);
-            cursor_[sceneType][1] = AppData.Clamp(y, sceneView[1], num2 - 12);
-            int num5 = cursor_[sceneType][0] - num3;
-            int num6 = cursor_[sceneType][1] - num4;
-            int num7 = AppData.Clamp(cursor_[sceneType][0] - GetGameWidth() / 2, sceneView[0], num - GetGameWidth());
-            int num8 = AppData.Clamp(cursor_[sceneType][1] - GetGameHeight() / 2, sceneView[1], num2 - GetGameHeight());
+            int viewRight = sceneView[0] + sceneView[2];
+            int viewBottom = sceneView[1] + sceneView[3];
+            int oldX = cursor_[sceneType][0];
+            int oldY = cursor_[sceneType][1];
+            cursor_[sceneType][0] = AppData.Clamp(x, sceneView[0], viewRight - 6);
+            cursor_[sceneType][1] = AppData.Clamp(y, sceneView[1], viewBottom - 12);
+            int dx = cursor_[sceneType][0] - oldX;
+            int dy = cursor_[sceneType][1] - oldY;
+            int camX = AppData.Clamp(cursor_[sceneType][0] - GetGameWidth() / 2, sceneView[0], viewRight - GetGameWidth());
+            int camY = AppData.Clamp(cursor_[sceneType][1] - GetGameHeight() / 2, sceneView[1], viewBottom - GetGameHeight());
             if (init)
             {
-                cam_[sceneType][0] = num7;
-                cam_[sceneType][1] = num8;
+                cam_[sceneType][0] = camX;
+                cam_[sceneType][1] = camY;
             }
             else
             {
-                if (num7 == cam_[sceneType][0])
+                if (camX == cam_[sceneType][0])
                 {
-                    num5 = 0;
+                    dx = 0;
                 }
-                if (num8 == cam_[sceneType][1])
+                if (camY == cam_[sceneType][1])
                 {
-                    num6 = 0;
+                    dy = 0;
                 }
-                cam_[sceneType][0] = AppData.Clamp(cam_[sceneType][0] + num5, sceneView[0], num - GetGameWidth());
-                cam_[sceneType][1] = AppData.Clamp(cam_[sceneType][1] + num6, sceneView[1], num2 - GetGameHeight());
+                cam_[sceneType][0] = AppData.Clamp(cam_[sceneType][0] + dx, sceneView[0], viewRight - GetGameWidth());
+                cam_[sceneType][1] = AppData.Clamp(cam_[sceneType][1] + dy, sceneView[1], viewBottom - GetGameHeight());
             }
         }
 
@@ -3573,19 +3567,19 @@ namespace form
 
         public int[] GetSceneView(int scene)
         {
-            int[] array = getSceneView_result;
+            int[] view = getSceneView_result;
             if (scene == 0)
             {
-                array[0] = 0;
-                array[1] = -110;
-                array[2] = view_.GetGameWidth();
-                array[3] = 214 - GameForm.VIEW_Y - array[1];
-                int num = array[3];
-                int num2 = GetGameHeight() - num;
-                if (num2 > 0)
+                view[0] = 0;
+                view[1] = -110;
+                view[2] = view_.GetGameWidth();
+                view[3] = 214 - GameForm.VIEW_Y - view[1];
+                int height = view[3];
+                int extra = GetGameHeight() - height;
+                if (extra > 0)
                 {
-                    array[1] -= num2;
-                    array[3] += num2;
+                    view[1] -= extra;
+                    view[3] += extra;
                 }
             }
             else
@@ -3593,13 +3587,13 @@ namespace form
                 if (scene == 1)
                 {
                     int[] contentSize = apdat_.hangar_.GetViewSize();
-                    array[0] = 0;
-                    array[1] = 0;
-                    array[2] = contentSize[0];
-                    array[3] = contentSize[1] - array[1];
+                    view[0] = 0;
+                    view[1] = 0;
+                    view[2] = contentSize[0];
+                    view[3] = contentSize[1] - view[1];
                 }
             }
-            return array;
+            return view;
         }
 
         public int GetSceneType()
