@@ -2848,7 +2848,7 @@ namespace form
             {
                 if (BitUtil.Check(zlistBits, 1 << i))
                 {
-                    insertGameObjectLayer_result[i] = apdat_.InsertGameObject(i, type, id, depth, seb, frame, x, y, flag, layer, GameForm.DLGID_TESTLIMIT, GameForm.DLGID_TESTLIMIT, 0f, 0, 0, alpha, 0);
+                    insertGameObjectLayer_result[i] = apdat_.InsertGameObject(i, type, id, depth, seb, frame, x, y, flag, layer, 100, 100, 0f, 0, 0, alpha, 0);
                 }
             }
             return insertGameObjectLayer_result;
@@ -3251,8 +3251,8 @@ namespace form
         public void ChangeState(int state)
         {
             SetStateSoftLabel(state);
-            int num = state_;
-            int sceneType = GetSceneType();
+            int oldState = state_;
+            int oldScene = GetSceneType();
             frame_ = 0;
             dialog_ = null;
             state_ = state;
@@ -3260,16 +3260,16 @@ namespace form
             {
                 openFrame_ = (openTask_ = 0);
             }
-            if (num == GameForm.STATE_OPEN && state == GameForm.STATE_PUB)
+            if (oldState == GameForm.STATE_OPEN && state == GameForm.STATE_PUB)
             {
                 apdat_.hangar_.Update();
             }
-            int sceneType2 = GetSceneType();
-            if (sceneType == 0 && sceneType2 == 1)
+            int newScene = GetSceneType();
+            if (oldScene == GameForm.SCENE_PUB && newScene == GameForm.SCENE_HANGAR)
             {
                 apdat_.save_.ints[102]++;
             }
-            SetCursor(cursor_[sceneType2][0], cursor_[sceneType2][1], true);
+            SetCursor(cursor_[newScene][0], cursor_[newScene][1], true);
             ResetOffscreen();
         }
 
@@ -3658,18 +3658,18 @@ namespace form
             }
             int sceneType = GetSceneType();
             java.util.Vector roomObjects = GetRoomObjects();
-            int num = 2147483647;
+            int nearest = 2147483647;
             RoomObject result = null;
             for (int i = 0; i < roomObjects.Size(); i++)
             {
                 RoomObject roomObject = (RoomObject)roomObjects.ElementAt(i);
-                int num2 = roomObject.CheckHit(x, y, ignoreTalkWait);
-                if (num2 != -1)
+                int distance = roomObject.CheckHit(x, y, ignoreTalkWait);
+                if (distance != -1)
                 {
-                    num2 = (int)JMath.Sqrt((double)num2);
-                    if (num2 < num)
+                    distance = (int)JMath.Sqrt((double)distance);
+                    if (distance < nearest)
                     {
-                        num = num2;
+                        nearest = distance;
                         result = roomObject;
                     }
                 }
@@ -3704,29 +3704,29 @@ namespace form
 
         public RoomObject GetRoomObject(int type, int scene)
         {
-            int num = (scene != -1) ? scene : GetSceneType();
-            int num2 = (scene != -1) ? 1 : 2;
-            int num3 = (num == 0) ? 0 : 1;
-            for (int i = 0; i < num2; i++)
+            int sceneType = (scene != -1) ? scene : GetSceneType();
+            int passes = (scene != -1) ? 1 : 2;
+            int side = (sceneType == 0) ? 0 : 1;
+            for (int i = 0; i < passes; i++)
             {
-                java.util.Vector vector;
-                if (num3 == 0)
+                java.util.Vector objects;
+                if (side == 0)
                 {
-                    vector = apdat_.pubObjects_;
+                    objects = apdat_.pubObjects_;
                 }
                 else
                 {
-                    vector = apdat_.hangar_.roomObjects_;
+                    objects = apdat_.hangar_.roomObjects_;
                 }
-                for (int j = 0; j < vector.Size(); j++)
+                for (int j = 0; j < objects.Size(); j++)
                 {
-                    RoomObject roomObject = (RoomObject)vector.ElementAt(j);
+                    RoomObject roomObject = (RoomObject)objects.ElementAt(j);
                     if (roomObject.type_ == type)
                     {
                         return roomObject;
                     }
                 }
-                num3 = (num3 + 1) % 2;
+                side = (side + 1) % 2;
             }
             return null;
         }
@@ -3738,37 +3738,37 @@ namespace form
 
         public RoomObject[] GetRoomObjects(int type, int scene)
         {
-            int num = (scene != -1) ? scene : GetSceneType();
-            int num2 = (scene != -1) ? 1 : 2;
-            int num3 = (num == 0) ? 0 : 1;
-            java.util.Vector vector = new java.util.Vector();
-            for (int i = 0; i < num2; i++)
+            int sceneType = (scene != -1) ? scene : GetSceneType();
+            int passes = (scene != -1) ? 1 : 2;
+            int side = (sceneType == 0) ? 0 : 1;
+            java.util.Vector found = new java.util.Vector();
+            for (int i = 0; i < passes; i++)
             {
-                java.util.Vector vector2;
-                if (num3 == 0)
+                java.util.Vector objects;
+                if (side == 0)
                 {
-                    vector2 = apdat_.pubObjects_;
+                    objects = apdat_.pubObjects_;
                 }
                 else
                 {
-                    vector2 = apdat_.hangar_.roomObjects_;
+                    objects = apdat_.hangar_.roomObjects_;
                 }
-                for (int j = 0; j < vector2.Size(); j++)
+                for (int j = 0; j < objects.Size(); j++)
                 {
-                    RoomObject roomObject = (RoomObject)vector2.ElementAt(j);
+                    RoomObject roomObject = (RoomObject)objects.ElementAt(j);
                     if (roomObject.type_ == type)
                     {
-                        vector.AddElement(roomObject);
+                        found.AddElement(roomObject);
                     }
                 }
-                num3 = (num3 + 1) % 2;
+                side = (side + 1) % 2;
             }
-            RoomObject[] array = new RoomObject[vector.Size()];
-            for (int k = 0; k < vector.Size(); k++)
+            RoomObject[] result = new RoomObject[found.Size()];
+            for (int k = 0; k < found.Size(); k++)
             {
-                array[k] = (RoomObject)vector.ElementAt(k);
+                result[k] = (RoomObject)found.ElementAt(k);
             }
-            return array;
+            return result;
         }
 
         public bool ExistRoomObject(int type, object data)
@@ -3788,23 +3788,23 @@ namespace form
 
         public RoomObject GetRoomObject(int type, object data, int scene)
         {
-            int num = (scene != -1) ? scene : GetSceneType();
-            int num2 = (scene != -1) ? 1 : 2;
-            int num3 = (num == 0) ? 0 : 1;
-            for (int i = 0; i < num2; i++)
+            int sceneType = (scene != -1) ? scene : GetSceneType();
+            int passes = (scene != -1) ? 1 : 2;
+            int side = (sceneType == 0) ? 0 : 1;
+            for (int i = 0; i < passes; i++)
             {
-                java.util.Vector vector;
-                if (num3 == 0)
+                java.util.Vector objects;
+                if (side == 0)
                 {
-                    vector = apdat_.pubObjects_;
+                    objects = apdat_.pubObjects_;
                 }
                 else
                 {
-                    vector = apdat_.hangar_.roomObjects_;
+                    objects = apdat_.hangar_.roomObjects_;
                 }
-                for (int j = 0; j < vector.Size(); j++)
+                for (int j = 0; j < objects.Size(); j++)
                 {
-                    RoomObject roomObject = (RoomObject)vector.ElementAt(j);
+                    RoomObject roomObject = (RoomObject)objects.ElementAt(j);
                     if (type == -1 || roomObject.type_ == type)
                     {
                         if (roomObject.data_ == null && data == null)
@@ -3817,7 +3817,7 @@ namespace form
                         }
                     }
                 }
-                num3 = (num3 + 1) % 2;
+                side = (side + 1) % 2;
             }
             return null;
         }
@@ -5043,39 +5043,39 @@ namespace form
         public void UpdateStamina()
         {
             long timeMillis = AppData.GetTimeMillis();
-            long num = timeMillis - (long)apdat_.save_.lngs[3];
+            long elapsed = timeMillis - (long)apdat_.save_.lngs[3];
             for (int i = 0; i < apdat_.usingItems_.Count; i++)
             {
-                long[] array = (long[])apdat_.usingItems_[i];
-                data.ItemData itemData = apdat_.itemData_[(int)array[0]];
+                long[] usingItem = (long[])apdat_.usingItems_[i];
+                data.ItemData itemData = apdat_.itemData_[(int)usingItem[0]];
                 if (itemData.toolUseEffect_[0] == 9)
                 {
-                    long num2 = array[1];
-                    long num3 = num2 + array[2];
-                    if (num2 < (long)apdat_.save_.lngs[3])
+                    long from = usingItem[1];
+                    long to = from + usingItem[2];
+                    if (from < (long)apdat_.save_.lngs[3])
                     {
-                        num2 = (long)apdat_.save_.lngs[3];
+                        from = (long)apdat_.save_.lngs[3];
                     }
-                    if (timeMillis < num3)
+                    if (timeMillis < to)
                     {
-                        num3 = timeMillis;
+                        to = timeMillis;
                     }
-                    long num4 = num3 - num2;
-                    if (num4 > 0L)
+                    long span = to - from;
+                    if (span > 0L)
                     {
-                        long num5 = num4 * (long)itemData.toolUseEffect_[1] / (long)100;
-                        num += num5;
+                        long bonus = span * (long)itemData.toolUseEffect_[1] / (long)100;
+                        elapsed += bonus;
                     }
                 }
             }
-            apdat_.save_.lngs[29] = (long)apdat_.save_.lngs[29] + num;
+            apdat_.save_.lngs[29] = (long)apdat_.save_.lngs[29] + elapsed;
             apdat_.save_.lngs[3] = timeMillis;
-            long num6 = (long)(apdat_.GetStaminaTime() * 1000);
-            int num7 = (int)((long)apdat_.save_.lngs[29] / num6);
-            apdat_.save_.lngs[29] = (long)apdat_.save_.lngs[29] % num6;
-            if (num7 > 0)
+            long staminaTime = (long)(apdat_.GetStaminaTime() * 1000);
+            int recovered = (int)((long)apdat_.save_.lngs[29] / staminaTime);
+            apdat_.save_.lngs[29] = (long)apdat_.save_.lngs[29] % staminaTime;
+            if (recovered > 0)
             {
-                apdat_.save_.ints[25] = AppData.Clamp((int)apdat_.save_.ints[25] + num7, 0, apdat_.GetStaminaMax());
+                apdat_.save_.ints[25] = AppData.Clamp((int)apdat_.save_.ints[25] + recovered, 0, apdat_.GetStaminaMax());
             }
             if ((int)apdat_.save_.ints[25] >= apdat_.GetStaminaMax())
             {
@@ -5086,15 +5086,15 @@ namespace form
         private void RenderDistantView()
         {
             int sceneType = GetSceneType();
-            int[] array = cam_[sceneType];
+            int[] cam = cam_[sceneType];
             for (int i = 0; i < GameForm.DISTVIEW_INFO.Length; i++)
             {
-                int[] array2 = GameForm.DISTVIEW_INFO[i];
-                int num = array2[0];
-                int num2 = GameForm.VIEW_X - array[0];
-                int num3 = GameForm.VIEW_Y - array[1] * 100 / array2[1];
-                int num4 = (100 - array2[1]) * 10 * 200 - 20000;
-                apdat_.InsertGameObject(0, 23, -1, num4 + num * 200, array2[2], 0, num2, num + num3);
+                int[] info = GameForm.DISTVIEW_INFO[i];
+                int y = info[GameForm.DISTVIEWINFO_Y];
+                int x = GameForm.VIEW_X - cam[0];
+                int scrollY = GameForm.VIEW_Y - cam[1] * 100 / info[GameForm.DISTVIEWINFO_SCROLL];
+                int depth = (100 - info[GameForm.DISTVIEWINFO_SCROLL]) * 10 * 200 - 20000;
+                apdat_.InsertGameObject(0, 23, -1, depth + y * 200, info[GameForm.DISTVIEWINFO_SEB], 0, x, y + scrollY);
             }
         }
 
@@ -5104,7 +5104,7 @@ namespace form
             {
                 apdat_.save_.lngs[18] = AppData.GetTimeMillis();
                 apdat_.save_.ints[99] = 1;
-                apdat_.save_.ints[GameForm.DLGID_TESTLIMIT] = 1;
+                apdat_.save_.ints[100] = 1;
                 return false;
             }
             if (!apdat_.Check(4L))
@@ -5112,41 +5112,41 @@ namespace form
                 return false;
             }
             java.util.JTimeZone timeZone = java.util.JTimeZone.GetTimeZone((string)apdat_.sysSave_.strs[9]);
-            java.util.JCalendar instance = java.util.JCalendar.GetInstance(timeZone);
-            instance.SetTime(new java.util.JDate((long)apdat_.save_.lngs[18]));
-            instance.Set(5, instance.Get(5) + 1);
-            instance.Set(11, 0);
-            instance.Set(12, 0);
-            instance.Set(13, 0);
-            instance.Set(14, 0);
-            long time = instance.GetTime().GetTime();
+            java.util.JCalendar calendar = java.util.JCalendar.GetInstance(timeZone);
+            calendar.SetTime(new java.util.JDate((long)apdat_.save_.lngs[18]));
+            calendar.Set(java.util.JCalendar.DATE, calendar.Get(java.util.JCalendar.DATE) + 1);
+            calendar.Set(java.util.JCalendar.HOUR_OF_DAY, 0);
+            calendar.Set(java.util.JCalendar.MINUTE, 0);
+            calendar.Set(java.util.JCalendar.SECOND, 0);
+            calendar.Set(java.util.JCalendar.MILLISECOND, 0);
+            long time = calendar.GetTime().GetTime();
             long timeMillis = AppData.GetTimeMillis();
             if (timeMillis < time)
             {
                 return false;
             }
-            long num = timeMillis - time;
+            long late = timeMillis - time;
             apdat_.save_.ints[99]++;
-            if (num < 86400000L)
+            if (late < 86400000L)
             {
                 apdat_.save_.ints[100]++;
             }
             else
             {
-                apdat_.save_.ints[GameForm.DLGID_TESTLIMIT] = 1;
+                apdat_.save_.ints[100] = 1;
             }
-            apdat_.save_.ints[GameForm.DLGID_TRANSFER_CUSTOM] = 0;
-            apdat_.save_.ints[GameForm.DLGID_TRANSFER_WEAPON] = 0;
-            apdat_.save_.ints[GameForm.DLGID_TRANSFER_PLANE] = 0;
-            int num2 = 0;
+            apdat_.save_.ints[107] = 0;
+            apdat_.save_.ints[106] = 0;
+            apdat_.save_.ints[105] = 0;
+            int medals = 0;
             for (int i = 0; i < apdat_.wappenData_.Length; i++)
             {
                 if (apdat_.wappenData_[i] != null && apdat_.wappenData_[i].HasGet())
                 {
-                    num2 += apdat_.wappenData_[i].GetMedal();
+                    medals += apdat_.wappenData_[i].GetMedal();
                 }
             }
-            if ((int)apdat_.save_.ints[GameForm.DLGID_TESTLIMIT] >= 2 || num2 > 0)
+            if ((int)apdat_.save_.ints[100] >= 2 || medals > 0)
             {
                 SubForm subForm = new SubForm(140);
                 base.Push(subForm);
@@ -5204,13 +5204,13 @@ namespace form
         public void OnTouchCamera(int type, int v, bririlin.unity.surface.TouchEvent e)
         {
             TouchComponent component = e.component;
-            int[] array = null;
-            int num = 100;
+            int[] point = null;
+            int scale = 100;
             int sceneType = GetSceneType();
-            int num2 = cam_[sceneType][0] + e.x * GameForm.DLGID_TESTLIMIT / num;
-            int num3 = cam_[sceneType][1] + (e.y - GameForm.VIEW_Y) * GameForm.DLGID_TESTLIMIT / num;
-            float num4 = (float)(e.dx * GameForm.DLGID_TESTLIMIT / num);
-            float num5 = (float)(e.dy * GameForm.DLGID_TESTLIMIT / num);
+            int touchX = cam_[sceneType][0] + e.x * 100 / scale;
+            int touchY = cam_[sceneType][1] + (e.y - GameForm.VIEW_Y) * 100 / scale;
+            float dx = (float)(e.dx * 100 / scale);
+            float dy = (float)(e.dy * 100 / scale);
             switch (type)
             {
                 case 0:
@@ -5224,8 +5224,8 @@ namespace form
                     buildLock_ = true;
                     if (state_ != GameForm.STATE_OPEN)
                     {
-                        cursor_[sceneType][0] = num2;
-                        cursor_[sceneType][1] = num3;
+                        cursor_[sceneType][0] = touchX;
+                        cursor_[sceneType][1] = touchY;
                         touchCursorRevision_ = true;
                         RoomObject touchObject = GetTouchObject();
                         if (touchObject != null)
@@ -5237,8 +5237,8 @@ namespace form
 							}
 							else if (touchObject.GetPlane() != null)
 							{
-								surface.TouchEffect touchEffect2 = view_.AddEffect(9, 0, 0, -1, null);
-								touchEffect2.arg_ = touchObject;
+								surface.TouchEffect touchEffect = view_.AddEffect(9, 0, 0, -1, null);
+								touchEffect.arg_ = touchObject;
 							}
                         }
                     }
@@ -5256,26 +5256,26 @@ namespace form
                             SetCursor(cam_[sceneType][0] + GetGameWidth() / 2, cam_[sceneType][1] + GetGameHeight() / 2);
                             touchCursorRevision_ = false;
                         }
-                        if (num4 * num4 + num5 * num5 > 625f)
+                        if (dx * dx + dy * dy > 625f)
                         {
                             touchSkip_ = true;
                         }
                         cursorHideWait_ = 0;
-                        SetCameraPosition(cam_[sceneType][0] - (int)num4, cam_[sceneType][1] - (int)num5);
+                        SetCameraPosition(cam_[sceneType][0] - (int)dx, cam_[sceneType][1] - (int)dy);
                     }
-                    array = null;
+                    point = null;
                     if (touchCameraPoint_.Size() < 5)
                     {
-                        array = new int[] { (int)num4, (int)num5 };
+                        point = new int[] { (int)dx, (int)dy };
                     }
                     else
                     {
-                        array = (int[])touchCameraPoint_.LastElement();
-                        array[0] = (int)num4;
-                        array[1] = (int)num5;
+                        point = (int[])touchCameraPoint_.LastElement();
+                        point[0] = (int)dx;
+                        point[1] = (int)dy;
                         touchCameraPoint_.RemoveElementAt(touchCameraPoint_.Size() - 1);
                     }
-                    touchCameraPoint_.InsertElementAt(array, 0);
+                    touchCameraPoint_.InsertElementAt(point, 0);
                     break;
                 case 5:
                     if (touchCameraPoint_.Size() == 0 && state_ != GameForm.STATE_OPEN)
@@ -5286,8 +5286,8 @@ namespace form
                 case 1:
                     if (touchCameraPoint_.Size() > 0 && touchDragCamera_)
                     {
-                        int[] array2 = (int[])touchCameraPoint_.FirstElement();
-                        touchCameraSpeed_.Set((float)((int)num4 - array2[0]), 0f, (float)((int)num5 - array2[1]));
+                        int[] first = (int[])touchCameraPoint_.FirstElement();
+                        touchCameraSpeed_.Set((float)((int)dx - first[0]), 0f, (float)((int)dy - first[1]));
                         touchCameraDecimal_.Set(0f, 0f, 0f);
                     }
                     touchDragCamera_ = false;
@@ -5301,11 +5301,11 @@ namespace form
         {
             int sceneType = GetSceneType();
             int[] sceneView = GetSceneView();
-            int num = sceneView[0] + sceneView[2];
-            int num2 = sceneView[1] + sceneView[3];
-            cam_[sceneType][0] = AppData.Clamp(x, sceneView[0], num - GetGameWidth());
+            int viewRight = sceneView[0] + sceneView[2];
+            int viewBottom = sceneView[1] + sceneView[3];
+            cam_[sceneType][0] = AppData.Clamp(x, sceneView[0], viewRight - GetGameWidth());
             cam_[sceneType][1] = AppData.ClampMin(y, sceneView[1]);
-            cam_[sceneType][1] = AppData.ClampMax(cam_[sceneType][1], num2 - GetGameHeight());
+            cam_[sceneType][1] = AppData.ClampMax(cam_[sceneType][1], viewBottom - GetGameHeight());
             cursor_[sceneType][0] = cam_[sceneType][0] + GetGameWidth() / 2;
             cursor_[sceneType][1] = cam_[sceneType][1] + GetGameHeight() / 2;
         }
@@ -5326,10 +5326,10 @@ namespace form
             {
                 return;
             }
-            int num = view_.GetGameWidth() - lastGameViewWidth_;
-            int num2 = view_.GetGameHeight() - lastGameViewHeight_;
+            int dw = view_.GetGameWidth() - lastGameViewWidth_;
+            int dh = view_.GetGameHeight() - lastGameViewHeight_;
             int sceneType = GetSceneType();
-            SetCursor(cursor_[sceneType][0] + num / 2, cursor_[sceneType][1] + num2 / 2);
+            SetCursor(cursor_[sceneType][0] + dw / 2, cursor_[sceneType][1] + dh / 2);
             lastGameViewWidth_ = view_.GetGameWidth();
             lastGameViewHeight_ = view_.GetGameHeight();
         }
@@ -5341,7 +5341,7 @@ namespace form
 
         public void UpdateGuestObject()
         {
-            RoomObject roomObject = GetRoomObject(8, GameForm.STATE_OPEN);
+            RoomObject roomObject = GetRoomObject(RoomObject.TYPE_GUEST, GameForm.SCENE_PUB);
             if (roomObject != null && roomObject.GetChara().id_ != (int)apdat_.save_.ints[64])
             {
                 apdat_.pubObjects_.RemoveElement(roomObject);
