@@ -2783,12 +2783,12 @@ namespace form
 
         public int GetZListBits(int[] frontClips, int[][] backClips, int[] rect)
         {
-            int num = 0;
+            int bits = 0;
             if (frontClips[0] <= rect[0] + rect[2] && frontClips[1] <= rect[1] + rect[3] && frontClips[0] + frontClips[2] >= rect[0] && frontClips[1] + frontClips[3] >= rect[1])
             {
-                num = 1;
+                bits = 1;
             }
-            return num;
+            return bits;
         }
 
         public int GetZListBitsFront(int[] frontClips, int[] rect)
@@ -2798,12 +2798,12 @@ namespace form
 
         public int GetZListBitsFront(int[] frontClips, int x, int y, int width, int height)
         {
-            int num = 0;
+            int bits = 0;
             if (frontClips[0] <= x + width && frontClips[1] <= y + height && frontClips[0] + frontClips[2] >= x && frontClips[1] + frontClips[3] >= y)
             {
-                num = 1;
+                bits = 1;
             }
-            return num;
+            return bits;
         }
 
         public int GetZListBitsBack(int[][] backClips, int[] rect)
@@ -2813,18 +2813,18 @@ namespace form
 
         public int GetZListBitsBack(int[][] backClips, int x, int y, int width, int height)
         {
-            int num = 0;
+            int bits = 0;
             if (backClips != null)
             {
                 for (int i = 0; i < backClips.Length; i++)
                 {
                     if (backClips[i][0] <= x + width && backClips[i][1] <= y + height && backClips[i][0] + backClips[i][2] >= x && backClips[i][1] + backClips[i][3] >= y)
                     {
-                        num |= 1 << 1 + i;
+                        bits |= 1 << 1 + i;
                     }
                 }
             }
-            return num;
+            return bits;
         }
 
         public int[] InsertGameObjectLayer(int zlistBits, int type, int id, int depth, int seb, int frame, int x, int y, int layer)
@@ -5350,8 +5350,7 @@ namespace form
             if (roomObject == null && (int)apdat_.save_.ints[64] != -1)
             {
                 data.Character chara = apdat_.characters_[(int)apdat_.save_.ints[64]];
-                int flag = 0;
-                AddRoomObject(8, new DataPack(chara), 202, 46, 0, flag, 0, 1, null);
+                AddRoomObject(RoomObject.TYPE_GUEST, new DataPack(chara), 202, 46, 0, 0, 0, 1, null);
             }
         }
 
@@ -5364,7 +5363,7 @@ namespace form
                 case bririlin.unity.ui.AppEventType.OnPowerOff:
                 case bririlin.unity.ui.AppEventType.ExpireSession:
                     {
-                        bool flag = true;
+                        bool onlyMenus = true;
                         for (int i = 1; i < formMan_.GetFormsNum(); i++)
                         {
                             bririlin.unity.form.FormBase form = formMan_.GetForm(i);
@@ -5372,12 +5371,12 @@ namespace form
                             {
                                 if (form.GetId() != 6 || !((SubForm)form).IsMenu())
                                 {
-                                    flag = false;
+                                    onlyMenus = false;
                                 }
                             }
                         }
                         bririlin.unity.form.FormBase topForm = formMan_.GetTopForm();
-                        if (this == topForm || flag)
+                        if (this == topForm || onlyMenus)
                         {
                             apdat_.AutoSave();
                         }
@@ -5393,17 +5392,17 @@ namespace form
 
         public void UpdateNotifyValue()
         {
-            bool flag = false;
-            int num = 0;
-            MyNotify instance = MyNotify.GetInstance();
-            int valuesNum = instance.GetValuesNum();
+            bool freeMovie = false;
+            int medals = 0;
+            MyNotify notify = MyNotify.GetInstance();
+            int valuesNum = notify.GetValuesNum();
             for (int i = valuesNum - 1; i >= 0; i--)
             {
-                string value = instance.GetValue(i);
-                string[] array = StringUtil.Split(value, "_");
-                if (array[0] == "medal")
+                string value = notify.GetValue(i);
+                string[] fields = StringUtil.Split(value, "_");
+                if (fields[0] == "medal")
                 {
-                    num += int.Parse(array[1]);
+                    medals += int.Parse(fields[1]);
                 }
                 else
                 {
@@ -5415,22 +5414,22 @@ namespace form
                     {
                         if (Regex.IsMatch(value, @"^movie_[a-zA-Z]+$"))
                         {
-                            flag = true;
+                            freeMovie = true;
                         }
                     }
                 }
-                instance.RemoveValues(new int[] { i });
+                notify.RemoveValues(new int[] { i });
             }
-            if (num > 0)
+            if (medals > 0)
             {
-                apdat_.AddMedal(num, 0, new int[0]);
+                apdat_.AddMedal(medals, 0, new int[0]);
                 apdat_.SaveGame(false, true);
                 MyBilling.GetInstance().UpdateApplyTask(true);
-                if (flag)
+                if (freeMovie)
                 {
                     system.form.TapjoyForm.ShowFreeMovie();
                 }
-                SubForm subForm = SubForm.MakeEvent("0&" + MyFormBase.LT("ﾌﾟｯｼｭ通知により<br><0><1>ゲット", MyFormBase.LT("ﾒﾀﾞﾙ") + "\t" + MyFormBase.LT("", (long)num)), string.Empty);
+                SubForm subForm = SubForm.MakeEvent("0&" + MyFormBase.LT("ﾌﾟｯｼｭ通知により<br><0><1>ゲット", MyFormBase.LT("ﾒﾀﾞﾙ") + "\t" + MyFormBase.LT("", (long)medals)), string.Empty);
                 subForm.mode_ = 1;
                 formMan_.Push(subForm);
             }
