@@ -94,7 +94,7 @@ namespace surface
         public const int ID_CARDRESET = 37;
         public const int ID_RECOVERY = 38;
         public const int ID_MEDALGET = 39;
-        public const int ID_ABFARA_BANNAER = 40;
+        public const int ID_ABFARA_BANNER = 40;
         public const int ID_GUEST = 41;
         public const int ID_CHAT = 42;
         public const int ID_ARENALOG = 43;
@@ -183,7 +183,7 @@ namespace surface
 			new int[] {0, 0, 0, 0, 1, 0},         // ID_CARDRESET
 			new int[] {0, 0, 0, 0, 1, 1},         // ID_RECOVERY
 			new int[] {0, 0, 0, 0, 1, 1},         // ID_MEDALGET
-			new int[] {0, 0, 0, 0, 1, 1},         // ID_ABFARA_BANNAER
+			new int[] {0, 0, 0, 0, 1, 1},         // ID_ABFARA_BANNER
 			new int[] {0, 0, 0, 0, 1, 1},         // ID_GUEST
 			new int[] {0, 0, 0, 0, 1, 1},         // ID_CHAT
 			new int[] {0, 0, 0, 0, 1, 1},         // ID_ARENALOG
@@ -1487,7 +1487,7 @@ namespace surface
                 case ID_MEDALGET:
                     OnTouchMedalGet(e.type, c.value, e);
                     break;
-                case ID_ABFARA_BANNAER:
+                case ID_ABFARA_BANNER:
                     OnTouchAbfaraBanner(e.type, c.value, e);
                     break;
                 case ID_GUEST:
