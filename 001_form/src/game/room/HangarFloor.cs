@@ -41,7 +41,7 @@ namespace game.room {
     public const long GOLDTREE_TIME = 36000000L;
     public const long POINTTREE_TIME = 36000000L;
 
-    public Vector deserializeIndicies_;
+    public Vector deserializeIndices_;
     
     public HangarFloor(Hangar hangar) {
       if (apdat_ == null) {
@@ -173,24 +173,24 @@ namespace game.room {
       }
       // Only indices are read here, because the referenced objects may not be loaded yet.
       // DeserializeFinal resolves them.
-      deserializeIndicies_ = new Vector();
+      deserializeIndices_ = new Vector();
       len = StreamUtil.ReadInt(stream);
       planes_ = new Airplane[len];
       for (int i=0 ; i<planes_.Length ; i+=1) {
         int idx = StreamUtil.ReadInt(stream);
-        deserializeIndicies_.AddElement(new JInteger(idx));
+        deserializeIndices_.AddElement(new JInteger(idx));
       }
       len = StreamUtil.ReadInt(stream);
       parts_ = new Parts[len];
       for (int i=0 ; i<parts_.Length ; i+=1) {
         int idx = StreamUtil.ReadInt(stream);
-        deserializeIndicies_.AddElement(new JInteger(idx));
+        deserializeIndices_.AddElement(new JInteger(idx));
       }
       len = StreamUtil.ReadInt(stream);
       charas_ = new data.Character[len];
       for (int i=0 ; i<charas_.Length ; i+=1) {
         int idx = StreamUtil.ReadInt(stream);
-        deserializeIndicies_.AddElement(new JInteger(idx));
+        deserializeIndices_.AddElement(new JInteger(idx));
       }
       if (modelId_ == 2 || modelId_ == 3) {
         laboTask_ = new LaboTask();
@@ -205,27 +205,27 @@ namespace game.room {
     /// </summary>
     public void DeserializeFinal() {
       for (int i=0 ; i<planes_.Length ; i+=1) {
-        int idx = ((JInteger)deserializeIndicies_.FirstElement()).IntValue();
-        deserializeIndicies_.RemoveElementAt(0);
+        int idx = ((JInteger)deserializeIndices_.FirstElement()).IntValue();
+        deserializeIndices_.RemoveElementAt(0);
         if (idx != -1) {
           planes_[i] = ((Airplane)apdat_.airplanes_.ElementAt(idx));
         }
       }
       for (int i=0 ; i<parts_.Length ; i+=1) {
-        int idx = ((JInteger)deserializeIndicies_.FirstElement()).IntValue();
-        deserializeIndicies_.RemoveElementAt(0);
+        int idx = ((JInteger)deserializeIndices_.FirstElement()).IntValue();
+        deserializeIndices_.RemoveElementAt(0);
         if (idx != -1) {
           parts_[i] = ((Parts)apdat_.parts_.ElementAt(idx));
         }
       }
       for (int i=0 ; i<charas_.Length ; i+=1) {
-        int idx = ((JInteger)deserializeIndicies_.FirstElement()).IntValue();
-        deserializeIndicies_.RemoveElementAt(0);
+        int idx = ((JInteger)deserializeIndices_.FirstElement()).IntValue();
+        deserializeIndices_.RemoveElementAt(0);
         if (idx != -1) {
           charas_[i] = apdat_.characters_[idx];
         }
       }
-      deserializeIndicies_ = null;
+      deserializeIndices_ = null;
     }
     
     public void Render(int ofsX, int ofsY, int[] frontClips) {
@@ -273,7 +273,7 @@ namespace game.room {
           HangarFloor workshop = planes_[0].GetWorkshop();
           if (workshop == null) {
             // 機体描画
-            RednerAirplane(planes_[0], ofsX, ofsY, altDepth);
+            RenderAirplane(planes_[0], ofsX, ofsY, altDepth);
           } else {
             // 作業場
             offsetX = 0;
@@ -298,7 +298,7 @@ namespace game.room {
           Parts parts = labo.target_.GetParts();
           if (plane != null) {
             // 機体取り付け作業中
-            RednerAirplane(plane, ofsX, ofsY, altDepth);
+            RenderAirplane(plane, ofsX, ofsY, altDepth);
           } else if (parts != null) {
             offsetX = 0;
             offsetY = -10;
@@ -1214,7 +1214,7 @@ namespace game.room {
       return text;
     }
     
-    public void RednerAirplane(Airplane airplane, int ofsX, int ofsY, int depth) {
+    public void RenderAirplane(Airplane airplane, int ofsX, int ofsY, int depth) {
       Fighter fighter = apdat_.SearchFighter(airplane, 0);
       if (fighter == null) {
         fighter = new Fighter(0);
