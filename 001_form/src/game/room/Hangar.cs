@@ -98,8 +98,8 @@ namespace game.room
             {
                 for (int t = 0; t < floors_[n].Length; t++)
                 {
-                    bool existance = StreamUtil.ReadBoolean(stream);
-                    if (existance == false)
+                    bool existence = StreamUtil.ReadBoolean(stream);
+                    if (existence == false)
                     {
                         continue;
                     }
@@ -238,7 +238,7 @@ namespace game.room
 
         static int[] getFloorPosition_result = new int[2];
 
-        public int GetFloorNum(int modelId, bool excludeConstruiction = false)
+        public int GetFloorNum(int modelId, bool excludeConstruction = false)
         {
             int num = 0;
             for (int n = 0; n < floors_.Length; n++)
@@ -248,7 +248,7 @@ namespace game.room
                     HangarFloor floor = floors_[n][i];
                     if (floor == null) continue;
                     if (floor.modelId_ != modelId) continue;
-                    if (excludeConstruiction == true && floor.state_ != 0)
+                    if (excludeConstruction == true && floor.state_ != 0)
                     {
                         continue;
                     }
@@ -259,7 +259,7 @@ namespace game.room
             return num;
         }
 
-        public HangarFloor[] GetFloors(int modelId, bool excludeConstruiction = false)
+        public HangarFloor[] GetFloors(int modelId, bool excludeConstruction = false)
         {
             Vector floors = new Vector();
             for (int n = 0; n < floors_.Length; n++)
@@ -269,7 +269,7 @@ namespace game.room
                     HangarFloor floor = floors_[n][i];
                     if (floor == null) continue;
                     if (floor.modelId_ != modelId) continue;
-                    if (excludeConstruiction == true && floor.state_ != 0)
+                    if (excludeConstruction == true && floor.state_ != 0)
                     {
                         continue;
                     }
@@ -446,7 +446,7 @@ namespace game.room
             return null;
         }
 
-        public HangarFloor SearchFloor(int modelId, bool excludeConstruiction = false)
+        public HangarFloor SearchFloor(int modelId, bool excludeConstruction = false)
         {
             for (int n = 0; n < floors_.Length; n++)
             {
@@ -455,7 +455,7 @@ namespace game.room
                     if (floors_[n][t] == null) continue;
                     HangarFloor buf = floors_[n][t];
                     if (buf.modelId_ != modelId) continue;
-                    if (excludeConstruiction == true)
+                    if (excludeConstruction == true)
                     {
                         if (buf.state_ != 0)
                         {
