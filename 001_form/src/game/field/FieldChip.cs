@@ -33,7 +33,7 @@ namespace game.field {
 		public const int EVENT_BLUE  = 6 ;
 		public const int EVENT_TOWN  = 7 ;
 		public const int EVENT_DROP  = 8 ;
-		public const int EVENT_RESQUE  = 9 ;
+		public const int EVENT_RESCUE  = 9 ;
 
 		/// <summary>
 		/// EVENTFLAGS is indexed by event id 0..10, so entry order must follow the EVENT_
@@ -41,17 +41,17 @@ namespace game.field {
 		/// never index this table.
 		/// </summary>
 		public static readonly int[] EVENTFLAGS = new int[]{
-			EVENTFLAG_SURPRISE | EVENTFLAG_RADER | EVENTFLAG_ERASE,
-			EVENTFLAG_SURPRISE | EVENTFLAG_ERASE | EVENTFLAG_STOP | EVENTFLAG_VISIBLE | EVENTFLAG_RADER,
+			EVENTFLAG_SURPRISE | EVENTFLAG_RADAR | EVENTFLAG_ERASE,
+			EVENTFLAG_SURPRISE | EVENTFLAG_ERASE | EVENTFLAG_STOP | EVENTFLAG_VISIBLE | EVENTFLAG_RADAR,
 			EVENTFLAG_ERASE | EVENTFLAG_STOP  | EVENTFLAG_VISIBLE,
 			0,
 			EVENTFLAG_ERASE | EVENTFLAG_OVERWRITE,
 			EVENTFLAG_ERASE | EVENTFLAG_OVERWRITE,
 			EVENTFLAG_ERASE | EVENTFLAG_OVERWRITE,
-			EVENTFLAG_SURPRISE | EVENTFLAG_VISIBLE | EVENTFLAG_RADER,
-			EVENTFLAG_SURPRISE | EVENTFLAG_RADER | EVENTFLAG_ERASE,
+			EVENTFLAG_SURPRISE | EVENTFLAG_VISIBLE | EVENTFLAG_RADAR,
+			EVENTFLAG_SURPRISE | EVENTFLAG_RADAR | EVENTFLAG_ERASE,
 			0,
-			EVENTFLAG_SURPRISE | EVENTFLAG_RADER | EVENTFLAG_ERASE,
+			EVENTFLAG_SURPRISE | EVENTFLAG_RADAR | EVENTFLAG_ERASE,
 		} ;
 
 
@@ -61,7 +61,7 @@ namespace game.field {
 		public const int EVENTFLAG_VISIBLE   = 0x0001 ;		//初期状態で見えるか
 		public const int EVENTFLAG_ERASE     = 0x0002 ;		//消去可能か
 		public const int EVENTFLAG_STOP      = 0x0004 ;		//強制停止するか
-		public const int EVENTFLAG_RADER     = 0x0008 ;		//レーダーに表示するか
+		public const int EVENTFLAG_RADAR     = 0x0008 ;		//レーダーに表示するか
 		public const int EVENTFLAG_SURPRISE  = 0x0010 ;		//奇襲が発生するか
 		public const int EVENTFLAG_OVERWRITE = 0x0020 ;		//強制イベントで上書きできるかどうか
 
@@ -286,7 +286,7 @@ namespace game.field {
 			}
 			//強制イベントはレーダーに表示
 			//イベント発生中の場合は実行
-			if ( eventId >= 100 && flag == EVENTFLAG_RADER ) {
+			if ( eventId >= 100 && flag == EVENTFLAG_RADAR ) {
 				AppData appData = AppData.GetInstance() ;
 				data.MapEventData eventData = appData.mapEventData_[eventId - 100] ;
 				if ( eventData.state_ != 2 ) {
