@@ -79,7 +79,7 @@ public class Fighter : GameObject
 	public const int ATTRIB_EARTH	= 4;
 	public const int ATTRIB_WIND	= 5;
 	public const int ATTRIB_AP		= 6;
-	public const int ATTRIB_BEEM	= 7;
+	public const int ATTRIB_BEAM	= 7;
 
 	// attribute affinity (0 immune, 1 resist, 2 normal, 3 weak) and its damage ratio
 	public const int AFFINITY_INVALID	= 0;

@@ -1449,8 +1449,8 @@ namespace game.field
 			else if (attribute_ == game.Fighter.ATTRIB_AP) {
 				type = HITINFOTYPE_AP;
 			}
-			else if (attribute_ == game.Fighter.ATTRIB_BEEM) {
-				type = HITINFOTYPE_BEEM;
+			else if (attribute_ == game.Fighter.ATTRIB_BEAM) {
+				type = HITINFOTYPE_BEAM;
 			}
 			else if (data_.hitExplosion_) {
 				type = HITINFOTYPE_EXPLOSION;
@@ -1501,7 +1501,7 @@ namespace game.field
 
 		private static int HITINFOTYPE_AP = 7;
 
-		private static int HITINFOTYPE_BEEM = 8;
+		private static int HITINFOTYPE_BEAM = 8;
 
 		private static int[][][] HITINFOTABLE = {
 		new int[][] {
