@@ -1001,7 +1001,7 @@ namespace game
 			/// <summary>強化値</summary>
 			public int[][] specks_;
 
-			public const int ATTENUATION_SPECK_RETIO = 50;
+			public const int ATTENUATION_SPECK_RATIO = 50;
 			public const int COMBINATION_BONUS = 20;
 
 			public ReinforceSlot() : this(TYPE_MAIN) {
