@@ -490,7 +490,7 @@ public class StageData : BaseData
 
 				// 使用できない装備品だったらスキップ（ミラージュ、モンスターメール、メレニューズメール明け渡し等）
 				if (item.type_ == 1 && item.deserialize_ >= apdat_.itemData_.Length) {
-					item.DeserialzieCancel();
+					item.DeserializeCancel();
 					continue;
 				}
 

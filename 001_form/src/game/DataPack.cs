@@ -736,13 +736,13 @@ namespace game {
 
 		//デシリアライズを取り消す
 		//
-		public void DeserialzieCancel () {
+		public void DeserializeCancel () {
 			dataPackList_.Remove(this);
 		}
 
 		//デシリアライズFinal
 		//通信してきたデータを変換する
-		private void  DeserialzieFinal () {
+		private void  DeserializeFinal () {
 			AppData appData = AppData.GetInstance();
 			if ( type_ == TYPE_PARTS ) {
 				if ( deserialize_ == -10 ) {// 機体内部から特定
@@ -807,7 +807,7 @@ namespace game {
 		public static void EndDeserialize () {
 			for ( int i = 0; i < dataPackList_.Size(); i++ ) {
 				DataPack dataPack = (DataPack)dataPackList_.ElementAt(i);
-				dataPack.DeserialzieFinal();
+				dataPack.DeserializeFinal();
 			}
 			dataPackList_.RemoveAllElements();
 		}
