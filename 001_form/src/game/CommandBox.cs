@@ -707,11 +707,11 @@ public class CommandBox {
         //枠
         apdat_.resField_.DrawSeb(g,0,frameY,48,0);
         apdat_.resField_.DrawSeb(g,0,frameY+sy-4,48,1);
-        int[] wndOjb 
+        int[] wndObj 
             = apdat_.resField_.seb[48].GetSprite(2,0);
-        g.DrawScaledImage(apdat_.resField_.img[ wndOjb[1] ],
-                wndOjb[6],frameY+4+wndOjb[7],sx,sy-8,
-                wndOjb[2],wndOjb[3],wndOjb[4],wndOjb[5]);
+        g.DrawScaledImage(apdat_.resField_.img[ wndObj[1] ],
+                wndObj[6],frameY+4+wndObj[7],sx,sy-8,
+                wndObj[2],wndObj[3],wndObj[4],wndObj[5]);
 
         //左端X,右端X
         int cx = x+19;
