@@ -39,7 +39,7 @@ namespace game
 		public Character[] members_;
 		public int score_;
 				
-		public const int REVANGE_HOUR=24;
+		public const int REVENGE_HOUR=24;
 		
 		public enum LogType{
 			Offence,
@@ -173,7 +173,7 @@ namespace game
 		{
 			if(decision_) return 0;
 			
-			// 86400000 ms is REVANGE_HOUR hours. Example: timestamp 10 hours ago leaves 14 hours
+			// 86400000 ms is REVENGE_HOUR hours. Example: timestamp 10 hours ago leaves 14 hours
 			// (50400000 ms); past 24 hours it clamps to 0.
 			return AppData.ClampMin(86400000-(ClockTime.GetTime()-timestamp_),0);
 		}
