@@ -1121,14 +1121,14 @@ public class Airplane
 		
 		if (scorchingList_.Size() < num) {
 			ShapeData shape = model.GetShape();
-			bool[] cantains = new bool [shape.scorchingList_.Length];
+			bool[] contains = new bool [shape.scorchingList_.Length];
 			for (int i = 0; i < scorchingList_.Size(); i++) {
 				int[] data = (int[]) scorchingList_.ElementAt(i);
-				cantains[data[0]] = true;
+				contains[data[0]] = true;
 			}
 			Vector list = new Vector();
-			for (int i = 0; i < cantains.Length; i++) {
-				if (!cantains[i]) {
+			for (int i = 0; i < contains.Length; i++) {
+				if (!contains[i]) {
 					list.AddElement(new int[] {i, shape.scorchingList_[i][0], shape.scorchingList_[i][1], shape.scorchingList_[i][2]} );
 				}
 			}
