@@ -129,8 +129,8 @@ public class Character : BaseData{
 	public long belongTeamId_;
 	public int belongNumber_;
 	public int belongCharaId_;
-	public int bodyEmbelm_;
-	public int wingEmbelm_;
+	public int bodyEmblem_;
+	public int wingEmblem_;
 	public long energyHealTime_;
 	public int pupilNumber_;
 	public int unGuestCount_;
@@ -299,8 +299,8 @@ new int[]{1,3,5,7,8,11,12,15,16,19,20,23,24,28,31,32,35,36,45,47,49,51,53,55,57,
 		belongTeamId_=-1;
 		belongNumber_=-1;
 		belongCharaId_=-1;
-		bodyEmbelm_=-1;
-		wingEmbelm_=-1;
+		bodyEmblem_=-1;
+		wingEmblem_=-1;
 		pupilNumber_=-1;
 		sortieCount_=0;
 		auraLevel_=-1;
@@ -472,13 +472,13 @@ new int[]{1,3,5,7,8,11,12,15,16,19,20,23,24,28,31,32,35,36,45,47,49,51,53,55,57,
 				if(equipSkill_[i]!=-1){continue;}
 				SkillData skill=(SkillData)es.ElementAt( Util.Random(es.Size()) );
 				es.RemoveElement(skill);
-				bool diffrent=false;
+				bool different=false;
 				for(int j=0;j<slotMax;j++){
 					if(equipSkill_[j]==skill.id_){
-						diffrent=true;
+						different=true;
 					}
 				}
-				if(diffrent){
+				if(different){
 					i--;
 					continue;
 				}
@@ -802,8 +802,8 @@ new int[]{1,3,5,7,8,11,12,15,16,19,20,23,24,28,31,32,35,36,45,47,49,51,53,55,57,
 					StreamUtil.WriteInt(os,belongCharaId_);
 				}
 				
-				StreamUtil.WriteInt(os,bodyEmbelm_);
-				StreamUtil.WriteInt(os,wingEmbelm_);				
+				StreamUtil.WriteInt(os,bodyEmblem_);
+				StreamUtil.WriteInt(os,wingEmblem_);				
 
 			}
 			
@@ -946,8 +946,8 @@ new int[]{1,3,5,7,8,11,12,15,16,19,20,23,24,28,31,32,35,36,45,47,49,51,53,55,57,
 					
 				}
 				
-				bodyEmbelm_=StreamUtil.ReadInt(stream);
-				wingEmbelm_=StreamUtil.ReadInt(stream);				
+				bodyEmblem_=StreamUtil.ReadInt(stream);
+				wingEmblem_=StreamUtil.ReadInt(stream);				
 			}
 			
 			if(state_==STATE_MEMBER && IsMercenary()){
@@ -1085,8 +1085,8 @@ new int[]{1,3,5,7,8,11,12,15,16,19,20,23,24,28,31,32,35,36,45,47,49,51,53,55,57,
 			}
 		}
 		
-		bodyEmbelm_=StreamUtil.ReadInt(stream);
-		wingEmbelm_=StreamUtil.ReadInt(stream);
+		bodyEmblem_=StreamUtil.ReadInt(stream);
+		wingEmblem_=StreamUtil.ReadInt(stream);
 		
 		if(team!=null){
 			belongTeam_=team.teamName_;
@@ -1630,11 +1630,11 @@ new int[]{1,3,5,7,8,11,12,15,16,19,20,23,24,28,31,32,35,36,45,47,49,51,53,55,57,
 		for(int i=0;i<result.Length;i++){
 			int e=-1;
 			if(type_==TYPE_NETWORK){
-				e=(i==0 ? bodyEmbelm_ : wingEmbelm_);
+				e=(i==0 ? bodyEmblem_ : wingEmblem_);
 			}else if(state_==STATE_MEMBER){
 				e=(int)apdat_.save_.ints[i==0 ? 51 : 52];
 			}else{
-				e=(i==0 ? bodyEmbelm_ : wingEmbelm_);
+				e=(i==0 ? bodyEmblem_ : wingEmblem_);
 			}
 			if(e==-1){continue;}
 			result[i]=e;

@@ -137,8 +137,8 @@ public class RunwayForm : MyFormBase
 		if (type_ == TYPE_DELIVER)
 		{
 			Character pilot = apdat_.characters_[12];
-			pilot.bodyEmbelm_ = (int)apdat_.save_.ints[51];
-			pilot.wingEmbelm_ = (int)apdat_.save_.ints[52];
+			pilot.bodyEmblem_ = (int)apdat_.save_.ints[51];
+			pilot.wingEmblem_ = (int)apdat_.save_.ints[52];
 
 			game.Fighter fighter = new game.Fighter();
 			fighter.Init(0, airplane_, 1, pilot, 0, 100, 200, true, 1);
