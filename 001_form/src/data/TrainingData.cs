@@ -46,7 +46,7 @@ public class TrainingData : BaseData
 	
 	// animation_の値です。
 	public const int ANIMATION_RUN = 0;
-	public const int ANIMATION_STUDIY = 1;
+	public const int ANIMATION_STUDY = 1;
 	public const int ANIMATION_ARBEIT = 2;
 	
 	// effect_のキーです。（effect_[EFFID_TOUGH] = 強くできるやつ）
