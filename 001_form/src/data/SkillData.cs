@@ -194,7 +194,7 @@ namespace data {
 		public const int CMDID_ANTI_MATERIAL = 69; // 対物性能
 		public const int CMDID_ANTI_PERSONAL = 70; // 対人性能
 		public const int CMDID_GUNS_REPLENISH = 71; // 銃弾補充
-		public const int CMDID_BEEM_ENERGY = 72; // ビームエネルギー
+		public const int CMDID_BEAM_ENERGY = 72; // ビームエネルギー
 		public const int CMDID_PHOTO = 73; // 写真
 		public const int CMDID_END = 74;
 
@@ -1277,7 +1277,7 @@ namespace data {
 
 				// A slot with no formula keeps the zero written just above. result has only two
 				// slots, so param[index] must hold at most two formulas.
-				result[i] = GetPotentFomulaValue(fighter, param[index][i], value, item);
+				result[i] = GetPotentFormulaValue(fighter, param[index][i], value, item);
 			}
 
 			int cmdId = param[CMDPARAM_FLAG][0][0];
@@ -1356,30 +1356,30 @@ namespace data {
 		/*
 		 * 指定した効果量を使って追加の効果量を計算する（後置記法フォーマット版）
 		 */
-		private static int[] getPotentFomulaValue_stack = new int[32];
+		private static int[] getPotentFormulaValue_stack = new int[32];
 		/// <summary>
 		/// The formula is a flat postfix list of (type, value) pairs. A length-1 array is a plain
 		/// constant, and an empty one evaluates to 0.
 		/// </summary>
-		private static int GetPotentFomulaValue(Fighter fighter, int[] fomula, int value, ItemData item) {
+		private static int GetPotentFormulaValue(Fighter fighter, int[] formula, int value, ItemData item) {
 
-			if (fomula.Length == 0) {
+			if (formula.Length == 0) {
 				return 0;
 			}
 
 			// 宣言
-			if (fomula.Length == 1) {
-				return fomula[0];
+			if (formula.Length == 1) {
+				return formula[0];
 			}
 
 			// 計算
-			int[] stack = getPotentFomulaValue_stack;
+			int[] stack = getPotentFormulaValue_stack;
 			int stLen = 0;
 
-			for (int i = 0; i < fomula.Length; i += 2) {
+			for (int i = 0; i < formula.Length; i += 2) {
 
-				int type = fomula[i];
-				int v = fomula[i + 1];
+				int type = formula[i];
+				int v = formula[i + 1];
 
 				// For a number the literal is pushed unchanged.
 				if (type == SYMBOLTYPE_NUMBER) {}
@@ -1627,11 +1627,11 @@ namespace data {
 					// タイプ別ステータス位置
 					int typeStIdx = TERMIDSTATUS[condType];
 
-					bool suiside = false;
+					bool suicide = false;
 
 					// The flag name is inverted: a true value means the term is satisfied. The
 					// first satisfied row ends the scan.
-					for (int k = 1; k < term.Length && !suiside; k++) {
+					for (int k = 1; k < term.Length && !suicide; k++) {
 
 						// 対象別
 						int type = term[k][0];
@@ -1694,22 +1694,22 @@ namespace data {
 						}
 
 						if (condOp == SkillData.OP_NOT_EQUAL) {
-							suiside = condValue != value;
+							suicide = condValue != value;
 						} else if (condOp == SkillData.OP_GREATER_EQUAL) {
-							suiside = condValue <= value;
+							suicide = condValue <= value;
 						} else if (condOp == SkillData.OP_LESS_EQUAL) {
-							suiside = condValue >= value;
+							suicide = condValue >= value;
 						} else if (condOp == SkillData.OP_EQUAL) {
-							suiside = condValue == value;
+							suicide = condValue == value;
 						} else if (condOp == SkillData.OP_GREATER) {
-							suiside = condValue < value;
+							suicide = condValue < value;
 						} else if (condOp == SkillData.OP_LESS) {
-							suiside = condValue > value;
+							suicide = condValue > value;
 						}
 					}
 
 					//一つでも失敗していたら失格
-					if (!suiside) {
+					if (!suicide) {
 						// Every term must have a satisfied row. The first failing term returns 0,
 						// and a timing mismatch returns -1 earlier.
 						return 0;
