@@ -39,7 +39,7 @@ namespace data {
 		public const int ID_NOZZLE      =  5;
 		public const int ID_PROPELLER   =  6;
 		public const int ID_COCKPIT     =  7;
-		public const int ID_RADER       =  8;
+		public const int ID_RADAR       =  8;
 		public const int ID_DECOY       =  9;
 		public const int ID_TANK        = 10;
 		public const int ID_OPTION      = 11;
