@@ -29,7 +29,7 @@ namespace data
         public const int TYPE_IMAGE = 0;
         public const int TYPE_SCRIPT = 1;
 
-        public const int BLEND_HARF = 0;
+        public const int BLEND_HALF = 0;
         public const int BLEND_ADD = 1;
 
         public const int FLAG_LOOP = (int)1 << 0;
@@ -111,7 +111,7 @@ namespace data
         public const int ID_HIT_EXPLODE_M = 37, ID_HIT_EXPLODE_L = 38;
         public const int ID_HIT_NORMAL_S = 45, ID_HIT_NORMAL_M = 46, ID_HIT_NORMAL_L = 47;
         public const int ID_HIT_AP_S = 210, ID_HIT_AP_M = 211, ID_HIT_AP_L = 212;
-        public const int ID_HIT_BEEM_S = 213, ID_HIT_BEEM_M = 214, ID_HIT_BEEM_L = 215;
+        public const int ID_HIT_BEAM_S = 213, ID_HIT_BEAM_M = 214, ID_HIT_BEAM_L = 215;
 
         // 地面表示種別。
         public const int ID_HOLE_S = 37 - 1, ID_HOLE_M = 36 - 1;
