@@ -106,7 +106,7 @@ namespace data
 		/// <summary>
 		/// ビーム
 		/// </summary>
-		public const int ID_BEEM		= 7;
+		public const int ID_BEAM		= 7;
 
 		/// <summary>
 		/// 植物系
