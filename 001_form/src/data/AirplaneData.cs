@@ -289,14 +289,14 @@ namespace data {
 
     // 防御適正
     public const int DEFCOMPATI_WEAKEST = 0;
-    public const int DEFCOMPATI_WEAKE = 1;
+    public const int DEFCOMPATI_WEAK = 1;
     public const int DEFCOMPATI_NORMAL = 2;
     public const int DEFCOMPATI_STRONG = 3;
     public const int DEFCOMPATI_STRONGEST = 4;
 
     // 命中適正
     public const int HITCOMPATI_WEAKEST = 0;
-    public const int HITCOMPATI_WEAKE = 1;
+    public const int HITCOMPATI_WEAK = 1;
     public const int HITCOMPATI_NORMAL = 2;
     public const int HITCOMPATI_STRONG = 3;
     public const int HITCOMPATI_STRONGEST = 4;
