@@ -83,7 +83,7 @@ namespace Game.Tests
 				Move(1);
 				Expect(() => Shows("集落だ!!"));
 				Enter(() => TopType() == SubForm.TYPE_TOWN && Shows("砂漠の町") && Shows("品物を見る") && Shows("出る"));
-				Assert.Equal(data.TownData.STATE_FINDED, App().townData_[1].state_);
+				Assert.Equal(data.TownData.STATE_FOUND, App().townData_[1].state_);
 
 				KeyLater(KeyCode.Return);
 				Expect(() => TopType() == SubForm.TYPE_TOWN_SHOP && Shows("修理キット"));

@@ -106,7 +106,7 @@ namespace Game.Tests
 				TapLater(86, 174);
 				Expect(() => Shows("レシピをありがとうございます"));
 				PlayOn(() => TopType() == form.SubForm.TYPE_NEW_LUNCH && Shows("サンド弁当"));
-				Assert.Equal(data.ItemData.STATE_FINDED, App().itemData_[521].state_);
+				Assert.Equal(data.ItemData.STATE_FOUND, App().itemData_[521].state_);
 				Assert.Equal(0L, App().GetStockItem(520));
 			});
 		}

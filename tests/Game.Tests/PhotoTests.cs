@@ -103,7 +103,7 @@ namespace Game.Tests
 					return TopType() == form.SubForm.TYPE_CREATURE_LIST && App().GetStockItem(IRON) == iron + 1 && Shows(creature.name_);
 				});
 				Assert.Equal(data.PhotoBonusData.STATE_COMPLETE, App().photoBonusData_[0].state_);
-				Assert.Equal(data.PhotoBonusData.STATE_UNFINDED, App().photoBonusData_[1].state_);
+				Assert.Equal(data.PhotoBonusData.STATE_UNFOUND, App().photoBonusData_[1].state_);
 			});
 		}
 

@@ -186,8 +186,8 @@ namespace data {
 		public const int FLAG_FIXED_ANGLE = 16;
 		public const int FLAG_SPECIAL = 32;
 		
-    public const int STATE_UNFINDED = 0;	    // 未発見
-		public const int STATE_FINDED = 1;		    // 発見済み
+    public const int STATE_UNFOUND = 0;	    // 未発見
+		public const int STATE_FOUND = 1;		    // 発見済み
 
     // ペイントID
     public const int COLORPAT_NONE = 0;	// 白
@@ -804,7 +804,7 @@ namespace data {
 		// 状態を変更する
 		public void ChangeState(int state) {
 			// Only the change from unfound to found raises the new flag.
-			if (state_ == STATE_UNFINDED && state == STATE_FINDED) {
+			if (state_ == STATE_UNFOUND && state == STATE_FOUND) {
 				new_ = true;
 			}
 			
@@ -815,7 +815,7 @@ namespace data {
 		public override void NewGame() {
 			// 必要な情報もリセットされる
 
-      state_ = STATE_UNFINDED;
+      state_ = STATE_UNFOUND;
 			new_ = false;
 
       haveCount_ = 0;
@@ -823,8 +823,8 @@ namespace data {
 			shopSale_ = false;
 			saleNumber_ = 0;
 
-			// state_ is already UNFINDED at this point, so this call does not set new_.
-			ChangeState(STATE_UNFINDED);
+			// state_ is already UNFOUND at this point, so this call does not set new_.
+			ChangeState(STATE_UNFOUND);
 		}
     
     public static int SALENUMBER = 0;
@@ -877,7 +877,7 @@ namespace data {
 
 		// 未発見かどうか
 		public override bool CheckNotFind() {
-			return state_ == STATE_UNFINDED;
+			return state_ == STATE_UNFOUND;
 		}
 
 		// 発見完了処理
@@ -886,7 +886,7 @@ namespace data {
 		}
 
 		public void Find(bool popup) {
-			ChangeState(STATE_FINDED);
+			ChangeState(STATE_FOUND);
 
 			apdat_.ExecuteScript(findsScript_, popup, name_, null, 0);
 

@@ -150,12 +150,12 @@ namespace data
 		/// <summary>
 		/// 安静
 		/// </summary>
-		public const int	STATE_UNFINDED = 0;
+		public const int	STATE_UNFOUND = 0;
 
 		/// <summary>
 		/// 発見
 		/// </summary>
-		public const int	STATE_FINDED = 1;
+		public const int	STATE_FOUND = 1;
 
 		/// <summary>
 		/// クリア
@@ -169,8 +169,8 @@ namespace data
 		/// <summary>
 		/// Names the appearance code uses: not appeared yet, shown, and completed.
 		/// </summary>
-		public const int	STATE_INIT = STATE_UNFINDED;
-		public const int	STATE_VISIBLE = STATE_FINDED;
+		public const int	STATE_INIT = STATE_UNFOUND;
+		public const int	STATE_VISIBLE = STATE_FOUND;
 		public const int	STATE_COMPLETE = STATE_CLEAR;
 
 		/// <summary>
@@ -504,7 +504,7 @@ namespace data
 			// Only the change from not appeared to found unlocks the first stage; finding an area
 			// that has already appeared, or an area whose first slot is -1, leaves the stages
 			// alone.
-			if( !IsAppear() && state == STATE_FINDED && stages_.Length > 0 &&  stages_[0] != -1) {
+			if( !IsAppear() && state == STATE_FOUND && stages_.Length > 0 &&  stages_[0] != -1) {
 				StageData	stageData	= apdat_.stageData_[stages_[0]];
 				stageData.ChangeState( StageData.STATE_UNCLEAR);
 			}
@@ -517,7 +517,7 @@ namespace data
 		/// ゲーム初期化
 		/// </summary>
 		public override void NewGame() {
-			state_ = STATE_UNFINDED;
+			state_ = STATE_UNFOUND;
 			time_ = -1;
 
 			//-------------------------------------------------------------
@@ -542,10 +542,10 @@ namespace data
 
 			// Reset goes through ChangeState rather than a plain assignment, and the found state
 			// comes second, so the first stage is unlocked when the area starts found.
-			ChangeState(STATE_UNFINDED);
+			ChangeState(STATE_UNFOUND);
 
 			if( Check( FLAG_INIT_FIND)) {
-				ChangeState( STATE_FINDED );
+				ChangeState( STATE_FOUND );
 			}
 		}
 
@@ -638,7 +638,7 @@ namespace data
 		/// </summary>
 		/// <returns>条件が満たされた場合には、trueを返す</returns>
 		public override bool CheckNotFind() {
-			return (state_ == STATE_UNFINDED);
+			return (state_ == STATE_UNFOUND);
 		}
 
 		/// <summary>
@@ -655,7 +655,7 @@ namespace data
 		public void Find( bool popup) {
 			// For a challenge area that has no stages yet, the first random stage is built as soon
 			// as the area is found.
-			ChangeState( STATE_FINDED);
+			ChangeState( STATE_FOUND);
 			apdat_.ExecuteScript( findsScript_, popup, name_, null, 0);
 
 			if( type_ == TYPE_CHALLENGE) {
@@ -811,7 +811,7 @@ namespace data
 		/// </summary>
 		/// <returns>発見されている場合にはtrue</returns>
 		public bool IsAppear() {
-			return state_ == STATE_FINDED || state_ == STATE_CLEAR;
+			return state_ == STATE_FOUND || state_ == STATE_CLEAR;
 		}
 	} // END OF CLASS
 } // END OF NAMESPACE

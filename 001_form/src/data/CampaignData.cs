@@ -64,10 +64,10 @@ namespace data {
     // 状態
 
     // 未発見
-    public const int STATE_UNFINDED = 0;
+    public const int STATE_UNFOUND = 0;
 
     // 発見
-    public const int STATE_FINDED = 1;
+    public const int STATE_FOUND = 1;
 
     // 終了
     public const int STATE_END = 2;
@@ -77,7 +77,7 @@ namespace data {
     /// <summary>
     /// Running now.
     /// </summary>
-    public const int STATE_PERIOD = STATE_FINDED;
+    public const int STATE_PERIOD = STATE_FOUND;
 
     // 状態
     public int state_;
@@ -174,7 +174,7 @@ namespace data {
       // was requested.
       if( !CheckPlatform() ) {
         // プラットフォームが違う場合は不可
-        state = STATE_UNFINDED;
+        state = STATE_UNFOUND;
       }
       // ステート変更
       state_ = state;
@@ -187,7 +187,7 @@ namespace data {
     // 生成
     public override void NewGame() {
       // ステート初期化
-      state_ = STATE_UNFINDED;
+      state_ = STATE_UNFOUND;
       happen_ = 0;
       lastUpdateTime_ = 0;
 
@@ -244,7 +244,7 @@ namespace data {
       totalCount_      = util::StreamUtil.ReadArray<int[]>( stream, 4 );   // 総回数
       if( !CheckPlatform() ) {
         // プラットフォームが違う場合は不可
-        state_ = STATE_UNFINDED;
+        state_ = STATE_UNFOUND;
       }
     }
 
@@ -292,11 +292,11 @@ namespace data {
       System.Array.Copy( curCal, beforeCal, curCal.Length );
 
       // 終了〜発見の場合
-      if( state_ == STATE_END || state_ == STATE_FINDED ) {
+      if( state_ == STATE_END || state_ == STATE_FOUND ) {
 
         if( period_[1] < time ) {
           // 期間終了
-          ChangeState( STATE_UNFINDED );
+          ChangeState( STATE_UNFOUND );
 
         } else {
 
@@ -310,7 +310,7 @@ namespace data {
       }
 
       // 発見していない場合
-      if( state_ == STATE_UNFINDED ) {
+      if( state_ == STATE_UNFOUND ) {
 
         // 期間更新 & 繰り返し消滅
         if( (period_[0] == 0) || (begin_[BEGIN_YEAR] == -1 && period_[1] <= time) || forceReset_ ) {
@@ -325,7 +325,7 @@ namespace data {
           Util.ArrayInit( dayCount_, 0 );
           Util.ArrayInit( periodCount_, 0 );
           // 発見に変更
-          ChangeState( STATE_FINDED );
+          ChangeState( STATE_FOUND );
 
           // ゲームプロモーションの場合
           if( id_ == ID_PR_GAME || id_ == ID_PR_GAME_FREE ) {
@@ -507,7 +507,7 @@ namespace data {
     public void judge() {
 
       // Only a found campaign can be judged; any other state always leaves RESULT_NG.
-      if( state_ != STATE_FINDED ) {
+      if( state_ != STATE_FOUND ) {
         // 判定不可
         result_ = RESULT_NG;
         return;
@@ -604,7 +604,7 @@ namespace data {
       }
 
       // 発見後に日付変更された場合、繰り返し以外は終了判定
-      if( state_ == STATE_FINDED && lastBeforeCal[0] == beforeCal[0] && lastBeforeCal[1] == beforeCal[1] && lastBeforeCal[2] == beforeCal[2] && judge_ == JUDGE_ONE_DAY ) {
+      if( state_ == STATE_FOUND && lastBeforeCal[0] == beforeCal[0] && lastBeforeCal[1] == beforeCal[1] && lastBeforeCal[2] == beforeCal[2] && judge_ == JUDGE_ONE_DAY ) {
         // 終了に変更
         ChangeState( STATE_END );
       }

@@ -84,8 +84,8 @@ public class Character : BaseData{
 	public const int FLAG_EMPHASIS=8;
 	public const int FLAG_MERCENARY_RECRUIT=16;	
 	
-	public const int STATE_UNFINDED=0;
-	public const int STATE_FINDED=1;
+	public const int STATE_UNFOUND=0;
+	public const int STATE_FOUND=1;
 	public const int STATE_MEMBER=2;
 	public const int STATE_REMOVE=3;
 	/// <summary>
@@ -402,10 +402,10 @@ new int[]{1,3,5,7,8,11,12,15,16,19,20,23,24,28,31,32,35,36,45,47,49,51,53,55,57,
 			jobRank_[job_]=(short)level_;
 		}
 		
-		ChangeState(STATE_UNFINDED);
+		ChangeState(STATE_UNFOUND);
 		
 		if(Check(FLAG_INIT_FIND)){
-			ChangeState(STATE_FINDED);
+			ChangeState(STATE_FOUND);
 		}
 		
 		mercenaryLock_=false;
@@ -662,11 +662,11 @@ new int[]{1,3,5,7,8,11,12,15,16,19,20,23,24,28,31,32,35,36,45,47,49,51,53,55,57,
 	// 状態
 	public void ChangeState(int state){
 		state_=state;
-		if(state==STATE_FINDED){
+		if(state==STATE_FOUND){
 			new_=true;
 		}
 		
-		if(state_==STATE_FINDED){
+		if(state_==STATE_FOUND){
 			if(type_==TYPE_NPC_PILOT || type_==TYPE_SPECIAL){
 				apdat_.sysSave_.bins[0][id_]=1;
 			}
@@ -1026,7 +1026,7 @@ new int[]{1,3,5,7,8,11,12,15,16,19,20,23,24,28,31,32,35,36,45,47,49,51,53,55,57,
 		NewGame();
 		
 		type_=TYPE_NETWORK;
-		state_=STATE_FINDED;
+		state_=STATE_FOUND;
 
 		int savedVer=StreamUtil.ReadInt(stream);
 		int uploadCode=StreamUtil.ReadInt(stream);
@@ -1113,11 +1113,11 @@ new int[]{1,3,5,7,8,11,12,15,16,19,20,23,24,28,31,32,35,36,45,47,49,51,53,55,57,
 	}
 
 	public override bool CheckNotFind(){
-		return state_==STATE_UNFINDED ;
+		return state_==STATE_UNFOUND ;
 	}
 
 	public void Find(){
-		ChangeState(STATE_FINDED);
+		ChangeState(STATE_FOUND);
 		apdat_.ExecuteScript(execsScript_,true,null,null,0);
 	}
 	

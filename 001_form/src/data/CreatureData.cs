@@ -66,8 +66,8 @@ public class CreatureData : BaseData {
 	public const int FLAG_WAIRO = 256;
 	public const int FLAG_HIDE = 512;
 
-	public const int STATE_UNFINDED = 0;
-	public const int STATE_FINDED = 1;
+	public const int STATE_UNFOUND = 0;
+	public const int STATE_FOUND = 1;
 
 	public int state_;
 	public bool new_;
@@ -510,14 +510,14 @@ public class CreatureData : BaseData {
 	 */
 	public void ChangeState( int state ) {
 		// new_ is set only on the first transition from undiscovered to discovered.
-		if ( state_ == STATE_UNFINDED && state == STATE_FINDED ) {
+		if ( state_ == STATE_UNFOUND && state == STATE_FOUND ) {
 			new_ = true;
 		}
 		state_ = state;
 	}
 
 	public override void NewGame() {
-		state_ = STATE_UNFINDED;
+		state_ = STATE_UNFOUND;
 		new_ = false;
 		lockRandomAppear_ = false;
 		// findDropItems_ runs in parallel with dropItemList_, so Load must have run before this.
@@ -533,10 +533,10 @@ public class CreatureData : BaseData {
 
 		// Resetting first means an FLAG_INIT_FIND creature always passes through the discovery
 		// transition and is marked new.
-		ChangeState( STATE_UNFINDED );
+		ChangeState( STATE_UNFOUND );
 
 		if ( Check( FLAG_INIT_FIND ) ) {
-			ChangeState( STATE_FINDED );
+			ChangeState( STATE_FOUND );
 		}
 	}
 

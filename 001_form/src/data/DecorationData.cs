@@ -22,8 +22,8 @@ namespace data
         public const int FLAG_INIT_FIND = (int)1 << 0;
         public const int FLAG_SHOW_TERM = (int)1 << 1;
 
-        public const int STATE_UNFINDED = 0;
-        public const int STATE_FINDED = 1;
+        public const int STATE_UNFOUND = 0;
+        public const int STATE_FOUND = 1;
         public int state_;
         public int acquireRank_;
         public bool acquireOk_;
@@ -118,7 +118,7 @@ namespace data
         public override void NewGame()
         {
             // 状態：未発見。
-            state_ = STATE_UNFINDED;
+            state_ = STATE_UNFOUND;
             acquireRank_ = 0;
             acquireOk_ = false;
             // Size the date slots from the rank targets. Deserialize writes into this array, so
@@ -129,10 +129,10 @@ namespace data
 
             // state_ was set just above, so this only passes the initial state through
             // ChangeState.
-            ChangeState(STATE_UNFINDED);
+            ChangeState(STATE_UNFOUND);
 
             // 初期から見つかる。
-            if (Check(FLAG_INIT_FIND)) {ChangeState(STATE_FINDED);}
+            if (Check(FLAG_INIT_FIND)) {ChangeState(STATE_FOUND);}
         }
 
         // デシリアライズ。
@@ -192,9 +192,9 @@ namespace data
             // 達成したなら、未発見の場合は発見状態にする。
             if (acquireOk_)
             {
-                if (state_ == STATE_UNFINDED)
+                if (state_ == STATE_UNFOUND)
                 {
-                    ChangeState(STATE_FINDED);
+                    ChangeState(STATE_FOUND);
                 }
             }
 

@@ -26,8 +26,8 @@ namespace data
 		public const int FLAG_AUTO_BUILD = (int)1 << 3;    // 自動設置。
 		public const int FLAG_BACK = (int)1 << 4;    // 背景床。
 
-		public const int STATE_UNFINDED = 0;
-		public const int STATE_FINDED = 1;
+		public const int STATE_UNFOUND = 0;
+		public const int STATE_FOUND = 1;
 		public int state_;
 		public bool new_;
 		public bool read_;
@@ -91,7 +91,7 @@ namespace data
 		{
 			// Only the unfound-to-found transition marks linked items found and sets new_.
 			// Repeated calls do not.
-			if ((state_ == STATE_UNFINDED) && (state == STATE_FINDED))
+			if ((state_ == STATE_UNFOUND) && (state == STATE_FOUND))
 			{
 				// Walks the item table at index 9 and finds items whose medal relation points at
 				// this floor.
@@ -111,17 +111,17 @@ namespace data
 		public override void NewGame()
 		{
 			// 状態：未発見。
-			state_ = STATE_UNFINDED;
+			state_ = STATE_UNFOUND;
 			new_ = false;
 			read_ = false;
 			buildCount_ = 0;
 			haveNum_ = buildNumBegin_;
 
 			// state_ is already unfound, so this call triggers no find side effects.
-			ChangeState(STATE_UNFINDED);
+			ChangeState(STATE_UNFOUND);
 
 			// 初期から見つかる。
-			if (Check(FLAG_INIT_FIND)) {ChangeState(STATE_FINDED);}
+			if (Check(FLAG_INIT_FIND)) {ChangeState(STATE_FOUND);}
 		}
 
 		// デシリアライズ。
@@ -154,7 +154,7 @@ namespace data
 		// I ： popup : ポップアップ指定。
 		public void Find(bool popup)
 		{
-			ChangeState(STATE_FINDED);
+			ChangeState(STATE_FOUND);
 		}
 
 		// 建物を作る費用。

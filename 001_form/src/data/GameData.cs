@@ -20,7 +20,7 @@ namespace data
 
         public const int FLAG_UNPUBLISHED = (int)1 << 0;
 
-        public const int STATE_UNFINDED = 0;
+        public const int STATE_UNFOUND = 0;
         public const int STATE_COMPLETED = 1;
         public int state_;
 
@@ -88,7 +88,7 @@ namespace data
         public override void NewGame()
         {
             // 状態：未発見。
-            state_ = STATE_UNFINDED;
+            state_ = STATE_UNFOUND;
         }
 
         // デシリアライズ。

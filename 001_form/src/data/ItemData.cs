@@ -91,14 +91,14 @@ namespace data {
         /// </summary>
         public const int FLAG_SALE = FLAG_CAMERA;
 
-        public const int STATE_UNFINDED = 0;
-        public const int STATE_FINDED = 1;
+        public const int STATE_UNFOUND = 0;
+        public const int STATE_FOUND = 1;
         public const int STATE_RESEARCH = 2;
         public const int STATE_COMPLETE = 3;
         public const int STATE_LUNCH_READY = 4;
 
         // record
-        public int state_ = STATE_UNFINDED;        // 0...no finded, 1...finded, 2...研究中
+        public int state_ = STATE_UNFOUND;        // 0...no finded, 1...finded, 2...研究中
         public bool new_ = false;
         public bool newProducts_;
         public bool read_ = false;
@@ -437,9 +437,9 @@ namespace data {
 
         public void ChangeState(int state) {
             if (IsAbolition()) {
-                state = STATE_UNFINDED;
+                state = STATE_UNFOUND;
             }
-            if (state_ == STATE_UNFINDED && state == STATE_FINDED) {
+            if (state_ == STATE_UNFOUND && state == STATE_FOUND) {
                 foreach (ItemData itemData in apdat_.itemDataTable_[CATEGORY_MEDALSHOP]) {
                     if (itemData.medalRelationData_ != null && itemData.medalRelationData_.data_ == (object)this) {
                         itemData.Find();
@@ -455,7 +455,7 @@ namespace data {
         // primary
 
         public override void NewGame() {
-            state_ = STATE_UNFINDED;
+            state_ = STATE_UNFOUND;
             new_ = false;
             notice_ = false;
             newProducts_ = true;
@@ -481,7 +481,7 @@ namespace data {
             if (GetValue(false) <= 2) {
                 findReinforceBits_ = -1;
             }
-            ChangeState(STATE_UNFINDED);
+            ChangeState(STATE_UNFOUND);
         }
 
         public override void Deserialize(InputStream stream) {
@@ -524,7 +524,7 @@ namespace data {
             }
             
             if (IsAbolition()) {
-                state_ = STATE_UNFINDED;
+                state_ = STATE_UNFOUND;
                 new_ = false;
             }
         }
@@ -567,7 +567,7 @@ namespace data {
         }
 
         public override bool CheckNotFind() {
-            return (state_ == STATE_UNFINDED);
+            return (state_ == STATE_UNFOUND);
         }
 
         public void Find() {
@@ -575,7 +575,7 @@ namespace data {
         }
         public void Find(bool popup) {
             int old = state_;
-            ChangeState(STATE_FINDED);
+            ChangeState(STATE_FOUND);
             apdat_.ExecuteScript(findsScript_, popup, name_, null, 0);
             if (popup && category_ == CATEGORY_RESEARCH) {
                 apdat_.AddPopupMessage(
@@ -1150,7 +1150,7 @@ namespace data {
                 if (!apdat_.Check(4398046511104L) && !Check(ItemData.FLAG_WAIROPHONE)) {
                     return false;
                 }
-                if (state_ != STATE_FINDED) {
+                if (state_ != STATE_FOUND) {
                     return false;
                 }
                 if (medalshopGroup_ == 2

@@ -37,8 +37,8 @@ namespace data{
 		public const int FLAG_INIT_FIND = 0x0001;
 
 		// 進行情報
-		public const int STATE_UNFINDED = 0;
-		public const int STATE_FINDED   = 1;
+		public const int STATE_UNFOUND = 0;
+		public const int STATE_FOUND   = 1;
 
 		public int state_;					///<見つかっているかどうか
 			
@@ -133,7 +133,7 @@ namespace data{
 		public void ChangeState(int state)
 		{
 			// 配列を更新
-			if (state_ == STATE_UNFINDED && state == STATE_FINDED)
+			if (state_ == STATE_UNFOUND && state == STATE_FOUND)
 				this.new_ = true;
 			
 			// 変更
@@ -144,12 +144,12 @@ namespace data{
 
 		public override void NewGame ()
 		{
-			state_ = STATE_UNFINDED;
+			state_ = STATE_UNFOUND;
 			new_ = false;
 
-			ChangeState( STATE_UNFINDED );
+			ChangeState( STATE_UNFOUND );
 			if (Check( FLAG_INIT_FIND ))
-				ChangeState( STATE_FINDED );
+				ChangeState( STATE_FOUND );
 		}
 
 		public override void Deserialize (java.io.InputStream stream)
@@ -183,7 +183,7 @@ namespace data{
 
 		public override bool CheckNotFind ()
 		{
-			return ( state_ == STATE_UNFINDED );
+			return ( state_ == STATE_UNFOUND );
 		}
 
 		/// <summary>
@@ -196,7 +196,7 @@ namespace data{
 		public void Find(bool popup)
 		{
 			// 状態を変更
-			ChangeState (STATE_FINDED );
+			ChangeState (STATE_FOUND );
 
 			// スクリプトを実行
 			apdat_.ExecuteScript (findsScript_, popup, name_, null, 0);

@@ -50,10 +50,10 @@ namespace data {
 		public const int FLAG_FORCE_STOP = 0x8;
 		public const int FLAG_CHALLENGE = 0x10;
 
-		public const int STATE_UNFINDED = 0;
-		public const int STATE_FINDED = 1;
+		public const int STATE_UNFOUND = 0;
+		public const int STATE_FOUND = 1;
 		public const int STATE_FINISH = 2;
-		public const int STATE_INIT = STATE_UNFINDED;
+		public const int STATE_INIT = STATE_UNFOUND;
 
 		public int state_;
 
@@ -209,7 +209,7 @@ namespace data {
 
 		public void ChangeState(int state) {
 			// 配列を更新
-			if (state_ == STATE_UNFINDED && state == STATE_FINDED)
+			if (state_ == STATE_UNFOUND && state == STATE_FOUND)
 				this.new_ = true;
 			
 			// 変更
@@ -219,7 +219,7 @@ namespace data {
 
 
 		public override void NewGame() {
-			state_ = STATE_UNFINDED;
+			state_ = STATE_UNFOUND;
 			new_ = false;
 		}
 

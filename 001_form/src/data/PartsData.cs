@@ -95,8 +95,8 @@ namespace data
 		public const int FLAG_CART_DOUBLE = 1 << 2;
 		public const int FLAG_LOCKON = 1 << 3;
 
-		public const int STATE_UNFINDED = 0;
-		public const int STATE_FINDED = 1;
+		public const int STATE_UNFOUND = 0;
+		public const int STATE_FOUND = 1;
 
 		public int state_;
 		public bool new_;
@@ -286,7 +286,7 @@ namespace data
 
 		public void ChangeState(int state)
 		{
-			if (state_ == STATE_UNFINDED && state == STATE_FINDED)
+			if (state_ == STATE_UNFOUND && state == STATE_FOUND)
 			{
 				new_ = true;
 			}
@@ -295,7 +295,7 @@ namespace data
 
 		public override void NewGame()
 		{
-			state_ = STATE_UNFINDED;
+			state_ = STATE_UNFOUND;
 			new_ = false;
 			notice_ = false;
 			newProducts_ = true;
@@ -347,7 +347,7 @@ namespace data
 				}
 			}
 
-			ChangeState(STATE_UNFINDED);
+			ChangeState(STATE_UNFOUND);
 
 			BulletData bd = GetBullet();
 			int[][] sprites = null;
@@ -484,7 +484,7 @@ namespace data
 
 		public override bool CheckNotFind()
 		{
-			return state_ == STATE_UNFINDED;
+			return state_ == STATE_UNFOUND;
 		}
 
 		public void Find()
@@ -494,7 +494,7 @@ namespace data
 
 		public void Find(bool popup)
 		{
-			ChangeState(STATE_FINDED);
+			ChangeState(STATE_FOUND);
 			apdat_.ExecuteScript(findsScript_, popup, name_, (int[])null, 0);
 			if (isSaleNormal_)
 			{

@@ -18,8 +18,8 @@ namespace data
 
 		public const int FLAG_INIT_FIND = 1;
 
-		public const int STATE_UNFINDED = 0;
-		public const int STATE_FINDED = 1;
+		public const int STATE_UNFOUND = 0;
+		public const int STATE_FOUND = 1;
 		public const int STATE_COMPLETE = 2;
 
 		public int state_;
@@ -62,8 +62,8 @@ namespace data
 
 		public override void NewGame()
 		{
-			state_ = STATE_UNFINDED;
-			ChangeState(STATE_UNFINDED);
+			state_ = STATE_UNFOUND;
+			ChangeState(STATE_UNFOUND);
 		}
 
 		public override void Deserialize(InputStream stream)

@@ -55,8 +55,8 @@ namespace data
 		public const int	FLAG_ABOLITION		=   4;				// クエスト断念フラグ.
 		public const int	FLAG_IMPORTANT		=   8;				// 重要フラグ.
 
-		public const int	STATE_UNFINDED		=   0;				// 未発見状態.
-		public const int	STATE_FINDED		=   1;				// 発見状態.
+		public const int	STATE_UNFOUND		=   0;				// 未発見状態.
+		public const int	STATE_FOUND		=   1;				// 発見状態.
 		public const int	STATE_POST			=   2;				// 受注中.
 		public const int	STATE_COMPLETED		=   3;				// 完了状態.
 		public const int	STATE_REPOST		=   4;				// 再受注示導中.
@@ -272,7 +272,7 @@ namespace data
 
 			// 条件チェック.
 			if (Check(FLAG_INIT_FIND))
-				ChangeState(STATE_FINDED);
+				ChangeState(STATE_FOUND);
 		}
 
 		//==========================================================================
@@ -329,7 +329,7 @@ namespace data
 		//==========================================================================
 		public override bool CheckNotFind()
 		{
-			return	state_ == STATE_UNFINDED;
+			return	state_ == STATE_UNFOUND;
 		}
 
 		//==========================================================================
@@ -342,7 +342,7 @@ namespace data
 		public void Find(bool popup)
 		{
 			// 条件変更.
-			ChangeState(STATE_FINDED);
+			ChangeState(STATE_FOUND);
 
 			// クエスト生成.
 			if (IsRandomQuest() || postRandom_)

@@ -44,8 +44,8 @@ namespace data
 		public const int	FLAG_DAMAGE			= 16;				// ダメージを与えるイベントかどうか.
 		public const int	FLAG_PERCENT		= 32;				// パーセント.
 
-		public const int	STATE_UNFINDED		= 0;				// 未読み込み状態.
-		public const int	STATE_FINDED		= 1;				// 読み込み状態.
+		public const int	STATE_UNFOUND		= 0;				// 未読み込み状態.
+		public const int	STATE_FOUND		= 1;				// 読み込み状態.
 		public const int	STATE_FINISH		= 2;				// 使用済み状態.
 
 		//--------------------------------------------------------------------------
@@ -114,7 +114,7 @@ namespace data
 		public void ChangeState(int state)
 		{
 			// 状態.
-			if (state_ == STATE_UNFINDED && state == STATE_FINDED)
+			if (state_ == STATE_UNFOUND && state == STATE_FOUND)
 				new_	= true;
 			state_		= state;
 		}
@@ -130,15 +130,15 @@ namespace data
 		{
 			// Both fields are reset before ChangeState so that a found-at-start event is flagged
 			// new even when the object is reused for another game.
-			state_	= STATE_UNFINDED;
+			state_	= STATE_UNFOUND;
 			new_	= false;
 
 			// 状態を変更する.
-			ChangeState(STATE_UNFINDED);
+			ChangeState(STATE_UNFOUND);
 
 			// 条件チェック.
 			if (Check(FLAG_INIT_FIND))
-				ChangeState(STATE_FINDED);
+				ChangeState(STATE_FOUND);
 		}
 
 		//==========================================================================

@@ -21,8 +21,8 @@ namespace data
 		public const int	TYPE_NORMAL		= 0;
 		public const int	TYPE_GIFT		= 1;
 
-		public const int	STATE_UNFINDED	= 0;		// 未発見状態.
-		public const int	STATE_FINDED	= 1;		// 発見状態.
+		public const int	STATE_UNFOUND	= 0;		// 未発見状態.
+		public const int	STATE_FOUND	= 1;		// 発見状態.
 
 		//==========================================================================
 		// 状態.
@@ -97,7 +97,7 @@ namespace data
 		//==========================================================================
 		public override void NewGame()
 		{
-			state_	= STATE_UNFINDED;
+			state_	= STATE_UNFOUND;
 			count_	= 0;
 
 			// 初期値.
@@ -157,7 +157,7 @@ namespace data
 		//==========================================================================
 		public override bool CheckNotFind()
 		{
-			return	state_ == STATE_UNFINDED;
+			return	state_ == STATE_UNFOUND;
 		}
 
 		//==========================================================================
@@ -170,7 +170,7 @@ namespace data
 		public void Find(bool popup)
 		{
 			// 条件変更.
-			ChangeState(STATE_FINDED);
+			ChangeState(STATE_FOUND);
 		}
 	}
 }

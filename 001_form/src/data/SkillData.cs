@@ -89,10 +89,10 @@ namespace data {
 		 * 状態
 		 */
 		// 未発見
-		public const int STATE_UNFINDED = 0;
+		public const int STATE_UNFOUND = 0;
 
 		// 発見
-		public const int STATE_FINDED = 1;
+		public const int STATE_FOUND = 1;
 
 		// 状態
 		public int state_;
@@ -781,7 +781,7 @@ namespace data {
 
 			// new_ is set only on a change from undiscovered to discovered. Setting discovered
 			// again leaves the flag alone.
-			if (state_ == STATE_UNFINDED && state == STATE_FINDED) {
+			if (state_ == STATE_UNFOUND && state == STATE_FOUND) {
 				new_ = true;
 			}
 
@@ -795,10 +795,10 @@ namespace data {
 			state_ = 0;
 			new_ = false;
 
-			ChangeState(STATE_UNFINDED);
+			ChangeState(STATE_UNFOUND);
 
 			if (Check(FLAG_INIT_FIND)) {
-				ChangeState(STATE_FINDED);
+				ChangeState(STATE_FOUND);
 			}
 		}
 

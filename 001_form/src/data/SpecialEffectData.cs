@@ -22,8 +22,8 @@ namespace data{
 		public const int FLAG_BAD = 0x04;
 		public const int FLAG_SHOW = 0x08;
 		
-		public const int STATE_UNFINDED = 0;
-		public const int STATE_FINDED = 1;
+		public const int STATE_UNFOUND = 0;
+		public const int STATE_FOUND = 1;
 		
 		public int state_;
 		public bool new_;
@@ -60,18 +60,18 @@ namespace data{
 		public void ChangeState(int state){
 			// Only the unfound-to-found transition raises the new mark; re-finding an already
 			// found entry, or any other change, leaves new_ as it was.
-			if (state_ == STATE_UNFINDED && state == STATE_FINDED) new_ = true;
+			if (state_ == STATE_UNFOUND && state == STATE_FOUND) new_ = true;
 			state_ = state;
 		}
 		
 		public override void NewGame(){
-			state_ = STATE_UNFINDED;
+			state_ = STATE_UNFOUND;
 			new_ = false;
 			read_ = false;
 			ChangeState(0);
 			// Entries flagged FLAG_INIT_FIND start each game already found, so they also start
 			// marked new.
-			if (Check(FLAG_INIT_FIND)) ChangeState(STATE_FINDED);
+			if (Check(FLAG_INIT_FIND)) ChangeState(STATE_FOUND);
 		}
 		
 		/// <summary>

@@ -62,14 +62,14 @@ public class StageData : BaseData
 		public const int FLAG_INIT_FIND = 0x1;
 
 		// セーブデータ
-		public const int STATE_UNFINDED = 0;
-		public const int STATE_FINDED = 1;
+		public const int STATE_UNFOUND = 0;
+		public const int STATE_FOUND = 1;
 		public const int STATE_CLEAR = 2;
 		public const int STATE_LOST = 3;
 		/// <summary>
 		/// Found but not cleared yet.
 		/// </summary>
-		public const int STATE_UNCLEAR = STATE_FINDED;
+		public const int STATE_UNCLEAR = STATE_FOUND;
 		public const int STATE_SUCCEED = STATE_CLEAR;
 		/// <summary>
 		/// A challenge stage replaced by a newer one.
@@ -355,12 +355,12 @@ public class StageData : BaseData
 		public void ChangeState(int state)
 		{
 			// The new_ mark is only raised on the first discovery, never on later state changes.
-			if (state_ == STATE_UNFINDED && state == STATE_FINDED) {
+			if (state_ == STATE_UNFOUND && state == STATE_FOUND) {
 				new_ = true;
 			}
 
 			// 発見したとき
-			if ((findsScript_ != null) && (state_ == STATE_UNFINDED) && (state == STATE_FINDED)) {
+			if ((findsScript_ != null) && (state_ == STATE_UNFOUND) && (state == STATE_FOUND)) {
 				// Script failures are swallowed, so a broken script never blocks the state change.
 				try {
 					apdat_.ExecuteScript(findsScript_, true, null, null, 0);
@@ -410,7 +410,7 @@ public class StageData : BaseData
 			}
 
 			// 最初は見えないようにしておく
-			state_ = STATE_UNFINDED;
+			state_ = STATE_UNFOUND;
 			new_ = false;
 
 			tryCnt_ = 0;
@@ -440,12 +440,12 @@ public class StageData : BaseData
 				mapEvents_[i] = apdat_.mapEventData_[mapEventIds_[i]];
 			}
 
-			// Setting UNFINDED first runs no script. The following switch to FINDED then fires the
+			// Setting UNFOUND first runs no script. The following switch to FOUND then fires the
 			// find script just once.
-			ChangeState(STATE_UNFINDED);
+			ChangeState(STATE_UNFOUND);
 			// 訪問した時点で発見扱いになる
 			if (Check(FLAG_INIT_FIND)) {
-				ChangeState(STATE_FINDED);
+				ChangeState(STATE_FOUND);
 			}
 		}
 
@@ -2123,7 +2123,7 @@ public class StageData : BaseData
 		// そのステージの地図が表示されていて行くことができるステージかどうか
 		public bool IsAppear()
 		{
-			return state_ == STATE_FINDED || state_ == STATE_CLEAR;
+			return state_ == STATE_FOUND || state_ == STATE_CLEAR;
 		}
 	}
 }

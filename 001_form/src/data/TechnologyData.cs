@@ -26,8 +26,8 @@ public class TechnologyData : BaseData
 	public int[][] findsScript_;
 	public String explain_;
 
-	public const int STATE_UNFINDED = 0;
-	public const int STATE_FINDED = 1;
+	public const int STATE_UNFOUND = 0;
+	public const int STATE_FOUND = 1;
 	public int state_;
 	public bool new_;
 	public int level_;
@@ -82,7 +82,7 @@ public class TechnologyData : BaseData
 	// 状態を変更します。
 	public void ChangeState(int state)
 	{
-		if (state_ == STATE_UNFINDED && state == STATE_FINDED) {
+		if (state_ == STATE_UNFOUND && state == STATE_FOUND) {
 			new_ = true;
 		}
 		state_ = state;
@@ -91,7 +91,7 @@ public class TechnologyData : BaseData
 	// 新しいゲームの時に初期化します。
 	public override void NewGame()
 	{
-		state_ = STATE_UNFINDED;
+		state_ = STATE_UNFOUND;
 		new_ = false;
 		level_ = 0;
 
@@ -102,9 +102,9 @@ public class TechnologyData : BaseData
 
 		// Setting the state to unfound first means the found transition below always raises new_
 		// when FLAG_INIT_FIND is set.
-		ChangeState(STATE_UNFINDED);
+		ChangeState(STATE_UNFOUND);
 		if (Check(FLAG_INIT_FIND)) {
-			ChangeState(STATE_FINDED);
+			ChangeState(STATE_FOUND);
 		}
 	}
 
@@ -149,7 +149,7 @@ public class TechnologyData : BaseData
 	// 未発見か判定します。
 	public override bool CheckNotFind()
 	{
-		return (state_ == STATE_UNFINDED);
+		return (state_ == STATE_UNFOUND);
 	}
 
 	// 発見します。
@@ -161,7 +161,7 @@ public class TechnologyData : BaseData
 	// 発見します。
 	public void Find(bool popup)
 	{
-		ChangeState(STATE_FINDED);
+		ChangeState(STATE_FOUND);
 		apdat_.ExecuteScript(findsScript_, popup, name_, null, 0);
 	}
 }

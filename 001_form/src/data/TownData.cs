@@ -38,8 +38,8 @@ public class TownData : BaseData
 	public const int FLAG_INIT_FIND = (1<<0);
 	
 	
-	public const int STATE_UNFINDED = 0;
-	public const int STATE_FINDED   = 1;
+	public const int STATE_UNFOUND = 0;
+	public const int STATE_FOUND   = 1;
 	
 	public int state_;
 	
@@ -124,10 +124,10 @@ public class TownData : BaseData
 		stage_ = -1;
 
 		growth_ = 0;
-		state_ = STATE_UNFINDED;
-		ChangeState(STATE_UNFINDED);
+		state_ = STATE_UNFOUND;
+		ChangeState(STATE_UNFOUND);
 		if (Check(FLAG_INIT_FIND)) {
-			ChangeState(STATE_FINDED);
+			ChangeState(STATE_FOUND);
 		}
 	}
 

@@ -39,8 +39,8 @@ public class TrainingData : BaseData
 	// 手動でクリアできない場合に、強制的にクリアさせるフラグを立てるため。
 	public const int FLAG_INIT_FIND = (1<<0);
 	
-	public const int STATE_UNFINDED = 0;
-	public const int STATE_FINDED   = 1;
+	public const int STATE_UNFOUND = 0;
+	public const int STATE_FOUND   = 1;
 	public int state_;
 	public bool new_;
 	
@@ -77,9 +77,9 @@ public class TrainingData : BaseData
 
 		// Starting from unfound lets the found transition below raise new_ for records with
 		// FLAG_INIT_FIND.
-		ChangeState(STATE_UNFINDED);
+		ChangeState(STATE_UNFOUND);
 		if (Check(FLAG_INIT_FIND)) {
-			ChangeState(STATE_FINDED);
+			ChangeState(STATE_FOUND);
 		}
 	}
 
@@ -115,7 +115,7 @@ public class TrainingData : BaseData
 	// 状態を変更します。
 	public void ChangeState(int state)
 	{
-		if (state_ == STATE_UNFINDED && state == STATE_FINDED) {
+		if (state_ == STATE_UNFOUND && state == STATE_FOUND) {
 			new_ = true;
 		}
 		state_ = state;
@@ -156,13 +156,13 @@ public class TrainingData : BaseData
 	// 未発見か判定します。
 	public override bool CheckNotFind()
 	{
-		return (state_ == STATE_UNFINDED);
+		return (state_ == STATE_UNFOUND);
 	}
 
 	// 発見します。
 	public void Find()
 	{
-		ChangeState(STATE_FINDED);
+		ChangeState(STATE_FOUND);
 		apdat_.ExecuteScript(execsScript_, true, name_, null, 0);
 	}
 
