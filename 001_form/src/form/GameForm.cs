@@ -73,9 +73,9 @@ namespace form
 
         public int focusCount_;
 
-        public int rackMoneyCount_;
+        public int lackMoneyCount_;
 
-        public int rackMoneyCountArbeit_;
+        public int lackMoneyCountArbeit_;
 
         public int popAvg_;
 
@@ -720,7 +720,7 @@ namespace form
             apdat_.objects_.RemoveAllElements();
             ZExtension.SetEnable(true);
             focusCount_ = 0;
-            rackMoneyCount_ = 0;
+            lackMoneyCount_ = 0;
             popAvg_ = 0;
             popRange_ = 0;
             modalBeforeState_ = GameForm.STATE_PUB;
@@ -2114,8 +2114,8 @@ namespace form
                 }
                 if (!apdat_.CheckAlreadyEvent(277) && (long)apdat_.save_.lngs[1] < 1000L && apdat_.Check(4L))
                 {
-                    rackMoneyCountArbeit_++;
-                    if (rackMoneyCountArbeit_ >= 5)
+                    lackMoneyCountArbeit_++;
+                    if (lackMoneyCountArbeit_ >= 5)
                     {
                         if (!apdat_.CheckAlreadyEvent(276))
                         {
@@ -2131,7 +2131,7 @@ namespace form
                 }
                 else
                 {
-                    rackMoneyCountArbeit_ = 0;
+                    lackMoneyCountArbeit_ = 0;
                 }
                 if (!apdat_.CheckAlreadyEvent(278) && (int)apdat_.save_.ints[67] > (int)apdat_.save_.ints[68])
                 {
@@ -3397,17 +3397,17 @@ namespace form
             }
             if ((long)apdat_.save_.lngs[1] < 500L && apdat_.Check(4L))
             {
-                rackMoneyCount_++;
+                lackMoneyCount_++;
             }
             else
             {
-                rackMoneyCount_ = 0;
+                lackMoneyCount_ = 0;
             }
-            if (!apdat_.CheckAlreadyEvent(105) && rackMoneyCount_ >= 120 && apdat_.Check(4L))
+            if (!apdat_.CheckAlreadyEvent(105) && lackMoneyCount_ >= 120 && apdat_.Check(4L))
             {
                 int amount = 5000;
                 apdat_.ExecEvent(105, MyFormBase.YEN((long)amount), new int[] { amount });
-                rackMoneyCount_ = 0;
+                lackMoneyCount_ = 0;
             }
             if (apdat_.GetSeason(oldMonth) != apdat_.GetSeason())
             {
