@@ -167,7 +167,7 @@ public class Airplane
 			specialEffects_.AddElement(data);
 		}
 		
-		// parts and armss
+		// parts and arms
 		int[] partsCount = new int [2];
 		for (int i = 0; i < model.parts_.Length; i++) {
 			data.PartsData partsModel = apdat_.partsData_[model.parts_[i]];
@@ -875,20 +875,20 @@ public class Airplane
 			return 0;
 		}
 		
-		Parts[] armss = parts_[1];
+		Parts[] armsSlots = parts_[1];
 		int index = -1;
-		for (int i = 0; i < armss.Length; i++) {
-			if (armss[i] == arms) {
+		for (int i = 0; i < armsSlots.Length; i++) {
+			if (armsSlots[i] == arms) {
 				index = i;
 				break;
 			}
 		}
 		if (index != -1 ) {
-			armss[index] = null;
+			armsSlots[index] = null;
 		}
 		int result = AppData.Clamp((GetSpeck(8) - GetSpeck(9, true)) / arms.GetSpeck(0), 0, arms.GetSpeck(10));
 		if (index != -1 ) {
-			armss[index] = arms;
+			armsSlots[index] = arms;
 		}
 		return result;
 	}
@@ -897,11 +897,11 @@ public class Airplane
 	{
 		int targetWeight = GetSpeck(8);
 		int currentWeight = GetSpeck(9, true);
-		Parts[] armss = parts_[1];
+		Parts[] armsSlots = parts_[1];
 		
 		int[] armsWeights = new int [3];
-		for (int i = 0; i < armss.Length; i++) {
-			Parts arms = armss[i];
+		for (int i = 0; i < armsSlots.Length; i++) {
+			Parts arms = armsSlots[i];
 			if (arms != null) {
 				armsWeights[i] = arms.GetSpeck(0) * arms.GetUseMax();
 			}
@@ -913,7 +913,7 @@ public class Airplane
 				int select = 0;
 				int selectIndex = -1;
 				for (int i = 0; i < armsWeights.Length; i++) {
-					Parts arms = armss[i];
+					Parts arms = armsSlots[i];
 					if (arms == null || arms.GetUseMax() == 0) {
 						continue;
 					}
@@ -938,8 +938,8 @@ public class Airplane
 				if (selectIndex == -1) {
 					break;
 				}
-				int adjust = armss[selectIndex].GetSpeck(0);
-				armss[selectIndex].SetUseMax(armss[selectIndex].GetUseMax() - 1);
+				int adjust = armsSlots[selectIndex].GetSpeck(0);
+				armsSlots[selectIndex].SetUseMax(armsSlots[selectIndex].GetUseMax() - 1);
 				armsWeights[selectIndex] -= adjust;
 				unadjustWeight -= adjust;
 			}
@@ -949,7 +949,7 @@ public class Airplane
 				int select = 0;
 				int selectIndex = -1;
 				for (int i = 0; i < armsWeights.Length; i++) {
-					Parts arms = armss[i];
+					Parts arms = armsSlots[i];
 					if (arms == null || arms.GetUseMax() >= arms.GetSpeck(10) || unadjustWeight < arms.GetSpeck(0)) {
 						continue;
 					}
@@ -965,8 +965,8 @@ public class Airplane
 				if (selectIndex == -1) {
 					break;
 				}
-				int adjust = armss[selectIndex].GetSpeck(0);
-				armss[selectIndex].SetUseMax(armss[selectIndex].GetUseMax() + 1);
+				int adjust = armsSlots[selectIndex].GetSpeck(0);
+				armsSlots[selectIndex].SetUseMax(armsSlots[selectIndex].GetUseMax() + 1);
 				armsWeights[selectIndex] += adjust;
 				unadjustWeight -= adjust;
 			}
