@@ -306,12 +306,12 @@ namespace game
 										{
 											Airplane plane = apdat_.battleTeam_[0].plane_;
 											
-											int yijun = -1;
+											int lowSpeck = -1;
 											//走行か飛行のどっち低い方
-											if (plane.GetSpeck(6) < 100) yijun = 6;
-											if (plane.GetSpeck(7) < 100) yijun = 7;
+											if (plane.GetSpeck(6) < 100) lowSpeck = 6;
+											if (plane.GetSpeck(7) < 100) lowSpeck = 7;
 											
-											if (yijun != -1 && apdat_.airplaneData_[airplaneId].GetSpeck(yijun) < 100)
+											if (lowSpeck != -1 && apdat_.airplaneData_[airplaneId].GetSpeck(lowSpeck) < 100)
 											{
 												int lowVal = apdat_.airplaneData_[airplaneId].GetValue();
 												int maxPriceUpPlaneVal = -1;
@@ -328,7 +328,7 @@ namespace game
 													// at the chosen index is taken.
 													if (upValue>lowVal || upValue<maxPriceUpPlaneVal) continue;
 													
-													if (upPlane.GetSpeck(yijun)>=100) {
+													if (upPlane.GetSpeck(lowSpeck)>=100) {
 														maxPriceUpPlaneVal=upValue;
 														maxPriceUpPlaneId=upPlane.id_;
 														break;
