@@ -73,8 +73,8 @@ namespace game.room
             {
                 for (int t = 0; t < floors_[n].Length; t++)
                 {
-                    HangarFloor floo = floors_[n][t];
-                    if (floo == null)
+                    HangarFloor floor = floors_[n][t];
+                    if (floor == null)
                     {
                         // A flag comes before each slot so empty slots keep their place on load.
                         StreamUtil.WriteBoolean(os, false);
@@ -82,7 +82,7 @@ namespace game.room
                     }
 
                     StreamUtil.WriteBoolean(os, true);
-                    floo.Serialize(os);
+                    floor.Serialize(os);
                 }
             }
         }
