@@ -417,11 +417,11 @@ namespace main.zext {
 				if (k != -1) {
 					int l = i;
 					int m = j;
-					float pivo = a[k].depth_;
+					float pivot = a[k].depth_;
 					for (; l <= m; l++, m--) {
-						for (; l <= j && a[l].depth_ < pivo; l++) /* thru */
+						for (; l <= j && a[l].depth_ < pivot; l++) /* thru */
 						;
-						for (; m >= i && a[m].depth_ >= pivo; m--) /* thru */
+						for (; m >= i && a[m].depth_ >= pivot; m--) /* thru */
 						;
 						if (l > m) break;
 						ZObjectExt tmp = a[l];
