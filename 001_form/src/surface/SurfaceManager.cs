@@ -53,21 +53,21 @@ namespace surface {
 			canvas.SetSurfaceManager( instance_ );
 
 			/* 本体修正バージョンを取得する */
-			JarInflater zipi = null;
+			JarInflater inflater = null;
 			// A missing or unreadable system.dat is swallowed and the surfaces keep their
 			// defaults. The inflater is closed whether or not loading fails.
 			try {
-				zipi = new JarInflater( Storage.Read( 3, false, "system.dat" ) );
-				GameView.Load( zipi );
-				GamePad.Load( zipi );
+				inflater = new JarInflater( Storage.Read( 3, false, "system.dat" ) );
+				GameView.Load( inflater );
+				GamePad.Load( inflater );
 			}
 			catch( System.Exception ) {
 			}
 			finally {
-				if( zipi != null ) {
-					zipi.Close();
+				if( inflater != null ) {
+					inflater.Close();
 				}
-				zipi = null;
+				inflater = null;
 			}
 
 			/* サーフェスを追加する */
