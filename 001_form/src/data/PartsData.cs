@@ -504,7 +504,7 @@ namespace data
 				}
 				else
 				{
-					StartShopSale(popup && apdat_.Check(4294967296L));
+					StartShopSale(popup && apdat_.Check(AppData.FLAG_CUSTOM_SHOP));
 				}
 			}
 		}
@@ -794,7 +794,7 @@ namespace data
 
 		public bool CheckAcquirePossible()
 		{
-			if (GetTypeA() == TYPE_PARTS && !apdat_.Check(1024L))
+			if (GetTypeA() == TYPE_PARTS && !apdat_.Check(AppData.FLAG_LABORATORY))
 			{
 				return false;
 			}

@@ -535,7 +535,7 @@ public class Airplane
 			shootDownDamageCount_ = shootDownCount_ ;
 			durabilityMax_ = GetDurabilityMax(false);
 			int[] tbl = SHOOTDOWN_DURABILITY;
-			if (apdat_.save_ != null && apdat_.Check(35184372088832L) ) {
+			if (apdat_.save_ != null && apdat_.Check(AppData.FLAG_DURABILITY_UP) ) {
 				tbl = SHOOTDOWN_DURABILITY2;
 			}
 			int shootRate = tbl[AppData.ClampMax(shootDownCount_, tbl.Length - 1)];

@@ -207,7 +207,7 @@ namespace game
 		public long GetStock()
 		{
 			ItemData data=GetData();
-			if(data.category_==3) return (int)apdat_.save_.ints[15];
+			if(data.category_==3) return (int)apdat_.save_.ints[AppData.SAVEI_POINT];
 			if(data.category_==4) return apdat_.GetMedal();
 			if(data.category_==5) return (long)apdat_.save_.lngs[1];
 			return stock_;
