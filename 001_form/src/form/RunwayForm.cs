@@ -895,7 +895,7 @@ public class RunwayForm : MyFormBase
 			// still happens.
 			if (deliverEndFrame_ == 1)
 			{
-				game.room.RoomObject obj = apdat_.frmGame_.GetRoomObject(4, apdat_.characters_[12]);
+				game.room.RoomObject obj = apdat_.frmGame_.GetRoomObject(game.room.RoomObject.TYPE_SHOP, apdat_.characters_[12]);
 				if (obj != null)
 				{
 					obj.flag_ = bririlin.unity.util.BitUtil.Off(obj.flag_, 8);

@@ -944,7 +944,7 @@ namespace game.room {
       // on its first update. Its position is refreshed every tick to follow the moving floor.
       RoomObject floorButton = hangar_.SearchRoomObject(19, this);
       if (floorButton == null) {
-        floorButton = hangar_.AddRoomObject(19, new DataPack(this), 3);
+        floorButton = hangar_.AddRoomObject(RoomObject.TYPE_FLOOR, new DataPack(this), 3);
         floorButton.boundRect_[0] = -90;
         floorButton.boundRect_[1] = -60;
         floorButton.boundRect_[2] = 180;
@@ -962,7 +962,7 @@ namespace game.room {
         if (planes_[0] != null && planes_[0].GetWorkshop() == null) {
           floorButton = hangar_.SearchRoomObject(1, planes_[0]);
           if (floorButton == null) {
-            floorButton = hangar_.AddRoomObject(1, new DataPack(planes_[0]), 3);
+            floorButton = hangar_.AddRoomObject(RoomObject.TYPE_PLANE, new DataPack(planes_[0]), 3);
           }
           floorButton.x_ = x;
           floorButton.y_ = y-15;
@@ -974,7 +974,7 @@ namespace game.room {
           if (plane != null) {
             floorButton = hangar_.SearchRoomObject(1, plane);
             if (floorButton == null) {
-              floorButton = hangar_.AddRoomObject(1, new DataPack(plane), 3);
+              floorButton = hangar_.AddRoomObject(RoomObject.TYPE_PLANE, new DataPack(plane), 3);
             }
             floorButton.x_ = x;
             floorButton.y_ = y - 15;
@@ -983,7 +983,7 @@ namespace game.room {
         }
         floorButton = hangar_.SearchRoomObject(6, this);
         if (floorButton == null) {
-          floorButton = hangar_.AddRoomObject(6, new DataPack(this), 2);
+          floorButton = hangar_.AddRoomObject(RoomObject.TYPE_MECHANIC, new DataPack(this), 2);
         }
         int[] workerOfs = GetWorkerPosition();
         floorButton.x_ = workerOfs[0];
@@ -992,7 +992,7 @@ namespace game.room {
       } else if (modelId_ == 3) {
         floorButton = hangar_.SearchRoomObject(7, this);
         if (floorButton == null) {
-          floorButton = hangar_.AddRoomObject(7, new DataPack(this), 2);
+          floorButton = hangar_.AddRoomObject(RoomObject.TYPE_CHIMPAN, new DataPack(this), 2);
         }
         int[] workerOfs = GetWorkerPosition();
         floorButton.x_ = workerOfs[0];
@@ -1020,7 +1020,7 @@ namespace game.room {
           } else if (apdat_.save_.ints[69] == 1) {
             // 指定フロアが居るなら表示
             if (object0 == null) {
-              object0 = hangar_.AddRoomObject(10, new DataPack(this), 0, 0, 0, 43, 0, 1);
+              object0 = hangar_.AddRoomObject(RoomObject.TYPE_SWEEP, new DataPack(this), 0, 0, 0, 43, 0, 1);
               // 収穫するための判定ボタン
               int w = 60;
               int ofsH = LABO_SHUTTER_SPEED;
