@@ -983,7 +983,7 @@ namespace form
                     infoY = view_.GetGameHeight() - 26;
                     int textY = infoY + 7;
                     int right = view_.GetGameWidth() - 8;
-                    if (touchObject.type_ == 1)
+                    if (touchObject.type_ == RoomObject.TYPE_PLANE)
                     {
                         Airplane airplane = null;
 
@@ -1024,7 +1024,7 @@ namespace form
                         }
                         showBar = false;
                     }
-                    else if (touchObject.type_ == 0)
+                    else if (touchObject.type_ == RoomObject.TYPE_CHARA)
                     {
                         data.Character chara = touchObject.data_.GetChara();
                         if (chara.state_ == 2)
@@ -1793,7 +1793,7 @@ namespace form
                         apdat_.Push(new SubForm(202));
                     }
                 }
-                RoomObject roomObject = GetRoomObject(0, apdat_.GetLeader());
+                RoomObject roomObject = GetRoomObject(RoomObject.TYPE_CHARA, apdat_.GetLeader());
                 if (roomObject != null)
                 {
                     int step = openFrame_ - 5;
@@ -3162,7 +3162,7 @@ namespace form
 				surface.GameView.AddTouch(g, 6, GameForm.VIEW_X, -200, GetGameWidth(), 200 + GameForm.VIEW_Y + 10, 22, TouchOption.Create(32));
 				if (state_ == GameForm.STATE_HANGAR)
 				{
-					RoomObject roomObject = GetRoomObject(5, 0);
+					RoomObject roomObject = GetRoomObject(RoomObject.TYPE_QUEST, GameForm.SCENE_PUB);
 					if (roomObject != null && apdat_.Check(AppData.FLAG_QUEST))
 					{
 						int boardX = GameForm.VIEW_X + 1;
@@ -3190,11 +3190,11 @@ namespace form
 				RoomObject touchObject = GetTouchObject(false);
 				if (touchObject != null)
 				{
-					if (touchObject.type_ == 1)
+					if (touchObject.type_ == RoomObject.TYPE_PLANE)
 					{
 						showBar = false;
 					}
-					else if (touchObject.type_ == 0)
+					else if (touchObject.type_ == RoomObject.TYPE_CHARA)
 					{
 						data.Character chara = touchObject.data_.GetChara();
 						if (chara.state_ == 2)
@@ -3622,7 +3622,7 @@ namespace form
 
         public RoomObject AddRoomViewObject(int viewObjId, int x, int y, int h, int dir, int scroll)
         {
-            RoomObject roomObject = AddRoomObject(17, new DataPack(viewObjId), x, y, h, 0, 0, 0, null);
+            RoomObject roomObject = AddRoomObject(RoomObject.TYPE_VIEWOBJECT, new DataPack(viewObjId), x, y, h, 0, 0, 0, null);
             roomObject.dir_ = dir;
             roomObject.scroll_ = scroll;
             return roomObject;
@@ -3869,7 +3869,7 @@ namespace form
             for (int i = apdat_.pubObjects_.Size() - 1; i >= 0; i--)
             {
                 RoomObject roomObject = (RoomObject)apdat_.pubObjects_.ElementAt(i);
-                if (roomObject.type_ == 0)
+                if (roomObject.type_ == RoomObject.TYPE_CHARA)
                 {
                     data.Character chara = roomObject.GetChara();
                     if (chara.type_ == 1 || chara.type_ == 2 || chara.type_ == 4)
