@@ -16,7 +16,7 @@ public class RunwayForm : MyFormBase
 	public game.Airplane airplane_;
 	public game.DelayEvent delayEvent_;
 	int openFrame_;
-	bool firstDelver_;
+	bool firstDeliver_;
 	int deliverEndFrame_;
 	bool deliverSkip_;
 
@@ -214,7 +214,7 @@ public class RunwayForm : MyFormBase
 
 			// Event 254 marks the first delivery. The flag is read here, before the event can run,
 			// so it selects the message shown when the landing ends.
-			firstDelver_ = (apdat_.CheckAlreadyEvent(254) == false);
+			firstDeliver_ = (apdat_.CheckAlreadyEvent(254) == false);
 
 			apdat_.UpdateAirplaneImages(true);
 		}
@@ -903,7 +903,7 @@ public class RunwayForm : MyFormBase
 
 				try
 				{
-					if (firstDelver_)
+					if (firstDeliver_)
 					{
 						apdat_.ExecEvent(254, fighter.airplane_.GetName(), null);
 					}
