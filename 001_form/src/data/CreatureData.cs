@@ -171,7 +171,7 @@ public class CreatureData : BaseData {
 	public const int STRANKPARAM_DEF_TEC = 8;
 	public const int STRANKPARAM_EXP = 9;
 	public const int STRANKPARAM_END = 10;
-	private static readonly String[][] STRANKPARAMATER_SOURCE = {
+	private static readonly String[][] STRANKPARAMETER_SOURCE = {
 		new String[] {
 			"999",
 			"[ 35][20:x2.0][35:x2.5][50:x3.0]",
@@ -297,10 +297,10 @@ public class CreatureData : BaseData {
 		// The tables are static and built once, by the first instance constructed; every later
 		// instance reuses them.
 		if ( STRANKPARAM_LIMITS == null ) {
-			STRANKPARAM_LIMITS = new int[STRANKPARAMATER_SOURCE.Length][];
-			STRANKPARAM_TABLE = new int[STRANKPARAMATER_SOURCE.Length][][];
-			for ( int i = 0; i < STRANKPARAMATER_SOURCE.Length; i++ ) {
-				String[] source = STRANKPARAMATER_SOURCE[i];
+			STRANKPARAM_LIMITS = new int[STRANKPARAMETER_SOURCE.Length][];
+			STRANKPARAM_TABLE = new int[STRANKPARAMETER_SOURCE.Length][][];
+			for ( int i = 0; i < STRANKPARAMETER_SOURCE.Length; i++ ) {
+				String[] source = STRANKPARAMETER_SOURCE[i];
 
 				String str = source[0];
 				STRANKPARAM_LIMITS[i] = main.Util.GetIntArray( str.Trim() );
