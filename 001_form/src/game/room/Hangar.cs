@@ -328,20 +328,20 @@ namespace game.room
             return res;
         }
 
-        public void Render(int ofsX, int ofsY, int[] frontClips, int[][] backCkips)
+        public void Render(int ofsX, int ofsY, int[] frontClips, int[][] backClips)
         {
             GameForm viform = apdat_.frmGame_;
 
             int[] size = GetViewSize();
 
-            if (backCkips != null)
+            if (backClips != null)
             {
                 int backHeight = apdat_.resHangar_.seb[1].GetBoundingRect()[3];
                 // Back image is tiled from the under position upward in steps of its own height
                 // until the view height is covered.
                 for (int n = UNDER_POSITION; n < size[1]; n += backHeight)
                 {
-                    viform.InsertGameObjectBack(backCkips, 25, -1, -2000000, 1, 0, ofsX, n + ofsY);
+                    viform.InsertGameObjectBack(backClips, 25, -1, -2000000, 1, 0, ofsX, n + ofsY);
                 }
             }
 
