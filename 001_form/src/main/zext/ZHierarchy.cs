@@ -12,10 +12,10 @@ namespace main.zext {
 			internal int parent_;
 			
 			internal int childrenSize_;
-			internal int[] childrens_;
+			internal int[] children_;
 			
 			public ZHierarchyObject() {
-				childrens_ = new int[0];
+				children_ = new int[0];
 			}
 			
 			public void Clear() {
@@ -24,12 +24,12 @@ namespace main.zext {
 			}
 			
 			public void Add(int objectId) {
-				if (childrens_.Length <= childrenSize_) {
-					int[] temp_child = new int[childrens_.Length + 1];
-					System.Array.Copy(childrens_, 0, temp_child, 0, childrens_.Length);
-					childrens_ = temp_child;
+				if (children_.Length <= childrenSize_) {
+					int[] temp_child = new int[children_.Length + 1];
+					System.Array.Copy(children_, 0, temp_child, 0, children_.Length);
+					children_ = temp_child;
 				}
-				childrens_[childrenSize_] = objectId;
+				children_[childrenSize_] = objectId;
 				
 				childrenSize_++;
 			}
@@ -105,7 +105,7 @@ namespace main.zext {
 				int[][] sort = execute_sort;
 				
 				for (int j = 0; j < zho.childrenSize_; j++) {
-					int child = zho.childrens_[j];
+					int child = zho.children_[j];
 					sort[j][0] = child;
 					sort[j][1] = gameObjects[child][2];
 				}
