@@ -40,8 +40,8 @@ namespace system.form
         internal static int RESBILLING_GET = 8;
         internal static int RESBILLING_EFFECT00 = 9;
         private static readonly int[][] configData_ = new int[][] { new int[] { 0, 0 }, new int[] { 0, 0 }, new int[] { 0, 0 }, new int[] { 0, 0 }, new int[] { 0, 0 } };
-        private const int MAKET_ITEM_GET_END_FRAME = 25;
-        private const int MAKET_ITEM_GET_END_FRAME2 = 50;
+        private const int MARKET_ITEM_GET_END_FRAME = 25;
+        private const int MARKET_ITEM_GET_END_FRAME2 = 50;
         private const int SE_GET = 6;
         private const int SEB_PUSH = 42;
         private MyTapjoy tapjoy_;
@@ -158,7 +158,7 @@ namespace system.form
                         }
                     }
                     int w = 0;
-                    m = t[6] + 41 - MAKET_ITEM_GET_END_FRAME;
+                    m = t[6] + 41 - MARKET_ITEM_GET_END_FRAME;
                     g.SetColor(0, 128, 255);
                     if (frame_ < 10)
                     {
@@ -168,12 +168,12 @@ namespace system.form
                     g.SetClip(117, m, 100, 16);
                     g.DrawString(KairoText.LT("青空ﾒﾀﾞﾙ") + balance_ + KairoText.LT("枚"), 167 + w, m, 2);
                     g.ClearClip();
-                    if (frame_ >= MAKET_ITEM_GET_END_FRAME)
+                    if (frame_ >= MARKET_ITEM_GET_END_FRAME)
                     {
                         m = t[6] + 41;
                         // From frame 25 the message is revealed downward 1 pixel per frame. The
                         // clip height is capped so it stops at the bottom of the screen.
-                        int h = frame_ - MAKET_ITEM_GET_END_FRAME;
+                        int h = frame_ - MARKET_ITEM_GET_END_FRAME;
                         if (h > view_.GetGameHeight() - m)
                         {
                             h = view_.GetGameHeight() - m;
@@ -185,7 +185,7 @@ namespace system.form
                     }
                     // The push prompt appears at frame 50, the same frame from which Update
                     // accepts the closing press.
-                    if (frame_ >= MAKET_ITEM_GET_END_FRAME2)
+                    if (frame_ >= MARKET_ITEM_GET_END_FRAME2)
                     {
                         apdat_.resCom_.seb[SEB_PUSH].Draw(g, t[1] - 17, t[2] - 14, apdat_.resCom_.img);
                     }
@@ -240,7 +240,7 @@ namespace system.form
                         }
                     }
                     int w = 0;
-                    m = t[6] + 41 - MAKET_ITEM_GET_END_FRAME;
+                    m = t[6] + 41 - MARKET_ITEM_GET_END_FRAME;
                     g.SetColor(0, 128, 255);
                     if (frame_ < 10)
                     {
@@ -272,7 +272,7 @@ namespace system.form
                         g.ClearClip();
                         // The note that the offer wall comes next appears only once the closing
                         // press is accepted.
-                        if (frame_ >= MAKET_ITEM_GET_END_FRAME2)
+                        if (frame_ >= MARKET_ITEM_GET_END_FRAME2)
                         {
                             g.PushFont(10);
 
@@ -285,7 +285,7 @@ namespace system.form
                             g.PopFont();
                         }
                     }
-                    if (frame_ >= MAKET_ITEM_GET_END_FRAME2)
+                    if (frame_ >= MARKET_ITEM_GET_END_FRAME2)
                     {
                         apdat_.resCom_.seb[SEB_PUSH].Draw(g, t[1] - 17, t[2] - 14, apdat_.resCom_.img);
                     }
@@ -310,7 +310,7 @@ namespace system.form
                 // The modulo only matters at int.MaxValue, where the counter returns to 0 and the
                 // frame-0 sound would play again.
                 frame_ = (frame_ + 1) % int.MaxValue;
-                if (frame_ >= MAKET_ITEM_GET_END_FRAME2)
+                if (frame_ >= MARKET_ITEM_GET_END_FRAME2)
                 {
                     apdat_.resCom_.seb[SEB_PUSH].Frame();
                 }
@@ -318,9 +318,9 @@ namespace system.form
                 // whole balance and closes the form.
                 if (canvas_.CheckKeyPulse(1048576))
                 {
-                    if (frame_ < MAKET_ITEM_GET_END_FRAME2)
+                    if (frame_ < MARKET_ITEM_GET_END_FRAME2)
                     {
-                        frame_ = MAKET_ITEM_GET_END_FRAME2;
+                        frame_ = MARKET_ITEM_GET_END_FRAME2;
                     }
                     else
                     {
@@ -400,7 +400,7 @@ namespace system.form
                     apdat_.PlaySe(SE_GET);
                 }
                 frame_ = (frame_ + 1) % int.MaxValue;
-                if (frame_ >= MAKET_ITEM_GET_END_FRAME2)
+                if (frame_ >= MARKET_ITEM_GET_END_FRAME2)
                 {
                     apdat_.resCom_.seb[SEB_PUSH].Frame();
                 }
@@ -408,9 +408,9 @@ namespace system.form
                 // plain key pulse.
                 if (apdat_.IsPushSoftLabel(3, 1048576))
                 {
-                    if (frame_ < MAKET_ITEM_GET_END_FRAME2)
+                    if (frame_ < MARKET_ITEM_GET_END_FRAME2)
                     {
-                        frame_ = MAKET_ITEM_GET_END_FRAME2;
+                        frame_ = MARKET_ITEM_GET_END_FRAME2;
                     }
                     else
                     {
