@@ -1064,8 +1064,8 @@ namespace form
                     {
                         apdat_.resGame_.DrawSeb(g, 2f, (float)(barY + 5), 55, 1);
                         apdat_.resGame_.DrawSeb(g, 21f, (float)(barY + 19), 53, 0);
-                        int skeletonByUnit = (int)AppData.Clamp(1000L - (AppData.GetTimeMillis() - (long)apdat_.save_.lngs[8]) * (long)1000 / 21600000L, 0L, 1000L);
-                        apdat_.DrawSeb(g, 22, barY + 19 + 1, apdat_.resGame_.seb[53], apdat_.resGame_.img, 1, skeletonByUnit, 1000);
+                        int remainingRatio = (int)AppData.Clamp(1000L - (AppData.GetTimeMillis() - (long)apdat_.save_.lngs[8]) * (long)1000 / 21600000L, 0L, 1000L);
+                        apdat_.DrawSeb(g, 22, barY + 19 + 1, apdat_.resGame_.seb[53], apdat_.resGame_.img, 1, remainingRatio, 1000);
                         numY = barY + 8;
                     }
                     x = 77;
