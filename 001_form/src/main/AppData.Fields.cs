@@ -36,6 +36,7 @@ namespace main
 		public const int SAVEI_PHOTO_POINT = 124;			// photo point sum, rebuilt on load
 		public const int SAVEI_CHALLENGE_TICKET = 159;		// the departure and the area list read ints[159]
 		public const int SAVEI_CHALLENGE_MEDAL = 176;
+		public const int SAVEI_CHALLENGE_CLOSE = 119;		// 1 while the challenge waits for tickets
 		public const int SAVEI_ARENA_COUNT = 177;
 		public const int SAVEI_RECOVERY_COUNT = 178;
 		public const int SAVEI_TRUNK_EXPAND = 179;
