@@ -125,7 +125,7 @@ namespace form {
 					}
 				}
 				else if (dialog.result_ == 0 && dialog.dialogId_ == SubForm.YESNO_RECOVERY) {
-					// as the field's answer (FieldForm.3.cs): the medals paid, the unit of status
+					// as the field's answer (FieldForm.Update.cs): the medals paid, the unit of status
 					// box value2_ back with full HP/FP, durability and ammunition, in state 0
 					main.Counter.CountUp(main.Counter.Type.Recovery, dialog.value1_);
 					apdat_.SubMedal(dialog.value1_, 4);
