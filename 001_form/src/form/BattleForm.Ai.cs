@@ -60,7 +60,7 @@ namespace form
                 Airplane airplane = fighter.airplane_;
                 // Only group type 1 outside the arena may flee, and only while status 0 is zero or
                 // less. The rolls stack. Below 10% durability there is a 1 in 3 chance. Between
-                // 10% and SCR_FUKIDASHI% there is a 1 in 6 chance. Any value under 50% adds a
+                // 10% and 30% there is a 1 in 6 chance. Any value under 50% adds a
                 // separate 1 in 10 roll.
                 if (unit.GetGroupType() == 1 && apdat_.battleArenaTeam_ == null && fighter.status_[0] <= 0)
                 {
@@ -74,7 +74,7 @@ namespace form
                             flee = true;
                         }
                     }
-                    else if (durabilityPercent < SCR_FUKIDASHI && main.Util.Random(6) == 0)
+                    else if (durabilityPercent < 30 && main.Util.Random(6) == 0)
                     {
                         flee = true;
                     }
@@ -334,10 +334,10 @@ namespace form
                                                 // against 300 toughness at 75% hit gives (120 + 30)
                                                 // × 0.8 = 120.
                                                 score = main.AppData.ClampMin((expectedDamage * 400 / toughness + hitRatio * 40 / 100) * 80 / 100, 10);
-                                                // In the arena, a weapon of category SCR_EFFECT that
+                                                // In the arena, a weapon of category 20 that
                                                 // deals 5% or less of the target's toughness has its
                                                 // score halved.
-                                                if (apdat_.battleArenaTeam_ != null && target.parts_.GetCategoryId() == SCR_EFFECT && expectedDamage * 100 / toughness <= 5)
+                                                if (apdat_.battleArenaTeam_ != null && target.parts_.GetCategoryId() == 20 && expectedDamage * 100 / toughness <= 5)
                                                 {
                                                     score /= 2;
                                                 }
@@ -357,11 +357,11 @@ namespace form
                                             }
                                             // Outside boss, type-1 and arena fights, weapons with
                                             // few uses left are scaled down by an easing curve
-                                            // from SCR_FUKIDASHI% up to 100% at 3 remaining uses.
+                                            // from 30% up to 100% at 3 remaining uses.
                                             // This keeps the last rounds in reserve.
                                             if (!allOut)
                                             {
-                                                score = score * bririlin.unity.graph.Graph.Easing(SCR_FUKIDASHI, 100, 3, target.parts_.useNum_ - 1, 0) / 100;
+                                                score = score * bririlin.unity.graph.Graph.Easing(30, 100, 3, target.parts_.useNum_ - 1, 0) / 100;
                                             }
                                         }
                                         else if (target.skill_ != null)
@@ -384,7 +384,7 @@ namespace form
                                                     // command. Entries failing CheckCommand(…, 4) are
                                                     // skipped and add nothing.
                                                     int command = effect[0][0][0];
-                                                    if (!data.SkillData.CheckCommand(command, 4))
+                                                    if (!data.SkillData.CheckCommand(command, data.SkillData.CMDFLAG_ACTION))
                                                     {
                                                         continue;
                                                     }
@@ -393,11 +393,11 @@ namespace form
                                                     // Command 10 restores status 0, and command 11
                                                     // restores status 1. Both are scored by how much of
                                                     // the missing amount they would fill.
-                                                    if (command == 10)
+                                                    if (command == data.SkillData.CMDID_HEAL_AP)
                                                     {
                                                         statusIndex = 0;
                                                     }
-                                                    if (command == 11)
+                                                    if (command == data.SkillData.CMDID_HEAL_FP)
                                                     {
                                                         statusIndex = 1;
                                                     }
@@ -426,22 +426,22 @@ namespace form
                                                                 // Overfilling is penalised: going 300 over the
                                                                 // target returns 1000 − 100 = 900. The result is
                                                                 // then boosted the lower the current value is
-                                                                // relative to the thresholds SCR_STATE,
-                                                                // SCR_FUKIDASHI and CMDBOX_HEIGHT percent.
+                                                                // relative to the thresholds 15,
+                                                                // 30 and 60 percent.
                                                                 effectScore = restore * baseScore / main.AppData.ClampMin(statusLimit[1] - status, 1);
                                                                 if (effectScore > baseScore)
                                                                 {
                                                                     effectScore = baseScore - (effectScore - baseScore) / 3;
                                                                 }
-                                                                if (status < statusLimit[1] * SCR_STATE / 100)
+                                                                if (status < statusLimit[1] * 15 / 100)
                                                                 {
                                                                     effectScore = baseScore + effectScore * 2;
                                                                 }
-                                                                else if (status < statusLimit[1] * SCR_FUKIDASHI / 100)
+                                                                else if (status < statusLimit[1] * 30 / 100)
                                                                 {
                                                                     effectScore = baseScore + effectScore;
                                                                 }
-                                                                else if (status < statusLimit[1] * CMDBOX_HEIGHT / 100)
+                                                                else if (status < statusLimit[1] * 60 / 100)
                                                                 {
                                                                     effectScore = baseScore / 2 + effectScore;
                                                                 }
@@ -497,7 +497,7 @@ namespace form
                                                             }
                                                         }
                                                     }
-                                                    else if (command == SCR_TURNOBJ_PAUSE)
+                                                    else if (command == data.SkillData.CMDID_ENCHANT)
                                                     {
                                                         // For enchant effects, enchant holds {skill id,
                                                         // value, ratio}. Targets that cannot take the
@@ -518,7 +518,7 @@ namespace form
                                                         // skipped, so buffs are not stacked. On an enemy,
                                                         // the score is scaled by half the enemy's max status
                                                         // 0 relative to the actor's, clamped between
-                                                        // SCR_BATTLE_MODE% and 120%. It is divided by 10 if
+                                                        // 25% and 120%. It is divided by 10 if
                                                         // the enemy already has an enchant from the same
                                                         // group.
                                                         if (unit.group_ == targetFighter.unit_.group_)
@@ -532,14 +532,14 @@ namespace form
                                                         {
                                                             int actorHpMax = fighter.GetStatusLimit(0)[1];
                                                             int targetHpMax = targetFighter.GetStatusLimit(0)[1];
-                                                            effectScore = effectScore * main.AppData.Clamp(targetHpMax / 2 * 100 / actorHpMax, SCR_BATTLE_MODE, 120) / 100;
+                                                            effectScore = effectScore * main.AppData.Clamp(targetHpMax / 2 * 100 / actorHpMax, 25, 120) / 100;
                                                             if (enchantSkill.groupId_ != -1 && targetFighter.CheckEnchantGroup(enchantSkill.groupId_))
                                                             {
                                                                 effectScore /= 10;
                                                             }
                                                         }
                                                     }
-                                                    else if (command == SCR_USE_CARD)
+                                                    else if (command == data.SkillData.CMDID_REMOVE_ENCHANT)
                                                     {
                                                         // The removal effect only scores when the target
                                                         // actually carries the enchant. On an ally it is
@@ -560,14 +560,14 @@ namespace form
                                                             int targetHpMax = targetFighter.GetStatusLimit(0)[1];
                                                             // The enemy branch scales effectScore, which at this point
                                                             // still holds the baseline.
-                                                            effectScore = effectScore * main.AppData.Clamp(targetHpMax / 2 * 100 / actorHpMax, SCR_BATTLE_MODE, 120) / 100;
+                                                            effectScore = effectScore * main.AppData.Clamp(targetHpMax / 2 * 100 / actorHpMax, 25, 120) / 100;
                                                         }
                                                     }
-                                                    else if (command == 55 || command == 71)
+                                                    else if (command == data.SkillData.CMDID_ARMS_REPLENISH || command == data.SkillData.CMDID_GUNS_REPLENISH)
                                                     {
                                                         // Commands 55 and 71 score by how depleted the
                                                         // target's usable weapons are. Command 71 counts
-                                                        // only category SCR_EFFECT. Each weapon eases from
+                                                        // only category 20. Each weapon eases from
                                                         // 300 when empty toward 0 when full, and the result
                                                         // is averaged over the counted weapons.
                                                         if (targetFighter.airplane_ == null)
@@ -587,7 +587,7 @@ namespace form
                                                                     continue;
                                                                 }
                                                                 data.PartsData weaponData = weapon.GetData();
-                                                                if (command == 71 && weaponData.category_ != SCR_EFFECT)
+                                                                if (command == data.SkillData.CMDID_GUNS_REPLENISH && weaponData.category_ != 20)
                                                                 {
                                                                     continue;
                                                                 }
@@ -657,7 +657,7 @@ namespace form
                                         }
                                         // Skills that cost fuel, without flag 32, are scaled by
                                         // the fuel left after use as a percent of the maximum. The
-                                        // curve reaches 100% at SCR_EFFECT% in the allOut case and
+                                        // curve reaches 100% at 20% in the allOut case and
                                         // at 80% otherwise.
                                         if (skill != null && skill.fuels_[0] > 0 && !skill.Check(32))
                                         {
@@ -665,7 +665,7 @@ namespace form
                                             int fuelMax = fighter.GetStatusLimit(1)[1];
                                             if (allOut)
                                             {
-                                                score = score * bririlin.unity.graph.Graph.Easing(0, 100, SCR_EFFECT, fuelLeft * 100 / fuelMax, 0) / 100;
+                                                score = score * bririlin.unity.graph.Graph.Easing(0, 100, 20, fuelLeft * 100 / fuelMax, 0) / 100;
                                             }
                                             else
                                             {
@@ -808,12 +808,12 @@ namespace form
                                     {
                                         weaponTarget = (game.@field.BattleTarget)weaponPool.ElementAt(poolIndex);
                                         int weight = 100;
-                                        weight = weight * bririlin.unity.graph.Graph.Easing(SCR_FUKIDASHI, 100, 9, weaponTarget.parts_.useNum_, 0) / 100;
-                                        weight = weight * bririlin.unity.graph.Graph.Easing(SCR_FUKIDASHI, 100, 8, weaponTarget.parts_.GetBulletTotal(), 0) / 100;
+                                        weight = weight * bririlin.unity.graph.Graph.Easing(30, 100, 9, weaponTarget.parts_.useNum_, 0) / 100;
+                                        weight = weight * bririlin.unity.graph.Graph.Easing(30, 100, 8, weaponTarget.parts_.GetBulletTotal(), 0) / 100;
                                         if (weaponTarget.skill_ != null && weaponTarget.skill_.fuels_[0] > 0)
                                         {
                                             int fuelMax = fighter.GetStatusLimit(1)[1];
-                                            weight = weight * bririlin.unity.graph.Graph.Easing(100, SCR_FUKIDASHI, fuelMax, fighter.GetFuelConsumeSkill(weaponTarget.skill_), 80) / 100;
+                                            weight = weight * bririlin.unity.graph.Graph.Easing(100, 30, fuelMax, fighter.GetFuelConsumeSkill(weaponTarget.skill_), 80) / 100;
                                         }
                                         poolScores[poolIndex] = main.AppData.ClampMin(weight, 0);
                                     }
@@ -993,7 +993,7 @@ namespace form
                 {
                     cmdBox_.SetMode(4);
                     AddScriptOpenSeed(activeUnit_);
-                    AddScriptMessageWait(SCR_EFFECT);
+                    AddScriptMessageWait(20);
                     AddScriptState(2);
                 }
                 else if (!flee)
@@ -1162,7 +1162,7 @@ namespace form
                                 {
                                     int status = targetUnit.fighter_.GetStatus(0);
                                     int hpMax = targetUnit.fighter_.GetStatusLimit(0)[1];
-                                    if (status < hpMax * SCR_FUKIDASHI / 100)
+                                    if (status < hpMax * 30 / 100)
                                     {
                                         score = 200;
                                     }
