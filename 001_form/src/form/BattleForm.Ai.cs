@@ -182,7 +182,7 @@ namespace form
                             }
                         }
                         // A skill with no reachable target in any pairing is dropped entirely, so
-                        // every entry of skillTargets is non-empty. Line 177 relies on this.
+                        // every entry of skillTargets is non-empty. The candidate loop below relies on this.
                         if (targetLists.Size() > 0)
                         {
                             skillTargets.AddElement(targetLists);
@@ -970,7 +970,7 @@ namespace form
                 int maxRatio = 0;
                 int maxRatioAction = -1;
                 // Pattern 1 flees more often as turns pass, and pattern 2 triggers the scripted
-                // sequence at line 829 more often as turns pass. Both follow easing curves over
+                // sequence below more often as turns pass. Both follow easing curves over
                 // turn counts.
                 if (creature.actionPattern_ == 1)
                 {
