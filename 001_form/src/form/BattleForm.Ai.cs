@@ -127,7 +127,7 @@ namespace form
                         {
                             continue;
                         }
-                        data.SkillData skillData = apdat_.skillData_[(int)pilot.equipSkill_[l]];
+                        data.SkillData skillData = apdat_.skillData_[pilot.equipSkill_[l]];
                         int fuelConsumeSkill = fighter.GetFuelConsumeSkill(skillData);
                         if (skillData.fuels_[0] > 0 && fighter.status_[1] < fuelConsumeSkill)
                         {
@@ -287,7 +287,7 @@ namespace form
                                             int damage = targetFighter.GetAttackDamage(fighter, attackPower, attribute, fighter.GetStatus(9), fighter.airplane_.GetArmsBonus(target.parts_), false);
                                             int[] hitPower = fighter.GetHitPower(targetFighter, target.parts_, null, null);
                                             int hitRatio = targetFighter.GetHitRatio(fighter, hitPower[0], hitPower[1], attribute, target);
-                                            float bullets = (float)target.parts_.GetData().GetBulletTotal();
+                                            float bullets = target.parts_.GetData().GetBulletTotal();
                                             // A skill with a shot count (in tenths) multiplies the
                                             // bullet total. If it needs more shots than the weapon
                                             // has uses left, this target unit is skipped, and its
@@ -299,20 +299,20 @@ namespace form
                                                 {
                                                     continue;
                                                 }
-                                                bullets *= (float)shots;
+                                                bullets *= shots;
                                             }
                                             // Scope 4 spreads the shots over every unit in the
                                             // target, so each unit's share is divided by the unit
                                             // count.
                                             if (target.GetScope() == 4)
                                             {
-                                                bullets /= (float)target.units_.Size();
+                                                bullets /= target.units_.Size();
                                             }
                                             // Expected damage is bullets × hit% × damage per hit.
                                             // For example, 4 bullets at 75% hit and 30 damage
                                             // gives 3 × 30 = 90.
-                                            bullets = bullets * (float)hitRatio / 100f;
-                                            int expectedDamage = (int)(bullets * (float)damage);
+                                            bullets = bullets * hitRatio / 100f;
+                                            int expectedDamage = (int)(bullets * damage);
                                             // Remaining toughness is status 0 plus the airplane's
                                             // durability, when the target has an airplane.
                                             int toughness = targetFighter.GetStatus(0);
@@ -369,7 +369,7 @@ namespace form
                                             // Non-weapon skills are scored from the effects
                                             // VerifySkill reports against this unit. Null or empty
                                             // means no effect, which gives a score of 0.
-                                            int[][][][] effects = targetFighter.VerifySkill(unit, target.skill_, (int)pilot.skillLevel_[target.skill_.id_], false, target.item_);
+                                            int[][][][] effects = targetFighter.VerifySkill(unit, target.skill_, pilot.skillLevel_[target.skill_.id_], false, target.item_);
                                             if (effects == null || effects.Length == 0)
                                             {
                                                 score = 0;
@@ -405,7 +405,7 @@ namespace form
                                                     {
                                                         int status = targetFighter.GetStatus(statusIndex);
                                                         int[] statusLimit = targetFighter.GetStatusLimit(statusIndex);
-                                                        int[] potentValue = data.SkillData.GetPotentValue(fighter, effect, 1, skill, (int)pilot.skillLevel_[target.skill_.id_], fighter.GetUseAuraLevel(2), target.item_);
+                                                        int[] potentValue = data.SkillData.GetPotentValue(fighter, effect, 1, skill, pilot.skillLevel_[target.skill_.id_], fighter.GetUseAuraLevel(2), target.item_);
                                                         // Restore amount is a flat value plus a percent of
                                                         // the maximum. When the actor refuels itself, the
                                                         // skill's own fuel cost is subtracted.
@@ -478,7 +478,7 @@ namespace form
                                                                     {
                                                                         if (targetFighter.pilot_.equipSkill_[slot] != -1)
                                                                         {
-                                                                            int fuelConsumeSkill2 = targetFighter.GetFuelConsumeSkill(apdat_.skillData_[(int)targetFighter.pilot_.equipSkill_[slot]]);
+                                                                            int fuelConsumeSkill2 = targetFighter.GetFuelConsumeSkill(apdat_.skillData_[targetFighter.pilot_.equipSkill_[slot]]);
                                                                             if (fuelConsumeSkill2 > fuelNeed)
                                                                             {
                                                                                 fuelNeed = fuelConsumeSkill2;
@@ -503,7 +503,7 @@ namespace form
                                                         // value, ratio}. Targets that cannot take the
                                                         // enchant are skipped. The score is the success
                                                         // ratio scaled to 1000.
-                                                        int[] enchant = target.skill_.GetEnchant(fighter, (int)pilot.skillLevel_[target.skill_.id_], pilot.auraLevel_, target.item_);
+                                                        int[] enchant = target.skill_.GetEnchant(fighter, pilot.skillLevel_[target.skill_.id_], pilot.auraLevel_, target.item_);
                                                         int enchantSkillId = enchant[0];
                                                         data.SkillData enchantSkill = apdat_.skillData_[enchantSkillId];
                                                         int enchantValue = enchant[1];
@@ -544,7 +544,7 @@ namespace form
                                                         // The removal effect only scores when the target
                                                         // actually carries the enchant. On an ally it is
                                                         // worth double the baseline.
-                                                        int[] potentValue2 = data.SkillData.GetPotentValue(fighter, effect, 1, skill, (int)pilot.skillLevel_[target.skill_.id_], fighter.GetUseAuraLevel(2), target.item_);
+                                                        int[] potentValue2 = data.SkillData.GetPotentValue(fighter, effect, 1, skill, pilot.skillLevel_[target.skill_.id_], fighter.GetUseAuraLevel(2), target.item_);
                                                         data.SkillData removedSkill = apdat_.skillData_[potentValue2[0]];
                                                         if (!targetFighter.CheckEnchant(removedSkill.id_))
                                                         {
