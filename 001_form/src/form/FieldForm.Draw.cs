@@ -17,11 +17,11 @@ namespace form
 
 		public bool Key()
 		{
-			long num = JSystem.CurrentTimeMillis();
+			long now = JSystem.CurrentTimeMillis();
 			// Gap since the previous key call, clamped to 0..1000 ms so a long idle period or a
 			// backwards clock step cannot give a huge or negative value.
-			this.diffKeyTime_ = main.AppData.Clamp(num - this.lastKeyTime_, 0L, 1000L);
-			this.lastKeyTime_ = num;
+			this.diffKeyTime_ = main.AppData.Clamp(now - this.lastKeyTime_, 0L, 1000L);
+			this.lastKeyTime_ = now;
 			// The notice can only be skipped while fully shown (frames 5 to 19); jumping to frame
 			// 20 starts its fade-out, so a key press during fade-in or fade-out does nothing.
 			if (this.noticeText_ != null && 5 <= this.noticeFrame_ && this.noticeFrame_ < 20 && this.canvas_.CheckKeyPulse(1048576))
@@ -105,8 +105,8 @@ namespace form
 			if (this.state_ == 6)
 			{
 				// State 6 darkens the screen up to half black (alpha 128) over 10 frames.
-				int num = Graph.Easing(0, 128, 10, this.frame_, 0);
-				g.SetRenderMode(1, num, 255 - num);
+				int dimAlpha = Graph.Easing(0, 128, 10, this.frame_, 0);
+				g.SetRenderMode(1, dimAlpha, 255 - dimAlpha);
 				g.SetColor(0, 0, 0);
 				g.FillRect(0f, 0f, (float)this.view_.GetGameWidth(), (float)this.view_.GetGameHeight());
 				g.SetRenderMode();
@@ -115,18 +115,18 @@ namespace form
 			{
 				// fadeType_ 1 fades to black over 20 frames; any other type fades from black.
 				// Nothing is drawn while the alpha is 0.
-				int num2 = 0;
+				int fadeAlpha = 0;
 				if (this.fadeType_ == 1)
 				{
-					num2 = Graph.Easing(0, 255, 20, this.fadeFrame_, 0);
+					fadeAlpha = Graph.Easing(0, 255, 20, this.fadeFrame_, 0);
 				}
 				else
 				{
-					num2 = Graph.Easing(255, 0, 20, this.fadeFrame_, 0);
+					fadeAlpha = Graph.Easing(255, 0, 20, this.fadeFrame_, 0);
 				}
-				if (num2 != 0)
+				if (fadeAlpha != 0)
 				{
-					g.SetRenderMode(1, num2, 255 - num2);
+					g.SetRenderMode(1, fadeAlpha, 255 - fadeAlpha);
 					g.SetColor(0, 0, 0);
 					g.FillRect(0f, 0f, (float)this.view_.GetGameWidth(), (float)this.view_.GetGameHeight());
 					g.SetRenderMode(0, 255, 0);
@@ -141,7 +141,7 @@ namespace form
 			// the bottom 60 pixels are left out of the field height.
 			FieldForm.VIEW_W = this.view_.GetGameWidth() - FieldForm.VIEW_X;
 			FieldForm.VIEW_H = this.view_.GetGameHeight() - 60 - FieldForm.VIEW_Y;
-			int num = FieldForm.VIEW_X;
+			int viewX = FieldForm.VIEW_X;
 			this.errLine_ = 3;
 			if (this.CheckFukidashiVisible())
 			{
@@ -169,16 +169,16 @@ namespace form
 				g.FillRect((float)FieldForm.VIEW_X, (float)FieldForm.VIEW_Y, (float)FieldForm.VIEW_W, (float)FieldForm.VIEW_H);
 				// Horizontal shake: a sine of frame*90 whose amplitude eases from 10 to 0 over 16
 				// frames.
-				int num3 = (int)(FastMath.Sin((float)(this.screenEffectFrame_ * 90)) * Graph.Easing(10f, 0f, 16f, (float)this.screenEffectFrame_, 0f));
+				int shakeX = (int)(FastMath.Sin((float)(this.screenEffectFrame_ * 90)) * Graph.Easing(10f, 0f, 16f, (float)this.screenEffectFrame_, 0f));
 				g.ClipRect((float)FieldForm.VIEW_X, (float)FieldForm.VIEW_Y, (float)FieldForm.VIEW_W, (float)FieldForm.VIEW_H, true);
-				g.DrawImage(this.imgScreenEffect_, (float)(num + num3), (float)FieldForm.VIEW_Y);
+				g.DrawImage(this.imgScreenEffect_, (float)(viewX + shakeX), (float)FieldForm.VIEW_Y);
 				// A white flash over the shaken snapshot, fading from 255 to 0 in 3 frames.
-				int num4 = Graph.Easing(255, 0, 3, this.screenEffectFrame_, 80);
-				if (num4 > 0)
+				int flashAlpha = Graph.Easing(255, 0, 3, this.screenEffectFrame_, 80);
+				if (flashAlpha > 0)
 				{
-					g.SetRenderMode(1, num4, 255);
+					g.SetRenderMode(1, flashAlpha, 255);
 					g.SetColor(255, 255, 255);
-					g.FillRect((float)(num + num3), (float)FieldForm.VIEW_Y, (float)FieldForm.VIEW_W, (float)FieldForm.VIEW_H);
+					g.FillRect((float)(viewX + shakeX), (float)FieldForm.VIEW_Y, (float)FieldForm.VIEW_W, (float)FieldForm.VIEW_H);
 					g.SetRenderMode();
 				}
 				g.PopClip();
@@ -204,21 +204,21 @@ namespace form
 			}
 			g.SetRenderMode();
 			g.DrawImage(this.offscreen_.Image, 0f, 0f);
-			bool flag3 = true;
+			bool showGauges = true;
 			// Gauges and the turn count are hidden during event mode 3 in event state 1, and while
 			// any dice event waits for its roll (diceState_ 0).
 			if (this.eventMode_ == 3 && this.eventState_ == 1)
 			{
-				flag3 = false;
+				showGauges = false;
 			}
 			if (this.eventMode_ == 1 || this.eventMode_ == 3 || this.eventMode_ == 2)
 			{
 				if (this.diceState_ == 0)
 				{
-					flag3 = false;
+					showGauges = false;
 				}
 			}
-			if (flag3)
+			if (showGauges)
 			{
 				this.apdat_.DrawAuraGauge(g, FieldForm.VIEW_X, FieldForm.VIEW_Y, false);
 				this.apdat_.DrawTurn(g, FieldForm.VIEW_X, FieldForm.VIEW_Y + 10);
@@ -226,10 +226,10 @@ namespace form
 			if (this.state_ == 0)
 			{
 				// State 0 fades in from black over 20 frames.
-				int num5 = Graph.Easing(255, 0, 20, this.frame_, 0);
-				if (num5 > 0)
+				int fadeAlpha = Graph.Easing(255, 0, 20, this.frame_, 0);
+				if (fadeAlpha > 0)
 				{
-					g.SetRenderMode(1, num5, 255 - num5);
+					g.SetRenderMode(1, fadeAlpha, 255 - fadeAlpha);
 					g.SetColor(0, 0, 0);
 					g.FillRect(0f, 0f, (float)this.view_.GetGameWidth(), (float)this.view_.GetGameHeight());
 					g.SetRenderMode();
@@ -257,47 +257,47 @@ namespace form
 							{
 								mapEventData = this.apdat_.mapEventData_[this.eventChip_.eventId_ - 100];
 							}
-							int num6 = 202;
-							int num7 = 52;
+							int panelW = 202;
+							int panelH = 52;
 							// The 202x52 event panel is centred horizontally, 4 pixels above the
 							// bottom edge.
-							int num8 = (this.view_.GetGameWidth() - num6) / 2;
-							int num9 = this.view_.GetGameHeight() - 4 - num7;
-							this.apdat_.resField_.DrawSeb(g, (float)num8, (float)num9, 33);
-							int num10 = num8 + num6 - 25;
-							int num11 = num9 + num7 - 8;
+							int panelX = (this.view_.GetGameWidth() - panelW) / 2;
+							int panelY = this.view_.GetGameHeight() - 4 - panelH;
+							this.apdat_.resField_.DrawSeb(g, (float)panelX, (float)panelY, 33);
+							int iconX = panelX + panelW - 25;
+							int iconY = panelY + panelH - 8;
 							if (this.eventChip_.fieldDropItem_ != null || mapEventData == null || mapEventData.type_ == 1)
 							{
-								this.apdat_.resCom_.DrawSeb(g, (float)(num10 - 8), (float)(num11 - 4), 187, 1);
+								this.apdat_.resCom_.DrawSeb(g, (float)(iconX - 8), (float)(iconY - 4), 187, 1);
 							}
 							else
 							{
 								if (mapEventData.type_ == 0)
 								{
-									this.apdat_.DrawResident(g, num10, num11, 0, this.draw_ / 11 % 2, this.apdat_.characters_[mapEventData.chara_]);
+									this.apdat_.DrawResident(g, iconX, iconY, 0, this.draw_ / 11 % 2, this.apdat_.characters_[mapEventData.chara_]);
 								}
 							}
-							int num12 = num9 + 8;
+							int textY = panelY + 8;
 							g.SetColor(60, 100, 200);
-							g.DrawString(MyFormBase.LT("『<0>』", (mapEventData == null) ? data.MapEventData.GetCaption(1) : mapEventData.GetCaption()), (float)(num8 + 82), (float)num12, 2);
-							num12 += 23;
+							g.DrawString(MyFormBase.LT("『<0>』", (mapEventData == null) ? data.MapEventData.GetCaption(1) : mapEventData.GetCaption()), (float)(panelX + 82), (float)textY, 2);
+							textY += 23;
 							// judgeDiceTerms_ - 1 selects the frame, so a term of 1 shows frame 0.
-							this.apdat_.resField_.DrawSebAnchor(g, (float)(num8 + 40), (float)(num12 - 3), 17, this.judgeDiceTerms_ - 1, 17);
+							this.apdat_.resField_.DrawSebAnchor(g, (float)(panelX + 40), (float)(textY - 3), 17, this.judgeDiceTerms_ - 1, 17);
 							g.SetColor(30, 30, 30);
-							g.DrawString(MyFormBase.LT("以上で成功"), (float)(num8 + 60), (float)num12);
+							g.DrawString(MyFormBase.LT("以上で成功"), (float)(panelX + 60), (float)textY);
 							if (this.diceState_ == 0 || this.diceState_ == 5)
 							{
-								int num13 = this.view_.GetGameWidth() - 30;
-								int num14 = num9 - 25;
+								int buttonX = this.view_.GetGameWidth() - 30;
+								int buttonY = panelY - 25;
 								// The medal dice button is shown pressed (tinted) only while
 								// waiting for a roll and touch 3 is held.
-								bool b = this.diceState_ == 0 && this.view_.CheckTouch(3, 1507328);
-								if (b)
+								bool pressed = this.diceState_ == 0 && this.view_.CheckTouch(3, 1507328);
+								if (pressed)
 								{
 									g.PushBlendMode(1, 255, 255, 255, 128);
 								}
 								g.PushMatrix(bririlin.unity.ui.Matrix.Scale(0.5f, 0.5f, 0f, 0f));
-								this.apdat_.resField_.DrawSeb(g, num13, num14 - 1, 58, b ? 0 : (this.loopCounter_ / 3 % 6));
+								this.apdat_.resField_.DrawSeb(g, buttonX, buttonY - 1, 58, pressed ? 0 : (this.loopCounter_ / 3 % 6));
 								g.PopMatrix();
 								if (this.diceState_ == 5)
 								{
@@ -305,7 +305,7 @@ namespace form
 									{
 										g.PushBlendMode(1, 255, 255, 255, 255);
 									}
-									this.apdat_.DrawSebShine(g, num13, num14, this.apdat_.resField_.seb[59], 0, this.loopCounter_, 1f);
+									this.apdat_.DrawSebShine(g, buttonX, buttonY, this.apdat_.resField_.seb[59], 0, this.loopCounter_, 1f);
 									if (14 <= this.diceFrame_)
 									{
 										g.PopBlendMode();
@@ -317,16 +317,16 @@ namespace form
 									// e.g. medal 2 is visible at diceFrame_ 3 to 18.
 									for (int i = 0; i < pickMedalCost; i++)
 									{
-										int num15 = this.diceFrame_ - i * 2 + 1;
-										int num16 = 16;
-										if (0 <= num15 && num15 < num16)
+										int medalFrame = this.diceFrame_ - i * 2 + 1;
+										int medalFrames = 16;
+										if (0 <= medalFrame && medalFrame < medalFrames)
 										{
-											int colorTintA = Graph.Easing(255, 0, 3, num15 - (num16 - 3), 0);
+											int colorTintA = Graph.Easing(255, 0, 3, medalFrame - (medalFrames - 3), 0);
 											if (colorTintA != 255)
 											{
 												g.PushRenderMode(1, colorTintA, 255 - colorTintA);
 											}
-											this.apdat_.resCom_.DrawSeb(g, (float)(num13 - 12), (float)(num14 - 1 - main.Util.Easing2(0, 50, num16, num15, 80)), 145, 0);
+											this.apdat_.resCom_.DrawSeb(g, (float)(buttonX - 12), (float)(buttonY - 1 - main.Util.Easing2(0, 50, medalFrames, medalFrame, 80)), 145, 0);
 											if (colorTintA != 255)
 											{
 												g.PopRenderMode();
@@ -337,139 +337,139 @@ namespace form
 								}
 								else
 								{
-									this.apdat_.DrawSebShine(g, num13, num14 - 6, this.apdat_.resField_.seb[59], 0, this.loopCounter_, 1f);
+									this.apdat_.DrawSebShine(g, buttonX, buttonY - 6, this.apdat_.resField_.seb[59], 0, this.loopCounter_, 1f);
 									g.PushMatrix(bririlin.unity.ui.Matrix.Scale(0.67f, 0.67f, 0f, 0f));
 									int pickMedalCost2 = this.apdat_.GetPickMedalCost(this.field_.stage_, this.judgeDiceTerms_);
-									this.apdat_.resCom_.DrawSeb(g, (float)(num13 - 12), (float)(num14 - 1), 145, 0);
+									this.apdat_.resCom_.DrawSeb(g, (float)(buttonX - 12), (float)(buttonY - 1), 145, 0);
 									// The cost is drawn in a different number style when the
 									// player has fewer medals than it needs.
-									this.apdat_.DrawNumImage(g, (this.apdat_.GetMedal() < pickMedalCost2) ? 41 : 38, (long)pickMedalCost2, (float)(num13 + 2), (float)(num14 - 1 + 3), 0, 0);
+									this.apdat_.DrawNumImage(g, (this.apdat_.GetMedal() < pickMedalCost2) ? 41 : 38, (long)pickMedalCost2, (float)(buttonX + 2), (float)(buttonY - 1 + 3), 0, 0);
 									g.PopMatrix();
 								}
-								if (b)
+								if (pressed)
 								{
 									g.PopBlendMode();
 								}
-								int num17 = 20;
+								int touchHalf = 20;
 								this.apdat_.DrawMedalPoint(g, FieldForm.VIEW_Y, true, false);
 								if (this.diceState_ == 0)
 								{
 									// The touch area is 40x40 centred on the button and is
 									// registered only while a roll is awaited.
-									surface.GameView.AddTouch(g, 3, num13 - num17, num14 - num17, num17 * 2, num17 * 2, 1507328, TouchOption.Create(4).Keys(33554432));
+									surface.GameView.AddTouch(g, 3, buttonX - touchHalf, buttonY - touchHalf, touchHalf * 2, touchHalf * 2, 1507328, TouchOption.Create(4).Keys(33554432));
 								}
 							}
 						}
 						if (this.eventMode_ == 1 || this.eventMode_ == 3)
 						{
-							int num18 = 21;
-							int num19 = 22;
-							int num20 = this.view_.GetGameHeight() - num19 - num18 * 2;
+							int slotMargin = 21;
+							int slotH = 22;
+							int slotTop = this.view_.GetGameHeight() - slotH - slotMargin * 2;
 							if (this.diceState_ == 3)
 							{
-								int num21 = FieldForm.VIEW_X + FieldForm.VIEW_W / 2;
-								int num22 = FieldForm.VIEW_Y + 155 + (this.view_.GetGameHeight() - 240) / 2;
+								int centerX = FieldForm.VIEW_X + FieldForm.VIEW_W / 2;
+								int centerY = FieldForm.VIEW_Y + 155 + (this.view_.GetGameHeight() - 240) / 2;
 								// diceNumber_ % 3 picks the row and diceNumber_ / 3 the side (0 is
 								// left); e.g. 4 gives row 1 on the right.
-								int num23 = num20 + this.diceNumber_ % 3 * (num19 + 1);
-								int num24 = (int)((float)num21 + this.diceObject_[0]);
-								int num25 = (int)((float)num22 + this.diceObject_[1]);
-								int num26 = 8;
-								int num27 = num23 + 3 + 8;
+								int slotY = slotTop + this.diceNumber_ % 3 * (slotH + 1);
+								int dieX = (int)((float)centerX + this.diceObject_[0]);
+								int dieY = (int)((float)centerY + this.diceObject_[1]);
+								int destX = 8;
+								int destY = slotY + 3 + 8;
 								if (this.diceNumber_ / 3 == 0)
 								{
-									num26 += 97;
+									destX += 97;
 								}
 								else
 								{
-									num26 += this.view_.GetGameWidth() - 113;
+									destX += this.view_.GetGameWidth() - 113;
 								}
-								int num28 = num26 - num24;
-								int num29 = num27 - num25;
-								int num30 = 6;
+								int dx = destX - dieX;
+								int dy = destY - dieY;
+								int flyFrames = 6;
 								// For the first 6 frames the die flies along a Bezier curve to its
 								// slot while shrinking from 1 to 0.5; after that an effect plays
 								// from frame 4, advancing every 2 frames.
-								if (this.diceFrame_ < num30)
+								if (this.diceFrame_ < flyFrames)
 								{
-									int[] array = Graph.Bezier(num24, num25, num24 + (int)(num28 * 1.25f), num25 + num29 / 2, num26, num27, Graph.Easing(0, 4096, num30, this.diceFrame_, 80), null);
-									float num31 = Graph.Easing(1f, 0.5f, (float)num30, (float)this.diceFrame_, 80f);
+									int[] pos = Graph.Bezier(dieX, dieY, dieX + (int)(dx * 1.25f), dieY + dy / 2, destX, destY, Graph.Easing(0, 4096, flyFrames, this.diceFrame_, 80), null);
+									float scale = Graph.Easing(1f, 0.5f, (float)flyFrames, (float)this.diceFrame_, 80f);
 									bririlin.unity.ui.Matrix matrix = new bririlin.unity.ui.Matrix();
-									matrix.SetScale(num31, num31, 0f, 0f);
+									matrix.SetScale(scale, scale, 0f, 0f);
 									g.PushMatrix(matrix);
-									this.apdat_.resField_.DrawSeb(g, (float)array[0], (float)array[1], 14, this.diceNumber_);
+									this.apdat_.resField_.DrawSeb(g, (float)pos[0], (float)pos[1], 14, this.diceNumber_);
 									g.PopMatrix();
 								}
 								else
 								{
-									int num32 = 4 + (this.diceFrame_ - num30) / 2;
-									if (num32 < this.apdat_.resEffect_.seb[131].GetMaxFrame())
+									int effectFrame = 4 + (this.diceFrame_ - flyFrames) / 2;
+									if (effectFrame < this.apdat_.resEffect_.seb[131].GetMaxFrame())
 									{
-										this.apdat_.resEffect_.DrawSeb(g, (float)num26, (float)num27, 131, num32);
+										this.apdat_.resEffect_.DrawSeb(g, (float)destX, (float)destY, 131, effectFrame);
 									}
 								}
 							}
 						}
 						if (this.eventMode_ == 1 || this.eventMode_ == 3 || this.eventMode_ == 2)
 						{
-							int num33 = FieldForm.VIEW_X + FieldForm.VIEW_W / 2;
-							int num34 = FieldForm.VIEW_Y + 155 + (this.view_.GetGameHeight() - 240) / 2;
+							int centerX = FieldForm.VIEW_X + FieldForm.VIEW_W / 2;
+							int centerY = FieldForm.VIEW_Y + 155 + (this.view_.GetGameHeight() - 240) / 2;
 							if (this.eventMode_ == 2)
 							{
-								num34 += 12;
+								centerY += 12;
 							}
 							if (this.diceObject_[2] > 0f)
 							{
 								// diceObject_[2] acts as the die's height; a shadow fades over 20
 								// units of it.
-								int num35 = Graph.Easing(255, 0, 20, (int)this.diceObject_[2], 0);
-								if (num35 != 0 && num35 != 255)
+								int shadowAlpha = Graph.Easing(255, 0, 20, (int)this.diceObject_[2], 0);
+								if (shadowAlpha != 0 && shadowAlpha != 255)
 								{
-									g.SetRenderMode(1, 0, 255 - num35);
-									this.apdat_.resField_.DrawSeb(g, (float)((int)((float)num33 + this.diceObject_[0])), (float)((int)((float)num34 + this.diceObject_[1])), 14, this.diceNumber_);
+									g.SetRenderMode(1, 0, 255 - shadowAlpha);
+									this.apdat_.resField_.DrawSeb(g, (float)((int)((float)centerX + this.diceObject_[0])), (float)((int)((float)centerY + this.diceObject_[1])), 14, this.diceNumber_);
 									g.SetRenderMode();
 								}
 							}
 							if (this.diceState_ != 3)
 							{
-								float num36 = 1f + this.diceObject_[2] / 10f;
+								float scale = 1f + this.diceObject_[2] / 10f;
 								bririlin.unity.ui.Matrix matrix2 = new bririlin.unity.ui.Matrix();
-								matrix2.SetScale(num36, num36, 0f, 0f);
+								matrix2.SetScale(scale, scale, 0f, 0f);
 								g.PushMatrix(matrix2);
 								// Height also shifts the die up (height squared / 4.5) and
 								// slightly left, and scales it by 1 + height/10.
-								int num37 = (int)((float)num33 + this.diceObject_[0] - this.diceObject_[2] * this.diceObject_[2] / 50f);
-								int num38 = (int)((float)num34 + this.diceObject_[1] - this.diceObject_[2] * this.diceObject_[2] / 4.5f);
-								int num39 = 0;
+								int dieX = (int)((float)centerX + this.diceObject_[0] - this.diceObject_[2] * this.diceObject_[2] / 50f);
+								int dieY = (int)((float)centerY + this.diceObject_[1] - this.diceObject_[2] * this.diceObject_[2] / 4.5f);
+								int bounce = 0;
 								if (this.diceState_ == 4)
 								{
-									num39 = main.Util.Easing2(0, 3, 6, this.diceFrame_ - 10, 80);
+									bounce = main.Util.Easing2(0, 3, 6, this.diceFrame_ - 10, 80);
 								}
-								this.apdat_.resField_.DrawSeb(g, (float)num37, (float)(num38 - num39), 14, this.diceNumber_);
+								this.apdat_.resField_.DrawSeb(g, (float)dieX, (float)(dieY - bounce), 14, this.diceNumber_);
 								g.PopMatrix();
 								if (this.diceState_ == 4)
 								{
-									int num40 = this.diceFrame_ - 7;
-									if (0 <= num40 && num40 < this.apdat_.resCom_.seb[154].GetMaxFrame())
+									int effectFrame = this.diceFrame_ - 7;
+									if (0 <= effectFrame && effectFrame < this.apdat_.resCom_.seb[154].GetMaxFrame())
 									{
-										this.apdat_.resCom_.DrawSeb(g, (float)(num37 + 1 - 2), (float)(num38 - 1 - 1), 154, num40);
+										this.apdat_.resCom_.DrawSeb(g, (float)(dieX + 1 - 2), (float)(dieY - 1 - 1), 154, effectFrame);
 									}
 									if (2 <= this.diceFrame_ && this.diceFrame_ < 20)
 									{
 										// The result label fades in from frame 3, stays solid, and
 										// fades out over frames 17 to 19; it is drawn only for
 										// frames 2 to 19.
-										int num41 = Graph.Easing(0, 255, 2, this.diceFrame_ - 3, 0);
+										int labelAlpha = Graph.Easing(0, 255, 2, this.diceFrame_ - 3, 0);
 										if (17 <= this.diceFrame_)
 										{
-											num41 = Graph.Easing(255, 0, 3, this.diceFrame_ - 17, 0);
+											labelAlpha = Graph.Easing(255, 0, 3, this.diceFrame_ - 17, 0);
 										}
-										if (num41 != 255)
+										if (labelAlpha != 255)
 										{
-											g.SetRenderMode(1, num41, 255 - num41);
+											g.SetRenderMode(1, labelAlpha, 255 - labelAlpha);
 										}
-										this.apdat_.resField_.DrawSebAnchor(g, (float)num37, (float)(num38 - 30 - Graph.Easing(0, 5, 2, this.diceFrame_ - 2, 80)), 57, 0, 2);
-										if (num41 != 255)
+										this.apdat_.resField_.DrawSebAnchor(g, (float)dieX, (float)(dieY - 30 - Graph.Easing(0, 5, 2, this.diceFrame_ - 2, 80)), 57, 0, 2);
+										if (labelAlpha != 255)
 										{
 											g.SetRenderMode();
 										}
@@ -482,28 +482,28 @@ namespace form
 			}
 			if (this.state_ == 4)
 			{
-				int num42 = FieldForm.VIEW_X + FieldForm.VIEW_W / 2;
-				int num43 = FieldForm.VIEW_Y + FieldForm.VIEW_H / 2 + 20;
+				int centerX = FieldForm.VIEW_X + FieldForm.VIEW_W / 2;
+				int centerY = FieldForm.VIEW_Y + FieldForm.VIEW_H / 2 + 20;
 				if (this.result_ == 0)
 				{
 					// The victory emblem spins 720 degrees while growing to full size over 15
 					// frames, then fades out over 5 frames from frame 40.
-					int num44 = Graph.Easing(255, 0, 5, this.resultFrame_ - 40, 0);
-					if (num44 > 0)
+					int emblemAlpha = Graph.Easing(255, 0, 5, this.resultFrame_ - 40, 0);
+					if (emblemAlpha > 0)
 					{
-						if (num44 != 255)
+						if (emblemAlpha != 255)
 						{
-							g.SetRenderMode(1, num44, 255 - num44);
+							g.SetRenderMode(1, emblemAlpha, 255 - emblemAlpha);
 						}
-						float num45 = Graph.Easing(0f, 1f, 15f, (float)this.resultFrame_, 80f);
-						float num46 = Graph.Easing(0, 720, 15, this.resultFrame_, 0);
+						float scale = Graph.Easing(0f, 1f, 15f, (float)this.resultFrame_, 80f);
+						float angle = Graph.Easing(0, 720, 15, this.resultFrame_, 0);
 						bririlin.unity.ui.Matrix matrix3 = new bririlin.unity.ui.Matrix();
-						matrix3.PostScale(num45, num45, 0f, 0f);
-						matrix3.PostRotate(num46, 0f, 0f);
+						matrix3.PostScale(scale, scale, 0f, 0f);
+						matrix3.PostRotate(angle, 0f, 0f);
 						g.PushMatrix(matrix3);
 						if (this.resultFrame_ >= 15)
 						{
-							this.apdat_.resField_.DrawSeb(g, (float)num42, (float)num43, 49);
+							this.apdat_.resField_.DrawSeb(g, (float)centerX, (float)centerY, 49);
 						}
 						if (16 <= this.resultFrame_ && this.resultFrame_ <= 20)
 						{
@@ -511,41 +511,41 @@ namespace form
 							// emblem.
 							int colorA = main.Util.Easing2(0, 255, 5, this.resultFrame_ - 15, -80);
 							g.SetRenderMode(1, colorA, 255);
-							main.Util.DrawSilhouette(g, num42, num43, this.apdat_.resField_.seb[49], 0, Graphics.GetColorOfRGB(255, 255, 255));
+							main.Util.DrawSilhouette(g, centerX, centerY, this.apdat_.resField_.seb[49], 0, Graphics.GetColorOfRGB(255, 255, 255));
 							g.SetRenderMode();
 						}
-						this.apdat_.resField_.DrawSeb(g, (float)num42, (float)num43, 6);
+						this.apdat_.resField_.DrawSeb(g, (float)centerX, (float)centerY, 6);
 						if (16 <= this.resultFrame_ && this.resultFrame_ <= 20)
 						{
 							int colorA2 = main.Util.Easing2(0, 255, 5, this.resultFrame_ - 15, -80);
 							g.SetRenderMode(1, colorA2, 255);
-							main.Util.DrawSilhouette(g, num42, num43, this.apdat_.resField_.seb[49], 0, Graphics.GetColorOfRGB(255, 255, 255));
+							main.Util.DrawSilhouette(g, centerX, centerY, this.apdat_.resField_.seb[49], 0, Graphics.GetColorOfRGB(255, 255, 255));
 							g.SetRenderMode();
 						}
 						g.PopMatrix();
-						if (num44 != 255)
+						if (emblemAlpha != 255)
 						{
 							g.SetRenderMode();
 						}
 					}
 					for (int j = 0; j < this.resultFireworks_.Size(); j++)
 					{
-						int[] array2 = (int[])this.resultFireworks_.ElementAt(j);
+						int[] firework = (int[])this.resultFireworks_.ElementAt(j);
 						// Each firework entry holds type, x offset, y offset and a frame counter
 						// shown at half speed.
-						this.apdat_.resEffect_.DrawSeb(g, (float)(num42 + array2[1]), (float)(num43 + array2[2]), 208 + array2[0], array2[3] / 2);
+						this.apdat_.resEffect_.DrawSeb(g, (float)(centerX + firework[1]), (float)(centerY + firework[2]), 208 + firework[0], firework[3] / 2);
 					}
 				}
 			}
 			if (this.noticeText_ != null)
 			{
-				int num47 = Graph.Easing(0, 255, 2, this.noticeFrame_, 0);
+				int noticeAlpha = Graph.Easing(0, 255, 2, this.noticeFrame_, 0);
 				if (this.noticeFrame_ > 20)
 				{
-					num47 = Graph.Easing(255, 0, 2, this.noticeFrame_ - 20, 0);
+					noticeAlpha = Graph.Easing(255, 0, 2, this.noticeFrame_ - 20, 0);
 				}
 				// Touch is blocked only while the notice is fully opaque.
-				if (num47 == 255)
+				if (noticeAlpha == 255)
 				{
 					surface.GameView.AddTouch(2);
 				}
@@ -652,35 +652,35 @@ namespace form
 			{
 				return;
 			}
-			int[] array = FieldForm.softLabels_[state];
-			if (array != null)
+			int[] labels = FieldForm.softLabels_[state];
+			if (labels != null)
 			{
-				int num = array[0];
-				int num2 = array[1];
-				int num3 = (2 < array.Length) ? array[2] : -1;
-				int num4 = (3 < array.Length) ? array[3] : -1;
+				int left = labels[0];
+				int right = labels[1];
+				int soft3 = (2 < labels.Length) ? labels[2] : -1;
+				int soft4 = (3 < labels.Length) ? labels[3] : -1;
 				// When the command box is disabled, all four labels are cleared.
 				if (!this.IsCmdBoxEnable())
 				{
-					num = 0;
-					num2 = 0;
-					num3 = (num4 = -1);
+					left = 0;
+					right = 0;
+					soft3 = (soft4 = -1);
 				}
 				else
 				{
 					// In state 2 the second label is hidden while script entries are pending.
 					if (state == 2 && this.script_.Size() > 0)
 					{
-						num2 = 0;
+						right = 0;
 					}
 					if (state == 1)
 					{
-						int[] softLabel = this.cmdBox_.GetSoftLabel(num, num2);
-						num = softLabel[0];
-						num2 = softLabel[1];
+						int[] softLabel = this.cmdBox_.GetSoftLabel(left, right);
+						left = softLabel[0];
+						right = softLabel[1];
 					}
 				}
-				this.SetSoftLabel(num, num2, num3, num4);
+				this.SetSoftLabel(left, right, soft3, soft4);
 			}
 		}
 
