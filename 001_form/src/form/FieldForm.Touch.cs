@@ -35,26 +35,26 @@ public partial class FieldForm:MyFormBase{
 	/// </summary>
 	public void OnTouchCamera(int type, int v, TouchEvent e){
 		int n=100;
-		int num=camX_+((int)e.x)*100/n;
-		int num2=camY_+((((int)e.y))-VIEW_Y)*100/n;
-		float num3=((float)(((int)e.dx)*100/n));
-		float num4=((float)(((int)e.dy)*100/n));
+		int fieldX=camX_+((int)e.x)*100/n;
+		int fieldY=camY_+((((int)e.y))-VIEW_Y)*100/n;
+		float dragX=((float)(((int)e.dx)*100/n));
+		float dragY=((float)(((int)e.dy)*100/n));
 		FieldChip chip=null;
 		data.SkillData skillData=null;
 		Card card=card_;
-		bool flag=false;
+		bool cardMove=false;
 		// A card move can be picked from the command box in mode 3 while state_ is 1, or in mode 6
 		// when the chosen skill has a movement value other than -1. Either way the selected index
 		// must lie inside the card list.
 		bool flag2=state_==1&&cmdBox_.mode_==3&&0<=cmdBox_.cardSelect_&&cmdBox_.cardSelect_<apdat_.cards_.Size();
 		if(flag2){
 			card=(Card)apdat_.cards_.ElementAt(cmdBox_.cardSelect_);
-			flag=true;
+			cardMove=true;
 		}
 		if(cmdBox_.mode_==6&&((int)cmdBox_.skill_.movementPer_)!=-1&&0<=cmdBox_.cardSelect_&&cmdBox_.cardSelect_<apdat_.cards_.Size()){
 			card=(Card)apdat_.cards_.ElementAt(cmdBox_.cardSelect_);
 			skillData=cmdBox_.skill_;
-			flag=true;
+			cardMove=true;
 		}
 		switch(type){
 			case 0:
@@ -66,9 +66,9 @@ public partial class FieldForm:MyFormBase{
 				cameraDownY_=e.y;
 				// On press, only a highlight effect is added so the touched cell or arrow shows
 				// feedback. The move itself waits for the tap event.
-				if(state_==2||flag){
+				if(state_==2||cardMove){
 					if(card!=null){
-						chip=GetTouchMoveCell(num,num2);
+						chip=GetTouchMoveCell(fieldX,fieldY);
 					}
 				}
 				if(chip!=null){
@@ -76,7 +76,7 @@ public partial class FieldForm:MyFormBase{
 					touchEffect.arg_=new object[]{chip,unitX_,unitY_,loopCounter_};
 					break;
 				}
-				int[] touchArrow=GetTouchArrow(num,num2);
+				int[] touchArrow=GetTouchArrow(fieldX,fieldY);
 				if(touchArrow!=null){
 					surface.TouchEffect touchEffect2=view_.AddEffect(3,0,0,-1,null);
 					touchEffect2.arg_=touchArrow;
@@ -96,13 +96,13 @@ public partial class FieldForm:MyFormBase{
 						int[] cellLocation=game.field.Field.GetCellLocation(unitX_,unitY_);
 						UpdateDistMap(cellLocation[0],cellLocation[1]);
 					}
-					if(state_==2||flag){
+					if(state_==2||cardMove){
 						if(card!=null){
-							chip=GetTouchMoveCell(num,num2);
+							chip=GetTouchMoveCell(fieldX,fieldY);
 						}
 					}
 					if(chip!=null){
-						if(flag){
+						if(cardMove){
 							MoveSelectMode(card,skillData);
 						}
 						int[] cellLocation2=game.field.Field.GetCellLocation(unitX_,unitY_);
@@ -110,30 +110,30 @@ public partial class FieldForm:MyFormBase{
 						if(cellLocation2[0]==chip.xi_&&cellLocation2[1]==chip.yi_){
 							canvas_.KeyClick(1048576);
 						}else{
-							int xi_=chip.xi_;
-							int yi_=chip.yi_;
-							if(routeMap_[yi_][xi_].Count>0){
-								if(xi_!=cellLocation2[0]||yi_!=cellLocation2[1]){
-									System.Collections.Generic.List<FieldChip[]> list=routeMap_[yi_][xi_];
-									FieldChip[] array=null;
-									int num8=0;
-									int num9=0;
-									System.Collections.Generic.List<FieldChip> list2=new System.Collections.Generic.List<FieldChip>();
+							int xi=chip.xi_;
+							int yi=chip.yi_;
+							if(routeMap_[yi][xi].Count>0){
+								if(xi!=cellLocation2[0]||yi!=cellLocation2[1]){
+									System.Collections.Generic.List<FieldChip[]> routes=routeMap_[yi][xi];
+									FieldChip[] route=null;
+									int bestRoute=0;
+									int bestLength=0;
+									System.Collections.Generic.List<FieldChip> walked=new System.Collections.Generic.List<FieldChip>();
 									// Replays moveRoute_ from the start cell to rebuild the chips
 									// already walked. A way chip is stepped through once more in
 									// the same direction, so one direction covers two chips.
-									xi_=moveBeginPosition_[2];
-									yi_=moveBeginPosition_[3];
-									list2.Add(field_.mapchips_[yi_][xi_]);
+									xi=moveBeginPosition_[2];
+									yi=moveBeginPosition_[3];
+									walked.Add(field_.mapchips_[yi][xi]);
 									for(int i=0;i<moveRoute_.Size();i++){
 										int dir=((JInteger)moveRoute_.ElementAt(i)).IntValue();
-										xi_+=AppData.DIRECT1[dir][0];
-										yi_+=AppData.DIRECT1[dir][1];
-										list2.Add(field_.mapchips_[yi_][xi_]);
-										if(field_.mapchips_[yi_][xi_].IsWay()){
-											xi_+=AppData.DIRECT1[dir][0];
-											yi_+=AppData.DIRECT1[dir][1];
-											list2.Add(field_.mapchips_[yi_][xi_]);
+										xi+=AppData.DIRECT1[dir][0];
+										yi+=AppData.DIRECT1[dir][1];
+										walked.Add(field_.mapchips_[yi][xi]);
+										if(field_.mapchips_[yi][xi].IsWay()){
+											xi+=AppData.DIRECT1[dir][0];
+											yi+=AppData.DIRECT1[dir][1];
+											walked.Add(field_.mapchips_[yi][xi]);
 										}
 									}
 									// Each candidate route scores the length of its common prefix
@@ -142,55 +142,55 @@ public partial class FieldForm:MyFormBase{
 									// matches. For example, with walked A,B,C and candidates A,B,D
 									// and A,B,C,E, the scores are 2 and 3, so the second route is
 									// picked.
-									int[] array2=new int[list.Count];
-									for(int j=0;j<list.Count;j++){
-										array=list[j];
-										for(int k=0;k<list2.Count&&k<array.Length;k++){
-											if(list2[k].xi_==array[k].xi_&&list2[k].yi_==array[k].yi_){
-												array2[j]++;
-												if(num9<array2[j]){
-													num9=array2[j];
-													num8=j;
+									int[] prefixLengths=new int[routes.Count];
+									for(int j=0;j<routes.Count;j++){
+										route=routes[j];
+										for(int k=0;k<walked.Count&&k<route.Length;k++){
+											if(walked[k].xi_==route[k].xi_&&walked[k].yi_==route[k].yi_){
+												prefixLengths[j]++;
+												if(bestLength<prefixLengths[j]){
+													bestLength=prefixLengths[j];
+													bestRoute=j;
 												}
 											}else{
 												break;
 											}
 										}
 									}
-									array=list[num8];
-									xi_=moveBeginPosition_[2];
-									yi_=moveBeginPosition_[3];
+									route=routes[bestRoute];
+									xi=moveBeginPosition_[2];
+									yi=moveBeginPosition_[3];
 									moveRoute_.RemoveAllElements();
 									// Turns the chosen route back into directions: 3 is -x, 1 is
 									// +x, 0 is -y and 2 is +y. After a way chip, the next chip is
 									// skipped, so each direction spans the way and the cell beyond
 									// it.
-									for(int l=0;l<array.Length;l++){
-										FieldChip fieldChip=array[l];
-										if((xi_-1)==fieldChip.xi_){
+									for(int l=0;l<route.Length;l++){
+										FieldChip fieldChip=route[l];
+										if((xi-1)==fieldChip.xi_){
 											moveRoute_.Add(new JInteger(3));
-										}else if((xi_+1)==fieldChip.xi_){
+										}else if((xi+1)==fieldChip.xi_){
 											moveRoute_.Add(new JInteger(1));
-										}else if((yi_-1)==fieldChip.yi_){
+										}else if((yi-1)==fieldChip.yi_){
 											moveRoute_.Add(new JInteger(0));
-										}else if((yi_+1)==fieldChip.yi_){
+										}else if((yi+1)==fieldChip.yi_){
 											moveRoute_.Add(new JInteger(2));
 										}
 										if(fieldChip.IsWay()){
-											fieldChip=array[++l];
+											fieldChip=route[++l];
 										}
-										xi_=fieldChip.xi_;
-										yi_=fieldChip.yi_;
+										xi=fieldChip.xi_;
+										yi=fieldChip.yi_;
 									}
-									FieldChip fieldChip2=array.Last();
-									int[] cellCenter=game.field.Field.GetCellCenter(fieldChip2.xi_,fieldChip2.yi_);
+									FieldChip lastChip=route.Last();
+									int[] cellCenter=game.field.Field.GetCellCenter(lastChip.xi_,lastChip.yi_);
 									SetUnitPosition(cellCenter[0],cellCenter[1],false);
 									canvas_.KeyClick(1048576);
 								}
 							}
 						}
 					}else{
-						int[] touchArrow2=GetTouchArrow(num,num2);
+						int[] touchArrow2=GetTouchArrow(fieldX,fieldY);
 						if(touchArrow2!=null){
 							// Arrow direction 0 to 3 is turned into the matching direction key
 							// click.
@@ -209,10 +209,10 @@ public partial class FieldForm:MyFormBase{
 				break;
 			case 1:
 				if(touchCameraPoint_.Size()>0&&touchDragCamera_){
-					int[] array3=(int[])touchCameraPoint_.FirstElement();
+					int[] oldest=(int[])touchCameraPoint_.FirstElement();
 					// Flick speed is the latest drag delta minus the oldest stored sample, among
 					// at most 5 kept samples.
-					touchCameraSpeed_.Set(((float)(((int)num3)-((int)array3[0]))),0f,((float)(((int)num4)-((int)array3[1]))));
+					touchCameraSpeed_.Set(((float)(((int)dragX)-((int)oldest[0]))),0f,((float)(((int)dragY)-((int)oldest[1]))));
 					touchCameraDecimal_.Set(0f,0f,0f);
 				}
 				touchDragCamera_=false;
@@ -225,22 +225,22 @@ public partial class FieldForm:MyFormBase{
 					break;
 				}
 				cameraLock_=false;
-				int[] array4;
+				int[] sample;
 				if(touchDragCamera_){
-					SetCameraPosition(this.camX_-((int)num3),this.camY_-((int)num4));
+					SetCameraPosition(this.camX_-((int)dragX),this.camY_-((int)dragY));
 				}
-				array4=null;
+				sample=null;
 				// Newest sample goes at index 0. Once 5 samples are held, the oldest array is
 				// reused so the buffer stays at 5 without allocating.
 				if(touchCameraPoint_.Size()<5){
-					array4=new int[]{(int)num3,(int)num4};
+					sample=new int[]{(int)dragX,(int)dragY};
 				}else{
-					array4=(int[])touchCameraPoint_.LastElement();
-					array4[0]=(int)num3;
-					array4[1]=(int)num4;
+					sample=(int[])touchCameraPoint_.LastElement();
+					sample[0]=(int)dragX;
+					sample[1]=(int)dragY;
 					touchCameraPoint_.RemoveElementAt(touchCameraPoint_.Size()-1);
 				}
-				touchCameraPoint_.InsertElementAt(array4,0);
+				touchCameraPoint_.InsertElementAt(sample,0);
 				break;
 		}
 	}
@@ -270,9 +270,9 @@ public partial class FieldForm:MyFormBase{
 				if(fieldChip.IsCell()&&routeMap_[i][j]!=null&&0<routeMap_[i][j].Count){
 					int sx=((int)fieldChip.x_)-6-5;
 					int sy=((int)fieldChip.y_)-6-5;
-					int num=SCR_CHECKPOINT;
-					int num2=SCR_DEL_ENCHANT;
-					if(KairoMath.CheckHitPointRect(x,y,sx,sy,num,num2)){
+					int width=SCR_CHECKPOINT;
+					int height=SCR_DEL_ENCHANT;
+					if(KairoMath.CheckHitPointRect(x,y,sx,sy,width,height)){
 						return fieldChip;
 					}
 				}
@@ -285,63 +285,63 @@ public partial class FieldForm:MyFormBase{
 		int[] result=null;
 		// Arrows can only be hit while moving and when no script is queued.
 		if(state_==2&&script_.Size()==0){
-			int num=0;
+			int bestCloseness=0;
 			int[] cellLocation=game.field.Field.GetCellLocation(unitX_,unitY_);
 			FieldChip fieldChip=field_.mapchips_[cellLocation[1]][cellLocation[0]];
 			for(int i=0;i<fieldChip.link_.Length;i++){
-				int num2=fieldChip.link_[i];
+				int dir=fieldChip.link_[i];
 				// The arrow distance alternates between 5 and 6 every 8 frames, and up arrows sit
 				// 4 further out. The hit test follows the drawn position.
-				int num3=5+(frame_/8)%2;
-				if(num2==0){
-					num3+=4;
+				int distance=5+(frame_/8)%2;
+				if(dir==0){
+					distance+=4;
 				}
-				int num4=unitX_+((int)ARROW_OFFSET[num2][0])*num3;
-				int num5=unitY_+((int)ARROW_OFFSET[num2][1])*num3;
-				if(num2==3||num2==1){
-					num5-=5;
+				int arrowX=unitX_+((int)ARROW_OFFSET[dir][0])*distance;
+				int arrowY=unitY_+((int)ARROW_OFFSET[dir][1])*distance;
+				if(dir==3||dir==1){
+					arrowY-=5;
 				}else{
-					num5-=4;
+					arrowY-=4;
 				}
-				bool flag=true;
+				bool active=true;
 				// Once the full move distance is used, only the arrow that reverses the last step
 				// stays active.
 				if(moveRoute_.Size()>=moveDist_){
-					if(((JInteger)moveRoute_.LastElement()).IntValue()!=(num2+2)%4){
-						flag=false;
+					if(((JInteger)moveRoute_.LastElement()).IntValue()!=(dir+2)%4){
+						active=false;
 					}
 				}
-				if(flag){
-					short[] boundingRect=apdat_.resField_.seb[10].GetBoundingRect(num2);
-					int num6=num4+((int)boundingRect[0]);
-					int num7=num5+((int)boundingRect[1]);
-					int num8=num6+((int)boundingRect[2]);
-					int num9=num7+((int)boundingRect[3]);
+				if(active){
+					short[] boundingRect=apdat_.resField_.seb[10].GetBoundingRect(dir);
+					int left=arrowX+((int)boundingRect[0]);
+					int top=arrowY+((int)boundingRect[1]);
+					int right=left+((int)boundingRect[2]);
+					int bottom=top+((int)boundingRect[3]);
 					// Arrow hit boxes are widened by 5 on each side across the direction and by 10
 					// outward along it.
-					if(num2==3||num2==1){
-						num7-=5;
-						num9+=5;
-						if(num2==3){
-							num6-=10;
+					if(dir==3||dir==1){
+						top-=5;
+						bottom+=5;
+						if(dir==3){
+							left-=10;
 						}else{
-							num8+=10;
+							right+=10;
 						}
-					}else if(num2==0||num2==2){
-						num6-=5;
-						num8+=5;
-						if(num2==0){
-							num7-=10;
+					}else if(dir==0||dir==2){
+						left-=5;
+						right+=5;
+						if(dir==0){
+							top-=10;
 						}else{
-							num9+=10;
+							bottom+=10;
 						}
 					}
-					if(KairoMath.CheckHitPointRect(x,y,num6,num7,num8-num6,num9-num7)){
+					if(KairoMath.CheckHitPointRect(x,y,left,top,right-left,bottom-top)){
 						// When several boxes overlap, the hit closest to its box centre wins.
-						int num10=(num8-num6)/2-Math.Abs(x-num6-(num8-num6)/2)+(num9-num7)/2-Math.Abs(y-num7-(num9-num7)/2);
-						if(num<num10||result==null){
-							num=num10;
-							result=new int[]{num4,num5,num2};
+						int closeness=(right-left)/2-Math.Abs(x-left-(right-left)/2)+(bottom-top)/2-Math.Abs(y-top-(bottom-top)/2);
+						if(bestCloseness<closeness||result==null){
+							bestCloseness=closeness;
+							result=new int[]{arrowX,arrowY,dir};
 						}
 					}
 				}
