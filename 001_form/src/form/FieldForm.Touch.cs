@@ -270,8 +270,8 @@ public partial class FieldForm:MyFormBase{
 				if(fieldChip.IsCell()&&routeMap_[i][j]!=null&&0<routeMap_[i][j].Count){
 					int sx=((int)fieldChip.x_)-6-5;
 					int sy=((int)fieldChip.y_)-6-5;
-					int width=SCR_CHECKPOINT;
-					int height=SCR_DEL_ENCHANT;
+					int width=45;
+					int height=27;
 					if(KairoMath.CheckHitPointRect(x,y,sx,sy,width,height)){
 						return fieldChip;
 					}
@@ -353,7 +353,7 @@ public partial class FieldForm:MyFormBase{
 	public override bool ProcessBackKey(){
 		// Back only acts when the right soft label matches that entry, and it then clicks the same
 		// key. The key is always reported as handled.
-		if(canvas_.GetSoftLabelR()==AppData.softLabels_[SCR_ENCOUNT_GAUGE_UP]){
+		if(canvas_.GetSoftLabelR()==AppData.softLabels_[29]){
 			canvas_.KeyClick(4194304);
 		}
 		return true;
