@@ -46,8 +46,7 @@ public partial class FieldForm:MyFormBase{
 		// A card move can be picked from the command box in mode 3 while state_ is 1, or in mode 6
 		// when the chosen skill has a movement value other than -1. Either way the selected index
 		// must lie inside the card list.
-		bool flag2=state_==1&&cmdBox_.mode_==3&&0<=cmdBox_.cardSelect_&&cmdBox_.cardSelect_<apdat_.cards_.Size();
-		if(flag2){
+		if(state_==1&&cmdBox_.mode_==3&&0<=cmdBox_.cardSelect_&&cmdBox_.cardSelect_<apdat_.cards_.Size()){
 			card=(Card)apdat_.cards_.ElementAt(cmdBox_.cardSelect_);
 			cardMove=true;
 		}
@@ -212,7 +211,7 @@ public partial class FieldForm:MyFormBase{
 					int[] oldest=(int[])touchCameraPoint_.FirstElement();
 					// Flick speed is the latest drag delta minus the oldest stored sample, among
 					// at most 5 kept samples.
-					touchCameraSpeed_.Set(((float)(((int)dragX)-((int)oldest[0]))),0f,((float)(((int)dragY)-((int)oldest[1]))));
+					touchCameraSpeed_.Set(((float)(((int)dragX)-oldest[0])),0f,((float)(((int)dragY)-oldest[1])));
 					touchCameraDecimal_.Set(0f,0f,0f);
 				}
 				touchDragCamera_=false;
@@ -296,8 +295,8 @@ public partial class FieldForm:MyFormBase{
 				if(dir==0){
 					distance+=4;
 				}
-				int arrowX=unitX_+((int)ARROW_OFFSET[dir][0])*distance;
-				int arrowY=unitY_+((int)ARROW_OFFSET[dir][1])*distance;
+				int arrowX=unitX_+ARROW_OFFSET[dir][0]*distance;
+				int arrowY=unitY_+ARROW_OFFSET[dir][1]*distance;
 				if(dir==3||dir==1){
 					arrowY-=5;
 				}else{
@@ -313,10 +312,10 @@ public partial class FieldForm:MyFormBase{
 				}
 				if(active){
 					short[] boundingRect=apdat_.resField_.seb[10].GetBoundingRect(dir);
-					int left=arrowX+((int)boundingRect[0]);
-					int top=arrowY+((int)boundingRect[1]);
-					int right=left+((int)boundingRect[2]);
-					int bottom=top+((int)boundingRect[3]);
+					int left=arrowX+boundingRect[0];
+					int top=arrowY+boundingRect[1];
+					int right=left+boundingRect[2];
+					int bottom=top+boundingRect[3];
 					// Arrow hit boxes are widened by 5 on each side across the direction and by 10
 					// outward along it.
 					if(dir==3||dir==1){
