@@ -54,7 +54,6 @@ namespace form
 					// further down waits until the fade reaches full.
 					int radarNoticeAlpha = Graph.Easing(0, fullAlpha, 3, this.raderNoticeFrame_, 0);
 					int noticeW = 88;
-					int num4 = 20;
 					// Right-aligns the 88-wide notice 20 pixels from the screen edge. For example,
 					// a 320-wide screen gives x = 320 - 20 - 88 = 212.
 					int radarNoticeX = this.view_.GetGameWidth() - 20 - noticeW;
@@ -310,7 +309,6 @@ namespace form
 							g.DrawString(MyFormBase.LT("タッチして止めます"), 93f, (float)(FieldForm.VIEW_Y + 4), 2);
 						}
 						int slotStep = 5;
-						int num38 = 1;
 						int[] boundingRect = this.apdat_.resField_.seb[FieldForm.SCR_RAID_ENEMY].GetBoundingRect();
 						int panelW = boundingRect[2];
 						int panelH = boundingRect[3];
@@ -360,7 +358,6 @@ namespace form
 							int slot = this.eventTargetGauge_.Length - 1 - i;
 							int slotValue = this.eventTargetGauge_[slot];
 							int x2 = clipX + 8 + slotStep * i;
-							int num51 = slotStep - 1;
 							int slotY = clipY + 9;
 							if (this.eventState_ == 2 && slot == litIndex)
 							{
