@@ -66,7 +66,7 @@ namespace form
 						// A render mode of 1 with alpha a and 255 - a is used here, and throughout
 						// this file, for fades.
 						g.SetRenderMode(1, radarNoticeAlpha, 255 - radarNoticeAlpha);
-						this.apdat_.resField_.DrawSeb(g, (float)radarNoticeX, (float)radarNoticeY, FieldForm.SCR_BIND_EVENT);
+						this.apdat_.resField_.DrawSeb(g, (float)radarNoticeX, (float)radarNoticeY, 38);
 						g.SetRenderMode();
 					}
 					g.ClearClip();
@@ -80,12 +80,12 @@ namespace form
 						if (this.raderNoticeDist_ <= 3)
 						{
 							text = MyFormBase.LT("近くに反応！");
-							blinkPeriod = FieldForm.SCR_EVENTMODE;
+							blinkPeriod = 15;
 						}
 						else
 						{
 							text = MyFormBase.LT("反応は鈍い");
-							blinkPeriod = FieldForm.SCR_RAID_ENEMY;
+							blinkPeriod = 30;
 						}
 						// Blinks the text: it is visible for the first two-thirds of each period,
 						// counted from the frame where the fade-in ends.
@@ -98,8 +98,8 @@ namespace form
 					// blink restart each time a new notice appears.
 					this.raderNoticeFrame_++;
 				}
-				int radarW = FieldForm.SCR_ENCOUNT_GAUGE_UP;
-				int radarH = FieldForm.SCR_ENCOUNT_GAUGE_UP;
+				int radarW = 29;
+				int radarH = 29;
 				int radarX = this.view_.GetGameWidth() - radarW;
 				int radarY = FieldForm.VIEW_Y - 3;
 				// State 3 keeps the last gauge-up value, so the radar display does not change
@@ -129,7 +129,7 @@ namespace form
 				{
 					radarFrame += 10;
 				}
-				this.apdat_.resField_.DrawSeb(g, (float)radarX, (float)radarY, FieldForm.SCR_COMMAND_BOX, radarFrame);
+				this.apdat_.resField_.DrawSeb(g, (float)radarX, (float)radarY, 22, radarFrame);
 				for (int k = 0; k < this.raderObjects_.Size(); k++)
 				{
 					// Each radar entry is an int array. Index 1 selects the chip, index 2 gives
@@ -151,11 +151,11 @@ namespace form
 						// Event id 9 uses sprite frame 0; every other event uses frame 1.
 						if (fieldChip.eventId_ == 9)
 						{
-							this.apdat_.resField_.DrawSeb(g, (float)x, (float)y, FieldForm.SCR_RANDOMEVENT_UNIT, 0);
+							this.apdat_.resField_.DrawSeb(g, (float)x, (float)y, 23, 0);
 						}
 						else
 						{
-							this.apdat_.resField_.DrawSeb(g, (float)x, (float)y, FieldForm.SCR_RANDOMEVENT_UNIT, 1);
+							this.apdat_.resField_.DrawSeb(g, (float)x, (float)y, 23, 1);
 						}
 						g.SetRenderMode();
 					}
@@ -182,13 +182,13 @@ namespace form
 			if (this.state_ == 0)
 			{
 				// The area-name banner starts 10 frames after entering state 0 and is shown while
-				// that offset lies strictly between 0 and CMDBOX_HEIGHT.
+				// that offset lies strictly between 0 and 60.
 				int bannerFrame = this.frame_ - 10;
-				int bannerFrames = FieldForm.CMDBOX_HEIGHT;
+				int bannerFrames = 60;
 				if (0 < bannerFrame && bannerFrame < bannerFrames)
 				{
 					int bannerCenterX = FieldForm.VIEW_X + FieldForm.VIEW_W / 2;
-					int bannerY = FieldForm.VIEW_Y + FieldForm.VIEW_H / 2 + FieldForm.SCR_CHANGE_RESULT;
+					int bannerY = FieldForm.VIEW_Y + FieldForm.VIEW_H / 2 + 42;
 					int bannerAlpha = Graph.Easing(0, 255, 5, bannerFrame, 0);
 					// The fade-out test compares the raw frame counter, not the offset, so fading
 					// out starts 10 frames earlier than the offset alone would suggest.
@@ -210,11 +210,11 @@ namespace form
 					int bannerX = bannerCenterX - bannerW / 2;
 					int bannerTop = bannerY + Graph.Easing(-3, 0, 2, bannerFrame, 0);
 					g.SetRenderMode(1, bannerAlpha, 255 - bannerAlpha);
-					this.apdat_.resField_.DrawSeb(g, (float)bannerX, (float)bannerTop, FieldForm.SCR_SCREEN_EFFECT, 0);
+					this.apdat_.resField_.DrawSeb(g, (float)bannerX, (float)bannerTop, 25, 0);
 					// The banner is drawn in three parts: left cap, a middle piece repeated across
 					// the text width, then the right cap.
-					this.apdat_.DrawSebRepeat(g, this.apdat_.resField_, bannerX + FieldForm.SCR_WAIT_CMDBOX, bannerTop, FieldForm.SCR_SCREEN_EFFECT, 1, textW);
-					this.apdat_.resField_.DrawSeb(g, (float)(bannerX + bannerW - FieldForm.SCR_WAIT_CMDBOX), (float)bannerTop, FieldForm.SCR_SCREEN_EFFECT, 2);
+					this.apdat_.DrawSebRepeat(g, this.apdat_.resField_, bannerX + 40, bannerTop, 25, 1, textW);
+					this.apdat_.resField_.DrawSeb(g, (float)(bannerX + bannerW - 40), (float)bannerTop, 25, 2);
 					g.SetRenderMode();
 					// The text is revealed by widening a clip rectangle 10 pixels per frame, from
 					// offset 5 until 10 frames before the end.
@@ -222,8 +222,8 @@ namespace form
 					{
 						g.SetClip((float)(bannerCenterX - textW / 2 - 5), 0f, (float)AppData.ClampMax((bannerFrame - 5) * 10, this.view_.GetGameWidth()), (float)this.view_.GetGameHeight());
 						g.SetColor(0, 0, 0);
-						g.DrawStringBold(areaName, (float)bannerCenterX, (float)bannerY, Graphics.GetColorOfRGB(255, 255, 255), FieldForm.SCR_FOCUS);
-						this.apdat_.resField_.DrawSeb(g, (float)(bannerX + bannerW - FieldForm.SCR_SCREEN_EFFECT), (float)(bannerY - 4), FieldForm.SCR_ADD_ENCHANT);
+						g.DrawStringBold(areaName, (float)bannerCenterX, (float)bannerY, Graphics.GetColorOfRGB(255, 255, 255), 34);
+						this.apdat_.resField_.DrawSeb(g, (float)(bannerX + bannerW - 25), (float)(bannerY - 4), 26);
 						g.ClearClip();
 					}
 				}
@@ -232,7 +232,7 @@ namespace form
 			if (this.state_ == 2 && this.script_.Size() == 0)
 			{
 				int promptW = 110;
-				int promptH = FieldForm.SCR_GETITEM;
+				int promptH = 18;
 				int promptX = (this.view_.GetGameWidth() - promptW) / 2;
 				// Centres the prompt box vertically in the area below the view, then moves it 8
 				// pixels down.
@@ -282,7 +282,7 @@ namespace form
 				// Converts the unit's world position to screen space. The marker above the unit
 				// shows the count, or else a bobbing sprite that moves 2 pixels every 8 frames.
 				int markerX = this.unitX_ + (FieldForm.VIEW_X - this.camX_);
-				int markerY = this.unitY_ + (FieldForm.VIEW_Y - this.camY_) - 20 - FieldForm.SCR_OPEN_MAPCHIP;
+				int markerY = this.unitY_ + (FieldForm.VIEW_Y - this.camY_) - 20 - 28;
 				if (movesLeft > 0 && !fieldChip.CheckEventFalg(4))
 				{
 					this.apdat_.DrawNumImage(g, 113, (long)movesLeft, (float)markerX, (float)markerY, 0, 2);
@@ -304,16 +304,16 @@ namespace form
 					{
 						if (this.eventState_ == 1)
 						{
-							this.apdat_.resField_.DrawSeb(g, 0f, (float)FieldForm.VIEW_Y, FieldForm.SCR_FOCUS);
+							this.apdat_.resField_.DrawSeb(g, 0f, (float)FieldForm.VIEW_Y, 34);
 							g.SetColor(255, 255, 255);
 							g.DrawString(MyFormBase.LT("タッチして止めます"), 93f, (float)(FieldForm.VIEW_Y + 4), 2);
 						}
 						int slotStep = 5;
-						int[] boundingRect = this.apdat_.resField_.seb[FieldForm.SCR_RAID_ENEMY].GetBoundingRect();
+						int[] boundingRect = this.apdat_.resField_.seb[30].GetBoundingRect();
 						int panelW = boundingRect[2];
 						int panelH = boundingRect[3];
 						int panelX = (this.view_.GetGameWidth() - panelW) / 2;
-						int panelY = FieldForm.VIEW_Y + FieldForm.SCR_WAIT_CMDBOX;
+						int panelY = FieldForm.VIEW_Y + 40;
 						int clipW = panelW;
 						int clipH = panelH;
 						// In event state 0 the panel grows in over 5 frames. The gauge is clipped
@@ -321,11 +321,11 @@ namespace form
 						if (this.eventState_ == 0)
 						{
 							clipW = Graph.Easing(0, panelW, 5, this.frame_, 0);
-							clipH = Graph.Easing(FieldForm.SCR_RAID_ENEMY, panelH, 5, this.frame_, 0);
+							clipH = Graph.Easing(30, panelH, 5, this.frame_, 0);
 						}
 						int clipX = (this.view_.GetGameWidth() - clipW) / 2;
 						int clipY = panelY;
-						this.apdat_.DrawSeb(g, clipX, clipY, this.apdat_.resField_.seb[FieldForm.SCR_RAID_ENEMY], this.apdat_.resField_.img, 0, 1000, 1000, clipW, clipH);
+						this.apdat_.DrawSeb(g, clipX, clipY, this.apdat_.resField_.seb[30], this.apdat_.resField_.img, 0, 1000, 1000, clipW, clipH);
 						// The roulette position cycles every 750 ms. Once a key press has been
 						// recorded, the position freezes at the press time.
 						long cycleTime = (JSystem.CurrentTimeMillis() - this.eventTargetBeginTime_) % 750L;
@@ -370,14 +370,14 @@ namespace form
 							{
 								slotFrame += 10;
 							}
-							this.apdat_.resField_.DrawSeb(g, (float)x2, (float)slotY, FieldForm.SCR_ENCHANT, slotFrame);
+							this.apdat_.resField_.DrawSeb(g, (float)x2, (float)slotY, 31, slotFrame);
 						}
 						if (this.eventState_ == 0)
 						{
 							g.ClearClip();
 						}
 						g.SetClip((float)clipX, (float)clipY, (float)clipW, (float)clipH);
-						this.apdat_.resField_.DrawSebAnchor(g, (float)(panelX + panelW - 5), (float)(panelY + panelH - 5), FieldForm.SCR_ADV_EVENT, 0, 68);
+						this.apdat_.resField_.DrawSebAnchor(g, (float)(panelX + panelW - 5), (float)(panelY + panelH - 5), 35, 0, 68);
 						int runStart = 0;
 						// Runs of equal values are grouped so that a single label is drawn,
 						// centred under each run, rather than one label per slot.
@@ -397,7 +397,7 @@ namespace form
 							int runLeft = clipX + 8 + slotStep * runStart;
 							int runRight = clipX + 8 + slotStep * (runStart + runLength);
 							int x3 = runLeft + (runRight - runLeft) / 2;
-							int y2 = clipY + FieldForm.SCR_CONTACT;
+							int y2 = clipY + 46;
 							this.apdat_.resField_.DrawSebAnchor(g, (float)(x3 - 1), (float)y2, 32, runValue, 2);
 							runStart += runLength;
 						}
@@ -405,8 +405,8 @@ namespace form
 					}
 					if (this.eventMode_ == 1 || this.eventMode_ == 3)
 					{
-						int slotMargin = FieldForm.SCR_MAPEVENT_STATE;
-						int slotH = FieldForm.SCR_COMMAND_BOX;
+						int slotMargin = 21;
+						int slotH = 22;
 						int slotTop = this.view_.GetGameHeight() - slotH - slotMargin * 2;
 						for (int k = 0; k < this.eventDiceTable_.Length; k++)
 						{
@@ -419,7 +419,7 @@ namespace form
 							}
 							RandomEventData randomEventData = this.apdat_.randomEventData_[this.eventDiceTable_[entry][0]];
 							// A third column, present and not -1, marks an entry carrying an extra
-							// badge. It narrows the name area by SCR_EVENTMODE.
+							// badge. It narrows the name area by 15.
 							bool hasBadge = 2 < this.eventDiceTable_[entry].Length && this.eventDiceTable_[entry][2] != -1;
 							int rowY = slotTop + entry % 3 * slotMargin;
 							int entryAlpha = 255;
@@ -441,7 +441,7 @@ namespace form
 								{
 									plateFrame += 2;
 								}
-								this.apdat_.resField_.DrawSeb(g, (float)((entry / 3 == 0) ? 0 : this.view_.GetGameWidth()), (float)rowY, FieldForm.SCR_ENCOUNT_GAUGE_UP, plateFrame);
+								this.apdat_.resField_.DrawSeb(g, (float)((entry / 3 == 0) ? 0 : this.view_.GetGameWidth()), (float)rowY, 29, plateFrame);
 								// Text colour is scaled by the entry's alpha so that faded entries
 								// also dim their text.
 								g.SetColor(255 * entryAlpha / 255, 255 * entryAlpha / 255, 255 * entryAlpha / 255);
@@ -462,7 +462,7 @@ namespace form
 								int badgeW = 0;
 								if (hasBadge)
 								{
-									badgeW = FieldForm.SCR_EVENTMODE;
+									badgeW = 15;
 								}
 								if (entry / 3 == 0)
 								{
@@ -478,7 +478,7 @@ namespace form
 									{
 										this.apdat_.resCom_.DrawSebAnchor(g, 89f, (float)(rowY + 6), 106, 4);
 									}
-									this.apdat_.resField_.DrawSeb(g, 97f, (float)(rowY + 3), FieldForm.SCR_NOTICE, entry);
+									this.apdat_.resField_.DrawSeb(g, 97f, (float)(rowY + 3), 17, entry);
 								}
 								else
 								{
@@ -494,7 +494,7 @@ namespace form
 									{
 										this.apdat_.resCom_.DrawSebAnchor(g, (float)(this.view_.GetGameWidth() - 10), (float)(rowY + 6), 106, 4);
 									}
-									this.apdat_.resField_.DrawSeb(g, (float)(this.view_.GetGameWidth() - 113), (float)(rowY + 3), FieldForm.SCR_NOTICE, entry);
+									this.apdat_.resField_.DrawSeb(g, (float)(this.view_.GetGameWidth() - 113), (float)(rowY + 3), 17, entry);
 								}
 								if (entryAlpha != 255)
 								{
@@ -530,19 +530,19 @@ namespace form
 				{
 					int iconX = 120;
 					int iconY = noticeY;
-					this.apdat_.resCom_.DrawSebAnchor(g, (float)iconX, (float)iconY, 188, 0, FieldForm.SCR_FOCUS);
+					this.apdat_.resCom_.DrawSebAnchor(g, (float)iconX, (float)iconY, 188, 0, 34);
 					iconY += 5;
 					int overlayFrame = this.noticeFrame_ - 2;
 					if (overlayFrame >= 0)
 					{
 						DataPack dataPack = this.noticeData_;
 						int rowW = 16;
-						// Item types 1 and 10 reserve icon width SCR_ALTITUDE; other types reserve
+						// Item types 1 and 10 reserve icon width 14; other types reserve
 						// 16. A count above 1 adds 11 pixels plus 8 per digit, so the whole row
 						// can be centred.
 						if (dataPack.type_ == 1 || dataPack.type_ == 10)
 						{
-							rowW = FieldForm.SCR_ALTITUDE;
+							rowW = 14;
 						}
 						if (this.noticeDataNum_ > 1)
 						{
@@ -553,7 +553,7 @@ namespace form
 						{
 							ItemData itemData = dataPack.GetItemData(true);
 							this.apdat_.DrawIcon(g, iconX, iconY - 7, itemData, false);
-							iconX += FieldForm.SCR_ALTITUDE;
+							iconX += 14;
 						}
 						else if (dataPack.type_ == 0)
 						{
@@ -564,9 +564,9 @@ namespace form
 						if (this.noticeDataNum_ > 1)
 						{
 							iconX++;
-							this.apdat_.resCom_.DrawSebAnchor(g, (float)iconX, (float)(iconY + 6), FieldForm.SCR_ADV_EVENT, FieldForm.SCR_CAMERA, 64);
+							this.apdat_.resCom_.DrawSebAnchor(g, (float)iconX, (float)(iconY + 6), 35, 13, 64);
 							iconX += 10;
-							this.apdat_.DrawNumImage(g, FieldForm.SCR_ADV_EVENT, (long)this.noticeDataNum_, (float)iconX, (float)(iconY + 6), 0, 64);
+							this.apdat_.DrawNumImage(g, 35, (long)this.noticeDataNum_, (float)iconX, (float)(iconY + 6), 0, 64);
 						}
 						// The overlay animation plays once, stopping when its last frame is
 						// reached.
@@ -578,7 +578,7 @@ namespace form
 					noticeY += 65;
 				}
 				this.apdat_.resField_.DrawSeb(g, 120f, (float)noticeY, 16, this.noticeWarn_ ? 1 : 0);
-				noticeY -= FieldForm.SCR_ALTITUDE;
+				noticeY -= 14;
 				// The text and the trailing sprite appear only at full opacity. For two frames the
 				// text settles down by up to 2 pixels.
 				if (noticeAlpha == 255)
@@ -591,8 +591,8 @@ namespace form
 					}
 					if (this.noticeFrame_ >= 5)
 					{
-						this.apdat_.resCom_.seb[FieldForm.SCR_CHANGE_RESULT].Frame();
-						this.apdat_.resCom_.DrawSeb(g, 205f, (float)(noticeY + 20), FieldForm.SCR_CHANGE_RESULT);
+						this.apdat_.resCom_.seb[42].Frame();
+						this.apdat_.resCom_.DrawSeb(g, 205f, (float)(noticeY + 20), 42);
 					}
 				}
 				g.SetRenderMode();
@@ -672,19 +672,19 @@ namespace form
 					if (eventId == 7)
 					{
 						TownData town = this.field_.GetTown();
-						this.apdat_.InsertGameObject(0, FieldForm.SCR_ENCOUNT_GAUGE_UP, -1, depth - 100, town.mapchip_, town.GetRenderFrame(), fieldChip.x_ + offsetX, fieldChip.y_ + offsetY);
+						this.apdat_.InsertGameObject(0, 29, -1, depth - 100, town.mapchip_, town.GetRenderFrame(), fieldChip.x_ + offsetX, fieldChip.y_ + offsetY);
 					}
 					else if (eventId >= 100 && this.apdat_.mapEventData_[eventId - 100].type_ == 4)
 					{
 						MapEventData mapEventData = this.apdat_.mapEventData_[eventId - 100];
-						this.apdat_.InsertGameObject(0, FieldForm.SCR_ENCOUNT_GAUGE_UP, -1, depth - 100, 11, (mapEventData.state_ == 2) ? 1 : 0, fieldChip.x_ + offsetX, fieldChip.y_ + offsetY);
+						this.apdat_.InsertGameObject(0, 29, -1, depth - 100, 11, (mapEventData.state_ == 2) ? 1 : 0, fieldChip.x_ + offsetX, fieldChip.y_ + offsetY);
 					}
 					else
 					{
 						int cellFrame = fieldChip.GetCellFrame();
 						if (cellFrame != -1)
 						{
-							this.apdat_.InsertGameObject(0, FieldForm.SCR_ENCOUNT_GAUGE_UP, -1, depth - 100, 2, cellFrame, fieldChip.x_ + offsetX, fieldChip.y_ + offsetY);
+							this.apdat_.InsertGameObject(0, 29, -1, depth - 100, 2, cellFrame, fieldChip.x_ + offsetX, fieldChip.y_ + offsetY);
 						}
 					}
 					if (eventId == 2 || eventId == 1)
@@ -694,7 +694,7 @@ namespace form
 						{
 							questCell = this.field_.quest_.data_.cell_;
 						}
-						this.apdat_.InsertGameObject(0, FieldForm.SCR_ENCOUNT_GAUGE_UP, -1, depth - 100 + 5, 2, questCell, fieldChip.x_ + offsetX, fieldChip.y_ + offsetY);
+						this.apdat_.InsertGameObject(0, 29, -1, depth - 100 + 5, 2, questCell, fieldChip.x_ + offsetX, fieldChip.y_ + offsetY);
 					}
 					// Reach markers are shown while moving, or in state 1 during card mode 3 or a
 					// movement skill, once the command box script is empty.
@@ -756,7 +756,7 @@ namespace form
 								}
 								else
 								{
-									this.apdat_.InsertGameObject(0, 7, -1, markerDepth, FieldForm.SCR_BATTLE, markerFrame, fieldChip.x_ + offsetX, fieldChip.y_ + offsetY);
+									this.apdat_.InsertGameObject(0, 7, -1, markerDepth, 19, markerFrame, fieldChip.x_ + offsetX, fieldChip.y_ + offsetY);
 								}
 							}
 						}
@@ -769,7 +769,7 @@ namespace form
 						// full fog uses a blinking 2-frame sprite.
 						if (fieldChip.blind_ < 100)
 						{
-							fogSprite = FieldForm.SCR_MAPEVENT_STATE;
+							fogSprite = 21;
 							frame = Graph.Easing(this.apdat_.resField_.seb[fogSprite].GetMaxFrame(), 0, 100, fieldChip.blind_, 0);
 							frame = AppData.Clamp(frame, 0, this.apdat_.resField_.seb[fogSprite].GetMaxFrame() - 1);
 						}
@@ -870,11 +870,11 @@ namespace form
 										int rise = 0;
 										if (commandInt[1] < 9)
 										{
-											rise = Graph.Easing(FieldForm.SCR_EVENTMODE, FieldForm.SCR_WAIT_CMDBOX, 9, commandInt[1], 80);
+											rise = Graph.Easing(15, 40, 9, commandInt[1], 80);
 										}
 										else
 										{
-											rise = Graph.Easing(FieldForm.SCR_WAIT_CMDBOX, FieldForm.SCR_EVENTMODE, 9, commandInt[1] - 9, -80);
+											rise = Graph.Easing(40, 15, 9, commandInt[1] - 9, -80);
 										}
 										if (commandInt[1] < 10)
 										{
@@ -885,7 +885,7 @@ namespace form
 											else if (dataPack.type_ == 0)
 											{
 												Parts parts = dataPack.GetParts();
-												this.apdat_.InsertGameObject(0, FieldForm.SCR_ENCHANT, parts.modelId_, itemY * 200 + 10, parts.quality_, parts.attribute_, itemX - 8 + offsetX, itemY - itemLift + 3 - rise + offsetY, 0, -1, 100, 100, 0f, 0, 0, itemAlpha, 0);
+												this.apdat_.InsertGameObject(0, 31, parts.modelId_, itemY * 200 + 10, parts.quality_, parts.attribute_, itemX - 8 + offsetX, itemY - itemLift + 3 - rise + offsetY, 0, -1, 100, 100, 0f, 0, 0, itemAlpha, 0);
 											}
 											this.apdat_.InsertGameObject(0, 4, -1, itemY * 200 + 20, subframe, 3, itemX + offsetX, itemY - itemLift + 3 + offsetY, 0, -1, 100, 100, 0f, 0, 0, itemAlpha, 0);
 										}
@@ -895,7 +895,7 @@ namespace form
 							}
 						}
 					}
-					if (this.eventChip_ == fieldChip && this.GetFirstScriptId() == 16)
+					if (this.eventChip_ == fieldChip && this.GetFirstScriptId() == FieldForm.SCR_EVENTSURPRISE)
 					{
 						int[] cellCenter2 = Field.GetCellCenter(fieldChip.xi_, fieldChip.yi_);
 						int markX = cellCenter2[0] - -1;
