@@ -33,8 +33,8 @@ namespace form
 				FieldGroup group = groups_[i];
 				// Units still waiting in the rear queue or the reinforcement queue count as
 				// fighting strength, so a camp is not beaten while anyone can still arrive.
-				int num = group.rear_.Size() + group.reinforce_.Size();
-				int num2 = 0;
+				int fighting = group.rear_.Size() + group.reinforce_.Size();
+				int escaped = 0;
 				for (int j = 0; j < group.units_.Length; j++)
 				{
 					FieldUnit fieldUnit = group.units_[j];
@@ -52,21 +52,21 @@ namespace form
 						// left counts as wiped out.
 						if (fieldUnit.IsExistFront() && !fieldUnit.IsCompanion())
 						{
-							num++;
+							fighting++;
 						}
 						if (fieldUnit.fighter_.state_ == 4)
 						{
-							num2++;
+							escaped++;
 						}
 					}
 				}
-				if (num <= 0)
+				if (fighting <= 0)
 				{
 					if (i == 0)
 					{
 						// Player camp empty: result 1 if no unit is in fighter state 4, otherwise
 						// result 2.
-						if (num2 == 0)
+						if (escaped == 0)
 						{
 							result = 1;
 						}
@@ -141,13 +141,13 @@ namespace form
 				for (int k = 0; k < groups_[j].unitList_.Size(); k++)
 				{
 					FieldUnit fieldUnit = (FieldUnit)groups_[j].unitList_.ElementAt(k);
-					Character pilot_ = fieldUnit.fighter_.pilot_;
+					Character pilot = fieldUnit.fighter_.pilot_;
 					// Aura type 2 is reset on every unit of every camp so it does not carry past
 					// the battle.
-					if (pilot_ != null && pilot_.useAuraType_ == 2)
+					if (pilot != null && pilot.useAuraType_ == 2)
 					{
-						pilot_.useAuraType_ = -1;
-						pilot_.useAuraLevel_ = -1;
+						pilot.useAuraType_ = -1;
+						pilot.useAuraLevel_ = -1;
 					}
 				}
 			}
@@ -159,14 +159,14 @@ namespace form
 			{
 				if (groups_[0].units_[l] != null)
 				{
-					Fighter fighter_ = groups_[0].units_[l].fighter_;
-					if (fighter_.IsShootDown())
+					Fighter fighter = groups_[0].units_[l].fighter_;
+					if (fighter.IsShootDown())
 					{
-						Airplane airplane_ = fighter_.airplane_;
-						airplane_.ChangeState(1);
-						airplane_.fallField_ = field_.data_.id_;
-						airplane_.fallStage_ = field_.stage_.id_;
-						airplane_.fallTime_ = AppData.GetTimeMillis();
+						Airplane airplane = fighter.airplane_;
+						airplane.ChangeState(1);
+						airplane.fallField_ = field_.data_.id_;
+						airplane.fallStage_ = field_.stage_.id_;
+						airplane.fallTime_ = AppData.GetTimeMillis();
 					}
 				}
 			}
@@ -185,14 +185,14 @@ namespace form
 			}
 			if (to.type_ == 2)
 			{
-				FieldGroup group_ = to.group_;
-				int num = to.GetAcquireExp();
+				FieldGroup group = to.group_;
+				int exp = to.GetAcquireExp();
 				field_.defeatEnemies_++;
 				if (from != null)
 				{
 					// Enchant slot 38 adds its number as a percent of the base experience. For
 					// example, 200 exp with 25 gives 200 + 50 = 250.
-					num += num * from.fighter_.enchantPotence_[38].GetNumber() / 100;
+					exp += exp * from.fighter_.enchantPotence_[38].GetNumber() / 100;
 				}
 				for (int i = 0; i < apdat_.wappenData_.Length; i++)
 				{
@@ -203,24 +203,24 @@ namespace form
 							// Each wappen the player has adds its bonus on top of the running
 							// total, so bonuses compound. For example, 100 exp with two 10% wappen
 							// gives 110 and then 121.
-							num += num * apdat_.wappenData_[i].exp_ / 100;
+							exp += exp * apdat_.wappenData_[i].exp_ / 100;
 						}
 					}
 				}
-				group_.dropExp_ += num;
-				int num2 = 0;
+				group.dropExp_ += exp;
+				int members = 0;
 				// Counts the starting members that are not companions and passes that count to the
 				// pilot's share calculation. It is floored at 1.
 				for (int j = 0; j < beginMembers_.Length; j++)
 				{
 					if (!beginMembers_[j].IsCompanion())
 					{
-						num2++;
+						members++;
 					}
 				}
-				if (num2 <= 0)
+				if (members <= 0)
 				{
-					num2 = 1;
+					members = 1;
 				}
 				for (int k = 0; k < groups_[0].unitList_.Size(); k++)
 				{
@@ -231,13 +231,13 @@ namespace form
 						// takes the raw total.
 						if (fieldUnit.IsExistFront())
 						{
-							int num3 = num;
-							Character pilot_ = fieldUnit.fighter_.pilot_;
-							if (pilot_ != null)
+							int unitExp = exp;
+							Character pilot = fieldUnit.fighter_.pilot_;
+							if (pilot != null)
 							{
-								num3 = pilot_.GetExp(num, to.fighter_.GetLevel(), num2);
+								unitExp = pilot.GetExp(exp, to.fighter_.GetLevel(), members);
 							}
-							fieldUnit.acquireExp_ += num3;
+							fieldUnit.acquireExp_ += unitExp;
 						}
 					}
 				}
@@ -246,78 +246,78 @@ namespace form
 					// Each unit gets at most one drop roll.
 					if (!to.isDropedItem_)
 					{
-						int num4 = 0;
+						int statusBonus = 0;
 						if (from != null)
 						{
 							int status = from.fighter_.GetStatus(8);
 							// The attacker's status 8 is mapped by Graph.Easing onto a bonus
 							// between 0 and 50 percent, over a range of 0 to 999.
-							num4 = Graph.Easing(0, 50, 999, status, 80);
+							statusBonus = Graph.Easing(0, 50, 999, status, 80);
 						}
-						StageData stage_ = field_.stage_;
-						int num5 = 0;
+						StageData stage = field_.stage_;
+						int bellBonus = 0;
 						// Bell bonus: the first use gives 20, the second 10, and each further use
 						// 5. Above 100 the excess is halved, and the result is capped at 200. For
 						// example, 5 uses give 20 + 10 + 15 = 45.
-						if (stage_.bellUseNum_ > 0)
+						if (stage.bellUseNum_ > 0)
 						{
-							if (stage_.bellUseNum_ >= 1)
+							if (stage.bellUseNum_ >= 1)
 							{
-								num5 += 20;
+								bellBonus += 20;
 							}
-							if (stage_.bellUseNum_ >= 2)
+							if (stage.bellUseNum_ >= 2)
 							{
-								num5 += 10;
+								bellBonus += 10;
 							}
-							if (stage_.bellUseNum_ >= 3)
+							if (stage.bellUseNum_ >= 3)
 							{
-								num5 += 5 * (stage_.bellUseNum_ - 3 + 1);
+								bellBonus += 5 * (stage.bellUseNum_ - 3 + 1);
 							}
-							if (num5 > 100)
+							if (bellBonus > 100)
 							{
-								num5 = 100 + (num5 - 100) / 2;
+								bellBonus = 100 + (bellBonus - 100) / 2;
 							}
-							if (num5 > 200)
+							if (bellBonus > 200)
 							{
-								num5 = 200;
+								bellBonus = 200;
 							}
 						}
-						int num6 = 0;
+						int photoBonus = 0;
 						if (to.fighter_.creature_ != null)
 						{
 							// The photo point progress gives a bonus from 1 to 6.
-							num6 = Graph.Easing(0, 5, to.fighter_.creature_.GetPhotoPointMax(), to.fighter_.creature_.photoPoint_, 0) + 1;
+							photoBonus = Graph.Easing(0, 5, to.fighter_.creature_.GetPhotoPointMax(), to.fighter_.creature_.photoPoint_, 0) + 1;
 						}
 						// The global drop ratio is stored as a percent. Subtracting 100 turns it
 						// into a bonus, so 100 means none.
-						int num7 = apdat_.GetReviseDropRatio() - 100;
-						SkillData.PotentValue pv_ = null;
+						int dropBonus = apdat_.GetReviseDropRatio() - 100;
+						SkillData.PotentValue dropPotence = null;
 						if (from != null)
 						{
-							pv_ = from.fighter_.enchantPotence_[40];
+							dropPotence = from.fighter_.enchantPotence_[40];
 						}
-						Vector vector = new Vector();
-						float num8 = -1f;
+						Vector hits = new Vector();
+						float firstHitRatio = -1f;
 						if (to.fighter_.creature_ != null)
 						{
-							CreatureData creature_ = to.fighter_.creature_;
-							field_.creaturesDefeat_[creature_.id_]++;
-							bool flag = false;
+							CreatureData creature = to.fighter_.creature_;
+							field_.creaturesDefeat_[creature.id_]++;
+							bool dropSilverTool = false;
 							// In challenge fields, item 79 may drop once per battle instead of the
 							// normal table. The chance goes from 6% down to 1% as the stock of
 							// item 79 grows.
 							if (field_.data_.IsChallenge() && !dropedSilverTool_)
 							{
-								int num9 = Graph.Easing(6, 1, 3, (int)apdat_.GetStockItem(79), 0);
-								if (Util.Random(100) < num9)
+								int silverChance = Graph.Easing(6, 1, 3, (int)apdat_.GetStockItem(79), 0);
+								if (Util.Random(100) < silverChance)
 								{
-									flag = true;
+									dropSilverTool = true;
 								}
 							}
-							if (flag)
+							if (dropSilverTool)
 							{
 								DataPack item = new DataPack(apdat_.GetItem(79, 0));
-								group_.AddDropItem(item);
+								group.AddDropItem(item);
 								if (item.GetItemData(true).rare_ > 0)
 								{
 									to.isDropedRare_ = true;
@@ -327,96 +327,96 @@ namespace form
 							}
 							else
 							{
-								for (int l = 0; l < creature_.dropRatios_.Length; l++)
+								for (int l = 0; l < creature.dropRatios_.Length; l++)
 								{
-									float num10 = creature_.dropRatios_[l];
+									float ratio = creature.dropRatios_[l];
 									// After the first success, only entries whose ratio is within
 									// 0.01 of the base ratio of that first hit can still roll. The
 									// value kept is the base ratio before any bonus, so later
 									// entries with the same base ratio match. One of the hits is
 									// then picked at random.
-									if (num10 > 0f && (num8 <= 0f || JMath.Abs(num10 - num8) < 0.01f))
+									if (ratio > 0f && (firstHitRatio <= 0f || JMath.Abs(ratio - firstHitRatio) < 0.01f))
 									{
 										// Each bonus multiplies the running ratio, so the bonuses
 										// compound. The ratio is a percent, rolled against 10000
 										// after scaling by 100.
-										num10 += num10 * (float)num4 / 100f;
-										num10 += num10 * (float)num5 / 100f;
-										num10 += num10 * (float)num7 / 100f;
-										num10 += num10 * (float)num6 / 100f;
-										if (pv_ != null)
+										ratio += ratio * (float)statusBonus / 100f;
+										ratio += ratio * (float)bellBonus / 100f;
+										ratio += ratio * (float)dropBonus / 100f;
+										ratio += ratio * (float)photoBonus / 100f;
+										if (dropPotence != null)
 										{
-											num10 += num10 * (float)pv_.GetPercent() / 100f;
-											num10 += (float)pv_.GetNumber();
+											ratio += ratio * (float)dropPotence.GetPercent() / 100f;
+											ratio += (float)dropPotence.GetNumber();
 										}
-										if (Util.Random(10000) < num10 * 100f)
+										if (Util.Random(10000) < ratio * 100f)
 										{
-											vector.AddElement(creature_.dropItems_[l]);
-											if (num8 <= 0f)
+											hits.AddElement(creature.dropItems_[l]);
+											if (firstHitRatio <= 0f)
 											{
-												num8 = creature_.dropRatios_[l];
+												firstHitRatio = creature.dropRatios_[l];
 											}
 										}
 									}
 								}
-								if (vector.Size() > 0)
+								if (hits.Size() > 0)
 								{
-									int index = Util.Random(vector.Size());
-									int[][] array = (int[][])vector.ElementAt(index);
-									for (int m = 0; m < array.Length; m++)
+									int index = Util.Random(hits.Size());
+									int[][] drops = (int[][])hits.ElementAt(index);
+									for (int m = 0; m < drops.Length; m++)
 									{
-										int num11 = creature_.attribute_;
-										if (num11 == -1)
+										int attribute = creature.attribute_;
+										if (attribute == -1)
 										{
-											num11 = field_.stage_.GetAttribute();
+											attribute = field_.stage_.GetAttribute();
 										}
-										int num12 = array[m][0];
-										int num13 = array[m][1];
-										int num14 = num12;
+										int packed = drops[m][0];
+										int count = drops[m][1];
+										int itemId = packed;
 										// Entries with an id of 0 or more are resolved to their
 										// item id to mark table entries as found. Negative ids
 										// stand for random item generation.
-										if (0 <= num14)
+										if (0 <= itemId)
 										{
-											DataPack dataPack = apdat_.UnpackElements(num14);
-											Item item2_ = dataPack.GetItem();
-											if (item2_ != null)
+											DataPack dataPack = apdat_.UnpackElements(itemId);
+											Item dropItem = dataPack.GetItem();
+											if (dropItem != null)
 											{
-												num14 = item2_.id_;
+												itemId = dropItem.id_;
 											}
 										}
-										for (int n = 0; n < creature_.dropItemList_.Length; n++)
+										for (int n = 0; n < creature.dropItemList_.Length; n++)
 										{
-											if (creature_.dropItemList_[n] == num14)
+											if (creature.dropItemList_[n] == itemId)
 											{
-												creature_.findDropItems_[n] = true;
+												creature.findDropItems_[n] = true;
 											}
 										}
-										if (num12 < 0)
+										if (packed < 0)
 										{
-											DataPack dataPack2 = apdat_.MakeRandomItem(num12, num13, field_.stage_.GetAttribute(), false, apdat_.field_.stage_);
-											num12 = apdat_.PackElements(dataPack2);
-											num13 = dataPack2.opt_[0];
+											DataPack randomItem = apdat_.MakeRandomItem(packed, count, field_.stage_.GetAttribute(), false, apdat_.field_.stage_);
+											packed = apdat_.PackElements(randomItem);
+											count = randomItem.opt_[0];
 											// On field 63 against a boss, this drop shrinks by the
 											// count stored in save slot 152 for each earlier drop,
 											// down to a minimum of 1, and the counter goes up.
-											if (field_.data_.id_ == 63 && groups_[1].IsBoss() && num13 > 0 && dataPack2.type_ == 10 && dataPack2.GetItemData(true).id_ == 20)
+											if (field_.data_.id_ == 63 && groups_[1].IsBoss() && count > 0 && randomItem.type_ == 10 && randomItem.GetItemData(true).id_ == 20)
 											{
-												num13 = AppData.ClampMin(num13 - (int)apdat_.save_.ints[152], 1);
+												count = AppData.ClampMin(count - (int)apdat_.save_.ints[152], 1);
 												apdat_.save_.ints[152]++;
 											}
 										}
-										for (int num15 = 0; num15 < num13; num15++)
+										for (int dropIndex = 0; dropIndex < count; dropIndex++)
 										{
-											DataPack dataPack3 = apdat_.UnpackElements(num12, 0, num11);
-											if (dataPack3 != null)
+											DataPack drop = apdat_.UnpackElements(packed, 0, attribute);
+											if (drop != null)
 											{
-												group_.AddDropItem(dataPack3);
-												if (dataPack3.type_ == 10 && dataPack3.GetItemData(true).rare_ > 0)
+												group.AddDropItem(drop);
+												if (drop.type_ == 10 && drop.GetItemData(true).rare_ > 0)
 												{
 													to.isDropedRare_ = true;
 												}
-												if (dataPack3.type_ == 0 && dataPack3.GetPartsData(true).rare_ > 0)
+												if (drop.type_ == 0 && drop.GetPartsData(true).rare_ > 0)
 												{
 													to.isDropedRare_ = true;
 												}
@@ -431,81 +431,81 @@ namespace form
 						{
 							// An enemy airplane drops one of its parts with a 5% chance, or 0.5%
 							// in the arena.
-							float num16 = 5f;
+							float partsChance = 5f;
 							if (apdat_.battleArenaTeam_ != null)
 							{
-								num16 = 0.5f;
+								partsChance = 0.5f;
 							}
-							if (Util.Random(10000) < num16 * 100f)
+							if (Util.Random(10000) < partsChance * 100f)
 							{
-								Airplane airplane_ = to.fighter_.airplane_;
-								System.Collections.Generic.List<Parts> list = new System.Collections.Generic.List<Parts>();
-								System.Collections.Generic.List<int> list2 = new System.Collections.Generic.List<int>();
-								for (int num17 = 0; num17 < airplane_.parts_.Length; num17++)
+								Airplane airplane = to.fighter_.airplane_;
+								System.Collections.Generic.List<Parts> partsList = new System.Collections.Generic.List<Parts>();
+								System.Collections.Generic.List<int> weights = new System.Collections.Generic.List<int>();
+								for (int partsKind = 0; partsKind < airplane.parts_.Length; partsKind++)
 								{
-									for (int num18 = 0; num18 < airplane_.parts_[num17].Length; num18++)
+									for (int partsIndex = 0; partsIndex < airplane.parts_[partsKind].Length; partsIndex++)
 									{
-										Parts parts = airplane_.parts_[num17][num18];
+										Parts parts = airplane.parts_[partsKind][partsIndex];
 										if (parts != null)
 										{
 											int highValueFromParts = apdat_.GetHighValueFromParts(parts.GetCategory());
-											int num19 = parts.GetData().GetValue() - highValueFromParts;
-											int num20 = 100;
+											int valueDiff = parts.GetData().GetValue() - highValueFromParts;
+											int weight = 100;
 											// Each value step above the player's best in that
 											// category halves the weight, and each step below
 											// multiplies it by 0.8. Rare parts get a further 0.8
 											// (rare 1) or 0.4 (rare 2 and up). For example, +2 at
 											// rare 1 gives 100 → 50 → 25 → 20.
-											while (num19 > 0)
+											while (valueDiff > 0)
 											{
-												num20 = num20 * 50 / 100;
-												num19--;
+												weight = weight * 50 / 100;
+												valueDiff--;
 											}
-											while (num19 < 0)
+											while (valueDiff < 0)
 											{
-												num20 = num20 * 80 / 100;
-												num19++;
+												weight = weight * 80 / 100;
+												valueDiff++;
 											}
-											int rare_ = parts.GetData().rare_;
-											if (rare_ == 1)
+											int rare = parts.GetData().rare_;
+											if (rare == 1)
 											{
-												num20 = num20 * 80 / 100;
+												weight = weight * 80 / 100;
 											}
-											if (rare_ >= 2)
+											if (rare >= 2)
 											{
-												num20 = num20 * 40 / 100;
+												weight = weight * 40 / 100;
 											}
-											list.Add(parts);
-											list2.Add(num20);
+											partsList.Add(parts);
+											weights.Add(weight);
 										}
 									}
 								}
-								if (list2.Count > 0)
+								if (weights.Count > 0)
 								{
-									int num21 = Util.RandomChoice(list2.ToArray());
-									if (num21 != -1)
+									int chosen = Util.RandomChoice(weights.ToArray());
+									if (chosen != -1)
 									{
-										PartsData data_ = list[num21].GetData();
-										Parts parts2 = new Parts(data_);
-										parts2.SetAttribute(list[num21].attribute_);
-										parts2.SetQuality(list[num21].quality_);
-										DataPack item3 = new DataPack(parts2);
-										group_.AddDropItem(item3);
-										to.isDropedRare_ = (data_.rare_ > 0);
+										PartsData partsData = partsList[chosen].GetData();
+										Parts droppedParts = new Parts(partsData);
+										droppedParts.SetAttribute(partsList[chosen].attribute_);
+										droppedParts.SetQuality(partsList[chosen].quality_);
+										DataPack partsDrop = new DataPack(droppedParts);
+										group.AddDropItem(partsDrop);
+										to.isDropedRare_ = (partsData.rare_ > 0);
 										to.isDropedItem_ = true;
 									}
 								}
 							}
 							// Airplanes always drop item 10, with a count of 3 + level/10, or 2 +
 							// level/20 in the arena. For example, level 35 gives 6.
-							int num22 = 3 + to.fighter_.pilot_.level_ / 10;
+							int pointCount = 3 + to.fighter_.pilot_.level_ / 10;
 							if (apdat_.battleArenaTeam_ != null)
 							{
-								num22 = 2 + to.fighter_.pilot_.level_ / 20;
+								pointCount = 2 + to.fighter_.pilot_.level_ / 20;
 							}
-							DataPack item4 = new DataPack(new Item(apdat_.itemData_[10]));
-							item4.SetOption(num22);
-							group_.AddDropItem(item4);
+							DataPack points = new DataPack(new Item(apdat_.itemData_[10]));
+							points.SetOption(pointCount);
+							group.AddDropItem(points);
 						}
 					}
 					// Units with crash effect 1 show no casket even when they dropped something.
@@ -516,12 +516,12 @@ namespace form
 				}
 				// Each kill moves the front unit of the rear queue into reinforcements and marks
 				// it as an important reinforcement.
-				if (group_.rear_.Size() > 0)
+				if (group.rear_.Size() > 0)
 				{
-					FieldUnit fieldUnit2 = (FieldUnit)group_.rear_.FirstElement();
-					group_.rear_.RemoveElementAt(0);
-					fieldUnit2.importantReinforce_ = true;
-					group_.reinforce_.AddElement(fieldUnit2);
+					FieldUnit reinforcement = (FieldUnit)group.rear_.FirstElement();
+					group.rear_.RemoveElementAt(0);
+					reinforcement.importantReinforce_ = true;
+					group.reinforce_.AddElement(reinforcement);
 				}
 			}
 		}
@@ -534,39 +534,39 @@ namespace form
 				fighter = unit.fighter_;
 			}
 			Viewport effectView = GetEffectView(unit);
-			int num = (int)fighter.x_;
-			int num2 = (int)fighter.y_;
-			int num3 = (int)fighter.h_ + 10;
-			int num4 = fighter.GetFrontDepth();
+			int x = (int)fighter.x_;
+			int y = (int)fighter.y_;
+			int h = (int)fighter.h_ + 10;
+			int depth = fighter.GetFrontDepth();
 			// Outside state 5, the casket appears at the effect position rather than at the
 			// fighter's raw coordinates.
 			if (state_ != 5)
 			{
 				int[] effectPosition = GetEffectPosition(unit);
-				num = effectPosition[0];
-				num2 = effectPosition[1];
-				num3 = effectPosition[2];
-				num4 = effectPosition[3];
+				x = effectPosition[0];
+				y = effectPosition[1];
+				h = effectPosition[2];
+				depth = effectPosition[3];
 			}
-			int num5 = 0;
-			float num6 = effectView.cameraSpeed_[0];
-			float changeSpeedY_ = 16f;
+			int tilt = 0;
+			float speedX = effectView.cameraSpeed_[0];
+			float speedY = 16f;
 			// The casket is thrown along the view direction at the camera speed ±8 and tilted ±45.
 			// In state 6 it gets no drift and no tilt.
 			if (effectView.dir_ == 1)
 			{
-				num6 += 8f;
-				num5 = 45;
+				speedX += 8f;
+				tilt = 45;
 			}
 			else
 			{
-				num6 -= 8f;
-				num5 = -45;
+				speedX -= 8f;
+				tilt = -45;
 			}
 			if (state_ == 6)
 			{
-				num5 = 0;
-				num6 = 0f;
+				tilt = 0;
+				speedX = 0f;
 			}
 			int anchor = (state_ != 5) ? 4 : 0;
 			int type = 0;
@@ -574,10 +574,10 @@ namespace form
 			{
 				type = 1;
 			}
-			apdat_.AddEffectCasket(effectView, (Fighter)null, num, num2, num3, num4 + 200, num6, 0f, changeSpeedY_, type, rare);
-			apdat_.AddEffectObject(effectView, fighter, 85, (float)num, (float)num2, (float)num3, num4 + 400, anchor, new float[]
+			apdat_.AddEffectCasket(effectView, (Fighter)null, x, y, h, depth + 200, speedX, 0f, speedY, type, rare);
+			apdat_.AddEffectObject(effectView, fighter, 85, (float)x, (float)y, (float)h, depth + 400, anchor, new float[]
 			{
-				(float)num5
+				(float)tilt
 			});
 		}
 
@@ -961,41 +961,41 @@ namespace form
 
 		public void AddScriptBattleMode(FieldUnit unit, BattleTarget target, Card card)
 		{
-			bool flag = false;
+			bool targetsOthers = false;
 			for (int i = 0; i < target.units_.Size(); i++)
 			{
 				FieldUnit other = (FieldUnit)target.units_.ElementAt(i);
 				if (other != unit)
 				{
-					flag = true;
+					targetsOthers = true;
 				}
 			}
-			bool flag2 = true;
+			bool skip = true;
 			if (target.IsSkill())
 			{
-				flag2 = false;
+				skip = false;
 			}
 			else if (unit.GetGroupType() == 1 && unit.group_.chip_ != null && unit.fighter_.creature_ != null)
 			{
 				if (unit.IsLeader())
 				{
-					flag2 = false;
+					skip = false;
 				}
 				if (target.units_.Size() > 1)
 				{
-					flag2 = false;
+					skip = false;
 				}
 			}
-			if (flag2)
+			if (skip)
 			{
-				flag = false;
+				targetsOthers = false;
 			}
 			AddScript(new int[]
 			{
 				25,
 				0,
-				(!flag) ? 0 : 1,
-				(!flag2) ? 0 : 1,
+				(!targetsOthers) ? 0 : 1,
+				(!skip) ? 0 : 1,
 				0
 			}, new object[]
 			{
@@ -1113,17 +1113,17 @@ namespace form
 		/// </summary>
 		public Vector BeginParallelScript()
 		{
-			Vector vector = new Vector();
+			Vector group = new Vector();
 			AddScript(new int[]
 			{
 				34,
 				0
 			}, new object[]
 			{
-				vector
+				group
 			});
-			this.parallelScriptGroup_ = vector;
-			return vector;
+			this.parallelScriptGroup_ = group;
+			return group;
 		}
 
 		public void EndParallelScript()
@@ -1152,23 +1152,23 @@ namespace form
 			// A second wait is skipped if the entry at the cursor is already a message wait.
 			if (this.parallelScriptExecute_ && script[0] == 3)
 			{
-				Vector vector = (Vector)this.parallelScriptExecuteArgument_[0];
-				int intValue = ((JInteger)this.parallelScriptExecuteArgument_[1]).IntValue();
-				if (intValue < vector.Size())
+				Vector lane = (Vector)this.parallelScriptExecuteArgument_[0];
+				int cursor = ((JInteger)this.parallelScriptExecuteArgument_[1]).IntValue();
+				if (cursor < lane.Size())
 				{
-					object[] array = (object[])vector.ElementAt(intValue);
-					if (((int[])array[0])[0] == script[0])
+					object[] entry = (object[])lane.ElementAt(cursor);
+					if (((int[])entry[0])[0] == script[0])
 					{
 						return;
 					}
 				}
-				vector.InsertElementAt(data, intValue);
-				this.parallelScriptExecuteArgument_[1] = new JInteger(intValue + 1);
+				lane.InsertElementAt(data, cursor);
+				this.parallelScriptExecuteArgument_[1] = new JInteger(cursor + 1);
 			}
 			else if (this.parallelScriptGroup_ != null)
 			{
-				Vector vector2 = (Vector)this.parallelScriptGroup_.LastElement();
-				vector2.AddElement(data);
+				Vector lane = (Vector)this.parallelScriptGroup_.LastElement();
+				lane.AddElement(data);
 			}
 			else if (this.insertScriptIndex_ == -1)
 			{
@@ -1192,8 +1192,8 @@ namespace form
 			{
 				return null;
 			}
-			object[] array = (object[])this.script_.FirstElement();
-			return (int[])array[0];
+			object[] entry = (object[])this.script_.FirstElement();
+			return (int[])entry[0];
 		}
 
 		public int GetFirstScriptId()
@@ -1211,8 +1211,8 @@ namespace form
 			// Walks backwards so that removals do not shift indexes that are still to be checked.
 			for (int i = this.script_.Size() - 1; i >= 0; i--)
 			{
-				object[] array = (object[])this.script_.ElementAt(i);
-				if (((int[])array[0])[0] == scrId)
+				object[] entry = (object[])this.script_.ElementAt(i);
+				if (((int[])entry[0])[0] == scrId)
 				{
 					this.script_.RemoveElementAt(i);
 				}
@@ -1229,44 +1229,44 @@ namespace form
 		private int[][] GetBattleEventScript(int type)
 		{
 			FieldGroup fieldGroup = this.groups_[1];
-			int[][] array = null;
+			int[][] script = null;
 			if (fieldGroup.battleScriptQuest_ != null)
 			{
 				if (type == 0)
 				{
-					array = fieldGroup.battleScriptQuest_.data_.bossScript_;
+					script = fieldGroup.battleScriptQuest_.data_.bossScript_;
 				}
 				else
 				{
-					array = ((this.battleResult_ == 0) ? fieldGroup.battleScriptQuest_.data_.bossWinScript_ : fieldGroup.battleScriptQuest_.data_.bossLoseScript_);
+					script = ((this.battleResult_ == 0) ? fieldGroup.battleScriptQuest_.data_.bossWinScript_ : fieldGroup.battleScriptQuest_.data_.bossLoseScript_);
 				}
 			}
 			else if (fieldGroup.battleScriptEvent_ != null)
 			{
 				if (type == 0)
 				{
-					array = fieldGroup.battleScriptEvent_.battleScript_;
+					script = fieldGroup.battleScriptEvent_.battleScript_;
 				}
 				else
 				{
-					array = ((this.battleResult_ == 0) ? fieldGroup.battleScriptEvent_.winScript_ : fieldGroup.battleScriptEvent_.loseScript_);
+					script = ((this.battleResult_ == 0) ? fieldGroup.battleScriptEvent_.winScript_ : fieldGroup.battleScriptEvent_.loseScript_);
 				}
 			}
 			// An empty script array is treated as no script.
-			if (array != null && array.Length == 0)
+			if (script != null && script.Length == 0)
 			{
-				array = null;
+				script = null;
 			}
-			return array;
+			return script;
 		}
 
 		public void UpdateTurnOrder()
 		{
 			// The arrays hold up to 12 units on the front across all camps; more would overflow
 			// them. Escorts take no turns.
-			FieldUnit[] array = new FieldUnit[12];
-			float[] array2 = new float[12];
-			int num = 0;
+			FieldUnit[] units = new FieldUnit[12];
+			float[] times = new float[12];
+			int count = 0;
 			for (int i = 0; i < this.groups_.Length; i++)
 			{
 				for (int j = 0; j < this.groups_[i].units_.Length; j++)
@@ -1274,41 +1274,41 @@ namespace form
 					FieldUnit fieldUnit = this.groups_[i].units_[j];
 					if (fieldUnit != null && fieldUnit.IsExistFront() && !fieldUnit.IsEscort())
 					{
-						array[num] = fieldUnit;
+						units[count] = fieldUnit;
 						// Each value is the time until the gauge fills to 10000 at the unit's
 						// speed. A speed of 0 gives infinity rather than an error, because the
 						// division is done in float.
-						int num2 = 10000 - fieldUnit.activeGauge_;
-						array2[num] = (float)num2 / (float)fieldUnit.GetActiveGaugeSpeed();
-						num++;
+						int gaugeLeft = 10000 - fieldUnit.activeGauge_;
+						times[count] = (float)gaugeLeft / (float)fieldUnit.GetActiveGaugeSpeed();
+						count++;
 					}
 				}
 			}
 			// Bubble sort by time to act, keeping the unit and time arrays in step.
-			for (int k = 0; k < num - 1; k++)
+			for (int k = 0; k < count - 1; k++)
 			{
-				for (int l = num - 1; l > k; l--)
+				for (int l = count - 1; l > k; l--)
 				{
-					if (array2[l - 1] > array2[l])
+					if (times[l - 1] > times[l])
 					{
-						Util.ArrayChange(array2, l, l - 1);
-						Util.ArrayChange((object[])array, l, l - 1);
+						Util.ArrayChange(times, l, l - 1);
+						Util.ArrayChange((object[])units, l, l - 1);
 					}
 				}
 			}
-			float num3 = array2[0];
+			float soonest = times[0];
 			// Every unit advances by the time the soonest unit needs, so that unit is at the top
 			// of the order. This reads index 0 even when no unit was collected.
-			if (num3 > 0f)
+			if (soonest > 0f)
 			{
-				for (int m = 0; m < num; m++)
+				for (int m = 0; m < count; m++)
 				{
-					array[m].activeGauge_ += AppData.Clamp((int)((float)array[m].GetActiveGaugeSpeed() * num3), 0, 10000);
+					units[m].activeGauge_ += AppData.Clamp((int)((float)units[m].GetActiveGaugeSpeed() * soonest), 0, 10000);
 				}
 			}
-			for (int n = 0; n < num; n++)
+			for (int n = 0; n < count; n++)
 			{
-				array[n].turnOrder_ = n;
+				units[n].turnOrder_ = n;
 			}
 		}
 	}
