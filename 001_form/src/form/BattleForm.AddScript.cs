@@ -54,7 +54,7 @@ namespace form
 						{
 							fighting++;
 						}
-						if (fieldUnit.fighter_.state_ == 4)
+						if (fieldUnit.fighter_.state_ == Fighter.STATE_ESCAPE)
 						{
 							escaped++;
 						}
@@ -1150,7 +1150,7 @@ namespace form
 			};
 			// While a parallel lane is running, a message wait is inserted at that lane's cursor.
 			// A second wait is skipped if the entry at the cursor is already a message wait.
-			if (this.parallelScriptExecute_ && script[0] == 3)
+			if (this.parallelScriptExecute_ && script[0] == SCR_MSGWAIT)
 			{
 				Vector lane = (Vector)this.parallelScriptExecuteArgument_[0];
 				int cursor = ((JInteger)this.parallelScriptExecuteArgument_[1]).IntValue();
