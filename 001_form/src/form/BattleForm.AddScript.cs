@@ -340,14 +340,14 @@ namespace form
 										// Each bonus multiplies the running ratio, so the bonuses
 										// compound. The ratio is a percent, rolled against 10000
 										// after scaling by 100.
-										ratio += ratio * (float)statusBonus / 100f;
-										ratio += ratio * (float)bellBonus / 100f;
-										ratio += ratio * (float)dropBonus / 100f;
-										ratio += ratio * (float)photoBonus / 100f;
+										ratio += ratio * statusBonus / 100f;
+										ratio += ratio * bellBonus / 100f;
+										ratio += ratio * dropBonus / 100f;
+										ratio += ratio * photoBonus / 100f;
 										if (dropPotence != null)
 										{
-											ratio += ratio * (float)dropPotence.GetPercent() / 100f;
-											ratio += (float)dropPotence.GetNumber();
+											ratio += ratio * dropPotence.GetPercent() / 100f;
+											ratio += dropPotence.GetNumber();
 										}
 										if (Util.Random(10000) < ratio * 100f)
 										{
@@ -1303,7 +1303,7 @@ namespace form
 			{
 				for (int m = 0; m < count; m++)
 				{
-					units[m].activeGauge_ += AppData.Clamp((int)((float)units[m].GetActiveGaugeSpeed() * soonest), 0, 10000);
+					units[m].activeGauge_ += AppData.Clamp((int)(units[m].GetActiveGaugeSpeed() * soonest), 0, 10000);
 				}
 			}
 			for (int n = 0; n < count; n++)
