@@ -46,23 +46,23 @@ namespace form {
                         }
                         bool exit = false ;
                         // Id 2 is a plain wait. It only counts frames up to length_.
-                        if( so.id_ == 2 ){
+                        if( so.id_ == ScriptObject.SCR_WAIT ){
                             if( so.frame_ >= so.length_ ){
                                 exit = true ;
                             }
-                        } else if( so.id_ == 1 ){
+                        } else if( so.id_ == ScriptObject.SCR_ROTATE ){
                             // Easing mode 0 is linear from the captured starting rotation to
                             // values_[0]. On the last frame it reaches the target exactly.
                             so.unit_.fighter_.rotate_ = Graph.Easing( so.beginUnitRotate_, so.values_[0], so.length_, so.frame_, 0 ) ;
                             if( so.frame_ >= so.length_ ){
                                 exit = true ;
                             }
-                        } else if( so.id_ == 0 ){
+                        } else if( so.id_ == ScriptObject.SCR_SPEED ){
                             so.unit_.fighter_.speed_ = Graph.Easing( so.beginUnitSpeed_, so.values_[0], so.length_, so.frame_, 0 ) ;
                             if( so.frame_ >= so.length_ ){
                                 exit = true ;
                             }
-                        } else if( so.id_ == 3 || so.id_ == 4 || so.id_ == 5 ){
+                        } else if( so.id_ == ScriptObject.SCR_USE_PARTS || so.id_ == ScriptObject.SCR_USE_SKILL || so.id_ == ScriptObject.SCR_USE_CACT ){
                             SkillData skill = null ;
                             Parts parts = null ;
                             int[] caction = null ;
@@ -70,13 +70,13 @@ namespace form {
                             // The layout of objects_ depends on the id. Id 3 carries only parts,
                             // id 5 carries a creature action index, and id 4 carries skill, parts,
                             // action index and item in slots 0 to 3.
-                            if( so.id_ == 3 ){
+                            if( so.id_ == ScriptObject.SCR_USE_PARTS ){
                                 parts = (Parts)so.objects_[ 0 ] ;
-                            } else if( so.id_ == 5 ){
+                            } else if( so.id_ == ScriptObject.SCR_USE_CACT ){
                                 // For id 5 fighter.creature_ is read without a null check, so this
                                 // id requires a creature-backed fighter.
                                 caction = fighter.creature_.actionData_[ ((JInteger)so.objects_[ 0 ]).IntValue() ] ;
-                            } else if( so.id_ == 4 ){
+                            } else if( so.id_ == ScriptObject.SCR_USE_SKILL ){
                                 skill = (SkillData)so.objects_[ 0 ] ;
                                 parts = (Parts)so.objects_[ 1 ] ;
                                 item = (ItemData)so.objects_[ 3 ] ;
@@ -113,15 +113,15 @@ namespace form {
                                             // info.
                                             target.SetActionInfo( null, -1, null, null, -1, fighter, action, 2 ) ;
                                             fighter.SetActionInfo( parts, action, caction, skill, fighter.GetUseAuraLevel( 2 ), target, -1, 1 ) ;
-                                            if( action == SCR_EFFECT || action == SCR_THROW_CARD ){
+                                            if( action == 20 || action == 21 ){
                                                 fukidashi[ AppData.FUKIDASHI_HASSYA ] += 100 ;
                                                 fukidashi[ AppData.FUKIDASHI_ATARE ] += 100 ;
-                                            } else if( action == SCR_ENCHANT || action == SCR_CHANGE_RESULT ){
+                                            } else if( action == 22 || action == 24 ){
                                                 fukidashi[ AppData.FUKIDASHI_HASSYA ] += 100 ;
-                                                fukidashi[ AppData.FUKIDASHI_ATARE ] += SCR_BATTLE_MODE ;
+                                                fukidashi[ AppData.FUKIDASHI_ATARE ] += 25 ;
                                                 fukidashi[ AppData.FUKIDASHI_FIRE ] += 100 ;
                                                 fukidashi[ AppData.FUKIDASHI_POCHI ] += 50 ;
-                                            } else if( action == SCR_LEAVE ){
+                                            } else if( action == 23 ){
                                                 fukidashi[ AppData.FUKIDASHI_ATARE ] += 50 ;
                                                 fukidashi[ AppData.FUKIDASHI_TOUKA ] += 100 ;
                                                 fukidashi[ AppData.FUKIDASHI_POCHI ] += 100 ;
@@ -138,9 +138,9 @@ namespace form {
                                             }
                                             // Above 80% hit chance the bubble weight runs from 50
                                             // at 80 up to 150 once hitratio - 80 reaches
-                                            // SCR_EFFECT.
+                                            // 20.
                                             if( hitratio > 80 ){
-                                                fukidashi[ AppData.FUKIDASHI_OSOI ] += Graph.Easing(50, 150, SCR_EFFECT, hitratio - 80, 0 ) ;
+                                                fukidashi[ AppData.FUKIDASHI_OSOI ] += Graph.Easing(50, 150, 20, hitratio - 80, 0 ) ;
                                             }
                                             int now = target.status_[ 0 ] ;
                                             int max = target.GetStatusLimit( 0 )[ 1 ] ;
@@ -285,7 +285,7 @@ namespace form {
                                 // ExecuteShotScript reports it is done.
                                 exit = fighter.ExecuteShotScript( skill, parts, caction, so.frame_ ) ;
                             }
-                        } else if( so.id_ == 8 ){
+                        } else if( so.id_ == ScriptObject.SCR_CAMERA_AT ){
                             Viewport v = (Viewport)so.objects_[ 0 ] ;
                             float vx = so.values_[ 0 ], vy = so.values_[ 1 ], vh = so.values_[ 2 ] ;
                             // With a unit given, values_[0..2] are offsets from that unit.
@@ -303,7 +303,7 @@ namespace form {
                             vh = Graph.Easing( so.beginUnitH_, vh, so.length_, so.frame_, so.values_[ 3 ] ) ;
                             v.SetCamera( vx, vy, vh ) ;
                             exit = so.frame_ >= so.length_ ;
-                        } else if( so.id_ == 9 ){
+                        } else if( so.id_ == ScriptObject.SCR_CAMERA_FOLLOW ){
                             Viewport v = (Viewport)so.objects_[ 0 ] ;
                             // The follow distance eases from values_[3] to values_[4] over length_
                             // frames.
@@ -315,7 +315,7 @@ namespace form {
                                 Graph.Easing( so.values_[ 3 ], so.values_[ 4 ], so.length_, so.frame_, 0 )
                             ) ;
                             exit = so.frame_ >= so.length_ ;
-                        } else if( so.id_ == 10 ){
+                        } else if( so.id_ == ScriptObject.SCR_CAMERA_FOLLOW_BULLET ){
                             Viewport v = (Viewport)so.objects_[ 0 ] ;
                             Bullet bullet = null ;
                             // This scans from the newest bullet backwards and takes the latest one
@@ -345,17 +345,17 @@ namespace form {
                                 // halved when the shooter is outside area 2.
                                 if( data != null && so.length_ == -1 ){
                                     if( traject == 2 ){
-                                        so.length_ = SCR_FUKIDASHI ;
+                                        so.length_ = 30 ;
                                     } else if( traject == 1 ){
-                                        so.length_ = SCR_EFFECT ;
+                                        so.length_ = 20 ;
                                     } else if( traject == 6 ){
-                                        so.length_ = SCR_EFFECT ;
+                                        so.length_ = 20 ;
                                     } else if( traject == 3 ){
-                                        so.length_ = SCR_EFFECT ;
+                                        so.length_ = 20 ;
                                     } else if( traject == 4 ){
-                                        so.length_ = SCR_EFFECT ;
+                                        so.length_ = 20 ;
                                     } else {
-                                        so.length_ = SCR_STATE ;
+                                        so.length_ = 15 ;
                                     }
                                     // This dereferences bullet without a null check. That is only
                                     // reached because data != null implies bullet != null.
@@ -410,7 +410,7 @@ namespace form {
                                 // to disappear. Losing the bullet always ends the script.
                                 exit = ( so.length_ != 0 && so.frame_ >= so.length_ ) || bullet == null ;
                             }
-                        } else if( so.id_ == 11 ){
+                        } else if( so.id_ == ScriptObject.SCR_VIEW_CHANGE ){
                             int action = so.values_[ 0 ] ;
                             PassiveActionGroup group = (PassiveActionGroup)passiveActionGroups_.ElementAt( action ) ;
                             // A unit targeting only itself needs no switch to the defender's view.
@@ -445,7 +445,7 @@ namespace form {
                             if( exit ){
                                 viewChange_ = null ;
                             }
-                        } else if( so.id_ == 6 ){
+                        } else if( so.id_ == ScriptObject.SCR_PASSIVE ){
                             int action = so.values_[ 0 ] ;
                             // Action -1 is the setup step. It builds the passive (defense) groups
                             // and queues a view change plus a passive run for each group in this
@@ -518,7 +518,7 @@ namespace form {
                                     }
                                 }
                             }
-                        } else if( so.id_ == 7 ){
+                        } else if( so.id_ == ScriptObject.SCR_PASSIVE_FAST ){
                             // All impact setup happens on frame 0. After that this script only
                             // waits for every bullet to be gone.
                             if( so.frame_ == 0 ){
@@ -604,7 +604,7 @@ namespace form {
                             } else if( apdat_.bullets_.Size() == 0 ){
                                 exit = true ;
                             }
-                        } else if( so.id_ == 12 ){
+                        } else if( so.id_ == ScriptObject.SCR_BATTLE_END ){
                             if( so.frame_ == 0 ){
                                 // Cards are cleared in a separate pass before the defense state is
                                 // reset across all groups.
@@ -650,11 +650,11 @@ namespace form {
                                 AddScriptTurnEnd() ;
                                 exit = true ;
                             }
-                        } else if( so.id_ == SCR_TURNOBJ_WAIT ){
-                            // The turn swings the fighter SCR_BATTLE_MODE degrees from its base
+                        } else if( so.id_ == ScriptObject.SCR_DIVE ){
+                            // The turn swings the fighter 25 degrees from its base
                             // rotation, toward the side its direction faces. It eases out over the
                             // first half and in over the second.
-                            float destrotate = fighter.dir_ == 0 ? fighter.GetBaseRotate() + SCR_BATTLE_MODE : fighter.GetBaseRotate() - SCR_BATTLE_MODE ;
+                            float destrotate = fighter.dir_ == 0 ? fighter.GetBaseRotate() + 25 : fighter.GetBaseRotate() - 25 ;
                             float sub = destrotate - so.beginUnitRotate_ ;
                             if( so.frame_ < so.length_ / 2 ){
                                 fighter.rotate_ = Graph.Easing( so.beginUnitRotate_, so.beginUnitRotate_ + sub / 2, so.length_ / 2, so.frame_, -80 ) ;
@@ -662,7 +662,7 @@ namespace form {
                                 fighter.rotate_ = Graph.Easing( so.beginUnitRotate_ + sub / 2, so.beginUnitRotate_ + sub, so.length_ / 2, so.frame_ - so.length_ / 2, 80 ) ;
                             }
                             exit = so.frame_ >= so.length_ ;
-                        } else if( so.id_ == SCR_FOCUS ){
+                        } else if( so.id_ == ScriptObject.SCR_SURGE ){
                             float destrotate = fighter.GetBaseRotate() ;
                             float sub = destrotate - so.beginUnitRotate_ ;
                             // Speed is scaled down every frame over the first 10 frames. The
@@ -675,23 +675,23 @@ namespace form {
                                 fighter.rotate_ = Graph.Easing( so.beginUnitRotate_ + sub / 2, so.beginUnitRotate_ + sub, so.length_ / 2, so.frame_ - so.length_ / 2, 80 ) ;
                             }
                             exit = so.frame_ >= so.length_ ;
-                        } else if( so.id_ == SCR_STATE ){
+                        } else if( so.id_ == ScriptObject.SCR_STATE_CHANGE ){
                             fighter = (Fighter)so.objects_[ 0 ] ;
                             fighter.ChangeState( so.values_[ 0 ] ) ;
                             fighter.frame_ = so.values_[ 1 ] ;
                             exit = true ;
-                        } else if( so.id_ == 16 ){
+                        } else if( so.id_ == ScriptObject.SCR_MESSAGE ){
                             cmdBox_.AddScriptMessage( (string)so.objects_[ 0 ], so.values_[ 0 ] ) ;
                             exit = true ;
-                        } else if( so.id_ == SCR_TURNOBJ_PAUSE ){
+                        } else if( so.id_ == ScriptObject.SCR_CLRMSG ){
                             cmdBox_.AddScriptClearMessage() ;
                             exit = true ;
-                        } else if( so.id_ == SCR_USE_CARD ){
+                        } else if( so.id_ == ScriptObject.SCR_MSGWAIT ){
                             // If a script with id 4 is queued right behind this one, this wait is
                             // skipped so the shot can start without pausing for input.
                             if( 1 < scripts.Size() ){
                                 ScriptObject s1 = (ScriptObject)scripts.ElementAt( 1 ) ;
-                                if( s1.id_ == 4 ){
+                                if( s1.id_ == ScriptObject.SCR_USE_SKILL ){
                                     exit = true ;
                                 }
                             }
@@ -707,14 +707,14 @@ namespace form {
                                     exit = true ;
                                 }
                             }
-                        } else if( so.id_ == SCR_SKILL ){
+                        } else if( so.id_ == ScriptObject.SCR_MSGPUSH ){
                             if( so.frame_ == 0 ){
                                 cmdBox_.AddScriptMessagePush() ;
                             }
                             if( cmdBox_.IsEmptyScript() ){
                                 exit = true ;
                             }
-                        } else if( so.id_ == SCR_EFFECT ){
+                        } else if( so.id_ == ScriptObject.SCR_PASSIVE_MSG ){
                             for( int i = 0 ; i < passiveUnit_.Length ; i++ ){
                                 if( !( passiveUnit_[ i ].IsExistFront() ) ){
                                     continue ;
@@ -749,7 +749,7 @@ namespace form {
                                 }
                             }
                             exit = true ;
-                        } else if( so.id_ == SCR_THROW_CARD ){
+                        } else if( so.id_ == ScriptObject.SCR_SKILL ){
                             bool isPush = ( so.values_[ 0 ] == 1 ) ;
                             int level = so.values_[ 1 ] ;
                             FieldUnit u = so.unit_ ;
@@ -789,7 +789,7 @@ namespace form {
                                         scripts.AddElement( ScriptObject.Se( u, skill.seUser_ ) ) ;
                                     }
                                     if( skill.effectUser_ != -1 ){
-                                        scripts.AddElement( ScriptObject.Effect( u, 0, 0, 0, skill.effectUser_, SCR_PARALLEL_SCRIPT, 0, 0, skill ) ) ;
+                                        scripts.AddElement( ScriptObject.Effect( u, 0, 0, 0, skill.effectUser_, 34, 0, 0, skill ) ) ;
                                     } else if( !( skill.Check( 128 ) ) ){
                                         scripts.AddElement( ScriptObject.MessageWait() ) ;
                                     }
@@ -808,7 +808,7 @@ namespace form {
                                 actUnit_.fighter_.SetActionInfo( bt.parts_, bt.GetArmsCategory(), bt.GetCAction(), skill, actUnit_.fighter_.GetUseAuraLevel( 2 ), target, -1, 1 ) ;
                                 exit = true ;
                             }
-                        } else if( so.id_ == SCR_ENCHANT ){
+                        } else if( so.id_ == ScriptObject.SCR_EFFECT ){
                             if( so.frame_ == 0 ){
                                 int x = so.values_[ 0 ] ;
                                 int y = so.values_[ 1 ] ;
@@ -853,14 +853,14 @@ namespace form {
                             if( so.values_[ 5 ] < 0 ){
                                 exit = true ;
                             }
-                        } else if( so.id_ == SCR_LEAVE ){
+                        } else if( so.id_ == ScriptObject.SCR_ACTION_INFO ){
                             if( so.values_ != null ){
                                 so.unit_.fighter_.SetActionInfo( (Parts)so.objects_[ 2 ], so.values_[ 0 ], (int[])so.objects_[ 3 ], (SkillData)so.objects_[ 0 ], so.values_[ 3 ], (Fighter)so.objects_[ 1 ], so.values_[ 1 ], so.values_[ 2 ] ) ;
                             } else {
                                 so.unit_.fighter_.SetActionInfo() ;
                             }
                             exit = true ;
-                        } else if( so.id_ == SCR_CHANGE_RESULT ){
+                        } else if( so.id_ == ScriptObject.SCR_AFTER_ENCHANT ){
                             int nomsg = 0 ;
                             for( int i = 0 ; i < actTarget_.Length ; i++ ){
                                 if( !( actTarget_[ i ].IsExistFront() ) ){
@@ -929,7 +929,7 @@ namespace form {
                                         scripts.AddElement( ScriptObject.StatusBox( u, skill2.enchantStatusBoxGive_ ) ) ;
                                     }
                                     if( skill2.enchantEffectGive_ != -1 ){
-                                        scripts.AddElement( ScriptObject.Effect( u, 0, 0, 0, skill2.enchantEffectGive_, SCR_PARALLEL_SCRIPT, -1, 0, skill2 ) ) ;
+                                        scripts.AddElement( ScriptObject.Effect( u, 0, 0, 0, skill2.enchantEffectGive_, 34, -1, 0, skill2 ) ) ;
                                     }
                                     nomsg ++ ;
                                 }
@@ -938,30 +938,30 @@ namespace form {
                                 scripts.AddElement( ScriptObject.MessageWait( 40 ) ) ;
                             }
                             exit = true ;
-                        } else if( so.id_ == SCR_BATTLE_MODE ){
+                        } else if( so.id_ == ScriptObject.SCR_SET_DIRECTION ){
                             Fighter f = (Fighter)so.objects_[ 0 ] ;
                             f.SetDirection( so.values_[ 0 ], true ) ;
                             exit = true ;
-                        } else if( so.id_ == SCR_PROCESS_BATTLE_SCRIPT ){
+                        } else if( so.id_ == ScriptObject.SCR_USE_AURA ){
                             so.unit_.fighter_.pilot_.UseAura( 2 ) ;
                             exit = true ;
-                        } else if( so.id_ == SCR_CRASH_WAIT ){
+                        } else if( so.id_ == ScriptObject.SCR_FUKIDASHI ){
                             if( so.values_[ 1 ] == -1 ){
                                 so.unit_.SetFukidashi( so.values_[ 0 ] ) ;
                             } else {
                                 so.unit_.SetFukidashi( so.values_[ 0 ], so.values_[ 1 ] ) ;
                             }
                             exit = true ;
-                        } else if( so.id_ == SCR_USE_AURA ){
+                        } else if( so.id_ == ScriptObject.SCR_SE ){
                             apdat_.PlaySe( so.values_[ 0 ] ) ;
                             exit = true ;
-                        } else if( so.id_ == SCR_ADD_AURAGAUGE ){
+                        } else if( so.id_ == ScriptObject.SCR_STATUS_BOX ){
                             StatusBox box = so.unit_.GetStatusBox() ;
                             if( box != null ){
                                 box.Effect( so.values_[ 0 ], null ) ;
                             }
                             exit = true ;
-                        } else if( so.id_ == SCR_FUKIDASHI ){
+                        } else if( so.id_ == ScriptObject.SCR_CASKET_WAIT ){
                             exit = true ;
                             for( int i = 0 ; i < apdat_.objects_.Size() ; i++ ){
                                 int[] o = (int[])apdat_.objects_.ElementAt( i ) ;
