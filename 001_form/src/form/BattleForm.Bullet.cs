@@ -281,7 +281,7 @@ namespace form
 								// For an immobile target, hits spread across the depth by bullet
 								// index, from 100 percent for the first bullet towards 0, with a
 								// jitter that widens from 10 to 40 on later retries.
-								int speed    = Graph.Easing(10, 40, SCR_EFFECT, tryCount - 1, 0);
+								int speed    = Graph.Easing(10, 40, 20, tryCount - 1, 0);
 								int randRange= Graph.Easing(100, 0, bulletNum, bulletIndex) + Util.Random(speed) - speed / 2;
 								hitZ = AppData.Clamp(transformRect[1] + transformRect[3] * randRange / 100f, transformRect[1], transformRect[1] + transformRect[3]);
 							}
@@ -372,7 +372,7 @@ namespace form
 								}
 							}
 							else {
-								int bm = SCR_EFFECT;
+								int bm = 20;
 								int randRand = Graph.Easing(100, 0, bulletNum, bulletIndex) + Util.Random(bm) - bm / 2;
 								hitZ = onLineZ + rangeZ * randRand / 100f;
 								if ((isFixed)) {
