@@ -308,7 +308,7 @@ namespace form
 										data.CreatureData cData = fighter.creature_;
 										if(cData != null)
 										{
-											int photoW = main.AppData.ClampMin(w, BattleForm.SCR_FUKIDASHI);
+											int photoW = main.AppData.ClampMin(w, 30);
 											int photoX = _x + w / 2;
 											int photoY = _y + GAP + 4;
 											apdat_.DrawPhotoGauge(g, photoX, photoY, photoW, cData.photoPoint_, cData.GetPhotoPointMax(), 2);
@@ -407,7 +407,7 @@ namespace form
 					{
 						int BAR_INTERVAL = 5;
 						int BAR_MARGIN = 1;
-						int[] rect = apdat_.resBattle_.seb[SCR_PARALLEL_SCRIPT].GetBoundingRect();
+						int[] rect = apdat_.resBattle_.seb[34].GetBoundingRect();
 						int rectW = rect[2];
 						int rectH = rect[3];
 						int rectX2 = (view_.GetGameWidth() - rectW) / 2;
@@ -421,7 +421,7 @@ namespace form
 						}
 						int rectW2 = (view_.GetGameWidth() - MAXW) / 2;
 						int rectY2 = rectY;
-						apdat_.DrawSeb(g, rectW2, rectY2, apdat_.resBattle_.seb[SCR_PARALLEL_SCRIPT], apdat_.resBattle_.img, 0, 1000, 1000, MAXW, MAXH);
+						apdat_.DrawSeb(g, rectW2, rectY2, apdat_.resBattle_.seb[34], apdat_.resBattle_.img, 0, 1000, 1000, MAXW, MAXH);
 						// Gauge position cycles over interval + margin milliseconds. Once a key
 						// has been pressed, the press time freezes the position.
 						long time = (java.lang.JSystem.CurrentTimeMillis() - photoTargetBeginTime_) % (photoTargetInterval_ + photoTargetMargin_);
@@ -458,11 +458,11 @@ namespace form
 								tile += 10;
 							if(photoTarget_ == i)
 							{
-								short[] brect = apdat_.resBattle_.seb[SCR_STATUS_BOX].GetBoundingRect(tile);
+								short[] brect = apdat_.resBattle_.seb[33].GetBoundingRect(tile);
 								tilesX = x + brect[2] / 2;
 								tilesY = y + brect[3] / 2;
 							}
-							apdat_.resBattle_.DrawSeb(g, x, y, SCR_STATUS_BOX, tile);
+							apdat_.resBattle_.DrawSeb(g, x, y, 33, tile);
 						}
 						if(photoMode_ == 0)
 							g.ClearClip();
@@ -564,7 +564,7 @@ namespace form
 								float ratio = bririlin.unity.graph.Graph.Easing(3f, 0.67f, 5f, n, -80);
 								g.PushMatrix(bririlin.unity.ui.Matrix.Scale(ratio, ratio, 0, 0));
 								if(photoRank_ == -1)
-									apdat_.resBattle_.DrawSeb(g, ix + 38, iy + 38, BattleForm.SCR_OPENSEED);
+									apdat_.resBattle_.DrawSeb(g, ix + 38, iy + 38, 31);
 								else 
 									apdat_.resCom_.DrawSeb(g, ix + 7, iy + 76 - 8, 199, photoRank_);
 								g.PopMatrix();
