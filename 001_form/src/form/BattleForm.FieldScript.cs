@@ -356,9 +356,9 @@ namespace form
 								if (activeUnit_.GetGroupType() == 0)
 								{
 									// Turn progress is kept in hundredths. Each friendly action
-									// adds SCR_BATTLE_MODE to turnDecimal_. Reaching 100 or more
+									// adds 25 to turnDecimal_. Reaching 100 or more
 									// calls PassageTurn instead of storing the sum.
-									int nt = field_.turnDecimal_ + SCR_BATTLE_MODE;
+									int nt = field_.turnDecimal_ + 25;
 									
 									if (nt < 100)
 									{
@@ -471,7 +471,7 @@ namespace form
 									{
 										// At most one of these one-time events fires per turn,
 										// checked in this order: fuel at zero, then fuel below
-										// SCR_FUKIDASHI percent of its limit, then status 0 below
+										// 30 percent of its limit, then status 0 below
 										// that same percent. Exceptions are swallowed so the turn
 										// can go on.
 										if (!this.apdat_.CheckAlreadyEvent(147) && fg.status_[1] <= 0)
@@ -482,11 +482,11 @@ namespace form
 											// empty-fuel one.
 											this.apdat_.eventNum_[146] = 1;
 										}
-										else if (!this.apdat_.CheckAlreadyEvent(146) && fg.GetStatus(1) > 0 && fg.GetStatus(1) < (fg.GetStatusLimit(1))[1] * SCR_FUKIDASHI / 100)
+										else if (!this.apdat_.CheckAlreadyEvent(146) && fg.GetStatus(1) > 0 && fg.GetStatus(1) < (fg.GetStatusLimit(1))[1] * 30 / 100)
 										{
 											this.apdat_.ExecEvent(146, fg.GetNameP());
 										}
-										else if (!this.apdat_.CheckAlreadyEvent(275) && fg.status_[0] <= (fg.GetStatusLimit(0))[1] * SCR_FUKIDASHI / 100 && activeUnit_.type_ == 0 && !fg.unit_.IsCompanion())
+										else if (!this.apdat_.CheckAlreadyEvent(275) && fg.status_[0] <= (fg.GetStatusLimit(0))[1] * 30 / 100 && activeUnit_.type_ == 0 && !fg.unit_.IsCompanion())
 										{
 											this.apdat_.ExecEvent(275, fg.GetNameP());
 										}
@@ -658,7 +658,7 @@ namespace form
 								if (skill.effectUser_ != -1)
 								{
 									//使用者のエフェクト
-									this.AddScriptEffect(atk, 0, 0, 0, skill.effectUser_, SCR_PARALLEL_SCRIPT, 0, skill);
+									this.AddScriptEffect(atk, 0, 0, 0, skill.effectUser_, 34, 0, skill);
 								}
 								else
 								{
@@ -702,11 +702,11 @@ namespace form
 										{
 											if (isNoEffectBehindStatusBox)
 											{
-												this.AddScriptEffectSb(tg, 0, 0, 0, skill.enchantEffectApply_, SCR_PARALLEL_SCRIPT, 0, skill);
+												this.AddScriptEffectSb(tg, 0, 0, 0, skill.enchantEffectApply_, 34, 0, skill);
 											}
 											else
 											{
-												this.AddScriptEffect(tg, 0, 0, 0, skill.enchantEffectApply_, SCR_PARALLEL_SCRIPT, 0, skill);
+												this.AddScriptEffect(tg, 0, 0, 0, skill.enchantEffectApply_, 34, 0, skill);
 											}
 											
 											// "continue" goes back to the head of the queue, where
@@ -729,11 +729,11 @@ namespace form
 										{
 											if (isNoEffectBehindStatusBox)
 											{
-												this.AddScriptEffectSb(tg, 0, 0, 0, skill.effectTarget_, SCR_PARALLEL_SCRIPT, 0, skill);
+												this.AddScriptEffectSb(tg, 0, 0, 0, skill.effectTarget_, 34, 0, skill);
 											}
 											else
 											{
-												this.AddScriptEffect(tg, 0, 0, 0, skill.effectTarget_, SCR_PARALLEL_SCRIPT, 0, skill);
+												this.AddScriptEffect(tg, 0, 0, 0, skill.effectTarget_, 34, 0, skill);
 											}
 											
 											continue;
@@ -811,13 +811,13 @@ namespace form
 										}
 										
 										//脱出
-										if (val == SCR_TURNOBJ_PAUSE)
+										if (val == 17)
 										{
 											escapeEffects.AddElement(x[i]);
 										}
 										
 										//ポテンシャル使用
-										if (val == SCR_USE_CARD)
+										if (val == 18)
 										{
 											reduceEffects.AddElement(x[i]);
 										}
@@ -835,7 +835,7 @@ namespace form
 										}
 										
 										//新システム:エフェクト表示フラグ
-										if (val == SCR_EFFECT)
+										if (val == 20)
 										{
 											isNewEffect = true;
 										}
@@ -1086,11 +1086,11 @@ namespace form
 										{
 											if (isNoEffectBehindStatusBox)
 											{
-												this.AddScriptEffectSb(tg, 0, 0, 0, fs.enchantEffectGive_, SCR_PARALLEL_SCRIPT, 0, skill);
+												this.AddScriptEffectSb(tg, 0, 0, 0, fs.enchantEffectGive_, 34, 0, skill);
 											}
 											else
 											{
-												this.AddScriptEffect(tg, 0, 0, 0, fs.enchantEffectGive_, SCR_PARALLEL_SCRIPT, 0, skill);
+												this.AddScriptEffect(tg, 0, 0, 0, fs.enchantEffectGive_, 34, 0, skill);
 											}
 										}
 										
@@ -1284,7 +1284,7 @@ namespace form
 								activeUnit_.fighter_.speed_ = Graph.Easing(-1, -10, 5, state, -80);
 
 								//移動が終わってから、キャラを消す
-								if (SCR_STATE <= state)
+								if (15 <= state)
 								{
 									activeUnit_.fighter_.ChangeState(4);
 									((Vector<object>)this.script_).RemoveElementAt(0);
@@ -1299,7 +1299,7 @@ namespace form
 								if (state == 0)
 								{
 									trg.SetDirection(0);
-									this.apdat_.PlaySe(SCR_OPENSEED);
+									this.apdat_.PlaySe(31);
 								}
 
 								if (state >= 2)
@@ -1309,7 +1309,7 @@ namespace form
 									++(activeUnit_.token_.frame_);
 								}
 
-								if (SCR_STATE <= state)
+								if (15 <= state)
 								{
 									activeUnit_.fighter_.ChangeState(4);
 									activeUnit_.group_.RemoveUnit(activeUnit_);
@@ -1468,13 +1468,13 @@ namespace form
 												
 												if (lo[4] < lo[0])
 												{
-													// The end point is moved SCR_STATE away from the
+													// The end point is moved 15 away from the
 													// guard, toward the side the line comes from.
-													lo[4] += SCR_STATE;
+													lo[4] += 15;
 												}
 												else
 												{
-													lo[4] -= SCR_STATE;
+													lo[4] -= 15;
 												}
 												
 												//一人に守らせると一番左となるStatusBoxが隠れてしまう
@@ -1514,15 +1514,15 @@ namespace form
 								}
 							}
 							
-							// The battle starts after SCR_USE_CARD frames, or after
-							// SCR_BATTLE_MODE frames when a guard has stepped in. With cmdInt[2]
+							// The battle starts after 18 frames, or after
+							// 25 frames when a guard has stepped in. With cmdInt[2]
 							// equal to 0, it starts at once.
-							int seq = SCR_USE_CARD;
+							int seq = 18;
 							
 							//守りを通す
 							if (cmdInt[4] == 1)
 							{
-								seq = SCR_BATTLE_MODE;
+								seq = 25;
 							}
 							
 							if (seq <= state || cmdInt[2] == 0)
@@ -1754,11 +1754,11 @@ namespace form
 							//点滅アニメーション
 							if (state == 0)
 							{
-								u1.token_.SetSilhouette(Graphics.GetColorOfRGB(255, 255, 255), SCR_EFFECT, new int[]{0, 255}, true);
+								u1.token_.SetSilhouette(Graphics.GetColorOfRGB(255, 255, 255), 20, new int[]{0, 255}, true);
 							}
 							
 							//攻撃アニメーション
-							if (state == SCR_USE_CARD)
+							if (state == 18)
 							{
 								//エフェクト設定
 								int[] eff = GetEffectPosition(u1);
@@ -1769,7 +1769,7 @@ namespace form
 							}
 							
 							//ユニット発生
-							if (state == SCR_EFFECT)
+							if (state == 20)
 							{
 								CreatureData cData = this.apdat_.creatureData_[cmdInt[2]];
 								game.Fighter rsFg = new game.Fighter();
@@ -1838,23 +1838,23 @@ namespace form
 							}
 							
 							//拡大処理
-							if (state > SCR_EFFECT)
+							if (state > 20)
 							{
 								game.field.FieldUnit rsU = (game.field.FieldUnit)cmdObject[1];
-								rsU.token_.scale_ = Graph.Easing(rsU.battleTokenScale_ / 2, rsU.battleTokenScale_, 2, state - SCR_EFFECT, 0);
+								rsU.token_.scale_ = Graph.Easing(rsU.battleTokenScale_ / 2, rsU.battleTokenScale_, 2, state - 20, 0);
 							}
 							
 							//メッセージ表記
-							if (state >= SCR_BATTLE_MODE)
+							if (state >= 25)
 							{
 								game.field.FieldUnit rsU = (game.field.FieldUnit)cmdObject[1];
 								
-								// The birth message waits on SCR_BATTLE_MODE frames, and the
+								// The birth message waits on 25 frames, and the
 								// active unit is cleared before the queue moves on.
 								this.AddScriptMessage(MyFormBase.LT("<co=60,100,200><0></co>が誕生した!!", rsU.GetName()), 32);
 								
 								//メッセージ完了待ち
-								this.AddScriptMessageWait(SCR_BATTLE_MODE);
+								this.AddScriptMessageWait(25);
 								
 								SetActiveUnit(null);
 								((Vector<object>)this.script_).RemoveElementAt(0);
