@@ -23,7 +23,7 @@ namespace form
 		public static int BORDERRIGHT_WIDTH = 210;
 		
 		public static int FRIENDVIEW_LEFT = VIEW_X;
-		public static int FRIENDVIEW_RIGHT = VIEW_X + BORDERLEFT_WIDTH - (SCR_FUKIDASHI);
+		public static int FRIENDVIEW_RIGHT = VIEW_X + BORDERLEFT_WIDTH - (30);
 		
 		public static int PLURALSKYCAMERA_ALTITUDE_OFFSET = 40;
 		public static int PLURALGROUNDCAMERA_ALTITUDE_OFFSET = -50;
@@ -230,9 +230,9 @@ namespace form
 			if (BORDERLEFT_WIDTH < 140) {
 				BORDERLEFT_WIDTH = 140;
 			}
-			BORDERRIGHT_WIDTH = VIEW_W - SCR_FUKIDASHI;
+			BORDERRIGHT_WIDTH = VIEW_W - 30;
 			// Depends on BORDERLEFT_WIDTH, so it must run after that value is updated.
-			FRIENDVIEW_RIGHT = VIEW_X + BORDERLEFT_WIDTH - (SCR_FUKIDASHI);
+			FRIENDVIEW_RIGHT = VIEW_X + BORDERLEFT_WIDTH - (30);
 		}
 		
 		public void UpdateScreenSize ()
@@ -324,7 +324,7 @@ namespace form
 		
 		static readonly int[][] softLabels_ = {
 			new int[2], new int[2], new int[2],
-			new int[] {37, SCR_ADD_AURAGAUGE},
+			new int[] {37, 29},
 			new int[2], new int[2], new int[2], new int[2],
 			new int[] {0, 39}, new int[2],
 			new int[2]	// STATE_MOVE: no labels while the enemies come in
@@ -345,7 +345,7 @@ namespace form
 				int jud = 0;
 				if (hpPoint < 3) {
 					jud = 2;
-				} else if (hpPoint < (SCR_EFFECT)) {
+				} else if (hpPoint < (20)) {
 					jud = 1;
 				}
 				List<int[]> fm = new List<int[]> ();
@@ -473,7 +473,7 @@ namespace form
 			if (enc == 1) {
 				bossReinforcePoint_ += 6 + Util.Random (6);
 			}
-			if (bossReinforcePoint_ < SCR_FUKIDASHI) {
+			if (bossReinforcePoint_ < 30) {
 				return;
 			}
 			int enemies = 1;
@@ -553,7 +553,7 @@ namespace form
 
 		public override bool ProcessBackKey ()
 		{
-			if (canvas_.GetSoftLabelR () == AppData.softLabels_ [SCR_ADD_AURAGAUGE]) {
+			if (canvas_.GetSoftLabelR () == AppData.softLabels_ [29]) {
 				canvas_.KeyClick (bririlin.unity.surface.CanvasImpl.RKEY);
 			}
 			// Always consumes the back key. It acts only when the right soft label is the
