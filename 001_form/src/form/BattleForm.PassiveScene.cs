@@ -417,11 +417,11 @@ namespace form
                         // The first bullet alone decides the wait mode for this unit.
                         if (unitBullets.Size() > 0 && unitBullets.Size() > 0 && ((Bullet) unitBullets.FirstElement()).followTraject_ == 2)
                         {
-                            passiveAction.beginWait_ = SCR_BATTLE_MODE;
+                            passiveAction.beginWait_ = 25;
                             passiveAction.endWait_ = 0;
                             if (areaGuarding && passiveAction.group_.area_ == 2)
                             {
-                                passiveAction.beginWait_ += SCR_EFFECT;
+                                passiveAction.beginWait_ += 20;
                             }
                             else
                             {
