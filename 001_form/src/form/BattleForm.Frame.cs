@@ -59,7 +59,7 @@ namespace form {
 
 			if(noticeText_ != null) {
 				if(noticeFrame_ < 10) noticeFrame_ ++;
-				if(noticeFrame_ >= SCR_EFFECT) noticeText_ = null;
+				if(noticeFrame_ >= 20) noticeText_ = null;
 			}
 
 			// cmdBoxの更新
@@ -102,9 +102,9 @@ namespace form {
 						// コンボレベルチェック
 						card_.comboLevel_ = apdat_.GetCardComboLevel(card_.type_, card_.value_)[1];
 
-						int skill = SCR_EFFECT;
+						int skill = 20;
 						if(card_.type_ == Card.TYPE_THROW) {
-							skill = SCR_THROW_CARD;
+							skill = 21;
 						}
 						SkillData sk = (SkillData)apdat_.skillData_[skill];
 						BattleTarget bt = new BattleTarget(null, groups_[0], sk, null, -1, null, activeUnit_);
@@ -113,7 +113,7 @@ namespace form {
 						int[] screenOffset = GetBattleMapUnitOffset(axis);
 
 						// 爆弾の飛ぶスクリプト
-						AddScriptThrowCard(card_.paintX_ + 16, card_.paintY_ + SCR_BATTLE_MODE,
+						AddScriptThrowCard(card_.paintX_ + 16, card_.paintY_ + 25,
 							BattleForm.FRIENDVIEW_LEFT + (BattleForm.FRIENDVIEW_RIGHT-BattleForm.FRIENDVIEW_LEFT)/2,
 							screenPos[1] - screenPos[2] + screenOffset[1]);
 
@@ -288,7 +288,7 @@ namespace form {
 						if(fastMode_ == -1 && fpsCount_ > 0) {
 							// 平均フレームレート
 							int averageFps = fpsTotal_ / fpsCount_;
-							if(averageFps <= SCR_STATE) {
+							if(averageFps <= 15) {
 								this.fastMode_ = 1;
 							}
 							else {
@@ -309,7 +309,7 @@ namespace form {
 					for(int i=reinforseMoveUnits_.Size()-1; i>=0; i--) {
 						int[] unitInfo = (int[])reinforseMoveUnits_.ElementAt(i);
 						unitInfo[1] ++;
-						if(unitInfo[1] >= SCR_PROCESS_BATTLE_SCRIPT) {
+						if(unitInfo[1] >= 26) {
 							reinforseMoveUnits_.RemoveElementAt(i);
 						}
 					}
@@ -655,7 +655,7 @@ namespace form {
 									piyoTempDamageRate = AppData.Clamp(100 - damage * 100 / (bullet.damage_[n]/2), 0, 100);
 								}
 								if(target == null || target.creature_ == null || (target.creature_.id_ != 231 && target.creature_.id_ != 258)) {
-									if(bullet.parts_ == null || bullet.parts_.GetCategoryId() != SCR_EFFECT) {
+									if(bullet.parts_ == null || bullet.parts_.GetCategoryId() != 20) {
 										if(target.airplane_ == null) {
 											piyoTempDamageRate = AppData.ClampMax(piyoTempDamageRate, 90);
 										}
@@ -670,7 +670,7 @@ namespace form {
 									if (hitSe == 9) {
 										apdat_.PlaySe(hitInfo[0][2]);
 									}
-									hitSe = SCR_FUKIDASHI;
+									hitSe = 30;
 								}
 
 								if(hitSe != -1) {
@@ -800,7 +800,7 @@ namespace form {
 												rate2 = (target.airplane_.durability_ + sub) * 100 / target.airplane_.GetDurabilityMax(false);
 											}
 										}
-										if(rate2 <= SCR_FUKIDASHI && rate < SCR_FUKIDASHI) {
+										if(rate2 <= 30 && rate < 30) {
 											// ピンチ
 											candidate[AppData.FUKIDASHI_YABAI] = 300;
 										}
@@ -906,7 +906,7 @@ namespace form {
 
 									int damageTotal = GetTotalDamage(mobTarget);
 									cmdBox_.AddScriptMessage(StringUtil.Replace(BattleForm.LT("<0>に<co=255,0,0><1></co>のダメージ"), mobTarget.GetName() + "\t" + damageTotal));
-									cmdBox_.AddScriptMessageWait(SCR_EFFECT);
+									cmdBox_.AddScriptMessageWait(20);
 									if(mobTarget.type_ == FieldUnit.TYPE_BATTLESHIP) {
 										cmdBox_.AddScriptMessage(StringUtil.Replace(BattleForm.LT("<0>を撃破!!"), mobTarget.GetNameP()));
 									}
@@ -948,7 +948,7 @@ namespace form {
 			}
 			else if(state_ == 8) {
 				photoFrame_ ++;
-				formMan_.SetTargetFps(SCR_FUKIDASHI);
+				formMan_.SetTargetFps(30);
 				if(apdat_.IsPushSoftLabel(39)) {	// フォトモードサスペンド
 					cmdBox_.SetMode(CmdBox.MODE_COMMAND_FRONT);
 					ChangeState(STATE_COMMANDBOX);
@@ -1012,18 +1012,18 @@ namespace form {
 						if(photoFrame == 0) {
 							photoSpeed_ = 4;
 						}
-						if(5 <= photoFrame && photoFrame < SCR_STATE) {
-							photoSpeed_ = Graph.Easing(4, SCR_USE_CARD, 10, photoFrame-5, -80);
+						if(5 <= photoFrame && photoFrame < 15) {
+							photoSpeed_ = Graph.Easing(4, 18, 10, photoFrame-5, -80);
 						}
-						if(SCR_EFFECT <= photoFrame) {
-							photoSpeed_ = Graph.Easing(SCR_USE_CARD, 0, 5, photoFrame-SCR_EFFECT, 80);
+						if(20 <= photoFrame) {
+							photoSpeed_ = Graph.Easing(18, 0, 5, photoFrame-20, 80);
 						}
 					}
 					photoY_ += photoSpeed_;
 
 					CreatureData c = photoUnit_.fighter_.creature_;
 					if(photoFrame == 45) {
-						apdat_.PlaySe(SCR_LEAVE);
+						apdat_.PlaySe(23);
 					}
 
 					if(photoRank_ == -1) {
@@ -1146,14 +1146,14 @@ namespace form {
 
 			if(battleResult_ != -1) {
 				battleResultFrame_ ++;
-				int openMenu = SCR_FUKIDASHI;
+				int openMenu = 30;
 				if(battleResult_ == 1 || battleResult_ == BattleForm.RES_DRAW || battleResult_ == RES_RETIRE || battleResult_ == RES_NIGHTMAREBALANCE) {
 					// 負け、引き分け、リタイアのとき
 					openMenu = 2;
 					if(battleResultFrame_ == 1) {
 						// 画面中央にバナーを表示する
 						int[] screen = GetViewScreen();
-						SubForm banner = new SubForm(32, 0, screen[1] + (screen[3]-SCR_PROCESS_BATTLE_SCRIPT)/2);
+						SubForm banner = new SubForm(32, 0, screen[1] + (screen[3]-26)/2);
 						if(battleResult_ == RES_LOSE) {
 							banner.arg1_ = 1;
 							banner.arg2_ = 1;
