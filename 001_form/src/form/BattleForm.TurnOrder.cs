@@ -267,7 +267,7 @@ namespace form
 						// Levels are drawn only for group type 1 units. This reads timg.GetHeight,
 						// so it needs the order image to exist.
 						apdat_.DrawNumImage (g, 167, unit.fighter_.GetLevel (),
-							pos [0] + SCR_FUKIDASHI, pos [1] + timg.GetHeight (), 0, 68);
+							pos [0] + 30, pos [1] + timg.GetHeight (), 0, 68);
 					}
 					if (alpha != 255) {
 						g.SetRenderMode ();
@@ -331,13 +331,13 @@ namespace form
 			pos [0] = VIEW_X + 35;
 			pos [1] = VIEW_Y + VIEW_H - 64;
 			// The first three steps go down the diagonal, 8 left and 16 down each. From order 4
-			// on, y stays put and each step shifts another SCR_FUKIDASHI to the left. Example:
-			// order 5 gives x = VIEW_X + 35 - 24 - 2*SCR_FUKIDASHI.
+			// on, y stays put and each step shifts another 30 to the left. Example:
+			// order 5 gives x = VIEW_X + 35 - 24 - 2*30.
 			int a = AppData.ClampMax (order, 3);
 			pos [0] -= a * 8;
 			pos [1] += a * 16;
 			a = AppData.ClampMin (order - 3, 0);
-			pos [0] -= a * SCR_FUKIDASHI;
+			pos [0] -= a * 30;
 			return pos;
 		}
 		
@@ -786,7 +786,7 @@ namespace form
 			}
 			AddScriptMessage (LT (msgstr, activeUnit_.GetNameP()), 32);
 			if (msg == null) {
-				AddScriptMessageWait (SCR_STATE);
+				AddScriptMessageWait (15);
 			} else {
 				AddScriptMessageWait ();
 			}
@@ -801,8 +801,8 @@ namespace form
 			AddScriptCommandBox (4, -1, -1);
 			AddScriptMessage (LT ("<0>は<co=255,0,0><1></co>で動けない!!", activeUnit_.GetName() + "\t" + apdat_.skillData_ [paralysisType].name_), 32);
 			AddScriptSe (36);
-			AddScriptEffect (activeUnit_, 0, 0, 0, 348, SCR_PARALLEL_SCRIPT, 0);
-			AddScriptWait (SCR_STATE);
+			AddScriptEffect (activeUnit_, 0, 0, 0, 348, 34, 0);
+			AddScriptWait (15);
 			ChangeState (4);
 		}
 		
@@ -824,7 +824,7 @@ namespace form
 			AddScriptMessage (LT (msg, activeUnit_.GetNameP()), 32);
 			AddScriptLeave ();
 			AddScriptTurnEnd ();
-			AddScriptMessageWait (SCR_EFFECT);
+			AddScriptMessageWait (20);
 		}
 		
 		/**
@@ -963,13 +963,13 @@ namespace form
 						if (frame < 0) {
 							h += 300;
 						} else {
-							h = Graph.Easing (initx, h, SCR_BATTLE_MODE, frame, 80);
+							h = Graph.Easing (initx, h, 25, frame, 80);
 						}
 					} else {
 						if (frame < 0) {
 							h += 300;
-						} else if (frame < SCR_USE_CARD) {
-							h = Graph.Easing (initx, h - 8, SCR_USE_CARD, frame, 80);
+						} else if (frame < 18) {
+							h = Graph.Easing (initx, h - 8, 18, frame, 80);
 						} else {
 							h = Graph.Easing (h - 8, h, 8, frame - 19);
 						}
@@ -992,13 +992,13 @@ namespace form
 								if (frame < 0) {
 									h += 300;
 								} else {
-									h = Graph.Easing (initx, h - 8, SCR_BATTLE_MODE, frame, 80);
+									h = Graph.Easing (initx, h - 8, 25, frame, 80);
 								}
 							} else {
 								if (frame < 0) {
 									h += 300;
-								} else if (frame < SCR_USE_CARD) {
-									h = Graph.Easing (initx, h - 8, SCR_USE_CARD, frame, 80);
+								} else if (frame < 18) {
+									h = Graph.Easing (initx, h - 8, 18, frame, 80);
 								} else {
 									h = Graph.Easing (h - 8, h, 8, frame - 19);
 								}
