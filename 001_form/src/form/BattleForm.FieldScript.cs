@@ -46,7 +46,7 @@ namespace form
 					switch (type)
 					{
 						//スクリプトを実行しない
-						case 0:
+						case SCR_WAIT:
 						{
 							// Idles for cmdInt[2] frames. A value of 0 still costs one frame,
 							// because removal only happens on the frame after the check.
@@ -61,7 +61,7 @@ namespace form
 						
 						
 						//メッセージ
-						case 1:
+						case SCR_MESSAGE:
 						{
 							this.cmdBox_.AddScriptMessage((string)cmdObject[0], cmdInt[2]);
 							((Vector<object>)this.script_).RemoveElementAt(0);
@@ -70,7 +70,7 @@ namespace form
 						
 						
 						//メッセージクリア
-						case 2:
+						case SCR_CLRMSG:
 						{
 							this.cmdBox_.AddScriptClearMessage();
 							((Vector<object>)this.script_).RemoveElementAt(0);
@@ -79,7 +79,7 @@ namespace form
 						
 						
 						//メッセージ・プッシュ
-						case 4:
+						case SCR_MSGPUSH:
 						{
 							if (state == 0)
 							{
@@ -97,7 +97,7 @@ namespace form
 						
 						
 						//ウェイト
-						case 3:
+						case SCR_MSGWAIT:
 						{
 							// When a message push comes next, this wait is dropped, because the
 							// push already waits for the message box to empty.
@@ -136,7 +136,7 @@ namespace form
 						
 						
 						//se
-						case 5:
+						case SCR_SE:
 						{
 							this.apdat_.PlaySe(cmdInt[2]);
 							((Vector<object>)this.script_).RemoveElementAt(0);
@@ -145,7 +145,7 @@ namespace form
 						
 						
 						//noticeの変更
-						case 6:
+						case SCR_NOTICE:
 						{
 							
 							//0f目はメッセージの変更
@@ -170,7 +170,7 @@ namespace form
 						
 						
 						//コマンドボックスの情報を変更する
-						case 7:
+						case SCR_COMMAND_BOX:
 						{
 							//モードの設定
 							if (cmdInt[2] != -1)
@@ -196,7 +196,7 @@ namespace form
 						
 						
 						//戦闘不能
-						case 8:
+						case SCR_FIGHTER_STATE:
 						{
 							game.Fighter fg = (game.Fighter)cmdObject[0];
 							fg.ChangeState(cmdInt[2]);
@@ -221,7 +221,7 @@ namespace form
 						
 						
 						//エンチャントの設定
-						case 9:
+						case SCR_ADD_ENCHANT:
 						{
 							game.Fighter from = (game.Fighter)cmdObject[0];
 							game.Fighter to = (game.Fighter)cmdObject[1];
@@ -232,7 +232,7 @@ namespace form
 						
 						
 						//エンチャントの削除
-						case 10:
+						case SCR_DEL_ENCHANT:
 						{
 							game.Fighter tg = (game.Fighter)cmdObject[0];
 							this.apdat_.DelEnchant(tg, cmdInt[2]);
@@ -242,7 +242,7 @@ namespace form
 						
 						
 						//戦場のイベントインターバル用
-						case 11:
+						case SCR_EVENT:
 						{
 							game.field.FieldGroup enemyGroup = this.groups_[1];
 							
@@ -287,7 +287,7 @@ namespace form
 						
 						
 						//破壊ユニットチェック
-						case 12:
+						case SCR_TURNEND:
 						{
 							if (!this.CheckCrashUnit())
 							{
@@ -563,7 +563,7 @@ namespace form
 						
 						
 						//ターン・オブジェクト表示フラグ。計算できないのでスクリプト化。
-						case 16:
+						case SCR_TURNOBJ_SHOW:
 						{
 							this.showTurnObjects_ = cmdInt[2] == 1 ? true : false;
 							((Vector<object>)this.script_).RemoveElementAt(0);
@@ -1866,7 +1866,7 @@ namespace form
 						
 						
 						//スクリプトの終了待ち
-						case 32:
+						case SCR_WAIT_CMDBOX:
 						{
 							// This command waits until the message box has no script left.
 							if (this.cmdBox_.GetFirstScriptId() == -1)
