@@ -35,7 +35,7 @@ namespace form
 			// Indexed by the count of front units, so foe must stay within 0..4. NN[1] = 4 means
 			// the value 1 gets four slots when there is at least one front unit.
 			int[] NN = new int[] { 0, 4, 3, 2, 1 };
-			int size = SCR_WAIT_CMDBOX;
+			int size = 40;
 			Vector objs = new Vector();
 			// Builds (value, width) runs that rise from 1 to foe and then fall back to 1. The
 			// falling runs are added only when foe reaches each threshold.
