@@ -84,7 +84,7 @@ public partial class FieldForm : MyFormBase {
 								int poy2 = poy;
 								int poz2 = poz;
 								if (fu.token_.IsFlying()) {
-									poz2 = SCR_COMMAND_BOX + loopCounter_ / 10 % 2;
+									poz2 = 22 + loopCounter_ / 10 % 2;
 								} else {
 									pox2 += -1;
 									poy2 += 2;
@@ -119,7 +119,7 @@ public partial class FieldForm : MyFormBase {
 								}
 								int pox2 = pox - 10 + dx;
 								int poy2 = poy + -2;
-								int poz2 = SCR_GETITEM + loopCounter_ / 10 % 2;
+								int poz2 = 18 + loopCounter_ / 10 % 2;
 								RenderUnit(ofsX, ofsY, mc.charaUnit_, pox2, poy2, poz2, 0, monsterAlpha);
 							} else if (chara.talk_ != -1) {
 								apdat_.InsertGameObject(0, 5, chara.id_, poy * 200, 0, loopCounter_ / 11 % 2,
@@ -140,7 +140,7 @@ public partial class FieldForm : MyFormBase {
 							}
 							if (helpVisible) {
 								apdat_.InsertGameObject(0, 0, -1, poy * 200 + 10, 4, AppData.FUKIDASHI_HELP,
-									pox + ofsX, poy - poz + ofsY - SCR_SCREEN_EFFECT - loopCounter_ / 10 % 2);
+									pox + ofsX, poy - poz + ofsY - 25 - loopCounter_ / 10 % 2);
 							}
 						}
 					}
@@ -193,14 +193,14 @@ public partial class FieldForm : MyFormBase {
 				int sy = scr[3];
 				int dy = scr[5];
 				// The raiding enemy fades in over its first 5 frames; its slide starts
-				// SCR_EVENTMODE frames later and lasts 5 frames.
+				// 15 frames later and lasts 5 frames.
 				int alpha = Graph.Easing(0, 0xFF, 5, t, 0);
-				int x2 = Graph.Easing(sx, dx, 5, t - SCR_EVENTMODE, 0);
-				int y2 = Graph.Easing(sy, dy, 5, t - SCR_EVENTMODE, 0);
+				int x2 = Graph.Easing(sx, dx, 5, t - 15, 0);
+				int y2 = Graph.Easing(sy, dy, 5, t - 15, 0);
 				
 				int poz = 0;
 				if (fu.fighter_.IsFlying()) {
-					poz = SCR_RAID_ENEMY;
+					poz = 30;
 				}
 				
 				RenderUnit(ofsX, ofsY, fu, x2, y2, poz, scr[6], alpha);
@@ -245,13 +245,13 @@ public partial class FieldForm : MyFormBase {
 					// The marker bobs only when no script is queued and the route is fully used or
 					// the cursor sits on goal event 1 or 2.
 					if (moveDist_ == moveRoute_.Size() || mc.eventId_ == 1 || mc.eventId_ == 2) {
-						t = -(int)(FastMath.Sin(loopCounter_ * SCR_ADV_EVENT) * 4);
+						t = -(int)(FastMath.Sin(loopCounter_ * 35) * 4);
 					}
 				}
 				int yi = unitY_ + -2;
-				apdat_.InsertGameObject(0, 7, -1, (yi - 5) * 200, SCR_OPEN_MAPCHIP, 0, unitX_ + ofsX, yi + -4 + ofsY,
+				apdat_.InsertGameObject(0, 7, -1, (yi - 5) * 200, 28, 0, unitX_ + ofsX, yi + -4 + ofsY,
 					0, -1, 100, 100, 0, 0, 0, 128, 0);
-				apdat_.InsertGameObject(0, 7, -1, (unitY_ + 1) * 200, SCR_DEL_ENCHANT, loopCounter_ / 3 % apdat_.resField_.seb[SCR_DEL_ENCHANT].GetMaxFrame(), unitX_ + ofsX, yi - (9 + t) + ofsY);
+				apdat_.InsertGameObject(0, 7, -1, (unitY_ + 1) * 200, 27, loopCounter_ / 3 % apdat_.resField_.seb[27].GetMaxFrame(), unitX_ + ofsX, yi - (9 + t) + ofsY);
 			}
 			if (state_ == 0) {
 				// On entry, state 0, the other units start spread behind the leader and close in
@@ -278,7 +278,7 @@ public partial class FieldForm : MyFormBase {
 						}
 						if (n == 1) {
 							xx = -20;
-							yy = SCR_EVENTMODE;
+							yy = 15;
 						}
 						if (n == 2) {
 							xx = -40;
@@ -330,11 +330,11 @@ public partial class FieldForm : MyFormBase {
 				apdat_.InsertGameObject(0, 7, 0, yz2, 10, li, arrowX + ofsX, arrowY - z + ofsY);
 				int v = 0;
 				if (li == 0) {
-					v = SCR_NOTICE;
+					v = 17;
 				} else if (li == 1) {
-					v = SCR_GETITEM;
+					v = 18;
 				} else if (li == 2) {
-					v = SCR_BATTLE;
+					v = 19;
 				} else if (li == 3) {
 					v = 16;
 				}
@@ -393,12 +393,12 @@ public partial class FieldForm : MyFormBase {
 	}
 	public static int GetUnitScale(Fighter token) {
 		// The scale shrinks tall sprites toward a visual height of 20 plus one fifth of whatever
-		// exceeds CMDBOX_HEIGHT, and is capped at 100 percent, so sprites are only ever scaled
+		// exceeds 60, and is capped at 100 percent, so sprites are only ever scaled
 		// down.
 		int[] rect = token.GetRenderRect(100);
-		// Example: a render height of 100 with CMDBOX_HEIGHT at 40 gives a visual of 20 + 60/5 =
-		// 32, so the scale is 32*100/100 = 32.
-		int visual = 20 + AppData.ClampMin(rect[2] - CMDBOX_HEIGHT, 0) / 5;
+		// Example: a render height of 100 gives a visual of 20 + 40/5 =
+		// 28, so the scale is 28*100/100 = 28.
+		int visual = 20 + AppData.ClampMin(rect[2] - 60, 0) / 5;
 		int scale = AppData.ClampMax(visual * 100 / rect[2], 100);
 		return scale;
 	}
@@ -462,9 +462,9 @@ public partial class FieldForm : MyFormBase {
 		AddScript(new int[] {SCR_SCREEN_EFFECT, 0, type, wait ? 1 : 0}, null);
 	}
 	public void AddScriptEffect(Fighter fighter, int effId, int x, int y, int h, int depth) {
-		// The effect command has SCR_NOTICE slots; with a fighter given, position and depth are
+		// The effect command has 17 slots; with a fighter given, position and depth are
 		// stored relative to that fighter.
-		int[] effCmd = new int[SCR_NOTICE];
+		int[] effCmd = new int[17];
 		effCmd[1] = -1;
 		effCmd[2] = fighter != null ? fighter.id_ : -1;
 		effCmd[0] = effId;
@@ -496,10 +496,10 @@ public partial class FieldForm : MyFormBase {
 		AddScript(new int[] {SCR_EVENT_SURPRISE, 0, 20}, null);
 	}
 	public void AddScriptNotice(string text, bool warn) {
-		AddScriptNotice(text, warn, null, SCR_CHANGE_RESULT);
+		AddScriptNotice(text, warn, null, 42);
 	}
 	public void AddScriptNotice(string text, bool warn, DataPack data) {
-		AddScriptNotice(text, warn, data, SCR_CHANGE_RESULT);
+		AddScriptNotice(text, warn, data, 42);
 	}
 	public void AddScriptNotice(string text, bool warn, int se) {
 		AddScriptNotice(text, warn, null, se);
@@ -654,11 +654,11 @@ public partial class FieldForm : MyFormBase {
 		if (result == 0) {
 			// The save slot keeps the encounter gauge result: 1 for result 0, 2 for result 4, and
 			// 0 for any other.
-			apdat_.save_.ints[SCR_ENCOUNT_GAUGE_UP] = 1;
+			apdat_.save_.ints[29] = 1;
 		} else if (result == 4) {
-			apdat_.save_.ints[SCR_ENCOUNT_GAUGE_UP] = 2;
+			apdat_.save_.ints[29] = 2;
 		} else {
-			apdat_.save_.ints[SCR_ENCOUNT_GAUGE_UP] = 0;
+			apdat_.save_.ints[29] = 0;
 		}
 		// Every queued map-event state change is applied now to the chip under the party, and the
 		// chip's group is cleared, before the result state begins.
@@ -754,10 +754,10 @@ public partial class FieldForm : MyFormBase {
 		camY_ = AppData.Clamp(y, f[1], f[1] + f[3] - VIEW_H);
 	}
 	private void SetNoticeMessage(string text) {
-		SetNoticeMessage(text, false, null, SCR_CHANGE_RESULT);
+		SetNoticeMessage(text, false, null, 42);
 	}
 	private void SetNoticeMessage(string text, bool warn) {
-		SetNoticeMessage(text, warn, null, SCR_CHANGE_RESULT);
+		SetNoticeMessage(text, warn, null, 42);
 	}
 	private void SetNoticeMessage(string text, bool warn, int se) {
 		SetNoticeMessage(text, warn, null, se);
