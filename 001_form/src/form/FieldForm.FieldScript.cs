@@ -508,7 +508,7 @@ namespace form{
 									if(re!=null){
 										for(int r=0;r<re.Length;r++){
 											int evType=re[r][0];
-											if(evType==12 || evType==SCR_CHECKPOINT){
+											if(evType==12 || evType==45){
 												apdat_.PlaySe(skill.enchantSeApply_);
 												statusBox.Effect(skill.enchantStatusBoxApply_!=-1?skill.enchantStatusBoxApply_:0,null,skill.enchantEffectApply_);
 												statusBox.Shock();
@@ -545,7 +545,7 @@ namespace form{
 							if(fighter.airplane_!=null && fighter.pilot_.id_!=1){
 								try{
 									if(	!apdat_.CheckAlreadyEvent(146) &&
-										0<fighter.GetStatus(1) && fighter.GetStatus(1)<fighter.GetStatusLimit(1)[1]*SCR_RAID_ENEMY/100){
+										0<fighter.GetStatus(1) && fighter.GetStatus(1)<fighter.GetStatusLimit(1)[1]*30/100){
 										apdat_.ExecEvent(146,fighter.GetNameP());
 									}
 									if(	!apdat_.CheckAlreadyEvent(147) && 	fighter.status_[1]<=0){
@@ -674,9 +674,9 @@ namespace form{
 							info[2]=unitH_;
 						}
 						if(p<10){
-							unitH_=bririlin.unity.graph.Graph.Easing(info[2], 5, 10, p, SCR_WAIT_CMDBOX);
+							unitH_=bririlin.unity.graph.Graph.Easing(info[2], 5, 10, p, 40);
 						}
-						if(p==SCR_EVENTMODE){
+						if(p==15){
 							apdat_.save_.ints[131]=me.id_;
 							me.ChangeState(2);
 							AddScriptNotice(LT("ﾁｪｯｸﾎﾟｲﾝﾄを起動した！"),false,null);
@@ -685,9 +685,9 @@ namespace form{
 							continue;
 						}
 						if(p>=20){
-							unitH_=bririlin.unity.graph.Graph.Easing(5, info[2], 10, p-20, SCR_WAIT_CMDBOX);
+							unitH_=bririlin.unity.graph.Graph.Easing(5, info[2], 10, p-20, 40);
 						}
-						if(p>=SCR_RAID_ENEMY){
+						if(p>=30){
 							script_.RemoveElementAt(0);
 							continue;
 						}
@@ -721,7 +721,7 @@ namespace form{
 							dialog_.object_=ot;
 							Push(dialog_);
 						}
-						if(ot.contactFrame_>=SCR_RAID_ENEMY){
+						if(ot.contactFrame_>=30){
 							ot.contactFrame_=0;
 							script_.RemoveElementAt(0);
 							continue;
@@ -735,7 +735,7 @@ namespace form{
 							for(int i=0;i<xys.Length;i++){
 								field_.mapchips_[xys[i][1]][xys[i][0]].Open();
 							}
-							apdat_.PlaySe(SCR_COMMAND_BOX);
+							apdat_.PlaySe(22);
 						}
 						if(p>=20){
 							apdat_.ExecEvent(524);
