@@ -166,8 +166,8 @@ namespace form
 	                raderNoticeFrame_ = 0;
 	                passageTurn_ = false;
 
-	                apdat_.save_.ints[SCR_CHECKPOINT] = 0;
-	                apdat_.save_.ints[SCR_CONTACT] = 0;
+	                apdat_.save_.ints[45] = 0;
+	                apdat_.save_.ints[46] = 0;
 
 	                //  敵チームの切り替え
 	                if (!field_.stage_.IsChallenge())
@@ -180,7 +180,7 @@ namespace form
 	                for (int i = 0; i < apdat_.members_.Size(); ++i)
 	                {
 	                    data.Character ch = (data.Character)apdat_.members_.ElementAt(i);
-	                    ch.teamRank_ = (int)apdat_.save_.ints[SCR_RAID_ENEMY];
+	                    ch.teamRank_ = (int)apdat_.save_.ints[30];
 	                }
 
 	                //  フィールド独自のイメージを解放
@@ -222,7 +222,7 @@ namespace form
 	                //  サブメニューの作成
 	                if (menu_ == null)
 	                {
-	                    menu_ = new SubForm(2, 5, SCR_CHIP_SCRIPT);
+	                    menu_ = new SubForm(2, 5, 39);
 	                }
 
 	                //  変数の初期化
@@ -640,11 +640,11 @@ namespace form
 				            int toSX = field_.goalPoint_[0] - field_.startPoint_[0];
 				            // The weight goes from 100 at the start column to 10 at the goal
 				            // column, so random reveals favour cells near the start.
-				            weights[y][x] = bririlin.unity.graph.Graph.Easing(100, 10, toSX, fromSX, SCR_WAIT_CMDBOX);
+				            weights[y][x] = bririlin.unity.graph.Graph.Easing(100, 10, toSX, fromSX, 40);
 				        }
 				    }
 
-				    int checkOpenNum = (field_.data_.type_ != 0) ? SCR_EVENTMODE : SCR_RAID_ENEMY;
+				    int checkOpenNum = (field_.data_.type_ != 0) ? 15 : 30;
 				    // Keep opening one hidden cell at a time until the opened share of cells
 				    // reaches checkOpenNum percent. With 200 cells of which 150 are hidden, 25
 				    // percent are open, so with a target of 40 about 30 more must open. The loop
