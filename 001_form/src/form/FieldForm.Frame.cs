@@ -33,13 +33,13 @@ namespace form
             apdat_.UpdateEffectObjects();
             if (noticeText_ != null)
             {
-                // Once noticeFrame_ is equal to SCR_BATTLE the counter stops advancing, so the
-                // notice is held. It is cleared only when the counter passes SCR_COMMAND_BOX.
-                if (noticeFrame_ != SCR_BATTLE)
+                // Once noticeFrame_ is equal to 19 the counter stops advancing, so the
+                // notice is held. It is cleared only when the counter passes 22.
+                if (noticeFrame_ != 19)
                 {
                     noticeFrame_++;
                 }
-                if (noticeFrame_ > SCR_COMMAND_BOX)
+                if (noticeFrame_ > 22)
                 {
                     noticeText_ = null;
                 }
@@ -127,7 +127,7 @@ namespace form
                 apdat_.statusBox_[i].Update();
             }
 
-            // Cells with blind_ from 0 to 99 are fading in and drop by SCR_SCREEN_EFFECT each
+            // Cells with blind_ from 0 to 99 are fading in and drop by 25 each
             // frame, clamped at 0. A value of 100 marks a cell as still hidden, and it is left
             // alone here; the scouting code below tests for exactly 100.
             for (int i = 0; i < field_.cellList_.Length; i++)
@@ -135,7 +135,7 @@ namespace form
                 game.field.FieldChip fc = field_.cellList_[i];
                 if (0 <= fc.blind_ && fc.blind_ < 100)
                 {
-                    fc.blind_ = AppData.ClampMin(fc.blind_ - SCR_SCREEN_EFFECT, 0);
+                    fc.blind_ = AppData.ClampMin(fc.blind_ - 25, 0);
                 }
             }
 
@@ -172,9 +172,9 @@ namespace form
                 data.ItemData lunch = apdat_.GetUsingLunch();
                 if (lunch != null)
                 {
-                    // The lunch buff is shown on each status box at frame SCR_EVENTMODE.
+                    // The lunch buff is shown on each status box at frame 15.
                     // lunchTargetRange_ 0 means the leader only; other values mean all units.
-                    if (frame_ == SCR_EVENTMODE)
+                    if (frame_ == 15)
                     {
                         for (int i = 0; i < myGroup_.units_.Length; i++)
                         {
@@ -195,9 +195,9 @@ namespace form
                         }
                     }
 
-                    // The enchant itself is applied at frame SCR_CELL_JUMP. Range 2 puts it on the
+                    // The enchant itself is applied at frame 44. Range 2 puts it on the
                     // whole field, range 0 on the leader, and any other value on every unit.
-                    if (frame_ == SCR_CELL_JUMP)
+                    if (frame_ == 44)
                     {
                         if (lunch.lunchTargetRange_ == 2)
                         {
@@ -228,9 +228,9 @@ namespace form
                         apdat_.ExecEvent(233, lunch.name_);
                     }
                 }
-                // At frame CMDBOX_HEIGHT, all card-open animations are queued in parallel mode
+                // At frame 60, all card-open animations are queued in parallel mode
                 // with a 2-frame stagger per card. For example, card 3 starts at delay 6.
-                if (frame_ == CMDBOX_HEIGHT)
+                if (frame_ == 60)
                 {
                     cmdBox_.SetParallelScriptMode(true);
                     for (int i = 0; i < apdat_.cards_.Size(); i++)
@@ -242,7 +242,7 @@ namespace form
                 }
                 // Entry ends only after the card animation frame has been reached and the slide
                 // has landed exactly on the start cell centre.
-                if (frame_ >= CMDBOX_HEIGHT && unitX_ == cc[0])
+                if (frame_ >= 60 && unitX_ == cc[0])
                 {
                     ChangeState(1);
 
@@ -538,7 +538,7 @@ namespace form
                                 }
                             }
 
-                            apdat_.PlaySe(SCR_CONTACT);
+                            apdat_.PlaySe(46);
 
                             moveTargetPosition_ = main.Util.ArrayCopy(game.field.Field.GetCellLocation(unitX_, unitY_));
 
@@ -697,7 +697,7 @@ namespace form
                     // On a win, fireworks play until WIN_FRAME. The reward popup (64) opens two
                     // frames early. On the next frame, a companion popup is checked, except in
                     // challenge areas.
-                    int WIN_FRAME = CMDBOX_HEIGHT;
+                    int WIN_FRAME = 60;
                     // Iterated backwards so RemoveElementAt does not skip entries. Slot 3 is the
                     // age, and the effect runs at half speed, which is why it is divided by 2.
                     for (int i = resultFireworks_.Size() - 1; i >= 0; i--)
@@ -716,13 +716,13 @@ namespace form
                     {
                         resultFireworks_.AddElement(new int[] { 0, -85, -10, 0 });
                     }
-                    if (resultFrame_ == SCR_COMMAND_BOX)
+                    if (resultFrame_ == 22)
                     {
                         resultFireworks_.AddElement(new int[] { 1, 83, -20, 0 });
                     }
-                    if (resultFrame_ == SCR_FIGHTER_STATE)
+                    if (resultFrame_ == 24)
                     {
-                        resultFireworks_.AddElement(new int[] { 2, -53, SCR_FOCUS, 0 });
+                        resultFireworks_.AddElement(new int[] { 2, -53, 34, 0 });
                     }
                     // The sound plays only on frames where a firework was added.
                     if (size != resultFireworks_.Size())
@@ -779,7 +779,7 @@ namespace form
 
                         if (message != null)
                         {
-                            SubForm popup = new SubForm(32, 0, VIEW_Y + (VIEW_H - SCR_ADD_ENCHANT) / 2);
+                            SubForm popup = new SubForm(32, 0, VIEW_Y + (VIEW_H - 26) / 2);
                             popup.arg1_ = sePattern;
                             popup.text_ = message;
                             Push(popup);
@@ -843,9 +843,9 @@ namespace form
             }
             else if (state_ == 6)
             {
-                // State 6 pushes the companion form at frame SCR_EVENTMODE and leaves on the
+                // State 6 pushes the companion form at frame 15 and leaves on the
                 // following frame.
-                if (frame_ == SCR_EVENTMODE)
+                if (frame_ == 15)
                 {
                     game.field.FieldUnit companion = null;
                     for (int i = 0; i < myGroup_.unitList_.Size(); i++)
@@ -861,7 +861,7 @@ namespace form
                     popup.unit_ = companion;
                     return Push(popup);
                 }
-                if (frame_ > SCR_EVENTMODE)
+                if (frame_ > 15)
                 {
                     return ReturnToGameForm();
                 }
@@ -979,7 +979,7 @@ namespace form
                         data.RandomEventData red = apdat_.randomEventData_[currentTable[0]];
                         if (red.Check(4))
                         {
-                            if (diceFrame_ == SCR_ALTITUDE)
+                            if (diceFrame_ == 14)
                             {
                                 if (red.Check(2))
                                 {
@@ -998,12 +998,12 @@ namespace form
                                     
                                 }
                             }
-                            if (diceFrame_ >= SCR_EVENTMODE)
+                            if (diceFrame_ >= 15)
                             {
                                 ChangeEventMode(3);
                             }
                         }
-                        else if (diceFrame_ >= SCR_EVENTMODE)
+                        else if (diceFrame_ >= 15)
                         {
                             ChangeEventMode(4);
                         }
@@ -1046,7 +1046,7 @@ namespace form
                             frame_ = 0;
                         }
                     }
-                    else if (eventState_ == 2 && frame_ >= SCR_EVENTMODE)
+                    else if (eventState_ == 2 && frame_ >= 15)
                     {
                         ChangeEventMode(4);
                     }
@@ -1077,7 +1077,7 @@ namespace form
                             maxSucceededNum = eventTargetGauge_[eventTarget_];
                         }
 
-                        if (red.id_ == SCR_ADD_ENCHANT)//敵遭遇
+                        if (red.id_ == 26)//敵遭遇
                         {
                             eventChip_.group_ = field_.MakeEnemyGroup(eventChip_);
                             AddScriptNotice(NOTICE_ENCOUNT1, true, 32);
@@ -1171,7 +1171,7 @@ namespace form
                                 }
                                 if (mpd.type_ == 1)
                                 {
-                                    apdat_.PlaySe(SCR_RAID_ENEMY);
+                                    apdat_.PlaySe(30);
                                     apdat_.TrialCountUp(3);
                                 }
                             }
@@ -1207,7 +1207,7 @@ namespace form
                                 AddScriptGetItem(ip, ip.opt_[0], eventChip_);
                                 AddScriptMapEventState(2);
                                 field_.stage_.acquireDropItem_++;
-                                apdat_.PlaySe(SCR_RAID_ENEMY);
+                                apdat_.PlaySe(30);
                                 apdat_.TrialCountUp(3);
                             }
                         }
