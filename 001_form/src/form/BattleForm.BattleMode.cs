@@ -518,9 +518,9 @@ namespace form {
                 }
 
                 scrGroup.AddElement(ScriptObject.ActionInfo(this.actUnit_, battleTarget.parts_, battleTarget.GetArmsCategory(), battleTarget.GetCAction(), battleTarget.skill_, this.actUnit_.fighter_.GetUseAuraLevel(2), singleTarget, -1, 1));
-                // The save setting is read at index CMDBOX_HEIGHT; a positive value adds a short
+                // The save setting is read at index 60; a positive value adds a short
                 // pause, but not for the player's own units or for error actions.
-                if (!error && ((int) this.apdat_.save_.ints[CMDBOX_HEIGHT] > 0) && !isOwnUnit)
+                if (!error && ((int) this.apdat_.save_.ints[60] > 0) && !isOwnUnit)
                 {
                     scrGroup.AddElement(ScriptObject.Wait(10));
                 }

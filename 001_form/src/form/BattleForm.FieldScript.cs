@@ -1223,7 +1223,7 @@ namespace form
 							//カードを隠す
 							card_.visible_ = false;
 							cmdInt[2] = Graph.Easing(ss, se, stm, state, 0);
-							cmdInt[3] = Graph.Easing(ssy, sey, stm, state, CMDBOX_HEIGHT);
+							cmdInt[3] = Graph.Easing(ssy, sey, stm, state, 60);
 							
 							if (stm <= state)
 							{

@@ -811,7 +811,7 @@ namespace form {
 												max = candidate[n2];
 											}
 										}
-										int fukidashiRate = Graph.Easing(CMDBOX_HEIGHT, 100, 100, max-100, 0);
+										int fukidashiRate = Graph.Easing(60, 100, 100, max-100, 0);
 										if(Util.Random(100) < fukidashiRate) {
 											for(int n2=0; n2<candidate.Length; n2++) {
 												if(candidate[n2] < max / 2) {

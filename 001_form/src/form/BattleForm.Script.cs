@@ -192,8 +192,8 @@ namespace form {
                                     }
                                 }
                                 // The chance of showing any bubble at all grows with the strongest
-                                // weight above 100, starting from CMDBOX_HEIGHT percent.
-                                int fheight = Graph.Easing( CMDBOX_HEIGHT, 100, 100, fukidashiMax - 100, 0 ) ;
+                                // weight above 100, starting from 60 percent.
+                                int fheight = Graph.Easing( 60, 100, 100, fukidashiMax - 100, 0 ) ;
                                 if( Util.Random( 100 ) < fheight ){
                                     for( int i = 0 ; i < fukidashi.Length ; i++ ){
                                         // Only entries at least half the strongest weight stay in

@@ -270,10 +270,10 @@ namespace form {
                         if (this.battleFrame_ >= 8) {
                             img = this.imgBuffer_;
                         }
-                        // The cell size eases from 3 to CMDBOX_HEIGHT over 16 frames. Each cell
+                        // The cell size eases from 3 to 60 over 16 frames. Each cell
                         // takes the colour of its centre pixel, held inside the image, and the
                         // loops run past the edge so the screen is fully covered.
-                        int unit = Util.Easing2(3, CMDBOX_HEIGHT, 16, this.battleFrame_, 0);
+                        int unit = Util.Easing2(3, 60, 16, this.battleFrame_, 0);
                         for (int y = 0; y < this.view_.GetGameHeight() + unit - 1; y += unit) {
                             for (int x = 0; x < this.view_.GetGameWidth() + unit - 1; x += unit) {
                                 int xpx = AppData.ClampMax(x + unit / 2, img.GetWidth() - 1);
