@@ -100,19 +100,19 @@ namespace form {
                     }
                 }
             }
-            int[] array2 = new int[units.Size()];
+            int[] areas = new int[units.Size()];
             for (int k = 0; k < units.Size(); k++) {
                 FieldUnit unit2 = (FieldUnit) units.ElementAt(k);
                 int[] rect = unit2.fighter_.GetRenderRect(100);
-                array2[k] = rect[2] * rect[3];
+                areas[k] = rect[2] * rect[3];
             }
             // Bubble sort on render area, swapping only when the earlier unit is over 10% plus 400
             // larger. Areas 5000 and 4000 stay in place, since 5000 is not above 4800. Near-equal
             // sizes keep their row order.
-            for (int k2 = 0; k2 < array2.Length - 1; k2++) {
-                for (int n = array2.Length - 1; n > k2; n--) {
-                    if (array2[n - 1] > array2[n] * 110 / 100 + 400) {
-                        Util.ArrayChange(array2, n - 1, n);
+            for (int k2 = 0; k2 < areas.Length - 1; k2++) {
+                for (int n = areas.Length - 1; n > k2; n--) {
+                    if (areas[n - 1] > areas[n] * 110 / 100 + 400) {
+                        Util.ArrayChange(areas, n - 1, n);
                         Util.ArrayChange(units, n - 1, n);
                     }
                 }
