@@ -668,7 +668,7 @@ namespace form
 				}
 			}
 			startMoveUnit_ = true;
-			int num2 = 0;
+			int movers = 0;
 			// The opening approach move is skipped if any enemy creature has flag 16 set, or if no
 			// enemy has a positive move-speed revise. In that case the enemy camera starts offset
 			// at -150 and the original height is kept.
@@ -685,10 +685,10 @@ namespace form
 				}
 				if (u.token_.GetBattleMoveSpeedRevise() > 0)
 				{
-					num2++; 
+					movers++; 
 				}
 			}
-			if (num2 == 0)
+			if (movers == 0)
 			{
 				startMoveUnit_ = false; 
 			}
