@@ -461,10 +461,10 @@ namespace form {
                                     apdat_.bullets_.RemoveAllElements() ;
                                     SetActiveUnit( actUnit_ ) ;
                                     Viewport vport = activeUnit_.view_ ;
-                                    Fighter fighter2 = activeUnit_.fighter_ ;
-                                    vport.camera_[ 0 ] = fighter2.x_ ;
-                                    vport.camera_[ 1 ] = fighter2.y_ ;
-                                    vport.camera_[ 2 ] = fighter2.baseH_ ;
+                                    Fighter activeFighter = activeUnit_.fighter_ ;
+                                    vport.camera_[ 0 ] = activeFighter.x_ ;
+                                    vport.camera_[ 1 ] = activeFighter.y_ ;
+                                    vport.camera_[ 2 ] = activeFighter.baseH_ ;
                                     BattleMode( actUnit_, battleTarget_, battleTarget_.card_, true, true ) ;
                                     return ;
                                 }
