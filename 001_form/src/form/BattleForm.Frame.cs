@@ -1297,14 +1297,14 @@ namespace form {
 							}
 
 							// 戦闘後ボーナスアイテムを追加
-							int item0 = -1;
+							int packedItem = -1;
 							int item0Num = 0;
 							if(enemy.battleScriptQuest_ != null && enemy.battleScriptQuest_.data_.dropItem_ != -1) {
-								item0 = enemy.battleScriptQuest_.data_.dropItem_;
+								packedItem = enemy.battleScriptQuest_.data_.dropItem_;
 								item0Num = enemy.battleScriptQuest_.data_.dropItemNum_;
 							}
 							else if(enemy.battleScriptEvent_ != null && enemy.battleScriptEvent_.item_ != -1) {
-								item0 = enemy.battleScriptEvent_.item_;
+								packedItem = enemy.battleScriptEvent_.item_;
 								item0Num = enemy.battleScriptEvent_.itemNum_;
 							}
 
@@ -1337,13 +1337,13 @@ namespace form {
 								}
 							}
 
-							if(item0 != -1) {
+							if(packedItem != -1) {
 								while(items.Size() > teamLength) {
 									items.RemoveElementAt(items.Size()-1);
 								}
 
 								for(int n=0; n<item0Num; n++) {
-									DataPack item = apdat_.UnpackElements(item0, 0, field_.stage_.GetAttribute());
+									DataPack item = apdat_.UnpackElements(packedItem, 0, field_.stage_.GetAttribute());
 									resultForm.AddItem(item, true);
 								}
 							}
