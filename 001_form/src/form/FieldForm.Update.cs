@@ -160,38 +160,38 @@ namespace form
                                 this.apdat_.save_.ints[6] = leaving.pilot_.id_;
                                 if (pilot.type_ == 3)
                                 {
-                                    this.apdat_.ExecEvent(0x8d);
+                                    this.apdat_.ExecEvent(141);
                                 }
                                 else if (this.apdat_.members_.Contains(pilot))
                                 {
-                                    this.apdat_.ExecEvent(0x8e);
+                                    this.apdat_.ExecEvent(142);
                                 }
                                 else
                                 {
-                                    this.apdat_.ExecEvent(0x8f);
+                                    this.apdat_.ExecEvent(143);
                                 }
                             }
                         }
                     }
-                    if (form.dialogId_ == 0x1f42)
+                    if (form.dialogId_ == SubForm.DLGID_RESCUE)
                     {
                         if (form.result_ == 0)
                         {
-                            this.AddScriptBindEvent(0x143, this.eventChip_.quest_.GetChara(), null);
+                            this.AddScriptBindEvent(323, this.eventChip_.quest_.GetChara(), null);
                             this.AddScriptRescue(this.eventChip_.quest_);
                         }
                         else
                         {
-                            this.AddScriptBindEvent(0x144, this.eventChip_.quest_.GetChara(), null);
+                            this.AddScriptBindEvent(324, this.eventChip_.quest_.GetChara(), null);
                         }
                         this.AddScriptEventMode(5);
                     }
-                    if ((form.dialogId_ == 0x1f41 && this.eventChip_ != null) && ((this.state_ == 5) && (this.eventMode_ == 0)))
+                    if ((form.dialogId_ == SubForm.DLGID_QUESTION && this.eventChip_ != null) && ((this.state_ == 5) && (this.eventMode_ == 0)))
                     {
                         this.succeedEvent_ = form.result_ == 0;
                         this.ExecFieldScript();
                     }
-                    if (form.type_ == 0xa7)
+                    if (form.type_ == SubForm.TYPE_CONTACT)
                     {
                         OtherTeam object_ = (OtherTeam) form.object_;
                         if (form.result_ == 0)
@@ -282,7 +282,7 @@ namespace form
                             this.formMan_.ChangeCurrentForm(this.apdat_.frmBattle_, false);
                         }
                     }
-                    if ((form.type_ == 0xbd) && (form.dialogId_ == 0x1f45))
+                    if ((form.type_ == SubForm.TYPE_DIALOG_MEDAL) && (form.dialogId_ == SubForm.DLGID_MEDALPICK))
                     {
                         if (form.result_ == 0)
                         {
@@ -297,7 +297,7 @@ namespace form
                             this.apdat_.PlaySe(8);
                         }
                     }
-                    if ((form.dialogId_ == 0x1f49) && (form.result_ == 0))
+                    if ((form.dialogId_ == SubForm.DLGID_CARDRESET) && (form.result_ == 0))
                     {
                         main.Counter.CountUp(main.Counter.Type.CardReset, form.value1_);
                         this.apdat_.SubMedal(form.value1_, 4, new int[0]);
@@ -305,7 +305,7 @@ namespace form
                         this.cmdBox_.AddScriptActive(true);
                         this.AddScriptWaitCommandBox();
                     }
-                    if ((form.dialogId_ == 0x1f4a) && (form.result_ == 0))
+                    if ((form.dialogId_ == SubForm.DLGID_RECOVERY) && (form.result_ == 0))
                     {
                         main.Counter.CountUp(main.Counter.Type.Recovery, form.value1_);
                         this.apdat_.SubMedal(form.value1_, 4, new int[0]);
@@ -314,7 +314,7 @@ namespace form
                         int index = form.value2_;
                         StatusBox box = this.apdat_.statusBox_[index];
                         box.Effect(1, null);
-                        this.apdat_.PlaySe(0x29);
+                        this.apdat_.PlaySe(41);
                         FieldUnit recovered = this.myGroup_.units_[index];
                         // Token and fighter are set together so the field view and the battle data
                         // agree after revival.
@@ -323,7 +323,7 @@ namespace form
                         recovered.fighter_.airplane_.durability_ = recovered.fighter_.airplane_.GetDurabilityMax(true);
                         recovered.token_.pilotVisible_ = recovered.fighter_.pilotVisible_ = true;
                         recovered.token_.visible_ = recovered.fighter_.visible_ = true;
-                        recovered.token_.alpha_ = recovered.fighter_.alpha_ = 0xff;
+                        recovered.token_.alpha_ = recovered.fighter_.alpha_ = 255;
                         Parts[] partsArray = recovered.fighter_.airplane_.parts_[1];
                         for (int p = 0; p < partsArray.Length; p++)
                         {
@@ -395,15 +395,15 @@ namespace form
                 }
                 // First-visit events wait 45 frames after state 0 begins. CheckAlreadyEvent keeps
                 // each one from running twice.
-                if ((!this.apdat_.CheckAlreadyEvent(0x8b) && (this.state_ == 0)) && (this.frame_ >= 0x2d))
+                if ((!this.apdat_.CheckAlreadyEvent(139) && (this.state_ == 0)) && (this.frame_ >= 45))
                 {
-                    this.apdat_.ExecEvent(0x8b);
+                    this.apdat_.ExecEvent(139);
                 }
-                if ((((this.field_.data_.IsChallenge() && !this.apdat_.CheckAlreadyEvent(0x232)) && (this.state_ == 0)) && (this.frame_ >= 0x2d)))
+                if ((((this.field_.data_.IsChallenge() && !this.apdat_.CheckAlreadyEvent(562)) && (this.state_ == 0)) && (this.frame_ >= 45)))
                 {
-                    this.apdat_.ExecEvent(0x232);
+                    this.apdat_.ExecEvent(562);
                 }
-                if ((this.field_.quest_ != null) && ((!this.enterEventFin_ && (this.state_ == 0)) && (this.frame_ >= 0x2d)))
+                if ((this.field_.quest_ != null) && ((!this.enterEventFin_ && (this.state_ == 0)) && (this.frame_ >= 45)))
                 {
                     Quest quest_ = this.field_.quest_;
                     // The quest's own character is used, or the client when chara_ is -1.
@@ -423,7 +423,7 @@ namespace form
                                 this.apdat_.save_.ints[6] = this.myGroup_.units_[u].fighter_.pilot_.id_;
                             }
                         }
-                        this.apdat_.ExecEvent(0xe5);
+                        this.apdat_.ExecEvent(229);
                     }
                     // Set even when neither branch runs, so the quest entry check happens only
                     // once per visit.
