@@ -238,7 +238,7 @@ namespace form {
                         // replaced by state 7 so the arrival plays first; the soft labels below
                         // are set for 7.
                         state = 7;
-                        this.AddScriptMessage(LT("増援が現れた!!"), 0x20);
+                        this.AddScriptMessage(LT("増援が現れた!!"), 32);
                         this.AddScriptMessageWait();
                     }
                 }
@@ -456,7 +456,7 @@ namespace form {
             // Dive applies only to parts with flag 8 or skills with flag 0x1000, and only when an
             // area-2 actor targets a unit outside area 2; the unit dives before firing and surges
             // after it.
-            if (((target.parts_ != null) && target.parts_.Check(8)) || ((target.skill_ != null) && target.skill_.Check(0x1000)))
+            if (((target.parts_ != null) && target.parts_.Check(8)) || ((target.skill_ != null) && target.skill_.Check(SkillData.FLAG_LOCKON)))
             {
                 dive = (actArea == 2) && (targetArea != 2);
             }
@@ -570,11 +570,11 @@ namespace form {
                     {
                         if (isOwnUnit)
                         {
-                            scrGroup.AddElement(ScriptObject.Effect(this.actUnit_, 0, 0, 0, 0x17b, 0x22, 0, 0, battleTarget.skill_));
+                            scrGroup.AddElement(ScriptObject.Effect(this.actUnit_, 0, 0, 0, 379, 34, 0, 0, battleTarget.skill_));
                         }
                         else
                         {
-                            scrGroup.AddElement(ScriptObject.Effect(this.actUnit_, 0, 0, 0, enemySide ? 0x178 : 0x134, 0x22, 0, 0, battleTarget.skill_));
+                            scrGroup.AddElement(ScriptObject.Effect(this.actUnit_, 0, 0, 0, enemySide ? 376 : 308, 34, 0, 0, battleTarget.skill_));
                         }
                     }
                 }
@@ -729,7 +729,7 @@ namespace form {
                 }
                 else if (target.IsSkill())
                 {
-                    if (target.skill_.Check(0x80))
+                    if (target.skill_.Check(SkillData.FLAG_USE_SKIP))
                     {
                         scrGroup.AddElement(ScriptObject.Wait(5));
                     }
@@ -917,7 +917,7 @@ namespace form {
         /// </summary>
         public int ResetActionSceneUnit(Vector units, bool isOffense)
         {
-            int minRevise = 0x7fffffff;
+            int minRevise = int.MaxValue;
             for (int i = 0; i < units.Size(); i++)
             {
                 FieldUnit unit = (FieldUnit) units.ElementAt(i);
@@ -941,7 +941,7 @@ namespace form {
             }
 
             // When no unit has a fighter (or the list is empty), the revise falls back to 0.
-            if (minRevise == 0x7fffffff)
+            if (minRevise == int.MaxValue)
             {
                 minRevise = 0;
             }
