@@ -895,9 +895,9 @@ namespace form {
                                 // Candidates are tried in random order, each rolled against its
                                 // own percentage. At most one status effect is applied per target.
                                 while( list.Size() > 0 ){
-                                    int pick_ = Util.Random( list.Size() ) ;
-                                    int pick = ((JInteger)list.ElementAt( pick_ )).IntValue() ;
-                                    list.RemoveElementAt( pick_ ) ;
+                                    int pickIndex = Util.Random( list.Size() ) ;
+                                    int pick = ((JInteger)list.ElementAt( pickIndex )).IntValue() ;
+                                    list.RemoveElementAt( pickIndex ) ;
                                     int ratio = target.badEnchantRatio_[ pick ] ;
                                     if( ratio <= 0 ){
                                         continue ;

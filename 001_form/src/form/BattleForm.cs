@@ -601,20 +601,20 @@ namespace form
 					field_.turnBaseSpeed_ = sp;
 				}
 			}
-			Vector exist_ = new Vector();
+			Vector frontUnits = new Vector();
 			for (int n = 0; n < groups_[0].units_.Length; n++)
 			{
 				game.field.FieldUnit u = groups_[0].units_[n];
 				if (u == null) continue;
 				if (!u.IsExistFront()) continue;
-				exist_.AddElement(u);
+				frontUnits.AddElement(u);
 			}
 			// Only friendly units standing at the front when battle starts are recorded as
 			// starting members.
-			beginMembers_ = new game.field.FieldUnit[exist_.Size()];
+			beginMembers_ = new game.field.FieldUnit[frontUnits.Size()];
 			for (int n = 0; n < beginMembers_.Length; n++)
 			{
-				beginMembers_[n] = (game.field.FieldUnit)exist_.ElementAt(n);
+				beginMembers_[n] = (game.field.FieldUnit)frontUnits.ElementAt(n);
 			}
 			creaturesCount_ = new int[apdat_.creatureData_.Length];
 			for (int n = 0; n < groups_[1].unitList_.Size(); n++)

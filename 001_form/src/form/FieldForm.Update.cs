@@ -193,7 +193,7 @@ namespace form
                     }
                     if (form.type_ == SubForm.TYPE_CONTACT)
                     {
-                        OtherTeam object_ = (OtherTeam) form.object_;
+                        OtherTeam otherTeam = (OtherTeam) form.object_;
                         if (form.result_ == 0)
                         {
                             // Collects other cells that are fully blinded (blind_ 100) within a
@@ -208,9 +208,9 @@ namespace form
                                     FieldChip chip = this.field_.mapchips_[m][n];
                                     if (((chip != null) && chip.IsCell()) && (chip.blind_ == 100))
                                     {
-                                        int xi_ = chip.xi_ - cellLocation[0];
-                                        int yi_ = chip.yi_ - cellLocation[1];
-                                        if (((xi_ != 0) || (yi_ != 0)) && (FastMath.Sqrt((float) ((xi_ * xi_) + (yi_ * yi_))) <= 4.1f))
+                                        int dx = chip.xi_ - cellLocation[0];
+                                        int dy = chip.yi_ - cellLocation[1];
+                                        if (((dx != 0) || (dy != 0)) && (FastMath.Sqrt((float) ((dx * dx) + (dy * dy))) <= 4.1f))
                                         {
                                             list.Add(new int[] { chip.xi_, chip.yi_ });
                                         }
@@ -234,13 +234,13 @@ namespace form
                         }
                         else if (form.result_ == 1)
                         {
-                            object_.ChangeState(2);
-                            object_.group_.type_ = 1;
-                            for (int unitIndex = 0; unitIndex < object_.group_.units_.Length; unitIndex++)
+                            otherTeam.ChangeState(2);
+                            otherTeam.group_.type_ = 1;
+                            for (int unitIndex = 0; unitIndex < otherTeam.group_.units_.Length; unitIndex++)
                             {
-                                if (object_.group_.units_[unitIndex] != null)
+                                if (otherTeam.group_.units_[unitIndex] != null)
                                 {
-                                    FieldUnit unit = object_.group_.units_[unitIndex];
+                                    FieldUnit unit = otherTeam.group_.units_[unitIndex];
                                     unit.type_ = 2;
                                     // Hostile units get ten times the maximum of status 1 and
                                     // start full. Parts with at least 5 uses get three times the
@@ -274,7 +274,7 @@ namespace form
                                 return true;
                             });
                             this.battleChip_ = null;
-                            this.apdat_.frmBattle_.groups_ = new FieldGroup[] { this.myGroup_, object_.group_ };
+                            this.apdat_.frmBattle_.groups_ = new FieldGroup[] { this.myGroup_, otherTeam.group_ };
                             this.apdat_.frmBattle_.card_ = this.card_;
                             // The card passes to the battle form, and the field drops its own
                             // reference.
@@ -405,14 +405,14 @@ namespace form
                 }
                 if ((this.field_.quest_ != null) && ((!this.enterEventFin_ && (this.state_ == 0)) && (this.frame_ >= 45)))
                 {
-                    Quest quest_ = this.field_.quest_;
+                    Quest quest = this.field_.quest_;
                     // The quest's own character is used, or the client when chara_ is -1.
-                    this.apdat_.save_.ints[6] = (quest_.data_.chara_ != -1) ? quest_.data_.chara_ : quest_.client_;
-                    if (quest_.data_.advEventTrigger_ == 2)
+                    this.apdat_.save_.ints[6] = (quest.data_.chara_ != -1) ? quest.data_.chara_ : quest.client_;
+                    if (quest.data_.advEventTrigger_ == 2)
                     {
-                        this.apdat_.ExecuteScript(quest_.data_.advEventScript_, true, quest_.GetScriptArgument(), null, 0);
+                        this.apdat_.ExecuteScript(quest.data_.advEventScript_, true, quest.GetScriptArgument(), null, 0);
                     }
-                    else if (quest_.questType_ == 2)
+                    else if (quest.questType_ == 2)
                     {
                         // For escort quests, the last escort unit found in the group becomes the
                         // event's character.
