@@ -322,42 +322,42 @@ namespace form{
 						game.field.FieldUnit unit    =(game.field.FieldUnit)para[0];
 						game.Fighter  fighter =unit.fighter_;
 						game.StatusBox statusBox=unit.GetStatusBox();
-						int num=info[4];
+						int amount=info[4];
 						data.RandomEventData red=apdat_.randomEventData_[info[3]];
 						string message=null;
 						if(red.id_==11){	//APコロナ
-							if(0<num){
-								num=AppData.ClampMin(fighter.GetStatusLimit(0)[1]*num/100,1);
-								fighter.AddStatus(0,num);
+							if(0<amount){
+								amount=AppData.ClampMin(fighter.GetStatusLimit(0)[1]*amount/100,1);
+								fighter.AddStatus(0,amount);
 								message=LT("<co=0,112,192><0></co>のAPが回復!! <co=0,112,192>+<1></co>");
 							}
 						}else	if(red.id_==12){	//FPコロナ
-							if(0<num){
-								num=AppData.ClampMin(fighter.GetStatusLimit(1)[1]*num/100,1);
-								fighter.AddStatus(1,num);
+							if(0<amount){
+								amount=AppData.ClampMin(fighter.GetStatusLimit(1)[1]*amount/100,1);
+								fighter.AddStatus(1,amount);
 								message=LT("<co=0,112,192><0></co>のFPが回復!! <co=0,112,192>+<1></co>");
 							}
 						}else	if(red.Check(16)){	//対 地球防衛費 決戦
-							num=fighter.GetStatusLimit(0)[1]*num/100;
-							num=fighter.GetAccidentDamage(red.attribute_,num);
-							if(0<num){
-								fighter.SubStatus(0,num);
+							amount=fighter.GetStatusLimit(0)[1]*amount/100;
+							amount=fighter.GetAccidentDamage(red.attribute_,amount);
+							if(0<amount){
+								fighter.SubStatus(0,amount);
 								message=LT("<co=0,112,192><0></co>にﾀﾞﾒｰｼﾞ!! <co=255,0,0><1></co>");
 							}else{
 								message=LT("<co=0,112,192><0></co>はﾀﾞﾒｰｼﾞを受けなかった");
 							}
-							fighter.unit_.accumulatedDamage_+=num;
+							fighter.unit_.accumulatedDamage_+=amount;
 						}else	if(red.enchant_!=-1){	//スキル付加
 							if(fighter.CheckEnchantPossible(red.enchant_,null)){
 								AddScriptAddEnchant(null,fighter,red.enchant_,1,null);
 								message=LT("<co=0,112,192><0></co>に<0><co=0,112,192><1></co>が発生"
 									,fighter.GetNameP()+"\t"+apdat_.skillData_[red.enchant_].name_);
-								num=1;
+								amount=1;
 							}else{
-								num=0;
+								amount=0;
 							}
 						}
-						if(0<num){
+						if(0<amount){
 							statusBox.Effect(red.statusBoxType_,red,red.statusBoxEffect_);
 							if(0<StringEx.Length(red.comments_[1])){
 								message=red.comments_[1];
@@ -366,7 +366,7 @@ namespace form{
 							message=LT("<co=0,112,192><0></co>には効果が無かった");
 						}
 						if(message!=null){
-							AddScriptMessage(Replace(message,fighter.GetNameP()+"\t"+num));
+							AddScriptMessage(Replace(message,fighter.GetNameP()+"\t"+amount));
 							AddScriptMessageWait(5);
 						}
 						if(red.Check(16) && fighter.GetDurability()<=0){	//対 地球防衛費 決戦
