@@ -472,8 +472,8 @@ namespace form
 						// over each run. i advances by the run length.
 						for(int i = 0; i < photoTargetGauge_.Length; )
 						{
-							int num = photoTargetGauge_.Length - 1 - i;
-							int pval = photoTargetGauge_[num];
+							int gaugeIndex = photoTargetGauge_.Length - 1 - i;
+							int pval = photoTargetGauge_[gaugeIndex];
 							int add = 1;
 							for(int j = i + 1; j < photoTargetGauge_.Length; j++)
 							{
