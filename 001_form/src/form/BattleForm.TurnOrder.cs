@@ -411,16 +411,16 @@ namespace form
 			if (log == null) {
 				return 0;
 			}
-			int num = 0;
+			int total = 0;
 			for (int i = 0; i < log.Size(); i ++) {
 				int[] effectRecord = (int[]) log.ElementAt(i);
 				// Only type 0 records are summed, so shields and other types never count toward
 				// the total.
 				if (effectRecord [0] == 0) {
-					num += effectRecord [1];
+					total += effectRecord [1];
 				}
 			}
-			return num;
+			return total;
 		}
 		
 		/**
