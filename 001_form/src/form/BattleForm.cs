@@ -236,12 +236,12 @@ namespace form
 				// The enemy count is at least 1 even when the friendly group's increase is
 				// negative. A scripted enemiesNum_ other than -1 replaces it outright, clamp
 				// included.
-				int num = AppData.ClampMin(field_.GetEnemiesNum(enemyGroup.IsBoss()) + groups_[0].GetEnemyIncrease(), 1);
+				int enemiesNum = AppData.ClampMin(field_.GetEnemiesNum(enemyGroup.IsBoss()) + groups_[0].GetEnemyIncrease(), 1);
 				if (enemyGroup.battleScriptEvent_ != null)
 				{
 					if (enemyGroup.battleScriptEvent_.enemiesNum_ != -1)
 					{
-						num = enemyGroup.battleScriptEvent_.enemiesNum_; 
+						enemiesNum = enemyGroup.battleScriptEvent_.enemiesNum_; 
 					}
 				}
 				if (enemyGroup.battleScriptEvent_ != null)
@@ -254,11 +254,11 @@ namespace form
 				{
 					isExistMain = true; 
 				}
-				// Random enemies are added only to reach num, and never when the group already has
+				// Random enemies are added only to reach enemiesNum, and never when the group already has
 				// a main unit with an airplane.
-				if (ut < num && !isExistMain)
+				if (ut < enemiesNum && !isExistMain)
 				{
-					int remainNum = num - ut;
+					int remainNum = enemiesNum - ut;
 					int leaderIndex = -1;
 					if (enemyGroup.GetLeader() != null && enemyGroup.GetLeader().fighter_.creature_ != null)
 					{
