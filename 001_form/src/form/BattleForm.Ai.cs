@@ -62,7 +62,7 @@ namespace form
                 // less. The rolls stack. Below 10% durability there is a 1 in 3 chance. Between
                 // 10% and 30% there is a 1 in 6 chance. Any value under 50% adds a
                 // separate 1 in 10 roll.
-                if (unit.GetGroupType() == 1 && apdat_.battleArenaTeam_ == null && fighter.status_[0] <= 0)
+                if (unit.GetGroupType() == 1 && apdat_.battleArenaTeam_ == null && fighter.status_[Fighter.STATUS_HP] <= 0)
                 {
                     // Durability as an integer percent of the maximum. For example, 35 of 120
                     // gives 29.
@@ -129,7 +129,7 @@ namespace form
                         }
                         data.SkillData skillData = apdat_.skillData_[pilot.equipSkill_[l]];
                         int fuelConsumeSkill = fighter.GetFuelConsumeSkill(skillData);
-                        if (skillData.fuels_[0] > 0 && fighter.status_[1] < fuelConsumeSkill)
+                        if (skillData.fuels_[0] > 0 && fighter.status_[Fighter.STATUS_FP] < fuelConsumeSkill)
                         {
                             continue;
                         }
@@ -315,7 +315,7 @@ namespace form
                                             int expectedDamage = (int)(bullets * damage);
                                             // Remaining toughness is status 0 plus the airplane's
                                             // durability, when the target has an airplane.
-                                            int toughness = targetFighter.GetStatus(0);
+                                            int toughness = targetFighter.GetStatus(Fighter.STATUS_HP);
                                             if (targetFighter.airplane_ != null)
                                             {
                                                 toughness += targetFighter.airplane_.durability_;
@@ -530,8 +530,8 @@ namespace form
                                                         }
                                                         else
                                                         {
-                                                            int actorHpMax = fighter.GetStatusLimit(0)[1];
-                                                            int targetHpMax = targetFighter.GetStatusLimit(0)[1];
+                                                            int actorHpMax = fighter.GetStatusLimit(Fighter.STATUS_HP)[1];
+                                                            int targetHpMax = targetFighter.GetStatusLimit(Fighter.STATUS_HP)[1];
                                                             effectScore = effectScore * main.AppData.Clamp(targetHpMax / 2 * 100 / actorHpMax, 25, 120) / 100;
                                                             if (enchantSkill.groupId_ != -1 && targetFighter.CheckEnchantGroup(enchantSkill.groupId_))
                                                             {
@@ -556,8 +556,8 @@ namespace form
                                                         }
                                                         else
                                                         {
-                                                            int actorHpMax = fighter.GetStatusLimit(0)[1];
-                                                            int targetHpMax = targetFighter.GetStatusLimit(0)[1];
+                                                            int actorHpMax = fighter.GetStatusLimit(Fighter.STATUS_HP)[1];
+                                                            int targetHpMax = targetFighter.GetStatusLimit(Fighter.STATUS_HP)[1];
                                                             // The enemy branch scales effectScore, which at this point
                                                             // still holds the baseline.
                                                             effectScore = effectScore * main.AppData.Clamp(targetHpMax / 2 * 100 / actorHpMax, 25, 120) / 100;
@@ -661,8 +661,8 @@ namespace form
                                         // at 80% otherwise.
                                         if (skill != null && skill.fuels_[0] > 0 && !skill.Check(32))
                                         {
-                                            int fuelLeft = fighter.status_[1] - fighter.GetFuelConsumeSkill(skill);
-                                            int fuelMax = fighter.GetStatusLimit(1)[1];
+                                            int fuelLeft = fighter.status_[Fighter.STATUS_FP] - fighter.GetFuelConsumeSkill(skill);
+                                            int fuelMax = fighter.GetStatusLimit(Fighter.STATUS_FP)[1];
                                             if (allOut)
                                             {
                                                 score = score * bririlin.unity.graph.Graph.Easing(0, 100, 20, fuelLeft * 100 / fuelMax, 0) / 100;
@@ -812,7 +812,7 @@ namespace form
                                         weight = weight * bririlin.unity.graph.Graph.Easing(30, 100, 8, weaponTarget.parts_.GetBulletTotal(), 0) / 100;
                                         if (weaponTarget.skill_ != null && weaponTarget.skill_.fuels_[0] > 0)
                                         {
-                                            int fuelMax = fighter.GetStatusLimit(1)[1];
+                                            int fuelMax = fighter.GetStatusLimit(Fighter.STATUS_FP)[1];
                                             weight = weight * bririlin.unity.graph.Graph.Easing(100, 30, fuelMax, fighter.GetFuelConsumeSkill(weaponTarget.skill_), 80) / 100;
                                         }
                                         poolScores[poolIndex] = main.AppData.ClampMin(weight, 0);
@@ -887,7 +887,7 @@ namespace form
                                     {
                                         if (skill.fuels_[0] > 0)
                                         {
-                                            unit.fighter_.SubStatus(1, unit.fighter_.GetFuelConsumeSkill(skill));
+                                            unit.fighter_.SubStatus(Fighter.STATUS_FP, unit.fighter_.GetFuelConsumeSkill(skill));
                                         }
                                         if (skill != null && unit.skillUseNum_[skill.id_] > 0)
                                         {
@@ -1142,7 +1142,7 @@ namespace form
                                     {
                                         if (data.SkillData.GetPotentParam(effects, 10) != null)
                                         {
-                                            int restoreScore = bririlin.unity.graph.Graph.Easing(500, 0, targetUnit.fighter_.GetStatusLimit(0)[1], targetUnit.fighter_.GetStatus(0), 80);
+                                            int restoreScore = bririlin.unity.graph.Graph.Easing(500, 0, targetUnit.fighter_.GetStatusLimit(Fighter.STATUS_HP)[1], targetUnit.fighter_.GetStatus(Fighter.STATUS_HP), 80);
                                             if (score < restoreScore)
                                             {
                                                 score = restoreScore;
@@ -1150,7 +1150,7 @@ namespace form
                                         }
                                         if (data.SkillData.GetPotentParam(effects, 11) != null)
                                         {
-                                            int restoreScore = bririlin.unity.graph.Graph.Easing(500, 0, targetUnit.fighter_.GetStatusLimit(1)[1], targetUnit.fighter_.GetStatus(1), 80);
+                                            int restoreScore = bririlin.unity.graph.Graph.Easing(500, 0, targetUnit.fighter_.GetStatusLimit(Fighter.STATUS_FP)[1], targetUnit.fighter_.GetStatus(Fighter.STATUS_FP), 80);
                                             if (score < restoreScore)
                                             {
                                                 score = restoreScore;
@@ -1160,8 +1160,8 @@ namespace form
                                 }
                                 else
                                 {
-                                    int status = targetUnit.fighter_.GetStatus(0);
-                                    int hpMax = targetUnit.fighter_.GetStatusLimit(0)[1];
+                                    int status = targetUnit.fighter_.GetStatus(Fighter.STATUS_HP);
+                                    int hpMax = targetUnit.fighter_.GetStatusLimit(Fighter.STATUS_HP)[1];
                                     if (status < hpMax * 30 / 100)
                                     {
                                         score = 200;
@@ -1199,7 +1199,7 @@ namespace form
                                 skill = target.skill_;
                                 if (skill.fuels_[0] > 0)
                                 {
-                                    unit.fighter_.SubStatus(1, unit.fighter_.GetFuelConsumeSkill(skill));
+                                    unit.fighter_.SubStatus(Fighter.STATUS_FP, unit.fighter_.GetFuelConsumeSkill(skill));
                                 }
                                 if (skill != null && unit.skillUseNum_[skill.id_] > 0)
                                 {
