@@ -137,11 +137,11 @@ namespace form
                         {
                             continue;
                         }
-                        if (skillData.Check(64))
+                        if (skillData.Check(data.SkillData.FLAG_AI_NG))
                         {
                             continue;
                         }
-                        if (skillData.Check(8192) && (pilot == null || pilot.auraLevel_ == -1))
+                        if (skillData.Check(data.SkillData.FLAG_AURA) && (pilot == null || pilot.auraLevel_ == -1))
                         {
                             continue;
                         }
@@ -659,7 +659,7 @@ namespace form
                                         // the fuel left after use as a percent of the maximum. The
                                         // curve reaches 100% at 20% in the allOut case and
                                         // at 80% otherwise.
-                                        if (skill != null && skill.fuels_[0] > 0 && !skill.Check(32))
+                                        if (skill != null && skill.fuels_[0] > 0 && !skill.Check(data.SkillData.FLAG_SELF_FUEL_HEAL))
                                         {
                                             int fuelLeft = fighter.status_[Fighter.STATUS_FP] - fighter.GetFuelConsumeSkill(skill);
                                             int fuelMax = fighter.GetStatusLimit(Fighter.STATUS_FP)[1];
