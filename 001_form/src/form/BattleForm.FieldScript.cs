@@ -26,7 +26,7 @@ namespace form
 			// arguments. A command that is finished removes itself and uses "continue", so the
 			// next command starts in the same frame. A command that uses "break" stays at the head
 			// of the queue and resumes next frame. So one call advances the queue by one frame.
-			while (((Vector<object>)this.script_).Size() > 0)
+			while (this.script_.Size() > 0)
 			{
 				// New script commands are inserted at index 1 by default, just behind the running
 				// command. Some cases set this to 0, and the finally block resets it to -1 when
@@ -35,7 +35,7 @@ namespace form
 				
 				try
 				{
-					object[] command = (object[])((Vector<object>)this.script_).FirstElement();
+					object[] command = (object[])this.script_.FirstElement();
 					int[] cmdInt = (int[])command[0];
 					object[] cmdObject = (object[])command[1];
 					int type = cmdInt[0];
@@ -52,7 +52,7 @@ namespace form
 							// because removal only happens on the frame after the check.
 							if (state >= cmdInt[2])
 							{
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
@@ -64,7 +64,7 @@ namespace form
 						case SCR_MESSAGE:
 						{
 							this.cmdBox_.AddScriptMessage((string)cmdObject[0], cmdInt[2]);
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -73,7 +73,7 @@ namespace form
 						case SCR_CLRMSG:
 						{
 							this.cmdBox_.AddScriptClearMessage();
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -88,7 +88,7 @@ namespace form
 							
 							if (this.cmdBox_.IsEmptyScript())
 							{
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
@@ -101,13 +101,13 @@ namespace form
 						{
 							// When a message push comes next, this wait is dropped, because the
 							// push already waits for the message box to empty.
-							if (1 < ((Vector<object>)this.script_).Size())
+							if (1 < this.script_.Size())
 							{
-								int[] beforeCmdInt = (int[])((object[])((Vector<object>)this.script_).ElementAt(1))[0];
+								int[] beforeCmdInt = (int[])((object[])this.script_.ElementAt(1))[0];
 								
 								if (beforeCmdInt[0] == 4)
 								{
-									((Vector<object>)this.script_).RemoveElementAt(0);
+									this.script_.RemoveElementAt(0);
 									continue;
 								}
 							}
@@ -127,7 +127,7 @@ namespace form
 							
 							if (this.cmdBox_.IsEmptyScript())
 							{
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
@@ -139,7 +139,7 @@ namespace form
 						case SCR_SE:
 						{
 							this.apdat_.PlaySe(cmdInt[2]);
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -160,7 +160,7 @@ namespace form
 								//通知が消えたら終了
 								if (this.noticeText_ == null)
 								{
-									((Vector<object>)this.script_).RemoveElementAt(0);
+									this.script_.RemoveElementAt(0);
 									continue;
 								}
 							}
@@ -190,7 +190,7 @@ namespace form
 								this.cmdBox_.SetVisible(cmdInt[4] == 1 ? true : false);
 							}
 							
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -215,7 +215,7 @@ namespace form
 								this.AddScriptMessageWait();
 							}
 							
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -226,7 +226,7 @@ namespace form
 							game.Fighter from = (game.Fighter)cmdObject[0];
 							game.Fighter to = (game.Fighter)cmdObject[1];
 							to.AddEnchant(from, cmdInt[2], cmdInt[3], cmdInt[4], null);
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -236,7 +236,7 @@ namespace form
 						{
 							game.Fighter tg = (game.Fighter)cmdObject[0];
 							this.apdat_.DelEnchant(tg, cmdInt[2]);
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -255,7 +255,7 @@ namespace form
 								
 								if (script == null)
 								{
-									((Vector<object>)this.script_).RemoveElementAt(0);
+									this.script_.RemoveElementAt(0);
 									continue;
 								}
 								
@@ -278,7 +278,7 @@ namespace form
 							}
 							else
 							{
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
@@ -294,7 +294,7 @@ namespace form
 								// TurnEnd is only reached once no unit is still crashing. Until
 								// then the command holds the queue.
 								this.TurnEnd();
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
@@ -307,7 +307,7 @@ namespace form
 						{
 							if (!this.CheckTurnObjectUpdating())
 							{
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
@@ -324,11 +324,11 @@ namespace form
 							if (state == 0)
 							{
 								//ターンが先頭のユニットを次のキャラにする
-								for (int i = 0; i < ((Vector<object>)this.turnObjects_).Size(); i++)
+								for (int i = 0; i < this.turnObjects_.Size(); i++)
 								{
 									// The first turn object that has settled (state 0) gets the
 									// turn.
-									object[] TURN = (object[])((Vector<object>)this.turnObjects_).ElementAt(i);
+									object[] TURN = (object[])this.turnObjects_.ElementAt(i);
 									int[] TURN_INT = (int[])TURN[0];
 									
 									if (TURN_INT[2] == 0)
@@ -376,7 +376,7 @@ namespace form
 											//戦闘中のターン制限
 											this.AddScriptWait(10);
 											this.AddScriptChangeResult(4);
-											((Vector<object>)this.script_).RemoveElementAt(0);
+											this.script_.RemoveElementAt(0);
 											continue;
 										}
 									}
@@ -427,14 +427,14 @@ namespace form
 							}
 							
 							//エンチャント
-							if (state == 5 && ((Vector<object>)this.activeUnit_.fighter_.enchants_).Size() > 0)
+							if (state == 5 && this.activeUnit_.fighter_.enchants_.Size() > 0)
 							{
 								//エンチャントにステート変化があると死亡予定ユニットの削除がおかしくなるので、ここでexecuteしない
 								this.insertScriptIndex_ = 0;
 								
-								for (int i = 0; i < ((Vector<object>)this.activeUnit_.fighter_.enchants_).Size(); i++)
+								for (int i = 0; i < this.activeUnit_.fighter_.enchants_.Size(); i++)
 								{
-									game.Fighter.Enchant ec = (game.Fighter.Enchant)((Vector<object>)this.activeUnit_.fighter_.enchants_).ElementAt(i);
+									game.Fighter.Enchant ec = (game.Fighter.Enchant)this.activeUnit_.fighter_.enchants_.ElementAt(i);
 									this.AddScriptEnchant(this.activeUnit_, ec);
 								}
 								
@@ -538,7 +538,7 @@ namespace form
 								
 								activeUnit_.skipTurn_ = false;
 								this.UpdateBossReinforce();
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
@@ -553,9 +553,9 @@ namespace form
 							// before the head is removed.
 							this.ChangeState(cmdInt[2]);
 							
-							if (0 < ((Vector<object>)this.script_).Size())
+							if (0 < this.script_.Size())
 							{
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 							}
 							
 							continue;
@@ -566,7 +566,7 @@ namespace form
 						case SCR_TURNOBJ_SHOW:
 						{
 							this.showTurnObjects_ = cmdInt[2] == 1 ? true : false;
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -575,7 +575,7 @@ namespace form
 						case SCR_TURNOBJ_PAUSE:
 						{
 							this.pauseTurnObjects_ = cmdInt[2] == 1 ? true : false;
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -585,7 +585,7 @@ namespace form
 						{
 							this.cmdBox_.CardUse(this.card_, false);
 							this.card_ = null;
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 
@@ -665,7 +665,7 @@ namespace form
 									this.AddScriptMessageWait();
 								}
 								
-								((Vector<object>)this.script_).RemoveElement(command);
+								this.script_.RemoveElement(command);
 								continue;
 							}
 
@@ -752,7 +752,7 @@ namespace form
 									if (x == null)
 									{
 										//攻撃対象の変更
-										((Vector<object>)this.script_).RemoveElement(command);
+										this.script_.RemoveElement(command);
 										continue;
 									}
 									
@@ -761,7 +761,7 @@ namespace form
 										this.AddScriptMessage(LT("<co=0,112,192><0></co>には効果が無かった", tg.GetNameP()));
 										apdat_.AddEffectMiss2(GetEffectView(tg), null, effPos[0], effPos[1], effPos[2], effPos[3]);
 										this.AddScriptMessageWait();
-										((Vector<object>)this.script_).RemoveElement(command);
+										this.script_.RemoveElement(command);
 										continue;
 									}
 									
@@ -1036,7 +1036,7 @@ namespace form
 										}
 										
 										this.AddScriptCrashWait();
-										((Vector<object>)this.script_).RemoveElement(command);
+										this.script_.RemoveElement(command);
 										continue;
 									}
 								}
@@ -1045,10 +1045,10 @@ namespace form
 								{
 									Vector queue = (Vector)cmdObject[4];
 									
-									while (((Vector<object>)queue).Size() > 0)
+									while (queue.Size() > 0)
 									{
-										int[] ec = (int[])((Vector<object>)queue).FirstElement();
-										((Vector<object>)queue).RemoveElementAt(0);
+										int[] ec = (int[])queue.FirstElement();
+										queue.RemoveElementAt(0);
 										SkillData fs = this.apdat_.skillData_[ec[1]];
 										game.Fighter.Enchant enchant = tg.fighter_.AddEnchant(atk == null ? null : atk.fighter_, ec[1], ec[2], atk == null ? -1 : atk.fighter_.GetUseAuraLevel(2), item);
 										
@@ -1117,10 +1117,10 @@ namespace form
 									}
 									
 									//撃破処理
-									if (((Vector<object>)queue).Size() == 0)
+									if (queue.Size() == 0)
 									{
 										this.AddScriptCrashWait();
-										((Vector<object>)this.script_).RemoveElement(command);
+										this.script_.RemoveElement(command);
 										continue;
 									}
 								}
@@ -1150,7 +1150,7 @@ namespace form
 								// The effect is skipped when the unit has no effect position.
 								if (pos == null)
 								{
-									((Vector<object>)this.script_).RemoveElementAt(0);
+									this.script_.RemoveElementAt(0);
 									continue;
 								}
 
@@ -1204,7 +1204,7 @@ namespace form
 								}
 							}
 							
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -1227,7 +1227,7 @@ namespace form
 							
 							if (stm <= state)
 							{
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
@@ -1271,7 +1271,7 @@ namespace form
 									this.AddScriptSkill(et.from_ != null ? et.from_.unit_ : null, skill, null, tg, true, false, lv, et.useAuraLevel_, et.iq_, et.GetItem());
 								}
 							}
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -1287,7 +1287,7 @@ namespace form
 								if (15 <= state)
 								{
 									activeUnit_.fighter_.ChangeState(4);
-									((Vector<object>)this.script_).RemoveElementAt(0);
+									this.script_.RemoveElementAt(0);
 									continue;
 								}
 							}
@@ -1313,7 +1313,7 @@ namespace form
 								{
 									activeUnit_.fighter_.ChangeState(4);
 									activeUnit_.group_.RemoveUnit(activeUnit_);
-									((Vector<object>)this.script_).RemoveElementAt(0);
+									this.script_.RemoveElementAt(0);
 									continue;
 								}
 							}
@@ -1330,9 +1330,9 @@ namespace form
 							{
 								this.CheckAndExecuteResult(true);
 							
-								if (0 < ((Vector<object>)this.script_).Size())
+								if (0 < this.script_.Size())
 								{
-									((Vector<object>)this.script_).RemoveElementAt(0);
+									this.script_.RemoveElementAt(0);
 								}
 							}
 							else
@@ -1355,7 +1355,7 @@ namespace form
 								game.field.FieldUnit unit = (game.field.FieldUnit)cmdObject[0];
 								game.field.BattleTarget target = (game.field.BattleTarget)cmdObject[1];
 								//ロックオンの数分の線
-								this.aiLockOn_ = new int[((Vector<object>)target.units_).Size()][];
+								this.aiLockOn_ = new int[target.units_.Size()][];
 								
 								//基準点はユニットの足元
 								int[] effPos = GetEffectPosition(unit);
@@ -1370,9 +1370,9 @@ namespace form
 									y0 += mapOfst[1];
 								}
 								
-								for (int i = 0; i < ((Vector<object>)target.units_).Size(); i++)
+								for (int i = 0; i < target.units_.Size(); i++)
 								{
-									game.field.FieldUnit tu = (game.field.FieldUnit)((Vector<object>)target.units_).ElementAt(i);
+									game.field.FieldUnit tu = (game.field.FieldUnit)target.units_.ElementAt(i);
 									int x0i = x0;
 									int y0i = y0;
 
@@ -1396,7 +1396,7 @@ namespace form
 							{
 								int[] lo = aiLockOn_[j];
 								game.field.BattleTarget target = (game.field.BattleTarget)cmdObject[1];
-								game.field.FieldUnit of = (game.field.FieldUnit)((Vector<object>)target.units_).ElementAt(j);
+								game.field.FieldUnit of = (game.field.FieldUnit)target.units_.ElementAt(j);
 								
 								//基準点は相手の足元
 								//位置
@@ -1423,14 +1423,14 @@ namespace form
 								game.field.FieldUnit atkFu = (game.field.FieldUnit)cmdObject[0];
 								game.field.BattleTarget target = (game.field.BattleTarget)cmdObject[1];
 								
-								if (((Vector<object>)target.units_).Size() > 0 && atkFu.GetGroupType() != ((game.field.FieldUnit)((Vector<object>)target.units_).ElementAt(0)).GetGroupType())
+								if (target.units_.Size() > 0 && atkFu.GetGroupType() != ((game.field.FieldUnit)target.units_.ElementAt(0)).GetGroupType())
 								{
 									//ターゲット
 									bool isExist = false;
 									
-									for (int i = 0; i < ((Vector<object>)target.units_).Size(); i++)
+									for (int i = 0; i < target.units_.Size(); i++)
 									{
-										game.Fighter fater = ((game.field.FieldUnit)((Vector<object>)target.units_).ElementAt(i)).fighter_;
+										game.Fighter fater = ((game.field.FieldUnit)target.units_.ElementAt(i)).fighter_;
 										
 										// Potence 53 marks a guarded target. The first live,
 										// front-line caster of a matching enchant takes that
@@ -1441,9 +1441,9 @@ namespace form
 										}
 										
 										//対象に第一防御補正があったら、第一防御補正をもつキャラを対象にする
-										for (int ii = 0; ii < ((Vector<object>)fater.enchants_).Size(); ii++)
+										for (int ii = 0; ii < fater.enchants_.Size(); ii++)
 										{
-											game.Fighter.Enchant ff = (game.Fighter.Enchant)((Vector<object>)fater.enchants_).ElementAt(ii);
+											game.Fighter.Enchant ff = (game.Fighter.Enchant)fater.enchants_.ElementAt(ii);
 											
 											if (ff.skillId_ == -1)
 											{
@@ -1454,7 +1454,7 @@ namespace form
 											
 											if (SkillData.CheckContainsPotence(fs.enchantPotence_, 53) && ff.from_ != null && ff.from_.IsExistFront())
 											{
-												((Vector<object>)target.units_).SetElementAt(ff.from_.unit_, i);
+												target.units_.SetElementAt(ff.from_.unit_, i);
 												int[] lo = aiLockOn_[i];
 												lo[2] = lo[4];
 												lo[3] = lo[5];
@@ -1528,7 +1528,7 @@ namespace form
 							if (seq <= state || cmdInt[2] == 0)
 							{
 								this.BattleMode((game.field.FieldUnit)cmdObject[0],(game.field.BattleTarget)cmdObject[1],(game.Card)cmdObject[2], cmdInt[3] == 1 ? true : false);
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
@@ -1543,9 +1543,9 @@ namespace form
 							
 							// The command keeps running Script each frame until no script group is
 							// left.
-							if (scriptGroups_ == null || ((Vector<object>)scriptGroups_).Size() == 0)
+							if (scriptGroups_ == null || scriptGroups_.Size() == 0)
 							{
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
@@ -1558,7 +1558,7 @@ namespace form
 						{
 							if (!this.CheckCrashUnit())
 							{
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
@@ -1571,7 +1571,7 @@ namespace form
 						{
 							game.field.FieldUnit u1 = (game.field.FieldUnit)cmdObject[0];
 							u1.fighter_.pilot_.UseAura(2);
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -1589,7 +1589,7 @@ namespace form
 							
 							this.apdat_.AddAuraGauge(ch, cmdInt[2] / 100f);
 							
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -1608,7 +1608,7 @@ namespace form
 								unit.SetFukidashi(cmdInt[2], cmdInt[3]);
 							}
 							
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -1649,9 +1649,9 @@ namespace form
 									{
 										int uHit = 0;
 										
-										for (int ii = 0; ii < ((Vector<object>)enemyGroup.unitList_).Size(); ii++)
+										for (int ii = 0; ii < enemyGroup.unitList_.Size(); ii++)
 										{
-											game.field.FieldUnit tu = (game.field.FieldUnit)((Vector<object>)enemyGroup.unitList_).ElementAt(ii);
+											game.field.FieldUnit tu = (game.field.FieldUnit)enemyGroup.unitList_.ElementAt(ii);
 											
 											if (tu != null && tu.fighter_.creature_ != null && tu.fighter_.creature_.id_ == crtIndex)
 											{
@@ -1857,7 +1857,7 @@ namespace form
 								this.AddScriptMessageWait(25);
 								
 								SetActiveUnit(null);
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
@@ -1871,7 +1871,7 @@ namespace form
 							// This command waits until the message box has no script left.
 							if (this.cmdBox_.GetFirstScriptId() == -1)
 							{
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
@@ -1890,7 +1890,7 @@ namespace form
 								sb.Effect(cmdInt[2], null);
 							}
 							
-							((Vector<object>)this.script_).RemoveElementAt(0);
+							this.script_.RemoveElementAt(0);
 							continue;
 						}
 						
@@ -1912,15 +1912,15 @@ namespace form
 							try
 							{
 								//配下のスクリプトを同時に実行する(Script, this.insertScriptIndex_を書き換える)
-								for (int i = 0; i < ((Vector<object>)scripts).Size(); i++)
+								for (int i = 0; i < scripts.Size(); i++)
 								{
-									this.script_ = (Vector)((Vector<object>)scripts).ElementAt(i);
+									this.script_ = (Vector)scripts.ElementAt(i);
 									this.ExecFieldScript();
 									
 									//完了したらVectorから消す
-									if (((Vector<object>)this.script_).Size() == 0)
+									if (this.script_.Size() == 0)
 									{
-										((Vector<object>)scripts).RemoveElementAt(i);
+										scripts.RemoveElementAt(i);
 										// Steps the index back after a removal, so the child that
 										// slid into slot i still runs this frame.
 										--i;
@@ -1937,9 +1937,9 @@ namespace form
 							
 							// The parallel command stays at the head of the queue until every
 							// child queue has emptied.
-							if (((Vector<object>)scripts).Size() == 0)
+							if (scripts.Size() == 0)
 							{
-								((Vector<object>)this.script_).RemoveElementAt(0);
+								this.script_.RemoveElementAt(0);
 								continue;
 							}
 							
