@@ -596,7 +596,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				0,
+				SCR_WAIT,
 				0,
 				wait
 			}, null);
@@ -611,7 +611,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				1,
+				SCR_MESSAGE,
 				0,
 				anchor
 			}, new object[]
@@ -624,7 +624,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				2,
+				SCR_CLRMSG,
 				0
 			}, null);
 		}
@@ -633,7 +633,7 @@ namespace form
         {
             AddScript(new int[]
 			{
-				3,
+				SCR_MSGWAIT,
 				0,
                 -1
 			}, null);
@@ -643,7 +643,7 @@ namespace form
         {
             AddScript(new int[]
 			{
-				3,
+				SCR_MSGWAIT,
 				0,
 				wait
 			}, null);
@@ -653,7 +653,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				4,
+				SCR_MSGPUSH,
 				0
 			}, null);
 		}
@@ -662,7 +662,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				8,
+				SCR_FIGHTER_STATE,
 				0,
 				state
 			}, new object[]
@@ -675,7 +675,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				5,
+				SCR_SE,
 				0,
 				se
 			}, null);
@@ -685,7 +685,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				6,
+				SCR_NOTICE,
 				0,
 				warn ? 1 : 0
 			}, new object[]
@@ -698,7 +698,7 @@ namespace form
         {
             AddScript(new int[]
 			{
-				7,
+				SCR_COMMAND_BOX,
 				0,
 				mode,
                 active,
@@ -710,7 +710,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				11,
+				SCR_EVENT,
 				0,
 				type
 			}, null);
@@ -720,7 +720,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				12,
+				SCR_TURNEND,
 				0
 			}, null);
 		}
@@ -729,7 +729,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				13,
+				SCR_TURNOBJ_WAIT,
 				0
 			}, null);
 		}
@@ -756,7 +756,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				15,
+				SCR_STATE,
 				0,
 				state
 			}, null);
@@ -766,7 +766,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				16,
+				SCR_TURNOBJ_SHOW,
 				0,
 				show ? 1 : 0
 			}, null);
@@ -776,7 +776,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				17,
+				SCR_TURNOBJ_PAUSE,
 				0,
 				pause ? 1 : 0
 			}, null);
@@ -786,7 +786,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				18,
+				SCR_USE_CARD,
 				0
 			}, null);
 		}
@@ -810,7 +810,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				19,
+				SCR_SKILL,
 				0,
 				(!enchant) ? 0 : 1,
 				(!sing) ? 0 : 1,
@@ -849,7 +849,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				20,
+				SCR_EFFECT,
 				0,
 				ofsX,
 				ofsY,
@@ -886,7 +886,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				20,
+				SCR_EFFECT,
 				0,
 				ofsX,
 				ofsY,
@@ -908,7 +908,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				21,
+				SCR_THROW_CARD,
 				0,
 				fromX,
 				fromY,
@@ -923,7 +923,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				22,
+				SCR_ENCHANT,
 				0
 			}, new object[]
 			{
@@ -936,7 +936,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				23,
+				SCR_LEAVE,
 				0,
 				0,
 				0,
@@ -953,7 +953,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				24,
+				SCR_CHANGE_RESULT,
 				0,
 				result
 			}, null);
@@ -992,7 +992,7 @@ namespace form
 			}
 			AddScript(new int[]
 			{
-				25,
+				SCR_BATTLE_MODE,
 				0,
 				(!targetsOthers) ? 0 : 1,
 				(!skip) ? 0 : 1,
@@ -1009,7 +1009,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				26,
+				SCR_PROCESS_BATTLE_SCRIPT,
 				0
 			}, null);
 		}
@@ -1018,7 +1018,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				27,
+				SCR_CRASH_WAIT,
 				0
 			}, null);
 		}
@@ -1027,7 +1027,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				28,
+				SCR_USE_AURA,
 				0
 			}, new object[]
 			{
@@ -1042,7 +1042,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				29,
+				SCR_ADD_AURAGAUGE,
 				0,
 				(int)(v * 100f)
 			}, new object[]
@@ -1060,7 +1060,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				30,
+				SCR_FUKIDASHI,
 				0,
 				fukidashiId,
 				time
@@ -1074,7 +1074,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				31,
+				SCR_OPENSEED,
 				0,
 				-1
 			}, new object[]
@@ -1088,7 +1088,7 @@ namespace form
         {
 			AddScript(new int[]
 			{
-				32,
+				SCR_WAIT_CMDBOX,
 				0
 			}, null);
         }
@@ -1097,7 +1097,7 @@ namespace form
 		{
 			AddScript(new int[]
 			{
-				33,
+				SCR_STATUS_BOX,
 				0,
 				type
 			}, new object[]
@@ -1116,7 +1116,7 @@ namespace form
 			Vector group = new Vector();
 			AddScript(new int[]
 			{
-				34,
+				SCR_PARALLEL_SCRIPT,
 				0
 			}, new object[]
 			{
