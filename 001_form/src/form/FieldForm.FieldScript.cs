@@ -23,7 +23,7 @@ namespace form{
 					int cmdId   =info[0];
 					int p    =info[1];	//進捗
 					info[1]++;
-					if(cmdId==0){		//移動
+					if(cmdId==SCR_MOVE){		//移動
 						bool dir=info[7]==1;		//変則的な移動処理なし(味方限定)
 						if(p==0){
 							info[4]=unitX_;	info[5]=unitY_;
@@ -94,12 +94,12 @@ namespace form{
 								continue;
 							}
 						}
-					}else	if(cmdId==2){	//ウエイト
+					}else	if(cmdId==SCR_WAIT){	//ウエイト
 						if(p>=info[2]){
 							script_.RemoveElementAt(0);
 							continue;
 						}
-					}else	if(cmdId==1){	//マップチップ開始処理
+					}else	if(cmdId==SCR_EVENT){	//マップチップ開始処理
 						int[] c=game.field.Field.GetCellLocation(unitX_,unitY_);
 						game.field.FieldChip mc=field_.mapchips_[c[1]][c[0]];
 							script_.RemoveElementAt(0);
@@ -121,15 +121,15 @@ namespace form{
 							eventMode_=0;
 							ChangeState(5);
 							break;
-					}else	if(cmdId==4){	//シナリオスクリプト
+					}else	if(cmdId==SCR_MESSAGE){	//シナリオスクリプト
 						cmdBox_.AddScriptMessage((string)para[0],info[2]);
 						script_.RemoveElementAt(0);
 						continue;
-					}else	if(cmdId==5){	//メッセージ消去
+					}else	if(cmdId==SCR_CLRMSG){	//メッセージ消去
 						cmdBox_.AddScriptClearMessage();
 						script_.RemoveElementAt(0);
 						continue;
-					}else	if(cmdId==7){	//メッセージ表示完了
+					}else	if(cmdId==SCR_MSGPUSH){	//メッセージ表示完了
 						if(p==0){
 							cmdBox_.AddScriptMessagePush();
 						}
@@ -137,7 +137,7 @@ namespace form{
 							script_.RemoveElementAt(0);
 							continue;
 						}
-					}else	if(cmdId==6){	//メッセージ表示完了(明示)
+					}else	if(cmdId==SCR_MSGWAIT){	//メッセージ表示完了(明示)
 						if(1<script_.Size()){			//次がメッセージ表示完了なら省略
 							int[] info2=(int[])((object[])script_.ElementAt(1))[0];
 							if(info2[0]==7){
@@ -156,27 +156,27 @@ namespace form{
 							script_.RemoveElementAt(0);
 							continue;
 						}
-					}else	if(cmdId==8){	 //出撃直前イベント
+					}else	if(cmdId==SCR_DAMAGE){	 //出撃直前イベント
 						game.Fighter fighter=(game.Fighter)para[0];
 						script_.RemoveElementAt(0);
 						continue;
-					}else	if(cmdId==9){		//ダメージ
+					}else	if(cmdId==SCR_REPAIR){		//ダメージ
 						game.Fighter fighter=(game.Fighter)para[0];
 						script_.RemoveElementAt(0);
 						continue;
-					}else	if(cmdId==10){	//情報入手
+					}else	if(cmdId==SCR_EFFECT){	//情報入手
 						apdat_.objects_.AddElement((int[])para[0]);
 						script_.RemoveElementAt(0);
 						continue;
-					}else	if(cmdId==11){		//SE
+					}else	if(cmdId==SCR_SE){		//SE
 						apdat_.PlaySe(info[2]);
 						script_.RemoveElementAt(0);
 						continue;
-					}else if(cmdId==3){	//リザルト
+					}else if(cmdId==SCR_GOAL){	//リザルト
 						ChangeResult(0);
 						script_.RemoveElementAt(0);
 						continue;
-					}else if(cmdId==12){	//コマンドの強制進行
+					}else if(cmdId==SCR_LANDING){	//コマンドの強制進行
 						cmdBox_.AddScriptMode(2);
 						cmdBox_.AddScriptVisible(true);
 						if(card_!=null){
@@ -211,7 +211,7 @@ namespace form{
 						ChangeEventMode(info[2]);
 						script_.RemoveElementAt(0);
 						continue;
-					}else if(cmdId==16){	//アイテム入手間隔
+					}else if(cmdId==SCR_EVENTSURPRISE){	//アイテム入手間隔
 						if(p==0){
 							int[] c=game.field.Field.GetCellLocation(unitX_,unitY_);
 							game.field.FieldChip mc=field_.mapchips_[c[1]][c[0]];
@@ -289,7 +289,7 @@ namespace form{
 						card_=null;
 						formMan_.ChangeCurrentForm(apdat_.frmBattle_,false);
 						break;
-					}else if(cmdId==20){	//グループを消去
+					}else if(cmdId==SCR_ERASE_EVENT){	//グループを消去
 						game.field.FieldChip mc=field_.GetMapChipFromPosition(unitX_,unitY_);
 						if(mc.CheckEventFalg(2)){
 							mc.overwritable_=false;	mc.eventId_=-1;	mc.group_=null;
@@ -536,7 +536,7 @@ namespace form{
 						}
 						script_.RemoveElementAt(0);
 						continue;
-					}else if(cmdId==32){			//燃料を消費
+					}else if(cmdId==SCR_CONSUME_FUEL_MOVE){			//燃料を消費
 						for(int i=0;i<myGroup_.units_.Length;i++){
 							game.field.FieldUnit unit=myGroup_.units_[i];
 							if(unit==null || !unit.IsExistFront()){	continue;	}
