@@ -145,7 +145,7 @@ public partial class FieldForm : MyFormBase {
 						}
 					}
 					// While script 16 runs on this chip, its goal markers are not drawn.
-					if (eventChip_ == mc && GetFirstScriptId() == 16) {
+					if (eventChip_ == mc && GetFirstScriptId() == SCR_EVENTSURPRISE) {
 						continue;
 					}
 					if (eventId == 1) {
