@@ -166,19 +166,19 @@ namespace form
                                 {
                                     continue;
                                 }
-                                game.@field.BattleTarget[] validTargets2 = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, skillData, weapon));
-                                if (validTargets2.Length > 0)
+                                game.@field.BattleTarget[] validTargets = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, skillData, weapon));
+                                if (validTargets.Length > 0)
                                 {
-                                    targetLists.AddElement(validTargets2);
+                                    targetLists.AddElement(validTargets);
                                 }
                             }
                         }
                         else
                         {
-                            game.@field.BattleTarget[] validTargets3 = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, skillData, null));
-                            if (validTargets3.Length > 0)
+                            game.@field.BattleTarget[] validTargets = apdat_.GetValidTargets(apdat_.MakeTargetMap(unit, skillData, null));
+                            if (validTargets.Length > 0)
                             {
-                                targetLists.AddElement(validTargets3);
+                                targetLists.AddElement(validTargets);
                             }
                         }
                         // A skill with no reachable target in any pairing is dropped entirely, so
@@ -478,10 +478,10 @@ namespace form
                                                                     {
                                                                         if (targetFighter.pilot_.equipSkill_[slot] != -1)
                                                                         {
-                                                                            int fuelConsumeSkill2 = targetFighter.GetFuelConsumeSkill(apdat_.skillData_[targetFighter.pilot_.equipSkill_[slot]]);
-                                                                            if (fuelConsumeSkill2 > fuelNeed)
+                                                                            int skillFuel = targetFighter.GetFuelConsumeSkill(apdat_.skillData_[targetFighter.pilot_.equipSkill_[slot]]);
+                                                                            if (skillFuel > fuelNeed)
                                                                             {
-                                                                                fuelNeed = fuelConsumeSkill2;
+                                                                                fuelNeed = skillFuel;
                                                                             }
                                                                         }
                                                                     }
