@@ -232,8 +232,7 @@ namespace form
                     }
                     // A reload candidate is added only when some weapon could reach a target but
                     // every such weapon is empty.
-                    bool flag3 = reachableWeapons > 0 && weaponTargets.Size() == 0;
-                    if (flag3)
+                    if (reachableWeapons > 0 && weaponTargets.Size() == 0)
                     {
                         candidates.AddElement(new object[]
                         {
