@@ -339,11 +339,11 @@ namespace form
 								{
 									this.apdat_.DrawSebShine(g, buttonX, buttonY - 6, this.apdat_.resField_.seb[59], 0, this.loopCounter_, 1f);
 									g.PushMatrix(bririlin.unity.ui.Matrix.Scale(0.67f, 0.67f, 0f, 0f));
-									int pickMedalCost2 = this.apdat_.GetPickMedalCost(this.field_.stage_, this.judgeDiceTerms_);
+									int pickMedalCost = this.apdat_.GetPickMedalCost(this.field_.stage_, this.judgeDiceTerms_);
 									this.apdat_.resCom_.DrawSeb(g, (float)(buttonX - 12), (float)(buttonY - 1), 145, 0);
 									// The cost is drawn in a different number style when the
 									// player has fewer medals than it needs.
-									this.apdat_.DrawNumImage(g, (this.apdat_.GetMedal() < pickMedalCost2) ? 41 : 38, (long)pickMedalCost2, (float)(buttonX + 2), (float)(buttonY - 1 + 3), 0, 0);
+									this.apdat_.DrawNumImage(g, (this.apdat_.GetMedal() < pickMedalCost) ? 41 : 38, (long)pickMedalCost, (float)(buttonX + 2), (float)(buttonY - 1 + 3), 0, 0);
 									g.PopMatrix();
 								}
 								if (pressed)
@@ -433,9 +433,9 @@ namespace form
 							if (this.diceState_ != 3)
 							{
 								float scale = 1f + this.diceObject_[2] / 10f;
-								bririlin.unity.ui.Matrix matrix2 = new bririlin.unity.ui.Matrix();
-								matrix2.SetScale(scale, scale, 0f, 0f);
-								g.PushMatrix(matrix2);
+								bririlin.unity.ui.Matrix matrix = new bririlin.unity.ui.Matrix();
+								matrix.SetScale(scale, scale, 0f, 0f);
+								g.PushMatrix(matrix);
 								// Height also shifts the die up (height squared / 4.5) and
 								// slightly left, and scales it by 1 + height/10.
 								int dieX = (int)((float)centerX + this.diceObject_[0] - this.diceObject_[2] * this.diceObject_[2] / 50f);
@@ -497,10 +497,10 @@ namespace form
 						}
 						float scale = Graph.Easing(0f, 1f, 15f, (float)this.resultFrame_, 80f);
 						float angle = Graph.Easing(0, 720, 15, this.resultFrame_, 0);
-						bririlin.unity.ui.Matrix matrix3 = new bririlin.unity.ui.Matrix();
-						matrix3.PostScale(scale, scale, 0f, 0f);
-						matrix3.PostRotate(angle, 0f, 0f);
-						g.PushMatrix(matrix3);
+						bririlin.unity.ui.Matrix matrix = new bririlin.unity.ui.Matrix();
+						matrix.PostScale(scale, scale, 0f, 0f);
+						matrix.PostRotate(angle, 0f, 0f);
+						g.PushMatrix(matrix);
 						if (this.resultFrame_ >= 15)
 						{
 							this.apdat_.resField_.DrawSeb(g, (float)centerX, (float)centerY, 49);
@@ -517,8 +517,8 @@ namespace form
 						this.apdat_.resField_.DrawSeb(g, (float)centerX, (float)centerY, 6);
 						if (16 <= this.resultFrame_ && this.resultFrame_ <= 20)
 						{
-							int colorA2 = main.Util.Easing2(0, 255, 5, this.resultFrame_ - 15, -80);
-							g.SetRenderMode(1, colorA2, 255);
+							int colorA = main.Util.Easing2(0, 255, 5, this.resultFrame_ - 15, -80);
+							g.SetRenderMode(1, colorA, 255);
 							main.Util.DrawSilhouette(g, centerX, centerY, this.apdat_.resField_.seb[49], 0, Graphics.GetColorOfRGB(255, 255, 255));
 							g.SetRenderMode();
 						}
