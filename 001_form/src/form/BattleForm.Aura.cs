@@ -102,14 +102,14 @@ namespace form
 								}
 								if (fighter.auraEffect_[i] != null)
 								{
-									int[] effectPosition2 = this.GetEffectPosition(fieldUnit);
-									game.Effect effect2 = fighter.auraEffect_[i];
+									int[] effectPosition = this.GetEffectPosition(fieldUnit);
+									game.Effect effect = fighter.auraEffect_[i];
 									if (this.state_ != 5)
 									{
-										effect2.param_[0] = (float)effectPosition2[0];
-										effect2.param_[1] = (float)effectPosition2[1];
-										effect2.param_[2] = (float)effectPosition2[2];
-										effect2.param_[7] = (float)(effectPosition2[3] - 50 + fighter.auraSkill_[i].auraPriority_ * 10);
+										effect.param_[0] = (float)effectPosition[0];
+										effect.param_[1] = (float)effectPosition[1];
+										effect.param_[2] = (float)effectPosition[2];
+										effect.param_[7] = (float)(effectPosition[3] - 50 + fighter.auraSkill_[i].auraPriority_ * 10);
 									}
 									else
 									{
@@ -117,9 +117,9 @@ namespace form
 										// In state 5 only rotation follows the fighter. Effects
 										// marked fixedRotate_ keep the angle they were created
 										// with.
-										if (!effect2.data_.fixedRotate_)
+										if (!effect.data_.fixedRotate_)
 										{
-											effect2.param_[8] = (float)(rotation - effect2.data_.baseRotate_);
+											effect.param_[8] = (float)(rotation - effect.data_.baseRotate_);
 										}
 									}
 								}
