@@ -78,13 +78,13 @@ namespace form {
             }
             // A 2x2 grid by index: index / 2 gives the column and index % 2 the row, so index 3
             // lands at row 1, column 1. A repeated index overwrites the earlier unit.
-            FieldUnit[][] array = JTool.MakeArray<FieldUnit[][]>(new int[]{2, 2});
+            FieldUnit[][] grid = JTool.MakeArray<FieldUnit[][]>(new int[]{2, 2});
             bool enemyOnly = true;
             for (int j = 0; j < units.Size(); j++) {
                 FieldUnit unit = (FieldUnit) units.ElementAt(j);
                 int blockX = unit.index_ / 2;
                 int blockZ = unit.index_ % 2;
-                array[blockZ][blockX] = unit;
+                grid[blockZ][blockX] = unit;
                 // Stays true only while every unit is type 3 or in defense mode 2; then the layout
                 // is mirrored on X below.
                 if (unit != null && unit.type_ != 3 && unit.fighter_.defenseMode_ != 2) {
@@ -93,24 +93,24 @@ namespace form {
             }
             units.RemoveAllElements();
             // Rebuilds the list from the last row back to row 0, so row 1 comes first.
-            for (int blockZ2 = array.Length - 1; blockZ2 >= 0; blockZ2--) {
-                for (int blockX2 = 0; blockX2 < array[blockZ2].Length; blockX2++) {
-                    if (array[blockZ2][blockX2] != null) {
-                        units.AddElement(array[blockZ2][blockX2]);
+            for (int blockZ = grid.Length - 1; blockZ >= 0; blockZ--) {
+                for (int blockX = 0; blockX < grid[blockZ].Length; blockX++) {
+                    if (grid[blockZ][blockX] != null) {
+                        units.AddElement(grid[blockZ][blockX]);
                     }
                 }
             }
             int[] areas = new int[units.Size()];
             for (int k = 0; k < units.Size(); k++) {
-                FieldUnit unit2 = (FieldUnit) units.ElementAt(k);
-                int[] rect = unit2.fighter_.GetRenderRect(100);
+                FieldUnit unit = (FieldUnit) units.ElementAt(k);
+                int[] rect = unit.fighter_.GetRenderRect(100);
                 areas[k] = rect[2] * rect[3];
             }
             // Bubble sort on render area, swapping only when the earlier unit is over 10% plus 400
             // larger. Areas 5000 and 4000 stay in place, since 5000 is not above 4800. Near-equal
             // sizes keep their row order.
-            for (int k2 = 0; k2 < areas.Length - 1; k2++) {
-                for (int n = areas.Length - 1; n > k2; n--) {
+            for (int i = 0; i < areas.Length - 1; i++) {
+                for (int n = areas.Length - 1; n > i; n--) {
                     if (areas[n - 1] > areas[n] * 110 / 100 + 400) {
                         Util.ArrayChange(areas, n - 1, n);
                         Util.ArrayChange(units, n - 1, n);
@@ -132,17 +132,17 @@ namespace form {
                 }
             }
             for (int m = 0; m < units.Size(); m++) {
-                FieldUnit unit3 = (FieldUnit) units.ElementAt(m);
-                if (unit3.type_ != 3) {
+                FieldUnit unit = (FieldUnit) units.ElementAt(m);
+                if (unit.type_ != 3) {
                     // Never true after the search above, because dir was set from the first
                     // non-type-3 unit.
                     if (dir == -1) {
                         dir = 1;
-                        if (unit3.group_.type_ == 0) {
+                        if (unit.group_.type_ == 0) {
                             dir = -1;
                         }
                     }
-                    Fighter fighter = unit3.fighter_;
+                    Fighter fighter = unit.fighter_;
                     float posX = 0f;
                     float posY = 0f;
                     float posAlt = 0f;
@@ -178,7 +178,7 @@ namespace form {
                     }
                     // A unit in area 2 is raised by 3000, with smaller cuts in state 5 and
                     // landform 3 depending on the group size.
-                    if (unit3.area_ == 2) {
+                    if (unit.area_ == 2) {
                         posAlt += 3000f;
                         if (this.state_ == 5) {
                             posAlt -= 10f;
@@ -192,7 +192,7 @@ namespace form {
                             }
                         }
                     }
-                    else if (unit3.fighter_.IsFlying()) {
+                    else if (unit.fighter_.IsFlying()) {
                         posAlt += 30f;
                     }
                     int[] rectC = fighter.GetRenderRect();
