@@ -915,21 +915,21 @@ namespace form {
                                 if( nomsg > 0 ){
                                     scripts.AddElement( ScriptObject.MessageWait( 10 ) ) ;
                                 }
-                                SkillData skill2 = apdat_.skillData_[ id ] ;
+                                SkillData enchantSkill = apdat_.skillData_[ id ] ;
                                 Fighter.Enchant enchant = target.AddEnchant( target, id, 1, -1, null ) ;
                                 if( enchant != null ){
                                     FieldUnit u = target.unit_ ;
-                                    for( int k = 0 ; k < skill2.textEnchant_.Length ; k++ ){
-                                        scripts.AddElement( ScriptObject.Message( MyFormBase.LT( skill2.textEnchant_[ k ], target.GetNameP() + "\t" + skill2.name_ ) ) ) ;
+                                    for( int k = 0 ; k < enchantSkill.textEnchant_.Length ; k++ ){
+                                        scripts.AddElement( ScriptObject.Message( MyFormBase.LT( enchantSkill.textEnchant_[ k ], target.GetNameP() + "\t" + enchantSkill.name_ ) ) ) ;
                                     }
-                                    if( skill2.enchantSeGive_ != -1 ){
-                                        scripts.AddElement( ScriptObject.Se( u, skill2.enchantSeGive_ ) ) ;
+                                    if( enchantSkill.enchantSeGive_ != -1 ){
+                                        scripts.AddElement( ScriptObject.Se( u, enchantSkill.enchantSeGive_ ) ) ;
                                     }
-                                    if( skill2.enchantStatusBoxGive_ != -1 ){
-                                        scripts.AddElement( ScriptObject.StatusBox( u, skill2.enchantStatusBoxGive_ ) ) ;
+                                    if( enchantSkill.enchantStatusBoxGive_ != -1 ){
+                                        scripts.AddElement( ScriptObject.StatusBox( u, enchantSkill.enchantStatusBoxGive_ ) ) ;
                                     }
-                                    if( skill2.enchantEffectGive_ != -1 ){
-                                        scripts.AddElement( ScriptObject.Effect( u, 0, 0, 0, skill2.enchantEffectGive_, 34, -1, 0, skill2 ) ) ;
+                                    if( enchantSkill.enchantEffectGive_ != -1 ){
+                                        scripts.AddElement( ScriptObject.Effect( u, 0, 0, 0, enchantSkill.enchantEffectGive_, 34, -1, 0, enchantSkill ) ) ;
                                     }
                                     nomsg ++ ;
                                 }
