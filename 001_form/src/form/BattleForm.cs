@@ -158,24 +158,24 @@ namespace form
 						f.Init(2, c.plane_, 1, c, 0, 100, 100, false, ((g == 0) ? 0 : 1));
 						f.SetShapeParts();
 						f.SetPosition(0, 0, 3000);
-						Parts[] arr1 = c.plane_.parts_[1];
+						Parts[] arms = c.plane_.parts_[1];
 						// The weapon parts' useMax_ values are saved before AdjustAllMagazines and
 						// restored afterwards. The adjusted value is kept in advUseMax_, and
 						// useMax_ goes back to what the pilot set.
-						int[] backNum = new int[arr1.Length];
-						for (int bc = 0; bc < arr1.Length; bc++)
+						int[] backNum = new int[arms.Length];
+						for (int bc = 0; bc < arms.Length; bc++)
 						{
-							if (arr1[bc] != null)
+							if (arms[bc] != null)
 							{
-								backNum[bc] = arr1[bc].useMax_; 
+								backNum[bc] = arms[bc].useMax_; 
 							}
 						}
 						c.plane_.AdjustAllMagazines();
-						for (int bc = 0; bc < arr1.Length; bc++)
+						for (int bc = 0; bc < arms.Length; bc++)
 						{
-							if (arr1[bc] == null) continue;
-							arr1[bc].advUseMax_ = arr1[bc].useMax_;
-							arr1[bc].useMax_ = backNum[bc];
+							if (arms[bc] == null) continue;
+							arms[bc].advUseMax_ = arms[bc].useMax_;
+							arms[bc].useMax_ = backNum[bc];
 						}
 						// Magazines start full, at whatever GetUseMax reports after the swap
 						// above.
@@ -757,9 +757,9 @@ namespace form
 				try
 				{
 					_draw(g);
-					for (int n0 = 0; n0 < apdat_.statusBox_.Length; n0++)
+					for (int n = 0; n < apdat_.statusBox_.Length; n++)
 					{
-						StatusBox sb = apdat_.statusBox_[n0];
+						StatusBox sb = apdat_.statusBox_[n];
 						sb.Draw(g, 0, 0, 0, false, -1, false);
 					}
 				}
