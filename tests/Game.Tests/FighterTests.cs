@@ -87,7 +87,7 @@ namespace Game.Tests
 
 			// Defense 100 halves the power; fire on water is weak (150%), fire on fire resists.
 			Assert.Equal(100, target.GetAttackDamage(attacker, power, Fighter.ATTRIB_NONE, 0, 0, false));
-			Assert.Equal(Fighter.AFFINITY_WEAK, target.GetAttributAffinity(Fighter.ATTRIB_FIRE));
+			Assert.Equal(Fighter.AFFINITY_WEAK, target.GetAttributeAffinity(Fighter.ATTRIB_FIRE));
 			Assert.Equal(150, target.GetAttackDamage(attacker, power, Fighter.ATTRIB_FIRE, 0, 0, false));
 			Assert.Equal(225, target.GetAttackDamage(attacker, power, Fighter.ATTRIB_FIRE, 0, 0, true));
 			Assert.Equal(50, attacker.GetAttributeDamageRatio(Fighter.ATTRIB_FIRE));

@@ -566,7 +566,7 @@ namespace data
 				// runs, or the stream falls out of step.
 				stages_ = StreamUtil.ReadArray<int[]>( stream, 4);
 			}
-			if( IsGuellira()) {
+			if( IsGuerrilla()) {
 				guerrillaBeginTime_ = StreamUtil.ReadLong( stream);
 			}
 		}
@@ -582,7 +582,7 @@ namespace data
 			if( IsChallenge()) {
 				StreamUtil.WriteArray( os, stages_, 4);
 			}
-			if( IsGuellira()) {
+			if( IsGuerrilla()) {
 				StreamUtil.WriteLong( os, guerrillaBeginTime_);
 			}
 		}
@@ -801,7 +801,7 @@ namespace data
 		/// ゲリライベント土偶であるかを返す
 		/// </summary>
 		/// <returns></returns>
-		public bool IsGuellira()
+		public bool IsGuerrilla()
 		{
 			return type_ == TYPE_GUERRILLA;
 		}

@@ -38,7 +38,7 @@ namespace data {
         public int medalshopRaiseBuyNum_;
         public int medalshopRaiseRevise_ = 0;
         public bool medalshopRaisePermanence_ = false;
-        public int toolSkilId_;         // skill
+        public int toolSkillId_;         // skill
         public int toolValue_;          // tool
         public int toolUseTime_;        // tool
         public int[] toolUseEffect_;        // tool
@@ -329,7 +329,7 @@ namespace data {
             medalshopRaiseBuyNum_ = JInteger.ParseInt(vv[i++]);
             medalshopRaiseRevise_ = JInteger.ParseInt(vv[i++]);
             medalshopRaisePermanence_ = JInteger.ParseInt(vv[i++]) == 1;
-            toolSkilId_ = JInteger.ParseInt(vv[i++]);
+            toolSkillId_ = JInteger.ParseInt(vv[i++]);
             toolValue_ = JInteger.ParseInt(vv[i++]);
             toolUseTime_ = JInteger.ParseInt(vv[i++]);
             toolUseEffect_ = Util.GetIntArray(vv[i++]);
@@ -1101,8 +1101,8 @@ namespace data {
         }
 
         public SkillData GetSkill() {
-            if (toolSkilId_ != -1) {
-                return apdat_.skillData_[toolSkilId_];
+            if (toolSkillId_ != -1) {
+                return apdat_.skillData_[toolSkillId_];
             }
             return null;
         }

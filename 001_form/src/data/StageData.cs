@@ -519,7 +519,7 @@ public class StageData : BaseData
 				}
 			}
 
-			if (IsGuellira()) {
+			if (IsGuerrilla()) {
 				level_ = StreamUtil.ReadShort(stream);
 				// 変更されたマップチップ情報を再読込
 				for (int y = 0; y < mapchips_.Length; y++) {
@@ -594,7 +594,7 @@ public class StageData : BaseData
 				StreamUtil.WriteByte(os, (sbyte)pos[1]);
 			}
 
-			if (IsGuellira()) {
+			if (IsGuerrilla()) {
 				StreamUtil.WriteShort(os, (short)level_);
 
 				List<int[]> chipPos = new List<int[]>();
@@ -2030,9 +2030,9 @@ public class StageData : BaseData
 		{
 			return GetArea().IsChallenge();
 		}
-		public bool IsGuellira()
+		public bool IsGuerrilla()
 		{
-			return GetArea().IsGuellira();
+			return GetArea().IsGuerrilla();
 		}
 		public AreaData[] GetLandformAreas()
 		{

@@ -244,7 +244,7 @@ namespace form
 				if (apdat_.Check(1L))
 				{
 					// Each unit gets at most one drop roll.
-					if (!to.isDropedItem_)
+					if (!to.isDroppedItem_)
 					{
 						int statusBonus = 0;
 						if (from != null)
@@ -320,10 +320,10 @@ namespace form
 								group.AddDropItem(item);
 								if (item.GetItemData(true).rare_ > 0)
 								{
-									to.isDropedRare_ = true;
+									to.isDroppedRare_ = true;
 								}
 								dropedSilverTool_ = true;
-								to.isDropedItem_ = true;
+								to.isDroppedItem_ = true;
 							}
 							else
 							{
@@ -414,16 +414,16 @@ namespace form
 												group.AddDropItem(drop);
 												if (drop.type_ == 10 && drop.GetItemData(true).rare_ > 0)
 												{
-													to.isDropedRare_ = true;
+													to.isDroppedRare_ = true;
 												}
 												if (drop.type_ == 0 && drop.GetPartsData(true).rare_ > 0)
 												{
-													to.isDropedRare_ = true;
+													to.isDroppedRare_ = true;
 												}
 											}
 										}
 									}
-									to.isDropedItem_ = true;
+									to.isDroppedItem_ = true;
 								}
 							}
 						}
@@ -491,8 +491,8 @@ namespace form
 										droppedParts.SetQuality(partsList[chosen].quality_);
 										DataPack partsDrop = new DataPack(droppedParts);
 										group.AddDropItem(partsDrop);
-										to.isDropedRare_ = (partsData.rare_ > 0);
-										to.isDropedItem_ = true;
+										to.isDroppedRare_ = (partsData.rare_ > 0);
+										to.isDroppedItem_ = true;
 									}
 								}
 							}
@@ -509,9 +509,9 @@ namespace form
 						}
 					}
 					// Units with crash effect 1 show no casket even when they dropped something.
-					if (to.isDropedItem_ && to.fighter_.crashEffect_ != 1)
+					if (to.isDroppedItem_ && to.fighter_.crashEffect_ != 1)
 					{
-						DropCasket(to, to.isDropedRare_);
+						DropCasket(to, to.isDroppedRare_);
 					}
 				}
 				// Each kill moves the front unit of the rear queue into reinforcements and marks

@@ -252,7 +252,7 @@ namespace form
 									if(otherwiseDispColor)
 									{
 										fighter.SetActionInfo(null, -1, null, null, -1, activeUnit_.fighter_, parts == null ? -1 : parts.GetCategoryId(), 2);
-										int affinity = fighter.GetAttributAffinity(attribute);
+										int affinity = fighter.GetAttributeAffinity(attribute);
 										int level = -1;
 										// Only affinity values 0, 1 and 3 draw an icon; every
 										// other value draws nothing.

@@ -154,7 +154,7 @@ namespace form {
 					dialog_ = new SubForm(SubForm.TYPE_TARGET_SELECT);
 					dialog_.fighter_ = activeUnit_.fighter_;
 					dialog_.itemData_ = shopCamera_;
-					dialog_.skill_ = apdat_.skillData_[shopCamera_.toolSkilId_];
+					dialog_.skill_ = apdat_.skillData_[shopCamera_.toolSkillId_];
 					Push(dialog_);
 				}
 				else if ((dialog.type_ == SubForm.TYPE_USE_INVENTORY_SELECT || dialog.type_ == SubForm.TYPE_TARGET_SELECT) && dialog.result_ != -1 && dialog.itemData_ != null && dialog.itemData_.Check(data.ItemData.FLAG_CAMERA)) {
@@ -162,7 +162,7 @@ namespace form {
 					// camera in inventory slot result_, or pays the medals (no slot)
 					photoItem_ = dialog.itemData_;
 					photoItemIndex_ = dialog.type_ == SubForm.TYPE_TARGET_SELECT ? -1 : dialog.result_;
-					photoUnit_ = dialog.battleTarget_.mainTerget_;
+					photoUnit_ = dialog.battleTarget_.mainTarget_;
 					SetPhotoMode(game.FaceView.PHOTOMODE_SULF);
 				}
 			}

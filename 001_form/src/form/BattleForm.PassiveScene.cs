@@ -398,7 +398,7 @@ namespace form
                             }
                             if (traject != 1 && traject != 6 && traject != 3)
                             {
-                                targetBullet.speedMax_ = targetBullet.speesMaxOrg_;
+                                targetBullet.speedMax_ = targetBullet.speedMaxOrg_;
                             }
                             if (targetBullet.followTraject_ != 2)
                             {

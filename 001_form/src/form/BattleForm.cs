@@ -664,7 +664,7 @@ namespace form
 				}
 				if (u != null)
 				{
-					u.isDropedItem_ = true; 
+					u.isDroppedItem_ = true; 
 				}
 			}
 			startMoveUnit_ = true;

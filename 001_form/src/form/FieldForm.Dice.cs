@@ -561,7 +561,7 @@ namespace form
 			// A route is recorded at a chip when its remaining moves run out, or at any chip
 			// carrying event flag 4. With skill 123 active in command mode 6, every chip passed is
 			// recorded.
-			bool reach = dist <= 0 || chip.CheckEventFalg(4);
+			bool reach = dist <= 0 || chip.CheckEventFlag(4);
 			if (cmdBox_.mode_ == 6 && cmdBox_.skill_.id_ == 123)
 			{
 				reach = true;
@@ -820,7 +820,7 @@ namespace form
 				FieldChip chip = raderChips_[i];
 				// Only fully hidden chips (blind_ 100) that have event flag 8 or a drop item with
 				// opt_[4] equal to 1 are detected.
-				if (chip.blind_ != 100 || (!chip.CheckEventFalg(8) && (chip.fieldDropItem_ == null || chip.fieldDropItem_.opt_[4] != 1)))
+				if (chip.blind_ != 100 || (!chip.CheckEventFlag(8) && (chip.fieldDropItem_ == null || chip.fieldDropItem_.opt_[4] != 1)))
 				{
 					continue;
 				}
@@ -906,7 +906,7 @@ namespace form
 			for (int i = 0; i < field_.cellList_.Length; i++)
 			{
 				FieldChip chip = field_.cellList_[i];
-				if (chip.CheckEventFalg(8) || (chip.fieldDropItem_ != null && chip.fieldDropItem_.opt_[4] == 1))
+				if (chip.CheckEventFlag(8) || (chip.fieldDropItem_ != null && chip.fieldDropItem_.opt_[4] == 1))
 				{
 					chips.AddElement(chip);
 				}

@@ -252,7 +252,7 @@ namespace form
 				FieldChip fieldChip = this.field_.mapchips_[cellLocation[1]][cellLocation[0]];
 				// A "touch to finish" prompt replaces the counter when no moves are left or the
 				// current cell has event flag 4. Skill id 123 in mode 6 always forces it.
-				bool finishPrompt = movesLeft == 0 || fieldChip.CheckEventFalg(4);
+				bool finishPrompt = movesLeft == 0 || fieldChip.CheckEventFlag(4);
 				if (this.cmdBox_.mode_ == 6 && ((CommandBox)this.cmdBox_).skill_.id_ == 123)
 				{
 					finishPrompt = true;
@@ -283,7 +283,7 @@ namespace form
 				// shows the count, or else a bobbing sprite that moves 2 pixels every 8 frames.
 				int markerX = this.unitX_ + (FieldForm.VIEW_X - this.camX_);
 				int markerY = this.unitY_ + (FieldForm.VIEW_Y - this.camY_) - 20 - 28;
-				if (movesLeft > 0 && !fieldChip.CheckEventFalg(4))
+				if (movesLeft > 0 && !fieldChip.CheckEventFlag(4))
 				{
 					this.apdat_.DrawNumImage(g, 113, (long)movesLeft, (float)markerX, (float)markerY, 0, 2);
 				}

@@ -291,7 +291,7 @@ namespace form{
 						break;
 					}else if(cmdId==SCR_ERASE_EVENT){	//グループを消去
 						game.field.FieldChip mc=field_.GetMapChipFromPosition(unitX_,unitY_);
-						if(mc.CheckEventFalg(2)){
+						if(mc.CheckEventFlag(2)){
 							mc.overwritable_=false;	mc.eventId_=-1;	mc.group_=null;
 						}
 						script_.RemoveElementAt(0);

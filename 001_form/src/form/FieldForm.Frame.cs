@@ -510,7 +510,7 @@ namespace form
 
                         // A route is confirmed only when it is exactly moveDist_ long, or when it
                         // ends on a goal cell. Skill 123 in skill mode lifts the goal requirement.
-                        bool hasGoal = currentChip.CheckEventFalg(4);
+                        bool hasGoal = currentChip.CheckEventFlag(4);
                         if (cmdBox_.mode_ == 6 && cmdBox_.skill_.id_ == 123)
                         {
                             hasGoal = true;

@@ -579,7 +579,7 @@ namespace form
 				            // has event flag 1, or has an active map event marked Check(1).
 				            if (mc.src_ != null) visible = (field_.stage_.visibleMapChips_[mc.src_[1]][mc.src_[0]] != 0);
 				            if (x == field_.startPoint_[0] && y == field_.startPoint_[1]) visible = true;
-				            if (mc.CheckEventFalg(1)) visible = true;
+				            if (mc.CheckEventFlag(1)) visible = true;
 				            if (mc.eventId_ >= 100)
 				            {
 				                data.MapEventData md = apdat_.mapEventData_[mc.eventId_ - 100];

@@ -1225,7 +1225,7 @@ public class RunwayForm : MyFormBase
 			fighter.x_ = 342;
 			fighter.h_ = 0;
 			fighter.baseH_ = 0;
-			fighter.tireDownRaio_ = 100;
+			fighter.tireDownRatio_ = 100;
 			fighter.SetTireState(0);
 			fighter.propeller_ = 3;
 			fighter.rotate_ = fighter.GetBaseRotate();

@@ -448,7 +448,7 @@ g.SetColor(selectcol);
 }
 if (eff[0] == 12) {
 data.SpecialEffectData d = apdat_.specialEffectData_[eff[1]];
-apdat_.DrawSpeicalEffectIcon(g, cols[0], y - 1, d.id_, eff[3], eff[2] == 1);
+apdat_.DrawSpecialEffectIcon(g, cols[0], y - 1, d.id_, eff[3], eff[2] == 1);
 } else {
 data.AttributeData ad = apdat_.attributeData_[eff[1]];
 apdat_.DrawIcon(g, cols[0], y - 2, parts.GetData(), true, ad.id_, (game.Airplane)null);

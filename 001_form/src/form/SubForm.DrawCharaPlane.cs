@@ -1479,7 +1479,7 @@ namespace form
 								color = main.AppData.COLOR_SELECT_TEXT;
 							}
 
-							apdat_.DrawSpeicalEffectIcon(g, x1, y-1, speID, int.MaxValue, false);
+							apdat_.DrawSpecialEffectIcon(g, x1, y-1, speID, int.MaxValue, false);
 							g.SetColor(color);
 							g.DrawString((speID==-1)?string.Empty:apdat_.specialEffectData_[speID].name_, x1+40,y);
 

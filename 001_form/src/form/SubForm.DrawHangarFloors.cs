@@ -1195,7 +1195,7 @@ namespace form
 				if(type_ == TYPE_CHOOSE_PARTS_SE && parts_.specialEffects_.Size() > 0)
 				{
 					int[]	data2 = (int[])parts_.specialEffects_.FirstElement();
-					apdat_.DrawSpeicalEffectIcon( g , matrix[7] - 31 , top - 2 , data2[ 0 ] , data2[ 1 ] , data2[ 2 ] == 1 );
+					apdat_.DrawSpecialEffectIcon( g , matrix[7] - 31 , top - 2 , data2[ 0 ] , data2[ 1 ] , data2[ 2 ] == 1 );
 				}
 				top = matrix[6] + 12;
 
@@ -1239,7 +1239,7 @@ namespace form
 					{
 						int[]	data2 = qlist1_[ i ];
 						data.SpecialEffectData	se = apdat_.specialEffectData_[ data2[ 0 ] ];
-						apdat_.DrawSpeicalEffectIcon( g , left , top - 2 , data2[ 0 ] , data2[ 1 ] , data2[ 2 ] == 1 );
+						apdat_.DrawSpecialEffectIcon( g , left , top - 2 , data2[ 0 ] , data2[ 1 ] , data2[ 2 ] == 1 );
 	
 						// data2 holds id, value and a flag. A flag of 1 shows the value as a
 						// percentage, for example 5 is shown as "+5%".

@@ -1362,7 +1362,7 @@ private void _draw2a(Graphics g){
 		int itemY = rect [6] + 7;
 		DrawFieldBarImage (g, itemX, itemY, itemW, area_, true);
 
-		if( area_.IsGuellira() ){
+		if( area_.IsGuerrilla() ){
 			string str2 = null;
 			int offset = 0;
 			if( area_.id_ == 61 ){

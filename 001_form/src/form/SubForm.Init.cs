@@ -1309,7 +1309,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 					slots[i].quality_ = item.GetQuality();
 				}
 			}
-			parts_.UpdateRainforseSlots();
+			parts_.UpdateReinforceSlots();
 			qlist2_ = java.util.JTool.MakeArray<int[][]>(new int[]{ 18, 10 });
 			for(int i = 0; i < qlist2_.Length; i++) {
 				qlist2_[i][0] = qlist2_[i][1] = qlist2_[i][2] = parts_.GetSpeck(i);
@@ -3173,7 +3173,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		}
 		else if(type_ == TYPE_USE_INVENTORY_SELECT) {
 			if(arg1_ == 2) {
-				data.SkillData skill = apdat_.skillData_[itemData_.toolSkilId_];
+				data.SkillData skill = apdat_.skillData_[itemData_.toolSkillId_];
 				if(fighter_.CheckUsableSkill(skill, false, card_, itemData_)) {
 					dialog_ = new SubForm(TYPE_TARGET_SELECT);
 					dialog_.fighter_ = fighter_;
@@ -3198,7 +3198,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			for(int i = 0; i < apdat_.advInventory_.Length; i++) {
 				list1_[i] = -1;
 				if(apdat_.advInventory_[i] != null) {
-					list1_[i] = apdat_.advInventory_[i].toolSkilId_;
+					list1_[i] = apdat_.advInventory_[i].toolSkillId_;
 				}
 			}
 			if(arg1_ == 1) {

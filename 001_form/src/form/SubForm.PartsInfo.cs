@@ -334,7 +334,7 @@ namespace form {
                 if (a != 255) {
                     g.SetRenderMode(1, a, 255 - a);
                 }
-                apdat_.DrawSpeicalEffectIcon(g, x2, y2, rens[i][0], rens[i][1], false);
+                apdat_.DrawSpecialEffectIcon(g, x2, y2, rens[i][0], rens[i][1], false);
                 if (a != 255) {
                     g.SetRenderMode();
                 }
@@ -410,7 +410,7 @@ namespace form {
                         level = se[1];
                         isSilver = se[2] == 1;
                     }
-                    data.DrawSpeicalEffectIcon(g, x2, y2, index, level, isSilver);
+                    data.DrawSpecialEffectIcon(g, x2, y2, index, level, isSilver);
                 }
             }
             g.EndLocalCoordination();
@@ -495,7 +495,7 @@ namespace form {
                         level = se[1];
                         isSilver = se[2] == 1;
                     }
-                    context.DrawSpeicalEffectIcon(g, x2, y2, index, level, isSilver);
+                    context.DrawSpecialEffectIcon(g, x2, y2, index, level, isSilver);
                 }
             }
             return specialEffectDataNum;

@@ -119,13 +119,13 @@ namespace form
 				{
 					g.DrawStringBold(field.name_, (float)barInfo[0], (float)barInfo[1], outlineColor, 2);
 				}
-				else if (field.IsGuellira())
+				else if (field.IsGuerrilla())
 				{
 					g.DrawStringBold(field.name_, (float)(barInfo[0] + 5), (float)barInfo[1], outlineColor
 						, 2);
 				}
 			}
-			if (field.IsGuellira())
+			if (field.IsGuerrilla())
 			{
 				// Remaining time is the guerrilla length, given in hours and converted to ms,
 				// minus the time elapsed since it began. It is clamped at 0, so an expired area

@@ -217,7 +217,7 @@ namespace form {
                                 }
                             }
                             this.apdat_.save_.ints[137] = 0;
-                            if (this.area_ != null && this.area_.IsGuellira()) {
+                            if (this.area_ != null && this.area_.IsGuerrilla()) {
                                 global::main.Counter.CountUp(global::main.Counter.Type.Guerrilla, 1, this.area_);
                             }
                             // Saves this sortie's stamina and money costs, then auto-saves.
@@ -2290,7 +2290,7 @@ namespace form {
                                         else {
                                             if ((int)this.apdat_.save_.ints[151] < this.apdat_.GetTrunkExpandMax()) {
                                                 int trunkExpandCost = this.apdat_.GetTrunkExpandCost();
-                                                this.dialog_ = MakeMedalDialogYesNo(LT("これ以上預かれません。\n<0><co=60,100,200><1>枚</co>で、\n契約台数を<co=60,100,200><2>台</co>増やしますか？", "青空ﾒﾀﾞﾙ\t" + trunkExpandCost + "\t" + this.apdat_.GetTrankExpandAdd()), trunkExpandCost, SubForm.DLGID_TRUNK_EXPAND);
+                                                this.dialog_ = MakeMedalDialogYesNo(LT("これ以上預かれません。\n<0><co=60,100,200><1>枚</co>で、\n契約台数を<co=60,100,200><2>台</co>増やしますか？", "青空ﾒﾀﾞﾙ\t" + trunkExpandCost + "\t" + this.apdat_.GetTrunkExpandAdd()), trunkExpandCost, SubForm.DLGID_TRUNK_EXPAND);
                                                 return base.Push(this.dialog_);
                                             }
                                             return this.Push(LT("これ以上預かれません"));
@@ -4387,7 +4387,7 @@ namespace form {
                                 // At frame 28 the item combinations are scored and each changed
                                 // slot starts its count animation.
                                 if (taskFrame == 28) {
-                                    this.parts_.UpdateRainforseSlots();
+                                    this.parts_.UpdateReinforceSlots();
                                     game.Parts.ReinforceSlot reinforceSlot = this.parts_.reinforceSlot_[slot];
                                     data.ItemData itemData = this.apdat_.itemData_[reinforceSlot.itemId_];
                                     int quality = reinforceSlot.quality_;

@@ -5953,7 +5953,7 @@ namespace form
                         "青空ﾒﾀﾞﾙ\t",
                         need4,
                         "\t",
-                        this.apdat_.GetTrankExpandAdd()
+                        this.apdat_.GetTrunkExpandAdd()
                         })), need4, DLGID_TRUNK_EXPAND));
                     }
                 }

@@ -169,7 +169,7 @@ namespace game
 			members_=MakeMembers(vsInfo_, teamName_, vsFriendid_);
 		}
 
-		public long GetRevangeRemainTime()
+		public long GetRevengeRemainTime()
 		{
 			if(decision_) return 0;
 			

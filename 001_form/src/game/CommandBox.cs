@@ -1535,11 +1535,11 @@ public class CommandBox {
                             
                             //単体のターゲット
                             if(tg.units_.Size() == 1 
-                                    && tg.mainTerget_ != null
-                                    && tg.mainTerget_.fighter_.creature_ != null
-                                    && tg.mainTerget_.GetNameLong().Equals(tg.name_)) {
+                                    && tg.mainTarget_ != null
+                                    && tg.mainTarget_.fighter_.creature_ != null
+                                    && tg.mainTarget_.GetNameLong().Equals(tg.name_)) {
                                 //アイコン
-                                int attr = tg.mainTerget_.fighter_.GetAttribute();
+                                int attr = tg.mainTarget_.fighter_.GetAttribute();
                                 apdat_.resCom_.DrawSeb(g,
                                             space[0]-1,
                                             dy1-1,

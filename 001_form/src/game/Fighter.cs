@@ -241,7 +241,7 @@ public class Fighter : GameObject
 	public int propellerSpeed_;
 	public bool isRotatePropeller_;
 	private int propellerCount_;
-	public int tireDownRaio_;
+	public int tireDownRatio_;
 	public int tireRoll_;
 	private int tireState_;
 	public int subduction_;
@@ -381,7 +381,7 @@ public class Fighter : GameObject
 		propeller_ = copy.propeller_;
 		propellerSpeed_ = copy.propellerSpeed_;
 		isRotatePropeller_ = copy.isRotatePropeller_;
-		tireDownRaio_ = copy.tireDownRaio_;
+		tireDownRatio_ = copy.tireDownRatio_;
 		tireRoll_ = copy.tireRoll_;
 		tireState_ = copy.tireState_;
 		subduction_ = copy.subduction_;
@@ -407,7 +407,7 @@ public class Fighter : GameObject
 		pilot_ = pilot;
 		pattern_ = pattern;
 		shadow_ = shadow;
-		tireDownRaio_ = tireDown;
+		tireDownRatio_ = tireDown;
 		tireState_ = 0;
 		flying_ = pattern != ShapePattern.TYPE_LAND;
 		area_ = CreatureData.AREA_SKY;
@@ -438,7 +438,7 @@ public class Fighter : GameObject
 		area_ = creature.baseArea_;
 		shadow_ = creature.shadowImage_ != -1;
 		crashEffect_ = creature.crashEffect_;
-		tireDownRaio_ = 0;
+		tireDownRatio_ = 0;
 		StopPropeller();
 		rotate_ = 0;
 		InitShapeParts();
@@ -1411,7 +1411,7 @@ public class Fighter : GameObject
 	/// <summary>
 	/// Attribute affinity AFFINITY_*.
 	/// </summary>
-	public int GetAttributAffinity (int attribute)
+	public int GetAttributeAffinity (int attribute)
 	{
 		if (attribute <= ATTRIB_NONE) {
 			return AFFINITY_NORMAL;
@@ -1455,7 +1455,7 @@ public class Fighter : GameObject
 				return AppData.ClampMax(100 * 100 / speck, 200);
 			}
 		}
-		return AFFINITY_DAMAGE_RATIO[GetAttributAffinity(attribute)];
+		return AFFINITY_DAMAGE_RATIO[GetAttributeAffinity(attribute)];
 	}
 
 	/// <summary>
@@ -2102,17 +2102,17 @@ public class Fighter : GameObject
 
 		// landing gear
 		if (tireState_ > 0) {
-			tireDownRaio_ = AppData.ClampMax(tireDownRaio_ + 5, 100);
-			if (tireDownRaio_ == 100) {
+			tireDownRatio_ = AppData.ClampMax(tireDownRatio_ + 5, 100);
+			if (tireDownRatio_ == 100) {
 				tireState_ = 0;
 			}
 		} else if (tireState_ < 0) {
-			tireDownRaio_ = AppData.ClampMin(tireDownRaio_ - 5, 0);
-			if (tireDownRaio_ == 0) {
+			tireDownRatio_ = AppData.ClampMin(tireDownRatio_ - 5, 0);
+			if (tireDownRatio_ == 0) {
 				tireState_ = 0;
 			}
 		}
-		if (h_ <= 0 && speed_ != 0 && tireDownRaio_ > 0) {
+		if (h_ <= 0 && speed_ != 0 && tireDownRatio_ > 0) {
 			tireRoll_++;
 		}
 

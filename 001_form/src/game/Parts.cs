@@ -780,22 +780,22 @@ namespace game
 			target.quality_ = quality;
 			target.bonus_ = 0;
 			if (updateBonus) {
-				UpdateRainforseSlots();
+				UpdateReinforceSlots();
 			} else {
 				target.specks_ = item == null ? new int[0][] : GetReinforceSpeck(target.type_, item, quality, target.bonus_);
 			}
 		}
 
 		/// <summary>強化スロットの情報を更新</summary>
-		public void UpdateRainforseSlots()
+		public void UpdateReinforceSlots()
 		{
 			for (int i = 0; i < reinforceSlot_.Length; i++) {
-				UpdateRainforseSlot(i);
+				UpdateReinforceSlot(i);
 			}
 		}
 
 		/// <summary>強化スロットボーナス取得</summary>
-		public void UpdateRainforseSlot(int slot)
+		public void UpdateReinforceSlot(int slot)
 		{
 			ReinforceSlot target = reinforceSlot_[slot];
 			if (target.itemId_ == -1) {

@@ -151,7 +151,7 @@ namespace main
                 // A defence log whose revenge window has run out is settled as is: its myScore_ is
                 // applied to the saved arena score and the log is marked as decided, so it is
                 // never applied twice.
-                if ( log.GetRevangeRemainTime() <= 0 )
+                if ( log.GetRevengeRemainTime() <= 0 )
                 {
                     log.decision_ = true;
                     log.isRevenge_ = true;

@@ -203,7 +203,7 @@ namespace main {
         /// Background frame 0 of sheet 75 is drawn even when id is -1, so an empty slot still shows
         /// a frame.
         /// </summary>
-        public void DrawSpeicalEffectIcon(Graphics g, int x, int y, int id, int value, bool multiply) {
+        public void DrawSpecialEffectIcon(Graphics g, int x, int y, int id, int value, bool multiply) {
             resCom_.DrawSeb(g, x, y, 75, 0);
             if (id == -1) {
                 return;

@@ -288,7 +288,7 @@ namespace main
 			show = new List<AreaData>();
 			for (int i = 0; i < areaData_.Length; i++) {
 				AreaData area = areaData_[i];
-				if (area == null || !(area.IsGuellira())) {
+				if (area == null || !(area.IsGuerrilla())) {
 					continue;
 				}
 				if (!(area.IsAppear())) {
@@ -331,7 +331,7 @@ namespace main
 			}
 			for (int i = 0; i < areaData_.Length; i++) {
 				AreaData area = areaData_[i];
-				if (area == null || !(area.IsGuellira())) {
+				if (area == null || !(area.IsGuerrilla())) {
 					continue;
 				}
 				if (area.IsAppear()) {
@@ -579,7 +579,7 @@ namespace main
 				if (area == null) {
 					continue;
 				}
-				if (!area.IsGuellira()) {
+				if (!area.IsGuerrilla()) {
 					continue;
 				}
 				if (!area.IsAppear()) {
@@ -786,7 +786,7 @@ namespace main
 		//=================================================================
 		public int GetTrunkMax()
 		{
-			return 10 + save_.ints[SAVEI_TRUNK_EXPAND] * GetTrankExpandAdd();
+			return 10 + save_.ints[SAVEI_TRUNK_EXPAND] * GetTrunkExpandAdd();
 		}
 		public int GetTrunkExpandMax()
 		{
@@ -796,7 +796,7 @@ namespace main
 		{
 			return 10;
 		}
-		public int GetTrankExpandAdd()
+		public int GetTrunkExpandAdd()
 		{
 			return 5;
 		}

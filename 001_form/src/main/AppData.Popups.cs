@@ -176,7 +176,7 @@ namespace main
 						{
 							// A tire ratio of 0 means the gear is fully retracted, so nothing is
 							// drawn.
-							if (fighter.tireDownRaio_ == 0)
+							if (fighter.tireDownRatio_ == 0)
 							{
 								continue;
 							}
@@ -193,7 +193,7 @@ namespace main
 							// The eased sink both moves the source rectangle down and shortens it,
 							// so the tire looks as if it slides up into the body as the ratio
 							// falls.
-							int sink = Graph.Easing(height, 0, 100, fighter.tireDownRaio_, 0);
+							int sink = Graph.Easing(height, 0, 100, fighter.tireDownRatio_, 0);
 							srcY += sink;
 							height -= sink;
 							if (height <= 0)
@@ -311,7 +311,7 @@ namespace main
 			// Pattern 0 always renders with the gear fully down.
 			if (pattern == 0)
 			{
-				fighter.tireDownRaio_ = 100;
+				fighter.tireDownRatio_ = 100;
 			}
 			// The fighter is added to the shared list only for the length of this draw, because
 			// the z-sort pass reads fighters_. The finally block removes the last element, which
@@ -541,7 +541,7 @@ namespace main
 			}
 		}
 
-		public void DrawHorizontallScroll(Graphics g, int x, int y, int w, int h, int value, int maximum, int largeChange)
+		public void DrawHorizontalScroll(Graphics g, int x, int y, int w, int h, int value, int maximum, int largeChange)
 		{
 			if (maximum < largeChange - 1)
 			{

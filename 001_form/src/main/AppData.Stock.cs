@@ -140,8 +140,8 @@ namespace main
                         // row or column instead of overrunning the array.
                         int yindex = ClampMax(u.GetYIndex(), targets.Length - 1);
                         int xindex = ClampMax(u.GetXIndex(), targets[yindex].Length - 1);
-                        targets[yindex][xindex].AddTagetUnit(u);
-                        targets[yindex][xindex].mainTerget_ = u;
+                        targets[yindex][xindex].AddTargetUnit(u);
+                        targets[yindex][xindex].mainTarget_ = u;
                         // For target 3 the user's own cell stays registered but disabled, so it
                         // cannot be chosen.
                         if(target != 3 || u != unit)
@@ -162,7 +162,7 @@ namespace main
                     {
                         continue;
                     }
-                    t.AddTagetUnit(u);
+                    t.AddTargetUnit(u);
                 }
                 t.name_ = Language.LT("全体");
                 int num = ORScope[1];
@@ -200,7 +200,7 @@ namespace main
                     {
                         continue;
                     }
-                    t.AddTagetUnit(u);
+                    t.AddTargetUnit(u);
                 }
                 t.name_ = Language.LT("全体");
                 targets = new BattleTarget[][] { new BattleTarget[] { t } };
@@ -264,7 +264,7 @@ namespace main
                     int yindex = u.GetYIndex();
                     yindex = ClampMax(yindex, targets.Length - 1);
                     xindex = ClampMax(xindex, targets[yindex].Length - 1);
-                    targets[yindex][xindex].AddTagetUnit(u);
+                    targets[yindex][xindex].AddTargetUnit(u);
                 }
             }
             // Stays true when every cell is empty or the last checked cell was rejected, in which
@@ -287,12 +287,12 @@ namespace main
                     {
                         bt.ng_ = error = true;
                     }
-                    if (bt != null && bt.skill_ != null && bt.skill_.id_ == 153 && bt.mainTerget_.fighter_.creature_ == null)
+                    if (bt != null && bt.skill_ != null && bt.skill_.id_ == 153 && bt.mainTarget_.fighter_.creature_ == null)
                     {
                         //変身
                         bt.ng_ = error = true;
                     }
-                    if (bt != null && bt.item_ != null && bt.item_.Check(256) && bt.mainTerget_.fighter_.creature_ == null)
+                    if (bt != null && bt.item_ != null && bt.item_.Check(256) && bt.mainTarget_.fighter_.creature_ == null)
                     {
                         //化身
                         bt.ng_ = error = true;

@@ -27,7 +27,7 @@ namespace bririlin.unity.system {
     private const string ENC_FRIID_ERR_02 = "E122";
 
     // frame param.
-    internal static bool IsOpendLoginPage { get; private set; }
+    internal static bool IsOpenedLoginPage { get; private set; }
 
     private static string Key {
       get {
@@ -82,20 +82,20 @@ namespace bririlin.unity.system {
         userObjectId_ = usrObjId;
       }
       // Clearing this flag releases the thread waiting in OpenLoginPage.
-      IsOpendLoginPage = false;
+      IsOpenedLoginPage = false;
     }
 
     public static bool OpenLoginPage() {
       // This blocks until the coroutine clears the flag, so running it on the UI thread would wait
       // forever.
       if (IApplication.GetCurrentApp().CheckUiThread()) { throw new System.Exception("UIスレッドからは開けません"); }
-      IsOpendLoginPage = true;
+      IsOpenedLoginPage = true;
       error_ = null;
       IApplication.GetCurrentApp().RunOnUiThread(() => {
         IApplication.GetCurrentApp().StartCoroutine(OpenLoginPageCoroutine());
       }, true);
       // The check runs every 100 ms, and it waits with no timeout.
-      while (IsOpendLoginPage) { JThread.Sleep(100); }
+      while (IsOpenedLoginPage) { JThread.Sleep(100); }
       // Errors set on the UI thread are thrown again on the calling thread.
       if (error_ != null) { throw error_; }
       // SUCCESS
@@ -113,7 +113,7 @@ namespace bririlin.unity.system {
       var pkbase = IApplication.GetRetOfSrvProc();
       if (string.IsNullOrEmpty(pkbase)) {
         error_ = new System.Exception(Language.LT("サーバーエラーが発生しました。", "En") + StringUtil.Replace("\n(<0>)", ENC_PID_ERR_01));
-        IsOpendLoginPage = false;
+        IsOpenedLoginPage = false;
         yield break;
       }
       string userObjId = null;

@@ -23,7 +23,7 @@ namespace game.field
         public int cactNo_;
         public string name_;
         public FieldGroup group_;
-        public FieldUnit mainTerget_;
+        public FieldUnit mainTarget_;
         public Vector units_;
         public Card card_;
         public bool enable_;
@@ -54,8 +54,8 @@ namespace game.field
 
         public BattleTarget(FieldUnit from, FieldGroup group, SkillData skill, Parts parts, int cactNo, ItemData item, FieldUnit targetUnit) : this(from, group, skill, parts, cactNo, item)
         {
-            mainTerget_ = targetUnit;
-            AddTagetUnit(targetUnit);
+            mainTarget_ = targetUnit;
+            AddTargetUnit(targetUnit);
         }
 
         public BattleTarget(FieldUnit from, FieldGroup group, SkillData skill, Parts parts, int cactNo, ItemData item, string name) : this(from, group, skill, parts, cactNo, item)
@@ -63,7 +63,7 @@ namespace game.field
             name_ = name;
         }
 
-        public void AddTagetUnit(FieldUnit unit)
+        public void AddTargetUnit(FieldUnit unit)
         {
             units_.AddElement(unit);
             showUnits_.AddElement(unit);

@@ -94,7 +94,7 @@ namespace game.field
 		/// <summary>
 		/// 最大速度
 		/// </summary>
-		public float speedMax_, speesMaxOrg_;
+		public float speedMax_, speedMaxOrg_;
 
 		/// <summary>
 		/// 初速
@@ -401,7 +401,7 @@ namespace game.field
 			rotateFirst_ = copy.rotate_;
 			speed_ = copy.speed_;
 			speedMax_ = copy.speedMax_;
-			speesMaxOrg_ = copy.speesMaxOrg_;
+			speedMaxOrg_ = copy.speedMaxOrg_;
 			shotSpeed_ = copy.shotSpeed_;
 			from_ = copy.from_;
 			target_ = copy.target_;
@@ -524,7 +524,7 @@ namespace game.field
 			bullet_.rotate_ = bullet_.rotateFirst_ = rotate;
 			bullet_.shotTraject_ = bullet.trajectory_;
 			bullet_.followTraject_ = bullet.trajectory_;
-			bullet_.speedMax_ = bullet_.speesMaxOrg_ = bullet.speed_;
+			bullet_.speedMax_ = bullet_.speedMaxOrg_ = bullet.speed_;
 			bullet_.speed_ = bullet_.speedMax_;
 			bullet_.targetVector_ = new float[3];
 			// All per-target arrays are sized to targets; targets must not be null and indexes
@@ -557,11 +557,11 @@ namespace game.field
 				// In area 2 the downward trajectory keeps zero speed; elsewhere it becomes
 				// straight flight with at least speed 30.
 				if (from.GetArea() == 2) {
-					bullet_.speedMax_ = bullet_.speesMaxOrg_ = 0;
+					bullet_.speedMax_ = bullet_.speedMaxOrg_ = 0;
 				}
 				else {
 					if (bullet_.speedMax_ == 0) {
-						bullet_.speedMax_ = bullet_.speesMaxOrg_ = 30;
+						bullet_.speedMax_ = bullet_.speedMaxOrg_ = 30;
 					}
 
 					bullet_.shotTraject_ = bullet_.followTraject_ = BulletData.TRAJECT_STRAIGHT;
@@ -625,11 +625,11 @@ namespace game.field
 			if (state == game.field.Bullet.STATE_FOLLOW || state == game.field.Bullet.STATE_FOLLOW_READY) {
 				// A max speed zeroed at launch (area 2 downward shots) is restored from the bullet
 				// data once the bullet starts following.
-				if (speesMaxOrg_ == 0) {
-					speedMax_ = speesMaxOrg_ = data_.speed_;
+				if (speedMaxOrg_ == 0) {
+					speedMax_ = speedMaxOrg_ = data_.speed_;
 				}
 
-				speedMax_ = speesMaxOrg_;
+				speedMax_ = speedMaxOrg_;
 				speed_ = speedMax_;
 			}
 		}
@@ -1463,7 +1463,7 @@ namespace game.field
 			int infoSize = size;
 			if (type != HITINFOTYPE_EXPLOSION) {
 				// 衝撃の時、属性弱点100%でサイズ下げる
-				int aff = target.GetAttributAffinity(attribute_);
+				int aff = target.GetAttributeAffinity(attribute_);
 				// An affinity of 0 or 1 lowers the effect size one step, never below 0.
 				if (aff == 0 || aff == 1) {
 					// 同属性か無属性の場合はサイズ下げる

@@ -179,7 +179,7 @@ namespace game.field {
 		//奇襲イベントの有無
 		public bool CheckSurprise() {
 			// A surprise from the event table only happens on a chip that has never been opened.
-			if ( blind_ == 100 && CheckEventFalg( EVENTFLAG_SURPRISE ) ) {
+			if ( blind_ == 100 && CheckEventFlag( EVENTFLAG_SURPRISE ) ) {
 				return true ;
 			}
 			if ( eventId_ >= 100 ) {
@@ -278,7 +278,7 @@ namespace game.field {
 
 		//イベントフラグチェック
 		static bool[] getTreasureRatio_tmp = new bool[4] ;
-		public bool CheckEventFalg( int flag ) {
+		public bool CheckEventFlag( int flag ) {
 			int eventId = GetEventId() ;
 			// Uses GetEventId, so an overwritten cell reports the flags of the overwriting event.
 			if ( 0 <= eventId && eventId < EVENTFLAGS.Length ) {

@@ -49,8 +49,8 @@ namespace game.field {
 		public bool importantReinforce_ ;	//ボス戦などで出撃させる援軍では1とする
 
 		public int acquireExp_ ;		//取得経験値
-		public bool isDropedItem_ ;		//ドロップアイテムがあるかどうか
-		public bool isDropedRare_ ;		//レアドロップがあるかどうか
+		public bool isDroppedItem_ ;		//ドロップアイテムがあるかどうか
+		public bool isDroppedRare_ ;		//レアドロップがあるかどうか
 
 		public const int ACTIVE_GAUGE_MAX = 10000 ;
 		public int activeGauge_ ;		//行動ゲージ

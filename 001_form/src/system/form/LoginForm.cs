@@ -37,7 +37,7 @@ namespace system.form
 		/// </summary>
 		public static bool isOpenLoginPage()
 		{
-			return BririlinAccount.IsOpendLoginPage;
+			return BririlinAccount.IsOpenedLoginPage;
 		}
 
 		/// <summary>
