@@ -79,7 +79,8 @@ namespace main
             JTimeZone tz = JTimeZone.GetTimeZone((string)sysSave_.strs[9]);
             JCalendar c = JCalendar.GetInstance(tz);
             c.SetTime(new JDate(GetTimeMillis()));
-            int h = c.Get(JCalendar.HOUR_OF_DAY);
+            int hour = c.Get(JCalendar.HOUR_OF_DAY);
+            int h = hour;
             // First pass maps the hour onto day slots: before 06:00 belongs to the 18:00 slot of
             // the previous day, shown as -6.
             if (h < 6) {
@@ -96,10 +97,10 @@ namespace main
             if (h < 0) {
                 h = -6;
             }
-            else if (c.Get(JCalendar.HOUR_OF_DAY) < 12) {
+            else if (hour < 12) {
                 h = 6;
             }
-            else if (c.Get(JCalendar.HOUR_OF_DAY) < 18) {
+            else if (hour < 18) {
                 h = 12;
             }
             else {
