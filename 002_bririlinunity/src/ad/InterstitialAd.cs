@@ -75,7 +75,7 @@ public class InterstitialAd: IDisposable
 			}catch {
 			}
 			g.PopFont();
-			g.Scale(scale);
+			g.Scale(oldScale);
 		}else
 		if(showLoading_) {
 			float scale = IApplication.GetCurrentApp().GetScaleRatio(false);
