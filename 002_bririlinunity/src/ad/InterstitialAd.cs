@@ -102,7 +102,7 @@ public class InterstitialAd: IDisposable
 			}catch {
 			}
 			g.PopFont();
-			g.Scale(scale);
+			g.Scale(oldScale);
 		}
 	}
 	
