@@ -251,5 +251,14 @@ namespace Game.Tests
 				s.Write(data, 0, data.Length);
 			}
 		}
+
+		[Fact]
+		public void LerpReachesItsTargetOnTheLastFrame()
+		{
+			// Length 4 moves 4/10, 3/10, 2/10 and 1/10 of the way.
+			int[] steps = Enumerable.Range(0, 6).Select(f => bririlin.unity.graph.Graph.Lerp(0, 100, 4, f)).ToArray();
+			Assert.Equal(new[] { 0, 40, 70, 90, 100, 100 }, steps);
+			Assert.Equal(100, bririlin.unity.graph.Graph.Lerp(0, 100, 3, 3));
+		}
 	}
 }

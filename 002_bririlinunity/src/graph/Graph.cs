@@ -48,11 +48,10 @@ namespace bririlin.unity.graph
         /// </summary>
         public static int Lerp(int v1, int v2, int length, int frame)
         {
-            // Frame is clamped to length - 1, so the last step is never applied and v2 itself is
-            // not reached.
+            // Once every step is taken the value is v2 itself.
             if (length <= frame)
             {
-                frame = length - 1;
+                return v2;
             }
 
             // Values are scaled by 10^8 to keep the division remainder small.
