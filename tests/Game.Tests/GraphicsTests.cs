@@ -260,5 +260,62 @@ namespace Game.Tests
 			Assert.Equal(new[] { 0, 40, 70, 90, 100, 100 }, steps);
 			Assert.Equal(100, bririlin.unity.graph.Graph.Lerp(0, 100, 3, 3));
 		}
+
+		[Fact]
+		public void AnImagePackedIntoTheFirstAtlasStaysThere()
+		{
+			UnityEngine.GameObject go = new UnityEngine.GameObject("main");
+			go.AddComponent<AtlasApp>();
+			Image image = Image.CreateImage(8, 8, Image.Format.Default, Image.Filter.Default);
+			try
+			{
+				// Two atlases allowed; the image fits the first.
+				ImageAtlasManager manager = ImageAtlasManager.GetInstance();
+				manager.ImageToAtlas(0, 2, 16, new[] { image });
+				Assert.Contains(image.GetName() + ",0,0,8,8", manager.GetAtlas(0).GetHint());
+			}
+			finally
+			{
+				image.Dispose();
+				UnityEngine.Object.Destroy(go);
+				UnityEngine.Engine.Frame();
+			}
+		}
+
+		private class AtlasManager : bririlin.unity.form.FormManagerBase
+		{
+		}
+
+		/// <summary>An application whose UI thread is the test's.</summary>
+		private class AtlasApp : IApplication
+		{
+			private readonly AtlasManager manager_ = new AtlasManager();
+
+			public AtlasApp()
+			{
+				Init(this);
+			}
+
+			public override bririlin.unity.form.FormManagerBase GetFormManager()
+			{
+				return manager_;
+			}
+
+			protected override void OnUpdate()
+			{
+			}
+
+			protected override void OnDraw()
+			{
+			}
+
+			protected override void OnResume()
+			{
+			}
+
+			protected override void OnSuspend()
+			{
+			}
+		}
 	}
 }

@@ -55,6 +55,7 @@ namespace bririlin.unity.ui
 			Over,
 			AnotherAtlas,
 			Bad,
+			Success,
 		}
 
 		public const Format FORMAT_RGBA = Format.RGBA32;

@@ -242,9 +242,8 @@ namespace bririlin.unity.ui
 						return Image.Result.AnotherAtlas;
 					}
 
-				    // A valid region without the hint flag also returns Over; only a null region,
-				    // a hinted region or an invalid region give a different result.
-				    return Image.Result.Over;
+				    // A valid region without the hint flag: the image is placed.
+				    return Image.Result.Success;
 				}
 				, true);
 		}
