@@ -406,7 +406,7 @@ private void DrawReinforceEffect(bririlin.unity.ui.Graphics g, int slotType, dat
 data.PartsData pd = parts.GetData();
 int[][] effect = parts.GetReinforce(slotType, item, quality, combinationBonus);
 if (find == -1) {
-find = pd.IsFindReinforce(item.id_) ? 1 : 0;
+find = item == null || pd.IsFindReinforce(item.id_) ? 1 : 0;
 }
 DrawReinforceEffect(g, effect, parts, x, y, width, rowStep, select, find);
 }
