@@ -312,7 +312,8 @@ namespace form
 
 						//ゲージ
 						int x3 = x2+30+8;
-						apdat_.DrawGauge(g, x3, y2, xy[7]-10-18-x3, chara.GetStatus(stateId), 999, 1, 80);
+						if(chara != null)
+							apdat_.DrawGauge(g, x3, y2, xy[7]-10-18-x3, chara.GetStatus(stateId), 999, 1, 80);
 					}
 					g.SetColor(main.AppData.COLOR_RULED_LINE);
 					g.FillRect(xy[9]+10 -1, hangerY+hangerH+5, xy[7]-xy[9]-10*2 +2, 1);
