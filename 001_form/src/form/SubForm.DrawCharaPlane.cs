@@ -335,7 +335,7 @@ namespace form
 						}
 						int lineHeight = 19;
 						g.SetColor(245, 245, 245);
-						if(chara.IsMercenary())
+						if(chara != null && chara.IsMercenary())
 						{
 							g.SetColor(200, 200, 200);
 						}
@@ -406,7 +406,7 @@ namespace form
 						}
 
 						//弟子の実績
-						if(chara.type_ == 4)
+						if(chara != null && chara.type_ == 4)
 						{
 							g.PushFont(10);
 							int topY = y2+5;
