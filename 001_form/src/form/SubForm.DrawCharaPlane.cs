@@ -455,7 +455,7 @@ namespace form
 						int slotNum = 4;
 						int lineHeight = 19;
 						g.SetColor(245, 245, 245);
-						if(chara.IsMercenary())
+						if(chara != null && chara.IsMercenary())
 						{
 							g.SetColor(200, 200, 200);
 						}
