@@ -190,5 +190,23 @@ namespace Game.Tests
 				return Top() != employ;
 			});
 		}
+
+		[Fact]
+		public void TalkOfTabbedPagesShowsOnePageAtATime()
+		{
+			form.SubForm talk = form.SubForm.MakeTalkForm(0, "一枚目\t二枚目", string.Empty);
+			App().Push(talk);
+			// the first page, all of it shown by the time the talk takes keys
+			Expect(() => Drawn("一枚目") && Ready());
+			Assert.False(Drawn("二枚目"), Screen());
+			Key(KeyCode.Return);
+			Expect(() => Drawn("二枚目"));
+			Assert.False(Drawn("一枚目"), Screen());
+			Expect(() =>
+			{
+				Key(KeyCode.Return);
+				return Top() != talk;
+			});
+		}
 	}
 }

@@ -233,7 +233,7 @@ namespace form {
 						subForm.textLay_.SetSpeed (3000);
 						subForm.textLay_.SetColor (Graphics.GetColorOfRGB (7, 7, 7));
 						subForm.textLay_.SetLineSpace (4);
-						subForm.textLay_.SetText (text);
+						subForm.textLay_.SetText (subForm.textAry_ [subForm.textIdx_]);
 						return subForm;
 				}
 
