@@ -208,5 +208,22 @@ namespace Game.Tests
 				return Top() != talk;
 			});
 		}
+
+		[Fact]
+		public void TalkRowWithNoSpeakerSpeaksAsItsSecondColumn()
+		{
+			// a talk row: speaker -1, then the character 4 (研究員) or, if the last one spoken
+			// of is he, 2 (整備士), talk type 0, no next row, one line
+			int speaker = (int)App().save_.ints[6] == 4 ? 2 : 4;
+			form.SubForm talk = form.SubForm.MakeTalkForm("-1\t" + speaker + "\t0\t-1\t話があります", null);
+			App().Push(talk);
+			Expect(() => Drawn("話があります") && Ready());
+			Assert.True(Drawn(App().characters_[speaker].name_), Screen());
+			Expect(() =>
+			{
+				Key(KeyCode.Return);
+				return Top() != talk;
+			});
+		}
 	}
 }

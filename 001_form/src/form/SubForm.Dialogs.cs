@@ -174,7 +174,7 @@ namespace form {
 						string[] fields = StringUtil.Split (text, "\t");
 						int charaIndex = JInteger.ParseInt (fields [0]);
 						if (charaIndex == -1) {
-								JInteger.ParseInt (fields [1]);
+								charaIndex = JInteger.ParseInt (fields [1]);
 						}
 						if (charaIndex == -1) {
 								charaIndex = (int)appData.save_.ints [6];
