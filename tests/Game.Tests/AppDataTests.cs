@@ -185,5 +185,39 @@ namespace Game.Tests
 				}
 			}
 		}
+
+		// a new game with campaign 103 running from 2020 for a hundred years (its result checked
+		// each day), with the given scripts for its first and later successes and failures
+		private static CampaignData RunningCampaign(AppData apdat, string scripts)
+		{
+			apdat.campaignData_[103] = new CampaignData("103\t記念キャンペーン\t2020,1,1,-1\t36500\t0\t\t0\t\t" + scripts + "\t1,1,1\t0");
+			apdat.save_ = null;
+			apdat.NewData();
+			CampaignData campaign = apdat.campaignData_[103];
+			campaign.Update();
+			Assert.Equal(CampaignData.STATE_FOUND, campaign.state_);
+			return campaign;
+		}
+
+		[Fact]
+		public void ACampaignsFirstSuccessRunsItsFirstScript()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "appdata-tests-" + Guid.NewGuid().ToString("N"));
+			UnityEngine.Application.persistentDataPath = dir;
+			RecordStore.Setup();
+			try {
+				AppData apdat = Setup();
+				// the first success gives 100円, each later one 1円
+				CampaignData campaign = RunningCampaign(apdat, "0,100\t0,1\t\t");
+				campaign.Success();
+				Assert.Equal(100L, (long)apdat.save_.lngs[1]);
+				campaign.Success();
+				Assert.Equal(101L, (long)apdat.save_.lngs[1]);
+			} finally {
+				if (Directory.Exists(dir)) {
+					Directory.Delete(dir, true);
+				}
+			}
+		}
 	}
 }

@@ -591,8 +591,8 @@ namespace data {
       // One hour is taken off the end time so the calendar falls on the window's last day rather
       // than the exclusive end instant.
       int[] beforeCal = apdat_.GetCalendar( period_[1]-(1000*60*60) );
-      // Counts rise before the state changes below and before GetSuccessScript, so a first success
-      // already sees periodCount_ above 0.
+      // The script is picked before the count rises, so a first success still sees periodCount_ at 0.
+      int[][] script = GetSuccessScript();
       countUp( COUNT_SUCCEED );
 
       if( Check( FLAG_LOST ) ) {
@@ -610,7 +610,6 @@ namespace data {
       }
 
       // 成功スクリプトを実行
-      int[][] script = GetSuccessScript();
       if( script != null && script.Length > 0 ) {
         apdat_.ExecuteScript( script, true, GetArguments(), null, 0 );
       }
