@@ -219,5 +219,26 @@ namespace Game.Tests
 				}
 			}
 		}
+
+		[Fact]
+		public void ACampaignsFirstFailureRunsItsFirstScript()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "appdata-tests-" + Guid.NewGuid().ToString("N"));
+			UnityEngine.Application.persistentDataPath = dir;
+			RecordStore.Setup();
+			try {
+				AppData apdat = Setup();
+				// the first failure gives 100円, each later one 1円
+				CampaignData campaign = RunningCampaign(apdat, "\t\t0,100\t0,1");
+				campaign.Failure();
+				Assert.Equal(100L, (long)apdat.save_.lngs[1]);
+				campaign.Failure();
+				Assert.Equal(101L, (long)apdat.save_.lngs[1]);
+			} finally {
+				if (Directory.Exists(dir)) {
+					Directory.Delete(dir, true);
+				}
+			}
+		}
 	}
 }

@@ -648,10 +648,10 @@ namespace data {
         apdat_.ExecEvent( 581 );
       }
 
-      countUp( COUNT_FAILED );
-
       // 失敗スクリプト取得
       int[][] script = GetFailureScript();
+
+      countUp( COUNT_FAILED );
 
       // ゲームプロモーションの場合は対応イベント
       if( id_ == ID_PR_GAME || id_ == ID_PR_GAME_FREE ) {
