@@ -197,5 +197,37 @@ namespace Game.Tests
 				Assert.Equal(2L, App().GetStockItem(330));
 			});
 		}
+
+		// the shipped tables with an empty save of the current version
+		private static main.AppData LoadedTables()
+		{
+			main.AppData appData = main.AppData.GetInstance();
+			appData.LoadMasterData();
+			appData.save_ = new bririlin.unity.util.SecureProperty(null, new int[main.AppData.SAVEI_NUM],
+				new long[main.AppData.SAVEL_NUM], new string[main.AppData.SAVES_NUM], new byte[main.AppData.SAVEB_NUM][]);
+			appData.save_.ints[12] = (bririlin.unity.util.SecureInt)main.AppData.SAVE_VERSION;
+			return appData;
+		}
+
+		[Fact]
+		public void AMaterialsFoundPairingIsSavedAndReadBack()
+		{
+			main.AppData appData = LoadedTables();
+			data.ItemData steel = appData.itemData_[330];
+			steel.NewGame();
+			// 強化鋼材's pairing with 謎の部品 marked found, not the one with 鉄材
+			steel.SetFindCombination(21, true);
+			Assert.True(steel.IsFindCombination(21));
+			Assert.False(steel.IsFindCombination(2));
+
+			// saved, a new game, then read back
+			java.io.ByteArrayOutputStream os = new java.io.ByteArrayOutputStream();
+			steel.Serialize(os);
+			steel.NewGame();
+			Assert.False(steel.IsFindCombination(21));
+			steel.Deserialize(new java.io.ByteArrayInputStream(os.ToByteArray()));
+			Assert.True(steel.IsFindCombination(21));
+			Assert.False(steel.IsFindCombination(2));
+		}
 	}
 }

@@ -902,7 +902,7 @@ namespace data {
             int per = 1;
             int index = itemId / (FLAG_REINFORCE / per);
             int bit = (itemId % (FLAG_REINFORCE / per)) * per;
-            return (combinationBits_[index] >> bit & 1) != 0;
+            return (findCombinationBits_[index] >> bit & 1) != 0;
         }
 
         public void SetFindCombination(int itemId, bool find) {
@@ -913,9 +913,9 @@ namespace data {
             int index = itemId / (FLAG_REINFORCE / per);
             int bit = (itemId % (FLAG_REINFORCE / per)) * per;
             if (find) {
-                combinationBits_[index] |= 1 << bit;
+                findCombinationBits_[index] |= 1 << bit;
             } else {
-                combinationBits_[index] &= ~(1 << bit);
+                findCombinationBits_[index] &= ~(1 << bit);
             }
         }
 
