@@ -229,5 +229,25 @@ namespace Game.Tests
 			Assert.True(steel.IsFindCombination(21));
 			Assert.False(steel.IsFindCombination(2));
 		}
+
+		[Fact]
+		public void BothImprovingSlotsOfTheMediumArmourTakeAReinforcedSteel()
+		{
+			main.AppData appData = LoadedTables();
+			appData.itemData_[330].NewGame();
+			// 中装甲 has two improving slots; a 強化鋼材 in the first, then one in the second
+			game.Parts armour = new game.Parts(appData.partsData_[3]);
+			// its AP (figure 2) with none, then with one
+			int ap = armour.GetSpeck(2);
+			armour.SetReinforceSlot(0, appData.itemData_[330], 0);
+			int one = armour.GetSpeck(2);
+			Assert.True(one > ap);
+			armour.SetReinforceSlot(1, appData.itemData_[330], 0);
+			// no pairing between them: the second slot's AP entry is its own, added to the first's
+			Assert.Equal(0, armour.reinforceSlot_[0].bonus_);
+			Assert.Equal(0, armour.reinforceSlot_[1].bonus_);
+			Assert.Equal(2, armour.reinforceSlot_[1].specks_[0][0]);
+			Assert.Equal(one + armour.reinforceSlot_[1].specks_[0][1], armour.GetSpeck(2));
+		}
 	}
 }

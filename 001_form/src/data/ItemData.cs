@@ -470,6 +470,7 @@ namespace data {
             shopSale_ = false;
             hiddenNew_ = false;
             if (category_ == CATEGORY_MATERIAL) {
+                combinationBits_ = new int[apdat_.itemData_.Length / (FLAG_REINFORCE / 2) + 1];
                 findCombinationBits_ = new int[7];
                 findReinforceBits_ = 0;
             }
