@@ -158,5 +158,19 @@ namespace Game.Tests
 				Assert.True(App().GetStockItem(present) > stock);
 			});
 		}
+
+		[Fact]
+		public void ABonusFlaggedFoundAtTheStartIsFoundInANewGame()
+		{
+			InNewGame("photo-bonus", () =>
+			{
+				PlayUntil(Idle);
+				// photo_bonus row 0 (flag 1: found at the start) waits for its claim before any
+				// photo; row 1 (flag 0) is not found yet
+				Assert.Equal(0, (int)App().save_.ints[main.AppData.SAVEI_PHOTO_POINT]);
+				Assert.Equal(data.PhotoBonusData.STATE_FOUND, App().photoBonusData_[0].state_);
+				Assert.Equal(data.PhotoBonusData.STATE_UNFOUND, App().photoBonusData_[1].state_);
+			});
+		}
 	}
 }

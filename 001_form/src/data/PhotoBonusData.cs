@@ -63,7 +63,7 @@ namespace data
 		public override void NewGame()
 		{
 			state_ = STATE_UNFOUND;
-			ChangeState(STATE_UNFOUND);
+			ChangeState(Check(FLAG_INIT_FIND) ? STATE_FOUND : STATE_UNFOUND);
 		}
 
 		public override void Deserialize(InputStream stream)
