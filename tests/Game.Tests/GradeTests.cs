@@ -249,5 +249,28 @@ namespace Game.Tests
 			Assert.Equal(2, armour.reinforceSlot_[1].specks_[0][0]);
 			Assert.Equal(one + armour.reinforceSlot_[1].specks_[0][1], armour.GetSpeck(2));
 		}
+
+		[Fact]
+		public void AMultiplyingSpecialEffectScalesAPartsFigure()
+		{
+			main.AppData appData = LoadedTables();
+			data.SpecialEffectData[] effects = appData.specialEffectData_;
+			data.PartsData armourData = appData.partsData_[3];
+			try {
+				// special effect 2 raises a part's AP (figure 2); 中装甲 (AP 50) made with it at
+				// +20 %, multiplying (its base effect column 2,20,1)
+				appData.specialEffectData_ = new data.SpecialEffectData[] { effects[0], effects[1],
+					new data.SpecialEffectData("2\t強化\t0\t0\t\t\t\t-1\t-1\t2\t\t0") };
+				string[] columns = main.AppData.LoadMasterRows("parts")[3].Split('\t');
+				Assert.Equal("中装甲", columns[1]);
+				columns[columns.Length - 10] = "2,20,1";
+				appData.partsData_[3] = new data.PartsData(string.Join("\t", columns));
+				game.Parts armour = new game.Parts(appData.partsData_[3]);
+				Assert.Equal(60, armour.GetSpeck(2));
+			} finally {
+				appData.specialEffectData_ = effects;
+				appData.partsData_[3] = armourData;
+			}
+		}
 	}
 }

@@ -340,7 +340,7 @@ namespace game
 				if (sepd.partsSpeck_ != speckId || se[SE_ISMUL] == 0) { continue; }
 
 				int num = PartsData.IsBadSpeck(speckId, 1) == sepd.Check(4) ? 1 : -1;
-				speck += se[SE_VALUE] * num;
+				speck += speck * se[SE_VALUE] * num / 100;
 			}
 
 			if (speckId == 0) { speck = AppData.ClampMin(speck, 1); }
