@@ -197,5 +197,80 @@ namespace Game.Tests
 				Assert.Equal(2L, App().GetStockItem(330));
 			});
 		}
+
+		// the shipped tables with an empty save of the current version
+		private static main.AppData LoadedTables()
+		{
+			main.AppData appData = main.AppData.GetInstance();
+			appData.LoadMasterData();
+			appData.save_ = new bririlin.unity.util.SecureProperty(null, new int[main.AppData.SAVEI_NUM],
+				new long[main.AppData.SAVEL_NUM], new string[main.AppData.SAVES_NUM], new byte[main.AppData.SAVEB_NUM][]);
+			appData.save_.ints[12] = (bririlin.unity.util.SecureInt)main.AppData.SAVE_VERSION;
+			return appData;
+		}
+
+		[Fact]
+		public void AMaterialsFoundPairingIsSavedAndReadBack()
+		{
+			main.AppData appData = LoadedTables();
+			data.ItemData steel = appData.itemData_[330];
+			steel.NewGame();
+			// 強化鋼材's pairing with 謎の部品 marked found, not the one with 鉄材
+			steel.SetFindCombination(21, true);
+			Assert.True(steel.IsFindCombination(21));
+			Assert.False(steel.IsFindCombination(2));
+
+			// saved, a new game, then read back
+			java.io.ByteArrayOutputStream os = new java.io.ByteArrayOutputStream();
+			steel.Serialize(os);
+			steel.NewGame();
+			Assert.False(steel.IsFindCombination(21));
+			steel.Deserialize(new java.io.ByteArrayInputStream(os.ToByteArray()));
+			Assert.True(steel.IsFindCombination(21));
+			Assert.False(steel.IsFindCombination(2));
+		}
+
+		[Fact]
+		public void BothImprovingSlotsOfTheMediumArmourTakeAReinforcedSteel()
+		{
+			main.AppData appData = LoadedTables();
+			appData.itemData_[330].NewGame();
+			// 中装甲 has two improving slots; a 強化鋼材 in the first, then one in the second
+			game.Parts armour = new game.Parts(appData.partsData_[3]);
+			// its AP (figure 2) with none, then with one
+			int ap = armour.GetSpeck(2);
+			armour.SetReinforceSlot(0, appData.itemData_[330], 0);
+			int one = armour.GetSpeck(2);
+			Assert.True(one > ap);
+			armour.SetReinforceSlot(1, appData.itemData_[330], 0);
+			// no pairing between them: the second slot's AP entry is its own, added to the first's
+			Assert.Equal(0, armour.reinforceSlot_[0].bonus_);
+			Assert.Equal(0, armour.reinforceSlot_[1].bonus_);
+			Assert.Equal(2, armour.reinforceSlot_[1].specks_[0][0]);
+			Assert.Equal(one + armour.reinforceSlot_[1].specks_[0][1], armour.GetSpeck(2));
+		}
+
+		[Fact]
+		public void AMultiplyingSpecialEffectScalesAPartsFigure()
+		{
+			main.AppData appData = LoadedTables();
+			data.SpecialEffectData[] effects = appData.specialEffectData_;
+			data.PartsData armourData = appData.partsData_[3];
+			try {
+				// special effect 2 raises a part's AP (figure 2); 中装甲 (AP 50) made with it at
+				// +20 %, multiplying (its base effect column 2,20,1)
+				appData.specialEffectData_ = new data.SpecialEffectData[] { effects[0], effects[1],
+					new data.SpecialEffectData("2\t強化\t0\t0\t\t\t\t-1\t-1\t2\t\t0") };
+				string[] columns = main.AppData.LoadMasterRows("parts")[3].Split('\t');
+				Assert.Equal("中装甲", columns[1]);
+				columns[columns.Length - 10] = "2,20,1";
+				appData.partsData_[3] = new data.PartsData(string.Join("\t", columns));
+				game.Parts armour = new game.Parts(appData.partsData_[3]);
+				Assert.Equal(60, armour.GetSpeck(2));
+			} finally {
+				appData.specialEffectData_ = effects;
+				appData.partsData_[3] = armourData;
+			}
+		}
 	}
 }

@@ -470,6 +470,7 @@ namespace data {
             shopSale_ = false;
             hiddenNew_ = false;
             if (category_ == CATEGORY_MATERIAL) {
+                combinationBits_ = new int[apdat_.itemData_.Length / (FLAG_REINFORCE / 2) + 1];
                 findCombinationBits_ = new int[7];
                 findReinforceBits_ = 0;
             }
@@ -902,7 +903,7 @@ namespace data {
             int per = 1;
             int index = itemId / (FLAG_REINFORCE / per);
             int bit = (itemId % (FLAG_REINFORCE / per)) * per;
-            return (combinationBits_[index] >> bit & 1) != 0;
+            return (findCombinationBits_[index] >> bit & 1) != 0;
         }
 
         public void SetFindCombination(int itemId, bool find) {
@@ -913,9 +914,9 @@ namespace data {
             int index = itemId / (FLAG_REINFORCE / per);
             int bit = (itemId % (FLAG_REINFORCE / per)) * per;
             if (find) {
-                combinationBits_[index] |= 1 << bit;
+                findCombinationBits_[index] |= 1 << bit;
             } else {
-                combinationBits_[index] &= ~(1 << bit);
+                findCombinationBits_[index] &= ~(1 << bit);
             }
         }
 
