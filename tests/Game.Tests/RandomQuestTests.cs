@@ -117,5 +117,35 @@ namespace Game.Tests
 				Assert.Equal(parts + 1, App().parts_.Size());
 			});
 		}
+
+		[Fact]
+		public void RandomQuestsComeAtTheirHoursWhileThePubRunsEveryFrame()
+		{
+			InNewGame("random-hours", () =>
+			{
+				RandomQuestsCome();
+				Enter(Idle);
+				// the clock on by 20 seconds a frame while the pub runs (each of its frames looks at
+				// the board), through the day's hours 9, 13, 18 and 22: a random quest made for one
+				// of them arrives
+				long start = main.AppData.GetTimeMillis();
+				int[] today = App().GetCalendar(new int[8], start);
+				long night = App().GetCalendarTime(today[0], today[1], today[2], 23);
+				Func<game.Quest> made = () => Enumerable.Range(0, App().questList_.Size()).Select(i => (game.Quest)App().questList_.ElementAt(i))
+					.FirstOrDefault(q => q.IsRandomQuest() && q.postTimeBegin_ >= start);
+				Expect(() =>
+				{
+					if (!Idle())
+					{
+						Key(UnityEngine.KeyCode.Return);
+					}
+					else if (main.AppData.GetTimeMillis() < night)
+					{
+						MoveClock(20000L);
+					}
+					return made() != null && Shows("依頼『" + made().GetName() + "』が届きました");
+				});
+			});
+		}
 	}
 }

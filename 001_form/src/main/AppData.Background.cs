@@ -670,10 +670,10 @@ namespace main{
 		                    ctm += ( ( 24 * 60 * 60) * 1000 );
 		                    if ( time < ctm ) break;
 		                }while(true);
+		                // The check time is saved only when the scan ran, so the next scan starts
+		                // where this one ended.
+		                save_.lngs[ 5 ] = (SecureLong)time;
 		            }
-	            // The check time is saved on every call when random quests are enabled, even if
-	            // the one-minute gap above was not reached.
-	            save_.lngs[ 5 ] = (SecureLong)time;
 	            // - - - - - - }
 	        }
 
