@@ -55,5 +55,62 @@ namespace Game.Tests
 				Assert.False(App().questList_.Contains(quest));
 			});
 		}
+
+		[Fact]
+		public void ABossQuestForAnAreaWithoutBossesOfItsStrengthTakesWeakerOnes()
+		{
+			InNewGame("boss-strength", () =>
+			{
+				PlayUntil(Idle);
+				main.AppData a = App();
+				data.PartsData[] parts = a.partsData_.Where(p => p != null).ToArray();
+				sbyte[][] technology = parts.Select(p => p.appearTechnology_).ToArray();
+				int[] state = parts.Select(p => p.state_).ToArray();
+				bool[] lottery = parts.Select(p => p.isLottery_).ToArray();
+				data.CreatureData[] strong = a.creatureData_.Where(c => c != null && c.strength_ > 4).ToArray();
+				int[][] habitats = strong.Select(c => c.habitats_).ToArray();
+				try
+				{
+					// the parts found are of the top value (a boss of strength 8 to 10 is asked for),
+					// and no boss stronger than 4 lives in any area
+					foreach (data.PartsData p in parts)
+					{
+						p.appearTechnology_ = new sbyte[] { 10 };
+						p.state_ = 1;
+						p.isLottery_ = true;
+					}
+					foreach (data.CreatureData c in strong)
+					{
+						c.habitats_ = new int[c.habitats_.Length];
+					}
+					// random quests drawn until a 討伐 or 護衛 (a boss quest) is on the board
+					Func<game.Quest> boss = () => Enumerable.Range(0, a.questList_.Size()).Select(i => (game.Quest)a.questList_.ElementAt(i))
+						.FirstOrDefault(q => q.questType_ == 1 || q.questType_ == 2);
+					System.Threading.Tasks.Task draw = System.Threading.Tasks.Task.Run(() =>
+					{
+						while (boss() == null)
+						{
+							a.AddRandomQuest(main.AppData.GetTimeMillis());
+						}
+					});
+					Assert.True(draw.Wait(TimeSpan.FromSeconds(60)), "the boss quest was never made");
+					Assert.Equal(4, a.creatureData_[boss().bossLeader_].strength_);
+					Expect(() => Shows("依頼『" + boss().GetName() + "』が届きました"));
+				}
+				finally
+				{
+					for (int i = 0; i < parts.Length; i++)
+					{
+						parts[i].appearTechnology_ = technology[i];
+						parts[i].state_ = state[i];
+						parts[i].isLottery_ = lottery[i];
+					}
+					for (int i = 0; i < strong.Length; i++)
+					{
+						strong[i].habitats_ = habitats[i];
+					}
+				}
+			});
+		}
 	}
 }

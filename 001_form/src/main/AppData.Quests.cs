@@ -350,8 +350,13 @@ namespace main
                             }
                             habitantIndex++;
                         }
+                        // a slot with no creature at its strength takes the next weaker one,
+                        // down to minStrength
+                        if (slotCandidates.Size() != 0 || strength == minStrength)
+                        {
+                            slot++;
+                        }
                         strength = ClampMin(strength - 1, minStrength);
-                        slot++;
                     }
                     bosses.RemoveAllElements();
                     int slotIndex = 0;
