@@ -68,5 +68,35 @@ namespace Game.Tests
 				Expect(() => TopType() == form.SubForm.TYPE_ARENA_LOG && Shows("翼の会"));
 			});
 		}
+
+		[Fact]
+		public void ABanOnTheServerReachesTheGameWhileTheArenaIsSearchedMoreOftenThanTheInterval()
+		{
+			InNewGame("arena-ban", () =>
+			{
+				bririlin.unity.system.BririlinBase ks = bririlin.unity.system.BririlinBase.GetInstance();
+				try
+				{
+					// the arena's search syncs the ban (here every second): none on the server yet
+					App().SynchronizeCheat(1000);
+					Assert.False(ks.IsCheater());
+					// the server bans the team
+					bririlin.unity.system.GameDataRecord rec = new bririlin.unity.system.GameDataRecord(ks.GetFriendIdInt(), 0, true);
+					rec.Add("ban", 1L);
+					ks.ConnectGameData("t_gamedata_arena", rec);
+					// searched again at every frame: once a second has passed the ban comes through
+					Expect(() =>
+					{
+						App().SynchronizeCheat(1000);
+						return ks.IsCheater();
+					});
+				}
+				finally
+				{
+					ks.SetCheater(false);
+					ks.Save();
+				}
+			});
+		}
 	}
 }

@@ -501,10 +501,10 @@ namespace main
 					}
 				} catch {
 				}
+				// The timestamp is updated only when the sync ran, so frequent calls still reach
+				// the interval.
+				lastSynchronizedCheatTime_ = JSystem.CurrentTimeMillis ();
 			}
-			// The timestamp is updated on every call, even when the sync was skipped, so frequent
-			// calls never reach the interval.
-			lastSynchronizedCheatTime_ = JSystem.CurrentTimeMillis ();
 		}
 	}
 }
