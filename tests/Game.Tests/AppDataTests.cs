@@ -185,5 +185,35 @@ namespace Game.Tests
 				}
 			}
 		}
+
+		[Fact]
+		public void ADropSetOfTwoPartsAddsTwoPartsOfTheirOwn()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "appdata-tests-" + Guid.NewGuid().ToString("N"));
+			UnityEngine.Application.persistentDataPath = dir;
+			RecordStore.Setup();
+			try {
+				AppData apdat = AppData.GetInstance();
+				apdat.LoadMasterData();
+				apdat.save_ = null;
+				apdat.NewData();
+				int count = apdat.parts_.Size();
+				// the drop-set script (27) with a 軽装甲 and a count of two
+				int pack = apdat.PackElements(new game.DataPack(new game.Parts(apdat.partsData_[1])));
+				apdat.ExecuteScript(new int[] { 27, pack, 2 }, false, null, null, null);
+				Assert.Equal(count + 2, apdat.parts_.Size());
+				game.Parts first = (game.Parts)apdat.parts_.ElementAt(count);
+				game.Parts second = (game.Parts)apdat.parts_.ElementAt(count + 1);
+				Assert.Equal(1, first.modelId_);
+				Assert.Equal(1, second.modelId_);
+				// one of them raised leaves the other as it was
+				first.level_ = 5;
+				Assert.Equal(1, second.level_);
+			} finally {
+				if (Directory.Exists(dir)) {
+					Directory.Delete(dir, true);
+				}
+			}
+		}
 	}
 }

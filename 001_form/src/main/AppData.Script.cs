@@ -258,10 +258,8 @@ namespace main
 						Parts parts = items.GetParts();
 						for (int i = 0; i < num; i++)
 						{
-							if (i == 0)
-							{
-								parts = new Parts(parts.GetData());
-							}
+							// a new parts for each one added
+							parts = new Parts(parts.GetData());
 							AddStockParts(parts);
 						}
 					}
