@@ -1615,11 +1615,11 @@ public class CommandBox {
             if(p.Length == 1) {
                 GameView.AddTouch((int)p[0]);
             } else if(p.Length < 7) {
-                GameView.AddTouch(g,(int)p[0]+x,(int)p[1]+y,
-                    (int)p[2],(int)p[3],(int)p[4],(int)p[5]);
+                GameView.AddTouch(g,(int)p[0],(int)p[1]+x,
+                    (int)p[2]+y,(int)p[3],(int)p[4],(int)p[5]);
             } else {
-                GameView.AddTouch(g,(int)p[0]+x,(int)p[1]+y,
-                    (int)p[2],(int)p[3],(int)p[4],(int)p[5],
+                GameView.AddTouch(g,(int)p[0],(int)p[1]+x,
+                    (int)p[2]+y,(int)p[3],(int)p[4],(int)p[5],
                     (TouchOption)p[6]);
             }
         }
