@@ -199,5 +199,34 @@ namespace Game.Tests
 				Assert.Equal(apdat.GetStaminaMax(newRank), (int)apdat.save_.ints[25]);
 			}
 		}
+
+		/// <summary>
+		/// A move's card, used at the landing (CommandBox's scripted card use), leaves the hand
+		/// before its replacement is drawn: when it was the hand's only attack card, the new card
+		/// is always an attack card (MakeCard's rule for a hand without one).
+		/// </summary>
+		[Fact]
+		public void TheLandingsCardLeavesTheHandBeforeItsReplacementIsDrawn()
+		{
+			using (StartNewGame())
+			{
+				AppData apdat = AppData.GetInstance();
+				DepartToTheField();
+				game.CommandBox box = game.CommandBox.GetInstance();
+				int[] types = { game.Card.TYPE_ATTACK, game.Card.TYPE_SKILL, game.Card.TYPE_SKILL, game.Card.TYPE_SKILL, game.Card.TYPE_HEAL };
+				// the replacement is drawn at random: a few landings in a row
+				for (int round = 0; round < 12; round++)
+				{
+					for (int c = 0; c < types.Length; c++)
+					{
+						((game.Card)apdat.cards_.ElementAt(c)).type_ = types[c];
+					}
+					game.Card used = (game.Card)apdat.cards_.ElementAt(0);
+					box.AddScriptCardUse(used);
+					Chain.Expect(() => box.IsEmptyScript() && !apdat.cards_.Contains(used) && apdat.cards_.Size() == 5);
+					Assert.Equal(game.Card.TYPE_ATTACK, ((game.Card)apdat.cards_.ElementAt(4)).type_);
+				}
+			}
+		}
 	}
 }

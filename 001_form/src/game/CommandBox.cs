@@ -1922,8 +1922,7 @@ public class CommandBox {
                         AddScriptMode(MODE_COMMAND);
                         AddScriptCardRemove(card,cmd[2]==1);
 
-                        int[] temp = CommandBox.MakeCard();
-                        AddScriptCardInsert(temp[0],temp[1]);
+                        AddScriptCardMake();
                     }
                     
                     next = true;
