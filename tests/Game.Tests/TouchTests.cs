@@ -140,5 +140,36 @@ namespace Game.Tests
 				Opens(SubForm.TYPE_LUNCH_SELECT, () => { Key(KeyCode.UpArrow); Key(KeyCode.LeftArrow); Key(KeyCode.Return); });
 			});
 		}
+
+		/// <summary>
+		/// Touch areas share out their overlap only with areas of their own kind: a tab (a kind
+		/// numbered from 32 on) laid over a title-menu entry leaves both as registered, while a
+		/// second tab over it splits their overlap.
+		/// </summary>
+		[Fact]
+		public void ATabOverAnotherKindOfAreaLeavesItsRectangle()
+		{
+			using (new Program("touch-tests"))
+			{
+				surface.GameView view = null;
+				Expect(() => (view = surface.GameView.GetInstance()) != null && Ready());
+				view.SetTouchRegistEnable(true);
+				try
+				{
+					bririlin.unity.surface.TouchComponent entry = surface.GameView.AddTouch(null, surface.GameView.ID_TITLEMENU, 20, 100, 100, 20, 0);
+					int[] registered = { entry.x, entry.y, entry.width, entry.height };
+					bririlin.unity.surface.TouchComponent tab = surface.GameView.AddTouch(null, surface.GameView.ID_TAB, 100, 100, 60, 20, 0);
+					Assert.Equal(registered, new[] { entry.x, entry.y, entry.width, entry.height });
+					// the tab's own margins (16 left and right, 8 above and below)
+					Assert.Equal(new[] { 84, 92, 92, 36 }, new[] { tab.x, tab.y, tab.width, tab.height });
+					surface.GameView.AddTouch(null, surface.GameView.ID_TAB, 150, 100, 60, 20, 0);
+					Assert.True(tab.width < 92);
+				}
+				finally
+				{
+					view.SetTouchRegistEnable(false);
+				}
+			}
+		}
 	}
 }

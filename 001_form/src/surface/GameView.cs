@@ -1164,15 +1164,15 @@ namespace surface
 
                 c2.SetPaint(paintX, paintY);
 
-                int collision = 0;
+                long collision = 0;
 
                 if (TOUCHPARAMS[id][TPARAM_COLLISION] == 1)
                 {
-                    collision |= (1 << id);
+                    collision |= (1L << id);
                 }
                 if (opt != null)
                 {
-                    collision |= opt.collisionBits;
+                    collision |= (uint)opt.collisionBits;
                 }
                 int componentLen = base.GetComponentLength();
                 for (int i = 0; i < componentLen; i++)
@@ -1182,16 +1182,16 @@ namespace surface
                     {
                         continue;
                     }
-                    int prm = 0;
+                    long prm = 0;
                     if (TOUCHPARAMS[c3.id][TPARAM_COLLISION] == 1)
                     {
-                        prm |= (1 << c3.id);
+                        prm |= (1L << c3.id);
                     }
                     if (c3.option != null)
                     {
-                        prm |= c3.option.collisionBits;
+                        prm |= (uint)c3.option.collisionBits;
                     }
-                    if ((((prm & (1 << c2.id)) == 0) && ((collision & (1 << c3.id)) == 0)))
+                    if ((((prm & (1L << c2.id)) == 0) && ((collision & (1L << c3.id)) == 0)))
                     {
                         continue;
                     }
