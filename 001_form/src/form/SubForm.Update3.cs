@@ -6319,7 +6319,7 @@ namespace form
                     this.ScrollControl(this.ary1_.Size(), 4);
                     if (this.ary1_.Size() > 0 && this.canvas_.CheckKeyPulse(bririlin.unity.ui.Canvas.KEY_CHECK))
                     {
-                        game.ArenaLog targetLog = (game.ArenaLog)this.ary1_.ElementAt(this.select2_);
+                        game.ArenaLog targetLog = (game.ArenaLog)this.ary1_.ElementAt(this.select_);
                         if (!targetLog.decision_)
                         {
                             SubForm revengeForm = new SubForm(TYPE_ARENA_REVANGE);
